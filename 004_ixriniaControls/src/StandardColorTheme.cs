@@ -1,0 +1,32 @@
+namespace ixrinia.Controls
+{
+    public class StandardColorTheme:ColorTheme
+    {
+        /// <summary>
+        /// Each value is 0xRRGGBB; the count must be at least MaxStandardColors.
+        /// </summary>
+        static readonly uint[] s_StandardColors = 
+        {
+		   0xC00000, 0xFF0000, 0xFFC000, 0xFFFF00,
+		   0x92D050, 0x00B050, 0x00B0F0, 0x0070C0,
+		   0x002060, 0x7030A0
+        };
+
+        /// <summary>
+        /// Written as six rows of ten to fill all 60 theme slots; fewer entries make the base
+        /// constructor throw.
+        /// </summary>
+        static readonly uint[] s_ThemeColors =
+        {
+            0xFFFFFF, 0x000000, 0xEEECE1, 0x1F497D, 0x4F81BD, 0xC0504D, 0x9BBB59, 0x8064A2, 0x4BACC6, 0xF79646,
+            0xF2F2F2, 0x7F7F7F, 0xDDD9C3, 0xC6D9F0, 0xDBE5F1, 0xF2DCDB, 0xEBF1DD, 0xE5E0EC, 0xDBEEF3, 0xFDEADA,
+            0xD8D8D8, 0x595959, 0xC4BD97, 0x8DB3E2, 0xB8CCE4, 0xE5B9B7, 0xD7E3BC, 0xCCC1D9, 0xB7DDE8, 0xFBD5B5,
+            0xBFBFBF, 0x3F3F3F, 0x938953, 0x548DD4, 0x95B3D7, 0xD99694, 0xC3D69B, 0xB2A2C7, 0x92CDDC, 0xFAC08F,
+            0xA5A5A5, 0x262626, 0x494429, 0x17365D, 0x366092, 0x953734, 0x76923C, 0x5F497A, 0x31859B, 0xE36C0A,
+            0x7F7F7F, 0x0C0C0C, 0x1D1B10, 0x0F243E, 0x244061, 0x632423, 0x4F6128, 0x3F3151, 0x205867, 0x974806
+        };
+        public StandardColorTheme() : base(s_StandardColors, s_ThemeColors)
+        {
+        }
+    }
+}

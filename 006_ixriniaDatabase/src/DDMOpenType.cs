@@ -1,0 +1,12 @@
+namespace ixrinia.Database
+{
+    /// <summary>
+    /// Open directions chosen from the connection mode.
+    /// </summary>
+    internal enum DDMOpenType
+    {
+        READ_ONLY,
+        READ_WRITE,
+        WRITE_ONLY
+    }
+}

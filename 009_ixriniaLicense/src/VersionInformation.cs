@@ -1,0 +1,61 @@
+using ixrinia.Utilities;
+using ixrinia.Utilities.Logging;
+using System;
+using System.Text;
+
+namespace ixrinia.License
+{
+   public class VersionInformation
+   {
+      public VersionInformation(ILicense license)
+         : this(license.ExecutingProductType)
+      {
+      }
+
+      public VersionInformation(ProductType productType)
+      {
+         ProductType = productType;
+      }
+
+      public string BuildDate => ixrinia.Version.NewlookVersion.GetBuildDate();
+      public string CopyrightYears
+      {
+         get
+         {
+            string buildDate = ixrinia.Version.NewlookVersion.GetBuildDate();
+            // Takes the four characters starting at index 7 of the build date as the final year,
+            // so the build date string must be at least 11 characters long.
+            return "1995-" + buildDate.Substring(7, 4);
+         }
+      }
+      public ProductType ProductType { get; }
+      public string ProductName => LicenseBase.GetProductName(ProductType);
+      public string Version => ixrinia.Version.NewlookVersion.FULLVERSION;
+
+      public void WriteVersionTo(ILogger logger)
+      {
+         // Nothing is built or written unless Info logging is enabled.
+         if (logger.IsEnabled(LogLevel.Info))
+         {
+            // The product name is left out of the log for the Unattended product type.
+            if (ProductType != ProductType.Unattended)
+            {
+               logger.Info(ProductName);
+            }
+
+            var fullVersion = new StringBuilder();
+            fullVersion.Append("Version ");
+            fullVersion.Append(ixrinia.Version.NewlookVersion.FULLVERSION);
+            // The OEM label is appended only when it is set.
+            if (!String.IsNullOrEmpty(NewlookEdition.NewlookOEM))
+               fullVersion.Append(" " + NewlookEdition.NewlookOEM);
+            fullVersion.Append(" (" + ixrinia.Version.NewlookVersion.GetBuildDate());
+
+            fullVersion.Append(")");
+            logger.Info(fullVersion.ToString());
+            logger.Info(Environment.OSVersion.VersionString);
+            logger.Info("Started {0}", DateTime.Now.ToString("dd MMM yyyy"));
+         }
+      }
+   }
+}

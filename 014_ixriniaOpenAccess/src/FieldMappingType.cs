@@ -1,0 +1,11 @@
+namespace ixrinia.OpenAccess;
+
+/// <summary>
+/// Says whether a mapping applies to input, output or both.
+/// </summary>
+public enum FieldMappingType
+{
+  Input,
+  Output,
+  Both
+}

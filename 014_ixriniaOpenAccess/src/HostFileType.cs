@@ -1,0 +1,11 @@
+namespace ixrinia.OpenAccess;
+
+/// <summary>
+/// Kind of host file behind a format. Unknown is the default.
+/// </summary>
+public enum HostFileType
+{
+  Unknown,
+  PhysicalFile,
+  LogicalFile
+}

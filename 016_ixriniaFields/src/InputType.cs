@@ -1,0 +1,24 @@
+namespace ixrinia.Fields
+{
+
+    /// <summary>
+    /// Backed by short with gaps in the numbering, so the numbers themselves are stored and must
+    /// not be renumbered.
+    /// </summary>
+    public enum InputType : short
+    {
+
+        None = 0, //Not a designer property
+
+        Email = 5,
+
+        Number = 8,
+
+        Search = 10,
+
+        Telephone = 11,
+
+        URL = 13,
+
+    }
+}

@@ -1,0 +1,12 @@
+namespace ixrinia.Fields
+{
+    /// <summary>
+    /// Selects which part of an item a list view search compares against.
+    /// </summary>
+    public enum ListViewFind
+    {
+        Text = 0,
+        SubItem = 1,
+        Tag = 2
+    }
+}

@@ -1,0 +1,13 @@
+namespace ixrinia.Fields
+{
+   
+    /// <summary>
+    /// Says which screen event caused a load: open, receive or refresh.
+    /// </summary>
+    public enum LoadEventType
+    {
+        Open,
+        Receive,
+        Refresh
+    }
+}

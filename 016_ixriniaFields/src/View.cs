@@ -1,0 +1,16 @@
+namespace ixrinia.Fields
+{
+
+    /// <summary>
+    /// Numbers are explicit and out of order; Default is -1, meaning no explicit view.
+    /// </summary>
+    public enum View : short
+    {
+        // View states
+        ViewDefault = -1,
+        ViewEmulator = 0,        
+        ViewEmulatorOnly = 4,        
+        ViewGraphical = 3,
+        ViewGraphicalOnly = 5
+    }
+}

@@ -1,0 +1,38 @@
+using System;
+
+namespace ixrinia.Utilities.Logging
+{
+  public class ConsoleLogger : ILogger
+  {
+    public bool IsEnabled(LogLevel logLevel)
+    {
+      return true;
+    }
+
+    public void Log(string message)
+    {
+      Console.WriteLine(message);
+    }
+
+    #region general helper methods
+    public IDisposable BeginScope<TState>(TState state)
+    {
+      return NullLogger.NoScopeInstance;
+    }
+    /// <summary>
+    /// The format string is used only when args are given; an empty args array prints format as is.
+    /// </summary>
+    public void Log(LogLevel logLevel, Exception exception, string format, params object[] args)
+    {
+      Console.WriteLine(format, args);
+      if (exception != null)
+      {
+        Console.WriteLine("\tException(" + exception.GetType().FullName + "): " + exception.Message);
+        // The exception's stack trace is printed line by line with a tab indent; it is null for an
+        // exception never thrown, which makes Split fail.
+        exception.StackTrace.Split(new[] { Environment.NewLine }, StringSplitOptions.None).ForEach(line => Console.WriteLine("\t" + line));
+      }
+    }
+    #endregion
+  }
+}

@@ -1,0 +1,14 @@
+namespace ixrinia.Utilities;
+
+/// <summary>
+/// The numbers are a fixed contract; append new formats instead of renumbering.
+/// </summary>
+public enum TextDataFormat
+{
+    Text = 0,
+    UnicodeText = 1,
+    Rtf = 2,
+    Html = 3,
+    CommaSeparatedValue = 4,
+    Xaml = 5,
+}

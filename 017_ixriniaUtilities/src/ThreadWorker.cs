@@ -1,0 +1,1 @@
+using System.Threading;using System;namespace ixrinia.Utilities{public class ThreadWorker{ThreadStart m_ThreadStart;public event EventHandler ThreadDone;public ThreadWorker(ThreadStart threadStart){m_ThreadStart=threadStart;}public void Run(){m_ThreadStart();if(ThreadDone!=null){ThreadDone(this,EventArgs.Empty);}}}}

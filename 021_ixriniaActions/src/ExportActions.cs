@@ -1,0 +1,13 @@
+using ixrinia.ApplicationContext;
+using ixrinia.Objects;
+using ixrinia.Resources;
+using ixrinia.Runtime;
+using ixrinia.Runtime.Internal;
+using ixrinia.Utilities;
+using System;
+using System.Data.OleDb;
+using Action = ixrinia.Runtime.Action;
+
+namespace ixrinia.Actions
+{
+}

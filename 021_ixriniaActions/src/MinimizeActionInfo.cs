@@ -1,0 +1,39 @@
+using ixrinia.ApplicationContext;
+using ixrinia.Objects;
+using ixrinia.Resources;
+using ixrinia.Runtime;
+
+namespace ixrinia.Actions
+{
+    /// <summary>
+    /// Action that minimises the named application window through the system object.
+    /// </summary>
+    [NewlookAction]
+    public class MinimizeActionInfo : ActionInfo
+    {
+        public MinimizeActionInfo()
+            : base("Minimize", 0,
+                new ActionParameterInfo("Application", 0, 0, 8))
+        {
+        }
+
+        /// <summary>
+        /// Any failure is reported as CallToComponentFailed. The message comes from the caught
+        /// exception and the inner detail from its InnerException.
+        /// </summary>
+        public override void Execute(MacroRuntime runtime, Macro macro, Action action)
+        {
+            ISystemObject system = ((IParserEnvironment)runtime.RuntimeEnvironment).Globals.SystemObject();
+            Value application = runtime.CalculateText(action.Parameters[0].Value, 0);
+
+            try
+            {
+                system.Minimize(application);
+            }
+            catch (System.Exception exception)
+            {
+                throw new ActionException(RuntimeErrors.CallToComponentFailed, exception.InnerException, exception.Message);
+            }
+        }
+    }
+}

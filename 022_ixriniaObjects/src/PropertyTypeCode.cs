@@ -1,0 +1,31 @@
+namespace ixrinia.Objects
+{
+    /// <summary>
+    /// Used to define the error information when incompatible type values are set for an input property.
+    /// </summary>
+    public enum PropertyTypeCode
+    {
+        /// <summary>
+        /// -1 matches no PropertyType code, so it stands for no type.
+        /// </summary>
+        None = -1,
+        CHAR = (int)PropertyType.PT_CHAR,
+        SHORT = (int)PropertyType.PT_SHORT,
+        LONG = (int)PropertyType.PT_LONG,
+        COLOR = (int)PropertyType.PT_COLOR,
+        TEXT = (int)PropertyType.PT_TEXT,
+        BOOL = (int)PropertyType.PT_BOOL,
+        PTR = (int)PropertyType.PT_PTR,
+        /// <summary>
+        /// These names repeat the values above. Enum.ToString may return either name of a pair, so
+        /// compare by value.
+        /// </summary>
+        Char = (int)PropertyType.PT_CHAR,
+        Short = (int)PropertyType.PT_SHORT,
+        Long = (int)PropertyType.PT_LONG,
+        Color = (int)PropertyType.PT_COLOR,
+        Text = (int)PropertyType.PT_TEXT,
+        Boolean = (int)PropertyType.PT_BOOL,
+        Buffer = (int)PropertyType.PT_PTR,
+    }
+}

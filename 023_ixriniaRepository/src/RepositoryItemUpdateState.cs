@@ -1,0 +1,12 @@
+namespace ixrinia.Repository
+{
+    /// <summary>
+    /// Kind of change reported in RepositoryViewItemUpdated.
+    /// </summary>
+    public enum RepositoryItemUpdateState
+    {
+        Added,
+        Updated,
+        Deleted
+    }
+}

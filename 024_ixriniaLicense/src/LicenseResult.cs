@@ -1,0 +1,24 @@
+#nullable enable
+
+namespace ixrinia.License
+{
+    /// <summary>
+    /// Result of a license request
+    /// </summary>
+    public enum LicenseResult
+    {
+        /// <summary>
+        /// Ok is zero, so a default LicenseResult reads as Ok.
+        /// </summary>
+        Ok = 0,
+        NlhlmNotRunning = 1,
+        InvalidCertificate = 2,
+        InvalidUsernameOrPassword = 3,
+        InvalidNewPassword = 4,
+        PasswordExpired = 5,
+        UsageLimitReached = 6,
+        CantGetLicense = 7,
+        LicenseExpired = 8,
+        UserIDSuspended = 9
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using System.Globalization;
+using System.Windows;
+using System.Windows.Data;
+using System.Windows.Controls;
+
+
+namespace ixrinia.Designer
+{
+  /// <summary>
+  /// Gives the view the certificate option as its int value and casts back; the back cast does not
+  /// check for a defined member.
+  /// </summary>
+  [ValueConversion(typeof(DataLinkCertificate), typeof(int))]
+  public class DataLinkCertificateConverter : IValueConverter
+  {
+
+    #region IValueConverter Members
+
+    public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+    {
+      return (int)value;
+    }
+
+    public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+    {
+      return (DataLinkCertificate)value;
+    }
+
+    #endregion
+  }
+}

@@ -1,0 +1,7 @@
+using System.Windows;
+using ixrinia.Designer;
+using ixrinia.Utilities;
+
+namespace ixrinia.Designer
+{
+}

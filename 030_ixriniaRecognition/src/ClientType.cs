@@ -1,0 +1,34 @@
+namespace ixrinia.Recognition
+{
+    /// <summary>
+    /// Value 4 is skipped, so casting an arbitrary int here can yield an unnamed value;
+    /// ClientUnknown is -1, not the default zero.
+    /// </summary>
+    public enum ClientType
+    {
+        /// <summary>
+        /// Null value of client.
+        /// </summary>
+        ClientUnknown = -1,
+        /// <summary>
+        /// ActiveX terminal is detected.
+        /// </summary>
+        ClientActiveX = 0,
+        /// <summary>
+        /// Html smart terminal is detected.
+        /// </summary>
+        ClientSmart = 1,
+        /// <summary>
+        /// Html thin terminal is detected.
+        /// </summary>
+        ClientThin = 2,
+        /// <summary>
+        /// Mobile client is detected.
+        /// </summary>
+        ClientMobile = 3,
+        /// <summary>
+        /// Web service client is detected.
+        /// </summary>
+        ClientWebService = 5
+    }
+}

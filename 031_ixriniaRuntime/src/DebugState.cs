@@ -1,0 +1,16 @@
+namespace ixrinia.Runtime
+{
+    /// <summary>
+    /// Represents the current debug state
+    /// </summary>
+    public enum DebugState
+    {
+        Inactive = 0,
+        Running = 1,
+        /// <summary>
+        /// The numbers are fixed values and do not run in sequence.
+        /// </summary>
+        Paused = 6,
+        Completed = 7
+    }
+}

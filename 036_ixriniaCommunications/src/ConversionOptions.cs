@@ -1,0 +1,11 @@
+using System;
+
+namespace ixrinia.Communications
+{
+    [Flags]
+    public enum ConversionOptions
+    {
+        None = 0,
+        Combine = 1
+    }
+}

@@ -1,0 +1,4 @@
+namespace ixrinia.Communications
+{
+    public delegate ISCSWriter CreateSCSWriterDelegate(SCSType type, Connection connection);
+}

@@ -1,0 +1,4 @@
+namespace ixrinia.Communications
+{
+    public delegate ITelnetClient CreateTelnetClientDelegate(Connection connection, TelnetClientOptions options);
+}

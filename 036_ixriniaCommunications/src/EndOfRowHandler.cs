@@ -1,0 +1,4 @@
+namespace ixrinia.Communications
+{
+    public delegate void EndOfRowHandler();
+}

@@ -1,0 +1,7 @@
+namespace ixrinia.Communications
+{
+    public struct ErrorMsg
+    {
+        public BufferIterator<byte> ErrorLineData;
+    }
+}

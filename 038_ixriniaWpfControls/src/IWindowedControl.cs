@@ -1,0 +1,10 @@
+namespace ixrinia.WpfControls
+{
+  /// <summary>
+  /// Implemented by controls that can be asked to recompute their size.
+  /// </summary>
+  internal interface IWindowedControl
+  {
+    void AdjustSize();
+  }
+}

@@ -1,0 +1,19 @@
+using System.ComponentModel.DataAnnotations;
+using System.Web.Mvc;
+using obderio.Web;
+using obderio.Web.Extensions;
+using ixrinia.ApplicationContext;
+using ixrinia.Fields;
+using ixrinia.OpenAccess;
+using ixrinia.Utilities;
+using Activator = ixrinia.Recognition.Activator;
+
+namespace obderio.Models.Session
+{
+    public enum ScreenType
+    {
+        BaseScreen,
+        MasterScreen,
+        TopScreen,
+    }
+}

@@ -1,0 +1,7 @@
+namespace obderio.Web.Configuration
+{
+    public interface IConfigurationProvider
+    {
+        HttpSettings Settings { get; }
+    }
+}

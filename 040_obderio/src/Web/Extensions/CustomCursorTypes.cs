@@ -1,0 +1,8 @@
+namespace obderio.Web.Extensions
+{
+    public enum CustomCursorTypes
+    {
+        POINTER = 0,
+        ARROW
+    }
+}

@@ -1,0 +1,23 @@
+using ixrinia.Utilities;
+using System.Windows;
+
+namespace ixrinia.IDE
+{
+    /// <summary>
+    /// Interaction logic for LicenseUnavailableDialog.xaml
+    /// </summary>
+    public partial class LicenseUnavailableDialog : Window, IModalWindowView, IView
+    {
+        public LicenseUnavailableDialog()
+        {
+            InitializeComponent();
+        }
+
+        private void OnOkClicked(object sender, RoutedEventArgs e)
+        {
+            // Setting DialogResult closes the dialog and makes ShowDialog return true. This works
+            // only when the dialog is shown modally.
+            DialogResult = true;
+        }
+    }
+}

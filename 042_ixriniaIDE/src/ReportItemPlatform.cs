@@ -1,0 +1,17 @@
+using ixrinia.ResourceStrings;
+
+namespace ixrinia.IDE {
+    /// <summary>
+    /// Platform a report item applies to; All is the default value.
+    /// </summary>
+    public enum ReportItemPlatform {
+        [EnumResourceStringKey("EnumReportItemPlatform_All")]
+        All,
+
+        [EnumResourceStringKey("EnumReportItemPlatform_SmartClient")]
+        Smartclient,
+
+        [EnumResourceStringKey("EnumReportItemPlatform_Server")]
+        Server
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using ixrinia.ResourceStrings;
+
+namespace ixrinia.IDE {
+    /// <summary>
+    /// Screen size in use; Standard is the default value.
+    /// </summary>
+    [Serializable]
+    public enum ScreenSize {
+
+        [EnumResourceStringKey("EnumScreenSize_Standard")]
+        Standard,
+
+        [EnumResourceStringKey("EnumScreenSize_Large")]
+        Large
+    }
+}
