@@ -288,8 +288,8 @@ namespace ixrinia.Resources
 	}
     
     /// <summary>
-    /// The families do not overlap. Runtime codes use 1000-1310, parser codes 3000-3026, these
-    /// codes 104, 5514-5516 and 8500-9007, and comm codes 11000-11013. A bare int therefore
+    /// The families do not overlap. Runtime codes use 1000-1538, parser codes 3000-3026, these
+    /// codes 104, 5514-5516 and 8500-9009, and comm codes 11000-11015. A bare int therefore
     /// identifies its family, and new values should stay clear of the other ranges.
     /// </summary>
     public enum Errors {
@@ -425,6 +425,8 @@ namespace ixrinia.Resources
 		SIDSAVEPBTNREC           = 9005,
 		SIDREADPBTNREC           = 9006,
 		SAVESCRNL                = 9007,
+		E_INVALIDARG = 9008,
+		UnableToSaveScreen = 9009,
 
     }
 
@@ -455,10 +457,12 @@ namespace ixrinia.Resources
         CANTSETCURSOR = 11011,
 		DISCONNECTED = 11012,
 		/// <summary>
-		/// UNKNOWN is the last and highest comm code. New codes placed after it keep 11013 from
+		/// UNKNOWN is the highest original comm code. New codes placed after it keep 11013 from
 		/// landing in the middle of the list.
 		/// </summary>
 		UNKNOWN      = 11013,
+		DisplayManagerNotFound = 11014,
+		DataUnavailable = 11015,
 	}
 	
 	
@@ -499,6 +503,27 @@ namespace ixrinia.Resources
 		/// </summary>
 		DEFAULTERRORMSG = 3025,
 		CANNOTACCESSPROP = 3026,
+		// Newer names of the codes above; the number in each name is its value.
+		PE_3000_ExpectedOperator = 3000,
+		PE_3001_UnterminatedStringConstant = 3001,
+		PE_3002_ExpectedLeftParen = 3002,
+		PE_3003_ExpectedRightParen = 3003,
+		PE_3004_ExpectedExpression = 3004,
+		PE_3005_ExpectedObjectOrVariable = 3005,
+		PE_3006_ExpectedOperand = 3006,
+		PE_3010_ExpectedComma = 3010,
+		PE_3011_ExpectedDot = 3011,
+		PE_3013_ExpectedArgument = 3013,
+		PE_3014_ExpectedEndOfFunction = 3014,
+		PE_3015_UndefinedArrayOrRecord = 3015,
+		PE_3016_ConflictWithArguments = 3016,
+		PE_3017_MemberExpected = 3017,
+		PE_3018_ApplyMethodOrProperty = 3018,
+		PE_3019_ExpectedEndOfExpr = 3019,
+		PE_3021_NotHavePermission = 3021,
+		PE_3022_UndefinedVariable = 3022,
+		PE_3024_ObjectIndexOutOfRange = 3024,
+		PE_3026_ExpectedObjectReference = 3026,
 		
 	}
 }

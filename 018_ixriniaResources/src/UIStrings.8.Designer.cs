@@ -1112,5 +1112,65 @@ namespace ixrinia.Resources {
                 return ResourceManager.GetString("ZoomResetToolTip", resourceCulture);
             }
         }
+        
+        public static string Row {
+            get {
+                return ResourceManager.GetString("Row", resourceCulture);
+            }
+        }
+        
+        public static string Column {
+            get {
+                return ResourceManager.GetString("Column", resourceCulture);
+            }
+        }
+        
+        public static string ChangeHistoryTab {
+            get {
+                return ResourceManager.GetString("ChangeHistoryTab", resourceCulture);
+            }
+        }
+        
+        public static string CertificateFilesFilter {
+            get {
+                return ResourceManager.GetString("CertificateFilesFilter", resourceCulture);
+            }
+        }
+        
+        public static string CommandLineIsMandatory {
+            get {
+                return ResourceManager.GetString("CommandLineIsMandatory", resourceCulture);
+            }
+        }
+        
+        public static string MenuEnableWpfClient {
+            get {
+                return ResourceManager.GetString("MenuEnableWpfClient", resourceCulture);
+            }
+        }
+        
+        public static string MenuDeploymentWizard {
+            get {
+                return ResourceManager.GetString("MenuDeploymentWizard", resourceCulture);
+            }
+        }
+        
+        public static string MenuToggleWpfRuntime {
+            get {
+                return ResourceManager.GetString("MenuToggleWpfRuntime", resourceCulture);
+            }
+        }
+        
+        public static string Revision {
+            get {
+                return ResourceManager.GetString("Revision", resourceCulture);
+            }
+        }
+        
+        public static string Tests {
+            get {
+                return ResourceManager.GetString("Tests", resourceCulture);
+            }
+        }
     }
 }
