@@ -653,7 +653,16 @@ namespace ixrinia.CIndex
 			/// <summary>
 			/// The result from FindNearest was that the key value was not found in the current index.
 			/// </summary>
-			KEY_NOTFOUND
+			KEY_NOTFOUND,
+
+			/// <summary>
+			/// The names the repository and change management use for the same results. Error
+			/// stands for the engine's failed search, which FindNearest throws instead of returning.
+			/// </summary>
+			EXACT_MATCH = KEY_MATCH,
+			found_approx_greater = KEY_GREATER,
+			More = KEY_GREATER,
+			Error = 3
 		}
 
 		/// <summary>
