@@ -3,7 +3,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Collections.Generic;
 using System.Security;
-using ixrinia.ResourceStrings;
 using ixrinia.Resources;
 
 namespace ixrinia.Utilities

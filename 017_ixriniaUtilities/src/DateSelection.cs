@@ -18,7 +18,12 @@ public enum DateResult
 {
     Ok = 0,
     Invalid,
-    Error
+    Error,
+    SuccessTwoDigitYear,
+    WarningBadValues,
+    Success = Ok,
+    OK = Ok,
+    Valid = Ok,
 }
 
 public enum DateTimeResult
@@ -30,5 +35,13 @@ public enum DateTimeResult
     DateOnly = -1,
     TimeOnly = -2,
     Invalid = 1,
-    Error = 2
+    Error = 2,
+    NO_TIME = 0x10,
+    LOCALIZED = 0x20,
+    eOk = Ok,
+    eOkWithoutTime = DateOnly,
+    None = Ok,
+    NotNull = Ok,
+    DisplayFormat = Ok,
+    TYPE24 = Ok,
 }

@@ -1,3 +1,4 @@
+using System.Windows.Threading;
 using System;
 using System.Reflection;
 using System.Runtime.ExceptionServices;

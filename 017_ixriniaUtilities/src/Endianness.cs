@@ -7,4 +7,6 @@ public enum Endianness
 {
     BigEndian = 0,
     LittleEndian = 1,
+    Big = BigEndian,
+    Little = LittleEndian,
 }

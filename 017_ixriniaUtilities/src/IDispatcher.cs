@@ -1,3 +1,4 @@
+using System.Windows.Threading;
 using System.Threading;
 using System.Threading.Tasks;
 

@@ -13,7 +13,7 @@ public interface IRegistry
     /// <summary> 
     /// Sets the specified registry key. 
     /// </summary> 
-    void SetValue(RegistrySection section, string key, string name, RegistryType type, object value, RegistryOption option);
+    void SetValue(RegistrySection section, string key, string name, RegistryType type, object value, RegistryOption option = RegistryOption.CreateAlways);
 
     /// <summary> 
     /// Retrieves the specified registry key. 

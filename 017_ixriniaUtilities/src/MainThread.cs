@@ -44,7 +44,7 @@ namespace ixrinia.Utilities
             try
             {
                 var currentProcess = Process.GetCurrentProcess();
-                var mainThreadStart = DateTime.Now;
+                var mainThreadStart = System.DateTime.Now;
                 foreach (ProcessThread thread in currentProcess.Threads)
                 {
                     try

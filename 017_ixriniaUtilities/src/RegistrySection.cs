@@ -8,4 +8,7 @@ public enum RegistrySection : ulong
     ClassesRoot = 0x08000000,
     User = 0x80000001,
     LocalMachine = 0x80000002,
+    CurrentUser = User,
+    CURRENT_USER = User,
+    HKEY_CURRENT_USER = User,
 }

@@ -10,6 +10,8 @@ public enum RegistryType
     StringExpanded = 2,
     Binary = 3,
     Number = 4,
+    REG_SZ = String,
+    BINARY = Binary,
 }
 
 /// <summary>

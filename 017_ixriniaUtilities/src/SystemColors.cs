@@ -34,5 +34,6 @@ public enum SystemColors
     /// <summary>
     /// Entries must stay in index order to match the system color indexes.
     /// </summary>
-    ToolTip
+    ToolTip,
+    Window = WindowBackground
 }

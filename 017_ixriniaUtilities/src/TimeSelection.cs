@@ -16,5 +16,6 @@ public enum TimeResult
 {
     Ok = 0,
     Invalid,
-    Error
+    Error,
+    OK = Ok,
 }

@@ -112,5 +112,25 @@ namespace ixrinia.Utilities
 		/// Performance trace
 		/// </summary>
 		DBG_PERFORMANCE = 0x10000000,
+		DBG_SESSION = 0x00000004,
+
+		// Names the parts use for the modes above
+		Verbose = DBG_TRACE,
+		Screen = DBG_SCRNAME,
+		Session = DBG_SESSION,
+		LAYOUT = DBG_LAYOUT,
+		Display = DBG_LAYOUT,
+		Refresh = DBG_LAYOUT,
+		Keyboard = DBG_KEYBOARD,
+		CommsAPI = DBG_COMMSAPI,
+		Comms = DBG_COMMSAPI,
+		HostCoreJobPool = DBG_COMMSAPI,
+		DataStream = DBG_DATASTREAM,
+		HostData = DBG_DATASTREAM,
+		RUNTIME = DBG_RUNTIME,
+		Telnet = DBG_TELNET,
+		KeyQueue = DBG_KEYQUEUE,
+		KeyQueueDetails = DBG_KEYQUEUE,
+		Key = DBG_KEYISSUER,
 	}
 }

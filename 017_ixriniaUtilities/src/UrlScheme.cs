@@ -33,4 +33,20 @@ public enum UrlScheme
     /// 99 is kept for any scheme that is not listed.
     /// </summary>
     OTHER = 99,
+
+    None = NONE,
+    Ftp = FTP,
+    Ftps = FTPS,
+    Tn5250 = TN5250,
+    Tn5250s = TN5250S,
+    Nl5250 = NL5250,
+    Nl5250s = NL5250S,
+    Tn3270 = TN3270,
+    Tn3270s = TN3270S,
+    Nl3270 = NL3270,
+    Nl3270s = NL3270S,
+    Ddm = DDM,
+    Ddms = DDMS,
+    Nl5250p = NL5250P,
+    Nl5250ps = NL5250PS,
 }

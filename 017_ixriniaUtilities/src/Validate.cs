@@ -70,7 +70,7 @@ namespace ixrinia.Utilities
             str = str.Substring(0, colon);
             // A scheme only counts when a class key with that name exists and has a "URL Protocol"
             // value.
-            RegistryKey key = Registry.ClassesRoot.OpenSubKey(str);
+            RegistryKey key = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(str);
             if (key != null)
             {
                 if (key.GetValue("URL Protocol") != null)

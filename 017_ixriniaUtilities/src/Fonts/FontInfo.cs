@@ -31,8 +31,8 @@ public class FontInfo
             // Release before throwing, otherwise the screen DC would leak.
             Win32Pinvoke.ReleaseDC(IntPtr.Zero, hdcDisplay);
             throw new Win32Exception(
-                error: (uint)Marshal.GetLastWin32Error(),
-                message: "Cannot get text metrics for font.");
+                win32ErrorCode: (uint)Marshal.GetLastWin32Error(),
+                description: "Cannot get text metrics for font.");
         }
 
         // Restore the previous font so the shared screen DC is left as it was found.

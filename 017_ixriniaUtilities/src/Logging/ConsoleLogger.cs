@@ -22,15 +22,15 @@ namespace ixrinia.Utilities.Logging
     /// <summary>
     /// The format string is used only when args are given; an empty args array prints format as is.
     /// </summary>
-    public void Log(LogLevel logLevel, Exception exception, string format, params object[] args)
+    public void Log(LogLevel logLevel, Exception exception, FormattableString value)
     {
-      Console.WriteLine(format, args);
+      Console.WriteLine(value);
       if (exception != null)
       {
         Console.WriteLine("\tException(" + exception.GetType().FullName + "): " + exception.Message);
-        // The exception's stack trace is printed line by line with a tab indent; it is null for an
-        // exception never thrown, which makes Split fail.
-        exception.StackTrace.Split(new[] { Environment.NewLine }, StringSplitOptions.None).ForEach(line => Console.WriteLine("\t" + line));
+        // The exception's stack trace is printed line by line with a tab indent; an exception never
+        // thrown has none.
+        exception.StackTrace?.Split(new[] { Environment.NewLine }, StringSplitOptions.None).ForEach(line => Console.WriteLine("\t" + line));
       }
     }
     #endregion

@@ -16,4 +16,5 @@ public enum LogLevel
     //aliases
     Info = Information,
     Verbose = Trace,
+    Warn = Warning,
 }

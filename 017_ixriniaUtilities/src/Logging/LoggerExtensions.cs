@@ -19,9 +19,9 @@ namespace ixrinia.Utilities.Logging
 			LogLevel level,
 			NonFormattableString message)
 		{
-			// Wrapping the plain text in a FormattableString with no arguments keeps it out of
-			// composite formatting, so braces in the text are never read as placeholders.
-			logger.Log(level, null, System.Runtime.CompilerServices.FormattableStringFactory.Create(message.Value));
+			// The plain text is the only argument of a "{0}" format, so braces in the text are
+			// never read as placeholders.
+			logger.Log(level, null, System.Runtime.CompilerServices.FormattableStringFactory.Create("{0}", message.Value));
 		}
 
 		/// <summary>
@@ -38,7 +38,7 @@ namespace ixrinia.Utilities.Logging
 		{
 			// Same wrapping as the overload without an exception; the exception is passed through
 			// unchanged and may be null.
-			logger.Log(level, exception, System.Runtime.CompilerServices.FormattableStringFactory.Create(message.Value));
+			logger.Log(level, exception, System.Runtime.CompilerServices.FormattableStringFactory.Create("{0}", message.Value));
 		}
 
 		/// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using ixrinia.ResourceStrings;
+using ixrinia.Resources;
 
 namespace ixrinia.Utilities.Logging
 {
@@ -55,8 +55,14 @@ namespace ixrinia.Utilities.Logging
 		{
 			if (category is LogCategory logCategory)
 			{
-				// Only LogCategory categories are supported; any other type throws below.
+				// LogCategory and TraceMode categories are supported; any other type throws below.
 				return CreateLogger(logCategory, properties);
+			}
+
+			if (category is TraceMode traceMode)
+			{
+				// The migrated categories have the bit values of the trace modes.
+				return CreateLogger((LogCategory)(uint)traceMode, properties);
 			}
 
 			// The throw carries no message; callers learn only that the category type was wrong.

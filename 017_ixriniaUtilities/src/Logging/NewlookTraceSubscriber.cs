@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using ixrinia.ResourceStrings;
+using ixrinia.Resources;
 
 namespace ixrinia.Utilities.Logging
 {

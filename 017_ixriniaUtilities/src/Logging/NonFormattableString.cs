@@ -4,7 +4,7 @@ namespace ixrinia.Utilities.Logging
 {
 	public struct NonFormattableString
 	{
-		private NonFormattableString(string arg)
+		public NonFormattableString(string arg)
 		{
 			Value = arg;
 		}

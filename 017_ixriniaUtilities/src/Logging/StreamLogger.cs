@@ -40,14 +40,14 @@ namespace ixrinia.Utilities.Logging
     #endregion
     #region general helper methods
 
-    public void Log(LogLevel logLevel, Exception exception, string format, params object[] args)
+    public void Log(LogLevel logLevel, Exception exception, FormattableString value)
     {
       // The level is ignored; every message is written.
-      StreamWriter.WriteLine(Prefix + string.Format(format, args));
+      StreamWriter.WriteLine(Prefix + value?.ToString());
       if (exception != null)
       {
         StreamWriter.WriteLine("\tException(" + exception.GetType().FullName + "): " + exception.Message);
-        exception.StackTrace.Split(new[] { Environment.NewLine }, StringSplitOptions.None).ForEach(line => StreamWriter.WriteLine("\t" + line));
+        exception.StackTrace?.Split(new[] { Environment.NewLine }, StringSplitOptions.None).ForEach(line => StreamWriter.WriteLine("\t" + line));
       }
     }
     #endregion

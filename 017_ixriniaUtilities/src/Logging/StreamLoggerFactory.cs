@@ -22,7 +22,7 @@ namespace ixrinia.Utilities.Logging
     /// <summary>
     /// Each call returns a new logger sharing the one writer; category must not be null.
     /// </summary>
-    public ILogger CreateLogger<TType>(TType category)
+    public ILogger CreateLogger<TType>(TType category, params KeyValuePair<string, object>[] properties)
     {
       return new StreamLogger(StreamWriter, category.ToString());
     }

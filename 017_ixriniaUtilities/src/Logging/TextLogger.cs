@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
-using ixrinia.ResourceStrings;
+using ixrinia.Resources;
 
 namespace ixrinia.Utilities.Logging
 {
@@ -44,9 +44,9 @@ namespace ixrinia.Utilities.Logging
 			if (!(exception is null))
 			{
 				TextWriter.WriteLine("\tException(" + exception.GetType().FullName + "): " + exception.Message);
-				// StackTrace is null for an exception that was never thrown, and Split would then
-				// throw.
-				exception.StackTrace.Split(new []{Environment.NewLine}, StringSplitOptions.None)
+				// StackTrace is null for an exception that was never thrown; then only the message is
+				// written.
+				exception.StackTrace?.Split(new []{Environment.NewLine}, StringSplitOptions.None)
 					.ForEach(line =>
 					{
 						TextWriter.WriteLine("\t" + line);

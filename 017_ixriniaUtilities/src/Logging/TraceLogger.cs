@@ -32,15 +32,15 @@ namespace ixrinia.Utilities.Logging
     #endregion
     #region general helper methods
 
-    public void Log(LogLevel logLevel, Exception exception, string format, params object[] args)
+    public void Log(LogLevel logLevel, Exception exception, FormattableString value)
     {
       // Writes every line to the default trace file without checking IsEnabled, so callers must
       // check first.
-      DebugSingleton.TraceToFile(DebugSingleton.DefaultTraceFilePath, string.Format(format, args));
+      DebugSingleton.TraceToFile(DebugSingleton.DefaultTraceFilePath, value?.ToString());
       if (exception != null)
       {
         DebugSingleton.TraceToFile(DebugSingleton.DefaultTraceFilePath, "\tException(" + exception.GetType().FullName + "): " + exception.Message);
-        exception.StackTrace.Split(new[] { Environment.NewLine }, StringSplitOptions.None).ForEach(line => DebugSingleton.TraceToFile(DebugSingleton.DefaultTraceFilePath, "\t" + line));
+        exception.StackTrace?.Split(new[] { Environment.NewLine }, StringSplitOptions.None).ForEach(line => DebugSingleton.TraceToFile(DebugSingleton.DefaultTraceFilePath, "\t" + line));
       }
     }
     #endregion

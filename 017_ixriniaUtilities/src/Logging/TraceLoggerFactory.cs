@@ -24,7 +24,7 @@ namespace ixrinia.Utilities.Logging
     /// <summary>
     /// Only TraceMode categories are supported; any other type throws.
     /// </summary>
-    public ILogger CreateLogger<TType>(TType category)
+    public ILogger CreateLogger<TType>(TType category, params KeyValuePair<string, object>[] properties)
     {
       if (category is TraceMode)
       {
