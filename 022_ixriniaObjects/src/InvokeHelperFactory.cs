@@ -6,6 +6,23 @@ namespace ixrinia.Objects
     /// </summary>
     public class InvokeHelperFactory
     {
+        public InvokeHelperFactory()
+        {
+        }
+
+        /// <summary>
+        /// A factory whose helpers run their calls through the given dispatcher.
+        /// </summary>
+        public InvokeHelperFactory(ixrinia.Utilities.IDispatcher dispatcher)
+        {
+            Dispatcher = dispatcher;
+        }
+
+        /// <summary>
+        /// The dispatcher given to the factory; null for the default factory.
+        /// </summary>
+        public ixrinia.Utilities.IDispatcher Dispatcher { get; }
+
         public virtual InvokeHelperBase ResolveInvokeHelper(object target, string name)
         {
             InvokeHelperBase helper;

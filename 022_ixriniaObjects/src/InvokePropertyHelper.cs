@@ -2,6 +2,7 @@ using ixrinia.Resources;
 using ixrinia.Utilities;
 using System;
 using System.Reflection;
+using System.Windows.Threading;
 namespace ixrinia.Objects
 {
     /// <summary>

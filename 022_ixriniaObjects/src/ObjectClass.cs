@@ -35,8 +35,46 @@ namespace ixrinia.Objects
         OpenAccess,
         Sessions,
         Session,
-        Runtime
+        Runtime,
+        // Classes named by the object model's other objects, numbered on from here.
+        AddOn,
+        Application,
+        Building,
+        ButtonControl,
+        ComHosting,
+        Container,
+        ControlCollection,
+        ControlField,
+        Core,
+        DesignableField,
+        Extended,
+        FieldType,
+        Fields,
+        FormElement,
+        FunctionKeyCollection,
+        ListViewItemCollection,
+        Navigation,
+        Recognition,
+        SubfileOption,
+        TextBox,
+        TopDownUIElement,
+        TreeView,
+        Variable,
+        ViewObject,
+        VisibleControl,
+        TABLESITEM,
+        AP_OC_LIST_BOX_FIELD,
 
+        // Other names of the classes above.
+        Unknown = None,
+        SYSTEM = System,
+        RECORDSET = Recordset,
+        DbRecordSet = Recordset,
+        ErrObject = Err,
+        OC_DBCONNECTION = Connection,
+        OC_DBFIELD = Field,
+        FTPFILE = File,
+        AP_OC_LIST_VIEW_COLUMN_HEADER = ListViewColumn
     }
 
 

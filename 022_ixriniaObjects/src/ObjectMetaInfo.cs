@@ -5,7 +5,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
-using ixrinia.ResourceStrings;
+using ixrinia.Resources;
 using ixrinia.Utilities;
 
 namespace ixrinia.Objects

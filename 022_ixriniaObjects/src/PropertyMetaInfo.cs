@@ -162,7 +162,7 @@ namespace ixrinia.Objects
             m_SetValueDelegate = setValueDelegate;
         }
 
-        public PropertyMetaInfo(PropertyMetaInfo original, Attribute[] attributes)
+        public PropertyMetaInfo(PropertyMetaInfo original, params Attribute[] attributes)
             : base(original, MergeAttributeCollections(original, attributes).ToArray())
         {
             m_Descriptor = original;

@@ -26,5 +26,19 @@ namespace ixrinia.Objects
         PT_HEX         = 107,
         PT_COLLECTION  = 108,
         PT_OBJECT      = 109,
+        // Older resource record types: the plain ones share the codes above, and the image,
+        // resource, tag and exception buffers each have a code of their own.
+        RT_SHORT       = PT_SHORT,
+        RT_LONG        = PT_LONG,
+        RT_COLOR       = PT_COLOR,
+        RT_STRING      = PT_TEXT,
+        RT_BOOL        = PT_BOOL,
+        RT_FLOAT       = PT_DOUBLE,
+        RT_IMAGEDATA   = PT_PTR,
+        RT_RAWIMAGEDATA = 120,
+        RT_3DRESOURCE  = 121,
+        RT_CIMAGEDATA  = 122,
+        RT_TAGS        = 123,
+        RT_EXCEPTIONS  = 124,
     };
 }

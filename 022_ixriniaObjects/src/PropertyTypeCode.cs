@@ -27,5 +27,23 @@ namespace ixrinia.Objects
         Text = (int)PropertyType.PT_TEXT,
         Boolean = (int)PropertyType.PT_BOOL,
         Buffer = (int)PropertyType.PT_PTR,
+        // Further names of the same codes, as fields and screens declare them.
+        Unknown = None,
+        Undefined = None,
+        TYPE_NONE = None,
+        TYPE_BOOLEAN = BOOL,
+        Int16 = SHORT,
+        Enumeration = SHORT,
+        Int32 = LONG,
+        Integer = LONG,
+        Percentage = LONG,
+        Bytes = PTR,
+        Pointer = PTR,
+        TYPE_BINARY = PTR,
+        /// <summary>
+        /// Object and picture properties have no stored property type of their own.
+        /// </summary>
+        Object = (int)PropertyType.PT_OBJECT,
+        Picture = Object + 1,
     }
 }

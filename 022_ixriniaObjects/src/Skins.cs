@@ -17,6 +17,12 @@ namespace ixrinia.Objects
         /// Material.
         /// </summary>
         Material = 2,
+        // Skins of earlier clients, which properties still name.
+        Default = 4,
+        XP = 8,
+        Office2007 = 16,
+        WPF = 32,
+        Newlook = 64,
         /// <summary>
         /// All.
         /// </summary>

@@ -132,6 +132,37 @@ namespace ixrinia.Objects
         /// <summary>
         /// Custom value.
         /// </summary>
-        Custom = 0x2000
+        Custom = 0x2000,
+
+        // Other names of the codes above, as the runtime, actions and data type tables use them.
+        Blank = Null,
+        Empty = Null,
+        INVALID = Blank,
+        Boolean = Bool,
+        BOOL = Bool,
+        Integer = Int64,
+        SBYTE = Int8,
+        UBYTE = UInt8,
+        SWORD = Int16,
+        UWORD = UInt16,
+        SDWORD = Int32,
+        UDWORD = UInt32,
+        SQWORD = Int64,
+        UQWORD = UInt64,
+        FLOAT = Single,
+        DOUBLE = Double,
+        DECIMAL = Decimal,
+        CURRENCY = Currency,
+        DATE = DateTime,
+        STRING = String,
+        Text = String,
+        eChar = String,
+        WSTRING = WString,
+        POINTER = Pointer,
+        VRecord = Record,
+
+        // Property types (PropertyType) of the old property record format.
+        VALTYPE_STRING4 = (int)PropertyType.PT_TEXT,
+        VALTYPE_BYTE = (int)PropertyType.PT_PTR
     }
 }
