@@ -6,7 +6,7 @@ using System.ComponentModel;
 using System.Windows.Media;
 using mUI = System.Windows.Media;
 using System.Xml.Linq;
-using ixrinia.ResourceStrings;
+using ixrinia.Resources;
 
 namespace ixrinia.Controls
 {

@@ -124,7 +124,7 @@ namespace ixrinia.Controls
         {
             // Any other property name reaches the reflection lookup below, which throws if two
             // properties share the name.
-            if (e.PropertyName == nameof(GenericCollectionViewSource.IsChanged))
+            if (e.PropertyName == "IsChanged")
             {
                 return; // IsChanged is set to true in a lot of times that the property it's not really changed.
             }

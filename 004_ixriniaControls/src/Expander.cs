@@ -23,6 +23,12 @@ namespace ixrinia.Controls
         public static readonly DependencyProperty HeaderForegroundProperty = DependencyProperty.Register("HeaderForeground", typeof(Brush), typeof(Expander), new PropertyMetadata(null));
         public static readonly DependencyProperty HeaderBackgroundProperty = DependencyProperty.Register("HeaderBackground", typeof(Brush), typeof(Expander), new PropertyMetadata(null));
 
+        static Expander()
+        {
+            // The template in Themes/Generic.xaml holds PART_Button and PART_Revealer.
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(Expander), new FrameworkPropertyMetadata(typeof(Expander)));
+        }
+
         public bool HasAdvancedButton
         {
             get => (bool)GetValue(HasAdvancedButtonProperty);

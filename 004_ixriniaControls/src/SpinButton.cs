@@ -24,6 +24,12 @@ namespace ixrinia.Controls
 			get { return m_DownButton; }
         }
 
+		static SpinButton()
+		{
+			// The template in Themes/Generic.xaml holds PART_UpButton and PART_DownButton.
+			DefaultStyleKeyProperty.OverrideMetadata(typeof(SpinButton), new FrameworkPropertyMetadata(typeof(SpinButton)));
+		}
+
 		public void IncrementValue()
         {
 			this.Value += this.SmallChange;

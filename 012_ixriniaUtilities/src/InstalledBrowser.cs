@@ -44,8 +44,8 @@ namespace ixrinia.Utilities
 
             //Two places to check under HKEY_LOCAL_MACHINE
             RegistryKey localMachineKey =
-                Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\Clients\StartMenuInternet") ??
-                Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Clients\StartMenuInternet");
+                Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\WOW6432Node\Clients\StartMenuInternet") ??
+                Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Clients\StartMenuInternet");
 
             // The WOW6432Node key wins when present, and the plain key is read only if it is
             // missing. On a machine with both, only the 32-bit view's entries come from the local
@@ -56,7 +56,7 @@ namespace ixrinia.Utilities
             }
 
             // one more on current-user
-            RegistryKey currentUserKey = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Clients\StartMenuInternet");
+            RegistryKey currentUserKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Clients\StartMenuInternet");
             // Current-user entries are appended after the machine ones. One with the same name and
             // command as an entry already listed is dropped, so the machine entry is kept.
             if (currentUserKey != null)
@@ -227,7 +227,7 @@ namespace ixrinia.Utilities
                 var result = string.Empty;
                 try
                 {
-                    regKey = Registry.ClassesRoot.OpenSubKey(@"HTTP\shell\open\command", false);
+                    regKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(@"HTTP\shell\open\command", false);
 
                     // get default value from key
                     if (regKey != null)
@@ -267,7 +267,7 @@ namespace ixrinia.Utilities
 
             var userChoiceKeyName = @"Software\Microsoft\Windows\Shell\Associations\UrlAssociations\http\UserChoice";
 
-            using (var currentHttpUserChoiceKey = Registry.CurrentUser.OpenSubKey(userChoiceKeyName))
+            using (var currentHttpUserChoiceKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(userChoiceKeyName))
             {
                 // A missing UserChoice key means there is no per-user choice, so the legacy
                 // handler is used.
@@ -297,7 +297,7 @@ namespace ixrinia.Utilities
             // X\shell\open\command.
             var userChoiceLatestKeyName = $@"{result}\shell\open\command";
 
-            using (var openBrowserKey = Registry.ClassesRoot.OpenSubKey(userChoiceLatestKeyName))
+            using (var openBrowserKey = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(userChoiceLatestKeyName))
             {
                 if (openBrowserKey == null)
                 {

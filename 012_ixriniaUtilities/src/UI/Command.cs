@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
-using ixrinia.Utilities.Threading;
 
 namespace ixrinia.Utilities.UI
 {

@@ -4,7 +4,6 @@ using System.IO;
 using System.Runtime;
 using System.Text;
 using System.Windows;
-using ixrinia.Utilities.Diagnostics;
 using Microsoft.Win32;
 
 namespace ixrinia.Utilities.UI

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Markup;
 using System.Windows.Media;
+using ixrinia.Utilities.Logging;
 
 namespace ixrinia.Utilities.UI
 {
@@ -27,7 +28,7 @@ namespace ixrinia.Utilities.UI
             // English wording.
             var language = XmlLanguage.GetLanguage("en-US");
 
-            foreach (var fontFamily in Fonts.SystemFontFamilies.OrderBy(x=>x.ToString()))
+            foreach (var fontFamily in System.Windows.Media.Fonts.SystemFontFamilies.OrderBy(x=>x.ToString()))
             {
                 // Every family gets an entry under its own name, before any of its faces.
                 list.Add(new FontInfo(fontFamily.Source,fontFamily));

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using ixrinia.Utilities.Diagnostics;
 
 namespace ixrinia.Utilities.UI
 {
