@@ -1,5 +1,6 @@
 using ixrinia.Communications;
 using ixrinia.Utilities;
+using ICredentialsProvider = ixrinia.Communications.ICredentialsProvider;
 using System;
 using System.Threading.Tasks;
 using System.Threading;
@@ -64,7 +65,7 @@ namespace ixrinia.License
             throw new NotSupportedException();
         }
 
-        public async Task<(string expiryDate, int noOfDays)> GetHostLicenseAsync()
+        public async Task<(string, int)> GetHostLicenseAsync()
         {
             // Batch mode requests a host licence even when the local licence is not a host one.
             if (License is IHostLicense || Connection.UseBatchMode)

@@ -60,33 +60,61 @@ namespace ixrinia.License
             m_HostLicenseFunc = hostLicenseFunc;
             m_DeveloperFuncHostLicenseFunc = developerHostLicenseFunc;
         }
+
+        /// <summary>
+        /// A factory for callers that give the product type with each call (CreateLicense(ProductType),
+        /// CreateLocalLicense(ProductType)); it logs through DebugSingleton.LoggerFactory.
+        /// </summary>
+        public LicenseFactory(
+            IRegistry registry,
+            Func<ProductType, ILocalLicense> localLicenseFunc,
+            Func<ProductType, IHostLicense> hostLicenseFunc,
+            Func<ProductType, IDeveloperHostLicense> developerHostLicenseFunc)
+            : this(ProductType.Unspecified, registry, DebugSingleton.LoggerFactory, localLicenseFunc, hostLicenseFunc, developerHostLicenseFunc)
+        {
+        }
         #endregion
 
+        /// <summary>
+        /// The client's local licence file (Protection PLUS), for the local licence function of a
+        /// factory.
+        /// </summary>
+        public static ILocalLicense CreateProtectionPlusLocalLicense(ProductType productType)
+        {
+            return new ProtectionPlus.ProtectionPlusLocalLicense(productType, DebugSingleton.LoggerFactory);
+        }
+
         #region methods
-        public IHostLicense CreateHostLicense()
+        public IHostLicense CreateHostLicense() => CreateHostLicense(m_ProductType);
+
+        public IHostLicense CreateHostLicense(ProductType productType)
         {
-            m_Logger.Info($"Creating 'Host' license for 'ProductType'='{m_ProductType}'.");
-            IHostLicense license = m_HostLicenseFunc(m_ProductType);
-            m_Logger.Info($"Created 'Host' license for 'ProductType'='{m_ProductType}'.");
+            m_Logger.Info($"Creating 'Host' license for 'ProductType'='{productType}'.");
+            IHostLicense license = m_HostLicenseFunc(productType);
+            m_Logger.Info($"Created 'Host' license for 'ProductType'='{productType}'.");
 
             return license;
         }
 
-        public IDeveloperHostLicense CreateDeveloperHostLicense()
+        public IDeveloperHostLicense CreateDeveloperHostLicense() => CreateDeveloperHostLicense(m_ProductType);
+
+        public IDeveloperHostLicense CreateDeveloperHostLicense(ProductType productType)
         {
-            m_Logger.Info($"Creating 'Host' license for 'ProductType'='{m_ProductType}'.");
-            IDeveloperHostLicense license = m_DeveloperFuncHostLicenseFunc(m_ProductType);
-            m_Logger.Info($"Created 'Host' license for 'ProductType'='{m_ProductType}'.");
+            m_Logger.Info($"Creating 'Host' license for 'ProductType'='{productType}'.");
+            IDeveloperHostLicense license = m_DeveloperFuncHostLicenseFunc(productType);
+            m_Logger.Info($"Created 'Host' license for 'ProductType'='{productType}'.");
 
             return license;
         }
 
-        public ILocalLicense CreateLocalLicense()
+        public ILocalLicense CreateLocalLicense() => CreateLocalLicense(m_ProductType);
+
+        public ILocalLicense CreateLocalLicense(ProductType productType)
         {
-            m_Logger.Info($"Creating 'Local' license for 'ProductType'='{m_ProductType}'.");
+            m_Logger.Info($"Creating 'Local' license for 'ProductType'='{productType}'.");
             try
             {
-                ILocalLicense license = m_LocalLicenseFunc(m_ProductType);
+                ILocalLicense license = m_LocalLicenseFunc(productType);
 
                 // The registration code is logged only after creation succeeded, because the
                 // licence object is needed for it.
@@ -97,14 +125,16 @@ namespace ixrinia.License
             {
                 // Creation failure does not throw: listeners are told and a null licence carrying
                 // the message is returned.
-                m_Logger.Error(ex, $"Creation of 'Local' license for 'ProductType='{m_ProductType}' failed.");
+                m_Logger.Error(ex, $"Creation of 'Local' license for 'ProductType='{productType}' failed.");
                 OnCreateLicenseError(ex);
 
-                return new NullLocalLicense(m_ProductType, $"Error: {ex.Message}");
+                return new NullLocalLicense(productType, $"Error: {ex.Message}");
             }
         }
 
-        public ILicense CreateLicense()
+        public ILicense CreateLicense() => CreateLicense(m_ProductType);
+
+        public ILicense CreateLicense(ProductType productType)
         {
             // The edition string selects the licence kind; a missing or blank value falls through
             // to the defaults below.
@@ -117,7 +147,7 @@ namespace ixrinia.License
                 if (regEdition.IndexOf(EditionRegistered, StringComparison.Ordinal) >= 0
                     || regEdition.IndexOf(EditionEvaluation, StringComparison.Ordinal) >= 0)
                 {
-                    ILocalLicense localLicense = CreateLocalLicense();
+                    ILocalLicense localLicense = CreateLocalLicense(productType);
                     try
                     {
                         localLicense.Request();
@@ -131,7 +161,7 @@ namespace ixrinia.License
                             m_Logger.Warn($"The 'Local' license for 'RegistrationCode='{localLicense.RegistrationCode}' has expired.");
 
                             // Important a IDeveloperLicense........!!!!!!!!
-                            if (m_ProductType.IsDeveloper())
+                            if (productType.IsDeveloper())
                                 return localLicense;
                         }
                     }
@@ -145,16 +175,16 @@ namespace ixrinia.License
                 // host license
                 else if (regEdition.IndexOf(EditionHost, StringComparison.Ordinal) >= 0)
                 {
-                    return CreateHostLicense();
+                    return CreateHostLicense(productType);
                 }
             }
 
             // Developer products never get a host licence as fallback, only a null licence.
-            if (m_ProductType.IsDeveloper())
-                return new NullLicense(m_ProductType);
+            if (productType.IsDeveloper())
+                return new NullLicense(productType);
 
             m_Logger.Info("Switching to 'host' license.");
-            return CreateHostLicense();
+            return CreateHostLicense(productType);
         }
 
         public string GetRegistryEdition(string majorVersion, string minorVersion)

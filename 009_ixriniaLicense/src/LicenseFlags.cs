@@ -56,5 +56,12 @@ namespace ixrinia.License
         ///  the REFRESH.
         /// </summary>
         REFRESH = 0x80000000,
+        /// <summary>
+        /// The names ixrinia.nlhlm tests: a host licence is needed (HOST), for the lite client
+        /// (LITECLIENT) or for soarchitect (SOARCHITECT).
+        /// </summary>
+        WORKSTATION_SECURITY_CONTROL = HOST,
+        CASH_TABLE_RESERVATION = LITECLIENT,
+        PLATINUM5_LICENSE = SOARCHITECT,
     }
 }

@@ -7,6 +7,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using ixrinia.Communications;
 using ixrinia.Utilities;
+using ICredentialsProvider = ixrinia.Communications.ICredentialsProvider;
 using ixrinia.Utilities.Logging;
 
 namespace ixrinia.License
@@ -907,7 +908,7 @@ namespace ixrinia.License
 		/// Runs the optional password change on the sign-on server, then signs on to the central
 		/// server and asks for the licence. Returns the stored expiry date and usage limit.
 		/// </summary>
-		public async Task<(string ExpiryDate, int UsageLimit)> GetHostLicenseAsync()
+		public async Task<(string, int)> GetHostLicenseAsync()
 		{
 			var telnetTimeout = TimeSpan.FromSeconds(m_Connection.TimeoutSeconds);
 			var credentials = new Credentials(m_Connection.Username, m_Connection.Password);
@@ -973,7 +974,8 @@ namespace ixrinia.License
 				m_Connection.IsCentralSecure,
 				telnetTimeout,
 				TimeSpan.FromMilliseconds(5000),
-				OnRemoteCertificateValidationCallback
+				OnRemoteCertificateValidationCallback,
+				CancellationToken.None
 				).ConfigureAwait(continueOnCapturedContext: false);
 			// Connect to the host and determine status
 			using (var cts = new CancellationTokenSource(telnetTimeout))

@@ -28,6 +28,18 @@ namespace ixrinia.License
         /// <summary>
         /// Type of Lookdirect Direct
         /// </summary>
-        Lookdirect = 10
+        Lookdirect = 10,
+        /// <summary>
+        /// No host licence is requested (LicenseRemoteHost skips the request).
+        /// </summary>
+        None = Local,
+        /// <summary>
+        /// The names ixrinia.nlhlm picks from the LicenseFlags a client sends: the lite client
+        /// feature, the soarchitect feature, the default feature, and no feature (batch only).
+        /// </summary>
+        Reservation = LiteClient,
+        Platinum5 = Soarchitect,
+        Utility = SmartClient,
+        Relationship = None
     }
 }

@@ -32,6 +32,14 @@ namespace ixrinia.License
       public string ProductName => LicenseBase.GetProductName(ProductType);
       public string Version => ixrinia.Version.NewlookVersion.FULLVERSION;
 
+      /// <summary>
+      /// Writes the version lines to the application trace (DebugSingleton's logger).
+      /// </summary>
+      public void WriteVersionToTrace()
+      {
+         WriteVersionTo(DebugSingleton.LoggerFactory.CreateLogger(LogCategory.License));
+      }
+
       public void WriteVersionTo(ILogger logger)
       {
          // Nothing is built or written unless Info logging is enabled.
@@ -54,7 +62,7 @@ namespace ixrinia.License
             fullVersion.Append(")");
             logger.Info(fullVersion.ToString());
             logger.Info(Environment.OSVersion.VersionString);
-            logger.Info("Started {0}", DateTime.Now.ToString("dd MMM yyyy"));
+            logger.Info("Started {0}", System.DateTime.Now.ToString("dd MMM yyyy"));
          }
       }
    }

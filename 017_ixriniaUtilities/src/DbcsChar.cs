@@ -7,6 +7,9 @@ public enum DbcsChar : ushort
 {
     ShiftOut = 0xFFFF,
     ShiftIn = 0xFFFE,
+    // Typed characters that stand for the Erase EOF and Erase Input keys.
+    ERASE_EOF = 0xFFFD,
+    ERASE_INPUT = 0xFFFC,
 
     Space = 0x3000
 }

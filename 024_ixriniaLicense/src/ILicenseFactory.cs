@@ -33,6 +33,15 @@ namespace ixrinia.License
         ILicense CreateLicense();
 
         /// <summary>
+        /// The same choices for the given product type.
+        /// </summary>
+        ILicense CreateLicense(ProductType productType);
+
+        ILocalLicense CreateLocalLicense(ProductType productType);
+
+        IDeveloperHostLicense CreateDeveloperHostLicense(ProductType productType);
+
+        /// <summary>
         /// Notification of errors when creating licenses.
         /// </summary>
         event EventHandler<CreateLicenseErrorEventArgs> CreateLicenseError;

@@ -19,6 +19,24 @@ namespace ixrinia.License
         UsageLimitReached = 6,
         CantGetLicense = 7,
         LicenseExpired = 8,
-        UserIDSuspended = 9
+        UserIDSuspended = 9,
+
+        // Names the other parts use for the results above, and the results only they use.
+        OKAY = Ok,
+        Approved = Ok,
+        Success = Ok,
+        Successful = Ok,
+        Undefined = -1,
+        TimedOut = NlhlmNotRunning,
+        IncorrectSignature = InvalidCertificate,
+        Invalid = InvalidUsernameOrPassword,
+        UnableToResolveUserID = InvalidUsernameOrPassword,
+        NewPwdInvalid = InvalidNewPassword,
+        UsageLimit = UsageLimitReached,
+        LicenseLimitReached = UsageLimitReached,
+        UserSuspended = UserIDSuspended,
+        LicenseSuspended = UserIDSuspended,
+        NeedUserData = 10,
+        NewPasswordRequested = 11
     }
 }

@@ -149,8 +149,8 @@ namespace ixrinia.Communications
         }
 
         /// <summary>
-        /// Mutates and returns the same iterator, unless the end is reached, when a new end
-        /// iterator is returned.
+        /// Returns a new iterator one further on, so a copy taken before (as in it++) keeps its
+        /// position.
         /// </summary>
         public static BufferIterator<T> operator ++(BufferIterator<T> iterator)
         {
@@ -159,13 +159,7 @@ namespace ixrinia.Communications
                 throw new ArgumentOutOfRangeException();
             }
 
-            ++iterator.Position;
-            if (iterator.Position >= iterator.Buffer.ConsumedLength)
-            {
-                return new BufferIterator<T>(iterator.Buffer, iterator.Buffer.ConsumedLength);
-            }
-
-            return iterator;
+            return new BufferIterator<T>(iterator.Buffer, iterator.Position + 1);
         }
 
         public static BufferIterator<T> operator --(BufferIterator<T> iterator)
@@ -175,8 +169,7 @@ namespace ixrinia.Communications
                 throw new ArgumentOutOfRangeException();
             }
 
-            --iterator.Position;
-            return iterator;
+            return new BufferIterator<T>(iterator.Buffer, iterator.Position - 1);
         }
 
         public static bool operator ==(BufferIterator<T> lhs, BufferIterator<T> rhs)
@@ -252,7 +245,7 @@ namespace ixrinia.Communications
             return new BufferIterator<T>(iterator.Buffer, iterator.Position - value);
         }
 
-        public static explicit operator T(BufferIterator<T> iterator)
+        public static implicit operator T(BufferIterator<T> iterator)
         {
             return iterator.Value;
         }

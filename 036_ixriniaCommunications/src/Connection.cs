@@ -13,7 +13,7 @@ namespace ixrinia.Communications
     /// Represents an connection object from Client Access 2000.
     /// </summary>
     /// <remarks></remarks>
-    public class Connection : IDataValidator, IComparable, ICloneable, ICopyable, IEquatable<Connection>
+    public class Connection : IDataValidator, IComparable, ICloneable, ICopyable, IEquatable<Connection>, IConnection
     {
         /// <summary>
         /// The default printer font size.
@@ -1383,7 +1383,7 @@ namespace ixrinia.Communications
 
             // Environment strings in the host are expanded once. The expanded form is what gets
             // validated and stored in addressEx, while address keeps the text as written.
-            var sAddress = EnvironmentStrings.Expand(url2.Host);
+            var sAddress = Environment.ExpandEnvironmentVariables(url2.Host);
             var connection = new Connection(locale);
             switch (url2.Scheme)
             {
@@ -1769,7 +1769,7 @@ namespace ixrinia.Communications
         public int ClientCodePage
         {
             get { return m_RegionInfo.ClientCodePage; }
-            set { m_RegionInfo = RegionInfo.UpdateClientCodePage(m_RegionInfo, (short)value); }
+            set { RegionInfo.UpdateClientCodePage(ref m_RegionInfo, (short)value); }
         }
 
         /// <summary>
@@ -1779,7 +1779,7 @@ namespace ixrinia.Communications
         public int HostCodePage
         {
             get { return m_RegionInfo.HostCodePage; }
-            set { m_RegionInfo = RegionInfo.UpdateHostCodePage(m_RegionInfo, (short)value); }
+            set { RegionInfo.UpdateHostCodePage(ref m_RegionInfo, (short)value); }
         }
 
         /// <summary>
@@ -1789,7 +1789,7 @@ namespace ixrinia.Communications
         public int Calendar
         {
             get { return m_RegionInfo.Calendar; }
-            set { m_RegionInfo = RegionInfo.UpdateCalendar(m_RegionInfo, (short)value); }
+            set { RegionInfo.UpdateCalendar(ref m_RegionInfo, (short)value); }
         }
 
         /// <summary>
@@ -1799,7 +1799,7 @@ namespace ixrinia.Communications
         public string DateFormat
         {
             get { return m_RegionInfo.DateFormat; }
-            set { m_RegionInfo = RegionInfo.UpdateDateFormat(m_RegionInfo, value); }
+            set { RegionInfo.UpdateDateFormat(ref m_RegionInfo, value); }
         }
 
         /// <summary>
@@ -1809,7 +1809,7 @@ namespace ixrinia.Communications
         public string NumericFormat
         {
             get { return m_RegionInfo.NumericFormat; }
-            set { m_RegionInfo = RegionInfo.UpdateNumericFormat(m_RegionInfo, value); }
+            set { RegionInfo.UpdateNumericFormat(ref m_RegionInfo, value); }
         }
 
         /// <summary>
@@ -1819,7 +1819,7 @@ namespace ixrinia.Communications
         public string DecimalSymbol
         {
             get { return m_RegionInfo.Decimal; }
-            set { m_RegionInfo = RegionInfo.UpdateDecimal(m_RegionInfo, value); }
+            set { RegionInfo.UpdateDecimal(ref m_RegionInfo, value); }
         }
 
         /// <summary>
@@ -1829,7 +1829,7 @@ namespace ixrinia.Communications
         public string NegativeSymbol
         {
             get { return m_RegionInfo.Negative; }
-            set { m_RegionInfo = RegionInfo.UpdateNegative(m_RegionInfo, value); }
+            set { RegionInfo.UpdateNegative(ref m_RegionInfo, value); }
         }
 
         /// <summary>
@@ -1839,7 +1839,7 @@ namespace ixrinia.Communications
         public string ThousandsSymbol
         {
             get { return m_RegionInfo.Thousand; }
-            set { m_RegionInfo = RegionInfo.UpdateThousand(m_RegionInfo, value); }
+            set { RegionInfo.UpdateThousand(ref m_RegionInfo, value); }
         }
 
         /// <summary>
@@ -1849,7 +1849,7 @@ namespace ixrinia.Communications
         public string CurrencySymbol
         {
             get { return m_RegionInfo.Currency; }
-            set { m_RegionInfo = RegionInfo.UpdateCurrency(m_RegionInfo, value); }
+            set { RegionInfo.UpdateCurrency(ref m_RegionInfo, value); }
         }
 
         /// <summary>
@@ -2830,7 +2830,7 @@ namespace ixrinia.Communications
                             // Two text reads are made for one header. The first is the raw
                             // address; the second is passed through environment expansion into
                             // addressEx.
-                            m_Tcpip.addressEx = EnvironmentStrings.Expand(propertyHeader.ReadText());
+                            m_Tcpip.addressEx = Environment.ExpandEnvironmentVariables(propertyHeader.ReadText());
                             break;
                         case CP_TCPIP_SECURITY:
                             m_Tcpip.iSecurity = propertyHeader.ReadShort();
@@ -3862,7 +3862,7 @@ namespace ixrinia.Communications
         /// <remarks></remarks>
         private string ExpandDeviceName(string deviceName)
         {
-            var text = EnvironmentStrings.Expand(deviceName);
+            var text = Environment.ExpandEnvironmentVariables(deviceName);
             // All whitespace is removed, including interior spaces, before truncation. Example: "
             // DEV 01 " becomes "DEV01".
             if (text.Any(char.IsWhiteSpace))

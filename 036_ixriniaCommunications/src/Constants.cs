@@ -1,5 +1,5 @@
 using ixrinia.Utilities;
-using ixrinia.ResourceStrings;
+using ixrinia.Resources;
 using ixrinia.Version;
 
 namespace ixrinia.Communications

@@ -1,4 +1,5 @@
 using ixrinia.Utilities;
+using ixrinia.Utilities.Logging;
 using System;
 using System.Runtime.ExceptionServices;
 using System.Threading;

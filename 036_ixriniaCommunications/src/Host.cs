@@ -42,7 +42,7 @@ namespace ixrinia.Communications
 
         public abstract void Disconnect();
 
-        public virtual short HostPage => (short)CodePage.GetDefaultECP(CodePage.GetACP());
+        public virtual short HostPage => (short)CodePage.GetDefaultECP((int)CodePage.GetACP());
 
         private static IEnumerable<Enum> GetFlags(Enum input)
         {

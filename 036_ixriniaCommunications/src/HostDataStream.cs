@@ -29,10 +29,6 @@ namespace ixrinia.Communications
         private BufferBlock<bool> SendTaskCompletionQueue { get; } = new BufferBlock<bool>();
         protected ushort[] m_errorLineData = new ushort[MAXCOLS];
 
-        /// <summary>
-        /// The synchronization object.
-        /// </summary>
-        protected object m_LockObject = new object();
 
 
         /// <summary>

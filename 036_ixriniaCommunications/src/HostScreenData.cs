@@ -7,6 +7,7 @@ using System.Linq;
 
 using ixrinia.Resources;
 using ixrinia.Utilities;
+using ixrinia.Utilities.Logging;
 using ixrinia.Version;
 
 namespace ixrinia.Communications

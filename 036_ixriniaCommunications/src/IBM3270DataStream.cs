@@ -283,7 +283,7 @@ namespace ixrinia.Communications
             }
         }
         
-        protected override void newpos(int pos)
+        public override void newpos(int pos)
         {
             using (new HostDataStreamBase.Lock(this))
             {
@@ -310,7 +310,7 @@ namespace ixrinia.Communications
                 this.SetIsBusy(true);
                 this.m_bActiveField = false;
                 this.m_bInsert = false;
-                if (this.m_iLastReadCommand != 6)
+                if (this.LastReadCommand != 6)
                 {
                     this.sendmodified(true, true, true, true);
                 }
@@ -318,7 +318,7 @@ namespace ixrinia.Communications
                 {
                     this.sendmodified(false, true, true, true);
                 }
-                this.m_iLastReadCommand = 0;
+                this.LastReadCommand = 0;
             }
         }
         
@@ -328,13 +328,13 @@ namespace ixrinia.Communications
             {
                 FieldFormatWordStruct fld;
                 int endpos;
-                int startpos = this.m_fft.FldStart(f);
+                int startpos = this.m_fft.FieldStart(f);
                 if (sendSBA)
                 {
                     this.sendSBA(startpos);
                 }
                 fld = this.m_fft.FFW(f);
-                endpos = (this.m_fft.FldEnd(f) - 1);
+                endpos = (this.m_fft.FieldEnd(f) - 1);
                 if (fld.FieldShiftEdit == 7)
                 {
                     if (this.m_screen[endpos] == 96)
@@ -361,7 +361,7 @@ namespace ixrinia.Communications
                 }
                 else
                 {
-                    this.sendscr(startpos, ((endpos - startpos) + 1), false);
+                    this.sendscr(startpos, ((endpos - startpos) + 1), false, false);
                 }
             }
         }
@@ -399,7 +399,7 @@ namespace ixrinia.Communications
             }
         }
         
-        protected unsafe override void sendSpecialRecord(byte flags, byte* pData, int iDataLen)
+        protected unsafe override void sendSpecialRecord(byte flags, byte[] pData, int iDataLen)
         {
         }
         
@@ -446,7 +446,7 @@ namespace ixrinia.Communications
                 }
                 if (erase || ((buf[1] & 64) != 0))
                 {
-                    this.FftSetHeader(this.m_FTHeader, 7);
+                    this.FftSetHeader(this.m_FTHeader, (char)7);
                 }
                 if ((((buf[1] & 64) != 0) 
                             && (erase != false)))
@@ -836,7 +836,7 @@ namespace ixrinia.Communications
                     this.m_ucAid = 0x60;
                 }
                 this.wcc(buf[1]);
-                this.m_iLastReadCommand = 6;
+                this.LastReadCommand = 6;
                 this.m_bOIAUpdated = true;
                 this.SetIsBusy(false);
                 this.m_bSysReqSaveBusy = false;
@@ -866,7 +866,7 @@ namespace ixrinia.Communications
             using (new HostDataStreamBase.Lock(this))
             {
                 this.FftClear();
-                this.FftSetHeader(this.m_FTHeader, 7);
+                this.FftSetHeader(this.m_FTHeader, (char)7);
                 this.SetIsBusy(false);
                 this.m_bScreenChanged = true;
                 if (this.m_bFormatted)
@@ -929,7 +929,7 @@ namespace ixrinia.Communications
                 this.ctlr_clear(true);
                 this.ClearScreen();
                 this.FftClear();
-                this.FftSetHeader(this.m_FTHeader, 7);
+                this.FftSetHeader(this.m_FTHeader, (char)7);
                 if ((alt != this.m_bScreenAlt))
                 {
                     if (alt)
@@ -1157,14 +1157,14 @@ namespace ixrinia.Communications
             int endpos;
             using (new HostDataStreamBase.Lock(this))
             {
-                if ((this.m_fft.FldCount() == 0))
+                if ((this.m_fft.Count == 0))
                 {
                     return true;
                 }
                 iFld = 0;
                 do
                 {
-                    StartPos = this.m_fft.FldStart(iFld);
+                    StartPos = this.m_fft.FieldStart(iFld);
                     endpos = StartPos;
                     while (((this.m_screen[endpos] < 32) 
                                 || (this.m_screen[endpos] >= 64)) 
@@ -1172,8 +1172,8 @@ namespace ixrinia.Communications
                     {
                         endpos = (endpos + 1);
                     }
-                    this.m_fft.SetFldLength(iFld, (endpos - StartPos));
-                    TempPos = this.m_fft.NextFld(endpos);
+                    this.m_fft.SetFieldLength(iFld, (endpos - StartPos));
+                    TempPos = this.m_fft.NextField(endpos);
                     i = (iFld + 1);
                     if ((i < TempPos))
                     {
@@ -1184,7 +1184,7 @@ namespace ixrinia.Communications
                         }
                         while ((i < TempPos));
                     }
-                    iFld = this.m_fft.NextFld(endpos);
+                    iFld = this.m_fft.NextField(endpos);
                 }
                 while ((iFld >= 0));
             }
@@ -1219,10 +1219,10 @@ namespace ixrinia.Communications
                 {
                     if (this.m_bFindHome)
                     {
-                        iFld = this.m_fft.FirstInputFld();
+                        iFld = this.m_fft.FirstInputField();
                         if ((iFld != -1))
                         {
-                            cursorpos = this.m_fft.FldStart(iFld);
+                            cursorpos = this.m_fft.FieldStart(iFld);
                         }
                         else
                         {

@@ -21,11 +21,11 @@ namespace ixrinia.Communications
         /// keepAlive is nullable, so a connection can be made without a keep-alive interval; the
         /// callback validates the certificate when secure is true.
         /// </summary>
-        Task<SecurityDetails> ConnectAsync(string internetAddress, int port, bool secure, TimeSpan timeout, TimeSpan? keepAlive, RemoteCertificateValidationCallback remoteCertificateValidationCallback, CancellationToken cancellationToken);
+        Task<SecurityDetails> ConnectAsync(string internetAddress, int port, bool secure, TimeSpan timeout, TimeSpan? keepAlive, RemoteCertificateValidationCallback remoteCertificateValidationCallback, CancellationToken cancellationToken = default);
         void Close();
         Task<int> ReceiveAsync(byte[] buffer, int offset, int length, CancellationToken cancellationToken);
         Task SendAsync(byte[] buffer, int offset, int length, CancellationToken cancellationToken);
-        Task<int> SendReceiveAsync(byte[] bytesSend, int iSendLen, byte[] bytesRecv, int iRecvLen, CancellationToken cancellationToken);
+        Task<int> SendReceiveAsync(byte[] bytesSend, int iSendLen, byte[] bytesRecv, int iRecvLen, CancellationToken cancellationToken = default);
         void ForceSend(byte[] bytesSend);
         Task ForceSendAsync(byte[] bytesSend, CancellationToken cancellationToken);
     }

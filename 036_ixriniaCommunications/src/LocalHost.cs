@@ -7,7 +7,7 @@ using System.Threading.Tasks.Dataflow;
 using ixrinia.Utilities;
 using ixrinia.Resources;
 using ixrinia.Utilities.Logging;
-using LogCategory = ixrinia.Utilities.LogCategory;
+using LogCategory = ixrinia.Utilities.Logging.LogCategory;
 
 namespace ixrinia.Communications
 {

@@ -27,7 +27,10 @@ namespace ixrinia.Communications
     public enum OiaState
     {
         Changed,
-        NotChanged
+        NotChanged,
+        NoRow,
+        Normal = Changed,
+        NotInhibited = Changed
     }
 
     public enum ScreenSizes
@@ -62,25 +65,34 @@ namespace ixrinia.Communications
     [Flags]
     public enum UsageFlags : byte
     {
+        None = 0,
         DataWritten = 1,
-        UnicodeData = 2
+        UnicodeData = 2,
+        RAW = UnicodeData
     }
 
     public enum PsState
     {
         Changed,
-        NotChanged
+        NotChanged,
+        NoRow,
+        NotOnHostScreen = Changed,
+        OnHostScreen = NotChanged
     }
 
     public enum SessionState
     {
         Busy,
-        NotBusy
+        NotBusy,
+        None,
+        Terminal
     }
 
     public enum SysReqOptions
     {
         None,
-        ShowMailStatus
+        ShowMailStatus,
+        Message = ShowMailStatus,
+        GetOISMessages = ShowMailStatus
     }
 }

@@ -55,7 +55,16 @@ namespace ixrinia.Communications
         /// <summary>
         /// RPC Server - Unknown
         /// </summary>
-        RPCServerUnknown = 29
+        RPCServerUnknown = 29,
+
+        // Names the other parts use.
+        NONE = 0,
+        FTP = FTPServerUnknown,
+        SystemI = FTPServerOS400,
+        FTPUnix = FTPServerUnix,
+        FTPWindows = FTPServerWinNT,
+        FTPIBM = 13,
+        UNIT = RPCServerOS400
 	}
 
 	public enum ConnectType
@@ -73,7 +82,14 @@ namespace ixrinia.Communications
         /// <summary>
         /// RPC connection
         /// </summary>
-        ConnTypeRPC = 2
+        ConnTypeRPC = 2,
+
+        // Names the other parts use.
+        SQLDirect = ConnTypeDB,
+        dbConnectTypeAdoJava = ConnTypeDB,
+        FTP = ConnTypeFTP,
+        RPC = ConnTypeRPC,
+        Rpc = ConnTypeRPC
 	}
 
 	/// <summary>
@@ -114,7 +130,28 @@ namespace ixrinia.Communications
 		/// <summary>
 		/// Remote Procedure Call Client
 		/// </summary>
-        RPC = 6
+        RPC = 6,
+
+        // Names the other parts use.
+        Ip5250 = Display5250,
+        Terminal5250 = Display5250,
+        TcpIp5250 = Display5250,
+        Start5250DisplaySession = Display5250,
+        Ip3270 = Display3270,
+        Terminal3270 = Display3270,
+        Start3270DisplaySession = Display3270,
+        PrinterSession = Printer5250,
+        Start5250PrinterSession = Printer5250,
+        PrinterWriter = Printer3270,
+        Ftp = FTP,
+        FTPDevice = FTP,
+        StartFileTransferSession = FTP,
+        Ddm = DDM,
+        Database = DDM,
+        Rpc = RPC,
+        LSH = 7,
+        Lookmingled = 8,
+        TcpIpExpedite = 9
 	}
 
 	/// <summary>
@@ -140,7 +177,13 @@ namespace ixrinia.Communications
 		/// <summary>
 		/// The default connection type
 		/// </summary>
-		Default = Tcpip
+		Default = Tcpip,
+
+		// Names the other parts use: telnet host connections are TCP/IP ones.
+		Host = Tcpip,
+		TelnetTcpIp5250 = Tcpip,
+		TelnetTcpIp3270 = 4,
+		Together = Group
 	}
 
   /// <summary>
@@ -162,6 +205,9 @@ namespace ixrinia.Communications
       /// Custom verification.
       /// </summary>
       Custom,
+
+      Secure = Secured,
+      VPN = Custom,
   }
 
   /// <summary>
@@ -185,6 +231,19 @@ namespace ixrinia.Communications
       /// asked if he wants to proceed with the connection.
       /// </summary>
       VerifyAndAsk = 2,
+      TryToVerify = VerifyAndAsk,
+
+      // Names the other parts use for the three policies.
+      None = DontVerify,
+      No = DontVerify,
+      Allow = DontVerify,
+      AcceptAll = DontVerify,
+      CertificateChain = Verify,
+      Yes = Verify,
+      Abort = Verify,
+      Deny = Verify,
+      RejectAll = Verify,
+      RaiseDialog = VerifyAndAsk,
   }
 
 }

@@ -22,6 +22,13 @@ namespace ixrinia.Communications
         InsertMode = 16,
         Locked = 32,
         Busy = 64,
-        MsgWaiting = 128
+        MsgWaiting = 128,
+        /// <summary>
+        /// No screen is loaded (offline screen files).
+        /// </summary>
+        Unloaded = 256,
+        ApplicationBusy = 512,
+        NotConnected = 1024,
+        HostBusy = Busy
     }
 }

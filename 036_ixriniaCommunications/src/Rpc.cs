@@ -465,7 +465,7 @@ namespace ixrinia.Communications
                     connection.IsRPCSecure ? connection.RPCSecurePort : connection.RPCPort,
                     connection.IsRPCSecure,
                     TimeSpan.FromSeconds(5),
-                    connectTimeout: null,
+                    keepAlive: null,
                     remoteCertificateValidationCallback: (sender, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None).ConfigureAwait(false);
             }
             catch (Exception e)

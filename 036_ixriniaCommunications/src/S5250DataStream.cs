@@ -1042,7 +1042,7 @@ namespace ixrinia.Communications
 								}
 							}
 							break;
-						case WTDCommandsFor5250.ReadInputFields:
+						case WTDCommandsFor5250.ReadImmediate:
 							m_ucAid = 0;
 							sendmodified(1, 1, 0, false); // no ucAid byte - break out of the input loop!
 							s5250Dat = incDat(ref s5250Start, Marshal.SizeOf(typeof(DataStreamFor5250Header)));
@@ -1078,7 +1078,7 @@ namespace ixrinia.Communications
 								m_bOIAUpdated = true;
 							}
 							break;
-						case WTDCommandsFor5250.Save:
+						case WTDCommandsFor5250.ReadScreen:
 							// COMMAND WITH ESCAPE CODE ONLY
 						case WTDCommandsFor5250.SaveParital:
 							// COMMAND WITH ESCAPE CODE ONLY

@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using ixrinia.ResourceStrings;
+using ixrinia.Resources;
 using ixrinia.Utilities;
 
 namespace ixrinia.Communications
@@ -80,7 +80,25 @@ namespace ixrinia.Communications
         WriteErrorCode = 0x21,
         WriteErrorCodeToWindow = 0x22,
         WriteToDisplay = 0x11,
-        CopyToPrinter = 0x16
+        CopyToPrinter = 0x16,
+
+        // The names the display data stream uses for the same commands.
+        RollBoth = Roll,
+        SetErrorWindow = WriteErrorCodeToWindow,
+        ReadBuffer = ReadInputFields,
+        MessageWriteAndRead = ReadMDTFields,
+        ReadInputFieldsAndImmediate = ReadMDTAlternate,
+        ReadModifiedFields = ReadMDTImmediateAlternate,
+        SaveScreen = Save,
+        SaveParital = ReadScreenToPrint,
+        SaveToTransmit = ReadScreenWithExtendedAttrs,
+        SaveParitalToTransmit = ReadScreenToPrintWithExtendedAttrs,
+        /// <summary>
+        /// Restore screen: only the escape and command are skipped; the saved commands that
+        /// follow are then processed.
+        /// </summary>
+        TestRequest = Restore,
+        WriteToDisplayStrucureField = WriteStructuredField
     }
 
     /// <summary>
@@ -188,7 +206,21 @@ namespace ixrinia.Communications
         NoAdjust = 0x00,
         RightAdjustZeroFill = 0x05,
         RightAdjustBlankFill = 0x06,
-        MandatoryFill = 0x07
+        MandatoryFill = 0x07,
+
+        // Names the other parts use (DDS check keywords RZ, RB, MF and others).
+        None = NoAdjust,
+        LeftAdjustC = NoAdjust,
+        ZeroFill = RightAdjustZeroFill,
+        NumericZeroFill = RightAdjustZeroFill,
+        RZ = RightAdjustZeroFill,
+        ZeroC = RightAdjustZeroFill,
+        lgZero = RightAdjustZeroFill,
+        BlankFill = RightAdjustBlankFill,
+        SpaceFill = RightAdjustBlankFill,
+        RB = RightAdjustBlankFill,
+        lgBlank = RightAdjustBlankFill,
+        MF = MandatoryFill
     }
 
     #endregion

@@ -4,7 +4,12 @@ namespace ixrinia.Communications
     {
         PRINTER = 1,
         TEXT_FILE = 2,
-        PDF_FILE = 3
+        PDF_FILE = 3,
+        PRINTER_TEXT = TEXT_FILE,
+        PRINTER_XPS = PDF_FILE,
+        Printer = PRINTER,
+        Text = TEXT_FILE,
+        PDF = PDF_FILE
     }
 
     /// <summary>
@@ -26,7 +31,9 @@ namespace ixrinia.Communications
     {
         Continuous,
         Uncut,
-        Autocut
+        Autocut,
+        FormFeedUncut = Uncut,
+        FormFeedAutocut = Autocut
     }
 
     public enum PrinterPaperSizes
@@ -65,6 +72,8 @@ namespace ixrinia.Communications
         Legal = 2,
         Letter = 1,
         Continuous80 = 7,
-        Continuous132 = 8
+        Continuous132 = 8,
+        Continuous80Column = Continuous80,
+        Continuous132Column = Continuous132
     }
 }

@@ -119,7 +119,7 @@ namespace ixrinia.Communications
 					}
 					bufferLeft -= readForHeader;
 
-					uint batchLength = (uint)(TelnetClient.NetworkToHostOrder(
+					uint batchLength = (uint)(NetworkHelper.NetworkToHostOrder(
 						BitConverter.ToInt32( m_WorkHeaderStream.ToArray(), 0 ) ) - this.BatchModeWorkHeaderSize + 4);
 
 					S5250DataStreamHeader dataHeader;

@@ -28,6 +28,25 @@ namespace ixrinia.Communications
         /// </summary>
         public const byte EOR       = 239;
 
+        // The same commands under the names the trace decoder uses.
+        public const byte TELCMD_IAC      = IAC;
+        public const byte TELCMD_DONT     = DONT;
+        public const byte TELCMD_DO       = DO;
+        public const byte TELCMD_WONT     = WONT;
+        public const byte TELCMD_WILL     = WILL;
+        public const byte TELCMD_SB       = SB;
+        public const byte TELCMD_GA       = GO_AHEAD;
+        public const byte TELCMD_EL       = ERASE_LINE;
+        public const byte TELCMD_EC       = ERASE_CHARACTER;
+        public const byte TELCMD_AYT      = ARE_YOU_THERE;
+        public const byte TELCMD_AO       = ABORT_OUTPUT;
+        public const byte TELCMD_IP       = INTERRUPT_PROCESS;
+        public const byte TELCMD_BREAK    = BREAK;
+        public const byte TELCMD_DATAMARK = DATA_MARK;
+        public const byte TELCMD_NOP      = NOP;
+        public const byte TELCMD_SE       = SE;
+        public const byte TELCMD_EOR      = EOR;
+
         /// <summary>
         /// Returns the constant's name for logging. Any byte outside 239..255 gives "Unknown".
         /// </summary>

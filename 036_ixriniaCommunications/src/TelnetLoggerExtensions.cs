@@ -42,7 +42,7 @@ namespace ixrinia.Communications
                 return;
             }
 
-            var messageLogger = new TelnetMessageLogger( logger, compact: false );
+            var messageLogger = new TelnetMessageLogger( logger, enableBuffering: false );
             messageLogger.Log( prefix, data, dataLength );
         }
     }

@@ -16,7 +16,16 @@ namespace ixrinia.Communications
 		Red,
 		Magenta,
 		Yellow,
-		White
+		White,
+		// Names the other parts use: the 5250 colour names and scheme defaults.
+		Pink = Magenta,
+		Turquoise = Cyan,
+		WHITE = White,
+		DarkGreen = Green,
+		GreenOnBlack = Green,
+		BlackOnGreen = Black,
+		BlackHigh = Black,
+		PlaceholderText = Blue
 	}
 	#endregion
 	#region enum HostAttributes
@@ -41,8 +50,12 @@ namespace ixrinia.Communications
 		/// Bits 0x10000000 and 0x20000000 are unused; new flags must not overlap the low 20 bits.
 		/// </summary>
 		NullByte =          0x40000000U,
-		NoData =            0x80000000U
+		NoData =            0x80000000U,
 		#endregion
+		/// <summary>
+		/// Input fields show underlined.
+		/// </summary>
+		InputField =        Underline
 	}
 	#endregion
 	#region enum HostKey
@@ -140,8 +153,18 @@ namespace ixrinia.Communications
 		AltGrPlus =              214,
 		ToggleFullWidth =        215,
 		Attn =                   246,
-		PA1 =                    253
+		PA1 =                    253,
 		#endregion
+		None =                   Unknown,
+		NONE =                   Unknown,
+		NoKey =                  Unknown,
+		ENTER =                  Enter,
+		Return =                 Enter,
+		SubmitKey =              Enter,
+		PageUpKey =              PageUp,
+		PageDownKey =            PageDown,
+		AID_F14 =                F14,
+		AID_F15 =                F15
 	}
 	#endregion
 	#region enum FieldShiftEditCodes
@@ -158,8 +181,34 @@ namespace ixrinia.Communications
 		KatakanaShift =          4,
 		DigitsOnly =             5,
 		MagneticStripe =         6,
-		SignedNumeric =          7
+		SignedNumeric =          7,
 		#endregion
+		Numeric =                NumericData,
+		// Names the other parts use: aliases of the codes above, and values above 7 for kinds
+		// that have no field shift code (they never match a field format word).
+		Normal =                 AllCharacters,
+		AlphabeticShift =        AllCharacters,
+		Alphabetic =             AlphabeticOnly,
+		NumericOnly =            NumericData,
+		PureNumeric =            DigitsOnly,
+		UnsignedNumeric =        DigitsOnly,
+		NUM_6 =                  MagneticStripe,
+		Signed =                 SignedNumeric,
+		NumericSignedAlignRight = SignedNumeric,
+		Extended =               8,
+		Uppercase =              9,
+		ExtraBlank =             10,
+		DecimalAlignRight =      11,
+		RightJustShift =         12,
+		RightDecimalAlignRight = 13,
+		NumericEntryAlignRight = 14,
+		NumericAlignRight =      15,
+		NumericRight =           16,
+		LeftPadZero =            17,
+		YB =                     18,
+		YC =                     19,
+		YD =                     20,
+		YE =                     21
 	}
 	#endregion
 	#region enum HostConnectionStage
@@ -172,15 +221,18 @@ namespace ixrinia.Communications
 		None,
 		EstablishingLicense,
 		Connecting,
-		Connected
+		Connected,
 		#endregion
+		CONNECTED = Connected
 	}
 	#endregion
 	#region enum FtpList
 	public enum FtpListType
 	{
 		OS400,
-		Unix
+		Unix,
+		None = OS400,
+		USTokenElimination = Unix
 	}
 	public enum FtpFormatReturnType
 	{

@@ -1,5 +1,7 @@
 using System;
 using System.Net.Sockets;
+using ixrinia.Utilities;
+using ixrinia.Utilities.Logging;
 
 namespace ixrinia.Communications
 {
@@ -45,7 +47,21 @@ namespace ixrinia.Communications
         /// </summary>
         protected object m_LockObject = new object();
 
-        public abstract FieldFormatTable FieldFormatTable { get; }
+        /// <summary>
+        /// The telnet client the stream reads from and sends to; its DataRead and EndOfRow
+        /// events reach OnTelnetClientDataRead and OnTelnetClientEndOfRow until Dispose.
+        /// </summary>
+        protected readonly ITelnetClient m_Client;
+        protected readonly ILogger m_DatastreamLogger;
+
+        protected HostDataStreamBase(ITelnetClient client, ILoggerFactory loggerFactory)
+        {
+            m_Client = client ?? throw new ArgumentNullException(nameof(client));
+            m_DatastreamLogger = loggerFactory.CreateLogger(LogCategory.DataStream);
+            m_Client.DataRead += OnTelnetClientDataRead;
+            m_Client.EndOfRow += OnTelnetClientEndOfRow;
+        }
+
         public void Dispose()
         {
             Dispose(true);
@@ -56,27 +72,28 @@ namespace ixrinia.Communications
             Dispose(false);
         }
 
-        protected virtual void Dispose(bool disposing) { }
+        protected virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                m_Client.DataRead -= OnTelnetClientDataRead;
+                m_Client.EndOfRow -= OnTelnetClientEndOfRow;
+            }
+        }
 
-        public abstract int LastReadCommand { get; set; }
-        public abstract void ProcessKey(int iIdx);
-        public abstract uint[] getPS();
-        public abstract ushort[] getScreen();
-        public abstract bool isBusy();
-        public abstract bool isSysErr();
-        public abstract bool isKeyFailed();
-        public abstract int getLastReadCommand();
-        public abstract bool isOIAUpdated();
-        public abstract void setOIAUpdated(bool bUpdated);
-        public abstract bool isPSUpdated();
-        public abstract void clearPSUpdated();
-        public abstract int getCursor();
-        public abstract int getErrorLine();
-        public abstract bool isMsgWaitting();
-        public abstract int getMasterICaddr();
-        public abstract string getTerminalType();
-        public abstract void sendKey(char skey, int idx);
-        public abstract bool newCursor(int pos);
+        /// <summary>
+        /// A block of host data; complete is true when an end of record follows it.
+        /// </summary>
+        protected virtual void OnTelnetClientDataRead(byte[] buffer, bool complete) { }
+        protected virtual void OnTelnetClientEndOfRow() { }
+
+        /// <summary>
+        /// Sends the first length bytes through the client, which doubles any IAC byte.
+        /// </summary>
+        protected void SendToClient(byte[] data, int length)
+        {
+            m_Client.Send(length == data.Length ? data : data.SubArray(0, length));
+        }
 
         protected virtual void OnKeyAlarm(KeyAlarmType alarmType)
         {
@@ -108,6 +125,10 @@ namespace ixrinia.Communications
         }
 
         public HostDisconnectException(Exception exception) : base((int)SocketError.NotConnected, exception)
+        {
+        }
+
+        public HostDisconnectException(string message) : base(SocketError.NotConnected, message)
         {
         }
     }

@@ -300,12 +300,12 @@ namespace ixrinia.License.ProtectionPlus
             {
                 if (IsEnterpriseEdition)
                 {
-                    return Strings.ILooksServerEnterpriseEdition.Load();
+                    return StringResource.Load(Strings.ILooksServerEnterpriseEdition);
                 }
 
                 // Enterprise is checked first; any edition that is neither Enterprise nor
                 // Developer is reported under the Standard name.
-                return IsDeveloperEdition ? Strings.IObdeRioDeveloperEdition.Load() : Strings.ILooksServerStandardEdition.Load();
+                return IsDeveloperEdition ? StringResource.Load(Strings.IObdeRioDeveloperEdition) : StringResource.Load(Strings.ILooksServerStandardEdition);
             }
         }
 

@@ -348,7 +348,7 @@ namespace ixrinia.License.ProtectionPlus
             KeyLibAPI.pp_setvarnum(LicenseFile.getHandle(), (int)SKGETVARNUM.SK_VAR_UDEF_NUM_5, nRegKey2Options);
 
             // The edition is also recorded per user in the registry; a null key is skipped.
-            using (var registryKey = Registry.CurrentUser.CreateSubKey("Software\\ixrinia\\newlook\\11.1\\License"))
+            using (var registryKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\ixrinia\\newlook\\11.1\\License"))
             {
                 registryKey?.SetValue("Edition", "Registered");
             }
