@@ -7,7 +7,6 @@ namespace ixrinia.Configuration
     using System.Collections.ObjectModel;
     using System.Linq;
 
-    using ixrinia.Globalization;
     using ixrinia.Utilities;
 
     /// <summary>

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Text;
 using ixrinia.Configuration.PInvoke;
 using ixrinia.Fields.Interfaces;
-using ixrinia.ResourceStrings;
+using ixrinia.Resources;
 using ixrinia.Utilities;
 
 namespace ixrinia.Configuration

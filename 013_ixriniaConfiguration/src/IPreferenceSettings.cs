@@ -95,5 +95,19 @@ namespace ixrinia.Configuration
         /// n - Any num to limit attempts to reconnect.
         /// </summary>
         int TimeoutRetryLimit { get; set; }
+
+        /// <summary>Skip the connection dialog at startup?
+        /// </summary>
+        bool HideConnectionDialog { get; set; }
+
+        /// <summary>Hold back intermediate screens that differ only in highlighting?
+        /// </summary>
+        bool SuppressIntermediateScreen { get; }
+
+        /// <summary>How long to wait for the next screen while the host is busy, and while it is idle.
+        /// </summary>
+        TimeSpan WaitForScreenDelayWhenBusy { get; set; }
+
+        TimeSpan WaitForScreenDelayWhenIdle { get; set; }
     }
 }

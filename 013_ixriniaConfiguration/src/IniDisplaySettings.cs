@@ -1,5 +1,6 @@
 namespace ixrinia.Configuration
 {
+    using ixrinia.SmartFrame;
     using ixrinia.Utilities;
     using System;
     using System.Collections.Generic;
@@ -48,6 +49,11 @@ namespace ixrinia.Configuration
         // --------------------- Emulator Schemes ---------------------
         IEnumerable<EmulatorAppearanceScheme> IIniDisplaySettings.EmulatorAppearanceItems =>
             EmulatorAppearanceItems;
+
+        // A new scheme starts from the built-in default attributes.
+        GraphicalAppearanceScheme IIniDisplaySettings.NewGraphicalAppearanceSchemeFromDefaults(string name) => CreateDspScheme(name);
+
+        EmulatorAppearanceScheme IIniDisplaySettings.NewEmulatorAppearanceSchemeFromDefaults(string name) => CreateEmulatorScheme(name);
 
 
         // --------------------- Load / Save ------------------

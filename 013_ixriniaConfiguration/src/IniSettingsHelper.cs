@@ -45,9 +45,8 @@ namespace ixrinia.Configuration
             // Increment the file name suffix by one
             suffixNumber++;
 
-            // The old digits are not removed, so "scheme2" becomes "scheme23"; only a base with no
-            // trailing digits gets a clean "1".
-            string name = string.Format("{0}{1}", baseName, suffixNumber);
+            // The old digits are replaced, so "scheme2" becomes "scheme3".
+            string name = string.Format("{0}{1}", Regex.Replace(baseName, "\\d+$", string.Empty), suffixNumber);
 
             string path = !string.IsNullOrEmpty(folderName) ? Path.Combine(folderName, name) : name;
             if (!string.IsNullOrEmpty(extension))

@@ -1,6 +1,7 @@
 using System;
 using ixrinia.Utilities;
 using ixrinia.Objects;
+using DateTime = System.DateTime;
 
 namespace ixrinia.Fields
 {
@@ -8,7 +9,7 @@ namespace ixrinia.Fields
     /// Contract for a date entry box with a drop-down calendar. The Calendar colours style the
     /// pop-up, and trailing days are the ones outside the shown month.
     /// </summary>
-    public interface IDateComboField : IField, IFontFacet, IColorsFacet, IBackColorFacet, ITextFacet, IVariableFacet, IChangeFacet,
+    public interface IDateComboField : IField, IFontFacet, IColorsFacet, IBackColorFacet, ITextFacet, IVariableFacet, IChangeFacet, IEventFacet, IAlignmentFacet,
         IObjectAccessor, IObjectMetaInfoAccessor
     {
         SimpleAlignment Alignment { get; set; }

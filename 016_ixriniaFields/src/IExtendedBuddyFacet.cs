@@ -1,5 +1,6 @@
 using System;
 using ixrinia.Utilities;
+using ixrinia.Communications;
 
 namespace ixrinia.Fields
 {

@@ -17,6 +17,9 @@ namespace ixrinia.Fields
         HOVERIMGINDEX = 1006,
 
         KEY = 1007,
+
+        // Names callers use for the codes above; each stands for the code it names.
+        Index = INDEX,
     }
 
     /// <summary>
@@ -49,6 +52,12 @@ namespace ixrinia.Fields
         ONSELCHANGED = 1012,
 
         OBJECT = 1013,
+
+        // Names callers use for the codes above; each stands for the code it names.
+        ActiveGroupIndex = ACTIVEGROUPINDEX,
+        Groups = NAVGROUP,
+        OnSelChanged = ONSELCHANGED,
+        OnSelChanging = ONSELCHANGING,
 
     }
 }

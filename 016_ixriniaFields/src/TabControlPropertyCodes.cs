@@ -31,6 +31,18 @@ namespace ixrinia.Fields
 
         ACTIVEPAGEINDEX = 1012,
 
-        OBJECT = 1013
+        OBJECT = 1013,
+
+        // Names callers use for the codes above; each stands for the code it names.
+        ActivePageIndex = ACTIVEPAGEINDEX,
+        Alignment = ALIGNMENT,
+        HotTrack = HOTTRACK,
+        ImageList = IMAGELIST,
+        MultiLine = MULTILINE,
+        OnSelChanged = ONSELCHANGED,
+        OnSelChanging = ONSELCHANGING,
+        SizeMode = SIZEMODE,
+        TabPages = TABPAGES,
+        TabStyle = TABSTYLE,
     }
 }

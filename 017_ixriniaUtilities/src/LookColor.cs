@@ -243,7 +243,7 @@ namespace ixrinia.Utilities
 
         /// <summary>
         /// Reads #RRGGBB, RRGGBB, #AARRGGBB, a system colour name (ButtonFace), a colour name
-        /// (Red, Transparent), or a decimal COLORREF.
+        /// (Red, Transparent), or a decimal or 0x hexadecimal COLORREF.
         /// </summary>
         public static bool TryParse(string text, out LookColor color)
         {
@@ -254,6 +254,14 @@ namespace ixrinia.Utilities
             }
 
             text = text.Trim();
+            if (text.StartsWith("0x", StringComparison.OrdinalIgnoreCase))
+            {
+                // 0x00BBGGRR, the COLORREF form the settings files use for their defaults.
+                var isColorRef = uint.TryParse(text.Substring(2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out var hexColorRef);
+                color = isColorRef ? FromCOLORREF(hexColorRef) : null;
+                return isColorRef;
+            }
+
             var hex = text.StartsWith("#") ? text.Substring(1) : text;
             if ((hex.Length == 6 || hex.Length == 8) && uint.TryParse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out var argb))
             {

@@ -18,7 +18,13 @@ namespace ixrinia.Repository
             Unknown,
             Literal,
             InputField,
-            OutputField
+            OutputField,
+            // Names callers use for the types above.
+            Input = InputField,
+            Output = OutputField,
+            ConstantFieldType = Literal,
+            InputFieldType = InputField,
+            OutputFieldType = OutputField
         }
 
         public enum ShowType

@@ -51,7 +51,24 @@ namespace ixrinia.Repository.Interfaces
         /// <summary>
         /// All sixteen bits are set, so DEFAULT also carries bits 14 and 15, which no member names.
         /// </summary>
-        DEFAULT                 = ushort.MaxValue
+        DEFAULT                 = ushort.MaxValue,
+
+        // Names callers use for the flags above.
+        All                     = DEFAULT,
+        Subfiles                = SUBFILES,
+        Menus                   = MENUS,
+        MLEs                    = MLES,
+        ComboBoxes              = COMBOBOXES,
+        DateFields              = DATEFIELDS,
+        RadioButtons            = RADIOBUTTONS,
+        CheckBoxes              = CHECKBOXES,
+        URLs                    = URLS,
+        SpinButtons             = SPINBUTTONS,
+        PromptButtons           = PROMPTBUTTONS,
+        Hyperlinks              = HYPERLINKS,
+        CommandEntry            = COMMANDENTRY,
+        Lines                   = LINES,
+        NumericFields           = NUMERICFIELDS
     }
 
     [Flags]
@@ -73,7 +90,23 @@ namespace ixrinia.Repository.Interfaces
         Use24x80                = 1 << 9,
         MasterForm              = 1 << 10,
         GeneratedForm           = 1 << 11,
-        Disabled                = 1 << 13
+        Disabled                = 1 << 13,
+
+        // Names callers use for the options above.
+        IsInvalid               = Invalid,
+        HasNoPS                 = HasNoPs,
+        Added                   = HasNoPs,
+        Host                    = Ok,
+        VerifiedForm            = Verify1,
+        VerifiedForm2           = Verify2,
+        SkipHostDataVerification = Verify1 | Verify2,
+        Pseudo                  = Generic,
+        IsMasterForm            = MasterForm,
+        Program                 = GeneratedForm,
+
+        // Options that no stored bit above holds.
+        AllowReuse              = 1 << 12,
+        FormatUniquePrefix      = 1 << 14
     }
 
     [Flags]
@@ -95,7 +128,16 @@ namespace ixrinia.Repository.Interfaces
         /// Clears only FIELDMARKERS and OUTPUTBORDERS: 0xFFFF &amp; ~0x12 = 0xFFED, so every other
         /// display flag, including undefined high bits, starts on.
         /// </summary>
-        DEFAULT                = ushort.MaxValue & ~((1 << 1) | (1 << 4))
+        DEFAULT                = ushort.MaxValue & ~((1 << 1) | (1 << 4)),
+
+        // Names callers use for the flags above.
+        All                    = DEFAULT,
+        Title                  = TITLE,
+        ScreenInfo             = SCREENINFO,
+        SubfileOptions         = SUBFILEOPTIONS,
+        FieldChoices           = FIELDCHOICES,
+        FieldMarkers           = FIELDMARKERS,
+        OutputBorders          = OUTPUTBORDERS
     }
 
     [Flags]
@@ -109,14 +151,18 @@ namespace ixrinia.Repository.Interfaces
         /// <summary>
         /// Equals XPTHEMES alone, so IGNOREUNDERLINE starts off.
         /// </summary>
-        DEFAULT                = 1
+        DEFAULT                = 1,
+
+        // Name callers use for the flag above.
+        IgnoreUnderline        = IGNOREUNDERLINE
     }
 
     public enum SearchTypeOptions
     {
         OneToScreen,
         OneToField,
-        ManyToField
+        ManyToField,
+        Standard = OneToScreen
     }
 
     public enum ReplaceTypeOptions

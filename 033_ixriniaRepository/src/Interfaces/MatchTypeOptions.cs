@@ -8,6 +8,12 @@ namespace ixrinia.Repository.Interfaces
         Exactly     = 0,
         Leading     = 1,
         Trailing    = 2,
-        Any         = 3
+        Any         = 3,
+
+        // Names callers use for the options above: which ends of the text are wildcards.
+        Exact                   = Exactly,
+        LeadingWildcardOnly     = Leading,
+        TrailingWildcardOnly    = Trailing,
+        CompleteWildcard        = Any
     }
 }

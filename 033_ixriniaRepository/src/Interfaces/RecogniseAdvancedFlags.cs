@@ -15,6 +15,11 @@ namespace ixrinia.Repository.Interfaces
         /// Set apart at 256, leaving the bits between 2 and 256 unused.
         /// </summary>
         DONTAUTODETECTDATEFORMATS  =  256,
-        DEFAULT                    =  IGNOREUNWRITTEN | READONLYCONTROLS
+        DEFAULT                    =  IGNOREUNWRITTEN | READONLYCONTROLS,
+
+        // Names callers use for the flags above.
+        IgnoreUnwritten            =  IGNOREUNWRITTEN,
+        ReadOnlyControls           =  READONLYCONTROLS,
+        AutoDetectDateFormats      =  DONTAUTODETECTDATEFORMATS
     }
 }

@@ -1,0 +1,11 @@
+namespace ixrinia.Configuration
+{
+    public interface IIniCommandSettings : ICommandSettings
+    {
+        bool IsReadOnly { get; }
+
+        void Load();
+
+        void Save();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace ixrinia.Repository.Interfaces
+{
+    public interface IBorderRules
+    {
+        IEnumerable<IBorder> Borders { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ixrinia.Repository.Interfaces
+{
+    public interface IChangeManagementRules
+    {
+        bool IsChangeHistoryEnabled { get; }
+    }
+}
