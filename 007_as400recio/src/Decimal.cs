@@ -164,11 +164,11 @@ public class Decimal : Number
 	{
 	 CString strDouble = new CString();
 	 // A whole value is written without a fraction. Any other value is formatted with scale
-	 // decimals in the current culture's number format.
+	 // decimals, with a '.' point and no group separators, as the host digits are read back from it.
 	 if (value == (int) value)
 	     strDouble = new CString((( int) value).ToString());
 	 else
-	   strDouble = new CString(value.ToString("N"+scale));
+	   strDouble = new CString(value.ToString("F"+scale, CultureInfo.InvariantCulture));
 	 return (new CString(strDouble));
 	}
 

@@ -7,7 +7,7 @@ namespace as400recio
 	//class for defining a field in a logical file
 	//*************************************************
 	//
-	public class FieldDescription : ixrinia.Communications.Object
+	public class FieldDescription : Object
 	{
 		/// <summary>
 		/// The strings below feed the DDS keywords in getFieldFunctions. An empty string leaves the

@@ -166,7 +166,7 @@ namespace as400recio
 
 			if (defaultValue_ != null)
 			{
-				CObject pObj = defaultValue_;
+				Object pObj = defaultValue_ as Object;
 				if (pObj == null)
 				{
 					throw new NullPointerException("pObj");

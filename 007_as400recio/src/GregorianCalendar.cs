@@ -6,7 +6,7 @@ namespace as400recio
 	//------------------------------------------------------------
 	// This is just a shim to connect the as400's use of the CTime
 	// base type with CLR types.
-	public class GregorianCalendar : ixrinia.Utilities.CTime
+	public class GregorianCalendar : CTime
 	{
 		/// <summary>
 		/// Passes a null DateTime to the base, so the value is left unset.

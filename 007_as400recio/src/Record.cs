@@ -1,12 +1,5 @@
 using System;
 using ixrinia.Utilities;
-using Com.Ibm.S400.Data;
-using Com.Ibm.S400.Util;
-using Com.Ibm.S400.Util.Com.Ibm.Uti;
-using InputStream = ixrinia.Utilities.InputStream;
-using OutputStream = ixrinia.Utilities.OutputStream;
-using CString = Com.Ibm.S400.Data.CString;
-using CObject = Com.Ibm.S400.Data.CObject;
 
 namespace as400recio
 {
@@ -880,7 +873,7 @@ namespace as400recio
                     }
                     else
                     {
-                        Object pObject = pCObj;
+                        Object pObject = pCObj as Object;
                         if (null != pObject)
                         {
                             buffer.append(pObject.toString());
@@ -1351,7 +1344,7 @@ namespace as400recio
                             }
                             else
                             {
-                                Object pObject = field;
+                                Object pObject = field as Object;
                                 if (null != pObject)
                                 {
                                     buffer.append(pObject.toString());

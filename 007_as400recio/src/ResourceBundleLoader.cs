@@ -1,11 +1,4 @@
 using ixrinia.Utilities;
-using Com.Ibm.S400.Data;
-using Com.Ibm.S400.Util;
-using Com.Ibm.S400.Util.Com.Ibm.Uti;
-using InputStream = ixrinia.Utilities.InputStream;
-using OutputStream = ixrinia.Utilities.OutputStream;
-using CString = Com.Ibm.S400.Data.CString;
-using CObject = Com.Ibm.S400.Data.CObject;
 
 namespace as400recio
 {

@@ -1,5 +1,4 @@
 using System;
-using CString = Com.Ibm.S400.Data.CString;
 
 namespace as400recio
 {

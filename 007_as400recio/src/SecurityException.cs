@@ -1,4 +1,3 @@
-using CString = Com.Ibm.S400.Data.CString;
 
 namespace as400recio
 {

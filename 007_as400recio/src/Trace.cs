@@ -504,7 +504,7 @@ namespace as400recio
                 case WARNING:
                     isOn = traceWarning_;
                     break;
-                case TRACEERROR:
+                case ERROR:
                     isOn = traceError_;
                     break;
                 case DIAGNOSTIC:
@@ -527,7 +527,7 @@ namespace as400recio
         /// The constants run 0 to 4 without gaps, which the range checks in log rely on.
         /// </summary>
         public const int DIAGNOSTIC = 1;
-        public const int TRACEERROR = 2;
+        public const int ERROR = 2;
         public const int INFORMATION = 3;
         public const int WARNING = 4;
         /// <summary>
