@@ -990,8 +990,8 @@ namespace ixrinia.Recognition
 							// cell gives one blank and moves on one cell.
 							continue;
 
-						case DBCS.ShiftOutCharacter:
-						case DBCS.ShiftInCharacter:
+						case DBCS.ShiftOut:
+						case DBCS.ShiftIn:
 							// Shift-out and shift-in bytes take a screen position but have no
 							// glyph. Outside emulator recognition they show as a blank in
 							// protected fields, and in other cases they are dropped.

@@ -156,12 +156,12 @@ namespace ixrinia.Recognition
         {
             return PropertyBag.Get(Convert.ToUInt16(code), defaultValue);
         }
-        public virtual short GetShort<T>(T code, short defaultValue) // miscellaneous info
+        public virtual short GetShort<T>(T code, short defaultValue = 0) // miscellaneous info
           where T : struct, IConvertible // Passes non-descriptive casts upward.
         {
             return PropertyBag.Get(Convert.ToUInt16(code), defaultValue);
         }
-        public virtual int GetLong<T>(T code, int defaultValue) // miscellaneous info
+        public virtual int GetLong<T>(T code, int defaultValue = 0) // miscellaneous info
           where T : struct, IConvertible // Passes non-descriptive casts upward.
         {
             return PropertyBag.Get(Convert.ToUInt16(code), defaultValue);

@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 
-using ixrinia.ResourceStrings;
+using ixrinia.Resources;
 
 namespace ixrinia.Recognition
 {
@@ -17,7 +17,7 @@ namespace ixrinia.Recognition
     using ixrinia.Repository.Interfaces;
     using ixrinia.Utilities;
 
-    public class HostScreen : HostObject
+    public partial class HostScreen : HostObject
     {
         public const int MINCOLS = 80;
         public const int MINROWS = 24;
@@ -38,7 +38,7 @@ namespace ixrinia.Recognition
         private const uint ScreenFlagNoPS = 0x00010000;
         private const uint ScreenFlagNoLayout = 0x10000000;
 
-        private const int ScreenIDFlagMoving = 0x0010;
+        private const int ScreenIDFlagMoving = 0x0100;
         private const int ScreenIDFlagLogical = 0x0200;
 
         private const uint FieldFlagFromMap = 0x04;
@@ -3666,11 +3666,11 @@ namespace ixrinia.Recognition
         internal void BuildTitle()
         {
             string text = string.Empty;
-            // The title is built from the first visible text field and the fields chained through
+            // The title is built from the first title field and the fields chained through
             // Link. Pieces are trimmed and joined with single spaces, and empty pieces are
             // skipped.
             HostField field = (from hostField in this.Fields
-                               where hostField.IsZapped == false && hostField.Class == FieldClass.FC_TEXT
+                               where hostField.IsZapped == false && hostField.Class == FieldClass.Title
                                select hostField).FirstOrDefault();
 
             // check if the rows has a label field

@@ -1,6 +1,6 @@
 using System;
 using ixrinia.Objects;
-using ixrinia.ResourceStrings;
+using ixrinia.Resources;
 using ixrinia.Utilities;
 using ixrinia.Repository.Interfaces;
 namespace ixrinia.Recognition

@@ -1,5 +1,6 @@
 using ixrinia.Repository.Interfaces;
 using ixrinia.Utilities;
+using ixrinia.Utilities.Logging;
 using ixrinia.Analysis;
 using ixrinia.Fields;
 
@@ -231,6 +232,7 @@ namespace ixrinia.Recognition {
 			/// These numeric values are explicit, so reordering the members does not change them.
 			/// </summary>
 			Empty = 0,
+			Unset = Empty,
 			Option = 1,
 			Dunno = 2,
 			Used = 3,

@@ -6,7 +6,7 @@ using ixrinia.Fields;
 using ixrinia.Fields.Interfaces;
 using ixrinia.Objects;
 using ixrinia.Repository.Interfaces;
-using ixrinia.ResourceStrings;
+using ixrinia.Resources;
 using ixrinia.Utilities;
 using ixrinia.Utilities.Logging;
 

@@ -4,6 +4,7 @@ using System.Text;
 using ixrinia.Communications;
 using ixrinia.Objects;
 using ixrinia.Utilities;
+using ixrinia.Utilities.Logging;
 using ixrinia.Repository.Interfaces;
 using ixrinia.Resources;
 

@@ -2,6 +2,7 @@ using ixrinia.Fields;
 using ixrinia.Objects;
 using ixrinia.Repository.Interfaces;
 using ixrinia.Utilities;
+using ixrinia.Utilities.Logging;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -403,7 +404,7 @@ namespace ixrinia.Recognition
 
             string text2;
             if (num3 < text.Length) {
-                text2 = text.Substring(num3, num - num3);
+                text2 = text.Substring(num2, num3 - num2);
                 num3 = num;
             }
             else {

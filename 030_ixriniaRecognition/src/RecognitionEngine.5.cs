@@ -3,10 +3,11 @@ using System.Drawing;
 using System.Linq;
 using ixrinia.Objects;
 using ixrinia.Utilities;
+using ixrinia.Utilities.Logging;
 using ixrinia.Repository.Interfaces;
 using ixrinia.Communications;
 using ixrinia.Fields.Interfaces;
-using ixrinia.ResourceStrings;
+using ixrinia.Resources;
 
 namespace ixrinia.Recognition
 {

@@ -4,6 +4,7 @@ using ixrinia.Objects;
 using ixrinia.Repository.Interfaces;
 using ixrinia.Communications;
 using ixrinia.Utilities;
+using ixrinia.Utilities.Logging;
 using ixrinia.Fields;
 
 namespace ixrinia.Recognition

@@ -521,7 +521,7 @@ namespace ixrinia.Recognition
                     {
 						SubMarkerLocation location = new SubMarkerLocation(submarker, field.Row, field.Column + info.MatchedOffset);
 						m_Screen.m_SubMarkerLocations.Add(submarker, location);
-						DebugSingleton.Trace(LogCategory.RECOG_INFORMATION, LogLevel.FINE,
+						DebugSingleton.Trace(LogCategory.RECOG_INFORMATION, LogLevel.Debug,
                             string.Format(">>> Recognising rules subfile markers: found matched"
 									+ " text '{0}' at Row {1} Column {2}", info.FindString, field.Row, field.Column));
 

@@ -3,6 +3,7 @@ using ixrinia.Fields.Interfaces;
 using ixrinia.Objects;
 using ixrinia.Repository.Interfaces;
 using ixrinia.Utilities;
+using ixrinia.Utilities.Logging;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -7,6 +7,7 @@ using ixrinia.Fields;
 using ixrinia.Objects;
 using ixrinia.Repository.Interfaces;
 using ixrinia.Utilities;
+using ixrinia.Utilities.Logging;
 using FieldClassType = ixrinia.Repository.Interfaces.FieldClass;
 
 namespace ixrinia.Recognition
@@ -617,7 +618,7 @@ namespace ixrinia.Recognition
 
                 try
                 {
-                    screen.Load(screenInfo: scrID,
+                    screen.Load(pID: scrID,
                                 loadScreenProperties: !flags.HasFlag(RecognitionFlags.PreserveProperties),
                                 callback: callback);
                     loaded = true;

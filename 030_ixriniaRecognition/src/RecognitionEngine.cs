@@ -1,5 +1,6 @@
 using System;
 using ixrinia.Utilities;
+using ixrinia.Utilities.Logging;
 using ixrinia.Repository.Interfaces;
 using ixrinia.Communications;
 using ixrinia.Objects;

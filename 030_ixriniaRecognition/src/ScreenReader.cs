@@ -9,6 +9,15 @@ namespace ixrinia.Recognition {
     /// </summary>
     public class ScreenReader {
         /// <summary>
+        /// Record-internal field property codes; they carry 0x4000 and are not loaded as
+        /// properties of the field.
+        /// </summary>
+        public enum FieldProperty : int {
+            /// <summary>The screen ID that owns the stored record.</summary>
+            Owner = 0x7FFF,
+        }
+
+        /// <summary>
         /// Gets the number of rows in the presentation space
         /// </summary>
         public short Rows {

@@ -3,7 +3,7 @@ using System.Linq;
 using ixrinia.Analysis;
 using ixrinia.Repository.Interfaces;
 using ixrinia.Utilities;
-using ixrinia.ResourceStrings;
+using ixrinia.Resources;
 using ixrinia.Fields;
 
 namespace ixrinia.Recognition {

@@ -71,6 +71,8 @@ namespace ixrinia.Objects
         GooglePieChart = 44,
         GoogleBarChart = 45,
 
+        Static = 46,
+
         // all types hereafter are not used in editor.
 
         EmulatorEntry = 99,
