@@ -436,7 +436,7 @@ namespace ixrinia.Repository.Interfaces
         NU = 267,
         Numeric = 268,
         NumericControl = 269,
-        NUMERIClABEL = StationCo,
+        NUMERIClABEL = 270,
         Opt = 271,
         OPTION_ENTRY = 272,
         OPTIONENTRY = OPTION_ENTRY,
