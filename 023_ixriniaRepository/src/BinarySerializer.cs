@@ -9,7 +9,7 @@ namespace ixrinia.Repository
 		{
 			return model.Serialize();
 		}
-		public (TModel result, bool added) Deserialize(byte[] data)
+		public (TModel Item, bool HadError) Deserialize(byte[] data)
 		{
 			// A fresh default instance is created first, so a failed Deserialize still leaves a
 			// usable default object to return.

@@ -11,7 +11,7 @@ namespace ixrinia.Repository
     /// Holds the change-history switch as one record keyed "ChangeManagement" in the Info table,
     /// and reloads it when another user saves that key.
     /// </summary>
-    public class ChangeManagementRules : DbItem, IChangeManagementRules
+    public class ChangeManagementRules : ObservableDbItem, IChangeManagementRules
     {
         public const string KEY_CHANGEMANAGEMENT = "ChangeManagement";
 
@@ -89,7 +89,7 @@ namespace ixrinia.Repository
             m_Dispatcher.Invoke(Save);
         }
 
-        private void OnSyncRecordChanged(object sender, SyncRecordUpdatedArgs args)
+        private void OnSyncRecordChanged(object sender, SyncRecordChangedArgs args)
         {
             // Only a remote change to this table and this exact key triggers a reload; changes to
             // other Info records are ignored.
@@ -99,7 +99,7 @@ namespace ixrinia.Repository
             }
         }
 
-        public override void Deserialize(byte[] bytes)
+        protected override void InternalDeserialize(byte[] bytes)
         {
             // The field is written directly while Deserializing is set, so loading does not count
             // as a user edit; IsChanged is then cleared.

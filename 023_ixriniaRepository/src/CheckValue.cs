@@ -164,7 +164,7 @@ namespace ixrinia.Repository
             {
                 try
                 {
-                    var lang = (ushort) l.ParseInt(0);
+                    var lang = (ushort) StringHelper.ParseInt(l, 0);
                     var locale = LocalesHelper.MakeLCIDFromLanguageID(lang);
                     Locales.Add(locale);
                 }

@@ -113,7 +113,7 @@ namespace ixrinia.Repository
             WebServices.ReloadItems();
         }
 
-        public void ReloadItem(WebService dbItem)
+        public WebService ReloadItem(WebService dbItem)
         {
             throw new NotSupportedException();
         }

@@ -30,7 +30,7 @@ namespace ixrinia.Repository
     /// Always reports the result as valid; any deserialization failure surfaces as an exception
     /// from Connection.
     /// </summary>
-    public ( RepositoryPairedItem<Connection> Result, bool IsInvalid ) Deserialize( byte[] data )
+    public ( RepositoryPairedItem<Connection> Item, bool HadError ) Deserialize( byte[] data )
     {
       var conn = new Connection();
       conn.Deserialize(data);

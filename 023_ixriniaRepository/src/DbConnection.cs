@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using ixrinia.Diagnostics;
 using ixrinia.Repository.CIndex;
 using ixrinia.Resources;
 using ixrinia.Utilities;

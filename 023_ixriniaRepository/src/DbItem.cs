@@ -8,7 +8,7 @@ namespace ixrinia.Repository
     /// Base for a record stored under a string key in one DbTable; tracks whether it has changed,
     /// whether it failed to load and whether this process holds its lock.
     /// </summary>
-    public abstract class DbItem : DataValidatorBase, IDbItem, IChangeState, IBinarySerializable, ICIndexDbItem, ILockState, IComparable, IComparable<DbItem>
+    public abstract partial class DbItem : DataValidatorBase, IDbItem, IChangeState, IBinarySerializable, ICIndexDbItem, ILockState, IComparable, IComparable<DbItem>
     {
         protected DbItem()
         {

@@ -14,7 +14,7 @@ namespace ixrinia.Repository
     /// Read-only observable list of records from a repository view, kept in key order and merged
     /// with remote changes without dropping items that are unsaved or locked by this process.
     /// </summary>
-    public class DbItemCollection<TDbItemType> : ReadOnlyObservableCollection<TDbItemType>, IDbItemCollection<TDbItemType>
+    public partial class DbItemCollection<TDbItemType> : ReadOnlyObservableCollection<TDbItemType>, IDbItemCollection<TDbItemType>
         where TDbItemType : class, IDbItem, ILockState, IComparable
     {
         readonly ObservableRangedCollection<TDbItemType> m_Items;

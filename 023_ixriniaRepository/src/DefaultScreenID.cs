@@ -17,7 +17,7 @@ namespace ixrinia.Repository
         /// <param name="database">The database.</param>
         public static bool ContainsDefaultScreenID(CIndexDatabase database)
         {
-            var screenTable = new DbTable(database, DbTableID.ScreenID);
+            var screenTable = new DbTable(database, DbTableID.Rules);
             return screenTable.Contains("DefaultScreenID");
         }
 
@@ -26,7 +26,7 @@ namespace ixrinia.Repository
         /// </summary>
         /// <param name="database">The database.</param>
         /// <param name="syncRecord">The synchronization record.</param>
-        public DefaultScreenID(CIndexDatabase database, SyncRecord syncRecord) : base(new DbTable(database, DbTableID.ScreenID))
+        public DefaultScreenID(CIndexDatabase database, SyncRecord syncRecord) : base(new DbTable(database, DbTableID.Rules))
         {
             Key = "DefaultScreenID";
             m_SyncRecord = syncRecord;

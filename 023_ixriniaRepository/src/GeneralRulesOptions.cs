@@ -34,11 +34,11 @@ public class GeneralRulesOptions : IGeneralRules, IBinarySerializable
         }
 
         // Each slot is null-padded, so the padding is trimmed off once all reads are done.
-        Description = Description.TrimNullAndExtract();
-        Icon = Icon.TrimNullAndExtract();
-        EmulatorCaption = EmulatorCaption.TrimNullAndExtract();
-        GraphicalCaption = GraphicalCaption.TrimNullAndExtract();
-        LocalHelp = LocalHelp.TrimNullAndExtract();
+        Description = StringHelper.TrimNullAndExtract(Description);
+        Icon = StringHelper.TrimNullAndExtract(Icon);
+        EmulatorCaption = StringHelper.TrimNullAndExtract(EmulatorCaption);
+        GraphicalCaption = StringHelper.TrimNullAndExtract(GraphicalCaption);
+        LocalHelp = StringHelper.TrimNullAndExtract(LocalHelp);
         Deserializing = false;
     }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Runtime.CompilerServices;
 using ixrinia.Utilities;
 
 namespace ixrinia.Repository;
@@ -104,7 +105,7 @@ public abstract class ObservableDbItem : DbItem, INotifyPropertyChanged
     /// <summary>
     /// Any real change also sets IsChanged, which raises its own event if it was false.
     /// </summary>
-    protected virtual bool SetPropertyAndIsChanged<TPropertyType>(ref TPropertyType backingStore, TPropertyType value, string propertyName)
+    protected virtual bool SetPropertyAndIsChanged<TPropertyType>(ref TPropertyType backingStore, TPropertyType value, [CallerMemberName] string propertyName = null)
     {
         return SetProperty(ref backingStore, value, () => IsChanged = true, propertyName);
     }

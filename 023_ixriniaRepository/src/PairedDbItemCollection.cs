@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
-using ixrinia.Resources.RepositoryItemNames;
 using ixrinia.Utilities;
 using ixrinia.Repository;
 using ixrinia.Repository.Interfaces;

@@ -57,7 +57,7 @@ namespace ixrinia.Repository
 		public void Deserialize(byte[] bytes)
 		{
 			Deserializing = true;
-			var polr = bytes.RawDeserialize<POLREC>();
+			var polr = MarshalHelper.RawDeserialize<POLREC>(bytes);
 			MaxSessions = polr.MaxSessions;
 			// Out-of-range stored values fall back to 8 sessions; the valid range 1..32767 matches
 			// the short field in the record.
@@ -68,12 +68,12 @@ namespace ixrinia.Repository
 
 		public byte[] Serialize()
 		{
-			return new POLREC
+			return MarshalHelper.RawSerialize(new POLREC
 			{
 				Size = (short)Marshal.SizeOf(typeof(POLREC)),
 				MaxSessions = (short)MaxSessions,
 				FeaturePolicies = (short)FeaturePolicyFlagsInt
-			}.RawSerialize<POLREC>();
+			});
 		}
 	}
 

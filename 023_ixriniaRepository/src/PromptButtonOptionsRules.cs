@@ -95,10 +95,10 @@ namespace ixrinia.Repository
 
 			// The padding characters are removed after reading, so the strings hold only their
 			// text.
-			BuddyProperty = BuddyProperty.TrimNullAndExtract();
-			BuddyValue = BuddyValue.TrimNullAndExtract();
-			ButtonImage = ButtonImage.TrimNullAndExtract();
-			ButtonCaption = ButtonCaption.TrimNullAndExtract();
+			BuddyProperty = StringHelper.TrimNullAndExtract(BuddyProperty);
+			BuddyValue = StringHelper.TrimNullAndExtract(BuddyValue);
+			ButtonImage = StringHelper.TrimNullAndExtract(ButtonImage);
+			ButtonCaption = StringHelper.TrimNullAndExtract(ButtonCaption);
 
 			Deserializing = false;
 		}

@@ -36,7 +36,7 @@ namespace ixrinia.Repository
 			{
 				// The weak subscription lets the model be collected without this wrapper
 				// unsubscribing; a plain += would keep the wrapper alive as long as the model.
-				WeakEventManager<IDataValidator, ValidationArgs>.AddHandler(source: validator, eventName: nameof(IDataValidator.ValidationOccurred), handler: OnModelValidationChanged);
+				validator.ValidationOccurred += WeakEventHandler.Wrap<EventHandler<ValidationArgs>>(OnModelValidationChanged, handler => validator.ValidationOccurred -= handler);
 			}
 		}
 		#endregion

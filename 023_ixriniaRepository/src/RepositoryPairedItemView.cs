@@ -9,7 +9,7 @@ namespace ixrinia.Repository
 	/// Combines a shared and a local view into one; reads merge both, while writes, deletes and
 	/// locks go only to the store named by the item's IsLocal.
 	/// </summary>
-	public class RepositoryPairedItemView<TModel> : IRepositoryView<RepositoryPairedItem<TModel>>, IRepositoryLocks<RepositoryPairedItem<TModel>> where TModel : class, ICopyable, IEquatable<TModel>
+	public partial class RepositoryPairedItemView<TModel> : IRepositoryView<RepositoryPairedItem<TModel>>, IRepositoryLocks<RepositoryPairedItem<TModel>> where TModel : class, ICopyable, IEquatable<TModel>
 	{
 		#region Private properties
 		private IRepositoryView<RepositoryPairedItem<TModel>> SharedRepositoryView { get; }

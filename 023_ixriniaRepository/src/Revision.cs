@@ -1,6 +1,7 @@
 using ixrinia.Repository.Interfaces;
 using System.Collections.ObjectModel;
 using System;
+using ixrinia.Utilities;
 
 namespace ixrinia.Repository
 {
@@ -36,7 +37,7 @@ namespace ixrinia.Repository
             throw new NotSupportedException();
         }
 
-        public override void Deserialize(byte[] definition)
+        protected override void InternalDeserialize(byte[] definition)
         {
         }
 
@@ -59,16 +60,16 @@ namespace ixrinia.Repository
         public void ChangeRevisionKeys(string oldKey, string newKey)
         {
             var dbTable = DbTable;
-            var result = dbTable.findNearest(oldKey);
+            var result = dbTable.FindNearest(oldKey + "_");
             // Only an approximate match larger than the old key starts the scan.
-            if (result == CIndex.CIndexDatabase.FindNearestResult.found_approx_greater)
+            if (result == global::ixrinia.CIndex.CIndexDatabase.FindNearestResult.found_approx_greater)
             {
                 do
                 {
-                    var key = dbTable.currentKey();
+                    var key = dbTable.CurrentKey();
                     // The scan stops at the first key without the old prefix, since matching keys
                     // sit together in key order.
-                    if (string.Compare(key.Substring(0, oldKey.Length), oldKey, System.StringComparison.Ordinal) != 0)
+                    if (!key.StartsWith(oldKey + "_", System.StringComparison.Ordinal))
                         break;
 
                     var underscore = key.IndexOf("_");
@@ -76,24 +77,24 @@ namespace ixrinia.Repository
                     var lhsRevisionKey = key.Substring(underscore, key.Length - underscore);
                     var newRevisionKey = newKey + lhsRevisionKey;
                     dbTable.ChangeKey(key, newRevisionKey);
-                } while (dbTable.findNext());
+                } while (dbTable.FindNext());
             }
         }
 
         public void DeleteRevisions(string key)
         {
             var dbTable = DbTable;
-            var result = dbTable.findNearest(key);
-            if (result == CIndex.CIndexDatabase.FindNearestResult.found_approx_greater)
+            var result = dbTable.FindNearest(key + "_");
+            if (result == global::ixrinia.CIndex.CIndexDatabase.FindNearestResult.found_approx_greater)
             {
                 do
                 {
-                    var foundKey = dbTable.currentKey();
+                    var foundKey = dbTable.CurrentKey();
                     // Same prefix walk as above; every revision under the key is deleted.
-                    if (foundKey.Substring(0, key.Length).CompareTo(key) != 0)
+                    if (!foundKey.StartsWith(key + "_", System.StringComparison.Ordinal))
                         break;
                     dbTable.Delete(foundKey);
-                } while (dbTable.findNext());
+                } while (dbTable.FindNext());
             }
         }
     }

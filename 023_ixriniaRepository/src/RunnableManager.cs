@@ -8,6 +8,7 @@ using ixrinia.Configuration;
 using ixrinia.Repository.Interfaces;
 using ixrinia.Runtime;
 using ixrinia.Utilities;
+using DateTime = System.DateTime;
 
 namespace ixrinia.Repository
 {

@@ -54,7 +54,7 @@ namespace ixrinia.Repository
             return new ScreenRecord(DbTable, m_PSTable, m_PropertiesTable, m_RevisionsCollection, screenID);
         }
 
-        public override CIndex.CIndexDatabase Database
+        public override global::ixrinia.CIndex.CIndexDatabase Database
         {
             get { return base.Database; }
             set
@@ -478,7 +478,7 @@ namespace ixrinia.Repository
         /// <summary>
         /// Only changes to the form table trigger a resync.
         /// </summary>
-        private void OnSyncRecordChanged(Object sender, SyncRecordUpdatedArgs args)
+        private void OnSyncRecordChanged(Object sender, SyncRecordChangedArgs args)
         {
             if (args.TableID == DbTableID.ScreenIDs)
             {

@@ -11,6 +11,7 @@ using ixrinia.Communications;
 using ixrinia.Objects;
 using ixrinia.Repository.Interfaces;
 using ixrinia.Utilities;
+using DateTime = System.DateTime;
 
 namespace ixrinia.Repository
 {
@@ -372,6 +373,8 @@ namespace ixrinia.Repository
                 IsVerified2 = (value & ScreenIDOptions.VerifiedForm2) == ScreenIDOptions.VerifiedForm2;
             }
         }
+
+        ScreenIDFlags IScreenID.Flags => (ScreenIDFlags)Flags;
 
         public virtual int FlagsInt
         {
@@ -761,7 +764,7 @@ namespace ixrinia.Repository
 
                 // If no attribute cell precedes the match start, the text is treated as lying in a
                 // protected field, so ordinary characters compare literally.
-                HostAttribute attr = new HostAttribute(0) { IsAttribute = true, IsProtected = true };
+                HostAttribute attr = new HostAttribute(0u) { IsAttribute = true, IsProtected = true };
 
                 // Get the attribute prior to our match starting point
                 for (var i = offset; i >= 0; i--)

@@ -8,7 +8,7 @@ namespace ixrinia.Repository
     {
         #region Constructors
         private readonly SyncRecord m_SyncRecord;
-        public ScreenIDCollection(Interfaces.IRepositoryView<ScreenID> screenIDsView, SyncRecord syncRecord)
+        public ScreenIDCollection(IRepositoryView<ScreenID> screenIDsView, SyncRecord syncRecord)
             : base(screenIDsView)
         {
             m_SyncRecord = syncRecord;
@@ -52,13 +52,13 @@ namespace ixrinia.Repository
         {
             InternalMoveItem(oldIndex, newIndex);
             /* 110434 - 2010/12/07 - Updated site sync date/time for screen ID move */
-            m_SyncRecord.UpdateAndSave(Interfaces.DbTableID.ScrnID);
+            m_SyncRecord.UpdateAndSave(DbTableID.ScrnID);
         }
 
         public override void SaveItem(ScreenID screenID)
         {
             InternalSaveItem(screenID);
-            m_SyncRecord.UpdateAndSave(Interfaces.DbTableID.ScrnID);
+            m_SyncRecord.UpdateAndSave(DbTableID.ScrnID);
         }
 
         protected internal void InternalSaveItem(ScreenID item)

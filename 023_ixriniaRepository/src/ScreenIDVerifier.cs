@@ -203,11 +203,11 @@ namespace ixrinia.Repository
             ScreenID id1 = m_ScrnIDsToVerify[m_ID1];
 
             // No need to verify excluded, cancel or generated form screenIDs.
-            if (ScreenIDFlags.Excluded == (ScreenIDFlags.Excluded & id1.Flags))
+            if (ScreenIDFlags.Excluded == (ScreenIDFlags.Excluded & (ScreenIDFlags)id1.Flags))
             {
                 return new VerifierResult(id1, matched);
             }
-            else if (ScreenIDFlags.Cancel == (ScreenIDFlags.Cancel & id1.Flags))
+            else if (ScreenIDFlags.Cancel == (ScreenIDFlags.Cancel & (ScreenIDFlags)id1.Flags))
             {
                 return new VerifierResult(id1, matched);
             }
@@ -266,15 +266,15 @@ namespace ixrinia.Repository
                 }
 
                 // 3) skip if not an external or SW exit IDs with the same dimensions
-                if (ScreenIDFlags.Excluded == (ScreenIDFlags.Excluded & id2.Flags) ||
-                    ScreenIDFlags.Cancel == (ScreenIDFlags.Cancel & id2.Flags) ||
+                if (ScreenIDFlags.Excluded == (ScreenIDFlags.Excluded & (ScreenIDFlags)id2.Flags) ||
+                    ScreenIDFlags.Cancel == (ScreenIDFlags.Cancel & (ScreenIDFlags)id2.Flags) ||
                     id2.IsGeneratedForm)
                 {
                     continue;
                 }
 
                 // WildCardDim on id2 waives the window-size check.
-                if ((ScreenIDFlags.WildCardDim != (ScreenIDFlags.WildCardDim & id2.Flags)) &&
+                if ((ScreenIDFlags.WildCardDim != (ScreenIDFlags.WildCardDim & (ScreenIDFlags)id2.Flags)) &&
                     (id2.WindowHeight != id1.WindowHeight ||
                     id2.WindowWidth != id1.WindowWidth))
                 {
@@ -285,7 +285,7 @@ namespace ixrinia.Repository
                 bool match = false;
 
                 // wild card mode comparision
-                if (ScreenIDFlags.WildCardMode == (ScreenIDFlags.WildCardMode & id2.Flags))
+                if (ScreenIDFlags.WildCardMode == (ScreenIDFlags.WildCardMode & (ScreenIDFlags)id2.Flags))
                 {
                     // Wild-card mode matches the screen anywhere, so window position is not
                     // compared.
@@ -300,14 +300,14 @@ namespace ixrinia.Repository
                 else
                 {
                     // window bounds do not match
-                    if (ScreenIDFlags.WildCardDim != (ScreenIDFlags.WildCardDim & id2.Flags) &&
+                    if (ScreenIDFlags.WildCardDim != (ScreenIDFlags.WildCardDim & (ScreenIDFlags)id2.Flags) &&
                         (id2.WindowRow != id1.WindowRow ||
                         id2.WindowColumn != id1.WindowColumn))
                     {
                         continue;
                     }
 
-                    if (id2.Match(ps))
+                    if (id2.Match(ps, 0, 0))
                     {
                         match = true;
                     }

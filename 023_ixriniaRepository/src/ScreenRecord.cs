@@ -6,6 +6,7 @@ using System.Xml.Linq;
 
 using ixrinia.CIndex;
 using ixrinia.Communications;
+using ixrinia.Fields;
 using ixrinia.Objects;
 using ixrinia.Recognition;
 using ixrinia.Repository.Interfaces;
@@ -17,7 +18,7 @@ namespace ixrinia.Repository
     /// ScreenRecord to save in the database instead of the
     /// separate properties knowledge file.
     /// </summary>
-    public class ScreenRecord : IScreenRecord, ICopyable
+    public partial class ScreenRecord : IScreenRecord, ICopyable
     {
         #region Properties
         private HostScreenData SaveHostScreenData { get; set; }
@@ -190,7 +191,7 @@ namespace ixrinia.Repository
             {
                 var reader = new ScreenReader(new BufferReader(stream));
 
-                if (reader.Properties.TryGetValue((ushort)PropertyType.ErrorLine, out var tuple))
+                if (reader.Properties.TryGetValue((ushort)ScreenPropertyCodes.ERRORLINE, out var tuple))
                 {
                     builder.ErrorLine = (int)tuple.Value;
                 }
@@ -203,7 +204,7 @@ namespace ixrinia.Repository
                         continue;
                     }
 
-                    if (field.Properties.TryGetValue((ushort)PropertyType.FFW, out tuple))
+                    if (field.Properties.TryGetValue((ushort)FieldPropertyCodes.FFW, out tuple))
                     {
                         var fieldFormatWord = new FieldFormatWord((ushort)tuple.Value);
                         builder.AddFieldFormatWord((int)field.Row, (int)field.Column, fieldFormatWord);

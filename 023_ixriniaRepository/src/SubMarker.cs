@@ -382,7 +382,7 @@ namespace ixrinia.Repository
                     try
                     {
                         uint lcid = LocalesHelper.MakeLCIDFromLanguageID((ushort)StringHelper.ParseInt(
-                            parts[i], 0, ref charCount));
+                            parts[i], 0, out charCount));
                         m_Locales.Add(lcid);
                     }
                     catch (Exception)
@@ -404,7 +404,7 @@ namespace ixrinia.Repository
             {
                 inBuffer = inBuffer.Substring(1);
 
-                int rowStart = StringHelper.ParseInt(inBuffer, 0, ref charCount);
+                int rowStart = StringHelper.ParseInt(inBuffer, 0, out charCount);
                 // A single value with no ':' gives a one-row range, for example "r5" means 5:5.
                 int rowEnd = rowStart;
                 inBuffer = inBuffer.Substring(charCount);
@@ -412,7 +412,7 @@ namespace ixrinia.Repository
                 if (inBuffer[0] == ':')
                 {
                     inBuffer = inBuffer.Substring(1);
-                    rowEnd = StringHelper.ParseInt(inBuffer, 0, ref charCount);
+                    rowEnd = StringHelper.ParseInt(inBuffer, 0, out charCount);
                     inBuffer = inBuffer.Substring(charCount);
                 }
 
@@ -432,14 +432,14 @@ namespace ixrinia.Repository
             {
                 inBuffer = inBuffer.Substring(1);
 
-                int colStart = StringHelper.ParseInt(inBuffer, 0, ref charCount);
+                int colStart = StringHelper.ParseInt(inBuffer, 0, out charCount);
                 int colEnd = colStart;
                 inBuffer = inBuffer.Substring(charCount);
 
                 if (inBuffer[0] == ':')
                 {
                     inBuffer = inBuffer.Substring(1);
-                    colEnd = StringHelper.ParseInt(inBuffer, 0, ref charCount);
+                    colEnd = StringHelper.ParseInt(inBuffer, 0, out charCount);
                     inBuffer = inBuffer.Substring(charCount);
                 }
 
@@ -454,7 +454,7 @@ namespace ixrinia.Repository
                 inBuffer = inBuffer.Substring(1).TrimStart();
             }
 
-            EnablePageUp = StringHelper.ParseInt(inBuffer, 0, ref charCount) != 0;
+            EnablePageUp = StringHelper.ParseInt(inBuffer, 0, out charCount) != 0;
             inBuffer = inBuffer.Substring(charCount);
 
             if (inBuffer[0] == ',')

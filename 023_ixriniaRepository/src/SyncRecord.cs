@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Windows.Threading;
 
 using ixrinia.CIndex;
 using ixrinia.Repository.Interfaces;

@@ -491,7 +491,7 @@ namespace ixrinia.Repository
 
             // This check runs even when the name is empty, so its message replaces "mandatory".
             // The uniqueness handler runs only for names that pass this check.
-            if (!Validate.IsValidName(Name))
+            if (!ixrinia.Utilities.Validate.IsValidName(Name))
             {
                 Errors["Name"] = UIStrings.NameIsinvalidOrAlreadyUsed;
             }

@@ -132,7 +132,7 @@ namespace ixrinia.Runtime
                     return;
                 }
 
-                parameter.Value = StringHelper.ParseQuotes(args, i, ref i);
+                parameter.Value = StringHelper.ParseQuotes(args, i, out i);
             }
         }
 

@@ -177,14 +177,14 @@ namespace ixrinia.Runtime
             int sourceLen = buffer.Length;
 
             // Extract macro label text
-            string label = StringHelper.ParseQuotes(buffer, index, ref index);
+            string label = StringHelper.ParseQuotes(buffer, index, out index);
             string condition = string.Empty;
 
             // Extract macro condition text
             if (index < sourceLen && buffer[index] == ',')
             {
                 index = StringHelper.SkipSpaces(buffer, ++index);
-                condition = StringHelper.ParseQuotes(buffer, index, ref index);
+                condition = StringHelper.ParseQuotes(buffer, index, out index);
             }
 
             // Parse action name text
@@ -192,7 +192,7 @@ namespace ixrinia.Runtime
             if (index < sourceLen && buffer[index] == ',')
             {
                 index = StringHelper.SkipSpaces(buffer, ++index);
-                actionName = StringHelper.ParseQuotes(buffer, index, ref index);
+                actionName = StringHelper.ParseQuotes(buffer, index, out index);
             }
 
             // If we do not have an action get out early

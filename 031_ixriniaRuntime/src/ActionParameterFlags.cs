@@ -34,6 +34,18 @@ namespace ixrinia.Runtime
         Mandatory = 0x0,
         Optional = 0x8,
 
-        Disabled = 0x10000
+        Disabled = 0x10000,
+
+        /// <summary>
+        /// Older-style declarations: a parameter chosen from its constants group is a combo box,
+        /// and the slot numbers Parameter1..Parameter6 are kept above the other bits.
+        /// </summary>
+        Constant = Combo,
+        Parameter1 = 0x100000,
+        Parameter2 = 0x200000,
+        Parameter3 = 0x400000,
+        Parameter4 = 0x800000,
+        Parameter5 = 0x1000000,
+        Parameter6 = 0x2000000
     }
 }

@@ -41,6 +41,69 @@ namespace ixrinia.Runtime
         }
 
         /// <summary>
+        /// A plain int flags value (the same AP_ layout); written literals such as 0 pick this one.
+        /// </summary>
+        public ActionParameterInfo(string name, int helpID, int maxLen, int flags)
+            : this(name, helpID, maxLen, (uint)flags)
+        {
+        }
+
+        public ActionParameterInfo(string name, int helpID, int maxLen, int flags, string constants)
+            : this(name, helpID, maxLen, (uint)flags, constants)
+        {
+        }
+
+        /// <summary>
+        /// Older shape: the parameter type and slot flags; a constants group makes a combo box.
+        /// </summary>
+        public ActionParameterInfo(string name, ActionParameterType type, ActionParameterFlags flags, string constants = "")
+            : this(name, 0, 0, flags | FromType(type, constants), constants ?? string.Empty)
+        {
+        }
+
+        /// <summary>
+        /// Older shape: help id, length and parameter type.
+        /// </summary>
+        public ActionParameterInfo(string name, int helpID, int maxLen, ActionParameterType type, string constants = "")
+            : this(name, helpID, maxLen, FromType(type, constants), constants ?? string.Empty)
+        {
+        }
+
+        /// <summary>
+        /// Older shape: usage, length and AP_ flags.
+        /// </summary>
+        public ActionParameterInfo(string name, ParameterUsage usage, int maxLen, int flags, string constants = "")
+            : this(name, 0, maxLen, (ActionParameterFlags)((uint)flags | (uint)usage), constants ?? string.Empty)
+        {
+        }
+
+        /// <summary>
+        /// Older shape: usage, length and editing capabilities.
+        /// </summary>
+        public ActionParameterInfo(string name, ParameterUsage usage, int maxLen, Capabilities capabilities)
+            : this(name, 0, maxLen, (ActionParameterFlags)((uint)capabilities | (uint)usage), string.Empty)
+        {
+        }
+
+        private static ActionParameterFlags FromType(ActionParameterType type, string constants)
+        {
+            var flags = ActionParameterFlags.In;
+            if ((type & ActionParameterType.Numeric) != 0)
+            {
+                flags |= ActionParameterFlags.Int;
+            }
+            if ((type & ActionParameterType.Expression) != 0)
+            {
+                flags |= ActionParameterFlags.ExpBuild;
+            }
+            if (!string.IsNullOrEmpty(constants))
+            {
+                flags |= ActionParameterFlags.Combo;
+            }
+            return flags;
+        }
+
+        /// <summary>
         /// Gets the parameter name
         /// </summary>
         public string Name => m_Name;

@@ -193,8 +193,8 @@ namespace ixrinia.Runtime
             yield return new Function("IsEmpty", "Inspection", BuiltinFunctions.FncIsEmpty, new Parameter((int)ObjectType.VString, "string"));
             // The enum values are added into one type word. Parameter keeps only the bits within
             // PRMMASK plus the OPT and REP flags.
-            yield return new Function("IsError", "Inspection", BuiltinFunctions.FncIsError, new Parameter((int)(ObjectType.VError + ObjectType.Any), "expression"));
-            yield return new Function("IsNull", "Inspection", BuiltinFunctions.FncIsNull, new Parameter((int)(ObjectType.VNull + ObjectType.Any), "expression"));
+            yield return new Function("IsError", "Inspection", BuiltinFunctions.FncIsError, new Parameter((int)ObjectType.VError + (int)ObjectType.Any, "expression"));
+            yield return new Function("IsNull", "Inspection", BuiltinFunctions.FncIsNull, new Parameter((int)ObjectType.VNull + (int)ObjectType.Any, "expression"));
             yield return new Function("IsSpaces", "Inspection", BuiltinFunctions.FncIsSpaces, new Parameter((int)ObjectType.VString, "string"));
         }
 

@@ -6,6 +6,7 @@ namespace ixrinia.Runtime
         /// Tells whether an action is built from its name or from stored data.
         /// </summary>
         CREATE_FROM_ACTION_NAME = 0,
-        CREATE_FROM_BUFFER = 1
+        CREATE_FROM_BUFFER = 1,
+        CREATE_FROM_NAME = CREATE_FROM_ACTION_NAME
     }
 }

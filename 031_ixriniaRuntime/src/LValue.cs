@@ -1,5 +1,4 @@
 using System;
-using ixrinia.Interfaces;
 using ixrinia.Objects;
 
 namespace ixrinia.Runtime

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Xml.Linq;
-using ixrinia.Interfaces;
 using ixrinia.Repository.Interfaces;
 using ixrinia.Utilities;
 
@@ -173,7 +172,7 @@ namespace ixrinia.Runtime
 				sActions = (short)Actions.Count
 			};
 
-			bufferWriter.Write(macro.RawSerialize());
+			bufferWriter.Write(MarshalHelper.RawSerialize(macro));
 		}
 
 		protected override void SaveExtra(BufferWriter bufferWriter)

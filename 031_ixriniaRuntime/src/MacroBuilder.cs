@@ -1,6 +1,5 @@
 using System;
 using ixrinia.Configuration;
-using ixrinia.Interfaces;
 
 namespace ixrinia.Runtime
 {

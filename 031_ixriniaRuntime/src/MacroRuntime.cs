@@ -8,6 +8,7 @@ using System.Linq;
 using System.Reflection;
 using System.Resources;
 using System.Threading;
+using System.Windows.Threading;
 using ixrinia.Objects;
 using ixrinia.Repository.Interfaces;
 using ixrinia.Resources;
@@ -97,8 +98,8 @@ namespace ixrinia.Runtime
 		#endregion
 
 		/// <summary>
-		/// A null macro counts as success. Exit requests and Abort are reported to the caller as
-		/// Success, so only Error is surfaced as a failure.
+		/// A null macro counts as success. Exit requests, Abort and StopMacro are reported to the
+		/// caller as Success, so only Error (and StopAllMacros' Cancelled) reach it.
 		/// </summary>
 		private ExecuteResult InternalExecuteMacro(Macro macro, string label, EventId? @event=null)
 		{
@@ -113,7 +114,7 @@ namespace ixrinia.Runtime
 
 				InternalExecuteMacro(macro, label);
 
-				if (RuntimeManager.ExitRequired || Result == ExecuteResult.Abort)
+				if (RuntimeManager.ExitRequired || Result == ExecuteResult.Abort || Result == ExecuteResult.Stopped)
 				{
 					Result = ExecuteResult.Success;
 				}
@@ -370,7 +371,8 @@ namespace ixrinia.Runtime
 					break;
 				}
 
-				if (Result == ExecuteResult.Abort || Result == ExecuteResult.Error)
+				// StopMacro (Stopped) ends this macro; StopAllMacros (Cancelled) ends its callers too.
+				if (Result == ExecuteResult.Abort || Result == ExecuteResult.Error || Result == ExecuteResult.Stopped || Result == ExecuteResult.Cancelled)
 				{
 					m_Logger.Info("Macro stopped at {0}", actionLine);
 					return;
@@ -600,7 +602,7 @@ namespace ixrinia.Runtime
 				try
 				{
 					var result = m_ActionEnumerator.ExecuteRunMacro(RuntimeEnvironment, runnable, label, Event);
-					if (result == ExecuteResult.Error)
+					if (result == ExecuteResult.Error || result == ExecuteResult.Cancelled)
 					{
 						Result = result;
 						break;
@@ -1083,8 +1085,11 @@ namespace ixrinia.Runtime
 				m_DebugCommandChangedEvent.WaitOne();
 				try
 				{
-					DebugCommandResult = func(DebugCommand);
-					return DebugCommandResult;
+					// The result is returned from a local: once it is set, the host thread resets
+					// DebugCommandResult to None, which must not be read back here.
+					var result = func(DebugCommand);
+					DebugCommandResult = result;
+					return result;
 				}
 				finally
 				{
@@ -1102,8 +1107,8 @@ namespace ixrinia.Runtime
 				{
 					try
 					{
-						DebugCommandResult = action(DebugCommand);
-						retVal = DebugCommandResult;
+						retVal = action(DebugCommand);
+						DebugCommandResult = retVal;
 					}
 					finally
 					{

@@ -9,6 +9,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
+using DateTime = System.DateTime;
 
 namespace ixrinia.Runtime
 {
@@ -197,7 +198,9 @@ namespace ixrinia.Runtime
 				DebugSingleton.Trace(LogCategory.Parser, LogLevel.Trace, "Parser.calcExpr: Value of \"{0}\"", expression);
 				DebugSingleton.Trace(LogCategory.Parser, LogLevel.Trace, "Parser.calcExpr:       is {0}", GetDescription(value));
 			}
-			int offset = parser.m_ExprIterator.Offset;
+			// A token left unparsed (as in "1 2") was read ahead, so parsing stopped where it
+			// began.
+			int offset = parser.Token == ParserToken.None ? parser.m_ExprIterator.Offset : parser.m_PreviousExprIterator.Offset;
 			if (offset < expression.Length)
 			{
 				endPosition = offset;
@@ -279,8 +282,8 @@ namespace ixrinia.Runtime
 				}
 				parser.ParseExpression();
 			}
-			// These tokens left after parsing mean the text ended at a stray ')' or had no usable
-			// expression.
+			// A token left after parsing is a stray ')' or an operand with no operator before it;
+			// at the end of the text (or after an error already reported) there is nothing to add.
 			switch (parser.Token)
 			{
 			case ParserToken.RightParenthesis:
@@ -289,14 +292,16 @@ namespace ixrinia.Runtime
 			case ParserToken.None:
 			case ParserToken.Error:
 			case ParserToken.Unknown:
+				break;
+			default:
 				PARSER_FAIL(parser, ParserErrors.PE_3004_ExpectedExpression);
 				break;
 			}
-			expression = parser.Expression;
+			expression = FromCharArray(parser.m_ExprCharArray);
 			errorMessage = parser.ErrorMessage;
 			errorPosition = parser.ErrorLocation;
 			errorLength = parser.ErrorLength;
-			return expression.Substring(parser.m_ExprIterator.Offset);
+			return expression.Substring(Math.Min(parser.m_ExprIterator.Offset, expression.Length));
 		}
 
 		/// <summary>
@@ -1490,7 +1495,7 @@ namespace ixrinia.Runtime
 							case 8:
 								if (Value.IsString)
 								{
-									DateTimeResult dateTimeResult = DateTimeConverter.TryParse((string)Value, ref dateTime);
+									DateTimeResult dateTimeResult = DateTimeConverter.TryParse((string)Value, out dateTime);
 									// A string that fails date parsing becomes an error value
 									// instead of failing the parse.
 									args[argCount] = ((dateTimeResult != DateTimeResult.Invalid) ? new Value(dateTime, dateTimeResult) : Value.MakeError());
@@ -2760,8 +2765,14 @@ namespace ixrinia.Runtime
 			else
 			{
 				// The position is computed from the text after the current token. Example: offset
-				// 7 with token "abc" gives location 4.
-				ErrorLocation = m_ExprIterator.Offset - TokenText.Length;
+				// 7 with token "abc" gives location 4. In check mode FormatToken has also stepped
+				// over the spaces after an operator, which are not part of it.
+				StringIterator tokenEnd = m_ExprIterator;
+				while (!IsEvaluateExpression() && tokenEnd.Offset > 0 && (char)(tokenEnd - 1) == ' ')
+				{
+					tokenEnd--;
+				}
+				ErrorLocation = tokenEnd.Offset - TokenText.Length;
 				ErrorLength = TokenText.Length;
 			}
 			Value = Value.MakeError();
@@ -2836,13 +2847,15 @@ namespace ixrinia.Runtime
 				}
 				m_ExprIterator++;
 			}
+			// Missing spaces are inserted by moving the rest of the text, with its NUL, one place
+			// right; surplus spaces are removed by moving it one place left.
 			while (iSpaces > 0)
 			{
-				int length = m_ExprIterator.Length;
+				int length = m_ExprIterator.ToString().Length;
 				for (int i = length; i >= 0; i--)
 				{
-					m_ExprIterator.Value = (char)(m_ExprIterator + i);
-					m_ExprIterator += i + 1;
+					StringIterator target = m_ExprIterator + (i + 1);
+					target.Value = (char)(m_ExprIterator + i);
 				}
 				m_ExprIterator.Value = ' ';
 				m_ExprIterator++;
@@ -2850,11 +2863,11 @@ namespace ixrinia.Runtime
 			}
 			while ((char)m_ExprIterator == ' ')
 			{
-				int length = m_ExprIterator.Length;
+				int length = m_ExprIterator.ToString().Length;
 				for (int i = 0; i < length; i++)
 				{
-					m_ExprIterator.Value = (char)(m_ExprIterator + i + 1);
-					m_ExprIterator += i;
+					StringIterator target = m_ExprIterator + i;
+					target.Value = (char)(m_ExprIterator + (i + 1));
 				}
 			}
 		}
@@ -2967,7 +2980,7 @@ namespace ixrinia.Runtime
 			char[] charArray = chars.ToCharArray();
 			bool[] included = new bool[256];
 			StringIterator iterator = new StringIterator(charArray, 0);
-			while ((bool)iterator && (char)iterator != 0)
+			while ((bool)iterator && (char)iterator != 0 && (char)iterator != ']')
 			{
 				if ((char)(iterator + 1) == '-')
 				{
@@ -2986,19 +2999,16 @@ namespace ixrinia.Runtime
 				included[(char)iterator] = true;
 				iterator++;
 			}
-			iterator = new StringIterator(charArray, 0);
+			// A range can expand past the length of the input, so the list is built anew.
+			StringBuilder list = new StringBuilder();
 			for (int j = 1; j < 256; j++)
 			{
 				if (included[j])
 				{
-					// The result is written over the input buffer. That is valid because the
-					// unique list is never longer than the input.
-					iterator.Value = (char)j;
-					iterator++;
+					list.Append((char)j);
 				}
 			}
-			iterator.Value = '\0';
-			return FromCharArray(charArray);
+			return list.ToString();
 		}
 
 		public static string GetDescription(Value value)

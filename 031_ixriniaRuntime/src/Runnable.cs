@@ -8,6 +8,8 @@ using System.Xml.Linq;
 using ixrinia.Objects;
 using ixrinia.Repository.Interfaces;
 using ixrinia.Utilities;
+using DateTime = System.DateTime;
+using ValueType = ixrinia.Objects.ValueType;
 
 namespace ixrinia.Runtime
 {
@@ -27,7 +29,7 @@ namespace ixrinia.Runtime
 		private static DateTime BytesToDateTime(byte[] fileTimeBytes)
 		{
 			var fileTimeBuffer = MarshalHelper.RawDeserialize<System.Runtime.InteropServices.ComTypes.FILETIME>(fileTimeBytes);
-			return DateTime.FromFileTime(((long) fileTimeBuffer.dwHighDateTime << 32) + fileTimeBuffer.dwLowDateTime);
+			return DateTime.FromFileTime(((long) fileTimeBuffer.dwHighDateTime << 32) + (uint)fileTimeBuffer.dwLowDateTime);
 		}
 
 		/// <summary>

@@ -226,26 +226,27 @@ namespace ixrinia.Runtime
 
         /// <summary>
         /// Member access notifications are marshalled so the base handler always runs on the
-        /// dispatcher's thread.
+        /// dispatcher's thread. The base handlers are wrapped in lambdas: Mono's DynamicInvoke of
+        /// a delegate made from a base method dispatches virtually and would call the override.
         /// </summary>
         public override bool OnGetOrSetMember(int code, string name, string propertyName)
         {
-            return (bool)Dispatcher.DispatchIfNecessary(new Func<int, string, string, bool>(base.OnGetOrSetMember), code, name, propertyName)!;
+            return (bool)Dispatcher.DispatchIfNecessary(new Func<int, string, string, bool>((c, n, p) => base.OnGetOrSetMember(c, n, p)), code, name, propertyName)!;
         }
 
         protected override void OnVariableSet(Variable variable, Index index)
         {
-            Dispatcher.DispatchIfNecessary(new Action<Variable, Index>(base.OnVariableSet), variable, index);
+            Dispatcher.DispatchIfNecessary(new Action<Variable, Index>((v, i) => base.OnVariableSet(v, i)), variable, index);
         }
 
         protected override void OnObjectSet(object theObject, string name)
         {
-            Dispatcher.DispatchIfNecessary(new Action<object, string>(base.OnObjectSet), theObject, name);
+            Dispatcher.DispatchIfNecessary(new Action<object, string>((o, n) => base.OnObjectSet(o, n)), theObject, name);
         }
 
         protected override void OnRecordSet(VRecord record, string name)
         {
-            Dispatcher.DispatchIfNecessary(new Action<VRecord, string>(base.OnRecordSet), record, name);
+            Dispatcher.DispatchIfNecessary(new Action<VRecord, string>((r, n) => base.OnRecordSet(r, n)), record, name);
         }
 
         /// <summary>

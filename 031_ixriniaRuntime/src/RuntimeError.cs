@@ -6,6 +6,11 @@ namespace ixrinia.Runtime
     public struct RuntimeError
     {
         /// <summary>
+        /// The error code of a default RuntimeError, which is no error.
+        /// </summary>
+        public const int NoError = 0;
+
+        /// <summary>
         /// Parameter order differs from property order: the error code comes first, then source.
         /// </summary>
         public RuntimeError(int errorCode, string source, string description, string runnableName, string actionName, int lineNumber)

@@ -59,7 +59,7 @@ namespace ixrinia.Runtime
             IDispatcher? dispatcher = null,
             ILoggerFactory? loggerFactory = null)
         {
-            RuntimeContextFactory     = runtimeContextFactory ?? RuntimeContextFactory.Empty;
+            RuntimeContextFactory     = runtimeContextFactory ?? ixrinia.Runtime.RuntimeContextFactory.Empty;
             BreakPoints              = breakPoints ?? EmptyBreakPointSource.Instance;
             Dispatcher               = dispatcher  ?? NullDispatcher.Instance;
             Logger                   = (loggerFactory ?? NullLoggerFactory.Instance).CreateLogger(LogCategory.Runtime);

@@ -38,6 +38,8 @@ namespace ixrinia.Repository
     {
         LockStates LockState { get; set; }
 
+        bool IsLockedByUs { get; }
+
         bool Lock();
 
         bool Unlock();

@@ -13,6 +13,7 @@ using ICredentialsProvider = ixrinia.Communications.ICredentialsProvider;
 
 namespace ixrinia.Tests
 {
+    [Collection("LicenseSingleton")]
     public class LicenseTests
     {
         // The feature gates of ILicense.

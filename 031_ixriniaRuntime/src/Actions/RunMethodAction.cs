@@ -6,7 +6,7 @@ using ixrinia.Utilities;
 using ixrinia.Objects;
 using ixrinia.Repository.Interfaces;
 using ixrinia.Resources;
-using Action = ixrinia.Repository.Interfaces.Action;
+using Action = ixrinia.Runtime.Action;
 
 namespace ixrinia.Runtime.Actions
 {
@@ -124,7 +124,7 @@ namespace ixrinia.Runtime.Actions
                 }
 
                 // If this is the end of the params string and the parameter is optional, stop processing
-                if (parametersIt == '\0' && parameterNo >= methodInfo.MinParameterCount)
+                if ((char)parametersIt == '\0' && parameterNo >= methodInfo.MinParameterCount)
                 {
                     break;
                 }
@@ -136,11 +136,11 @@ namespace ixrinia.Runtime.Actions
                 StringIterator expressionEnd = parametersIt;
                 for (; expressionEnd; expressionEnd++)
                 {
-                    if (expressionEnd == '\"')
+                    if ((char)expressionEnd == '\"')
                     {
                         containsString = !containsString;
                     }
-                    else if (expressionEnd == '\0' || (expressionEnd == ',' && !containsString))
+                    else if ((char)expressionEnd == '\0' || ((char)expressionEnd == ',' && !containsString))
                     {
                         break;
                     }
@@ -163,7 +163,7 @@ namespace ixrinia.Runtime.Actions
                 }
 
                 // Strip any whitespace
-                for (;char.IsWhiteSpace(parametersIt); parametersIt++)
+                for (;char.IsWhiteSpace((char)parametersIt); parametersIt++)
                 {
                 }
 

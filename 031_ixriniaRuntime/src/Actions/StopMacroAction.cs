@@ -1,7 +1,7 @@
 using System;
 using ixrinia.Objects;
 using ixrinia.Repository.Interfaces;
-using Action = ixrinia.Repository.Interfaces.Action;
+using Action = ixrinia.Runtime.Action;
 
 namespace ixrinia.Runtime.Actions
 {

@@ -26,8 +26,8 @@ namespace ixrinia.WindowsScriptHost
             InvokeHelperFactory invokeHelperFactory,
             Script script)
         {
-            // Starting at None means the first OnScriptStarted raises a state change.
-            m_DebugState = DebugState.None;
+            // Starting at Inactive means the first OnScriptStarted raises a state change.
+            m_DebugState = DebugState.Inactive;
             bool success = false;
             try
             {
@@ -92,7 +92,7 @@ namespace ixrinia.WindowsScriptHost
             return Run(runtimeEnvironment, script, null);
         }
 
-        public override ExecuteResult Execute(string function, object[] args, ref object result, Nullable<EventId> _event, ExecuteOptions executeOptions)
+        public override ExecuteResult Execute(string function, object[] args, out object result, Nullable<EventId> _event, ExecuteOptions executeOptions)
         {
             // Cleared first, so error paths leave result null.
             result = null;
@@ -241,7 +241,7 @@ namespace ixrinia.WindowsScriptHost
         }
 
         /// <summary>
-        /// Resume gives Success, and Terminate and DebugScript give NextObject. Retry and any other
+        /// Continue gives Success, and a silent failure or Edit give NextObject. Fail and any other
         /// value throw a RuntimeException carrying the stored error.
         /// </summary>
         private ExecuteResult ShowScriptError()
@@ -249,18 +249,18 @@ namespace ixrinia.WindowsScriptHost
             RuntimeError runtimeError = m_RuntimeEnvironment.RuntimeManager.RuntimeError;
             switch (m_RuntimeEnvironment.OnError(this, runtimeError))
             {
-                case ErrorAction.Resume:
+                case ErrorAction.ERROR_ACTION_CONTINUE:
                     GC.KeepAlive(this);
                     return ExecuteResult.Success;
 
-                case ErrorAction.Retry:
+                case ErrorAction.ERROR_ACTION_FAIL:
                     break;
 
-                case ErrorAction.Terminate:
+                case ErrorAction.ERROR_ACTION_FAIL_SILENTLY:
                     GC.KeepAlive(this);
                     return ExecuteResult.NextObject;
 
-                case ErrorAction.DebugScript:
+                case ErrorAction.ERROR_ACTION_EDIT:
                     GC.KeepAlive(this);
                     return ExecuteResult.NextObject;
             }
@@ -313,13 +313,13 @@ namespace ixrinia.WindowsScriptHost
         }
 
         /// <summary>
-        /// Debugger commands act only while a runtime exists and the script is paused at a break;
+        /// Debugger commands act only while a runtime exists and the script is paused;
         /// otherwise they do nothing.
         /// </summary>
         public override void Continue()
         {
             if (null != m_ScriptRuntime
-                && CurrentDebugState == DebugState.Break)
+                && CurrentDebugState == DebugState.Paused)
             {
                 m_ScriptRuntime.DebugGo();
 
@@ -336,7 +336,7 @@ namespace ixrinia.WindowsScriptHost
             {
                 switch (CurrentDebugState)
                 {
-                    case DebugState.Break:
+                    case DebugState.Paused:
                     case DebugState.Running:
                         m_ScriptRuntime.DebugStop();
 
@@ -346,10 +346,22 @@ namespace ixrinia.WindowsScriptHost
             }
         }
 
+        /// <summary>
+        /// Breaking into a running script and running to a line need a script debugger, which the
+        /// runtime does not offer (IsDebuggerSupported); the script runs on.
+        /// </summary>
+        public override void Break()
+        {
+        }
+
+        public override void RunTo(int lineNumber)
+        {
+        }
+
         public override void StepInto()
         {
             if (null != m_ScriptRuntime
-                && CurrentDebugState == DebugState.Break)
+                && CurrentDebugState == DebugState.Paused)
             {
                 m_ScriptRuntime.DebugStepInto();
 
@@ -360,7 +372,7 @@ namespace ixrinia.WindowsScriptHost
         public override void StepOver()
         {
             if (null != m_ScriptRuntime
-                && CurrentDebugState == DebugState.Break)
+                && CurrentDebugState == DebugState.Paused)
             {
                 m_ScriptRuntime.DebugStepOver();
 
@@ -371,7 +383,7 @@ namespace ixrinia.WindowsScriptHost
         public override void StepOut()
         {
             if (null != m_ScriptRuntime
-                && CurrentDebugState == DebugState.Break)
+                && CurrentDebugState == DebugState.Paused)
             {
                 m_ScriptRuntime.DebugStepOut();
 
@@ -395,15 +407,15 @@ namespace ixrinia.WindowsScriptHost
         public override Runtime.BreakPointInfo GetBreakPointInfo()
         {
             if (null != m_ScriptRuntime
-                && CurrentDebugState == DebugState.Break)
+                && CurrentDebugState == DebugState.Paused)
             {
-                // Being in the Break state with no breakpoint info is treated as an error.
+                // Being paused with no breakpoint info is treated as an error.
                 BreakPointInfo? nativeBreakPointInfo = m_ScriptRuntime.GetBreakPointInfo();
                 if (!nativeBreakPointInfo.HasValue)
                     throw new ArgumentNullException();
 
                 Runtime.BreakPointInfo breakPointInfo = default(Runtime.BreakPointInfo);
-                breakPointInfo.BreakReason = nativeBreakPointInfo.Value.Reason;
+                breakPointInfo.BreakReason = (Runtime.BreakReason)nativeBreakPointInfo.Value.Reason;
                 breakPointInfo.CurrentLine = nativeBreakPointInfo.Value.Line;
                 breakPointInfo.CurrentPosition = nativeBreakPointInfo.Value.Position;
                 breakPointInfo.ScriptName = nativeBreakPointInfo.Value.ScriptName;
@@ -426,7 +438,7 @@ namespace ixrinia.WindowsScriptHost
             };
 
             if (null != m_ScriptRuntime
-                && CurrentDebugState == DebugState.Break)
+                && CurrentDebugState == DebugState.Paused)
             {
                 Runtime.CallStackFrame[] callStack = Enumerable.ToArray(
                     Enumerable.Select(
@@ -443,7 +455,7 @@ namespace ixrinia.WindowsScriptHost
         public override Runtime.ScriptVariable[] GetScriptVariables()
         {
             if (null != m_ScriptRuntime
-                && CurrentDebugState == DebugState.Break)
+                && CurrentDebugState == DebugState.Paused)
             {
                 Runtime.ScriptVariable[] scriptVariables = Enumerable.ToArray(
                     Enumerable.Select(
@@ -482,15 +494,15 @@ namespace ixrinia.WindowsScriptHost
         }
 
         /// <summary>
-        /// State becomes Break before OnBreak, so handlers that ask for the call stack or variables
-        /// pass the Break check.
+        /// State becomes Paused before OnBreak, so handlers that ask for the call stack or variables
+        /// pass the Paused check.
         /// </summary>
         protected virtual void OnScriptBreak(BreakPointInfo nativeBreakPointInfo)
         {
-            InternalCurrentDebugState = DebugState.Break;
+            InternalCurrentDebugState = DebugState.Paused;
 
             Runtime.BreakPointInfo breakPointInfo = default(Runtime.BreakPointInfo);
-            breakPointInfo.BreakReason = nativeBreakPointInfo.Reason;
+            breakPointInfo.BreakReason = (Runtime.BreakReason)nativeBreakPointInfo.Reason;
             breakPointInfo.CurrentLine = nativeBreakPointInfo.Line;
             breakPointInfo.CurrentPosition = nativeBreakPointInfo.Position;
             breakPointInfo.ScriptName = nativeBreakPointInfo.ScriptName;
@@ -504,11 +516,11 @@ namespace ixrinia.WindowsScriptHost
         }
 
         /// <summary>
-        /// Returning to None disables the debugger commands again.
+        /// Returning to Inactive disables the debugger commands again.
         /// </summary>
         protected virtual void OnScriptFinished()
         {
-            InternalCurrentDebugState = DebugState.None;
+            InternalCurrentDebugState = DebugState.Inactive;
         }
     }
 }
