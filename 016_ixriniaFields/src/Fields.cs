@@ -224,7 +224,41 @@ namespace ixrinia.Fields
         AlignRight = 6,
 		AlignBottomLeft = 7,
 		AlignBottomCenter = 8,
-		AlignBottomRight = 9
+		AlignBottomRight = 9,
+
+		// Other names of these values, as ixrinia.WpfControls (038) reads them.
+		[System.ComponentModel.Browsable(false)] TopLeft = AlignTopLeft,
+		[System.ComponentModel.Browsable(false)] LeftTop = AlignTopLeft,
+		[System.ComponentModel.Browsable(false)] TopCenter = AlignTopCenter,
+		[System.ComponentModel.Browsable(false)] CenterTop = AlignTopCenter,
+		[System.ComponentModel.Browsable(false)] TopRight = AlignTopRight,
+		[System.ComponentModel.Browsable(false)] RightTop = AlignTopRight,
+		[System.ComponentModel.Browsable(false)] TopExtremeRight = AlignNumeric,
+		[System.ComponentModel.Browsable(false)] RightMiddle = AlignNumeric,
+		[System.ComponentModel.Browsable(false)] Left = AlignLeft,
+		[System.ComponentModel.Browsable(false)] Center = AlignCenter,
+		[System.ComponentModel.Browsable(false)] CenterCenter = AlignCenter,
+		[System.ComponentModel.Browsable(false)] CenterMiddle = AlignCenter,
+		[System.ComponentModel.Browsable(false)] Right = AlignRight,
+		[System.ComponentModel.Browsable(false)] CenterRight = AlignRight,
+		[System.ComponentModel.Browsable(false)] BottomLeft = AlignBottomLeft,
+		[System.ComponentModel.Browsable(false)] LeftBottom = AlignBottomLeft,
+		[System.ComponentModel.Browsable(false)] BottomCenter = AlignBottomCenter,
+		[System.ComponentModel.Browsable(false)] CenterBottom = AlignBottomCenter,
+		[System.ComponentModel.Browsable(false)] BottomRight = AlignBottomRight,
+		[System.ComponentModel.Browsable(false)] RightBottom = AlignBottomRight,
+
+        // Names ixrinia.ApplicationContext (019) uses. Label alignments without a counterpart above are new values.
+        NotSpecified = 10,
+        Auto = 11,
+        Wide = 12,
+        Justify = 13,
+        [System.ComponentModel.Browsable(false)] Justified = Justify,
+        AutoWide = 14,
+        Column = 15,
+        Distributed = 16,
+        DecimalTabL = 17,
+        DecimalTabR = 18
     }
 
     /// <summary>
@@ -246,6 +280,9 @@ namespace ixrinia.Fields
         /// ArrangeAutoTop.
         /// </summary>
         ArrangeAutoTop = 2,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        [System.ComponentModel.Browsable(false)] None = ArrangeNone
     }
 
 	/// <summary>
@@ -269,7 +306,17 @@ namespace ixrinia.Fields
         [System.Obsolete( "Do not use this", true )]
         [NewlookObsolete( true )]
         [Browsable( false )]
-        BackDefault = 2
+        BackDefault = 2,
+
+		// Other names of these values, as ixrinia.WpfControls (038) reads them.
+		[System.ComponentModel.Browsable(false)] Transparent = BackTransparent,
+
+	    // Names ixrinia.ApplicationContext (019) uses.
+	    [System.ComponentModel.Browsable(false)] Opaque = BackOpaque,
+	    [System.ComponentModel.Browsable(false)] NonTransparent = BackOpaque,
+	    [System.ComponentModel.Browsable(false)] Fixed = BackOpaque,
+	    [System.ComponentModel.Browsable(false)] Flat = BackOpaque,
+	    UseDefault = 2
 	}
 
 	/// <summary>
@@ -321,6 +368,18 @@ namespace ixrinia.Fields
         /// </summary>
         [NewlookObsolete( true )]
         IndentGradient = 7,
+
+        // Other names of these values, as ixrinia.WpfControls (038) reads them.
+        [System.ComponentModel.Browsable(false)] NotSet = None,
+        [System.ComponentModel.Browsable(false)] Sunken = Indent,
+        [System.ComponentModel.Browsable(false)] Solid = Simple,
+        [System.ComponentModel.Browsable(false)] Bump = RaisedDouble,
+        [System.ComponentModel.Browsable(false)] Etched = IndentDouble,
+        [System.ComponentModel.Browsable(false)] Shadow = RaisedGradient,
+        [System.ComponentModel.Browsable(false)] Dotted = IndentGradient,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        [System.ComponentModel.Browsable(false)] Single = Simple
     }
 
     /// <summary>
@@ -385,7 +444,20 @@ namespace ixrinia.Fields
         /// </summary>
         [Browsable(false)]
         [NewlookDeprecated(true)]
-        PicAlignBottomRight = 8
+        PicAlignBottomRight = 8,
+
+        // Other names of these values, as ixrinia.WpfControls (038) reads them.
+        [System.ComponentModel.Browsable(false)] TopLeft = PicAlignTopLeft,
+        [System.ComponentModel.Browsable(false)] TopCenter = PicAlignTop,
+        [System.ComponentModel.Browsable(false)] TopRight = PicAlignTopRight,
+        [System.ComponentModel.Browsable(false)] MiddleLeft = PicAlignLeft,
+        [System.ComponentModel.Browsable(false)] MiddleRight = PicAlignRight,
+        [System.ComponentModel.Browsable(false)] BottomLeft = PicAlignBottomLeft,
+        [System.ComponentModel.Browsable(false)] BottomCenter = PicAlignBottomCenter,
+        [System.ComponentModel.Browsable(false)] BottomRight = PicAlignBottomRight,
+
+	    // Names ixrinia.ApplicationContext (019) uses.
+	    [System.ComponentModel.Browsable(false)] Center = PicAlignCenter
 	}
 
 	/// <summary>
@@ -431,6 +503,18 @@ namespace ixrinia.Fields
         /// </summary>
         [Display(Name = "Thai Buddhist")]
         Thai = 7,
+
+        // Other names of these values, as ixrinia.WpfControls (038) reads them.
+        [System.ComponentModel.Browsable(false)] GregorianCalendar = GregorianLocalized,
+        [System.ComponentModel.Browsable(false)] FrenchCalendar = GregorianUsEnglish,
+        [System.ComponentModel.Browsable(false)] JapaneseCalendar = Japanese,
+        [System.ComponentModel.Browsable(false)] TaiwanCalendar = Taiwanese,
+        [System.ComponentModel.Browsable(false)] KoreanCalendar = Korean,
+        [System.ComponentModel.Browsable(false)] BuddhistCalendar = Thai,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        [System.ComponentModel.Browsable(false)] GREGORIAN = GregorianLocalized,
+        [System.ComponentModel.Browsable(false)] LTR_US = GregorianUsEnglish
     }
 
     /// <summary>
@@ -472,7 +556,13 @@ namespace ixrinia.Fields
         /// <summary>
         /// ComboDropDownList.
         /// </summary>
-        ComboDropDownList = 1
+        ComboDropDownList = 1,
+
+        // Other names of these values, as ixrinia.WpfControls (038) reads them.
+        [System.ComponentModel.Browsable(false)] DropDown = ComboDropDown,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        [System.ComponentModel.Browsable(false)] DropDownList = ComboDropDownList
     }
 
     /// <summary>
@@ -524,7 +614,10 @@ namespace ixrinia.Fields
         /// -1 means "not set". The underlying type is short, so values outside -32768..32767 cannot
         /// be stored.
         /// </summary>
-        DbCmdUnspecified = -1
+        DbCmdUnspecified = -1,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        [System.ComponentModel.Browsable(false)] Unknown = DBCmdUnknown
     }
 
     /// <summary>
@@ -538,7 +631,10 @@ namespace ixrinia.Fields
         /// </summary>
         DBUseClient = 3,
 
-        DBUseServer = 2
+        DBUseServer = 2,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        [System.ComponentModel.Browsable(false)] Client = DBUseClient
     }
 
     /// <summary>
@@ -562,7 +658,10 @@ namespace ixrinia.Fields
         /// -1 is the explicit "not set" value. It has to be assigned, because zero-initialisation
         /// yields DBOpenForwardOnly instead.
         /// </summary>
-        DBOpenUnspecified = -1
+        DBOpenUnspecified = -1,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        [System.ComponentModel.Browsable(false)] Static = DBOpenStatic
     }
 
     /// <summary>
@@ -583,7 +682,10 @@ namespace ixrinia.Fields
         /// <summary>
         /// -1 marks "not set", and a fresh field only holds it if it is assigned.
         /// </summary>
-        DBLockUnspecified = -1
+        DBLockUnspecified = -1,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        [System.ComponentModel.Browsable(false)] Optimistic = DBLockOptimistic
     }
 
     /// <summary>
@@ -596,7 +698,20 @@ namespace ixrinia.Fields
         /// </summary>
         DBServerDDM = 0,
         
-        DBServerADO = 1
+        DBServerADO = 1,
+
+        // Names callers use for the two servers (006, 019); UNKNOWN is a connection of no known server.
+        DDM = DBServerDDM,
+        SERVER = DBServerDDM,
+        AS400DDM = DBServerDDM,
+        DdmOciAccess = DBServerDDM,
+        ADO = DBServerADO,
+        FILESHARE = DBServerADO,
+        SQL = DBServerADO,
+        AdoDbConnection = DBServerADO,
+        MicrosoftProviderForOledb = DBServerADO,
+        UNKNOWN = -1,
+        Unknown = UNKNOWN
     }
 
     /// <summary>
@@ -609,7 +724,10 @@ namespace ixrinia.Fields
         /// </summary>
         DataMoveFirst = 1,
 
-        DataStayBOF = 2
+        DataStayBOF = 2,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        StopAndWarn = 0
     }
 
     /// <summary>
@@ -625,7 +743,10 @@ namespace ixrinia.Fields
 
         DataMoveLast = 4,
 
-        DataStayEOF = 5
+        DataStayEOF = 5,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        DoNothingAndWarn = 0
     }
 
     /// <summary>
@@ -652,6 +773,23 @@ namespace ixrinia.Fields
         /// AlignRight.
         /// </summary>
         AlignRight = 6,
+
+        // Names ixrinia.ApplicationContext (019) uses. The protected, sensitized and across forms are new values.
+        [System.ComponentModel.Browsable(false)] Unknown = AlignDefault,
+        [System.ComponentModel.Browsable(false)] Uninitialized = AlignDefault,
+        [System.ComponentModel.Browsable(false)] Left = AlignLeft,
+        [System.ComponentModel.Browsable(false)] Middle = AlignCenter,
+        [System.ComponentModel.Browsable(false)] Right = AlignRight,
+        [System.ComponentModel.Browsable(false)] eLeft = AlignLeft,
+        [System.ComponentModel.Browsable(false)] eCenter = AlignCenter,
+        [System.ComponentModel.Browsable(false)] eRight = AlignRight,
+        eLeftProtected = 7,
+        eLeftSensitized = 8,
+        eRightProtected = 9,
+        eRightSensitized = 10,
+        eCenterAcross = 11,
+        eCenterProtected = 12,
+        eCenterSensitized = 13
     }
 
     /// <summary>
@@ -707,7 +845,18 @@ namespace ixrinia.Fields
         /// <summary>
         /// ButtonField.
         /// </summary>
-        Button       =  9
+        Button       =  9,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        [System.ComponentModel.Browsable(false)] None = Unknown,
+        [System.ComponentModel.Browsable(false)] DataGrid_EntryCell = TextBox,
+        [System.ComponentModel.Browsable(false)] DataGrid_OutputCell = Label,
+        Any = 1,
+        Text = 2,
+        DataEntrySelectableText = 3,
+        DataEntryNumeric = 5,
+        DataEntryHiddenLineObject = 6,
+        DataEntryStatusLine = 7
     }
 
     /// <summary>
@@ -723,7 +872,13 @@ namespace ixrinia.Fields
         /// <summary>
         /// SortNumeric.
         /// </summary>
-        SortNumeric = 1
+        SortNumeric = 1,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        [System.ComponentModel.Browsable(false)] String = SortAlphabetic,
+        [System.ComponentModel.Browsable(false)] Flat = SortAlphabetic,
+        [System.ComponentModel.Browsable(false)] Numeric = SortNumeric,
+        Auto = 2
     }
 
     /// <summary>
@@ -2579,6 +2734,11 @@ namespace ixrinia.Fields
         XmlSetPrefix = 900,
         XmlText = 901,
         hfpViewOnly = 902,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        [System.ComponentModel.Browsable(false)] PictureColor = PICCOLOR,
+        [System.ComponentModel.Browsable(false)] SendKey = SENDKEY,
+        [System.ComponentModel.Browsable(false)] OutputKey = OUTPUTKEY
     }
 
     /// <summary>
@@ -2654,7 +2814,26 @@ namespace ixrinia.Fields
         /// <summary>
         /// FormatTime
         /// </summary>
-        FormatTime = 13
+        FormatTime = 13,
+
+        // Names ixrinia.ApplicationContext (019) uses. The names that match a format above are aliases; the rest are new values.
+        None = -1,
+        [System.ComponentModel.Browsable(false)] General = FormatAlphaShift,
+        [System.ComponentModel.Browsable(false)] Alpha = FormatAlphaOnly,
+        [System.ComponentModel.Browsable(false)] Alphanumeric = FormatNumShift,
+        [System.ComponentModel.Browsable(false)] Numeric = FormatNumOnly,
+        [System.ComponentModel.Browsable(false)] MustFill = FormatDigitsOnly,
+        [System.ComponentModel.Browsable(false)] SignedNumeric = FormatSignedNum,
+        [System.ComponentModel.Browsable(false)] Date = FormatDate,
+        [System.ComponentModel.Browsable(false)] Time = FormatTime,
+        Mask = 20,
+        Timestamp = 21,
+        Capitalized = 22,
+        Uppercase = 23,
+        AllNumeric = 24,
+        DayNumber = 25,
+        Period = 26,
+        YearMonthMonth = 27
     }
 
     /// <summary>
@@ -2670,7 +2849,10 @@ namespace ixrinia.Fields
         /// <summary>
         /// FramePanel.
         /// </summary>
-        FramePanel = 1
+        FramePanel = 1,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        Flat = 2
     }
 
     /// <summary>
@@ -2701,6 +2883,9 @@ namespace ixrinia.Fields
         /// Combine both IN and OUT animations.
         /// </summary>
         InAndOut               = 3,
+
+        // Other names of these values, as ixrinia.WpfControls (038) reads them.
+        [System.ComponentModel.Browsable(false)] None = -1, // no animation: a value of its own, as the chart writes the name into its script
     }
 
     /// <summary>
@@ -2730,6 +2915,12 @@ namespace ixrinia.Fields
         /// Terrain.
         /// </summary>
         MapTerrain             = 3,
+
+        // Other names of these values, as ixrinia.WpfControls (038) reads them.
+        [System.ComponentModel.Browsable(false)] Roadmap = MapRoad,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        [System.ComponentModel.Browsable(false)] Normal = MapRoad
     }
 
     /// <summary>

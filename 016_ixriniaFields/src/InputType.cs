@@ -20,5 +20,7 @@ namespace ixrinia.Fields
 
         URL = 13,
 
+        // Names ixrinia.ApplicationContext (019) uses.
+        Text = 12
     }
 }

@@ -23,7 +23,12 @@ namespace ixrinia.Fields
         //*********************************************************************************
         //When used as a token for command line, we MUST be able to pass "classicabsolute" as the token
         //*********************************************************************************
-        LayoutClassicAbsolute = 3
+        LayoutClassicAbsolute = 3,
 
+        // Names ixrinia.ApplicationContext (019) uses. None (not set) and Columnar are new values.
+        None = -1,
+        [System.ComponentModel.Browsable(false)] Classic = LayoutClassic,
+        [System.ComponentModel.Browsable(false)] Canvas = LayoutCanvas,
+        Columnar = 4
     }
 }

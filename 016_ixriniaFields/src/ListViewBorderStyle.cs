@@ -15,6 +15,9 @@ namespace ixrinia.Fields
         Edge3D, //<- obsolete. use "None".
 
         [NewlookObsolete(true)]
-        FixedSingleEdge3D //<- obsolete. use "Simple".
+        FixedSingleEdge3D, //<- obsolete. use "Simple".
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        [System.ComponentModel.Browsable(false)] Single = Simple
     }
 }

@@ -9,5 +9,12 @@ namespace ixrinia.Fields
         ViewSmallIcon,
         ViewList,
         ViewReport,
+
+        // Other names of these values, as ixrinia.WpfControls (038) reads them.
+        [System.ComponentModel.Browsable(false)] LargeIcon = ViewIcon,
+        [System.ComponentModel.Browsable(false)] Details = ViewReport,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        [System.ComponentModel.Browsable(false)] Report = ViewReport
     }
 }

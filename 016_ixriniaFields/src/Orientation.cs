@@ -8,7 +8,12 @@ namespace ixrinia.Fields
     {
 
         OrientHorizontal,
-        OrientVertical
+        OrientVertical,
 
+        // Other names of these values, as ixrinia.WpfControls (038) reads them.
+        [System.ComponentModel.Browsable(false)] Horizontal = OrientHorizontal,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        [System.ComponentModel.Browsable(false)] Vertical = OrientVertical
     }
 }

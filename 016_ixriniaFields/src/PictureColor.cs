@@ -19,5 +19,13 @@ namespace ixrinia.Fields
 
         [Display(Name = "BlackAndWhite")]
         PicColorBlackAndWhite,
+
+        // Other names of these values, as ixrinia.WpfControls (038) reads them.
+        [System.ComponentModel.Browsable(false)] Automatical = PicColorAutomatic,
+        [System.ComponentModel.Browsable(false)] Normal = PicColorAutomatic,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        [System.ComponentModel.Browsable(false)] Default = PicColorAutomatic,
+        [System.ComponentModel.Browsable(false)] Standard = PicColorAutomatic
     }
 }

@@ -15,6 +15,14 @@ namespace ixrinia.Fields
 
         [Display(Name = "Fast")]
         PicQualityFast,
+
+        // Other names of these values, as ixrinia.WpfControls (038) reads them.
+        [System.ComponentModel.Browsable(false)] Standard = PicQualityAutomatic,
+        [System.ComponentModel.Browsable(false)] None = PicQualityAutomatic,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        [System.ComponentModel.Browsable(false)] Default = PicQualityAutomatic,
+        [System.ComponentModel.Browsable(false)] Normal = PicQualityAutomatic
     }
 
 }

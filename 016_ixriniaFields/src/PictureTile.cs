@@ -39,6 +39,13 @@ namespace ixrinia.Fields
         PicTileRightAndTop,
 
         [Display(Name = "RightAndBottom")]
-        PicTileRightAndBottom     
+        PicTileRightAndBottom,
+
+        // Other names of these values, as ixrinia.WpfControls (038) reads them.
+        [System.ComponentModel.Browsable(false)] All = PicTileTexture,
+        [System.ComponentModel.Browsable(false)] None = PicTileTexture,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        [System.ComponentModel.Browsable(false)] Default = PicTileTexture
     }
 }

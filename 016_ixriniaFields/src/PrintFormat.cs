@@ -9,8 +9,10 @@ namespace ixrinia.Fields
 
         PrintImage = 1,
 
-        PrintText = 2
+        PrintText = 2,
 
+        // Other names of these values, as ixrinia.WpfControls (038) reads them.
+        [System.ComponentModel.Browsable(false)] Text = PrintText,
     }
 
 }

@@ -7,7 +7,13 @@ namespace ixrinia.Fields
     public enum Scrolling : short
     {
         Segmented,
-        Smooth
+        Smooth,
+
+        // Other names of these values, as ixrinia.WpfControls (038) reads them.
+        [System.ComponentModel.Browsable(false)] Percent = Smooth,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        [System.ComponentModel.Browsable(false)] None = Segmented
     }
 
 }

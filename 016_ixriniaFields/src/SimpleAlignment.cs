@@ -7,5 +7,13 @@ namespace ixrinia.Fields
     {
         AlignLeft = 4,
         AlignRight = 6,
+
+        // Other names of these values, as ixrinia.WpfControls (038) reads them.
+        [System.ComponentModel.Browsable(false)] Right = AlignRight,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        [System.ComponentModel.Browsable(false)] Left = AlignLeft,
+        [System.ComponentModel.Browsable(false)] Low = AlignLeft,
+        [System.ComponentModel.Browsable(false)] High = AlignRight
     }
 }

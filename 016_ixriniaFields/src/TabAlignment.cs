@@ -16,7 +16,14 @@ namespace ixrinia.Fields
         TabAlignLeft,
 
         [SupportedSkin(Skins.WPF)]
-        TabAlignRight
+        TabAlignRight,
 
+        // Other names of these values, as ixrinia.WpfControls (038) reads them.
+        [System.ComponentModel.Browsable(false)] Bottom = TabAlignBottom,
+        [System.ComponentModel.Browsable(false)] Left = TabAlignLeft,
+        [System.ComponentModel.Browsable(false)] Right = TabAlignRight,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        [System.ComponentModel.Browsable(false)] Top = TabAlignTop
     }
 }

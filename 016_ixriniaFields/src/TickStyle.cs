@@ -12,5 +12,13 @@ namespace ixrinia.Fields
         TickBoth,
 
         TickNone,
+
+        // Other names of these values, as ixrinia.WpfControls (038) reads them.
+        [System.ComponentModel.Browsable(false)] TopLeft = TickTopLeft,
+        [System.ComponentModel.Browsable(false)] Both = TickBoth,
+        [System.ComponentModel.Browsable(false)] None = TickNone,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        [System.ComponentModel.Browsable(false)] BottomRight = TickBottomRight
     }
 }

@@ -6,6 +6,9 @@ namespace ixrinia.Fields
     public enum TreeViewLineStyle
     {
         TreeViewTreeLines,
-        TreeViewRootLines
+        TreeViewRootLines,
+
+        // Names ixrinia.ApplicationContext (019) uses. None is a new value.
+        None = 2
     }
 }

@@ -12,7 +12,13 @@ namespace ixrinia.Fields
 
         SORTCHILD,
             
-        SIBLING
+        SIBLING,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        [System.ComponentModel.Browsable(false)] First = FIRSTCHILD,
+        [System.ComponentModel.Browsable(false)] Child = CHILD,
+        [System.ComponentModel.Browsable(false)] Sort = SORTCHILD,
+        [System.ComponentModel.Browsable(false)] Sibling = SIBLING
     }
 
 

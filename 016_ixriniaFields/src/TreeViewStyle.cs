@@ -12,6 +12,9 @@ namespace ixrinia.Fields
         TreeViewLines,
         TreeViewLinesPictureText,
         TreeViewLinesPlusMinusText,
-        TreeViewLinesPlusPictureText
+        TreeViewLinesPlusPictureText,
+
+        // Names ixrinia.ApplicationContext (019) uses. Standard is the default style (lines, plus/minus, picture and text).
+        [System.ComponentModel.Browsable(false)] Standard = TreeViewLinesPlusPictureText
     }
 }

@@ -11,6 +11,9 @@ namespace ixrinia.Fields
         ViewEmulator = 0,        
         ViewEmulatorOnly = 4,        
         ViewGraphical = 3,
-        ViewGraphicalOnly = 5
+        ViewGraphicalOnly = 5,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        [System.ComponentModel.Browsable(false)] Default = ViewDefault
     }
 }

@@ -9,6 +9,13 @@ namespace ixrinia.Fields
         ShowNormal = 1,
         ShowMaximized = 3,
         ShowNormalNA = 4,
-        ShowMinNoActive = 7
+        ShowMinNoActive = 7,
+
+        // Names ixrinia.ApplicationContext (019) uses.
+        [System.ComponentModel.Browsable(false)] Hidden = ShowHidden,
+        [System.ComponentModel.Browsable(false)] Normal = ShowNormal,
+        [System.ComponentModel.Browsable(false)] Restored = ShowNormal,
+        [System.ComponentModel.Browsable(false)] Maximized = ShowMaximized,
+        [System.ComponentModel.Browsable(false)] Minimized = ShowMinNoActive
     }
 }

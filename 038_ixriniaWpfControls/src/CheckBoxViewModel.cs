@@ -4,7 +4,6 @@ using ixrinia.Fields;
 using ixrinia.Utilities;
 using ixrinia.Utilities.UI;
 using BorderStyle = ixrinia.Fields.BorderStyle;
-using ixrinia.ApplicationContext;
 
 namespace ixrinia.WpfControls
 {

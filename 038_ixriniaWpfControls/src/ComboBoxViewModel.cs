@@ -9,6 +9,7 @@ namespace ixrinia.WpfControls
     using ixrinia.Fields;
     using ixrinia.Utilities;
     using ixrinia.Utilities.UI;
+    using ixrinia.Communications;
 
     /// <summary>
     /// View model that binds a host screen's combo box field to a WPF combo box, showing value and
@@ -474,7 +475,7 @@ namespace ixrinia.WpfControls
                 case nameof(this.Field.Style):
                     this.OnPropertyChanged(nameof(this.IsEditable));
                     break;
-                case nameof(this.Field.Width):
+                case nameof(this.Width):
                     if (SkinHelper.IsMaterial)
                     {
                         this.OnPropertyChanged(nameof(this.MaterialDropDownWidth));

@@ -376,7 +376,7 @@ namespace ixrinia.WpfControls
         }
         public PictureAlignment PictureAlignment
         {
-            get { return Field.PictureAlignment; }
+            get { return (PictureAlignment)Field.PictureAlignment; }
         }
         /// <summary>
         /// Scaled, Stretched and Centered all count as filling the whole button. Only the other

@@ -29,7 +29,7 @@ namespace ixrinia.WpfControls
             // empty property name subscribes to every property change.
             PropertyChangedEventManager.AddListener(m_Grid, this, string.Empty);
             PropertyChangedEventManager.AddListener(m_Grid.Form, this, string.Empty);
-            PropertyChangedEventManager.AddListener(m_Column, this, string.Empty);
+            PropertyChangedEventManager.AddListener((INotifyPropertyChanged)m_Column, this, string.Empty);
         }
 
         public IDataGridColumn Model
@@ -214,7 +214,7 @@ namespace ixrinia.WpfControls
             {
                 // Zero, subnormal, infinite and NaN widths are dropped, so the stored width never
                 // becomes invalid or zero through this setter.
-                if (!value.IsNormal())
+                if (!MathHelper.IsNormal(value))
                 {
                     return;
                 }

@@ -19,9 +19,10 @@ using MenuItem = System.Windows.Controls.MenuItem;
 using SeparatorViewModel = ixrinia.Utilities.UI.SeparatorViewModel;
 using UserControl = System.Windows.Controls.UserControl;
 using ixrinia.ActiveXHost;
-using ixrinia.Utilities.Legacy;
+using ixrinia.Communications;
+using System.Windows.Threading;
 using Media = System.Windows.Media;
-using Field = ixrinia.ApplicationContext.Field;
+using Thickness = System.Windows.Thickness;
 
 namespace ixrinia.WpfControls
 {
@@ -1207,7 +1208,7 @@ namespace ixrinia.WpfControls
                                 }
                                 cellViewModel.Text = cell;
                             }
-                            catch (ixrinia.ApplicationContext.FieldTextInvalidException)
+                            catch (Exception exception) when (exception.GetType().FullName == "ixrinia.ApplicationContext.FieldTextInvalidException") // 019's type, named as 038 builds before 019
                             {
                                 //prevent app crashing - Incoming Clipboard data maybe larger than the max field size
                             }
@@ -2083,10 +2084,10 @@ namespace ixrinia.WpfControls
             }
             foreach (ControlViewModel controlViewModel in Form.ControlViewModels)
             {
-                var field = controlViewModel.Field as Field;
+                var field = controlViewModel.Field;
                 object property = null;
                 if (field != null &&
-                    ixrinia.Objects.ObjectMetaInfo.TryGetProperty(field, FieldPropertyCodes.FLD_ALIGN_TO_COLUMN, ref property))
+                    ixrinia.Objects.ObjectMetaInfo.TryGetProperty(field, FieldPropertyCodes.FLD_ALIGN_TO_COLUMN, out property))
                 {
                     string alignToColumn = property as string;
                     if (alignToColumn != null && !string.IsNullOrWhiteSpace(alignToColumn))

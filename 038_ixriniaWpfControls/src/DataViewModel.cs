@@ -62,7 +62,7 @@ namespace ixrinia.WpfControls {
         /// </summary>
         private LookColor OnlyIfSetForeColor {
             get {
-                if (!((IObjectAccessor)Field).HasPropertyValue((ushort)KnownProperty.ForeColor)) {
+                if (!((IObjectAccessor)Field).HasPropertyValue((ushort)FieldPropertyCodes.FORECLR)) {
                     return null;
                 }
                 return Field.ForeColor;
@@ -74,7 +74,7 @@ namespace ixrinia.WpfControls {
         /// </summary>
         private LookColor OnlyIfSetBackColor {
             get {
-                if (!((IObjectAccessor)Field).HasPropertyValue((ushort)KnownProperty.BackColor)) {
+                if (!((IObjectAccessor)Field).HasPropertyValue((ushort)FieldPropertyCodes.BACKCLR)) {
                     return null;
                 }
                 return Field.BackColor;

@@ -212,7 +212,7 @@ namespace ixrinia.WpfControls {
         public Brush MaterialButtonBrush {
             get {
                 // ForeColor must be set before we use it.
-                if (Field?.HasPropertyValue((ushort)KnownProperty.ForeColor) == true) {
+                if (Field?.HasPropertyValue((ushort)FieldPropertyCodes.FORECLR) == true) {
                     return Material.CreateBrush(((IColorsFacet)Field).ForeColor, Material.BorderColor);
                 }
                 return Material.CreateBrush((LookColor)null, Material.BorderColor);

@@ -86,7 +86,7 @@ namespace ixrinia.WpfControls
             return false;
         }
 
-        public static void TriggerEventCommand(FrameworkElement element, ICommand command, object parameter = null)
+        public static void TriggerEventCommand(this FrameworkElement element, ICommand command, object parameter = null)
         {
             if (parameter == null)
             {

@@ -14,6 +14,9 @@ using ixrinia.Fields;
 using ixrinia.Objects;
 using ixrinia.Utilities;
 using ixrinia.Utilities.UI;
+using ixrinia.Communications;
+using System.Windows.Threading;
+using ixrinia.Repository.Interfaces;
 
 namespace ixrinia.WpfControls
 {
@@ -148,7 +151,7 @@ namespace ixrinia.WpfControls
             {
                 // Without an explicit colour, the form is transparent at run time; the designer
                 // always shows the screen's colour.
-                if (IsDesigner || ((IObjectAccessor)m_Screen).HasPropertyValue(ControlProperty.Color))
+                if (IsDesigner || ((IObjectAccessor)m_Screen).HasPropertyValue((ushort)ScreenPropertyCodes.BackColor))
                 {
                     var lookColor = m_Screen.BackColor;
 
@@ -232,7 +235,7 @@ namespace ixrinia.WpfControls
                 if (m_Screen != null && m_Screen.Added == false && 
                     m_Screen.PS.Columns == 132 && m_Screen.ScreenLayout.MaintainAspectRatio == false)
                 {
-                    if (m_Screen.ScreenID == null || m_Screen.ScreenID.Use24x80 == false)
+                    if (m_Screen.ScreenID == null || (m_Screen.ScreenID.Flags & ScreenIDFlags.Use24x80) == 0)
                     {
                         return FontStretches.Condensed;
                     }

@@ -157,7 +157,7 @@ namespace ixrinia.WpfControls
                         // Only the first value under MiscStatus\1 is read, and only the
                         // invisible-at-runtime bit is tested.
                         if ((Convert.ToInt32(aspect1.GetValue(valueNames[0])) &
-                             (int)ActiveXConstants.OLEMISC.OLEMISC_INVISIBLEATRUNTIME) != 0)
+                             (int)OLEMISC.OLEMISC_INVISIBLEATRUNTIME) != 0)
                             return true;
                     }
                 }

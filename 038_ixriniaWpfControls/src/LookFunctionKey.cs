@@ -9,10 +9,8 @@ using System.Windows.Shapes;
 using ixrinia.Utilities;
 using ixrinia.Utilities.COM;
 using ixrinia.Utilities.UI;
-using ixrinia.ApplicationContext;
 using ixrinia.Objects;
 using ixrinia.Configuration;
-using ixrinia.WpfControls.ControlHelpers;
 
 namespace ixrinia.WpfControls
 {

@@ -4,10 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using ixrinia.Utilities;
-using ixrinia.ApplicationContext;
-using ixrinia.ApplicationContext.UI;
 using ixrinia.Configuration;
-using ixrinia.WpfControls.ControlHelpers;
 using System.Windows.Media;
 
 namespace ixrinia.WpfControls

@@ -6,9 +6,9 @@ using System.Text;
 using System.Windows;
 using CefSharp;
 using CefSharp.Wpf;
-using ixrinia.WpfControls.ControlHelpers;
 using ixrinia.Fields;
 using ixrinia.Utilities;
+using ixrinia.Utilities.Logging;
 
 namespace ixrinia.WpfControls
 {

@@ -6,6 +6,7 @@ using System.Text;
 using System.Windows;
 using ixrinia.Fields;
 using ixrinia.Utilities;
+using ixrinia.Utilities.Logging;
 
 namespace ixrinia.WpfControls
 {

@@ -6,6 +6,7 @@ using System.IO;
 using System.Text;
 using System.Windows;
 using ixrinia.Utilities;
+using ixrinia.Utilities.Logging;
 
 namespace ixrinia.WpfControls
 {

@@ -322,9 +322,9 @@ namespace ixrinia.WpfControls
             m_DelayedActiveCell = newValue;
 
             // Dispatcher will stop storing delegates if call too frequently
-            Dispatcher?.BeginInvoke(new Action<WeakReference<LookSubfile>>(InnerDelaySetFocus), 
+            Dispatcher?.BeginInvoke(new Action<System.WeakReference<LookSubfile>>(InnerDelaySetFocus), 
                 System.Windows.Threading.DispatcherPriority.ApplicationIdle, 
-                new WeakReference<LookSubfile>(this));
+                new System.WeakReference<LookSubfile>(this));
         }
 
         /// <summary>
@@ -332,7 +332,7 @@ namespace ixrinia.WpfControls
         /// then focuses it. Any exception is logged and swallowed, so a focus problem never reaches
         /// the dispatcher.
         /// </summary>
-        private static void InnerDelaySetFocus(WeakReference<LookSubfile> weakSubfile)
+        private static void InnerDelaySetFocus(System.WeakReference<LookSubfile> weakSubfile)
         {
             try
             {

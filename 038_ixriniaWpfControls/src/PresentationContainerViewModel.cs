@@ -7,6 +7,7 @@ using ixrinia.Utilities;
 using ixrinia.Utilities.UI;
 using ixrinia.Fields;
 using ixrinia.Configuration;
+using ixrinia.Communications;
 
 namespace ixrinia.WpfControls
 {
@@ -215,7 +216,7 @@ namespace ixrinia.WpfControls
 			var form = DisplayForm;
 			// Close submits the close key only when it is above zero; a zero key counts as
 			// closeable yet does nothing here.
-			if (form != null && (int)form.CloseKey > 0) { form.Screen.SubmitEvent(form.CloseKey); }
+			if (form != null && (int)form.CloseKey > 0) { form.Screen.SubmitEvent((HostKey)form.CloseKey); }
 		}
 
 		/// <summary>

@@ -9,6 +9,7 @@ using System.Windows.Markup;
 using ixrinia.Communications;
 using ixrinia.Resources;
 using ixrinia.Utilities;
+using ixrinia.Utilities.Logging;
 
 namespace ixrinia.WpfControls
 {

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using ixrinia.Attributes;
+using BindableAttribute = ixrinia.Attributes.BindableAttribute;
 using ixrinia.Fields;
 using ixrinia.Objects;
 using ixrinia.Utilities;

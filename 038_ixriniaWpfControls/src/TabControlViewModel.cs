@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using ixrinia.Attributes;
+using BindableAttribute = ixrinia.Attributes.BindableAttribute;
 using ixrinia.Fields;
 using ixrinia.Utilities;
 using ixrinia.Utilities.UI;

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media;
 using ixrinia.Attributes;
+using BindableAttribute = ixrinia.Attributes.BindableAttribute;
 using ixrinia.Fields;
 using ixrinia.Objects;
 using ixrinia.Utilities;
@@ -219,7 +220,7 @@ namespace ixrinia.WpfControls
 		private LookColor NonDefaultTabColor =>
 			Field.TabColor == null ||
 			!Field.TabColor.IsSystemColor ||
-			Field.TabColor.SystemColor != ixrinia.Utilities.SystemColors.ControlLight
+			(ixrinia.Utilities.SystemColors)Field.TabColor.Index != ixrinia.Utilities.SystemColors.ButtonNotAsLightShadow
 				? Field.TabColor
 				: null;
 

@@ -1,5 +1,4 @@
 using ixrinia.Utilities;
-using ixrinia.Utilities.Legacy.Com;
 using ixrinia.Utilities.Logging;
 using ixrinia.Utilities.Tasks;
 using System;
@@ -7,6 +6,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
+using DateTime = System.DateTime;
 
 namespace ixrinia.WpfControls
 {
@@ -63,8 +63,9 @@ namespace ixrinia.WpfControls
 							}
 						}
 						// Removed before invoking, so a callback can re-add itself without being
-						// run twice.
-						Remove(next.Value);
+						// run twice; a timer removed while the loop waited is not run.
+						if (!Remove(next.Value))
+							continue;
 						try
 						{
 							m_Logger.Debug("TimerQueue: Calling callback");
@@ -119,7 +120,7 @@ namespace ixrinia.WpfControls
 			}
 		}
 
-		private void Remove((DateTime Timer, TimerAsyncDelegate Callback) value)
+		private bool Remove((DateTime Timer, TimerAsyncDelegate Callback) value)
 		{
 			lock (m_Lock)
 			{
@@ -130,9 +131,10 @@ namespace ixrinia.WpfControls
 				{
 					m_TimerQueue.RemoveAt(index);
 					m_Logger.Debug($"TimerQueue: Removed timer. There are {m_TimerQueue.Count} remaining");
+					return true;
 				}
-				else
-					m_Logger.Debug($"TimerQueue: No timers associated with value found. There are {m_TimerQueue.Count} remaining");
+				m_Logger.Debug($"TimerQueue: No timers associated with value found. There are {m_TimerQueue.Count} remaining");
+				return false;
 			}
 		}
 

@@ -34,6 +34,11 @@ namespace ixrinia.Utilities.UI
 		public static Brush HoverBackgroundBrush => CreateBrush(null, PrimaryColor, 0.9);
 
 		/// <summary>
+		/// A frozen brush of the border colour.
+		/// </summary>
+		public static Brush BorderBrush => CreateBrush(null, BorderColor);
+
+		/// <summary>
 		/// A frozen brush of color when it is set; else of background, lightened by
 		/// backgroundOpacity when positive and darkened by its size when negative.
 		/// </summary>

@@ -47,6 +47,15 @@ namespace ixrinia.Utilities.UI
 		}
 
 		/// <summary>
+		/// Every visual descendant of type T, last child first: the reverse of the order of
+		/// FindVisualChildren.
+		/// </summary>
+		public static IEnumerable<T> FindVisualChildrenInReverse<T>(this DependencyObject parent) where T : DependencyObject
+		{
+			return FindVisualChildren<T>(parent).Reverse();
+		}
+
+		/// <summary>
 		/// The first visual descendant whose Name is name, or null.
 		/// </summary>
 		public static FrameworkElement FindVisualChildByName(this DependencyObject parent, string name)
@@ -119,12 +128,21 @@ namespace ixrinia.Utilities.UI
 		#region Parents
 
 		/// <summary>
-		/// The nearest ancestor of type T that matches predicate, or null.
+		/// The nearest ancestor of type T below stopAt (the search ends there; null searches up to
+		/// the root), or null.
 		/// </summary>
-		public static T FindParent<T>(this DependencyObject child, Func<T, bool> predicate = null) where T : DependencyObject
+		public static T FindParent<T>(this DependencyObject child, DependencyObject stopAt = null) where T : DependencyObject
+		{
+			return FindParent<T>(child, null, stopAt);
+		}
+
+		/// <summary>
+		/// The nearest ancestor of type T that matches predicate, below stopAt, or null.
+		/// </summary>
+		public static T FindParent<T>(this DependencyObject child, Func<T, bool> predicate, DependencyObject stopAt = null) where T : DependencyObject
 		{
 			var parent = child == null ? null : GetParent(child);
-			while (parent != null)
+			while (parent != null && parent != stopAt)
 			{
 				if (parent is T match && (predicate == null || predicate(match)))
 					return match;
