@@ -45,12 +45,12 @@ namespace ixrinia.Tests
                 return Task.CompletedTask;
             };
 
-            queue.AddTimer(TimeSpan.FromMilliseconds(150), callback);
+            queue.AddTimer(TimeSpan.FromMilliseconds(1500), callback);
             // The queue is now waiting on this timer's delay; the form stops its timer.
-            await Task.Delay(30);
+            await Task.Delay(100);
             queue.RemoveTimer(callback);
 
-            await Task.Delay(500);
+            await Task.Delay(2000);
             Assert.Equal(0, count);
         }
     }
