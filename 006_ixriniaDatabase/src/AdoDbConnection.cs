@@ -33,6 +33,11 @@ namespace ixrinia.Database
             }
         }
 
+        /// <summary>
+        /// The transaction begun on this connection, or null; the record set's commands run in it.
+        /// </summary>
+        protected internal abstract IDbTransaction Transaction { get; }
+
         protected AdoDbConnection(string connectString, ILoggerFactory loggerFactory)
             : base(connectString, loggerFactory)
         {
@@ -93,32 +98,32 @@ namespace ixrinia.Database
         /// not listed, including the initial -1, gives Unspecified. The two exclusive locks and the
         /// write-allow-shared-read lock all map to Serializable.
         /// </summary>
-        protected IsolationLevel DetermineIsolationLevel()
+        protected System.Data.IsolationLevel DetermineIsolationLevel()
         {
-            IsolationLevel newLevel = IsolationLevel.Unspecified;
+            System.Data.IsolationLevel newLevel = System.Data.IsolationLevel.Unspecified;
 
             switch ((LockType)m_LockType)
             {
                 case LockType.NO_LOCK:
-                    newLevel = IsolationLevel.Chaos;
+                    newLevel = System.Data.IsolationLevel.Chaos;
                     break;
                 case LockType.READ_ALLOW_SHARED_WRITE_LOCK:
-                    newLevel = IsolationLevel.ReadCommitted;
+                    newLevel = System.Data.IsolationLevel.ReadCommitted;
                     break;
                 case LockType.READ_ALLOW_SHARED_READ_LOCK:
-                    newLevel = IsolationLevel.ReadUncommitted;
+                    newLevel = System.Data.IsolationLevel.ReadUncommitted;
                     break;
                 case LockType.WRITE_ALLOW_SHARED_WRITE_LOCK:
-                    newLevel = IsolationLevel.RepeatableRead;
+                    newLevel = System.Data.IsolationLevel.RepeatableRead;
                     break;
                 case LockType.WRITE_ALLOW_SHARED_READ_LOCK:
-                    newLevel = IsolationLevel.Serializable;
+                    newLevel = System.Data.IsolationLevel.Serializable;
                     break;
                 case LockType.READ_EXCLUSIVE_LOCK:
-                    newLevel = IsolationLevel.Serializable;
+                    newLevel = System.Data.IsolationLevel.Serializable;
                     break;
                 case LockType.WRITE_EXCLUSIVE_LOCK:
-                    newLevel = IsolationLevel.Serializable;
+                    newLevel = System.Data.IsolationLevel.Serializable;
                     break;
             }
 

@@ -365,6 +365,7 @@ namespace ixrinia.Database {
         /// </summary>
         protected override void InnerLoad(LoadRowDelegate loadRowCallback, CancellationToken cancelationToken) {
             var command = CreateCommand(Source);
+            command.Transaction = DataAdapter.SelectCommand.Transaction = ((AdoDbConnection)ActiveConnection).Transaction;
             // FillSchema must come first: it creates the mapped table and its columns in DataSet,
             // which LoadDataRow then fills and which the DataTable property later returns.
             var schemaDataTable = DataAdapter.FillSchema(DataSet, SchemaType.Mapped)[0];
@@ -550,10 +551,11 @@ namespace ixrinia.Database {
                 }
 
                 DataAdapter.DeleteCommand.Parameters.Clear();
+                DataAdapter.DeleteCommand.Transaction = ((AdoDbConnection)ActiveConnection).Transaction;
                 foreach (DataColumn column in DataTable.PrimaryKey) {
                     var param = DataAdapter.DeleteCommand.CreateParameter();
-                    // Parameter names must match the "@"+column placeholders written by
-                    // CreateDeleteCommand.
+                    // OLE DB and ODBC bind parameters by position to the "?" placeholders, which
+                    // CreateDeleteCommand writes in this PrimaryKey order.
                     param.ParameterName = "@" + column.ColumnName;
                     param.Value = fields[column];
                     DataAdapter.DeleteCommand.Parameters.Add(param);
@@ -581,7 +583,7 @@ namespace ixrinia.Database {
                     command += @" AND ";
                 }
 
-                command += column.ColumnName + @" = @" + column.ColumnName;
+                command += column.ColumnName + @" = ?";
             }
 
             return CreateCommand(command);

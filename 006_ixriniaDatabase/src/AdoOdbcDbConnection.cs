@@ -27,6 +27,8 @@ namespace ixrinia.Database
         private OdbcTransaction m_OdbcTransaction;
         private readonly Exception m_InnerException;
 
+        protected internal override IDbTransaction Transaction => m_OdbcTransaction;
+
         // Override Properties from AdoDbConnection
 
         public override ConnectionState State
@@ -268,6 +270,8 @@ namespace ixrinia.Database
 
             try
             {
+                // A lone table name becomes "SELECT * FROM name", as on the OLE DB path.
+                dataSource = AdoOleDbConnection.ResolveDataSource(dataSource);
                 var command = new OdbcCommand(dataSource, m_OdbcConnection);
                 // The reader is used only for its schema. The rows are loaded later through the
                 // adapter built below.
@@ -287,6 +291,8 @@ namespace ixrinia.Database
         {
             try
             {
+                // A lone table name becomes "SELECT * FROM name", as on the OLE DB path.
+                dataSource = AdoOleDbConnection.ResolveDataSource(dataSource);
                 var command = new OdbcCommand(dataSource, m_OdbcConnection);
                 using (var schemaReader = await command.ExecuteReaderAsync(cancellationToken).ConfigureAwait(false))
                 {
@@ -303,9 +309,7 @@ namespace ixrinia.Database
 
         private DbRecordSet CreateDbRecordSet(string dataSource, DataTable schemaTable)
         {
-            // The dataSource is treated as a table name here, even though the same text was just
-            // run as a command.
-            var source = $"SELECT * FROM {dataSource}";
+            var source = dataSource;
             var adapter = new OdbcDataAdapter(new OdbcCommand(source, m_OdbcConnection));
             return new AdoOdbcDbRecordSet(this, source, adapter, schemaTable);
         }

@@ -23,6 +23,8 @@ namespace ixrinia.Database {
         private OleDbConnection m_OleDbConnection;
         private OleDbTransaction m_OleDbTransaction;
 
+        protected internal override IDbTransaction Transaction => m_OleDbTransaction;
+
         public override ConnectionState State {
             get { return m_OleDbConnection?.State ?? ConnectionState.Closed; }
         }
@@ -130,7 +132,7 @@ namespace ixrinia.Database {
             return symtaxDataRecordset;
         }
 
-        private static string ResolveDataSource(string dataSource) {
+        internal static string ResolveDataSource(string dataSource) {
             // If there is no space in the data source sequence we assume it is the table
             if (Regex.Matches(dataSource, @"[\S]+").Count == 1) {
                 dataSource = $"SELECT * FROM {dataSource}";

@@ -8,6 +8,10 @@ namespace ixrinia.Database
         EditNone,
         EditInProgress,
         EditAdd,
-        EditDelete = 4
+        EditDelete = 4,
+
+        // Names 019 DbNavigator uses.
+        DB_EDIT_MODE_ADD = EditAdd,
+        DB_EDIT_MODE_EDIT = EditInProgress
     }
 }

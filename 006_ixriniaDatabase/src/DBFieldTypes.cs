@@ -40,6 +40,12 @@ namespace ixrinia.Database
         DBTypeVarNumeric = 139,
         DBTypeVarWChar = 202,
         DBTypeWChar = 130,
-        DBTypeLongVarBinary = 205
+        DBTypeLongVarBinary = 205,
+
+        // Short names 019 DataGridDatabase uses.
+        BigInt = DBTypeBigInt, Currency = DBTypeCurrency, Decimal = DBTypeDecimal, Double = DBTypeDouble,
+        Integer = DBTypeInteger, Numeric = DBTypeNumeric, Single = DBTypeSingle, SmallInt = DBTypeSmallInt,
+        TinyInt = DBTypeTinyInt, UnsignedBigInt = DBTypeUnsignedBigInt, UnsignedInt = DBTypeUnsignedInt,
+        UnsignedSmallInt = DBTypeUnsignedSmallInt, UnsignedTinyInt = DBTypeUnsignedTinyInt, VarNumeric = DBTypeVarNumeric
     }
 }

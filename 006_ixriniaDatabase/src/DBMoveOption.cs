@@ -10,6 +10,10 @@ namespace ixrinia.Database
         FIRST = 3,
         LAST,
         NEXT,
-        PREVIOUS = 6
+        PREVIOUS = 6,
+
+        // Names callers use (019 DbRecordSetObject, DbNavigator).
+        DB_FIRST = FIRST, DB_LAST = LAST, DB_NEXT = NEXT, DB_PREVIOUS = PREVIOUS,
+        DBM_FIRST = FIRST, DBM_LAST = LAST, DBM_NEXT = NEXT, DBM_PREVIOUS = PREVIOUS
     }
 }

@@ -7,6 +7,7 @@ namespace ixrinia.Database
     {
         READ_ONLY,
         READ_WRITE,
-        WRITE_ONLY
+        WRITE_ONLY,
+        DDM_READ_ONLY = READ_ONLY
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using ixrinia.Communications;
 using ixrinia.Fields;
 using ixrinia.Resources;
 using ixrinia.Utilities;

@@ -8,6 +8,7 @@ using ixrinia.Fields;
 using ixrinia.Objects;
 using ixrinia.Resources;
 using ixrinia.Utilities;
+using ixrinia.Utilities.Logging;
 
 namespace ixrinia.Database
 {
@@ -120,13 +121,13 @@ namespace ixrinia.Database
                 var fields = new List<IDbField>(fieldCount);
                 for (var i = 0; i < fieldCount; i++)
                 {
-                    var field = CreateField(i);
+                    var @field = CreateField(i);
                     // A null field also aborts the build, and nothing is cached.
-                    if (field == null)
+                    if (@field == null)
                     {
                         throw new NewlookRuntimeEnumException<RuntimeErrors>(RuntimeErrors.NATIVE_METHOD_FAILED);
                     }
-                    fields.Add(field);
+                    fields.Add(@field);
                 }
 
                 m_Fields = fields.AsReadOnly();

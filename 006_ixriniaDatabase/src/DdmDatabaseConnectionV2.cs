@@ -13,9 +13,10 @@ using ixrinia.Communications;
 using ixrinia.Ddm;
 using ixrinia.Fields;
 using ixrinia.Repository.Interfaces;
-using ixrinia.ResourceStrings;
+using ixrinia.Resources;
 using ixrinia.Utilities;
 using ixrinia.Utilities.Logging;
+using ICredentialsProvider = ixrinia.Communications.ICredentialsProvider;
 
 
 namespace ixrinia.Database
@@ -799,7 +800,7 @@ namespace ixrinia.Database
             {
                 // The server type name is passed to the provider as the key for the credentials
                 // being asked for.
-                if (m_CredentialsProvider.GetCredentials(Server.ToString(), connection, ref credentials, false))
+                if (m_CredentialsProvider.GetCredentials(Server.ToString(), connection, out credentials, false))
                 {
                     username = credentials.Username;
                     password = credentials.Password;

@@ -112,7 +112,7 @@ public class DdmDatabaseFieldV2 : DbField
   {
     // The check comes before the column-name lookup, so no lookup happens when error logging is
     // off.
-    if (Logger.IsEnabled(LogLevel.ERROR))
+    if (Logger.IsEnabled(LogLevel.Error))
     {
       string columnName = RecordSet.GetColumnName(ColumnIndex);
 
@@ -273,7 +273,7 @@ public class DdmDatabaseFieldV2 : DbField
           return false;
         }
 
-        if (!DateTime.TryParse(timestampString, format, ref dateTime))
+        if (!DateTime.TryParse(timestampString, format, out dateTime))
         {
           exception = new DatabaseException(DbErrorCode._ERROR);
           return false;
@@ -334,14 +334,14 @@ public class DdmDatabaseFieldV2 : DbField
     switch (dbType)
     {
       case DBTYPEENUM.DBTYPE_DBDATE:
-        new LDate().DateToString(date.Year, date.Month, date.Day, format, out var dateValue, (int)(DateTimeResult.NO_TIME | DateTimeResult.LOCALIZED));
+        new LDate().DateToString(date.Year, date.Month, date.Day, format, out var dateValue);
         RecordSet.SetFieldString(ColumnIndex, dateValue);
         break;
 
       case DBTYPEENUM.DBTYPE_DBTIME:
         // The millisecond argument is always 0, so sub-second precision is not written for time
         // columns.
-        new LTime().TimeToString(date.Hour, date.Minute, date.Second, 0, format, out var timeValue, (int)(DateTimeResult.NO_TIME | DateTimeResult.LOCALIZED));
+        new LTime().TimeToString(date.Hour, date.Minute, date.Second, 0, format, out var timeValue);
         RecordSet.SetFieldString(ColumnIndex, timeValue);
         break;
 

@@ -653,7 +653,7 @@ namespace ixrinia.Database
 								// Only CPF5006 (no greater record) is expected here, and the case
 								// is ignored in the match. Any other failure goes to the outer
 								// catch, which moves to end of file.
-								if (string.Compare(ex.getMessage().c_str(), "CPF5006", System.StringComparison.OrdinalIgnoreCase) != 0)
+								if (string.Compare(ex.getMessage().c_str(), 0, "CPF5006", 0, 7, System.StringComparison.OrdinalIgnoreCase) != 0)
 								{
 									throw;
 								}

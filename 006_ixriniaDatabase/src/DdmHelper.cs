@@ -346,10 +346,10 @@ public static class DdmHelper
         text = refValue;
         char[]         chars = text.ToCharArray();
         StringIterator si    = new(chars);
-        StringIterator rIt   = new(refValue.ToCharArray());
+        StringIterator rIt   = new(chars);
         while(si)
         {
-            if(bSeparator && si == pszDefaultSeparator[0])
+            if(bSeparator && si.Value == pszDefaultSeparator[0])
             {
                 if(!string.IsNullOrEmpty(separtor))
                 {

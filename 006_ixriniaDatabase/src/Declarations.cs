@@ -6,7 +6,6 @@ using System.Xml.XPath;
 using System.ComponentModel.DataAnnotations;
 
 using ixrinia.Communications;
-using ixrinia.Database.Ddm;
 using ixrinia.Ddm;
 using ixrinia.Fields;
 using ixrinia.Objects;

@@ -86,7 +86,11 @@ namespace ixrinia.Database
         SUPPORTSADDNEW = 25,
         SUPPORTSUPDATE = 26,
         SUPPORTSDELETE = 27,
-        NOOFRECORDS = 99
+        NOOFRECORDS = 99,
+
+        // Names 027 uses.
+        DB_RecPROPKEYCOLS = NOOFKEYFIELDS, DB_RecPROPIMMOBILEROWS = IMMOBILEROWS, DB_RecPROPSEEK = SUPPORTSSEEK,
+        DB_RecPROPADDNEW = SUPPORTSADDNEW, DB_RecPROPUPDATE = SUPPORTSUPDATE, DB_RecPROPDELETE = SUPPORTSDELETE
     }
     /// <summary>
     /// Keys for the Properties dictionary of a field. Each HAS entry comes just before the value it
@@ -114,7 +118,11 @@ namespace ixrinia.Database
         FORMAT = 18,
         HASCCSID = 19,
         CCSID = 20,
-        OPTIMIZE = 21
+        OPTIMIZE = 21,
+
+        // Names 027 uses.
+        DB_FldPROPALIAS = ALIAS, DB_FldPROPBASENAME = DDSNAME, DB_FldPROPCCSID = CCSID,
+        DB_FldPROPCOLUMNHEADING = COLUMNHEADING, DB_FldPROPREFERENCE = REFERENCEDFIELD, DB_FldPROPTEXT = TEXT
     }
     /// <summary>
     /// Marked as flags so that an access value and a share value can be combined, for example
@@ -199,7 +207,8 @@ namespace ixrinia.Database
     {
         Tables,
         Indexes,
-        Columns
+        Columns,
+        SCHEMA_DEFAULT = Tables
     }
 
     /// <summary>

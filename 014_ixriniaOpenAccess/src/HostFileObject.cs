@@ -12,7 +12,8 @@ using System.Xml.Linq;
 using System.Xml.Schema;
 using ixrinia.Communications;
 using ixrinia.Utilities;
-using ixrinia.Utilities.Extensions;
+using RegionInfo = ixrinia.Utilities.RegionInfo;
+using DateTime = System.DateTime;
 using ixrinia.Utilities.Logging;
 
 namespace ixrinia.OpenAccess

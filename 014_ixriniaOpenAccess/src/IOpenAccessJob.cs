@@ -15,6 +15,8 @@ public interface IOpenAccessJob
 
   Connection Connection { get; set; }
 
+  RegionInfo RegionInfo { get; set; }
+
   string JobNumber { get; }
 
   string JobName { get; }

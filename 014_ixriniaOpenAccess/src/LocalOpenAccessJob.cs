@@ -7,6 +7,7 @@ using System.Xml.Linq;
 using System.Xml.XPath;
 using JetBrains.Annotations;
 using ixrinia.Utilities;
+using DateTime = System.DateTime;
 
 namespace ixrinia.OpenAccess
 {
@@ -71,7 +72,8 @@ namespace ixrinia.OpenAccess
         [CanBeNull]
         public override Message GetMessage(string file, string id)
         {
-            return m_Messages.FirstOrDefault(message => message.Id == id && message.File == file);
+            // A null file (the default message file) matches messages saved without one.
+            return m_Messages.FirstOrDefault(message => message.Id == id && (message.File ?? string.Empty) == (file ?? string.Empty));
         }
 
         public override Task<RecordFormat> GetRecordFormatAsync(RecordFormatKey key, DateTime timeStamp, CancellationToken cancelToken)

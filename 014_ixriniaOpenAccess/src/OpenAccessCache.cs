@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using JetBrains.Annotations;
 using ixrinia.Utilities;
+using DateTime = System.DateTime;
 using ixrinia.Utilities.Logging;
 
 namespace ixrinia.OpenAccess

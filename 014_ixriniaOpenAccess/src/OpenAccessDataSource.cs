@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Specialized;
 using System.Configuration;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Threading.Tasks.Dataflow;
@@ -273,7 +274,7 @@ namespace ixrinia.OpenAccess
             if (requestedRowsResult.Rows.Count > 0)
             {
                 var endAtRecord = EndRecord(fromRecord, recordsToLoad);
-                var lastRecord = requestedRowsResult.Rows[requestedRowsResult.Rows.Count - 1].RecordNumber;
+                var lastRecord = requestedRowsResult.Rows.Last().RecordNumber;
                 // In load-all mode it keeps requesting full blocks after the last row received
                 // until an empty block arrives.
                 if (LoadAllRecords)

@@ -9,8 +9,9 @@ using System.Xml.Linq;
 using System.Xml.XPath;
 using ixrinia.Communications;
 using ixrinia.Recognition;
-using ixrinia.ResourceStrings;
+using ixrinia.Resources;
 using ixrinia.Utilities;
+using DateTime = System.DateTime;
 using ixrinia.Utilities.Logging;
 
 namespace ixrinia.OpenAccess
@@ -259,7 +260,7 @@ namespace ixrinia.OpenAccess
 			{
         DataStreamLogger.DebugHex(xml, true);
         Logger.Info("OA: Calling OAPOST.php");
-        Logger.Debug(xml.FormatXml());
+        Logger.Debug(LogFormatHelper.FormatXml(xml));
 
         // The post runs on the dispatcher and true is returned before it completes; the result or
         // error arrives through the events.
@@ -407,7 +408,7 @@ namespace ixrinia.OpenAccess
         // must use Run here to avoid deadlock
         var message = Dispatcher.Run(() => WebServices.GetMessageAsync(JobNumber, msgFile, msgId, CancellationToken.None), CancellationToken.None);
         Logger.Info("OA: Retrieved message " + msgId);
-        Logger.Debug(message.Text.FormatXml());
+        Logger.Debug(LogFormatHelper.FormatXml(message.Text));
 
         value.TimeStamp = DateTime.Now;
         value.Message = message;
@@ -431,7 +432,7 @@ namespace ixrinia.OpenAccess
         var xdocument = XDocument.Load(xmlReader);
 
         Logger.Info("OA: Retrieved format " + key.SourceUrl);
-        Logger.Debug(xdocument.Element("fmt")?.ToString().FormatXml());
+        Logger.Debug(xdocument.Element("fmt") is XElement fmtElement ? LogFormatHelper.FormatXml(fmtElement.ToString()) : null);
 
         result = new RecordFormat(xdocument.Element("fmt"));
         // The value returned by the cache is used, which may differ from the instance just built.

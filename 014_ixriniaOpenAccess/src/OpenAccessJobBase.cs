@@ -8,6 +8,7 @@ using System.Xml.XPath;
 using ixrinia.Communications;
 using ixrinia.Recognition;
 using ixrinia.Utilities;
+using DateTime = System.DateTime;
 using ixrinia.Utilities.Logging;
 
 namespace ixrinia.OpenAccess
@@ -34,6 +35,12 @@ namespace ixrinia.OpenAccess
 
 	public abstract class OpenAccessJobBase
 	{
+		// 5250 screen sizes: 24 x 80, and 27 x 132 in wide mode.
+		public const int ScreenRows = 24;
+		public const int ScreenColumns = 80;
+		public const int ScreenRows132 = 27;
+		public const int ScreenColumns132 = 132;
+
 		private char m_DecimalFormat;
 
 		public struct RecordFormatKey
@@ -185,7 +192,7 @@ namespace ixrinia.OpenAccess
     public async Task<JobData> JobDataFromXmlAsync(string xml, CancellationToken cancellationToken)
     {
       Logger.Info("OA: Received response - reading Xml");
-      Logger.Debug(xml.FormatXml());
+      Logger.Debug(LogFormatHelper.FormatXml(xml));
 
       var jobData = new JobData(this);
       await jobData.LoadJobXmlAsync(xml, cancellationToken).ConfigureAwait(false);

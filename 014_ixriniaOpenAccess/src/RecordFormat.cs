@@ -10,6 +10,7 @@ using ixrinia.Communications;
 using ixrinia.Recognition;
 using ixrinia.Repository.Interfaces;
 using ixrinia.Utilities;
+using DateTime = System.DateTime;
 using ixrinia.Utilities.Logging;
 
 namespace ixrinia.OpenAccess

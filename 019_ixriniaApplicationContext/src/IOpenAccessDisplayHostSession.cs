@@ -3,7 +3,7 @@ using ixrinia.OpenAccess;
 using ixrinia.Recognition;
 using ixrinia.Utilities;
 
-namespace ixrinia.ApplicationContext
+namespace ixrinia.OpenAccess
 {
 	/// <summary>
 	/// Interface definition for showing a host session that supports OpenAccess.

@@ -6,7 +6,7 @@ using ixrinia.Recognition;
 using ixrinia.OpenAccess;
 using ixrinia.Utilities;
 
-namespace ixrinia.ApplicationContext
+namespace ixrinia.OpenAccess
 {
     /// <summary>
     /// Presents one IDisplayHostSession whose screens come either from the telnet data stream or
@@ -25,9 +25,7 @@ namespace ixrinia.ApplicationContext
         private bool m_IsOpenAccessMarkerScreen;
         private string m_OpenAccessJobNumber;
         private readonly System.Threading.CancellationTokenSource m_CancellationTokenSource;
-        private readonly System.Threading.Tasks.Dataflow.BufferBlock<HostScreenDataQueueEntry> m_HostScreenDataQueue;
-        private System.Threading.Tasks.Task m_TelnetTask;
-        private System.Threading.CancellationTokenSource m_TelnetCancellationTokenSource;
+        private bool m_IsTelnetReading;
         private System.Threading.Tasks.Task m_OpenAccessTask;
         private System.Threading.CancellationTokenSource m_OpenAccessCancellationTokenSource;
         private ExceptionDispatchInfo m_LastException;
@@ -52,13 +50,6 @@ namespace ixrinia.ApplicationContext
             //
             InternalSession = createDisplayHostSessionFunc();
             InternalSession.Disconnected += OnSessionDisconnected;
-            // The inner status changes are re-raised through OnSessionStatusChanged so subscribers
-            // get Status with the Open Access busy override applied.
-            InternalSession.SessionStatusChanged += delegate { OnSessionStatusChanged(); };
-            InternalSession.PropertyChanged += delegate(object sender, System.ComponentModel.PropertyChangedEventArgs args)
-                {
-                    OnPropertyChanged(args.PropertyName);
-                };
 
             //
             // Open Access related stuff
@@ -87,9 +78,7 @@ namespace ixrinia.ApplicationContext
             // this session advances the job.
             OpenAccessJob = new OpenAccessJobWrapper(this, InternalOpenAccessJob);
 
-            // Cancelled on Dispose to end any AlteredAsync call still waiting on the queue.
             m_CancellationTokenSource = new System.Threading.CancellationTokenSource();
-            m_HostScreenDataQueue = new System.Threading.Tasks.Dataflow.BufferBlock<HostScreenDataQueueEntry>();
         }
 
         #endregion
@@ -103,15 +92,13 @@ namespace ixrinia.ApplicationContext
 
         /// <summary>
         /// Only the explicit Dispose path releases anything; the finalizer call is a no-op.
-        /// Cancelling first makes a pending AlteredAsync end with OperationCanceledException. After
-        /// Complete, the queue declines further posts.
         /// </summary>
         protected void Dispose(bool disposing)
         {
             if (disposing)
             {
                 m_CancellationTokenSource?.Cancel();
-                m_HostScreenDataQueue?.Complete();
+                StopTelnetTask();
 
                 InternalSession.Dispose();
             }
@@ -181,79 +168,64 @@ namespace ixrinia.ApplicationContext
         }
 
         /// <summary>
-        /// Does nothing while a previous telnet task is still running, so repeated Connect/Open
-        /// calls never run two readers.
+        /// Starts reading the inner session's updates; a second start while reading does nothing,
+        /// so repeated Connect/Open calls never read twice.
         /// </summary>
         private void StartTelnetTask()
         {
             lock (m_LockObject)
             {
-                if (m_TelnetTask != null && !m_TelnetTask.IsCompleted)
+                if (m_IsTelnetReading)
                     return;
 
-                m_TelnetCancellationTokenSource = new System.Threading.CancellationTokenSource();
-                m_TelnetTask = System.Threading.Tasks.Task.Run(() => CreateTelnetTask(m_TelnetCancellationTokenSource.Token));
+                m_IsTelnetReading = true;
+                InternalSession.Updated += OnTelnetUpdated;
             }
         }
         /// <summary>
-        /// Reads the inner session and routes each entry into the shared queue. It ends on
-        /// cancellation, on leaving the CONNECTED stage, or on the first other exception, which
-        /// disconnects the session.
+        /// Routes each update of the inner session. Updates after leaving the CONNECTED stage are
+        /// ignored, and an exception disconnects the session.
         /// </summary>
-        private async System.Threading.Tasks.Task CreateTelnetTask(System.Threading.CancellationToken cancellationToken)
+        private void OnTelnetUpdated(HostScreenDataQueueEntry hostScreenDataQueueEntry)
         {
-            //
-            // As long as we don't stop requesting input or we don't have a fatal error, keep
-            // asking for input
-            //
-            while (!cancellationToken.IsCancellationRequested)
+            try
             {
-                try
+                // Check for disconnection
+                if (ConnectStage != HostConnectionStage.CONNECTED)
+                    return;
+
+                // Entries carrying screen data go through marker-screen detection. Entries
+                // without it (status only) are passed on unchanged.
+                if (hostScreenDataQueueEntry.ScreenData != null)
                 {
-                    // Await the next screen to arrive
-                    var hostScreenDataQueueEntry = await InternalSession.AlteredAsync(cancellationToken).ConfigureAwait(false);
-
-                    // Check for disconnection
-                    if (ConnectStage != HostConnectionStage.CONNECTED)
-                        break;
-
-                    // Entries carrying screen data go through marker-screen detection. Entries
-                    // without it are passed on unchanged and wake AlteredAsync without producing a
-                    // screen.
-                    if (hostScreenDataQueueEntry.ScreenData != null)
-                    {
-                        ProcessScreen(hostScreenDataQueueEntry);
-                    }
-                    else
-                    {
-                        PutScreen(hostScreenDataQueueEntry);
-                    }
+                    ProcessScreen(hostScreenDataQueueEntry);
                 }
-                catch (OperationCanceledException)
+                else
                 {
-                    // Ignored
-                    break;
-                }
-                catch (Exception exception)
-                {
-                    Disconnect(exception);
-
-                    break;
+                    PutScreen(hostScreenDataQueueEntry);
                 }
             }
+            catch (OperationCanceledException)
+            {
+                // Ignored
+            }
+            catch (Exception exception)
+            {
+                Disconnect(exception);
+            }
         }
+
         /// <summary>
-        /// Cancels without waiting. Clearing the field lets StartTelnetTask create a new task at
-        /// once.
+        /// Stops reading the inner session's updates; StartTelnetTask can start again at once.
         /// </summary>
         private void StopTelnetTask()
         {
             lock (m_LockObject)
             {
-                if (m_TelnetTask == null) return;
+                if (!m_IsTelnetReading) return;
 
-                m_TelnetCancellationTokenSource?.Cancel();
-                m_TelnetTask = null;
+                InternalSession.Updated -= OnTelnetUpdated;
+                m_IsTelnetReading = false;
             }
         }
         private void StartOpenAccessGetScreenTask()
@@ -353,12 +325,11 @@ namespace ixrinia.ApplicationContext
 
         private void PutScreen(HostScreenDataQueueEntry hostScreenDataQueueEntry)
         {
-            System.Threading.Tasks.Dataflow.DataflowBlock.Post(m_HostScreenDataQueue, hostScreenDataQueueEntry);
+            Updated?.Invoke(hostScreenDataQueueEntry);
         }
         /// <summary>
-        /// Switches the mode on before queuing, so busy state is judged by IsOpenAccessHostBusy.
-        /// Clearing busy afterwards is covered by the queue count, which keeps Status busy until
-        /// the entry is taken.
+        /// Switches the mode on before the screen goes out, so busy state is judged by
+        /// IsOpenAccessHostBusy.
         /// </summary>
         private void PutScreen(JobData hostScreenData)
         {
@@ -366,7 +337,7 @@ namespace ixrinia.ApplicationContext
 
             IsOpenAccessMode = true;
 
-            PutScreen(new HostScreenDataQueueEntry(hostScreenData, PsState.NoRow, OiaState.NoRow, SessionState.Terminal));
+            PutScreen(new HostScreenDataQueueEntry(hostScreenData, PsState.NoRow, OiaState.NoRow, StatusIndicators.None));
 
             IsOpenAccessHostBusy = false;
         }
@@ -386,9 +357,6 @@ namespace ixrinia.ApplicationContext
             lock (m_LockObject)
             {
                 m_LastException = ExceptionDispatchInfo.Capture(exception);
-                // Posted inside the lock together with the exception. A caller waiting in
-                // AlteredAsync wakes and rethrows it through CheckForLastException.
-                System.Threading.Tasks.Dataflow.DataflowBlock.Post(m_HostScreenDataQueue, default(HostScreenDataQueueEntry));
             }
         }
         /// <summary>
@@ -435,9 +403,7 @@ namespace ixrinia.ApplicationContext
                         break;
                 }
 
-                // Keeps the low 16 bits of the key value and sign-extends them, so 0x1FFFF would
-                // become -1.
-                if (!InternalOpenAccessJob.PostScreen(hostScreen, (HostKey)(int)(short)virtualKey))
+                if (!InternalOpenAccessJob.PostScreen(hostScreen, virtualKey))
                 {
                     // Unable to post screen because memory may have changed
                     PutScreen(InternalOpenAccessJob.CurrentJobData);
@@ -464,7 +430,7 @@ namespace ixrinia.ApplicationContext
                 // Force an update on the host status, since we might
                 // have missed the lock due to our own busy setting
                 DebugSingleton.Trace(TraceMode.Refresh, "--- Refreshing after sending the key");
-                Host.UpdateStatusFromOIA();
+                OnSessionStatusChanged();
             }
 
             return true;
@@ -509,7 +475,7 @@ namespace ixrinia.ApplicationContext
                 var traceHandle = DebugSingleton.Trace(TraceMode.Screen, "------- Start of HostScreenDataQueueEntry Dump -------");
                 DebugSingleton.Trace(traceHandle, TraceMode.Screen, $"PS: {hostScreenDataQueueEntry.PsState}");
                 DebugSingleton.Trace(traceHandle, TraceMode.Screen, $"OIA: {hostScreenDataQueueEntry.OiaState}");
-                DebugSingleton.Trace(traceHandle, TraceMode.Screen, $"Busy: {hostScreenDataQueueEntry.SessionState}");
+                DebugSingleton.Trace(traceHandle, TraceMode.Screen, $"Status: {hostScreenDataQueueEntry.Status}");
                 DebugSingleton.Trace(TraceMode.Screen, "------- End of HostScreenDataQueueEntry Dump -------");
 
                 // In batch mode, screens with an empty presentation space are dropped.
@@ -521,10 +487,6 @@ namespace ixrinia.ApplicationContext
                 //
                 if (IsConnectedRemotely)
                 {
-                    // Discard the page if it is not send.
-                    if (IsOpenAccessMode && hostScreenDataQueueEntry.SessionState == SessionState.None)
-                        return;
-
                     // Check for the 'markerScreen' if we have the first line on top
                     bool isNewMarkerScreen;
                     // Marker detection runs only on remote connections; screens from a file are
@@ -586,7 +548,7 @@ namespace ixrinia.ApplicationContext
                                 // Obtain the IP address from the Connection before setting it in the
                                 // OpenAccess
                                 //
-                                InternalOpenAccessJob.IpAddress = Connection.InternetAddress;
+                                InternalOpenAccessJob.Connection = Connection;
                                 InternalOpenAccessJob.RegionInfo = Connection.RegionInfo;
 
                                 m_OpenAccessJobNumber = InternalOpenAccessJob.JobNumber;
@@ -644,11 +606,12 @@ namespace ixrinia.ApplicationContext
             // task running.
             StartTelnetTask();
         }
-        public void Open(string filename)
+        public async Task OpenFileAsync(string filename)
         {
-            InternalSession.Open(filename);
-
+            // Reading starts first, so the screens of the file are routed as they are opened.
             StartTelnetTask();
+
+            await InternalSession.OpenFileAsync(filename).ConfigureAwait(false);
         }
 
         #endregion
@@ -660,7 +623,7 @@ namespace ixrinia.ApplicationContext
         /// connection. The Open Access mode and initialisation flags are reset so the next
         /// connection starts over.
         /// </summary>
-        protected void OnSessionDisconnected(Exception exception)
+        protected void OnSessionDisconnected(Connection connection, ExceptionDispatchInfo exception)
         {
             // Make sure to stop this first, because the task might still be waiting for the result
             StopTelnetTask();
@@ -679,47 +642,13 @@ namespace ixrinia.ApplicationContext
                 // once.
                 if (exception == null && m_DisconnectException != null)
                 {
-                    exception = m_DisconnectException.SourceException;
+                    exception = m_DisconnectException;
                     m_DisconnectException = null;
                 }
             }
 
-            Disconnected?.Invoke(exception);
+            Disconnected?.Invoke(connection, exception);
         }
-        /// <summary>
-        /// Returns the next queued entry that carries screen data. Empty entries only wake the loop
-        /// so a recorded exception can be rethrown. Status is re-raised after each dequeue because
-        /// the queue count feeds the busy state.
-        /// </summary>
-        public async Task<HostScreenDataQueueEntry> AlteredAsync(System.Threading.CancellationToken cancelToken)
-        {
-            CheckForLastException();
-
-            HostScreenDataQueueEntry hostScreenDataQueueEntry;
-
-            if (System.Threading.Tasks.Dataflow.DataflowBlock.TryReceive(m_HostScreenDataQueue, out hostScreenDataQueueEntry) && hostScreenDataQueueEntry.ScreenData != null)
-            {
-                OnSessionStatusChanged();
-
-                return hostScreenDataQueueEntry;
-            }
-
-            // Ends on the caller's token or when this session is disposed.
-            using (var linkedCancellationToken = System.Threading.CancellationTokenSource.CreateLinkedTokenSource(m_CancellationTokenSource.Token, cancelToken))
-            {
-                while (true)
-                {
-                    hostScreenDataQueueEntry = await System.Threading.Tasks.Dataflow.DataflowBlock.ReceiveAsync(m_HostScreenDataQueue, linkedCancellationToken.Token).ConfigureAwait(false);
-                    OnSessionStatusChanged();
-
-                    if (hostScreenDataQueueEntry.ScreenData != null)
-                        return hostScreenDataQueueEntry;
-
-                    CheckForLastException();
-                }
-            }
-        }
-
         public event NextScreenHandler NextScreen
         {
             add => InternalSession.NextScreen += value;
@@ -740,26 +669,34 @@ namespace ixrinia.ApplicationContext
             add => InternalSession.Closed += value;
             remove => InternalSession.Closed -= value;
         }
+        public event OpenedHandler Opened
+        {
+            add => InternalSession.Opened += value;
+            remove => InternalSession.Opened -= value;
+        }
+        public event UpdateHandler Updated;
 
         public bool IsConnected => InternalSession.IsConnected;
         public bool IsConnectedLocally => InternalSession.IsConnectedLocally;
         public bool IsConnectedRemotely => InternalSession.IsConnectedRemotely;
 
         int IDisplayHostSession.Cursor { get => InternalSession.Cursor; set => InternalSession.Cursor = value; }
-        public int HostCursor => InternalSession.HostCursor;
-        public int HomePosition => InternalSession.HomePosition;
         public uint[] PS => InternalSession.PS;
         public string BatchFile => InternalSession.BatchFile;
         public string ScreenFile => InternalSession.ScreenFile;
         public RegionInfo RegionInfo => InternalSession.RegionInfo;
 
-        public void SysReq(string option)
+        public void SysReq(SysReqOptions option)
         {
             InternalSession.SysReq(option);
         }
-        public void Close()
+        public void CloseFile()
         {
-            InternalSession.Close();
+            InternalSession.CloseFile();
+        }
+        public IDisposable BeginSendScope()
+        {
+            return InternalSession.BeginSendScope();
         }
         public void SendKey(string szKey)
         {
@@ -807,7 +744,6 @@ namespace ixrinia.ApplicationContext
             remove { InternalSession.VerifyCertificate -= value; }
         }
 
-        public int LastAIDKey => InternalSession.LastAIDKey;
         public bool IsClientBusy { get { return InternalSession.IsClientBusy; } set { InternalSession.IsClientBusy = value; } }
         public bool IsHostBusy => Status.HasFlag(StatusIndicators.HostBusy);
         public StatusIndicators Status
@@ -815,7 +751,7 @@ namespace ixrinia.ApplicationContext
             // The inner HostBusy bit is replaced, not combined.
             get
             {
-                var status = InternalSession.Status;
+                var status = InternalSession.Host?.Status ?? StatusIndicators.None;
 
                 if (IsOpenAccessSessionBusy)
                     status |= StatusIndicators.HostBusy;
@@ -827,17 +763,13 @@ namespace ixrinia.ApplicationContext
         }
         public bool IsSecure => InternalSession.IsSecure;
         /// <summary>
-        /// Queued screens always count as busy. In Open Access mode, only the job's busy state
-        /// counts and the inner session is ignored. Otherwise a shown marker screen or a busy inner
-        /// session counts.
+        /// In Open Access mode, only the job's busy state counts and the inner session is ignored.
+        /// Otherwise a shown marker screen or a busy inner session counts.
         /// </summary>
         private bool IsOpenAccessSessionBusy
         {
             get
             {
-                if (m_HostScreenDataQueue.Count > 0)
-                    return true;
-
                 if (IsOpenAccessMode)
                     return IsOpenAccessHostBusy;
 
@@ -848,7 +780,8 @@ namespace ixrinia.ApplicationContext
         public bool HasMsgWaiting => InternalSession.HasMsgWaiting;
         public Connection Connection => InternalSession.Connection;
         public HostConnectionStage ConnectStage => InternalSession.ConnectStage;
-        public IHost Host => InternalSession.Host;
+        public IDisplayHost Host => InternalSession.Host;
+        IHost IHostSession.Host => InternalSession.Host;
         public SecurityDetails SecurityDetails => InternalSession.SecurityDetails;
 
         public void Disconnect()
@@ -858,7 +791,7 @@ namespace ixrinia.ApplicationContext
         /// <summary>
         /// The cause is stored before disconnecting so OnSessionDisconnected can report it when the
         /// inner event carries none. Failures of the disconnect itself are only traced. The finally
-        /// block always records the cause for AlteredAsync.
+        /// block always records the cause.
         /// </summary>
         private void Disconnect(Exception exception)
         {
@@ -912,7 +845,7 @@ namespace ixrinia.ApplicationContext
 
             public JobData CurrentJobData => InternalJob.CurrentJobData;
             
-            public string IpAddress { get { return InternalJob.IpAddress; } set { throw new NotSupportedException(); } }
+            public Connection Connection { get { return InternalJob.Connection; } set { throw new NotSupportedException(); } }
             public string JobNumber => InternalJob.JobNumber;
             public string JobName => InternalJob.JobName;
             public string JobUser => InternalJob.JobUser;
@@ -943,7 +876,7 @@ namespace ixrinia.ApplicationContext
                 Session.IsOpenAccessHostBusy = true;
                 InternalJob.PostCommand(jobNumber);
             }
-            public bool PostScreen(HostScreen screen, HostKey aidKey)
+            public bool PostScreen(HostScreen screen, VirtualKey virtualKey)
             {
                 throw new NotSupportedException();
             }

@@ -29,6 +29,24 @@ namespace ixrinia.Recognition
         /// <summary>
         /// Web service client is detected.
         /// </summary>
-        ClientWebService = 5
+        ClientWebService = 5,
+        /// <summary>
+        /// Web stream client (the value left free between mobile and web service; 014 JobData uses it).
+        /// </summary>
+        WebStream = 4,
+
+        // Names of the programs that host the runtime (ApplicationModule, SessionProvider, the
+        // clients); new distinct values, except the two aliases.
+        Unspecified = ClientUnknown,
+        Desktop = 10,
+        Runtime = Desktop,
+        IDE = 11,
+        Console = 12,
+        Web = 13,
+        Embedded = 14,
+        Standalone = 15,
+        OpenAccess = 16,
+        EZEnt = 17,
+        LdpServer = 18
     }
 }

@@ -18,6 +18,7 @@ namespace ixrinia.Objects
         MenuButton = 3,
         Label = 4,
         OutputField = 5,
+        OutputOnly = OutputField, // name 014 JobData uses
         Frame = 6,
         OptionButton = 7,
         CheckBox = 8,

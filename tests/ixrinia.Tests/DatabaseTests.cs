@@ -1,0 +1,126 @@
+using System.Collections.Generic;
+using System.Data.Odbc;
+using ixrinia.Database;
+using ixrinia.Fields;
+using ixrinia.Objects;
+using ixrinia.Utilities.Logging;
+using Xunit;
+
+namespace ixrinia.Tests
+{
+    /// <summary>
+    /// The ADO path under Mono: OLE DB is not there, so AdoDbConnection.Create falls back to ODBC,
+    /// which reaches the local PostgreSQL through the DSN ixrinia_test that .ci/run makes.
+    /// </summary>
+    public class DatabaseTests
+    {
+        private const string ConnectionString = "DSN=ixrinia_test;UID=ixrinia;Password=ixrinia;";
+
+        /// <summary>The factory as 019 ApplicationModule builds it.</summary>
+        private static DbConnectionFactory CreateFactory() =>
+            new DbConnectionFactory(NullLoggerFactory.Instance, new Dictionary<DBServerType, CreateDbConnectionDelegate>
+            {
+                { DBServerType.ADO, connectionString => AdoDbConnection.Create(connectionString, NullLoggerFactory.Instance) }
+            });
+
+        private static OdbcConnection OpenDirect()
+        {
+            var connection = new OdbcConnection(ConnectionString);
+            connection.Open();
+            return connection;
+        }
+
+        private static void Execute(OdbcConnection connection, string sql, params object[] values)
+        {
+            using (var command = new OdbcCommand(sql, connection))
+            {
+                foreach (var value in values)
+                {
+                    command.Parameters.Add(new OdbcParameter { Value = value });
+                }
+                command.ExecuteNonQuery();
+            }
+        }
+
+        private static List<int> Ids(string table)
+        {
+            var ids = new List<int>();
+            using (var connection = OpenDirect())
+            using (var command = new OdbcCommand("SELECT id FROM " + table + " ORDER BY id", connection))
+            using (var reader = command.ExecuteReader())
+            {
+                while (reader.Read())
+                {
+                    ids.Add(reader.GetInt32(0));
+                }
+            }
+            return ids;
+        }
+
+        private static void CreateTable(string table)
+        {
+            using (var connection = OpenDirect())
+            {
+                Execute(connection, "DROP TABLE IF EXISTS " + table);
+                Execute(connection, "CREATE TABLE " + table + " (id serial PRIMARY KEY, name varchar(20), qty integer)");
+                Execute(connection, "INSERT INTO " + table + " VALUES (?, ?, ?), (?, ?, ?), (?, ?, ?)",
+                    1, "alpha", 10, 2, "beta", 20, 3, "gamma", 30);
+            }
+        }
+
+        private static string Name(IDbRecordSet recordSet) => (string)recordSet.Fields[1].Value;
+
+        [Fact]
+        public void AdoRecordSetMovesEditsDeletesAndRollsBack()
+        {
+            CreateTable("ixr_items");
+            using (var connection = CreateFactory().Create(DBServerType.ADO, ConnectionString))
+            {
+                connection.Connect();
+                Assert.IsType<AdoOdbcDbConnection>(connection);
+
+                var recordSet = connection.Open("items", "SELECT id, name, qty FROM ixr_items", 0, 0, 0, 0);
+                recordSet.Move(DBMoveOption.FIRST);
+                Assert.Equal("alpha", Name(recordSet));
+                recordSet.Move(DBMoveOption.NEXT);
+                Assert.Equal("beta", Name(recordSet));
+                Assert.Equal(20, (int)recordSet.Fields[2].Value);
+                recordSet.Move(DBMoveOption.LAST);
+                Assert.Equal("gamma", Name(recordSet));
+                Assert.Equal(3, recordSet.RecordCount);
+                recordSet.Move(DBMoveOption.NEXT);
+                Assert.True(recordSet.EOF);
+
+                recordSet.AddNew();
+                recordSet.Move(DBMoveOption.LAST);
+                recordSet.Fields[1].Value = new Value("delta");
+                recordSet.Update();
+                Assert.Equal(4, recordSet.RecordCount);
+                Assert.Equal("delta", Name(recordSet));
+
+                // A delete in a transaction that is rolled back leaves the table as it was.
+                connection.BeginTransaction();
+                recordSet.Move(DBMoveOption.FIRST);
+                recordSet.Delete();
+                connection.RollbackTransaction();
+                Assert.Equal(new[] { 1, 2, 3 }, Ids("ixr_items"));
+
+                // A delete outside a transaction removes that one row from the table.
+                recordSet.Move(DBMoveOption.FIRST);
+                Assert.Equal("beta", Name(recordSet));
+                recordSet.Delete();
+                Assert.Equal(new[] { 1, 3 }, Ids("ixr_items"));
+            }
+        }
+
+        [Fact]
+        public void BadConnectionStringGivesDatabaseException()
+        {
+            using (var connection = CreateFactory().Create(DBServerType.ADO, "DSN=no_such_dsn;UID=nobody;Password=none;"))
+            {
+                var exception = Assert.Throws<DatabaseException>(() => connection.Connect());
+                Assert.Equal(DbErrorCode._ERROR, exception.DbError);
+            }
+        }
+    }
+}

@@ -1,0 +1,230 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+using ixrinia.Communications;
+using ixrinia.OpenAccess;
+using ixrinia.Recognition;
+using ixrinia.Repository.Interfaces;
+using ixrinia.Utilities;
+using ixrinia.Utilities.Logging;
+using Moq;
+using Xunit;
+
+namespace ixrinia.Tests
+{
+    public class OpenAccessTests
+    {
+        private static readonly string JobFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "customers.nljob");
+
+        /// <summary>Lays job data onto a new screen of it (the recogniser's screen of an Open Access job).</summary>
+        private static HostScreen Apply(JobData jobData)
+        {
+            var screen = new HostScreen(new RecognitionConfiguration(), new Mock<IRepository> { DefaultValue = DefaultValue.Mock }.Object, jobData);
+            jobData.ApplyJobData(screen);
+            return screen;
+        }
+
+        private static HostField Field(HostScreen screen, string name, int subfileRow = -1) =>
+            screen.Fields.Single(field => field.OA.Name == name && field.OA.SubfileRow == subfileRow);
+
+        private static void AssertCustomerScreen(HostScreen screen)
+        {
+            Assert.True(screen.IsOpenAccessScreen);
+            Assert.Equal("CUSTCTL", screen.OA.RecordFormat);
+            Assert.Contains(screen.Fields, field => field.Text == "Work with Customers" && field.Row == 0 && field.Column == 29);
+
+            var positionTo = Field(screen, "POSTO");
+            Assert.Equal("1000", positionTo.Text);
+            Assert.False(positionTo.IsProtected);
+            Assert.Equal(2, positionTo.Row);
+
+            // The three subfile records go one below the other from the subfile's first row.
+            for (int record = 1; record <= 3; record++)
+            {
+                Assert.Equal(4 + record, Field(screen, "CUSTNAME", record).Row);
+            }
+            Assert.Equal("Bolt and Nut", Field(screen, "CUSTNAME", 2).Text);
+            Assert.Equal("1003", Field(screen, "CUSTNO", 3).Text);
+            Assert.True(Field(screen, "CUSTNO", 1).IsProtected);
+            Assert.False(Field(screen, "OPT", 1).IsProtected);
+
+            // SFLEND(*MORE) at the end of the subfile shows the bottom marker text of CPX6AD1.
+            Assert.Contains(screen.Fields, field => field.Class == FieldClass.SubfileMarker && field.Text == "Bottom" && field.Row == 9);
+            var properties = screen.Fields.Single(field => field.Class == FieldClass.SubfileProperties);
+            Assert.Equal(new[] { "OPT", "CUSTNO", "CUSTNAME" },
+                XElement.Parse(properties.OA.SubfileXml).Descendants("Column").Select(column => (string)column.Attribute("name")));
+        }
+
+        [Fact]
+        public async Task LocalJobFileReplaysIntoScreenWithFieldsAndSubfile()
+        {
+            using (var host = new OpenAccessLocalHost(JobFile, NullLoggerFactory.Instance))
+            {
+                await host.ConnectAsync(CancellationToken.None);
+                var jobData = Assert.IsType<JobData>(host.ScreenData);
+                Assert.IsType<LocalOpenAccessJob>(jobData.OpenAccessJob);
+                Assert.Equal("123456", jobData.JobNumber);
+                Assert.Single(jobData.Subfiles);
+
+                AssertCustomerScreen(Apply(jobData));
+            }
+        }
+
+        /// <summary>
+        /// A loopback stand-in for the host's Open Access web services: OAGet.php answers the job
+        /// of the saved file, the record format URLs and OAGetDDSmsg.php its formats and message
+        /// texts, OAPost.php records the posted input.
+        /// </summary>
+        private sealed class OpenAccessHost : IDisposable
+        {
+            private readonly HttpListener m_Listener = new HttpListener();
+            private readonly XDocument m_Job = XDocument.Load(JobFile);
+
+            public int Port { get; }
+            public TaskCompletionSource<string> PostedInput { get; } = new TaskCompletionSource<string>();
+
+            public OpenAccessHost()
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                m_Listener.Prefixes.Add($"http://127.0.0.1:{Port}/");
+                m_Listener.Start();
+                Task.Run(ServeAsync);
+            }
+
+            private async Task ServeAsync()
+            {
+                while (m_Listener.IsListening)
+                {
+                    HttpListenerContext context;
+                    try
+                    {
+                        context = await m_Listener.GetContextAsync();
+                    }
+                    catch (Exception)
+                    {
+                        return;
+                    }
+
+                    string path = context.Request.Url.AbsolutePath;
+                    string answer = "";
+                    if (path.EndsWith("/webservices/OAGet.php", StringComparison.Ordinal))
+                    {
+                        answer = m_Job.Root.Element("Job").ToString();
+                    }
+                    else if (path.Contains("/fmt/"))
+                    {
+                        string name = Path.GetFileNameWithoutExtension(path);
+                        answer = m_Job.Root.Element("Fmts").Elements("fmt").Single(fmt => (string)fmt.Attribute("name") == name).ToString();
+                    }
+                    else if (path.EndsWith("/webservices/OAGetDDSmsg.php", StringComparison.Ordinal))
+                    {
+                        string id = context.Request.QueryString["msgid"];
+                        answer = (string)m_Job.Root.Element("Msgs").Elements("msg").Single(msg => (string)msg.Attribute("id") == id).Attribute("text");
+                    }
+                    else if (path.EndsWith("/webservices/OAPost.php", StringComparison.Ordinal))
+                    {
+                        using (var reader = new StreamReader(context.Request.InputStream))
+                        {
+                            string input = reader.ReadToEnd().Split('&').Single(pair => pair.StartsWith("input=", StringComparison.Ordinal));
+                            PostedInput.TrySetResult(WebUtility.UrlDecode(input.Substring("input=".Length)));
+                        }
+                        answer = "OK";
+                    }
+                    else
+                    {
+                        context.Response.StatusCode = 404;
+                    }
+
+                    byte[] bytes = Encoding.UTF8.GetBytes(answer);
+                    context.Response.ContentType = "text/xml";
+                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    context.Response.Close();
+                }
+            }
+
+            public void Dispose()
+            {
+                m_Listener.Close();
+            }
+        }
+
+        [Fact]
+        public async Task JobGetsScreenFromHostAndPostsInput()
+        {
+            using (var host = new OpenAccessHost())
+            {
+                var webServices = new OpenAccessWebServices(new HttpWebRequestHelperFactory(), NullLoggerFactory.Instance);
+                var job = new OpenAccessJob(webServices, NullDispatcher.Instance, NullLoggerFactory.Instance, new OpenAccessCache(NullLoggerFactory.Instance))
+                {
+                    Connection = new Connection { InternetAddress = "127.0.0.1", OpenlookPort = (ushort)host.Port }
+                };
+                string finished = null;
+                job.PostScreenFinished += message => finished = message;
+
+                var jobData = await job.GetScreenAsync(CancellationToken.None);
+                Assert.NotNull(jobData);
+                Assert.Same(jobData, job.CurrentJobData);
+                Assert.Equal("123456", jobData.JobNumber);
+                var screen = Apply(jobData);
+                AssertCustomerScreen(screen);
+
+                // The user types a new position and presses Enter.
+                var positionTo = Field(screen, "POSTO");
+                positionTo.OutputText = "2000";
+                positionTo.FieldFormatWord.IsModifiedDataTag = true;
+                Assert.True(job.PostScreen(screen, VirtualKey.Enter));
+
+                var posted = XElement.Parse(await host.PostedInput.Task);
+                Assert.Equal("ENTER", (string)posted.Attribute("Fkey"));
+                var control = posted.Elements("fmtDta").Single(fmtData => (string)fmtData.Attribute("name") == "CUSTCTL");
+                Assert.Equal("2000", (string)control.Descendants("fld").Single(fld => (string)fld.Attribute("name") == "POSTO").Attribute("value"));
+                Assert.Equal(3, posted.Descendants("row").Count());
+                for (int i = 0; i < 50 && finished == null; i++)
+                {
+                    await Task.Delay(20);
+                }
+                Assert.Equal("OK", finished);
+            }
+        }
+
+        [Theory]
+        [InlineData("N03 OR 05", true, false, false)]
+        [InlineData("N03 OR 05", false, false, true)]
+        [InlineData("03 05", true, true, true)]
+        [InlineData("03 N05", true, true, false)]
+        [InlineData("*DS4", true, true, false)]
+        public void ConditionsEvaluateIndicators(string condition, bool indicator03, bool indicator05, bool expected)
+        {
+            var indicators = new[]
+            {
+                new Indicator(3, Usage.Input, IndicatorActions.None, indicator03),
+                new Indicator(5, Usage.Input, IndicatorActions.None, indicator05)
+            };
+            Assert.Equal(expected, JobData.EvaluateCondition(condition, indicators, "80", NullLogger.Instance));
+        }
+
+        [Theory]
+        [InlineData("1", "1234567", 7, 2, "12,345.67")]
+        [InlineData("1", "0", 7, 2, ".00")]
+        [InlineData("3", "1234567", 7, 2, "12345.67")]
+        [InlineData("J", "-1234567", 7, 2, "12,345.67-")]
+        [InlineData("A", "-1234567", 7, 2, "12,345.67CR")]
+        [InlineData("Z", "0012345", 7, 0, "12345")]
+        [InlineData("Z", "0", 7, 0, "")]
+        [InlineData("Y", "010224", 6, 0, "1/02/24")]
+        public void EditCodesFormatNumbers(string editCode, string value, int length, int decimals, string expected)
+        {
+            var formatter = new TextFormatter(new LocalOpenAccessJob());
+            Assert.Equal(expected, formatter.FormatEditCode(value, length, decimals, Usage.Output, editCode).Trim());
+        }
+    }
+}
