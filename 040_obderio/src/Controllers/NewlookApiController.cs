@@ -15,7 +15,6 @@ using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Web.Http;
-using WebGrease.Css.Extensions;
 
 namespace obderio.Controllers
 {
@@ -99,10 +98,10 @@ namespace obderio.Controllers
                     return true;
                 });
 
-                VariableManager.ForEach(v =>
+                foreach (var v in VariableManager)
                 {
                     model.Add(v.Name, ObjectModelFactory.Create(v));
-                });
+                }
             }
             catch (Exception ex)
             {

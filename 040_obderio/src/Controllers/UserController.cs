@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using System.Web.Mvc;
+using ixrinia.Communications;
 using ixrinia.Utilities;
 
 namespace obderio.Controllers
@@ -19,10 +20,10 @@ namespace obderio.Controllers
             return View("HomeEmbedded");
         }
 
-        public async Task<JsonResult> GetLatestProductUpdate()
+        public JsonResult GetLatestProductUpdate()
         {
             ProductUpdateHelper updateHelper = new ProductUpdateHelper();
-            ProductUpdate update = await updateHelper.CheckForUpdatesAsync("NewobdeRio", "10.6.4.43211");
+            ProductUpdate update = Task.Run(() => updateHelper.CheckForUpdatesAsync("NewobdeRio", "10.6.4.43211")).GetAwaiter().GetResult();
 
             return Json(update, JsonRequestBehavior.AllowGet);
         }

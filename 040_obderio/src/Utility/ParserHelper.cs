@@ -72,13 +72,13 @@ namespace obderio.Utility
             var expression = ConvertToExpression(paths);
             var lValue = new LValue();
             // Evaluated in a fresh runtime context; undefined names are not created by a read.
-            using (runtimeEnvironment.RuntimeManager.Push(new RuntimeContext(null)))
+            using (runtimeEnvironment.RuntimeManager.Push(new NullRuntimeContext()))
             {
-                lValue = Parser.CalculateLValue(runtimeEnvironment, expression, new Parser.CalculateLValueOptions
+                lValue = ResultOf(Parser.CalculateLValue(runtimeEnvironment, expression, new CalculateLValueOptions
                 {
                     AutoDefineUndefinedVariables = false,
                     EvaluateDefaultProperties = false
-                });
+                }));
             }
             var rawValue = lValue?.GetRawValue();
             // Enum values are returned as their names and not their numbers.
@@ -93,14 +93,14 @@ namespace obderio.Utility
         {
             var expression = ConvertToExpression(paths);
             var lValue = new LValue();
-            using (runtimeEnvironment.RuntimeManager.Push(new RuntimeContext(null)))
+            using (runtimeEnvironment.RuntimeManager.Push(new NullRuntimeContext()))
             {
                 // Unlike CalculateGet, assignment may define a variable that does not exist yet.
-                lValue = Parser.CalculateLValue(runtimeEnvironment, expression, new Parser.CalculateLValueOptions
+                lValue = ResultOf(Parser.CalculateLValue(runtimeEnvironment, expression, new CalculateLValueOptions
                 {
                     AutoDefineUndefinedVariables = true,
                     EvaluateDefaultProperties = false
-                });
+                }));
                 lValue.Set(targetValue);
             }
 
@@ -116,13 +116,21 @@ namespace obderio.Utility
             // on Dispose.
             using (new ScopeVariable(runtimeEnvironment.VariableManager, variables))
             {
-                using (runtimeEnvironment.RuntimeManager.Push(new RuntimeContext(null)))
+                using (runtimeEnvironment.RuntimeManager.Push(new NullRuntimeContext()))
                 {
-                    result = Parser.CalculateExpression(runtimeEnvironment, expression);
+                    result = ResultOf(Parser.CalculateExpression(runtimeEnvironment, expression)).Value;
                 }
             }
 
             return Task.FromResult(result);
+        }
+
+        /// <summary>
+        /// The result of a parse, or its parser exception when it failed.
+        /// </summary>
+        private static T ResultOf<T>(ParserResult<T> result)
+        {
+            return result.Success ? result.Result : throw result.Exception;
         }
 
         /// <summary>

@@ -22,8 +22,7 @@ namespace obderio.Utility
         {
             m_VariableNames.ForEach(variable =>
             {
-                var tempVariable = m_VariableManager.Find(variable.Key);
-                m_VariableManager.Remove(tempVariable);
+                m_VariableManager.Remove(variable.Key);
             });
         }
 

@@ -396,6 +396,13 @@ namespace obderio.Web
 				get { return SourceSettings.WebServicesNamespace; }
 				set { SourceSettings.WebServicesNamespace = value; }
 			}
+
+			/// <inheritdoc /> 
+			public Credentials Credentials
+			{
+				get { return SourceSettings.Credentials; }
+				set { SourceSettings.Credentials = value; }
+			}
 		}
 
 		private ErrorAction OnError(RuntimeContext runtimeContext, RuntimeError runtimeError)

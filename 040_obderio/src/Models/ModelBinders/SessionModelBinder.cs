@@ -208,7 +208,7 @@ namespace obderio.Models.ModelBinders
                 NameValueCollectionValueProvider nvcValueProvider = new NameValueCollectionValueProvider(nvc, CultureInfo.CurrentCulture);
                 ModelBindingContext bindingValueProvider = new ModelBindingContext(bindingContext)
                 {
-                    ValueProvider = nvcValueProvider,
+                    ValueProvider = new EnumerableValueProvider(nvcValueProvider, nvc.AllKeys),
                     ModelMetadata = bindingContext.ModelMetadata
                 };
 

@@ -6,7 +6,6 @@ using ixrinia.ApplicationContext;
 using ixrinia.Fields;
 using ixrinia.OpenAccess;
 using ixrinia.Utilities;
-using Activator = ixrinia.Recognition.Activator;
 
 namespace obderio.Models.Session
 {

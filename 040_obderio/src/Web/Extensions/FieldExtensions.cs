@@ -39,5 +39,14 @@ namespace obderio.Web.Extensions
             return field.CreateCssClassName() + extension;
         }
 
+        /// <summary>
+        /// Reads a property of the field by its name; false when the field has no such property or
+        /// its getter fails.
+        /// </summary>
+        public static bool TryGetProperty(this IField field, string propertyName, out object value)
+        {
+            return ObjectMetaInfo.TryGetProperty(field, propertyName, out value);
+        }
+
     }
 }

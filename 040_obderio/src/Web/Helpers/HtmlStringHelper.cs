@@ -7,7 +7,7 @@ namespace obderio.Web.Helpers
     /// <summary>
     /// Helper methods for processing data to be displayed in HTML page
     /// </summary>
-    public class HtmlStringHelper
+    public static class HtmlStringHelper
     {
         /// <summary>
         /// The pilcrow marks a paragraph break and is output as "&lt;p&gt;".
@@ -29,7 +29,7 @@ namespace obderio.Web.Helpers
         /// Private characters like hard space, end of line characters, etc. are processed 
         /// </summary>
         /// <param name="textToUpdate">Text to check for HTML suitability</param>
-        public static string BuildHtmlString(string textToUpdate)
+        public static string BuildHtmlString(this string textToUpdate)
         {
             return BuildHtmlString(textToUpdate, null);
         }
@@ -40,7 +40,7 @@ namespace obderio.Web.Helpers
         /// </summary>
         /// <param name="textToUpdate">Text to check for HTML suitability</param>
         /// <param name="extendedCharProcessingFunc">Override function for characters extended processing (be default HTML encoding is used)</param>
-        public static string BuildHtmlString(string textToUpdate, Func<char, string> extendedCharProcessingFunc)
+        public static string BuildHtmlString(this string textToUpdate, Func<char, string> extendedCharProcessingFunc)
         {
             var sb = new StringBuilder();
             for (int i = 0; i < textToUpdate.Length; i++)
@@ -106,12 +106,12 @@ namespace obderio.Web.Helpers
             return sb.ToString();
         }
 
-        public static string EncodeTextWithMnumonic(string textToUpdate)
+        public static string EncodeTextWithMnumonic(this string textToUpdate)
         {
             return EncodeTextWithMnumonic(textToUpdate, HttpUtility.HtmlEncode);
         }
 
-        public static string EncodeTextWithMnumonic(string textToUpdate, Func<string,string> htmlEncodeFunc)
+        public static string EncodeTextWithMnumonic(this string textToUpdate, Func<string,string> htmlEncodeFunc)
         {
             string accessKey;
             return EncodeTextWithMnumonic(textToUpdate, htmlEncodeFunc, out accessKey);
@@ -121,7 +121,7 @@ namespace obderio.Web.Helpers
         /// A single "&amp;" marks the access key. That character is underlined and returned
         /// upper-cased. Example: "&amp;File" gives "&lt;u&gt;F&lt;/u&gt;ile" with key "F".
         /// </summary>
-        public static string EncodeTextWithMnumonic(string textToUpdate, Func<string,string> htmlEncodeFunc, out string accessKey)
+        public static string EncodeTextWithMnumonic(this string textToUpdate, Func<string,string> htmlEncodeFunc, out string accessKey)
         {
             accessKey = string.Empty;
             if (string.IsNullOrEmpty(textToUpdate))
@@ -156,7 +156,7 @@ namespace obderio.Web.Helpers
             return textToUpdate;
         }
 
-        public static string GetMnumonic(string text)
+        public static string GetMnumonic(this string text)
         {
             string accessKey;
             EncodeTextWithMnumonic(text, HttpUtility.HtmlEncode, out accessKey);
@@ -167,7 +167,7 @@ namespace obderio.Web.Helpers
         /// Uses the same space, pilcrow and line-break rules as BuildHtmlString, but edits the
         /// string in place and does no HTML encoding. Null or empty text is returned as it is.
         /// </summary>
-        public static string GetDhtmlText(string text)
+        public static string GetDhtmlText(this string text)
         {
             string textToUpdate = text;
             if (string.IsNullOrEmpty(textToUpdate))

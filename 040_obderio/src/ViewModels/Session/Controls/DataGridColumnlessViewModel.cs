@@ -131,7 +131,7 @@ namespace obderio.ViewModels.Session.Controls
 
             string currentText = string.Empty;
             int editableCellsLength = 0;
-            var firstCell = Field.OptionColumn;
+            var firstCell = Field.OptionColumnObject;
             foreach( var cell in iter )
             {
                 gridTableCell.CssClass = cell.CssClass;

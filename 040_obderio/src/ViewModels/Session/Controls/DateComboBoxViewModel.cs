@@ -3,8 +3,6 @@ using System.Globalization;
 using System.Web;
 using System.Web.UI;
 using ixrinia.Fields;
-using look.common.resource;
-using obderio.Controllers.Session.Models;
 using obderio.Web.Configuration;
 using obderio.Web.Extensions;
 using obderio.Web.Helpers;

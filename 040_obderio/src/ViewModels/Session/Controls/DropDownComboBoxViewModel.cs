@@ -2,7 +2,7 @@ using System.Web;
 using System.Web.Mvc;
 using System.Web.UI;
 using ixrinia.Fields;
-using look.common.resource;
+using InputType = ixrinia.Fields.InputType;
 using obderio.Web.Configuration;
 using obderio.Web.Extensions;
 using ixrinia.Utilities;

@@ -99,7 +99,7 @@ namespace obderio.ViewModels.Session.Controls
             // An output key missing from the table leaves Details null and ImagePath unset, and
             // skips everything below, including Visible. The view has to handle a key with no
             // details.
-            if (!FunctionKeys.TryGetValue(Field.OutputKey, out functionKeyDetails))
+            if (!FunctionKeys.TryGetValue((FunctionKey)Field.OutputKey, out functionKeyDetails))
             {
                 Trace.WriteLine("Unsupported KeyInvalid function key");
                 return;

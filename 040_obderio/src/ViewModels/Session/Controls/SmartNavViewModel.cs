@@ -7,7 +7,6 @@ using obderio.Web.Configuration;
 using obderio.Web.Extensions;
 using ixrinia.Fields;
 using ixrinia.Utilities;
-using ixrinia.Web;
 
 namespace obderio.ViewModels.Session.Controls
 {
@@ -25,7 +24,7 @@ namespace obderio.ViewModels.Session.Controls
                 // group is active when its Index equals ActiveGroupIndex, so the comparison uses
                 // Index, not the position in the filtered list.
                 return Field.Groups
-                    .Select(field => new { smartNavGroup = field })
+                    .Select(@field => new { smartNavGroup = @field })
                     .Where(e => e.smartNavGroup.Visible)
                     .Select(e => new SmartNavGroupViewModel(BrowserCapabilities, Settings, e.smartNavGroup)
                     {

@@ -7,7 +7,6 @@ using obderio.Web.Configuration;
 using obderio.Web.Extensions;
 using ixrinia.Fields;
 using ixrinia.Utilities;
-using ixrinia.Web;
 
 namespace obderio.ViewModels.Session.Controls
 {
@@ -23,7 +22,7 @@ namespace obderio.ViewModels.Session.Controls
                 // Hidden pages are skipped. A page is active when its own Index equals
                 // ActivePageIndex. Each enumeration creates fresh page view models.
                 return Field.TabPages
-                    .Select(field => new { tabPage = field })
+                    .Select(@field => new { tabPage = @field })
                     .Where(e => e.tabPage.Visible)
                     .Select(e => new TabPageViewModel(BrowserCapabilities, Settings, e.tabPage, e.tabPage.Index == Field.ActivePageIndex));
             }

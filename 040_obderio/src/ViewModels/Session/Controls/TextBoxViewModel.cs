@@ -6,8 +6,8 @@ using obderio.Web.Configuration;
 using obderio.Web.Extensions;
 using ixrinia.ApplicationContext;
 using ixrinia.Fields;
+using InputType = ixrinia.Fields.InputType;
 using ixrinia.Utilities;
-using ixrinia.Web;
 
 namespace obderio.ViewModels.Session.Controls
 {

@@ -1,0 +1,89 @@
+using System;
+using System.Web;
+using System.Web.Hosting;
+using System.Web.Http;
+using System.Web.Mvc;
+using System.Web.Routing;
+using System.Web.SessionState;
+using obderio.Controllers;
+using obderio.Models.ModelBinders;
+using obderio.Web;
+using obderio.Web.Attributes;
+using obderio.Web.Extensions;
+using obderio.Web.Helpers;
+
+namespace obderio
+{
+    /// <summary>
+    /// The application: its licence, routes (MVC and the Web API's attribute routes), filters and
+    /// binders, the dynamic display attribute stylesheet, and the teardown of a session when its
+    /// ASP.NET session ends.
+    /// </summary>
+    public class MvcApplication : HttpApplication
+    {
+        protected void Application_Start()
+        {
+            GlobalLicenseInitializer.InitializeLicense();
+
+            HostingEnvironment.RegisterVirtualPathProvider(new DynamicDisplayAttributesProvider(HostingEnvironment.VirtualPathProvider));
+
+            GlobalConfiguration.Configure(config => config.MapHttpAttributeRoutes());
+
+            GlobalFilters.Filters.Add(new HandleAjaxRequestErrorAttribute());
+            GlobalFilters.Filters.Add(new EnumerableValueProviderAttribute());
+            ModelBinderProviders.BinderProviders.Add(new FieldModelBinder());
+
+            RegisterRoutes(RouteTable.Routes);
+        }
+
+        public static void RegisterRoutes(RouteCollection routes)
+        {
+            routes.IgnoreRoute("{resource}.axd/{*pathInfo}");
+            routes.MapRoute(
+                "Default",
+                "{controller}/{action}/{id}",
+                new { controller = "Session", action = "ActiveSession", id = UrlParameter.Optional });
+        }
+
+        /// <summary>
+        /// The Web API works on the caller's session too.
+        /// </summary>
+        protected void Application_PostAuthorizeRequest()
+        {
+            if (Request.AppRelativeCurrentExecutionFilePath.StartsWith("~/api/", StringComparison.OrdinalIgnoreCase))
+            {
+                Context.SetSessionStateBehavior(SessionStateBehavior.Required);
+            }
+        }
+
+        /// <summary>
+        /// Marks the session in use while a request works on it, so that it is not destroyed under
+        /// the request.
+        /// </summary>
+        protected void Application_PostAcquireRequestState()
+        {
+            if (Context.Session != null)
+            {
+                new HttpApplicationStateWrapper(Application).SessionBeginRequest(Context.Session.SessionID);
+            }
+        }
+
+        protected void Application_ReleaseRequestState()
+        {
+            if (Context.Session != null)
+            {
+                new HttpApplicationStateWrapper(Application).SessionEndRequest(Context.Session.SessionID);
+            }
+        }
+
+        protected void Session_End()
+        {
+            new HttpApplicationWrapper(this).DestroyActiveSession();
+        }
+
+        protected void Application_Error()
+        {
+            ErrorController.RedirectToGlobalErrorPage(new HttpContextWrapper(Context));
+        }
+    }
+}
