@@ -12,6 +12,7 @@ namespace ixrinia.Database
 
         // Names 019 DbNavigator uses.
         DB_EDIT_MODE_ADD = EditAdd,
-        DB_EDIT_MODE_EDIT = EditInProgress
+        DB_EDIT_MODE_EDIT = EditInProgress,
+        NONE = EditNone
     }
 }

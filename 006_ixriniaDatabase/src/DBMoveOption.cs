@@ -14,6 +14,9 @@ namespace ixrinia.Database
 
         // Names callers use (019 DbRecordSetObject, DbNavigator).
         DB_FIRST = FIRST, DB_LAST = LAST, DB_NEXT = NEXT, DB_PREVIOUS = PREVIOUS,
-        DBM_FIRST = FIRST, DBM_LAST = LAST, DBM_NEXT = NEXT, DBM_PREVIOUS = PREVIOUS
+        DBM_FIRST = FIRST, DBM_LAST = LAST, DBM_NEXT = NEXT, DBM_PREVIOUS = PREVIOUS,
+
+        // Names ixrinia.Designer (027) uses.
+        First = FIRST, Next = NEXT
     }
 }

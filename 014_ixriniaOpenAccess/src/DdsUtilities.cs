@@ -293,5 +293,14 @@ namespace ixrinia.OpenAccess
             }
             return value.Substring(start, index - start);
         }
+
+        /// <summary>
+        /// The meta info a control of a form generated from DDS shows. Nothing in the code says
+        /// what a generated form changes in it, so the meta info of the control's class is kept.
+        /// </summary>
+        public static ixrinia.Objects.ObjectMetaInfo CustomizeMetaInfo(ixrinia.Objects.ObjectMetaInfo metaInfo)
+        {
+            return metaInfo;
+        }
     }
 }

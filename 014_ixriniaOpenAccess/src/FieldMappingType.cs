@@ -7,5 +7,7 @@ public enum FieldMappingType
 {
   Input,
   Output,
-  Both
+  Both,
+  // Name ixrinia.ApplicationContext (019) uses.
+  [System.ComponentModel.Browsable(false)] InputAndOutput = Both
 }

@@ -35,6 +35,8 @@ namespace ixrinia.OpenAccess
         /// The key is used when the screen is displaying a message: Examples: Enter or pressing PF3 key when a F3=Exit message
         /// is being displayed on the current screen.
         /// </summary>
-        Message
+        Message,
+        // Name ixrinia.ApplicationContext (019) uses: a visible field the user can change (I/O, not DSPATR(PR)).
+        [System.ComponentModel.Browsable(false)] Enabled = Both
     }
 }

@@ -377,6 +377,8 @@ namespace ixrinia.Fields
         [System.ComponentModel.Browsable(false)] Etched = IndentDouble,
         [System.ComponentModel.Browsable(false)] Shadow = RaisedGradient,
         [System.ComponentModel.Browsable(false)] Dotted = IndentGradient,
+        // Name ixrinia.ApplicationContext (019) uses (the sunken 3-D border).
+        [System.ComponentModel.Browsable(false)] Fixed3d = Indent,
 
         // Names ixrinia.ApplicationContext (019) uses.
         [System.ComponentModel.Browsable(false)] Single = Simple
@@ -514,7 +516,10 @@ namespace ixrinia.Fields
 
         // Names ixrinia.ApplicationContext (019) uses.
         [System.ComponentModel.Browsable(false)] GREGORIAN = GregorianLocalized,
-        [System.ComponentModel.Browsable(false)] LTR_US = GregorianUsEnglish
+        [System.ComponentModel.Browsable(false)] LTR_US = GregorianUsEnglish,
+
+        // Name ixrinia.Designer (027) uses.
+        [System.ComponentModel.Browsable(false)] Gregorian = GregorianLocalized
     }
 
     /// <summary>
@@ -617,7 +622,10 @@ namespace ixrinia.Fields
         DbCmdUnspecified = -1,
 
         // Names ixrinia.ApplicationContext (019) uses.
-        [System.ComponentModel.Browsable(false)] Unknown = DBCmdUnknown
+        [System.ComponentModel.Browsable(false)] Unknown = DBCmdUnknown,
+
+        // Name ixrinia.Designer (027) uses.
+        [System.ComponentModel.Browsable(false)] DBCmdSQL = DBCmdText
     }
 
     /// <summary>
@@ -661,7 +669,10 @@ namespace ixrinia.Fields
         DBOpenUnspecified = -1,
 
         // Names ixrinia.ApplicationContext (019) uses.
-        [System.ComponentModel.Browsable(false)] Static = DBOpenStatic
+        [System.ComponentModel.Browsable(false)] Static = DBOpenStatic,
+
+        // Name ixrinia.Designer (027) uses.
+        [System.ComponentModel.Browsable(false)] DBOpenFwdOnly = DBOpenForwardOnly
     }
 
     /// <summary>
@@ -685,7 +696,12 @@ namespace ixrinia.Fields
         DBLockUnspecified = -1,
 
         // Names ixrinia.ApplicationContext (019) uses.
-        [System.ComponentModel.Browsable(false)] Optimistic = DBLockOptimistic
+        [System.ComponentModel.Browsable(false)] Optimistic = DBLockOptimistic,
+
+        // Names ixrinia.Designer (027) uses.
+        [System.ComponentModel.Browsable(false)] DBReadOnly = DBLockReadOnly,
+        [System.ComponentModel.Browsable(false)] DBOptimistic = DBLockOptimistic,
+        [System.ComponentModel.Browsable(false)] DBPessimistic = DBLockPessimistic
     }
 
     /// <summary>
@@ -711,7 +727,11 @@ namespace ixrinia.Fields
         AdoDbConnection = DBServerADO,
         MicrosoftProviderForOledb = DBServerADO,
         UNKNOWN = -1,
-        Unknown = UNKNOWN
+        Unknown = UNKNOWN,
+
+        // Names ixrinia.Designer (027) uses: DB2 is edited as a DDM (DRDA) connection string; Caché is reached through ADO.
+        DB2 = DBServerDDM,
+        Caché = DBServerADO
     }
 
     /// <summary>
@@ -856,7 +876,10 @@ namespace ixrinia.Fields
         DataEntrySelectableText = 3,
         DataEntryNumeric = 5,
         DataEntryHiddenLineObject = 6,
-        DataEntryStatusLine = 7
+        DataEntryStatusLine = 7,
+
+        // Name ixrinia.Designer (027) uses for the entry cell of a column made from a host input field.
+        [System.ComponentModel.Browsable(false)] InputText = TextBox
     }
 
     /// <summary>
@@ -2833,7 +2856,19 @@ namespace ixrinia.Fields
         AllNumeric = 24,
         DayNumber = 25,
         Period = 26,
-        YearMonthMonth = 27
+        YearMonthMonth = 27,
+
+        // Names ixrinia.Designer (027) uses for the DDS data types (A X N Y W D ? S J O E G L T map to 0-13 in order).
+        [System.ComponentModel.Browsable(false)] AlphabeticOnly = FormatAlphaOnly,
+        [System.ComponentModel.Browsable(false)] NumericShift = FormatNumShift,
+        [System.ComponentModel.Browsable(false)] NumericOnly = FormatNumOnly,
+        [System.ComponentModel.Browsable(false)] Katakana = FormatKatakanaShift,
+        [System.ComponentModel.Browsable(false)] DigitsOnly = FormatDigitsOnly,
+        [System.ComponentModel.Browsable(false)] MagneticStripe = FormatMagStripe,
+        [System.ComponentModel.Browsable(false)] DbcsOnly = FormatDbcsOnly,
+        [System.ComponentModel.Browsable(false)] DbcsOpen = FormatDbcsOpen,
+        [System.ComponentModel.Browsable(false)] DbcsEither = FormatDbcsEither,
+        [System.ComponentModel.Browsable(false)] DbcsGraphic = FormatDbcsGraphic
     }
 
     /// <summary>

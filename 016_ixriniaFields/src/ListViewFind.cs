@@ -7,6 +7,8 @@ namespace ixrinia.Fields
     {
         Text = 0,
         SubItem = 1,
-        Tag = 2
+        Tag = 2,
+        // Name ixrinia.ApplicationContext (019) uses: the search in the sub-items.
+        [System.ComponentModel.Browsable(false)] Value = SubItem
     }
 }

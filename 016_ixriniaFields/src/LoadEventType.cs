@@ -8,6 +8,8 @@ namespace ixrinia.Fields
     {
         Open,
         Receive,
-        Refresh
+        Refresh,
+        // A screen made active or master again after it was loaded (037's DisplayManagerViewModel).
+        Activation
     }
 }

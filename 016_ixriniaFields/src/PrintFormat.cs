@@ -13,6 +13,8 @@ namespace ixrinia.Fields
 
         // Other names of these values, as ixrinia.WpfControls (038) reads them.
         [System.ComponentModel.Browsable(false)] Text = PrintText,
+        // The runtime client's (037) name for printing what is shown: the screen image.
+        [System.ComponentModel.Browsable(false)] Auto = PrintImage,
     }
 
 }

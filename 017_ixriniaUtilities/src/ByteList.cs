@@ -124,8 +124,9 @@ namespace ixrinia.Utilities
                 // Get dynamic type name
                 var typeName = "To" + type.ToString().Replace("System.", "");
 
-                // Get BitConverter method for this type
-                s_ToMethod = typeof(BitConverter).GetMethod(typeName);
+                // Get BitConverter method for this type (the (byte[], int) form; newer runtimes
+                // also have span overloads of the same name)
+                s_ToMethod = typeof(BitConverter).GetMethod(typeName, new[] { typeof(byte[]), typeof(int) });
 
                 // Check if valid method
                 if (s_ToMethod == null)

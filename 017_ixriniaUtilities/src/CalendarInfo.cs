@@ -337,11 +337,52 @@ namespace ixrinia.Utilities
                 GlobalCalendarInfo = new List<KeyValuePair<uint, string>>();
 
                 // Enumerate the calendar information
-                _EnumCalendarInfoEx(EnumCalendarInfoCallback, Locale, Calendar, CalType);
+                try
+                {
+                    _EnumCalendarInfoEx(EnumCalendarInfoCallback, Locale, Calendar, CalType);
+                }
+                catch (Exception e) when (e is EntryPointNotFoundException || e is DllNotFoundException)
+                {
+                    // No kernel32 (Mono outside Windows): the .NET culture data answers instead.
+                    GlobalCalendarInfo = ManagedCalendarInfo(Locale, Calendar, CalType);
+                }
 
                 // Return our global results
                 return GlobalCalendarInfo;
             }
+        }
+
+        /// <summary>
+        /// The date formats and the day and month names of a locale's Gregorian calendar from the
+        /// .NET culture data; nothing for other calendars and other information types.
+        /// </summary>
+        private static List<KeyValuePair<uint, string>> ManagedCalendarInfo(uint Locale, uint Calendar, uint CalType)
+        {
+            var results = new List<KeyValuePair<uint, string>>();
+            if ((Calendar != CAL_GREGORIAN && Calendar != ENUM_ALL_CALENDARS) || !LocaleInfo.TryGetCulture(Locale, out var culture))
+            {
+                return results;
+            }
+
+            var format = culture.DateTimeFormat;
+            string value = null;
+            if (CalType == CAL_SSHORTDATE) value = format.ShortDatePattern;
+            else if (CalType == CAL_SLONGDATE) value = format.LongDatePattern;
+            else if (CalType == CAL_SYEARMONTH) value = format.YearMonthPattern;
+            else if (CalType == CAL_SMONTHDAY) value = format.MonthDayPattern;
+            else if (CalType == CAL_ITWODIGITYEARMAX) value = format.Calendar.TwoDigitYearMax.ToString();
+            // Win32 counts the days from Monday, .NET from Sunday.
+            else if (CalType >= CAL_SDAYNAME1 && CalType <= CAL_SDAYNAME7) value = format.DayNames[(CalType - CAL_SDAYNAME1 + 1) % 7];
+            else if (CalType >= CAL_SABBREVDAYNAME1 && CalType <= CAL_SABBREVDAYNAME7) value = format.AbbreviatedDayNames[(CalType - CAL_SABBREVDAYNAME1 + 1) % 7];
+            else if (CalType >= CAL_SSHORTESTDAYNAME1 && CalType <= CAL_SSHORTESTDAYNAME7) value = format.ShortestDayNames[(CalType - CAL_SSHORTESTDAYNAME1 + 1) % 7];
+            else if (CalType >= CAL_SMONTHNAME1 && CalType <= CAL_SMONTHNAME13) value = format.MonthNames[CalType - CAL_SMONTHNAME1];
+            else if (CalType >= CAL_SABBREVMONTHNAME1 && CalType <= CAL_SABBREVMONTHNAME13) value = format.AbbreviatedMonthNames[CalType - CAL_SABBREVMONTHNAME1];
+
+            if (!string.IsNullOrEmpty(value))
+            {
+                results.Add(new KeyValuePair<uint, string>(CAL_GREGORIAN, value));
+            }
+            return results;
         }
 
         /// <summary>

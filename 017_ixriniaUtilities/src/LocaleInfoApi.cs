@@ -216,7 +216,7 @@ namespace ixrinia.Utilities
             return TryGetCulture(lcid, out var culture) ? culture.EnglishName : string.Empty;
         }
 
-        private static bool TryGetCulture(uint lcid, out CultureInfo culture)
+        internal static bool TryGetCulture(uint lcid, out CultureInfo culture)
         {
             culture = null;
             switch (lcid)

@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 
 namespace ixrinia.Utilities
@@ -25,6 +26,43 @@ namespace ixrinia.Utilities
             format.NumberDecimalSeparator = format.NumberGroupSeparator == "." ? "," : ".";
 
             return double.TryParse(text.Trim(), NumberStyles.Number, format, out value);
+        }
+
+        /// <summary>
+        /// Formats a number with a picture such as "#,##0.00" (a .NET custom numeric format: ","
+        /// and "." stand for the grouping and decimal places, which take the given symbols). An
+        /// empty picture gives the general form. Returns false, with empty text, when the text
+        /// would not fit in maxLength characters or when the picture is invalid (that throws
+        /// instead with throwOnError).
+        /// </summary>
+        public static bool Format(string picture, double value, out string text, int maxLength, string decimalSymbol, string digitGroupingSymbol, bool throwOnError)
+        {
+            var format = (NumberFormatInfo)CultureInfo.InvariantCulture.NumberFormat.Clone();
+            if (!string.IsNullOrEmpty(decimalSymbol))
+            {
+                format.NumberDecimalSeparator = decimalSymbol;
+            }
+            if (!string.IsNullOrEmpty(digitGroupingSymbol))
+            {
+                format.NumberGroupSeparator = digitGroupingSymbol;
+            }
+
+            try
+            {
+                text = value.ToString(picture ?? string.Empty, format);
+            }
+            catch (FormatException) when (!throwOnError)
+            {
+                text = string.Empty;
+                return false;
+            }
+
+            if (text.Length >= maxLength)
+            {
+                text = string.Empty;
+                return false;
+            }
+            return true;
         }
     }
 }

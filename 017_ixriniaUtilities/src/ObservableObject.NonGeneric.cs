@@ -28,6 +28,11 @@ namespace ixrinia.Utilities
         }
 
         /// <summary>
+        /// Lets the notification scopes (<see cref="ScopePropertyChanged"/>) raise the event.
+        /// </summary>
+        internal void RaisePropertyChanged(string propertyName) => OnPropertyChanged(propertyName);
+
+        /// <summary>
         /// Stores the value when it differs from the backing field, then raises the property and
         /// each additional name. Returns false when the value was equal and nothing happened.
         /// </summary>

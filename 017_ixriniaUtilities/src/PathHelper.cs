@@ -6,7 +6,7 @@ namespace ixrinia.Utilities
     /// <summary>
     /// File names made from item names (the repository export writes one file per item).
     /// </summary>
-    public static class PathHelper
+    public static partial class PathHelper
     {
         /// <summary>
         /// Characters no file name may hold on Windows; the platform's own are added to them.

@@ -11,4 +11,6 @@ public enum TextDataFormat
     Html = 3,
     CommaSeparatedValue = 4,
     Xaml = 5,
+    // Other name of the default text format (037's transaction recorder).
+    PlainText = UnicodeText,
 }

@@ -22,6 +22,9 @@ namespace ixrinia.ApplicationContext
             CLSID = clsid;
         }
 
+        // The COM members join the fixed ActiveXField properties in one meta info.
+        protected override Type MetaInfoType => typeof(ActiveXField);
+
         protected override void BuildObjectMetaInfo(object comObject, ObjectMetaInfo.Builder objectMetaInfoBuilder)
         {
             base.BuildObjectMetaInfo(comObject, objectMetaInfoBuilder);

@@ -30,7 +30,7 @@ namespace ixrinia.ApplicationContext
         [PropertyCategory("Misc"),
         Description("Displays the ActiveX control's About Box."),
         PropertyCode(ActiveXPropertyCodes.ZZAboutBox),
-        PropertyEditor(PropertyEditor.ActiveXAboutBoxPropertyEditor),
+        PropertyEditor("ActiveXAboutBoxPropertyEditor"),
         ParenthesizePropertyName, DesignOnly(true), DontSave]
         public string AboutBox
         {
@@ -133,7 +133,7 @@ namespace ixrinia.ApplicationContext
         [PropertyCategory("Misc"),
         Description("Displays the ActiveX control's custom property pages."),
         PropertyCode(ActiveXPropertyCodes.ZZPropertyPages),
-        PropertyEditor(PropertyEditor.ActiveXPropertyPagesPropertyEditor),
+        PropertyEditor("ActiveXPropertyPagesPropertyEditor"),
         ParenthesizePropertyName, DesignOnly(true), DontSave]
         public string PropertyPages
         {
@@ -266,7 +266,7 @@ namespace ixrinia.ApplicationContext
                 activeXField.PropertyBag.Find((ushort)propertyMetaInfo.PropertyCode).HasChanged = true;
                 // The change is reported under the meta info name, which may carry the "AX_"
                 // prefix, not the COM name.
-                activeXField.OnDynamicPropertyChanged(propertyMetaInfo.Name);
+                activeXField.OnPropertyChanged(propertyMetaInfo.Name);
             }
         }
 

@@ -4,7 +4,6 @@ using ixrinia.Fields;
 using ixrinia.Fields.Interfaces;
 using ixrinia.Objects;
 using ixrinia.Runtime;
-using ixrinia.Utilities.Extensions;
 
 namespace ixrinia.ApplicationContext
 {

@@ -19,10 +19,10 @@ using ixrinia.Utilities;
 using ixrinia.Utilities.Logging;
 using ixrinia.Utilities.Web;
 using ixrinia.WindowsScriptHost;
-using Process = ixrinia.Runtime.Process;
-using ResourceString = ixrinia.Utilities.ResourceString;
-using ResourceStrings = ixrinia.ResourceStrings.ResourceStrings;
+using ResourceStrings = ixrinia.Resources.ResourceStrings;
 using ixrinia.Utilities.Fonts;
+using ixrinia.Repository.Interfaces;
+using ICredentialsProvider = ixrinia.Communications.ICredentialsProvider;
 
 namespace ixrinia.ApplicationContext;
 
@@ -40,7 +40,7 @@ public abstract class ApplicationInstance : IDisposable
     {
         LookColor.LoadWindowsSystemColors();
 
-        Initialiser.InitializeObjectMetaInfoRegistry();
+        ObjectMetaInfoRegistry.Current.RegisterApplicationObjectMetaInfo();
     }
 
     protected ApplicationInstance()
@@ -69,11 +69,13 @@ public abstract class ApplicationInstance : IDisposable
     private ICommonUserConfiguration m_CommonUserConfiguration;
 
     private readonly ClientType m_ClientType;
+    private ILoggerFactory m_LoggerFactory;
+    private LayoutManager m_LayoutManager;
     private IBreakPointCollection m_BreakPointCollection;
     private ApplicationRuntimeEnvironment m_RuntimeEnvironment;
     private DynamicDisplayManager m_DisplayManager;
     private EventQueue m_EventQueue;
-    private HostInstance m_HostInstance;
+    private RecognitionConfiguration m_HostInstance;
     private IKeyQueue m_KeyQueue;
     private LazyKeyIssuer m_KeyIssuer;
     private IBuiltins m_Builtins;
@@ -101,7 +103,10 @@ public abstract class ApplicationInstance : IDisposable
         get { return m_ClientType; }
     }
 
-    public HostInstance HostInstance
+    /// <summary>
+    /// The session's recognition configuration (the older name of the class was HostInstance).
+    /// </summary>
+    public RecognitionConfiguration HostInstance
     {
         get
         {
@@ -109,12 +114,24 @@ public abstract class ApplicationInstance : IDisposable
             // document-level recognition. ID and RecogLevel forward here, so touching them creates
             // it too.
             return m_HostInstance ??
-                (m_HostInstance = new HostInstance
+                (m_HostInstance = new RecognitionConfiguration
                 {
                     ClientType = m_ClientType,
                     RecogLevel = RecognitionLevel.SIDdocument
                 });
         }
+    }
+
+    public RecognitionConfiguration RecognitionConfiguration => HostInstance;
+
+    /// <summary>
+    /// The loggers of everything built here; the program's logger factory unless a client
+    /// sets another before the first use.
+    /// </summary>
+    public ILoggerFactory LoggerFactory
+    {
+        get { return m_LoggerFactory ?? (m_LoggerFactory = DebugSingleton.LoggerFactory); }
+        set { m_LoggerFactory = value; }
     }
 
     public int ID
@@ -143,16 +160,16 @@ public abstract class ApplicationInstance : IDisposable
         get
         {
             return m_DbConnectionFactory ??
-                (m_DbConnectionFactory = new DbConnectionFactory(GetDbConnectionFuncs()));
+                (m_DbConnectionFactory = new DbConnectionFactory(LoggerFactory, GetDbConnectionFuncs()));
         }
     }
 
-    protected virtual IDictionary<DBServerType, Func<string, IDbConnection>> GetDbConnectionFuncs()
+    protected virtual IDictionary<DBServerType, CreateDbConnectionDelegate> GetDbConnectionFuncs()
     {
-        return new Dictionary<DBServerType, Func<string, IDbConnection>>
+        return new Dictionary<DBServerType, CreateDbConnectionDelegate>
         {
-            {DBServerType.AdoDbConnection, AdoDbConnection.Create},
-            {DBServerType.DdmOciAccess, connectionString => new DdmDatabaseConnection(connectionString, ConnectionManager, CredentialsProvider)}
+            {DBServerType.AdoDbConnection, connectionString => AdoDbConnection.Create(connectionString, LoggerFactory)},
+            {DBServerType.DdmOciAccess, connectionString => new DdmDatabaseConnectionV2(connectionString, LoggerFactory, ConnectionManager, CredentialsProvider, () => new TelnetTcpClient(LoggerFactory))}
         };
     }
 
@@ -186,7 +203,7 @@ public abstract class ApplicationInstance : IDisposable
 
     protected virtual ILocalLicense CreateLocalLicense(ProductType type)
     {
-        return LicenseFactory.CreateProtectionPlusLocalLicense(type);
+        return License.LicenseFactory.CreateProtectionPlusLocalLicense(type);
     }
 
     protected virtual IHostLicense CreateHostLicense(ProductType type)
@@ -217,9 +234,9 @@ public abstract class ApplicationInstance : IDisposable
         // A developer licence needs no remote licence agent.
         if (LicenseProvider.License is IDeveloperHostLicense)
         {
-            return new NullLicenseRemoteHost();
+            return new NullLicenseRemoteHost(connection, CredentialsProvider);
         }
-        return new LicenseAgent(LicenseProvider.License, new HostLicenseManager(CredentialsProvider), connection);
+        return new LicenseAgent(LicenseProvider, new HostLicenseManager(CredentialsProvider), CredentialsProvider, connection);
     }
 
     protected virtual IHost CreateRemoteHost(Connection connection)
@@ -229,7 +246,7 @@ public abstract class ApplicationInstance : IDisposable
 
     protected virtual ILocalHost CreateLocalHost(string filePath)
     {
-        return new OpenAccessLocalHost(filePath);
+        return new OpenAccessLocalHost(filePath, LoggerFactory);
     }
 
     protected IHostFactory HostFactory
@@ -249,7 +266,7 @@ public abstract class ApplicationInstance : IDisposable
 
     protected virtual RuntimeManager CreateRuntimeManager()
     {
-        return new RuntimeManager(BreakPoints, Dispatcher, RuntimeContextFactory);
+        return new RuntimeManager(RuntimeContextFactory, new BreakPointCollectionSource(BreakPoints), Dispatcher, LoggerFactory);
     }
 
     public IDebugger Debugger
@@ -268,19 +285,20 @@ public abstract class ApplicationInstance : IDisposable
         // cast throws.
         return new RuntimeContextFactory(new Dictionary<Type, RuntimeContextCreateDelegate>
         {
-            {typeof(IScript), (environment, runnable, stepInto) => CreateScriptRuntimeContext(environment, (Script)runnable, stepInto)},
-            {typeof(Macro), (environment, runnable, stepInto) => CreateMacroRuntimeContext(environment, (Macro)runnable, stepInto)}
+            {typeof(IScript), (environment, runnable) => CreateScriptRuntimeContext(environment, (Script)runnable)},
+            {typeof(Macro), (environment, runnable) => CreateMacroRuntimeContext(environment, (Macro)runnable)}
         });
     }
 
-    protected virtual RuntimeContext CreateScriptRuntimeContext(IRuntimeEnvironment runtimeEnvironment, Script script, bool stepInto)
+    protected virtual RuntimeContext CreateScriptRuntimeContext(IRuntimeEnvironment runtimeEnvironment, Script script)
     {
-        return new ScriptRuntimeContext(runtimeEnvironment, script, stepInto);
+        // Scripts reach the screen's controls by name through the control invoke helpers.
+        return new ScriptRuntimeContext(runtimeEnvironment, new ControlInvokeHelperFactory(Dispatcher), script);
     }
 
-    protected virtual RuntimeContext CreateMacroRuntimeContext(IRuntimeEnvironment runtimeEnvironment, Macro macro, bool stepInto)
+    protected virtual RuntimeContext CreateMacroRuntimeContext(IRuntimeEnvironment runtimeEnvironment, Macro macro)
     {
-        return new MacroRuntime(runtimeEnvironment, RuntimeLogger, macro, stepInto);
+        return new MacroRuntime(runtimeEnvironment, RuntimeLogger, macro);
     }
 
     private ILogger RuntimeLogger
@@ -295,7 +313,7 @@ public abstract class ApplicationInstance : IDisposable
 
     public EventQueue EventQueue
     {
-        get { return m_EventQueue ?? (m_EventQueue = new EventQueue(RuntimeEnvironment)); }
+        get { return m_EventQueue ?? (m_EventQueue = new EventQueue(RuntimeEnvironment, LoggerFactory)); }
     }
 
     public IFieldFactory FieldFactory
@@ -305,13 +323,12 @@ public abstract class ApplicationInstance : IDisposable
 
     protected virtual IFieldFactory CreateFieldFactory()
     {
-        return new FieldFactory(CreateDbNavigator);
+        return new FieldFactory(CreateDbNavigator, LoggerFactory);
     }
 
     private DbNavigator CreateDbNavigator(DBServerType dbServerType)
     {
-        // Connections opened by the navigator carry an empty name.
-        return new DbNavigator(dbServerType, (type, connectionString) => CreateDbConnectionObject(string.Empty, type, connectionString));
+        return new DbNavigator(dbServerType, DbConnectionFactory);
     }
 
     public virtual DynamicDisplayManager DisplayManager
@@ -342,11 +359,13 @@ public abstract class ApplicationInstance : IDisposable
     {
         return
             new Screen(
-                HostInstance,
+                RecognitionConfiguration,
                 Settings,
                 Repository,
                 FieldFactory,
+                LayoutManager,
                 CreateScreenRuntimeEnvironment,
+                LicenseProvider,
                 EventQueue);
     }
 
@@ -354,13 +373,17 @@ public abstract class ApplicationInstance : IDisposable
     {
         return
             new Screen(screenData,
-                HostInstance,
+                RecognitionConfiguration,
                 Settings,
                 Repository,
                 FieldFactory,
+                LayoutManager,
                 CreateScreenRuntimeEnvironment,
+                LicenseProvider,
                 EventQueue);
     }
+
+    public LayoutManager LayoutManager => m_LayoutManager ?? (m_LayoutManager = new LayoutManager());
 
     public IRuntimeEnvironment CreateScreenRuntimeEnvironment(Screen screen)
     {
@@ -383,13 +406,16 @@ public abstract class ApplicationInstance : IDisposable
 
     protected virtual IKeyQueue CreateKeyQueue()
     {
-        return new KeyQueue(KeyIssuer, 100);
+        return new KeyQueue(DisplayManager, EventQueue, KeyIssuer, LoggerFactory, 100);
     }
 
     protected virtual IOpenAccessJob CreateOpenAccessJob()
     {
-        return new OpenAccessJob(new OpenAccessWebServices(new HttpWebRequestHelperFactory()), Dispatcher);
+        return new OpenAccessJob(new OpenAccessWebServices(new Communications.HttpWebRequestHelperFactory(), LoggerFactory), Dispatcher, LoggerFactory, OpenAccessCache);
     }
+
+    private OpenAccessCache m_OpenAccessCache;
+    protected OpenAccessCache OpenAccessCache => m_OpenAccessCache ?? (m_OpenAccessCache = new OpenAccessCache(LoggerFactory));
 
     public ICredentialsProvider CredentialsProvider
     {
@@ -402,12 +428,11 @@ public abstract class ApplicationInstance : IDisposable
     }
 
     /// <summary>
-    /// KeyQueue is built from KeyIssuer, and RuntimeEnvironment needs KeyQueue. The real issuer
-    /// needs RuntimeEnvironment, so it is only built on the first IssueKey call; building it here
-    /// would recurse.
+    /// The real issuer needs the display manager and the runtime environment, so it is only built
+    /// on the first IssueKey call; KeyQueue can then be built before them.
     /// </summary>
     public IKeyIssuer KeyIssuer => m_KeyIssuer ?? (m_KeyIssuer =
-        new LazyKeyIssuer(() => new KeyIssuer(DisplayManager, RuntimeEnvironment.RuntimeManager, EventQueue)));
+        new LazyKeyIssuer(() => new KeyIssuer(DisplayManager, RuntimeEnvironment.RuntimeManager, LoggerFactory)));
 
     /// <summary>
     /// Forwards to an issuer created on first use. Lazy&lt;T&gt; in its default mode creates it
@@ -422,14 +447,9 @@ public abstract class ApplicationInstance : IDisposable
             KeyIssuer = new Lazy<IKeyIssuer>(createKeyIssuer);
         }
 
-        public bool IssueKey(VirtualKey keyCode)
+        public bool IssueKey(KeyPlusModifiers keyPlusModifiers)
         {
-            return KeyIssuer.Value.IssueKey(keyCode);
-        }
-
-        public void IssueKey(Screen screen, VirtualKey keyCode, IssueKeyOptions options)
-        {
-            KeyIssuer.Value.IssueKey(screen, keyCode, options);
+            return KeyIssuer.Value.IssueKey(keyPlusModifiers);
         }
     }
 
@@ -468,7 +488,7 @@ public abstract class ApplicationInstance : IDisposable
 
     protected virtual ApplicationRuntimeEnvironment CreateRuntimeEnvironment()
     {
-        // Builtins, KeyQueue and the global objects all reach back to RuntimeEnvironment, whose
+        // Builtins and the global objects reach back to RuntimeEnvironment, whose
         // field is still null until this constructor returns. The global objects are therefore
         // created through a callback, not eagerly; building them here would re-enter this method
         // with no end.
@@ -476,17 +496,36 @@ public abstract class ApplicationInstance : IDisposable
             RunnableManager,
             RuntimeManager,
             Builtins,
-            new ApplicationGlobalObjectCollection(() => new object[]
-            {
-                CreateApplicationObject(),
-                CreateSystemObject(),
-                CreateClipboardObject()
-            }),
-            KeyQueue,
-            Dispatcher)
-            {
-                InvokeHelperFactory = new ControlInvokeHelperFactory(Dispatcher)
-            };
+            new ApplicationGlobalObjectCollection(
+                CreateApplicationObject,
+                CreateSystemObject,
+                CreateClipboardObject),
+            LoggerFactory,
+            Dispatcher);
+    }
+
+    /// <summary>
+    /// Hands the breakpoints of the collection to the runtime manager, with the temporary ones
+    /// the debugger adds while stepping.
+    /// </summary>
+    private class BreakPointCollectionSource : IBreakPointSource
+    {
+        private readonly IBreakPointCollection m_BreakPoints;
+        private readonly List<BreakPoint> m_Temporary = new List<BreakPoint>();
+
+        public BreakPointCollectionSource(IBreakPointCollection breakPoints)
+        {
+            m_BreakPoints = breakPoints;
+        }
+
+        public IEnumerable<BreakPoint> ForRunnable(string runnableName, bool isScript)
+        {
+            return m_BreakPoints.Concat(m_Temporary).Where(breakPoint => breakPoint.RunnableName == runnableName).ToList();
+        }
+
+        public void AddTemporary(BreakPoint breakPoint) => m_Temporary.Add(breakPoint);
+
+        public void ClearTemporary() => m_Temporary.Clear();
     }
 
     /// <summary>
@@ -527,13 +566,24 @@ public abstract class ApplicationInstance : IDisposable
 
     protected virtual ApplicationObject CreateApplicationObject()
     {
-        return new ApplicationObject(DisplayManager, HostInstance, Settings, Repository, EventQueue,
-            RuntimeEnvironment, LicenseProvider, CreateRpcObject, CreateDbConnectionObject);
+        // This wiring has no printer session.
+        return new ApplicationObject(DisplayManager, null, RecognitionConfiguration, Settings, Repository, EventQueue,
+            RuntimeEnvironment, LicenseProvider, Dispatcher, CreateFtpObject, CreateRpcObject, CreateTransactionPlayer, CreateDbConnectionObject, LoggerFactory);
+    }
+
+    protected virtual FtpObject CreateFtpObject()
+    {
+        return new FtpObject(CredentialsProvider, ConnectionManager, RuntimeEnvironment, LicenseProvider, LoggerFactory, Dispatcher);
+    }
+
+    protected virtual ITransactionPlayer CreateTransactionPlayer()
+    {
+        return new TransactionPlayer(DisplayManager, EventQueue, RuntimeEnvironment.Globals, Repository.Transactions, Dispatcher);
     }
 
     protected virtual SystemObject CreateSystemObject()
     {
-        return new SystemObject(DisplayManager, Repository, RuntimeEnvironment, EventQueue, KeyQueue);
+        return new SystemObject(DisplayManager, Repository, RuntimeEnvironment, EventQueue, KeyQueue, LoggerFactory);
     }
 
     protected virtual ClipboardObject CreateClipboardObject()
@@ -543,7 +593,7 @@ public abstract class ApplicationInstance : IDisposable
 
     protected virtual RpcObject CreateRpcObject()
     {
-        return new RpcObject(CredentialsProvider, ConnectionManager, RuntimeEnvironment, LicenseProvider);
+        return new RpcObject(CredentialsProvider, ConnectionManager, RuntimeEnvironment, LicenseProvider, () => new TelnetTcpClient(LoggerFactory), Dispatcher);
     }
 
     public virtual DbConnectionObject CreateDbConnectionObject(string name, DBServerType dbServerType, string connectionString)
@@ -562,7 +612,7 @@ public abstract class ApplicationInstance : IDisposable
     protected virtual DynamicDisplayManager CreateDisplayManager()
     {
         // The OpenAccess host session is only created when the display manager first asks for it.
-        return new DynamicDisplayManager(Repository, Settings, ScreenFactory, RuntimeEnvironment, EventQueue, HostInstance,
+        return new DynamicDisplayManager(Repository, Settings, ScreenFactory, Dispatcher, EventQueue, LoggerFactory, RecognitionConfiguration,
             new Lazy<IOpenAccessDisplayHostSession>(CreateOpenAccessDisplayHostSession));
     }
 
@@ -573,7 +623,7 @@ public abstract class ApplicationInstance : IDisposable
 
     protected IDisplayHostSession CreateDisplayHostSession()
     {
-        return new DisplayHostSession(HostSessionSettings, CommonUserConfiguration, HostFactory);
+        return new DisplayHostSession(HostSessionSettings, CommonUserConfiguration, HostFactory, LoggerFactory);
     }
 
     protected IOpenAccessDisplayHostSession CreateOpenAccessDisplayHostSession()
@@ -596,7 +646,8 @@ public abstract class ApplicationInstance : IDisposable
         }
 
         public int IntermediateWait => Settings.Preferences.IntermediateWait;
-        public bool SuppressBrowseScreen => Settings.Preferences.SuppressBrowseScreen;
+        public bool SuppressIntermediateScreen => Settings.Preferences.SuppressIntermediateScreen;
+        public string PrinterSearchPath => Settings is IIniSettings iniSettings && !string.IsNullOrEmpty(iniSettings.IniFile) ? System.IO.Path.GetDirectoryName(iniSettings.IniFile) : string.Empty;
         public TimeSpan? KeepAlive => Settings.Preferences.KeepAlive;
         public int TimeoutRetryLimit => Settings.Preferences.TimeoutRetryLimit;
     }

@@ -17,17 +17,16 @@ using ixrinia.Repository;
 using ixrinia.Repository.Interfaces;
 using ixrinia.Runtime;
 using ixrinia.Utilities;
-using ixrinia.Utilities.Legacy;
 using ixrinia.Utilities.Logging;
 using ixrinia.WindowsScriptHost;
 using ixrinia.ApplicationContext.Session;
-using ixrinia.Communications.Legacy;
 using Objects = ixrinia.Objects;
 using Macro = ixrinia.Runtime.Macro;
+using ixrinia.RuntimeClient;
 
 namespace ixrinia.ApplicationContext
 {
-    public class ApplicationModule : Module
+    public class ApplicationModule : Autofac.Module
     {
         /// <summary>
         /// Adapts three Autofac-generated factories to IHostFactory so host creation goes through
@@ -384,6 +383,12 @@ namespace ixrinia.ApplicationContext
             builder.RegisterType<TransactionPlayer>()
                 .WithParameter(new ResolvedParameter((pi, ctx) => pi.ParameterType == typeof(ITransactionRules) && pi.Name == "transactionRules", (pi, ctx) => ctx.Resolve<IRepository>().Transactions))
                 .As<ITransactionPlayer>();
+            // The App object plays transactions through this delegate, one new player each time.
+            builder.Register(c =>
+            {
+                var componentContext = c.Resolve<IComponentContext>();
+                return new CreateTransactionPlayerDelegate(() => componentContext.Resolve<ITransactionPlayer>());
+            }).AsSelf();
             builder.RegisterType<FtpObject>().AsSelf().ExternallyOwned();
             builder.RegisterType<RpcObject>().AsSelf().ExternallyOwned();
             builder.RegisterType<ApplicationObject>().As<IApplicationObject>().InstancePerLifetimeScope().ExternallyOwned();
@@ -422,17 +427,19 @@ namespace ixrinia.ApplicationContext
                     return runtimeEnvironmentFunc();
                 });
             });
-            builder.RegisterType<DdmDatabaseConnection>().AsSelf().ExternallyOwned();
             builder.RegisterType<DdmDatabaseConnectionV2>().AsSelf().ExternallyOwned();
+            // The managed DDM connection opens its socket through this callback.
+            builder.Register(c =>
+            {
+                var componentContext = c.Resolve<IComponentContext>();
+                return new as400recio.CreateTcpClientDelegate(() => componentContext.Resolve<ITcpClient>());
+            }).AsSelf();
             builder.Register(c =>
             {
                 var loggerFactory = c.Resolve<ILoggerFactory>();
                 CreateDbConnectionDelegate adoDbDelegate = connectionString => AdoDbConnection.Create(connectionString, loggerFactory);
-                // The feature flag is read each time the factory is built, so which DDM connection
-                // type is used depends on the flag at that moment, per lifetime scope.
-                var ddmDelegate = Features.UseManagedDdm.IsEnabled
-                    ? (CreateDbConnectionDelegate) (connectionString => c.Resolve<Func<String, DdmDatabaseConnectionV2>>()(connectionString))
-                    : (CreateDbConnectionDelegate) (connectionString => c.Resolve<Func<String, DdmDatabaseConnection>>()(connectionString));
+                // The older native DDM connection is not built; the managed one serves DDM whatever Features.UseManagedDdm says.
+                var ddmDelegate = (CreateDbConnectionDelegate) (connectionString => c.Resolve<Func<String, DdmDatabaseConnectionV2>>()(connectionString));
                 return new DbConnectionFactory(loggerFactory, new Dictionary<DBServerType, CreateDbConnectionDelegate>
                 {
                     {DBServerType.ADO, adoDbDelegate }, {DBServerType.DDM, ddmDelegate}

@@ -10,7 +10,6 @@ using ixrinia.Repository.Interfaces;
 using ixrinia.Runtime;
 using ixrinia.Utilities;
 using ixrinia.Utilities.COM;
-using ixrinia.Utilities.Extensions;
 using ixrinia.Utilities.Fonts;
 using ixrinia.Utilities.Logging;
 using Newtonsoft.Json.Linq;
@@ -29,6 +28,13 @@ namespace ixrinia.ApplicationContext
 			}
 		}
 		public Libraries Libraries { get; }
+
+		public ApplicationRuntimeEnvironment(IRunnableManager runnableManager, IRuntimeManager runtimeManager, IBuiltins builtins,
+			IGlobalObjectCollection globals, ILoggerFactory loggerFactory, IDispatcher dispatcher)
+			: base(runnableManager, runtimeManager, builtins, globals, loggerFactory, dispatcher)
+		{
+			Libraries = new Libraries(UserTypes);
+		}
 
 		/// <summary>
 		/// Sealed so subclasses override InternalRun instead and cannot bypass the cleanup in

@@ -4,6 +4,7 @@ using ixrinia.Resources;
 using ixrinia.Runtime;
 using ixrinia.Utilities;
 using ixrinia.Utilities.Logging;
+using ixrinia.License;
 
 namespace ixrinia.ApplicationContext
 {

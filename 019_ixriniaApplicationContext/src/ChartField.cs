@@ -12,6 +12,7 @@ using ixrinia.Fields.Interfaces;
 using ixrinia.Objects;
 using ixrinia.Recognition;
 using ixrinia.Utilities;
+using ixrinia.Utilities.Logging;
 
 namespace ixrinia.ApplicationContext
 {
@@ -65,7 +66,7 @@ namespace ixrinia.ApplicationContext
         Description("Gets or sets chart data."),
         DefaultValue(""),
         PropertyCode(GoogleChartPropertyCodes.DesignerDataSource),
-        PropertyEditor(PropertyEditor.ControlPickerPropertyEditor),
+        PropertyEditor("ControlPickerPropertyEditor"),
         DesignOnly(true)]
         public string DesignerDataSource
         {

@@ -9,6 +9,7 @@ namespace ixrinia.ApplicationContext
   using System;
   using System.ComponentModel;
   using System.Drawing;
+  using ixrinia.Communications;
 
   [ControlType(ControlType.CheckBox, true), ControlDesigner("CheckBoxControlDesigner"), System.ComponentModel.DefaultProperty("Caption"), ObjectClass(ObjectClass.Variable), DDS("CHECK", 1)]
   public class CheckBoxField : Field, ICheckBoxField, IField, IObjectAccessor, IObjectMetaInfoAccessor, INotifyPropertyChanged, INotifyEventTriggered, IFontFacet, IColorsFacet, IBackColorFacet, ICaptionFacet, IVariableFacet, IExtendedBuddyFacet, IBuddyFacet, IMnemonicFacet
@@ -644,7 +645,7 @@ namespace ixrinia.ApplicationContext
     {
       get
       {
-        return ixrinia.Configuration.DisplayCategory.BuildingBlocks;
+        return ixrinia.Configuration.DisplayCategory.UNKNOWNUNPROTECTED;
       }
     }
 

@@ -589,8 +589,8 @@ namespace ixrinia.ApplicationContext
 				// A negative height asks GDI for character height rather than cell height, so the
 				// scaled size excludes internal leading.
 				lpLogFont.lfHeight = -Math.Max(1, height);
-				FontHandle logFont;
-				if (FontHandle.TryCreateFontFallback(lpLogFont, MaintainAspectRatio, out logFont))
+				FontHandle logFont = null;
+				if (FontHandle.TryCreateFontFallback(lpLogFont, MaintainAspectRatio, ref logFont))
 				{
 					Font = FontHandle.Copy(logFont);
 				}

@@ -548,8 +548,8 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
             // Persisted column and row arrays are reused only when the host screen has an ID and
             // both arrays exist. Otherwise the sizes are computed from the fields.
             if (screen.HostScreen.HasScreenID &&
-                screen.HostScreen.GetPointer<ScreenPropertyCodes>(ScreenPropertyCodes.WindowColumnArray) != null &&
-                screen.HostScreen.GetPointer<ScreenPropertyCodes>(ScreenPropertyCodes.WindowRowArray) != null)
+                screen.HostScreen.GetPointer<ScreenPropertyCodes>(ScreenPropertyCodes.WindowColumnArray, null) != null &&
+                screen.HostScreen.GetPointer<ScreenPropertyCodes>(ScreenPropertyCodes.WindowRowArray, null) != null)
             {
                 ChangedScreen();
             }
@@ -1601,7 +1601,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                     }
                 }
 
-                var fontInfo = CreateFont(screen.DisplayAttributes[DisplayCategory.SubfileData], MaintainAspectRatio);
+                var fontInfo = CreateFont(screen.DisplayAttributes[DisplayCategory.SUBFILE], MaintainAspectRatio);
                 // Row height starts at the subfile data font's character height plus CYMARGIN,
                 // then takes the largest size and minimum of the spanned rows.
                 int cySize = fontInfo.Item1.Info.CharHeight + ClassicScreenLayout.CYMARGIN, cyMin = cySize;
@@ -2123,7 +2123,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                         continue;
                     ClassicFieldLayout fieldLayout2 = (ClassicFieldLayout)field2.Layout;
                     rc2 = new RECT(fieldLayout2.LayoutLeft, fieldLayout2.LayoutTop, fieldLayout2.LayoutLeft + fieldLayout2.LayoutWidth, fieldLayout2.LayoutTop + fieldLayout2.LayoutHeight);
-                    Win32Pinvoke.IntersectRect(ref rcIntersect, ref rc1, ref rc2);
+                    Win32Pinvoke.IntersectRect(out rcIntersect, ref rc1, ref rc2);
                     if (!Win32Pinvoke.IsRectEmpty(ref rcIntersect)) {
                         field1.HostField.Flags |= 0x020000u;
                         break;

@@ -81,7 +81,7 @@ public class ComboBoxField: ListBasedField, IComboBoxField, IListBasedField, IFi
     /// ignores it otherwise. The getter falls back to the host field's shift-edit format word when
     /// nothing is stored.
     /// </summary>
-    [PropertyCategory("Misc"), Description("Gets or sets the data type format which determines which characters are allowed for user input."), DefaultValue(0), PropertyCode(FieldPropertyCodes.Format), TypeConverter(typeof(EnumConverter<Format>))] public Format Format { get { var defaults = (short)FieldFormatWord.FieldShiftEdit; return (Format)GetShort(FieldPropertyCodes.Format, defaults); } set { if(Screen.IsDesignMode || IsAdded) { this[nameof(Format)] = value; } } }
+    [PropertyCategory("Misc"), Description("Gets or sets the data type format which determines which characters are allowed for user input."), DefaultValue(0), PropertyCode(FieldPropertyCodes.Format), TypeConverter(typeof(EnumConverter<Format>))] public Format Format { get { var defaults = (short)HostField.FieldFormatWord.FieldShiftEdit; return (Format)GetShort(FieldPropertyCodes.Format, defaults); } set { if(Screen.IsDesignMode || IsAdded) { this[nameof(Format)] = value; } } }
     [PropertyCategory("Misc"), Description("Gets or sets the format text."), DefaultValue(""), PropertyCode(FieldPropertyCodes.FormattedText), Browsable(false)] public string FormattedText { get => (string)this["FormattedText"]; }
     [PropertyCategory("Behaviour"), Description("Gets or sets a value which specifies the start of a group of controls."), DefaultValue(false), PropertyCode(FieldPropertyCodes.GroupStart), Advanced, NewlookObsolete(true)] public bool GroupStart { get => (bool)this["GroupStart"]; set => this["GroupStart"] = value; }
     [Browsable(false)] public bool HasChanged { get; set; }
@@ -201,9 +201,9 @@ public class ComboBoxField: ListBasedField, IComboBoxField, IListBasedField, IFi
             // Fields not yet added have no display category; added ones are read-only for display.
             if(!IsAdded)
             {
-                return Configuration.DisplayCategory.Undefined;
+                return Configuration.DisplayCategory.BACKGROUND;
             }
-            return Configuration.DisplayCategory.Read;
+            return Configuration.DisplayCategory.UNKNOWNPROTECTED;
         }
     }
     public override ObjectMetaInfo ObjectMetaInfo

@@ -9,6 +9,7 @@ using ixrinia.Repository;
 using ixrinia.Repository.Interfaces;
 using ixrinia.Runtime;
 using ixrinia.Utilities;
+using ixrinia.Communications;
 
 namespace ixrinia.ApplicationContext;
 
@@ -911,7 +912,7 @@ public sealed class CommandButtonField : Field, ICommandButtonField
 
 	public override DisplayCategory DisplayCategory
 	{
-		get { return DisplayCategory.CommandButtons; }
+		get { return DisplayCategory.EXTENDED; }
 	}
 
 	internal override Size GetDefaultSize()

@@ -91,6 +91,37 @@ namespace ixrinia.ApplicationContext
             return control;
         }
 
+        /// <summary>
+        /// Creates a control of the type at the end of the screen's fields, without AddControl's
+        /// checks (indexed collections add their own child types this way). An empty name and a
+        /// null text leave the field's defaults; so does an unset position or size.
+        /// </summary>
+        internal Field AddControlNoMetaInfoValidation(string name, ControlType type, string text, Point? position, Size? size, IField parent)
+            => AddControlNoMetaInfoValidation(name, ControlTypeHelper.ToFieldType(type), text, position, size, parent);
+
+        internal Field AddControlNoMetaInfoValidation(string name, Objects.FieldType type, string text, Point? position, Size? size, IField parent)
+        {
+            Field field = m_Screen.FieldFactory.CreateFieldByType(m_Screen, type);
+            m_Screen.AddField(field, m_Screen.FieldCount);
+            if (parent != null)
+                field.FieldParent = (Field)parent;
+            if (!string.IsNullOrEmpty(name))
+                field.Name = name;
+            if (text != null)
+                field.Caption = text;
+            if (position.HasValue)
+            {
+                field.Left = position.Value.X;
+                field.Top = position.Value.Y;
+            }
+            if (size.HasValue)
+            {
+                field.Width = size.Value.Width;
+                field.Height = size.Value.Height;
+            }
+            return field;
+        }
+
         public void RemoveControl(Field field)
         {
             if (m_Screen == null)

@@ -32,7 +32,7 @@ namespace ixrinia.ApplicationContext
             {
                 if ( ObjectMetaInfo.TryGetPropertyMetaInfo( screen.Controls, member, out PropertyMetaInfo propertyMetaInfo ) )
                 {
-                    return new ControlInvokePropertyHelper(Dispatcher, propertyMetaInfo);
+                    return new ControlInvokePropertyHelper(propertyMetaInfo);
                 }
 
                 // No matching control, so fall back to the base resolution for the screen itself.

@@ -22,7 +22,7 @@ namespace ixrinia.ApplicationContext
     /// </summary>
     [ixrinia.Objects.ObjectClass(ixrinia.Objects.ObjectClass.Building)]
     [ixrinia.Objects.ControlType(ixrinia.Objects.ControlType.Data, true)]
-    public class DataField : ixrinia.ApplicationContext.Field, ixrinia.Fields.IDataField
+    public class DataField : ixrinia.ApplicationContext.Field, ixrinia.Fields.IDataField, ixrinia.Fields.IEventFacet
     {
         /// <summary>
         /// Factory keyed by server type; kept so Clone can build a copy that opens the same kind of
@@ -171,7 +171,7 @@ namespace ixrinia.ApplicationContext
         {
             get
             {
-                return ixrinia.Configuration.DisplayCategory.DataAutomationControl;
+                return ixrinia.Configuration.DisplayCategory.UNKNOWNUNPROTECTED;
             }
         }
 
@@ -355,6 +355,11 @@ namespace ixrinia.ApplicationContext
                 this["OnEOF"] = value;
             }
         }
+
+        // The data control raises no double-click or drop-down event; the focus events below are
+        // the ones its view triggers through IEventFacet.
+        string ixrinia.Fields.IEventFacet.OnDblClick { get => string.Empty; set { } }
+        string ixrinia.Fields.IEventFacet.OnDropDown { get => string.Empty; set { } }
 
         [ixrinia.Objects.PropertyCategory("Events")]
         [System.ComponentModel.Description("Gets or sets the name of the macro or script to be run when the GotFocus event occurs.")]
@@ -577,8 +582,8 @@ namespace ixrinia.ApplicationContext
                     DbNavigator navigator = this.CreateDbNavigator(this.Server);
                     // BOF and EOF actions are set before connecting so they already apply when the
                     // recordset is opened.
-                    navigator.SetBofAction(this.BOFAction);
-                    navigator.SetEofAction(this.EOFAction);
+                    navigator.SetBofAction((DatabaseBOFAction)this.BOFAction);
+                    navigator.SetEofAction((DatabaseEOFAction)this.EOFAction);
                     navigator.Connect(source);
                     // The recordset is opened with the cursor, lock and command settings read at
                     // this moment; later changes to them take effect only after a new connection.

@@ -27,6 +27,16 @@ namespace ixrinia.ApplicationContext
     [Browsable(false)]
     public class DataGridCell : ObjectAccessor, IDataGridCell, IObjectMetaInfoAccessor, IComparable<DataGridCell>
     {
+        /// <summary>
+        /// Raises PropertyChanged for a property whose value changed elsewhere (in the column,
+        /// row or host field the cell reads).
+        /// </summary>
+        internal void TriggerPropertyChanged(params string[] propertyNames)
+        {
+            foreach (var propertyName in propertyNames)
+                OnPropertyChanged(propertyName);
+        }
+
         public enum CellProperties
         {
             CellPrpBackClr = 2001,
@@ -1250,19 +1260,19 @@ namespace ixrinia.ApplicationContext
             // resolvers, which check the type alone.
             if ((HostAttrs & 4194304u) == 0 && IsEditableType(this))
             {
-                displayAttribute = displayScheme[DisplayCategory.FieldCategoryDataEntry];
+                displayAttribute = displayScheme[DisplayCategory.GRIDENABLED];
             }
             else if (IsInHeader)
             {
-                displayAttribute = displayScheme[DisplayCategory.FieldCategoryHeading];
+                displayAttribute = displayScheme[DisplayCategory.GRIDHEADING];
             }
             else if (IsInAlternateRow)
             {
-                displayAttribute = displayScheme[DisplayCategory.FieldCategoryDataAlt];
+                displayAttribute = displayScheme[DisplayCategory.GRIDIMPROPER];
             }
             else
             {
-                displayAttribute = displayScheme[DisplayCategory.FieldCategoryData];
+                displayAttribute = displayScheme[DisplayCategory.SUBFILE];
             }
 
             return displayAttribute;

@@ -64,7 +64,7 @@ namespace ixrinia.ApplicationContext
                 Cell = datagrid.Shared.Subfile.CreateCell(HostField);
             }
         }
-        public override DisplayCategory DisplayCategory => DisplayCategory.StaticText;
+        public override DisplayCategory DisplayCategory => DisplayCategory.UNKNOWNSTATIC;
         protected override bool GetFieldText(out string text)
         {
             text = HostField.VisibleText;

@@ -12,7 +12,6 @@ using ixrinia.Objects;
 using ixrinia.Runtime;
 using ixrinia.Utilities;
 using ixrinia.Utilities.Fonts;
-using ixrinia.Utilities.XmlExtentions;
 using Font = System.Drawing.Font;
 
 namespace ixrinia.ApplicationContext {
@@ -651,7 +650,7 @@ namespace ixrinia.ApplicationContext {
             // digit, for example "Cust. No" becomes "CustNo". Text of "(Default)" or text with no
             // letters or digits gives "Column" plus the ColumnID, for example "Column12".
             get {
-                string name = GetText(ColumnProperties.ColumnPrpName);
+                string name = GetText(ColumnProperties.ColumnPrpName, null);
                 if (!String.IsNullOrEmpty(name)) return name;
 
                 name = TextDefault;
@@ -729,7 +728,7 @@ namespace ixrinia.ApplicationContext {
         public virtual int Tag {
             // Read from the property bag, so the value is 0 until set there.
             get {
-                return GetLong(ColumnProperties.ColumnPrpTag);
+                return GetLong(ColumnProperties.ColumnPrpTag, 0);
             }
             set {
                 m_Tag = value;

@@ -10,6 +10,8 @@ using System.Linq;
 using System.Diagnostics;
 using System.Threading;
 using System.Threading.Tasks;
+using ixrinia.Utilities.Logging;
+using System.Windows.Threading;
 
 namespace ixrinia.ApplicationContext
 {

@@ -20,7 +20,6 @@ using ixrinia.Repository.Interfaces;
 
 using ixrinia.Resources;
 using ixrinia.Utilities;
-using ixrinia.Utilities.ObservableObject;
 using ixrinia.Utilities.Logging;
 using ixrinia.Utilities.Observables;
 using ixrinia.Objects;
@@ -543,7 +542,7 @@ namespace ixrinia.ApplicationContext
 				}
 			}
 		}
-		public LookColor DataAltBackColorDefault => Screen.DisplayAttributes.BackgroundColor(DisplayCategory.ReadOnly, 7471104u);
+		public LookColor DataAltBackColorDefault => Screen.DisplayAttributes.BackgroundColor(DisplayCategory.GRIDIMPROPER, 7471104u);
 
 		/// <summary>
 		/// Gets or sets the foreground color of alternate read-only cells within the grid.
@@ -570,7 +569,7 @@ namespace ixrinia.ApplicationContext
 				}
 			}
 		}
-		public LookColor DataAltForeColorDefault => Screen.DisplayAttributes.ForegroundColor(DisplayCategory.ReadOnly, 7471104u);
+		public LookColor DataAltForeColorDefault => Screen.DisplayAttributes.ForegroundColor(DisplayCategory.GRIDIMPROPER, 7471104u);
 
 		/// <summary>
 		/// Gets or sets the background color of read-only cells within the grid.
@@ -598,7 +597,7 @@ namespace ixrinia.ApplicationContext
 				}
 			}
 		}
-		public LookColor DataBackColorDefault => Screen.DisplayAttributes.BackgroundColor(DisplayCategory.Subfile, 7471104u);
+		public LookColor DataBackColorDefault => Screen.DisplayAttributes.BackgroundColor(DisplayCategory.SUBFILE, 7471104u);
 
 		/// <summary>
 		/// Gets or sets the foreground color of read-only cells within the grid.
@@ -625,7 +624,7 @@ namespace ixrinia.ApplicationContext
 				}
 			}
 		}
-		public LookColor DataForeColorDefault => Screen.DisplayAttributes.ForegroundColor(DisplayCategory.Subfile, 7471104u);
+		public LookColor DataForeColorDefault => Screen.DisplayAttributes.ForegroundColor(DisplayCategory.SUBFILE, 7471104u);
 
 		/// <summary>
 		/// Gets the total number of rows in the grid, including heading rows.
@@ -724,7 +723,7 @@ namespace ixrinia.ApplicationContext
 				}
 			}
 		}
-		public LookColor EntryBackColorDefault => Screen.DisplayAttributes.BackgroundColor(DisplayCategory.Modifiable, 7471104u);
+		public LookColor EntryBackColorDefault => Screen.DisplayAttributes.BackgroundColor(DisplayCategory.GRIDENABLED, 7471104u);
 
 		/// <summary>
 		/// Gets or sets the foreground color of grid entry capable cells.
@@ -751,7 +750,7 @@ namespace ixrinia.ApplicationContext
 				}
 			}
 		}
-		public LookColor EntryForeColorDefault => Screen.DisplayAttributes.ForegroundColor(DisplayCategory.Modifiable, 7471104u);
+		public LookColor EntryForeColorDefault => Screen.DisplayAttributes.ForegroundColor(DisplayCategory.GRIDENABLED, 7471104u);
 
 		public string ErrorMessage
 		{
@@ -896,7 +895,7 @@ namespace ixrinia.ApplicationContext
 				}
 			}
 		}
-		public LookColor HeadingBackColorDefault => Screen.DisplayAttributes.BackgroundColor(DisplayCategory.Header, 7471104u);
+		public LookColor HeadingBackColorDefault => Screen.DisplayAttributes.BackgroundColor(DisplayCategory.GRIDHEADING, 7471104u);
 
 		/// <summary>
 		/// Gets or sets the foreground color of the column headings.
@@ -923,7 +922,7 @@ namespace ixrinia.ApplicationContext
 				}
 			}
 		}
-		public LookColor HeadingForeColorDefault => Screen.DisplayAttributes.ForegroundColor(DisplayCategory.Header, 7471104u);
+		public LookColor HeadingForeColorDefault => Screen.DisplayAttributes.ForegroundColor(DisplayCategory.GRIDHEADING, 7471104u);
 
 		/// <summary>
 		/// Gets the number of heading rows in the grid.  
@@ -2347,7 +2346,7 @@ namespace ixrinia.ApplicationContext
 			return cloneField;
 		}
 
-		public override DisplayCategory DisplayCategory => DisplayCategory.Subfile;
+		public override DisplayCategory DisplayCategory => DisplayCategory.SUBFILE;
 
 		public IDisposable Subscribe(IObserver<IDataTable> observer)
 		{

@@ -116,7 +116,7 @@ namespace ixrinia.ApplicationContext
 			{
 				// A Format set explicitly on the column wins; otherwise the shift edit from the
 				// format word is used.
-				return !ColumnPtr.HasPropertyValue("Format") ? FFW.FieldShiftEdit : ColumnPtr.Format;
+				return !ColumnPtr.HasPropertyValue("Format") ? (Format)FFW.FieldShiftEdit : ColumnPtr.Format;
 			}
 		}
 

@@ -295,7 +295,7 @@ namespace ixrinia.ApplicationContext
         (
             int iIndex
         ) => (iIndex >= 0 && iIndex < Count)
-            ? base[iIndex]
+            ? (DataGridRow)base[iIndex]
             : null;
 
         internal void AddToRowMap

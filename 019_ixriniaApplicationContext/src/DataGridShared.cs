@@ -106,7 +106,7 @@ namespace ixrinia.ApplicationContext
         public virtual void OnRowNotify(DataGridNotify notify, DataGridRow rowObj, int rowNumber)
             => RowNotify?.Invoke(notify, rowObj, rowNumber);
         
-        public virtual void OnColumnNotify(DataGridNotify notify, DataGridColumn columnObj, DataGridPropertyCodes propertyCode)
+        public virtual void OnColumnNotify(DataGridNotify notify, DataGridColumn columnObj, DataGridPropertyCodes propertyCode = default)
             => ColumnNotify?.Invoke(notify, columnObj, propertyCode);
         
         public virtual void OnCellNotify(DataGridNotify notify, DataGridCell cellObj, DataGridPropertyCodes propertyCode)

@@ -277,7 +277,7 @@ namespace ixrinia.ApplicationContext
 			}
 			cellField.Create();
 			if (triggerPropertyChanged) {
-				cellField.Cell?.TriggerPropertyChanged(nameof(DataGridSimpleCell.Text));
+				cellField.Cell?.TriggerPropertyChanged(nameof(DataGridCell.Text));
 			}
 		}
 

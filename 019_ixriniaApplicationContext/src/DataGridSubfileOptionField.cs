@@ -51,7 +51,7 @@ namespace ixrinia.ApplicationContext
 
 		#region IDesignObject Members
 		public override DisplayCategory DisplayCategory {
-			get { return DisplayCategory.Grids; }
+			get { return DisplayCategory.GRID; }
 		}
 		#endregion
 	}

@@ -6,11 +6,13 @@ using ixrinia.Objects;
 using ixrinia.OpenAccess;
 using ixrinia.Repository.Interfaces;
 using ixrinia.Utilities;
+using ixrinia.Configuration;
+using DateTime = System.DateTime;
 
 namespace ixrinia.ApplicationContext
 {
 	[DefaultProperty("Text")]
-	[ControlType(ControlType.ComboBox, true)]
+	[ControlType(ControlType.DateCombo, true)]
 	[ObjectClass(ObjectClass.Control)]
 	[DDS("DATE", 10)]
 	public sealed class DateComboField : Field, IDateComboField
@@ -571,7 +573,7 @@ namespace ixrinia.ApplicationContext
 
 		public override DisplayCategory DisplayCategory 
 		{
-			get { return IsAdded ? DisplayCategory.Data : DisplayCategory.Design; }
+			get { return IsAdded ? DisplayCategory.UNKNOWNUNPROTECTED : DisplayCategory.EXTENDED; }
 		}
 
 		public override ObjectMetaInfo ObjectMetaInfo

@@ -7,8 +7,8 @@ using ixrinia.Fields;
 using ixrinia.Objects;
 using ixrinia.Resources;
 using ixrinia.Runtime;
-using ixrinia.SoapWebservices;
 using ixrinia.Utilities;
+using ixrinia.Utilities.Logging;
 
 namespace ixrinia.ApplicationContext
 {

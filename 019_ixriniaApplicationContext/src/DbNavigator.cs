@@ -6,6 +6,7 @@ using ixrinia.Fields;
 using ixrinia.Objects;
 using ixrinia.Resources;
 using ixrinia.Utilities;
+using ixrinia.Utilities.Logging;
 
 namespace ixrinia.ApplicationContext
 {

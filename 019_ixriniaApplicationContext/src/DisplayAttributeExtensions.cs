@@ -17,7 +17,7 @@ namespace ixrinia.ApplicationContext
 
             // The screen DC is released in finally even if font creation throws.
             var hdc = Win32Pinvoke.GetDC(IntPtr.Zero);
-            var cultureInfo = RegionInfo.CurrentRegion;
+            var cultureInfo = new RegionInfo(); // the user's default locale
             var ccsid = CodePage.TranslateECPInfo(cultureInfo.HostCodePage);
             try
             {
@@ -38,7 +38,7 @@ namespace ixrinia.ApplicationContext
 
                 FontHandle registeredFont = null;
                 // Failure is only traced; the caller must handle a null handle.
-                FontHandle.TryCreateFontFallback(logFont, maintainRatio, out registeredFont);
+                FontHandle.TryCreateFontFallback(logFont, maintainRatio, ref registeredFont);
                 if(registeredFont == null)
                     DebugSingleton.Trace("Unable to create font!");
 
@@ -46,7 +46,7 @@ namespace ixrinia.ApplicationContext
                 logFont.lfUnderline = true;
 
                 FontHandle containedFont = null;
-                FontHandle.TryCreateFontFallback(logFont, maintainRatio, out containedFont);
+                FontHandle.TryCreateFontFallback(logFont, maintainRatio, ref containedFont);
                 if (containedFont == null)
                     DebugSingleton.Trace("Unable to create underline font!");
 

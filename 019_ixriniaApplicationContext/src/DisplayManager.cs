@@ -20,11 +20,12 @@ using ixrinia.Recognition;
 using ixrinia.Repository;
 using ixrinia.Repository.Interfaces;
 using ixrinia.Resources;
-using ixrinia.SoapWebservices.Client.Model;
 using ixrinia.Utilities;
 using ixrinia.Utilities.Fonts;
 using ixrinia.Utilities.Logging;
 using Screen = ixrinia.ApplicationContext.Screen;
+using ixrinia.Objects;
+using System.Windows.Threading;
 
 namespace ixrinia.ApplicationContext
 {
@@ -229,7 +230,7 @@ namespace ixrinia.ApplicationContext
         /// </summary>
         public LookColor BackColorDefault
         {
-            get { return Settings.Display.CurrentDisplayScheme.BackgroundColor(DisplayCategory.BackColor); }
+            get { return Settings.Display.CurrentDisplayScheme.BackgroundColor(DisplayCategory.BACKGROUND, 0x720000); }
         }
 
         /// <summary>
@@ -1402,7 +1403,7 @@ namespace ixrinia.ApplicationContext
                     var c = Dispatcher.Run(async () =>
                     {
                         return await Task.WhenAny(outstandingEntryTask, timerTask).ConfigureAwait(false);
-                    });
+                    }, CancellationToken.None);
 
                     // OutputAvailableAsync yields false when the queue completes, and the Result
                     // check keeps a completed queue from being read. TryReceiveAll drains every
@@ -1593,7 +1594,7 @@ namespace ixrinia.ApplicationContext
                     {
                         // The Dispatcher will run this delegate on the main thread.
                         return await Task.WhenAny(outstandingEntryTask, cancellationCompletionSource.Task).ConfigureAwait(false);
-                    });
+                    }, CancellationToken.None);
 
                     // One entry is processed per wake-up. Further entries are picked up on the
                     // next pass.
@@ -2546,7 +2547,7 @@ namespace ixrinia.ApplicationContext
             if (Submit != null)
                 Submit(this, args);
             else if (args.AIDKey != HostKey.None)
-                SendKey(args.AIDKey, null, args.AutoEnter);
+                SendKey((VirtualKey)args.AIDKey, null, args.AutoEnter);
         }
 
         /// <summary>

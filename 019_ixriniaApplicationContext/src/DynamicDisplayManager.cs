@@ -3,8 +3,10 @@ using ixrinia.Repository;
 using ixrinia.Configuration;
 using ixrinia.Runtime;
 using ixrinia.Utilities;
+using ixrinia.Utilities.Logging;
 using ixrinia.Communications;
 using ixrinia.Recognition;
+using ixrinia.OpenAccess;
 
 namespace ixrinia.ApplicationContext
 {
@@ -28,7 +30,7 @@ namespace ixrinia.ApplicationContext
 		/// <param name="buddyField">Specify if a buddy field is present.</param>
 		/// <param name="autoEnterField">Specify if the field is automatically entered.</param>
 		/// <returns>True on success; False Otherwise.</returns>
-		public override bool Update(VirtualKey virtualKey, Field buddyField, Field autoEnterField)
+		protected override bool Update(VirtualKey virtualKey, Field buddyField, Field autoEnterField)
 		{
 			Screen screen = ActiveScreen;
 
@@ -63,13 +65,14 @@ namespace ixrinia.ApplicationContext
 		/// <param name="repository">The repository.</param>
 		/// <param name="settings">Setting object.</param>
 		/// <param name="screenFactory">Screen factory.</param>
-		/// <param name="runtimeEnvironment">Runtimer environment.</param>
+		/// <param name="dispatcher">Dispatcher.</param>
 		/// <param name="eventQueue">Event queue.</param>
-		/// <param name="hostConfiguration">Host configuration.</param>
+		/// <param name="loggerFactory">Logger factory.</param>
+		/// <param name="recognitionConfiguration">Recognition configuration.</param>
 		/// <param name="lazyDisplayHostSession">Lazy display host session.</param>
 		public DynamicDisplayManager(SidRepository repository, ISettings settings, IScreenFactory screenFactory, 
-			IRuntimeEnvironment runtimeEnvironment, IEventQueue eventQueue, HostInstance hostConfiguration, Lazy<IOpenAccessDisplayHostSession> lazyDisplayHostSession) 
-			: base(repository, settings, screenFactory, runtimeEnvironment, eventQueue, hostConfiguration, lazyDisplayHostSession)	{ }
+			IDispatcher dispatcher, IEventQueue eventQueue, ILoggerFactory loggerFactory, RecognitionConfiguration recognitionConfiguration, Lazy<IOpenAccessDisplayHostSession> lazyDisplayHostSession) 
+			: base(repository, settings, screenFactory, dispatcher, eventQueue, loggerFactory, recognitionConfiguration, lazyDisplayHostSession)	{ }
 		#endregion
 		#region Destructor
 		//-----------------------------------------------------------------------------------------------------
@@ -100,10 +103,9 @@ namespace ixrinia.ApplicationContext
 		/// <returns>A Screen object.</returns>
 		public override Screen OpenMasterForm(ScreenID scrnID)
 		{
-			// Init events are raised only after the base has opened the master form.
+			// The base raises the init events (through InternalTriggerInitEvent) once it has
+			// opened the master form.
 			Screen screen = base.OpenMasterForm(scrnID);
-
-			TriggerInitEvent(screen);
 
 			return screen;
 		}
@@ -113,15 +115,15 @@ namespace ixrinia.ApplicationContext
 		/// Triggers the init event.
 		/// </summary>
 		/// <param name="screen">Screen object.</param>
-		public void TriggerInitEvent(Screen screen)
+		public void TriggerInitEvent(Screen screen, bool screenRefreshed = false)
 		{
 			// Dummy screens never raise events, and nothing is raised while a pop is in progress.
 			if (screen.IsDummy || !m_TriggerEventEnabled)
 				return;
 
-			ApplicationObject applicationObject = ApplicationObjectExtensions.AppObject(((IParserEnvironment)RuntimeEnvironment).Globals);
+			ApplicationObject applicationObject = ApplicationObjectExtensions.AppObject(((IParserEnvironment)screen.RuntimeEnvironment).Globals);
 
-			screen.EnableEvents();
+			screen.IsEventsEnabled = true;
 
 			// Exactly one of open, refresh or receive is raised: open when the host screen has no
 			// presentation space, refresh when the screen asks for it, receive otherwise.
@@ -135,7 +137,7 @@ namespace ixrinia.ApplicationContext
 				if (EventQueue.TriggerEvent(applicationObject, ApplicationPropertyCodes.OnOpen) == TriggerResult.Aborted)
 					return;
 			}
-			else if (screen.RefreshEvent)
+			else if (screenRefreshed)
 			{
 				if (screen.TriggerEvent("OnRefresh", screen.OnRefresh) == TriggerResult.Aborted)
 					return;
@@ -168,7 +170,7 @@ namespace ixrinia.ApplicationContext
 		/// </summary>
 		/// <param name="screen">The screen object to be added.</param>
 		/// <param name="pushScreen">Indicates if the screen object already exists in the dialog boxes structure.</param>
-		protected override void ProcessDialogBox(Screen screen, bool pushScreen)
+		protected virtual void ProcessDialogBox(Screen screen, bool pushScreen)
 		{
 			// A dialog box goes through the base screen processing, so it is pushed like a screen;
 			// init events are then raised by the ProcessScreen override below.
@@ -183,13 +185,20 @@ namespace ixrinia.ApplicationContext
 		/// </summary>
 		/// <param name="screen">The screen object to be added.</param>
 		/// <param name="pushScreen">Indicates if the screen object already exists in the screen structure.</param>
-		protected override void ProcessScreen(Screen screen, bool pushScreen)
+		protected override void ProcessScreen(Screen screen, bool pushScreen, bool destroyExistingPopups = true)
 		{
 			// The base sets the screen active before any event is raised, so handlers see it as
-			// the active screen.
-			base.ProcessScreen(screen, pushScreen);
+			// the active screen; it then raises the init events (InternalTriggerInitEvent).
+			base.ProcessScreen(screen, pushScreen, destroyExistingPopups);
+		}
 
-			TriggerInitEvent(screen);
+		/// <summary>
+		/// No init event is raised while a pop is in progress (see PopScreen).
+		/// </summary>
+		protected override void InternalTriggerInitEvent(Screen screen, bool screenRefreshed)
+		{
+			if (m_TriggerEventEnabled)
+				base.InternalTriggerInitEvent(screen, screenRefreshed);
 		}
 		#endregion
 

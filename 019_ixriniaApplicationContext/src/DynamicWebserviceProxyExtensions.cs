@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
-using ixrinia.SoapWebServices;
+using ixrinia.Tools.Web.Services.DynamicProxy;
+using ixrinia.Tools.Web.Services.Extensions;
 
 namespace ixrinia.ApplicationContext
 {

@@ -22,6 +22,10 @@ namespace ixrinia.ApplicationContext
 
 		public bool IsProcessingEvents => false;
 
+		// No event ever runs here, so these throw as EventQueue's do while idle.
+		public EventQueueItem CurrentEvent => throw new NewlookRuntimeException("No event");
+		public EventQueueItem InitialEvent => throw new NewlookRuntimeException("No event");
+
 		/// <summary>
 		/// Handlers are discarded, so these events never fire.
 		/// </summary>

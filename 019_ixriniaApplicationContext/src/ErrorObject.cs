@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using ixrinia.Objects;
-using ixrinia.ResourceStrings;
+using ixrinia.Resources;
 
 namespace ixrinia.ApplicationContext
 {

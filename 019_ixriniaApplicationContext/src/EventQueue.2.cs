@@ -85,7 +85,7 @@ namespace ixrinia.ApplicationContext
 
         public virtual void CancelCurrentEvent()
         {
-            if (!IsProcessingEvents) throw new NoRuntime();
+            if (!IsProcessingEvents) throw new NewlookRuntimeException("No event");
             // Items with no EventId are never marked cancelled by this call.
             if (!CurrentEvent.Event.HasValue) return;
 

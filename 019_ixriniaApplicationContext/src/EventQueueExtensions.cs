@@ -47,6 +47,38 @@ namespace ixrinia.ApplicationContext
             return eventQueue.TriggerEvent(item);
         }
 
+        /// <summary>
+        /// Triggers the event property of a screen or field (the field's when it is given) named
+        /// by its code: the property's name is the event and its value the script or macro to run.
+        /// A code the object has no property for triggers nothing.
+        /// </summary>
+        public static TriggerResult TriggerEvent<TCode>(
+            this IEventQueue eventQueue,
+            IScreen screen,
+            IField field,
+            TCode propertyCode) where TCode : struct, IConvertible
+        {
+            object source = (object)field ?? screen;
+            if (!ObjectMetaInfo.TryGetPropertyMetaInfo(source, Convert.ToUInt16(propertyCode), out PropertyMetaInfo property))
+                return TriggerResult.Default;
+
+            return eventQueue.TriggerEvent(screen, field, property.Name, property.GetValue(source) as string);
+        }
+
+        /// <summary>
+        /// The same for an object's event property (such as the App object's OnOpen).
+        /// </summary>
+        public static TriggerResult TriggerEvent<TCode>(
+            this IEventQueue eventQueue,
+            object @object,
+            TCode propertyCode) where TCode : struct, IConvertible
+        {
+            if (!ObjectMetaInfo.TryGetPropertyMetaInfo(@object, Convert.ToUInt16(propertyCode), out PropertyMetaInfo property))
+                return TriggerResult.Default;
+
+            return eventQueue.TriggerEvent(@object, property.Name, property.GetValue(@object) as string);
+        }
+
         public static TriggerResult TriggerEvent(
             this IEventQueue eventQueue,
             string eventExpression,

@@ -226,7 +226,7 @@ namespace ixrinia.ApplicationContext
 
             string name = null;
             // Splits the value into a runnable name and an optional entry label.
-            Runnable.SplitRunnableName(Value, ref name, ref label);
+            Runnable.SplitRunnableName(Value, out name, out label);
 
             runnable = runtimeEnvironment.RunnableManager.Find(name);
 

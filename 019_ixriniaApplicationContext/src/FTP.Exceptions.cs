@@ -1,7 +1,5 @@
-using Globals;
 using ixrinia.Communications;
 using ixrinia.Configuration;
-using ixrinia.Datafiles;
 using ixrinia.Fields;
 using ixrinia.Objects;
 using ixrinia.Recognition;

@@ -18,6 +18,7 @@ namespace ixrinia.ApplicationContext
     using System.Linq;
     using System.Text;
     using System.Xml.Serialization;
+    using ixrinia.Utilities.Logging;
 
     [DebuggerDisplay("Field(Class: {Class}, Type: {Type}, Row: {HostRow}, Col: {HostColumn}), ID: {ID}, Name: {Name})")]
     public class Field : DynamicObjectAccessor, IField, IObjectAccessor, IObjectMetaInfoAccessor, INotifyPropertyChanged, INotifyEventTriggered, ICloneable, ISupportsOpenAccessFieldInfo, IDisposable
@@ -25,6 +26,13 @@ namespace ixrinia.ApplicationContext
         private static readonly ObjectMetaInfo s_ObjectMetaInfo = new ObjectMetaInfo(typeof(Field));
 
         private IFieldLayout m_Layout;
+
+        /// <summary>
+        /// The layout of this field, made by the screen's layout on first use and released again
+        /// by ResetLayout and Dispose.
+        /// </summary>
+        public IFieldLayout Layout => m_Layout ??= Screen.ScreenLayout.CreateFieldLayout(this, () => PropertyBag, name => OnPropertyChanged(name));
+
         private Screen m_Screen;
         private FieldFormatWord m_FFW;
         private HostField m_HostField;
@@ -424,7 +432,7 @@ namespace ixrinia.ApplicationContext
 
         public virtual DisplayCategory DisplayCategory
         {
-            get { return DisplayCategory.Normal; }
+            get { return DisplayCategory.BACKGROUND; }
         }
 
         public virtual bool EnabledDefault { get { return this.Screen.Enabled; } }
@@ -1256,7 +1264,7 @@ namespace ixrinia.ApplicationContext
 
         protected virtual LookColor HoverColorDefault
         {
-            get { return this.Screen.DisplayAttributes.ForegroundColor(DisplayCategory.MouseIsOver, HostField.HostAttribute.ToUInt32()); }
+            get { return this.Screen.DisplayAttributes.ForegroundColor(DisplayCategory.FIELDHIGHLIGHT, HostField.HostAttribute.ToUInt32()); }
         }
 
         protected virtual LookColor CalendarCellForeColorDefault
@@ -2082,6 +2090,10 @@ namespace ixrinia.ApplicationContext
                         }
 
                         break;
+                    // Shift edits not listed (alpha shift and the other host codes) accept every
+                    // character.
+                    default:
+                        continue;
                 }
 
                 // Characters not allowed for a numeric shift edit are removed. For example,

@@ -7,7 +7,7 @@ using ixrinia.Fields;
 using ixrinia.Fields.Interfaces;
 using ixrinia.Objects;
 using ixrinia.Utilities;
-using ixrinia.Utilities.Features;
+using static ixrinia.Utilities.Features;
 using ixrinia.Utilities.Fonts;
 using DisplayAttrib = ixrinia.Configuration.DisplayAttribute;
 using HostFields = ixrinia.Recognition.HostField;
@@ -382,7 +382,7 @@ namespace ixrinia.ApplicationContext
             // If this field is mostly protected then use the scheme for protected fields instead
             if (Field.HostField.Type == FieldType.MostlyProtected)
             {
-                displayAttrib = scheme[Configuration.DisplayCategory.LastCommandLine];
+                displayAttrib = scheme[Configuration.DisplayCategory.UNKNOWNPROTECTED];
             }
             // Fonts come from the session cache, so font and fontOverstriked must never be
             // disposed here. Only copies are handed to the Font setter.

@@ -488,7 +488,7 @@ namespace ixrinia.ApplicationContext
 
         public override DisplayCategory DisplayCategory
         {
-            get { return DisplayCategory.VisualAppearance; }
+            get { return DisplayCategory.EXTENDED; }
         }
 
         string IObjectMetaInfoAccessor.ObjectName

@@ -343,7 +343,7 @@ namespace ixrinia.ApplicationContext
                     var fileOwner = item.RawOwner ?? string.Empty;
                     var filePermissions = item.RawPermissions ?? string.Empty;
 
-                    fileAction(item.Type, item.FullName, fileDescription, fileGroup, fileSize, fileOwner,
+                    fileAction((FtpFileEntryType)item.Type, item.FullName, fileDescription, fileGroup, fileSize, fileOwner,
                         filePermissions, fileModified);
                 }
             }
@@ -372,7 +372,7 @@ namespace ixrinia.ApplicationContext
             {
                 FtpFileExists.Overwrite => FtpLocalExists.Overwrite,
                 FtpFileExists.Abort => FtpLocalExists.Skip,
-                FtpFileExists.Resume => FtpLocalExists.Resume,
+                FtpFileExists.Resume => FtpLocalExists.Append,
                 _ => FtpLocalExists.Overwrite
             };
 
@@ -434,7 +434,7 @@ namespace ixrinia.ApplicationContext
             {
                 FtpFileExists.Overwrite => FtpRemoteExists.Overwrite,
                 FtpFileExists.Abort => FtpRemoteExists.Skip,
-                FtpFileExists.Resume => FtpRemoteExists.Resume,
+                FtpFileExists.Resume => FtpRemoteExists.Append,
                 _ => FtpRemoteExists.Overwrite
             };
 

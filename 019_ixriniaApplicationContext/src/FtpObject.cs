@@ -13,6 +13,7 @@ using ixrinia.Resources;
 using ixrinia.Runtime;
 using ixrinia.Utilities;
 using ixrinia.Utilities.Logging;
+using ICredentialsProvider = ixrinia.Communications.ICredentialsProvider;
 
 namespace ixrinia.ApplicationContext
 {

@@ -196,7 +196,7 @@ namespace ixrinia.ApplicationContext
 
             // The mapped key text is added after a tab so that a menu can show it as a
             // right-aligned shortcut; if there is no mapping, only the text is used.
-            var outputKeyText = m_Screen.Settings.Keyboard.GetKeyMappedText(key);
+            var outputKeyText = m_Screen.Settings.Keyboard.GetKeyMappedText((VirtualKey)key);
             if (!string.IsNullOrWhiteSpace(outputKeyText))
                 field.ObjectName = field.Text + "\t" + outputKeyText;
             else

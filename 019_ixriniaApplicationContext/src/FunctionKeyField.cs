@@ -5,8 +5,8 @@ using ixrinia.Configuration;
 using ixrinia.Recognition;
 using ixrinia.Utilities;
 using ixrinia.Objects;
-using ClearColor = ixrinia.Utilities.CommonColors;
 using ClearFields = ixrinia.Fields.FieldPropertyCodes;
+using ixrinia.Communications;
 
 namespace ixrinia.ApplicationContext
 {
@@ -70,13 +70,13 @@ namespace ixrinia.ApplicationContext
         {
             get
             {
-                return (string)this[ClearFields.OnClick];
+                return (string)this[nameof(OnClick)];
             }
             set
             {
                 if (value != OnClick)
                 {
-                    this[ClearFields.OnClick] = value; 
+                    this[nameof(OnClick)] = value; 
                     // Writes the effective key into storage whenever the action changes. A key
                     // that was only inferred (from the host field or the Enter fallback) then
                     // becomes stored explicitly.
@@ -94,14 +94,14 @@ namespace ixrinia.ApplicationContext
         {
             get
             {
-                var code = Convert.ToInt16(this[ClearFields.OutputKey, OutputKeyDefault]);
+                var code = Convert.ToInt16(this[nameof(OutputKey), OutputKeyDefault]);
                 // A stored or default code of 0 is read as Enter, so the getter never returns 0.
                 // Example: a host field whose Key is 0 gives Enter.
                 return code == 0 ? AidKey.Enter : (AidKey) code;
             }
             set
             {
-                this[ClearFields.OutputKey] = Convert.ToInt16(value);
+                this[nameof(OutputKey)] = Convert.ToInt16(value);
             }
         }
 
@@ -160,12 +160,12 @@ namespace ixrinia.ApplicationContext
         [PropertyCode(ClearFields.SendKey)]
         public virtual bool SendKey
         {
-            get { return (bool)this[ClearFields.SendKey]; }
+            get { return (bool)this[nameof(SendKey)]; }
             set
             {
                 if (value != SendKey)
                 {
-                    this[ClearFields.SendKey] = value;
+                    this[nameof(SendKey)] = value;
                     // Same as OnClick: fixes the current effective key into storage when the send
                     // flag changes.
                     SetShort(ClearFields.OutputKey, (Int16)OutputKey);
@@ -279,7 +279,7 @@ namespace ixrinia.ApplicationContext
 
         public override DisplayCategory DisplayCategory
         {
-            get { return DisplayCategory.Keypad; }
+            get { return DisplayCategory.EXTENDED; }
         }
 
         public void Click()

@@ -9,7 +9,7 @@ using ixrinia.Objects;
 using ixrinia.Recognition;
 using ixrinia.Resources;
 using ixrinia.Utilities;
-using ixrinia.Utilities.Extensions;
+using ixrinia.Utilities.Logging;
 
 namespace ixrinia.ApplicationContext
 {
@@ -65,7 +65,7 @@ namespace ixrinia.ApplicationContext
             // below apply only to some fields.
             HostInputValidator validator = new()
             {
-                Format = (Format)field.GetShort(FieldPropertyCodes.FormatCheck, (short)FormatCheck.None),
+                Format = (Format)field.GetShort(FieldPropertyCodes.FormatCheck, (short)Format.None),
                 HostCodePage = (short)field.CCSID,
                 IsFromHost = field.Screen?.ScreenData.IsFromHost ?? false
             };
@@ -302,8 +302,8 @@ namespace ixrinia.ApplicationContext
                     }
                     else
                     {
-                        // Current char is not DBCS
-                        if (type == Utilities.DbcsType.None || type == Utilities.DbcsType.WDBCSOnly)
+                        // Current char is not DBCS: refused only by the DBCS-only types (017 DbcsType.None is 0xFF, a field without DBCS)
+                        if (type == Utilities.DbcsType.DbcsOnly || type == Utilities.DbcsType.WDBCSOnly)
                         {
                             checkOk = false;
                         }

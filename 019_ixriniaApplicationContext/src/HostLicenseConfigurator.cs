@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Threading;
 
 namespace ixrinia.ApplicationContext
 {
@@ -69,7 +70,9 @@ namespace ixrinia.ApplicationContext
         private const string LOOKDIRECT     = "5010";
         private const string OPENLOOK       = "5011";
         // General.
-        private NLRPC m_Rpc;
+        private Rpc m_Rpc;
+        private readonly IDispatcher m_Dispatcher;
+        private readonly Func<ITcpClient> m_CreateTcpClient;
         private short m_sHostPage;
 
         private string m_strSerial;
@@ -136,6 +139,20 @@ namespace ixrinia.ApplicationContext
             this.m_lOpenLook = 0;
             this.m_strOpenLookKey = ZERODISTRIBUTORKEY;
             this.m_strOpenLookExpiry = "";
+
+            this.m_Dispatcher = NullDispatcher.Instance;
+            this.m_CreateTcpClient = () => new TelnetTcpClient(DebugSingleton.LoggerFactory);
+        }
+
+        /// <summary>
+        /// The calls run through the given dispatcher (which keeps a UI thread responsive while
+        /// they wait) over TCP clients of the given factory.
+        /// </summary>
+        public HostLicenseConfigurator(IDispatcher dispatcher, Func<ITcpClient> createTcpClient)
+            : this()
+        {
+            this.m_Dispatcher = dispatcher ?? throw new ArgumentNullException(nameof(dispatcher));
+            this.m_CreateTcpClient = createTcpClient ?? throw new ArgumentNullException(nameof(createTcpClient));
         }
 
         /// <summary>
@@ -527,12 +544,12 @@ namespace ixrinia.ApplicationContext
             return true;
         }
 
-        private NLRPC Connect(Connection connection)
+        private Rpc Connect(Connection connection)
         {
             try
             {
-                m_Rpc = new NLRPC();
-                m_Rpc.Connect(connection);
+                m_Rpc = new Rpc(m_CreateTcpClient);
+                m_Dispatcher.Run(() => m_Rpc.ConnectAsync(connection), CancellationToken.None);
                 // The host code page is saved here, and every EBCDIC conversion after this depends
                 // on it. No parameter can be built before Connect succeeds.
                 m_sHostPage = (short)(int)connection.HostCodePage;
@@ -627,7 +644,7 @@ namespace ixrinia.ApplicationContext
 
         private void callQSZDLTPD()
         {
-            var call = new RemoteProc()
+            var call = new HostProgramCall()
             {
                 Name = "QSZDLTPD",
                 LibName = "*LIBL"
@@ -661,7 +678,7 @@ namespace ixrinia.ApplicationContext
 
         private void callQSZCRTPD()
         {
-            var call = new RemoteProc()
+            var call = new HostProgramCall()
             {
                 Name = "QSZCRTPD",
                 LibName = "*LIBL"
@@ -766,7 +783,7 @@ namespace ixrinia.ApplicationContext
 
         private void callQSZDLTPL()
         {
-            var call = new RemoteProc()
+            var call = new HostProgramCall()
             {
                 Name = "QSZDLTPL",
                 LibName = "*LIBL"
@@ -798,7 +815,7 @@ namespace ixrinia.ApplicationContext
 
         private void callQSZCRTPL()
         {
-            var call = new RemoteProc()
+            var call = new HostProgramCall()
             {
                 Name = "QSZCRTPL",
                 LibName = "*LIBL"
@@ -927,7 +944,7 @@ namespace ixrinia.ApplicationContext
 
         private void callQLICOBJD()
         {
-            var call = new RemoteProc()
+            var call = new HostProgramCall()
             {
                 Name = "QLICOBJD",
                 LibName = "*LIBL"
@@ -1067,7 +1084,7 @@ namespace ixrinia.ApplicationContext
 
         private void callQSZPKGPO()
         {
-            var call = new RemoteProc()
+            var call = new HostProgramCall()
             {
                 Name = "QSZPKGPO",
                 LibName = "*LIBL"
@@ -1113,7 +1130,7 @@ namespace ixrinia.ApplicationContext
 
         private void callQLZADDLI()
         {
-            var call = new RemoteProc()
+            var call = new HostProgramCall()
             {
                 Name = "QLZADDLI",
                 LibName = "*LIBL"
@@ -1212,7 +1229,7 @@ namespace ixrinia.ApplicationContext
         private void callQLZAGENK(string pszProdId, string pszRelease, string pszFeature, string pszVendPwd, int lMaxUsers, string pszSerial, string pszProcessor, string pszExpiry)
         {
 
-            var call = new RemoteProc()
+            var call = new HostProgramCall()
             {
                 Name = "QLZAGENK",
                 LibName = "*LIBL"
@@ -1405,11 +1422,11 @@ namespace ixrinia.ApplicationContext
         }
 
         // General functions
-        private void callRemoteProcedure(RemoteProc remoteProcedure, bool wantMessages = true)
+        private void callRemoteProcedure(HostProgramCall remoteProcedure, bool wantMessages = true)
         {
             try
             {
-                m_Rpc.CallRemoteProcedure(remoteProcedure, wantMessages);
+                m_Dispatcher.Run(() => m_Rpc.CallRemoteProcedureAsync(remoteProcedure, remoteProcedure.pParmList, wantMessages), CancellationToken.None);
             }
             catch (RpcException ex)
             {
@@ -1441,7 +1458,7 @@ namespace ixrinia.ApplicationContext
         {
             try
             {
-                this.m_Rpc.CallRemoteCommand(command, wantMessages);
+                m_Dispatcher.Run(() => this.m_Rpc.CallRemoteCommandAsync(command, wantMessages), CancellationToken.None);
             }
             catch (RpcException ex)
             {

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Net.Sockets;
+using System.Threading;
 using ixrinia.Communications;
 using ixrinia.Utilities;
 
@@ -35,6 +36,9 @@ namespace ixrinia.ApplicationContext
 		private short      					m_SHostPage;
 		// Processing status.
 		private string						m_StrStatus;
+		// Runs the asynchronous RPC calls; makes their TCP clients.
+		private readonly IDispatcher		m_Dispatcher;
+		private readonly Func<ITcpClient>	m_CreateTcpClient;
 		
 		#endregion Fields
 
@@ -48,6 +52,18 @@ namespace ixrinia.ApplicationContext
 			m_StrStatus		= "";
 			m_StrSerial		= "*LOCAL";
 			m_StrProcessor	= "*ANY";
+			m_Dispatcher	= NullDispatcher.Instance;
+			m_CreateTcpClient = () => new TelnetTcpClient(DebugSingleton.LoggerFactory);
+		}
+
+		/// <summary>
+		/// The calls run through the given dispatcher over TCP clients of the given factory.
+		/// </summary>
+		public HostLicenseGenerator(IDispatcher dispatcher, Func<ITcpClient> createTcpClient)
+			: this()
+		{
+			m_Dispatcher	= dispatcher ?? throw new ArgumentNullException(nameof(dispatcher));
+			m_CreateTcpClient = createTcpClient ?? throw new ArgumentNullException(nameof(createTcpClient));
 		}
 
 		#endregion Constructor
@@ -71,19 +87,19 @@ namespace ixrinia.ApplicationContext
 		/// Remote Command Server.
 		/// </summary>
 		/// <returns>
-		/// NLRPC object needs to be created on heap. On error it is destroyed
+		/// Rpc object needs to be created on heap. On error it is destroyed
 		/// and the exception rethrown.
 		/// </returns>
-		private NLRPC Connect(Connection connection)
+		private Rpc Connect(Connection connection)
 		{
-			var rpc = (NLRPC)null;
+			var rpc = (Rpc)null;
 
 			// Open communications to IBM i.
 			try
 			{
 				// On the heap so we can destroy it as required.
-				rpc		= new NLRPC();
-				rpc.Connect(connection);
+				rpc		= new Rpc(m_CreateTcpClient);
+				m_Dispatcher.Run(() => rpc.ConnectAsync(connection), CancellationToken.None);
 
 				// Kept for every later EBCDIC conversion, so it must be set before any remote call
 				// is built.
@@ -127,7 +143,7 @@ namespace ixrinia.ApplicationContext
 				}
 				// Host-side messages follow the socket details so the status reads general to
 				// specific.
-				rpccErr.Messages?.ForEach(message =>
+				rpccErr.Messages?.ToList().ForEach(message =>
 											{
 												this.Message(message);
 											});
@@ -275,10 +291,10 @@ namespace ixrinia.ApplicationContext
 		///		I/O      16A    Returned license key
 		/// -----------------------------------------------------------------
 		/// </summary>
-		private void CallQlzagenk(NLRPC rpc, string pszProdId, string pszRelease, string pszFeature,
+		private void CallQlzagenk(Rpc rpc, string pszProdId, string pszRelease, string pszFeature,
 								  string pszVendPwd, int lMaxUsers, string pszSerial, string pszProcessor, string pszExpiry)
 		{
-			var remoteProcedure = new RemoteProc { Name = "QLZAGENK", LibName = "*LIBL" };
+			var remoteProcedure = new HostProgramCall { Name = "QLZAGENK", LibName = "*LIBL" };
 
 			// Product identifier - (17A) Input.
 			var acPrdCode = new string(' ', 17).ToCharArray();
@@ -293,14 +309,14 @@ namespace ixrinia.ApplicationContext
 			Array.Copy(acFeature, 0, acPrdCode, 13, acFeature.Length);
 			var abPrdCode = EBCDICTranscoders.ToBytes(m_SHostPage, new string(acPrdCode));
 
-			remoteProcedure.pParmList.AddParameter(  new RPCParameter{ ParmUsage = PARMUSAGETYPE.ptInput,
+			remoteProcedure.pParmList.AddParameter(  new RPCParameter{ ParmUsage = RPCPARM_USAGE.RPC_PARM_USAGE_INPUT,
 											ParmVal		= abPrdCode,
 											ParmLen		= abPrdCode.Length });
 
 			// Format of current key = 'LICT0100'. 8A - Input
 			var acCurrent = EBCDICTranscoders.ToBytes(m_SHostPage, "LICT0100");
 
-			remoteProcedure.pParmList.AddParameter(  new RPCParameter { ParmUsage = PARMUSAGETYPE.ptInput,
+			remoteProcedure.pParmList.AddParameter(  new RPCParameter { ParmUsage = RPCPARM_USAGE.RPC_PARM_USAGE_INPUT,
 																ParmVal = acCurrent,
 																ParmLen = acCurrent.Length });
 
@@ -334,39 +350,39 @@ namespace ixrinia.ApplicationContext
 			Array.Copy(acProcessor,  0, acKeyInfo, 33, acProcessor.Length);
 			Array.Copy(acVendData,   0, acKeyInfo, 37, acVendData.Length);
 
-			remoteProcedure.pParmList.AddParameter(  new RPCParameter { ParmUsage = PARMUSAGETYPE.ptInput,
+			remoteProcedure.pParmList.AddParameter(  new RPCParameter { ParmUsage = RPCPARM_USAGE.RPC_PARM_USAGE_INPUT,
 																ParmVal = acKeyInfo,
 																ParmLen = acKeyInfo.Length });
 
 			// New format = 'LICC0100'. Input.
 			var acNewFormat = EBCDICTranscoders.ToBytes(m_SHostPage, "LICC0100");
 
-			remoteProcedure.pParmList.AddParameter(  new RPCParameter { ParmUsage = PARMUSAGETYPE.ptInput,
+			remoteProcedure.pParmList.AddParameter(  new RPCParameter { ParmUsage = RPCPARM_USAGE.RPC_PARM_USAGE_INPUT,
 																ParmVal = acNewFormat,
 																ParmLen = acNewFormat.Length });
 
 			// Generated key string - 39 bytes. Output.
-			var oRPCParm = new RPCParameter {  ParmUsage = PARMUSAGETYPE.ptOutput,
+			var oRPCParm = new RPCParameter {  ParmUsage = RPCPARM_USAGE.RPC_PARM_USAGE_RETURN,
 												ParmVal = null,
 												ParmLen = 39 };
 			remoteProcedure.pParmList.AddParameter(oRPCParm);
 
 			// ... and its length (39 bytes). 
 			var acGenKeyLen = new byte[] { 0x00, 0x00, 0x00, 39 };
-			remoteProcedure.pParmList.AddParameter(  new RPCParameter { ParmUsage = PARMUSAGETYPE.ptOutput,
+			remoteProcedure.pParmList.AddParameter(  new RPCParameter { ParmUsage = RPCPARM_USAGE.RPC_PARM_USAGE_RETURN,
 																ParmVal = acGenKeyLen,
 																ParmLen = acGenKeyLen.Length });
 
 			// Required key format = 'LICK0100'. 8A - Input
 			var acRequired = EBCDICTranscoders.ToBytes(m_SHostPage, "LICK0100");
 
-			remoteProcedure.pParmList.AddParameter(  new RPCParameter { ParmUsage = PARMUSAGETYPE.ptInput,
+			remoteProcedure.pParmList.AddParameter(  new RPCParameter { ParmUsage = RPCPARM_USAGE.RPC_PARM_USAGE_INPUT,
 																ParmVal = acRequired,
 																ParmLen = acRequired.Length });
 
 			// Returned license key - 16A. Input/Output.
 			var acLicKey = new byte[16];
-			remoteProcedure.pParmList.AddParameter(  new RPCParameter { ParmUsage = PARMUSAGETYPE.ptInputOutput,
+			remoteProcedure.pParmList.AddParameter(  new RPCParameter { ParmUsage = RPCPARM_USAGE.RPC_PARM_USAGE_RETURN_INPUT,
 																ParmVal = acLicKey,
 																ParmLen = acLicKey.Length });
 
@@ -450,11 +466,11 @@ namespace ixrinia.ApplicationContext
 			}
 		}
 
-		private void CallRemoteProcedure(NLRPC rpc, RemoteProc remoteProcedure, bool wantMessages = true)
+		private void CallRemoteProcedure(Rpc rpc, HostProgramCall remoteProcedure, bool wantMessages = true)
 		{
 			try
 			{
-				rpc.CallRemoteProcedure(remoteProcedure, wantMessages);
+				m_Dispatcher.Run(() => rpc.CallRemoteProcedureAsync(remoteProcedure, remoteProcedure.pParmList, wantMessages), CancellationToken.None);
 			}
 			catch (RpcException rpccErr)
 			{

@@ -23,9 +23,9 @@ namespace ixrinia.ApplicationContext
             }
 
             // Screen data and the buffer come from one Serialize call, so the two stay consistent.
-            var (screenData, buffer) = hostScreen.Serialize();
-            screenRecord.HostScreenData = screenData;
-            screenRecord.ScreenBuffer = buffer;
+            var serialized = hostScreen.Serialize();
+            screenRecord.HostScreenData = serialized.Item1;
+            screenRecord.ScreenBuffer = serialized.Item2;
 
             repository.AddOrUpdate(screenRecord, position < 0 || position >= repository.ScreenIDs.Count ? null : position);
         }

@@ -11,6 +11,7 @@ using System.Net;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
+using DateTime = System.DateTime;
 
 namespace ixrinia.ApplicationContext
 {
@@ -448,7 +449,7 @@ namespace ixrinia.ApplicationContext
                 {
                     var value = Value.Converter.ToValue(ToObject(property.Value));
                     propertyValues.Add(value);
-                    recordDefinitionBuilder.Add(new VElementDefinition(property.Name, value.Type));
+                    recordDefinitionBuilder.Add(new VElementDefinition(property.Name, (ixrinia.Objects.ValueType)value.Type));
                 }
                 var record = new VRecord(recordDefinitionBuilder.Build());
                 for (var i = 0; i < propertyValues.Count; i++)

@@ -195,9 +195,9 @@ namespace ixrinia.ApplicationContext
             {
                 // Only a field that has been added shows in the designer; otherwise it is hidden.
                 if (IsAdded)
-                    return DisplayCategory.Design;
+                    return DisplayCategory.EXTENDED;
                 else
-                    return DisplayCategory.Hidden;
+                    return DisplayCategory.NONDISPLAY;
             }
         }
     }

@@ -10,6 +10,7 @@ namespace ixrinia.ApplicationContext
     using ixrinia.Objects;
     using ixrinia.Resources;
     using ixrinia.Utilities;
+    using ixrinia.Fields;
 
     /// <summary>
     /// Represents a collection of indexed wrapper fields.

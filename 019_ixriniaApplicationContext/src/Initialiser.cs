@@ -1,7 +1,5 @@
 using ixrinia.Controls;
 using ixrinia.Objects;
-using ixrinia.Sql;
-using ixrinia.Sql.Security;
 
 namespace ixrinia.ApplicationContext
 {

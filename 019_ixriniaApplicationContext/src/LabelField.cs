@@ -12,6 +12,7 @@ namespace ixrinia.ApplicationContext
 	using System.Configuration;
 	using System.Drawing;
 	using System.Reflection;
+	using ixrinia.Communications;
 
 	/// <summary>
 	/// Label bound to a host screen field. Most defaults below are derived from the recognised
@@ -884,39 +885,39 @@ namespace ixrinia.ApplicationContext
 				// Added fields always list as Globals, before their class is considered.
 				if (base.IsAdded)
 				{
-					return DisplayCategory.Globals;
+					return DisplayCategory.UNKNOWNSTATIC;
 				}
 				switch (this.Class)
 				{
 					case ixrinia.Repository.Interfaces.FieldClass.Banner:
 					case ixrinia.Repository.Interfaces.FieldClass.Index:
-						return DisplayCategory.Banner;
+						return DisplayCategory.UNKNOWNSTATIC;
 					case ixrinia.Repository.Interfaces.FieldClass.Cursor:
-						return DisplayCategory.Cursor;
+						return DisplayCategory.UNKNOWNSTATIC;
 					case ixrinia.Repository.Interfaces.FieldClass.Output:
-						return DisplayCategory.Output;
+						return DisplayCategory.UNKNOWNPROTECTED;
 					case ixrinia.Repository.Interfaces.FieldClass.Message:
-						return DisplayCategory.Message;
+						return DisplayCategory.UNKNOWNPROTECTED;
 					case ixrinia.Repository.Interfaces.FieldClass.Keyword:
-						return DisplayCategory.Keyword;
+						return DisplayCategory.UNKNOWNSTATIC;
 					case ixrinia.Repository.Interfaces.FieldClass.CommandArea:
-						return DisplayCategory.CommandArea;
+						return DisplayCategory.UNKNOWNSTATIC;
 					case ixrinia.Repository.Interfaces.FieldClass.Optional:
 					case ixrinia.Repository.Interfaces.FieldClass.Required:
-						return DisplayCategory.Fields;
+						return DisplayCategory.UNKNOWNSTATIC;
 					case ixrinia.Repository.Interfaces.FieldClass.Hyperlink:
-						return DisplayCategory.Hyperlinks;
+						return DisplayCategory.UNKNOWNSTATIC;
 					case ixrinia.Repository.Interfaces.FieldClass.Menu:
-						return DisplayCategory.Menu;
+						return DisplayCategory.UNKNOWNSTATIC;
 					case ixrinia.Repository.Interfaces.FieldClass.MenuOption:
-						return DisplayCategory.MenuOptions;
+						return DisplayCategory.UNKNOWNSTATIC;
 					case ixrinia.Repository.Interfaces.FieldClass.PushButton:
 					case ixrinia.Repository.Interfaces.FieldClass.CheckBox:
 					case ixrinia.Repository.Interfaces.FieldClass.FunctionKey:
-						return DisplayCategory.Keys;
+						return DisplayCategory.EXTENDED;
 					// Unlisted classes fall back to Globals, the same as added fields.
 					default:
-						return DisplayCategory.Globals;
+						return DisplayCategory.UNKNOWNSTATIC;
 				}
 			}
 		}

@@ -11,6 +11,7 @@ using ixrinia.Recognition;
 using ixrinia.Repository.Interfaces;
 using ixrinia.Utilities;
 using IDataColumn = ixrinia.Fields.Interfaces.IDataColumn;
+using ixrinia.Utilities.Logging;
 
 namespace ixrinia.ApplicationContext
 {
@@ -71,9 +72,9 @@ namespace ixrinia.ApplicationContext
             {
                 if (!IsAdded)
                 {
-                    return DisplayCategory.Advanced;
+                    return DisplayCategory.EXTENDED;
                 }
-                return DisplayCategory.Simple;
+                return DisplayCategory.UNKNOWNUNPROTECTED;
             }
         }
 

@@ -185,7 +185,7 @@ namespace ixrinia.ApplicationContext
         public override Configuration.DisplayCategory DisplayCategory
         {
             // List views are grouped with the group controls in the designer.
-            get { return Configuration.DisplayCategory.GroupControls; }
+            get { return Configuration.DisplayCategory.EXTENDED; }
         }
 
         [PropertyCode(FieldPropertyCodes.DROPPEDFILES)]
@@ -207,7 +207,7 @@ namespace ixrinia.ApplicationContext
         public IListViewItem FirstVisibleItem {
             get {
                 if (m_FirstVisibleItem == null && ListItems.Count > 0) {
-                    return ListItems[0];
+                    return (IListViewItem)ListItems[0];
                 }
 
                 return m_FirstVisibleItem;
@@ -805,10 +805,10 @@ namespace ixrinia.ApplicationContext
         public string XmlData
         {
             // Missing data reads as an empty string, which deserializes to no columns and no rows.
-            get { return PropertyBag.Get(ListViewPropertyCodes.XMLDATA, string.Empty); }
+            get { return PropertyBag.Get((ushort)ListViewPropertyCodes.XMLDATA, string.Empty); }
             set
             {
-                PropertyBag.Set(ListViewPropertyCodes.XMLDATA, value);
+                PropertyBag.Set((ushort)ListViewPropertyCodes.XMLDATA, value);
                 // The stored string and the cached collections must agree, so any assignment
                 // rebuilds the collections straight away and throws away edits that were never
                 // persisted.
@@ -946,7 +946,7 @@ namespace ixrinia.ApplicationContext
             // other value does nothing. columnIndex does not affect the result.
             if (rowIndex >= 0 && rowIndex < ListItems.Count)
             {
-                FirstVisibleItem = ListItems[rowIndex];
+                FirstVisibleItem = (IListViewItem)ListItems[rowIndex];
             }
 		}
 

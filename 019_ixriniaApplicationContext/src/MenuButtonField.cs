@@ -9,11 +9,12 @@ using ixrinia.Recognition;
 using ixrinia.Repository.Interfaces;
 using ixrinia.Utilities;
 using DisplayCategory = ixrinia.Configuration.DisplayCategory;
+using ixrinia.Communications;
 
 namespace ixrinia.ApplicationContext
 {
     [ObjectClass(ObjectClass.Recognition | ObjectClass.Application | ObjectClass.Fields)]
-    [ControlType(ControlType.Button, true)]
+    [ControlType(ControlType.MenuButton, true)]
     [ControlDesigner("MenuButtonControlDesigner")]
     [DefaultProperty("Caption")]
     public class MenuButtonField : Field, IMenuButtonField, IObjectMetaInfoAccessor, IBuddyFacet, ICaptionFacet, IMnemonicFacet
@@ -22,7 +23,7 @@ namespace ixrinia.ApplicationContext
         /// Creates a new host field of type Button on the screen's host screen for a button that
         /// has none.
         /// </summary>
-        public MenuButtonField(Screen screen) : this(screen, new HostField(screen.HostScreen) { Type = FieldType.Button })
+        public MenuButtonField(Screen screen) : this(screen, new HostField(screen.HostScreen) { Type = FieldType.MenuButton })
         {
         }
         public MenuButtonField(Screen screen, HostField hostField) : base(screen, hostField)
@@ -432,7 +433,7 @@ namespace ixrinia.ApplicationContext
         [Description("Gets or sets the width of the control (in pixels).")]
         [DefaultValue(80)]
         [PropertyCode(FieldPropertyCodes.Width)]
-        [PropertyType(PropertyTypeCode.Int32)]
+        [PropertyTypeCode(PropertyTypeCode.Int32)]
         [PropertyEditor("IntegerPropertyEditor")]
         public int? Width
         {
@@ -485,7 +486,7 @@ namespace ixrinia.ApplicationContext
             FindMenuEntry();
         }
 
-        public override DisplayCategory DisplayCategory { get { return DisplayCategory.Button; } }
+        public override DisplayCategory DisplayCategory { get { return DisplayCategory.EXTENDED; } }
 
         internal override Size GetDefaultSize()
         {

@@ -9,7 +9,6 @@ using System.Threading;
 using ixrinia.Utilities;
 using ixrinia.Communications;
 using ixrinia.Objects;
-using ixrinia.Utilities.Legacy;
 using ixrinia.Resources;
 
 using Value = ixrinia.Objects.Value;

@@ -994,7 +994,7 @@ namespace ixrinia.ApplicationContext
             // are treated as utility objects.
             get
             {
-                return IsAdded ? DisplayCategory.Normal : DisplayCategory.Utility;
+                return IsAdded ? DisplayCategory.BACKGROUND : DisplayCategory.UNKNOWNUNPROTECTED;
             }
         }
 

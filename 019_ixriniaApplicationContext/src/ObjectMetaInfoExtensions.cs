@@ -1,4 +1,3 @@
-using ixrinia.ApplicationContext.Translate;
 using System;
 using System.Linq;
 

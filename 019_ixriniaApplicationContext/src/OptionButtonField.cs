@@ -771,7 +771,7 @@ namespace ixrinia.ApplicationContext
 		/// Gets the display category (section) of the object.
 		/// </summary>
 		/// <value>The display category.</value>
-		public override DisplayCategory DisplayCategory => DisplayCategory.OptionButton;
+		public override DisplayCategory DisplayCategory => DisplayCategory.UNKNOWNUNPROTECTED;
 
 	    /// <summary>
 	    /// Gets the metadata-aware information used to inform the user about property values of the object in which the metadata is embedded.
@@ -964,7 +964,7 @@ namespace ixrinia.ApplicationContext
 		{
 			if ( !string.IsNullOrWhiteSpace( BuddyControl ) )
 			{
-				return Screen.FindFieldByName( BuddyControl );
+				return Screen.FindFieldByName( BuddyControl ) as Field;
 			}
 			return null;
 		}

@@ -5,7 +5,6 @@ using Autofac;
 using ixrinia.Configuration;
 using ixrinia.Fields;
 using ixrinia.Objects;
-using ixrinia.Objects.Extensions;
 using ixrinia.Recognition;
 using ixrinia.Utilities;
 
@@ -241,7 +240,7 @@ namespace ixrinia.ApplicationContext
         /// </summary>
         internal override Size GetDefaultSize() => new Size(120, 120);
 
-        public override DisplayCategory DisplayCategory => DisplayCategory.Planned;
+        public override DisplayCategory DisplayCategory => DisplayCategory.EXTENDED;
 
         #region Implementation of IObjectMetaInfoAccessor
 

@@ -5,6 +5,7 @@ using ixrinia.Utilities;
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using ixrinia.Communications;
 
 namespace ixrinia.ApplicationContext
 {
@@ -590,7 +591,7 @@ namespace ixrinia.ApplicationContext
     /// Picture boxes are grouped with buttons, in line with their click, hover and pressed
     /// behaviour.
     /// </summary>
-    public override DisplayCategory DisplayCategory => DisplayCategory.Button;
+    public override DisplayCategory DisplayCategory => DisplayCategory.EXTENDED;
 
     //-----------------------------------------------------------------------------------------------
     public TriggerResult Click()

@@ -196,7 +196,7 @@ namespace ixrinia.ApplicationContext
 
         public override DisplayCategory DisplayCategory
         {
-            get { return DisplayCategory.Primary; }
+            get { return DisplayCategory.EXTENDED; }
         }
 
         /// <summary>

@@ -151,17 +151,17 @@ namespace ixrinia.ApplicationContext
                                     {
                                         if (String.Compare("Input", ptr.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                                         {
-                                            iDir = (int)RPCParameterDefinition.Direction.Input;
+                                            iDir = (int)RPCParameterDefinition.PRM_INPUT;
                                             state = STATE_NAME;
                                         }
                                         else if (String.Compare("Output", ptr.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                                         {
-                                            iDir = (int)RPCParameterDefinition.Direction.Output;
+                                            iDir = (int)RPCParameterDefinition.PRM_OUTPUT;
                                             state = STATE_NAME;
                                         }
                                         else if (String.Compare("InputOutput", ptr.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                                         {
-                                            iDir = (int)RPCParameterDefinition.Direction.InputOutput;
+                                            iDir = (int)RPCParameterDefinition.PRM_INOUT;
                                             state = STATE_NAME;
                                         }
                                         else
@@ -272,7 +272,7 @@ namespace ixrinia.ApplicationContext
                                             // User types are checked only after the table has no
                                             // match.
                                             if ((iType == 0) && runtimeEnvironment.UserTypes.FindIgnoreCase(ptr.ToString()) != null)
-                                                iType = RemoteProc.pRemoteUDT;
+                                                iType = ixrinia.Objects.ElementType.VSTRUCT;
                                             if (iType == 0)
                                             {
                                                 // Cleanup return code on error
@@ -281,7 +281,7 @@ namespace ixrinia.ApplicationContext
                                             }
                                             // Only string types move on to read a length. All
                                             // other types finish the argument.
-                                            if (iType != RemoteProc.pRemoteSTR)
+                                            if (iType != ixrinia.Objects.ElementType.VCHAR_P)
                                                 state = 3;
                                             else state = 4;
                                         }

@@ -1,7 +1,6 @@
 using ixrinia.Objects;
 using ixrinia.Repository.Interfaces;
 using ixrinia.License;
-using ixrinia.License.Abstractions;
 using ixrinia.Communications;
 using ixrinia.Runtime;
 using ixrinia.Utilities;
@@ -10,6 +9,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading;
+using ICredentialsProvider = ixrinia.Communications.ICredentialsProvider;
+using LicenseException = ixrinia.License.LicenseException;
 
 namespace ixrinia.ApplicationContext
 {
@@ -110,7 +111,7 @@ namespace ixrinia.ApplicationContext
             // and the encryption flag is set to match.
             string value = ConnectionParameterConverter.ToString("Network Port", connection.IsRPCSecure ? connection.RPCSecurePort : connection.RPCPort);
             alteredConnectionParams["Network Port"] = value;
-            value = ConnectionParameterConverter.ToString("Use Encryption for Data", connection.IsRPCSecure ? true : false);
+            value = ConnectionParameterConverter.ToString("Use Encryption for Data", connection.IsRPCSecure ? 1 : 0);
             alteredConnectionParams.Add("Use Encryption for Data", value);
         }
 
@@ -227,11 +228,11 @@ namespace ixrinia.ApplicationContext
                 // the in-quote flag, so "a,b",c yields two arguments.
                 while (true)
                 {
-                    if (advancer == '\"')
+                    if ((char)advancer == '\"')
                     {
                         kvbInQuote = !kvbInQuote;  //skip past quotation marks
                     }
-                    else if (advancer == '\0' || (advancer == ',' && !kvbInQuote))
+                    else if ((char)advancer == '\0' || ((char)advancer == ',' && !kvbInQuote))
                     {
                         break;
                     }
@@ -245,7 +246,7 @@ namespace ixrinia.ApplicationContext
                     throw new NewlookRuntimeEnumException<RuntimeErrors>(RuntimeErrors.INVALID_ARG, procedure, Convert.ToString(i + 1));
                 }
 
-                if (advancer == '\0')
+                if ((char)advancer == '\0')
                 {
                     //Do not want to override the value with a value that would result iter being one more than the end of the array.
                     advancer = StringIterator.Null;
@@ -262,14 +263,14 @@ namespace ixrinia.ApplicationContext
                 //   iter -> point to the start of the expression
 
                 //Skip over leading whitespace.
-                while (char.IsWhiteSpace(iter))
+                while (char.IsWhiteSpace((char)iter))
                 {
                     iter++;
                 }
 
                 // Return parameters must be assignable targets, so their text is resolved as an
                 // lvalue; other parameters are evaluated once and wrapped in an unnamed variable.
-                if (parmList[i].ParmUsage == ParmUsage.Return || parmList[i].ParmUsage == ParmUsage.ReturnEmpty)
+                if (parmList[i].ParmUsage == RPCParameter.PRM_INOUT || parmList[i].ParmUsage == RPCParameter.PRM_OUTPUT)
                 {
                     // calculate lvalue
                     var expression = iter.ToString();
@@ -432,7 +433,7 @@ namespace ixrinia.ApplicationContext
                 j = i;
                 i++;
                 var parm = pParmList[j];
-                if (parm.ParmUsage == ParmUsage.Return || parm.ParmUsage == ParmUsage.ReturnEmpty)
+                if (parm.ParmUsage == RPCParameter.PRM_INOUT || parm.ParmUsage == RPCParameter.PRM_OUTPUT)
                 {
                     lvalue.Set(parm.Val);
                 }

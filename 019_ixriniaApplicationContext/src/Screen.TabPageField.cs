@@ -597,7 +597,7 @@ namespace ixrinia.ApplicationContext
                 // Under the Material skin the page reports no display category; every other skin
                 // reports TabPage. The comparison is an exact, case-sensitive match on the skin
                 // name.
-                return Screen.Settings.Display.Skin == "Material" ? DisplayCategory.None : DisplayCategory.TabPage;
+                return Screen.Settings.Display.Skin == "Material" ? DisplayCategory.BACKGROUND : DisplayCategory.EXTENDED;
             }
         }
 

@@ -10,11 +10,8 @@ using System.Linq;
 namespace ixrinia.ApplicationContext
 {
     using System.Collections.Concurrent;
-    using Collections.Generic;
-    using Collections.Enumerable;
     using Communications;
     using Configuration;
-    using Execution;
     using Fields;
     using Fields.Interfaces;
     using License;
@@ -126,7 +123,15 @@ namespace ixrinia.ApplicationContext
             , ILicenseProvider licenseProvider
             , IEventQueue eventQueue       = null
         ) : this(new HostScreen(recognitionConfiguration, repository, hostScreenData), recognitionConfiguration, settings, repository, fieldFactory, layoutManager, createRuntimeEnvironment, licenseProvider, eventQueue)
-        {}
+        {
+            // An Open Access job screen is laid out from the job data; a copy of the data as
+            // received is kept, which Reload applies again.
+            if (hostScreenData is JobData jobData)
+            {
+                ScreenDataOriginal = jobData.Clone();
+                jobData.ApplyJobData(HostScreen);
+            }
+        }
 
         /// <summary>
         /// Takes the HostScreen first, so m_Fields can be filled by its change events once the
@@ -768,7 +773,7 @@ namespace ixrinia.ApplicationContext
         {
             // The repository default is used first. Without one, the colour comes from the current
             // display scheme's normal background.
-            get => (LookColor)this[nameof(BackColor), BackColorDefault ?? DisplayAttributes.BackgroundColor(DisplayCategory.Normal, 0x720000)];
+            get => (LookColor)this[nameof(BackColor), BackColorDefault ?? DisplayAttributes.BackgroundColor(DisplayCategory.BACKGROUND, 0x720000)];
             set => SetColor(ScreenPropertyCodes.BackColor, value);
         }
 
@@ -2393,7 +2398,7 @@ namespace ixrinia.ApplicationContext
         [Browsable(false)]
         public string Version => (string)this[nameof(Version)];
 
-        public Version OverrideVersion
+        public System.Version OverrideVersion
         {
             get
             {
@@ -2402,7 +2407,7 @@ namespace ixrinia.ApplicationContext
                 string versionString = Version;
                 if (!string.IsNullOrEmpty(versionString))
                 {
-                    if (System.Version.TryParse(versionString, out Version result))
+                    if (System.Version.TryParse(versionString, out System.Version result))
                         return result;
 
                     DebugSingleton.Trace(LogCategory.App, "Unable to parse screen override version: {0}.", versionString);
@@ -2609,7 +2614,7 @@ namespace ixrinia.ApplicationContext
         [PropertyTypeCode(PropertyTypeCode.Bytes)]
         public byte[] LayoutColumnArray
         {
-            get => GetPointer(ScreenPropertyCodes.LayoutRows);
+            get => GetPointer(ScreenPropertyCodes.LayoutRows, null);
             set => SetPointer(ScreenPropertyCodes.LayoutRows, value);
         }
 
@@ -2618,7 +2623,7 @@ namespace ixrinia.ApplicationContext
         [PropertyTypeCode(PropertyTypeCode.Bytes)]
         public byte[] LayoutRowArray
         {
-            get => GetPointer(ScreenPropertyCodes.LayoutChars);
+            get => GetPointer(ScreenPropertyCodes.LayoutChars, null);
             set => SetPointer(ScreenPropertyCodes.LayoutChars, value);
         }
 
@@ -3096,7 +3101,7 @@ namespace ixrinia.ApplicationContext
         /// </summary>
         public void EnumFields(EnumFieldDelegate enumFieldDelegate, EnumOrder order)
         {
-            List<FieldPair> fields = m_Fields.Where(field => !field.HostField.IsZapped && field.Type != FieldType.Undefined).Select(field => new FieldPair(field)).ToList();
+            List<FieldPair> fields = m_Fields.Where(field => !field.HostField.IsZapped && field.Type != ControlType.Unknown).Select(field => new FieldPair(field)).ToList();
 
             for (int iFirst = 0; iFirst < fields.Count; iFirst++)
             {
@@ -3529,7 +3534,7 @@ namespace ixrinia.ApplicationContext
             }
 
             screenID.ModifiedBy = options.UserName;
-            screenID.DateModified = DateTime.Now;
+            screenID.DateModified = System.DateTime.Now;
 
             HostScreen.ScreenID = screenID;
             PersistProperties(isCopying: false);
@@ -4081,7 +4086,7 @@ namespace ixrinia.ApplicationContext
             if (field.HostField.Type == FieldType.Prompt)
             {
                 m_MessageDefaultValue = field.HostField.VisibleText;
-                LookColor color = DisplayAttributes.ForegroundColor(DisplayCategory.Prompt, field.HostField.HostAttribute.ToUInt32());
+                LookColor color = DisplayAttributes.ForegroundColor(DisplayCategory.UNKNOWNPROTECTED, field.HostField.HostAttribute.ToUInt32());
                 m_MessageForeColor = color;
             }
             else

@@ -1,5 +1,6 @@
 using ixrinia.Fields;
 using ixrinia.Fields.Interfaces;
+using ixrinia.Communications;
 
 namespace ixrinia.ApplicationContext;
 

@@ -1,6 +1,7 @@
 using ixrinia.Fields.Interfaces;
 using ixrinia.Utilities;
 using System.Collections.Generic;
+using ixrinia.Fields;
 
 namespace ixrinia.ApplicationContext
 {

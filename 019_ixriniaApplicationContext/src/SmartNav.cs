@@ -478,7 +478,7 @@ namespace ixrinia.ApplicationContext
 		{
 			get
 			{
-				return DisplayCategory.Buttons;
+				return DisplayCategory.EXTENDED;
 			}
 		}
 

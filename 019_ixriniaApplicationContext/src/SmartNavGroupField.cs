@@ -217,7 +217,7 @@ namespace ixrinia.ApplicationContext
 				// set, changing the caption raises no Summary notification here.
 				if (String.IsNullOrEmpty(Name))
 				{
-					OnPropertyChanged(new string[] { "Summary" });
+					OnPropertyChanged("Summary");
 				}
 			}
 		}
@@ -543,7 +543,7 @@ namespace ixrinia.ApplicationContext
 			get
 			{
 				// The group is grouped with dialogs for display purposes.
-				return DisplayCategory.Dialog;
+				return DisplayCategory.EXTENDED;
 			}
 		}
 

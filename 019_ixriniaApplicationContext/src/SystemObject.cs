@@ -40,6 +40,19 @@ namespace ixrinia.ApplicationContext
             StaticObjectMetaInfo = new ObjectMetaInfo(typeof(SystemObject));
         }
 
+        /// <summary>
+        /// The key queue is for derived objects that send keys themselves (this class refuses
+        /// SendKeys without an application).
+        /// </summary>
+        public SystemObject(IDisplayManager displayManager, IRepository repository, IRuntimeEnvironment runtimeEnvironment, IEventQueue eventQueue, IKeyQueue keyQueue = null, ILoggerFactory loggerFactory = null)
+        {
+            DisplayManager = displayManager;
+            Repository = repository;
+            RuntimeEnvironment = runtimeEnvironment;
+            EventQueue = eventQueue ?? EmptyEventQueue.Default;
+            Logger = (loggerFactory ?? NullLoggerFactory.Instance).CreateLogger(LogCategory.System);
+        }
+
         private void FlagContextWillChange()
         {
             if (!EventQueue.IsProcessingEvents) return;

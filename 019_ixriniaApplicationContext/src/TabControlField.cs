@@ -639,7 +639,7 @@ namespace ixrinia.ApplicationContext
 
 		public override DisplayCategory DisplayCategory
 		{
-			get { return DisplayCategory.Data; }
+			get { return DisplayCategory.UNKNOWNUNPROTECTED; }
 		}
 
 

@@ -12,7 +12,7 @@ using ixrinia.Configuration;
 using ixrinia.Fields;
 using ixrinia.Fields.Interfaces;
 using ixrinia.Objects;
-using ixrinia.ResourceStrings;
+using ixrinia.Resources;
 using ixrinia.Runtime;
 using ixrinia.Repository.Interfaces;
 using ixrinia.OpenAccess;
@@ -153,7 +153,7 @@ namespace ixrinia.ApplicationContext
         [Advanced]
         public bool DisplayHostLineBreak
         {
-            get { return this["DisplayHostLineBreak", false]; }
+            get { return (bool)this["DisplayHostLineBreak", false]; }
             set
             {
                 // Text is reported as changed because the Text getter's result depends on this
@@ -219,7 +219,7 @@ namespace ixrinia.ApplicationContext
         [PropertyCode(FieldPropertyCodes.ForeColor)]
         public LookColor ForeColor
         {
-            get { return this["ForeColor", ForeColorDefault]; }
+            get { return (LookColor)this["ForeColor", ForeColorDefault]; }
             set { this["ForeColor"] = value; }
         }
 
@@ -256,7 +256,7 @@ namespace ixrinia.ApplicationContext
         [Advanced]
         public bool GroupStart
         {
-            get { return this["GroupStart"]; }
+            get { return (bool)this["GroupStart"]; }
             set { this["GroupStart"] = value; }
         }
 
@@ -272,7 +272,7 @@ namespace ixrinia.ApplicationContext
         [Advanced]
         public InputType InputType
         {
-            get { return this["InputType"]; }
+            get { return (InputType)this["InputType"]; }
             set { this["InputType"] = value; }
         }
 
@@ -295,7 +295,7 @@ namespace ixrinia.ApplicationContext
         [PropertyCode(FieldPropertyCodes.MaxLength)]
         public int MaxLength
         {
-            get { return this["MaxLength", MaxLengthDefault]; }
+            get { return (int)this["MaxLength", MaxLengthDefault]; }
             set { this["MaxLength"] = value; }
         }
         /// <summary>
@@ -317,7 +317,7 @@ namespace ixrinia.ApplicationContext
         [PropertyCode(FieldPropertyCodes.MultiLine)]
         public bool MultiLine
         {
-            get { return this["MultiLine", MultiLineDefault]; }
+            get { return (bool)this["MultiLine", MultiLineDefault]; }
             set { this["MultiLine"] = value; }
         }
         /// <summary>
@@ -433,7 +433,7 @@ namespace ixrinia.ApplicationContext
         [SupportedProduct(SupportedProduct.JavaScreenDropin)]
         public bool SpellCheck
         {
-            get { return this["SpellCheck"]; }
+            get { return (bool)this["SpellCheck"]; }
             set { this["SpellCheck"] = value; }
         }
 
@@ -444,7 +444,7 @@ namespace ixrinia.ApplicationContext
         [Advanced]
         public override bool TabStop
         {
-            get { return this["TabStop", TabStopDefault]; }
+            get { return (bool)this["TabStop", TabStopDefault]; }
             set { this["TabStop"] = value; }
         }
 
@@ -529,7 +529,7 @@ namespace ixrinia.ApplicationContext
         [PropertyCode(FieldPropertyCodes.Uppercase)]
         public bool Uppercase
         {
-            get { return this["Uppercase", UppercaseDefault]; }
+            get { return (bool)this["Uppercase", UppercaseDefault]; }
             set { this["Uppercase"] = value; }
         }
         /// <summary>
@@ -577,7 +577,7 @@ namespace ixrinia.ApplicationContext
         /// </summary>
         public override DisplayCategory DisplayCategory
         {
-            get { return GetBoolean(FieldPropertyCodes.MultiLine, Class == FieldClass.DatePickerInput) ? DisplayCategory.TextArea : IsAdded ? DisplayCategory.TextBoxLocateRow : Class == FieldClass.FixedLayoutScreen || Class == FieldClass.UnProtected ? DisplayCategory.TextBoxLocatePosition : DisplayCategory.TextBox; }
+            get { return GetBoolean(FieldPropertyCodes.MultiLine, Class == FieldClass.DatePickerInput) ? DisplayCategory.UNKNOWNUNPROTECTED : IsAdded ? DisplayCategory.UNKNOWNUNPROTECTED : Class == FieldClass.FixedLayoutScreen || Class == FieldClass.UnProtected ? DisplayCategory.FIXEDUNPROTECTED : DisplayCategory.UNKNOWNUNPROTECTED; }
         }
 
         /// <summary>

@@ -326,7 +326,7 @@ namespace ixrinia.ApplicationContext
             return new Size(88, 25);
         }
 
-        public override DisplayCategory DisplayCategory => DisplayCategory.Regular;
+        public override DisplayCategory DisplayCategory => DisplayCategory.EXTENDED;
 
         string IObjectMetaInfoAccessor.ObjectName => base.ObjectName;
     }

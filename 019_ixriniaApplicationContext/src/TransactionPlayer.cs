@@ -17,7 +17,9 @@ using ixrinia.Objects;
 using ixrinia.Communications;
 using ixrinia.Runtime;
 using ixrinia.Resources;
-using ixrinia.ResourceStrings;
+using ixrinia.Resources;
+using System.Windows.Threading;
+using Action = System.Action;
 
 namespace ixrinia.ApplicationContext
 {
@@ -393,7 +395,7 @@ namespace ixrinia.ApplicationContext
 				try
 				{
 					var result = m_EventQueue.TriggerEvent(m_Transaction.OnStart);
-					if (result == EventQueue.CancelEvent)
+					if (result == TriggerResult.CancelEvent)
 					{
 						string msg = ErrorMessage.Format(RuntimeErrors.TransactionStepFailed, m_Transaction.OnStart);
 						if (NotifyAbort(msg)) return false;
@@ -910,7 +912,7 @@ namespace ixrinia.ApplicationContext
 					"TRANSACTION PLAYER: Using {0} step: {1}",
 					new object[] {m_TemporaryTrans != null ? "temporary " : m_Transaction.Name, trans_step.Name});
 
-				if (EventQueue.CancelEvent == m_EventQueue.TriggerEvent(trans_step.OnReceive))
+				if (TriggerResult.CancelEvent == m_EventQueue.TriggerEvent(trans_step.OnReceive))
 				{
 					throw new NewlookRuntimeEnumException<RuntimeErrors>(
 						RuntimeErrors.TransactionStepFailed, trans_step.OnReceive, "CancelEvent");
@@ -961,7 +963,7 @@ namespace ixrinia.ApplicationContext
 				Field autoEnterField = SendFieldValues(screen);
 
 				// A "CancelEvent" will cause the aid key NOT to be sent.
-				if (EventQueue.CancelEvent == m_EventQueue.TriggerEvent(trans_step.OnSend))
+				if (TriggerResult.CancelEvent == m_EventQueue.TriggerEvent(trans_step.OnSend))
 				{
 					throw new NewlookRuntimeEnumException<RuntimeErrors>(
 						RuntimeErrors.TransactionStepFailed, trans_step.OnSend, "CancelEvent");
@@ -1101,7 +1103,7 @@ namespace ixrinia.ApplicationContext
 				case FieldType.CheckBox:
 				case FieldType.RadioButton:
 				case FieldType.ListBox:
-					if (ObjectMetaInfo.TryGetProperty(field, nameof(Field.Value), out var val))
+					if (ObjectMetaInfo.TryGetProperty(field, nameof(CheckBoxField.Value), out var val))
 					{
 						if (val is string s)
 						{
@@ -1187,7 +1189,7 @@ namespace ixrinia.ApplicationContext
 				if (locatedById != null && field != locatedById && locatedById.HostField.Type == FieldType.CheckBox)
 				{
 					locatedById.HostField.OutputText = "1"; // Check it
-					ObjectMetaInfo.SetProperty(locatedById, nameof(Field.Value), locatedById.HostField.OutputText);
+					ObjectMetaInfo.SetProperty(locatedById, nameof(CheckBoxField.Value), locatedById.HostField.OutputText);
 				}
 
 				// The masked copy is used only for tracing; the field itself receives the unmasked

@@ -77,7 +77,7 @@ namespace ixrinia.ApplicationContext
 			set { base.CssClass = value; }
 		}
 
-		public override DisplayCategory DisplayCategory => DisplayCategory.TreeView;
+		public override DisplayCategory DisplayCategory => DisplayCategory.EXTENDED;
 
 		[PropertyCode(FieldPropertyCodes.DROPPEDFILES), ReadOnly (true), RuntimeOnly]
 		public Collection DroppedFiles

@@ -1,4 +1,3 @@
-using Globals;
 using ixrinia.ApplicationContext;
 using ixrinia.Configuration;
 using ixrinia.Fields;
@@ -372,7 +371,7 @@ namespace ixrinia.ApplicationContext
 
         #region DisplayCategory...
 
-        public override DisplayCategory DisplayCategory { get { return DisplayCategory.NonDisplay; } }
+        public override DisplayCategory DisplayCategory { get { return DisplayCategory.NONDISPLAY; } }
 
         #endregion
 
@@ -470,7 +469,7 @@ namespace ixrinia.ApplicationContext
             // The name is resolved through BuddyControl, so a linked field's generated name or
             // position is found too.
             if (!string.IsNullOrWhiteSpace(BuddyControl))
-                return Screen.FindFieldByName(BuddyControl);
+                return Screen.FindFieldByName(BuddyControl) as Field;
 
             return null;
         }
@@ -530,7 +529,7 @@ namespace ixrinia.ApplicationContext
 
             if (!string.IsNullOrEmpty(BuddyControl))
             {
-                buddy = Screen.FindFieldByName(BuddyControl);
+                buddy = Screen.FindFieldByName(BuddyControl) as Field;
                 if (buddy != null)
                 {
                     object bvalue;

@@ -240,7 +240,12 @@ namespace ixrinia.ApplicationContext
 		/// </summary>
 		OnActivate = 50,
 
-		OnDeactivate = 51
+		OnDeactivate = 51,
+
+		/// <summary>
+		/// The form shown now (read by the global object lookup).
+		/// </summary>
+		ActiveForm = 52
 	}
 
 	/// <summary>
@@ -575,7 +580,12 @@ namespace ixrinia.ApplicationContext
 		/// Session data will be disconnected from both the display and
 		/// printer windows.
 		/// </summary>
-		Both
+		Both,
+
+		/// <summary>
+		/// The option a Disconnect without argument uses: the display.
+		/// </summary>
+		Default = Display
 	}
 
 	/// <summary>
@@ -723,7 +733,12 @@ namespace ixrinia.ApplicationContext
 		/// Event handler terminates dispatching of event with 
 		/// an exception when event handler context is NULL.
 		/// </summary>
-		NoContextError = 0x00080000
+		NoContextError = 0x00080000,
+
+		/// <summary>
+		/// The event runs in the context of the application object; leaving a context clears it.
+		/// </summary>
+		ApplicationObject11Context = 0x00100000
 	}
 
 	/// <summary>

@@ -163,7 +163,7 @@ namespace ixrinia.ApplicationContext
         {
             // Text and Tag live in the first subitem, so an item with no cells reports empty
             // strings.
-            get => Count >= 1 ? this[0].Tag : string.Empty;
+            get => Count >= 1 ? ((ListViewSubItem)this[0]).Tag : string.Empty;
             set
             {
                 // A first cell is created on demand so setting Tag on an empty item still stores
@@ -172,13 +172,13 @@ namespace ixrinia.ApplicationContext
                 {
                     Add(new ListViewSubItem(this, ""));
                 }
-                this[0].Tag = value;
+                ((ListViewSubItem)this[0]).Tag = value;
             }
         }
         [PropertyCode(ListViewItemProperties.LISTITEMPROP_TEXT), DefaultValue("")]
         public string Text
         {
-            get => Count >= 1 ? this[0].Text : string.Empty;
+            get => Count >= 1 ? ((ListViewSubItem)this[0]).Text : string.Empty;
             set
             {
                 // As with Tag, the first cell is created if missing before the text is stored.
@@ -186,7 +186,7 @@ namespace ixrinia.ApplicationContext
                 {
                     Add(new ListViewSubItem(this, ""));
                 }
-                this[0].Text = value;
+                ((ListViewSubItem)this[0]).Text = value;
             }
         }
 

@@ -2,7 +2,6 @@ using ixrinia.ApplicationContext;
 using ixrinia.Objects;
 using ixrinia.Resources;
 using ixrinia.Runtime;
-using ixrinia.Runtime.Internal;
 using ixrinia.Utilities;
 using System;
 using System.Data.OleDb;

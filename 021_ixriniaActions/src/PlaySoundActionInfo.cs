@@ -1,5 +1,6 @@
 using ixrinia.ApplicationContext;
 using ixrinia.Objects;
+using ixrinia.Resources;
 using ixrinia.Runtime;
 
 namespace ixrinia.Actions

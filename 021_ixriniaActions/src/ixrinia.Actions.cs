@@ -2,14 +2,12 @@ using System;
 using System.IO;
 using Autofac;
 using ixrinia.ApplicationContext;
-using ixrinia.ApplicationContext.Internal;
 using ixrinia.Communications;
 using ixrinia.License;
 using ixrinia.NativeActions;
 using ixrinia.Objects;
 using ixrinia.Resources;
 using ixrinia.Runtime;
-using ixrinia.Runtime.Internal;
 using ixrinia.Utilities;
 using Action = ixrinia.Runtime.Action;
 

@@ -9,11 +9,38 @@ namespace ixrinia.Objects
       /// <summary>
       /// register defaults to true. Passing false still records the type code.
       /// </summary>
-      public ControlTypeAttribute(ControlType typeCode, bool register = true)
+      public ControlTypeAttribute(ControlType typeCode, bool register = true, bool exposeWrapProperty = false, bool dynamic = false)
       {
          this.TypeCode = typeCode;
          this.ShouldRegister = register;
+         this.ExposeWrapProperty = exposeWrapProperty;
+         this.Dynamic = dynamic;
       }
+
+      /// <summary>
+      /// The form ixrinia.ApplicationContext's container controls use (the type code given as an
+      /// object).
+      /// </summary>
+      public ControlTypeAttribute(object typeCode, bool register = true, bool haveChildren = false)
+         : this((ControlType)typeCode, register)
+      {
+         this.HaveChildren = haveChildren;
+      }
+
+      /// <summary>
+      /// The control shows a Wrap property.
+      /// </summary>
+      public bool ExposeWrapProperty { get; }
+
+      /// <summary>
+      /// The control's children are added at run time.
+      /// </summary>
+      public bool Dynamic { get; }
+
+      /// <summary>
+      /// The control holds child controls of its own.
+      /// </summary>
+      public bool HaveChildren { get; }
 
       public ControlType TypeCode
       {

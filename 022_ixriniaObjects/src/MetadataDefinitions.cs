@@ -1045,6 +1045,15 @@ namespace ixrinia.Objects
         CFumkPieChart = GooglePieChart,
         CFumkVerticalBarChart = GoogleBarChart,
         CFumkMenuButton = MenuButton,
+        // Names of the designer's insert commands (027).
+        ActiveXControl = ActiveX,
+        DateField = DateCombo,
+        GroupBox = Frame,
+        MenuItem = MenuButton,
+        Navigation = SmartNav,
+        Picture = PictureBox,
+        TextField = TextBox,
+        Updown = UpDown,
 
         // Kinds of recognised host fields and other controls that have no control of their own
         // here; each has its own code.

@@ -698,6 +698,48 @@ namespace ixrinia.Recognition
 			return true;
 		}
 		/// <summary>
+		/// Takes over the other field's class, type, attributes, positions, sizes, texts and flags,
+		/// then its properties (the open-access ones when includeOpenAccess). The screen, the index
+		/// and the links to other fields (parent, link, next) stay this field's own.
+		/// </summary>
+		public void Copy(HostField source, bool includeOpenAccess)
+		{
+			if (Equals(source)) return;
+
+			m_Class = source.m_Class;
+			m_Type = source.m_Type;
+			m_HostAttribute = source.m_HostAttribute;
+			m_Ffw = source.m_Ffw;
+			m_iRow = source.m_iRow;
+			m_iCol = source.m_iCol;
+			m_iLen = source.m_iLen;
+			m_iOrigLen = source.m_iOrigLen;
+			m_iHeight = source.m_iHeight;
+			m_iWidth = source.m_iWidth;
+			m_iOutRow = source.m_iOutRow;
+			m_iOutCol = source.m_iOutCol;
+			m_iOutLen = source.m_iOutLen;
+			m_iOutCnt = source.m_iOutCnt;
+			m_iAlignRow = source.m_iAlignRow;
+			m_iAlignCol = source.m_iAlignCol;
+			m_iAlignLen = source.m_iAlignLen;
+			m_iAlignHeight = source.m_iAlignHeight;
+			m_iAlignWidth = source.m_iAlignWidth;
+			m_xAlign = source.m_xAlign;
+			m_iKey = source.m_iKey;
+			m_cMnemonic = source.m_cMnemonic;
+			m_DbcsType = source.m_DbcsType;
+			m_IsRightToLeft = source.m_IsRightToLeft;
+			m_dwID = source.m_dwID;
+			m_ChoiceValues = source.m_ChoiceValues;
+			m_ChoiceDescriptions = source.m_ChoiceDescriptions;
+			m_InitialText = source.m_InitialText;
+			m_OutputText = source.m_OutputText;
+			m_Text = source.m_Text;
+			m_dwFlags = source.m_dwFlags;
+			CopyPropertiesFrom(source, includeOpenAccess);
+		}
+		/// <summary>
 		/// Applets always count as null. Otherwise only protected TextArea fields, or protected
 		/// Option fields with no text and no reverse or underline, count as null.
 		/// </summary>

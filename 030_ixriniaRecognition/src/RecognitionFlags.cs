@@ -18,6 +18,16 @@ namespace ixrinia.Recognition
         /// Only meaningful together with a screen ID lookup in spectrum mode; otherwise the bit has
         /// no effect described here.
         /// </summary>
-        PreserveProperties = 0x0004  // if spectrum mode, ignore property overrides to screen id
+        PreserveProperties = 0x0004,  // if spectrum mode, ignore property overrides to screen id
+
+        // Flags the application context (019) and the IDE (042) pass; new distinct bits.
+        KeepProperties = 0x0008,
+        ClearGraphical = 0x0010,
+        Apply = 0x0020,
+        GenerateFieldNames = 0x0040,
+        AutoRecognize = 0x0080,
+        AttemptedRecognition = 0x0100,
+        NoSecureProperties = 0x0200,
+        UseScreenNameInSessionCommandScreenRecognition = 0x0400
     }
 }

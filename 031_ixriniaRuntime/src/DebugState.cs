@@ -11,6 +11,10 @@ namespace ixrinia.Runtime
         /// The numbers are fixed values and do not run in sequence.
         /// </summary>
         Paused = 6,
-        Completed = 7
+        Completed = 7,
+        /// <summary>
+        /// A context run from the debugger's console (037 ConsoleWindowViewModel).
+        /// </summary>
+        Debug = 8
     }
 }

@@ -24,5 +24,15 @@ namespace ixrinia.Runtime
         /// Launches edit dialog
         /// </summary>
         ERROR_ACTION_EDIT,
+
+        /// <summary>
+        /// The error was shown; execution continues (037 SessionViewModel's name)
+        /// </summary>
+        Ignore = ERROR_ACTION_CONTINUE,
+
+        /// <summary>
+        /// The run is cancelled (019 MultiSessionRuntimeEnvironment's name)
+        /// </summary>
+        Cancel = ERROR_ACTION_FAIL,
     }
 }

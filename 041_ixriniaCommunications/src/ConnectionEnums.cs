@@ -237,7 +237,10 @@ namespace ixrinia.Communications
 	public enum FtpFormatReturnType
 	{
 		OS400,
-		Unix
+		Unix,
+		// Name ixrinia.ApplicationContext (019) uses for a folder with no list format of its own:
+		// it keeps the path naming (NAMEFMT 1) that is set after connecting.
+		[System.ComponentModel.Browsable(false)] Unknown = Unix
 	}
 	#endregion
 }

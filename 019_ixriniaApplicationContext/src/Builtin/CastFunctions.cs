@@ -1,6 +1,7 @@
 using System;
 using ixrinia.Objects;
 using ixrinia.Utilities;
+using DateTime = System.DateTime;
 
 namespace ixrinia.ApplicationContext.Builtin
 {

@@ -63,7 +63,7 @@ namespace ixrinia.ApplicationContext.Builtin
                     {
                         // Iterator subtraction gives the value length in characters; with no ';'
                         // the value runs to the end of the string.
-                        iValueLen = pEnd - pStart;
+                        iValueLen = (int)(pEnd - pStart);
                     }
                     else
                     {
@@ -88,7 +88,7 @@ namespace ixrinia.ApplicationContext.Builtin
 
                 // Stops after the last entry, either one without '=' or one whose value has no
                 // closing ';', so a trailing entry is still checked once before leaving.
-                if ((pStart == false) || (pEnd == false))
+                if ((!pStart) || (!pEnd))
                 {
                     break;
                 }
@@ -162,7 +162,7 @@ namespace ixrinia.ApplicationContext.Builtin
                 {
                     // The key length is measured before stepping past '=', so the key excludes the
                     // separator; an entry with no '=' treats all remaining text as its key.
-                    iDescLen = pStart - pLook;
+                    iDescLen = (int)(pStart - pLook);
                     pStart++;
                 }
                 else
@@ -176,7 +176,7 @@ namespace ixrinia.ApplicationContext.Builtin
                     pEnd = pStart.Find(';');
                     if (pEnd)
                     {
-                        iValueLen = pEnd - pStart;
+                        iValueLen = (int)(pEnd - pStart);
                     }
                     else
                     {
@@ -195,7 +195,7 @@ namespace ixrinia.ApplicationContext.Builtin
                     }
                 }
 
-                if ((pStart == false) || (pEnd == false))
+                if ((!pStart) || (!pEnd))
                 {
                     break;
                 }
@@ -221,7 +221,7 @@ namespace ixrinia.ApplicationContext.Builtin
                 StringIterator pStart = pLook.Find('=');
                 if (pStart)
                 {
-                    iDescLen = pStart - pLook;
+                    iDescLen = (int)(pStart - pLook);
                     pStart++;
                 }
                 else
@@ -242,7 +242,7 @@ namespace ixrinia.ApplicationContext.Builtin
                     return Objects.Value.From(StringHelper.PadStringWithSpaces((string)pLook, iDescLen));
                 }
 
-                if ((pStart == false) || (pEnd == false))
+                if ((!pStart) || (!pEnd))
                 {
                     break;
                 }

@@ -12,7 +12,7 @@ namespace ixrinia.ApplicationContext.Builtin
             string pResult = null;
             // Looks up locale text by LCID; a zero result means the lookup failed and gives an
             // error value, otherwise the text is upper-cased.
-            if (LocaleInfo.GetLocaleInfo((uint)(int)args[0], 3, ref pResult, 256) != 0)
+            if (LocaleInfo.GetLocaleInfo((uint)(int)args[0], 3, out pResult, 256) != 0)
             {
                 result = Objects.Value.From(pResult.ToUpper());
             }

@@ -4,6 +4,7 @@ using ixrinia.Runtime;
 using ixrinia.Utilities;
 using System;
 using System.Text;
+using ValueType = ixrinia.Objects.ValueType;
 
 namespace ixrinia.ApplicationContext.Builtin
 {
@@ -49,7 +50,7 @@ namespace ixrinia.ApplicationContext.Builtin
 			}
 			else
 			{
-				if (args[0].Type != ValueType.Integer)
+				if ((ValueType)args[0].Type != ValueType.Integer)
 				{
 					return Value.MakeError();
 				}
@@ -212,7 +213,7 @@ namespace ixrinia.ApplicationContext.Builtin
 			}
 			else
 			{
-				if (args[3].Type != ValueType.Boolean)
+				if ((ValueType)args[3].Type != ValueType.Boolean)
 				{
 					return Value.MakeError();
 				}
@@ -872,13 +873,13 @@ namespace ixrinia.ApplicationContext.Builtin
 
 			// Only an Empty type selects the default space; a null of another type goes to the
 			// type check and can give an error.
-			if (args[1].Type == ValueType.Empty)
+			if ((ValueType)args[1].Type == ValueType.Empty)
 			{
 				trimChar = ' ';
 			}
 			else
 			{
-				if (args[1].Type != ValueType.String)
+				if ((ValueType)args[1].Type != ValueType.String)
 				{
 					@result = Value.MakeError();
 					return @result;

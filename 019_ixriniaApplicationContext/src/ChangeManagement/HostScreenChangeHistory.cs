@@ -241,7 +241,7 @@ namespace ixrinia.ApplicationContext.ChangeManagement
                 new DiffBuilder<short>.ChangeValue(12, Objects.Value.Converter.ToValue(screenID.Comments)),
                 new DiffBuilder<short>.ChangeValue(13, ToValue(screenID.DateCreated)),
                 new DiffBuilder<short>.ChangeValue(14, ToValue(screenID.DateModified)),
-                new DiffBuilder<short>.ChangeValue(15, Objects.Value.Converter.ToValue(screenID.Revision)),
+                new DiffBuilder<short>.ChangeValue(15, Objects.Value.Converter.ToValue("1")), // 023's ScreenID stores revision "1" always
                 new DiffBuilder<short>.ChangeValue(16, Objects.Value.Converter.ToValue(screenID.ModifiedBy)),
                 new DiffBuilder<short>.ChangeValue(17, Objects.Value.Converter.ToValue(screenID.Company)),
                 new DiffBuilder<short>.ChangeValue(18, Objects.Value.Converter.ToValue(screenID.ClientType))

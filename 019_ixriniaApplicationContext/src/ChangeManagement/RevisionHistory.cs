@@ -42,9 +42,9 @@ namespace ixrinia.ApplicationContext.ChangeManagement
 
 			// Load up from the database
 			string groupKey = key + "_";
-			// The group prefix must match exactly; otherwise nothing is loaded and the history
-			// starts empty.
-			if (m_Database.FindNearest(14, groupKey) == CIndexDatabase.FindNearestResult.EXACT_MATCH)
+			// Revisions are saved under "key_N", so the bare prefix is never an exact match: the
+			// search lands on the first key after it.
+			if (m_Database.FindNearest(14, groupKey) == CIndexDatabase.FindNearestResult.found_approx_greater)
 			{
 				List<Revision> list = new List<Revision>();
 				do

@@ -33,6 +33,21 @@ namespace ixrinia.ApplicationContext.ChangeManagement
             propertyWriter.WriteNewFormatValue(CHANGE_GROUP, m_Value);
         }
 
+        /// <summary>
+        /// Reads one change back in the order save wrote it. A value of a type the reader does
+        /// not support comes back empty (the stream stays aligned).
+        /// </summary>
+        public static Change load(System.IO.MemoryStream memoryStream)
+        {
+            Objects.PropertyReader reader = new Objects.PropertyReader(new Utilities.BufferReader(memoryStream));
+
+            string tag = reader.ReadText(CHANGE_GROUP);
+            int prop = (int)reader.ReadUnsignedInt64(CHANGE_GROUP);
+            ChangeType changeType = (ChangeType)reader.ReadUnsignedInt64(CHANGE_GROUP);
+            reader.TryReadNewFormatValue(CHANGE_GROUP, out Objects.Value value, out _);
+            return new Change(tag, prop, changeType, value);
+        }
+
         public bool wasAdded()
         { return m_ChangeType == ChangeType.ADD; }
 

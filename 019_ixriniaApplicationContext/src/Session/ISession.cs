@@ -4,8 +4,6 @@ using ixrinia.Objects;
 using ixrinia.Runtime;
 using ixrinia.Utilities;
 using ixrinia.Utilities.Logging;
-using ixrinia.Utilities.Threading;
-using ixrinia.Utilities.Trace;
 
 namespace ixrinia.ApplicationContext.Session
 {

@@ -10,6 +10,7 @@ using ixrinia.Resources;
 using ixrinia.Runtime;
 using ixrinia.Utilities;
 using Value = ixrinia.Objects.Value;
+using ixrinia.RuntimeClient;
 
 namespace ixrinia.ApplicationContext.Session
 {

@@ -66,7 +66,7 @@ namespace ixrinia.ApplicationContext.Session
             SessionProvider.ActiveSessionChanged += OnActiveSessionChanged;
             //实例化初始化实例，并排序（子会话一般都按名字排序）
             SessionProvider.ForEach(session => Add(new ChildSessionObject(session)));
-            Sort(CompareChildSessionObjects);
+            Sort<ChildSessionObject>(CompareChildSessionObjects);
         }
 
         private void OnActiveSessionChanged(object sender, SessionChangedEventArgs e)
@@ -77,7 +77,7 @@ namespace ixrinia.ApplicationContext.Session
         private void OnSessionAdded(object a, SessionAddedEventArgs args)
         {
             Add(new ChildSessionObject(args.AddedSession));
-            Sort(CompareChildSessionObjects);
+            Sort<ChildSessionObject>(CompareChildSessionObjects);
             // An empty property name reports that every property may have changed, since both the
             // count and the order change.
             OnPropertyChanged(string.Empty);
