@@ -28,7 +28,7 @@ namespace ixrinia.RuntimeClient
         /// <summary>
         /// Gets the application configuration settings.
         /// </summary>
-        IIniSettings Settings { get; }
+        ISettings Settings { get; }
 
         /// <summary>
         /// Gets the application user settings.
@@ -53,12 +53,12 @@ namespace ixrinia.RuntimeClient
         /// <summary>
         /// Gets the solution's Connection Manager.
         /// </summary>
-        ConnectionManager ConnectionManager { get; }
+        IConnectionManager ConnectionManager { get; }
 
         /// <summary>
-        /// Gets or sets the filename and path for the solution's "settings.ini" file.
+        /// Gets the filename and path for the solution's "settings.ini" file.
         /// </summary>
-        string SettingsFileName { get; set; }
+        string SettingsFileName { get; }
 
         /// <summary>
         /// Gets a value indicating whether a solution, repository and datasource are loaded.
