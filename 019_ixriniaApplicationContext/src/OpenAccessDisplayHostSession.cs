@@ -50,6 +50,9 @@ namespace ixrinia.OpenAccess
             //
             InternalSession = createDisplayHostSessionFunc();
             InternalSession.Disconnected += OnSessionDisconnected;
+            // The inner session raises Connected before its worker sends the first screen, so the
+            // reader is in place for it (started after ConnectAsync returns, it could miss it).
+            InternalSession.Connected += connection => StartTelnetTask();
 
             //
             // Open Access related stuff

@@ -52,7 +52,7 @@ namespace ixrinia.Tests
         /// <summary>
         /// The solution a program loads: a repository file and the settings beside it.
         /// </summary>
-        private sealed class TestSolution : ISolution
+        internal sealed class TestSolution : ISolution
         {
             public TestSolution(string folder)
             {
@@ -79,7 +79,7 @@ namespace ixrinia.Tests
         /// What a runtime program adds to ApplicationModule (037 RuntimeApplicationModule): the
         /// solution, its settings and the user's credentials.
         /// </summary>
-        private sealed class TestApplicationModule : ApplicationModule
+        internal sealed class TestApplicationModule : ApplicationModule
         {
             private readonly ISolution m_Solution;
 
