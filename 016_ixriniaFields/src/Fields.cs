@@ -248,6 +248,13 @@ namespace ixrinia.Fields
 		[System.ComponentModel.Browsable(false)] BottomRight = AlignBottomRight,
 		[System.ComponentModel.Browsable(false)] RightBottom = AlignBottomRight,
 
+		// Names obderio (040) uses.
+		[System.ComponentModel.Browsable(false)] CenteredTop = AlignTopCenter,
+		[System.ComponentModel.Browsable(false)] CenteredLeft = AlignLeft,
+		[System.ComponentModel.Browsable(false)] Centered = AlignCenter,
+		[System.ComponentModel.Browsable(false)] CenteredRight = AlignRight,
+		[System.ComponentModel.Browsable(false)] CenteredBottom = AlignBottomCenter,
+
         // Names ixrinia.ApplicationContext (019) uses. Label alignments without a counterpart above are new values.
         NotSpecified = 10,
         Auto = 11,
@@ -567,7 +574,10 @@ namespace ixrinia.Fields
         [System.ComponentModel.Browsable(false)] DropDown = ComboDropDown,
 
         // Names ixrinia.ApplicationContext (019) uses.
-        [System.ComponentModel.Browsable(false)] DropDownList = ComboDropDownList
+        [System.ComponentModel.Browsable(false)] DropDownList = ComboDropDownList,
+
+        // Name obderio (040) uses for the editable drop-down.
+        [System.ComponentModel.Browsable(false)] DropDownCombo = ComboDropDown
     }
 
     /// <summary>
@@ -809,7 +819,10 @@ namespace ixrinia.Fields
         eRightSensitized = 10,
         eCenterAcross = 11,
         eCenterProtected = 12,
-        eCenterSensitized = 13
+        eCenterSensitized = 13,
+
+        // Name obderio (040) uses.
+        [System.ComponentModel.Browsable(false)] Center = AlignCenter
     }
 
     /// <summary>
@@ -879,7 +892,10 @@ namespace ixrinia.Fields
         DataEntryStatusLine = 7,
 
         // Name ixrinia.Designer (027) uses for the entry cell of a column made from a host input field.
-        [System.ComponentModel.Browsable(false)] InputText = TextBox
+        [System.ComponentModel.Browsable(false)] InputText = TextBox,
+
+        // Name obderio (040) uses for a numeric entry cell.
+        [System.ComponentModel.Browsable(false)] Numeric = DataEntryNumeric
     }
 
     /// <summary>
@@ -2887,7 +2903,11 @@ namespace ixrinia.Fields
         FramePanel = 1,
 
         // Names ixrinia.ApplicationContext (019) uses.
-        Flat = 2
+        Flat = 2,
+
+        // Names obderio (040) uses: the group box is the frame with its caption, the panel the frame alone.
+        [System.ComponentModel.Browsable(false)] FrameAndLabel = FrameGroupBox,
+        [System.ComponentModel.Browsable(false)] FrameOnly = FramePanel
     }
 
     /// <summary>

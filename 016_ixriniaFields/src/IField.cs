@@ -50,6 +50,11 @@ namespace ixrinia.Fields
         String Tag { get; set; }
         Boolean Visible { get; set; }
         Int32 ZOrder { get; set; }
+        // Position and size in pixels (the web front end, obderio 040, lays controls out with them).
+        Int32 Left { get; set; }
+        Int32 Top { get; set; }
+        Int32 Width { get; set; }
+        Int32 Height { get; set; }
         String CssDisplayCategoryName { get; }
 
         void Copy(IField field);

@@ -21,6 +21,9 @@ namespace ixrinia.Fields
         URL = 13,
 
         // Names ixrinia.ApplicationContext (019) uses.
-        Text = 12
+        Text = 12,
+
+        // Name obderio (040) uses for a plain input.
+        [System.ComponentModel.Browsable(false)] StandardInput = None
     }
 }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using ixrinia.Communications;
 using ixrinia.Configuration;
 using ixrinia.Fields;
@@ -47,6 +48,7 @@ namespace ixrinia.ApplicationContext
         void CancelEvent();
 
         bool Connect(string connection = "", int alreadyConnected = 0, string onFirstReceive = "");
+        Task ConnectAsync(Connection connection);
         void Disconnect(DisconnectOption disconnectOption = DisconnectOption.Default);
         bool OpenFile(string fileName, int alreadyConnected = 1);
         void CloseFile();
@@ -365,6 +367,19 @@ namespace ixrinia.ApplicationContext
             return true;
         }
 
+        /// <summary>
+        /// Connects the display session, or the printer session for a printer device, to a chosen connection.
+        /// </summary>
+        public virtual Task ConnectAsync(Connection connection)
+        {
+            if (connection.IsPrinterDevice && !connection.IsDisplayDevice && m_PrinterSession != null)
+                return m_PrinterSession.ConnectAsync(connection);
+            var session = m_DisplayManager.DisplayHostSession;
+            WatchDisconnect(session);
+            FlagContextWillChange();
+            return session.ConnectAsync(connection);
+        }
+
         [NewlookMethod]
         public virtual void Disconnect(DisconnectOption disconnectOption = DisconnectOption.Default)
         {
@@ -451,6 +466,16 @@ namespace ixrinia.ApplicationContext
         {
             FlagContextWillChange();
             m_DisplayManager.CloseForm();
+        }
+
+        /// <summary>
+        /// Calculates the properties of the shown screens again, after a change they may read
+        /// (such as a disconnect).
+        /// </summary>
+        public virtual void UpdateFormProperties()
+        {
+            for (var screen = m_DisplayManager.ActiveScreen as Screen; screen != null; screen = screen.Below)
+                screen.CalculateAllProperties();
         }
 
         [NewlookMethod]

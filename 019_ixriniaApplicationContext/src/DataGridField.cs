@@ -54,7 +54,7 @@ namespace ixrinia.ApplicationContext
 		internal DataGridShared Shared { get; }
 		internal Func<DBServerType, DbNavigator> CreateDbNavigator { get; }
 		private ILoggerFactory LoggerFactory { get; }
-		private DataGridOptions GridOptions { get; }
+		public DataGridOptions GridOptions { get; }
 
 		public OpenAccessDataSource OpenAccessDataSource { get; private set; }
 

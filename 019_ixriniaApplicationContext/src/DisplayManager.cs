@@ -522,13 +522,13 @@ namespace ixrinia.ApplicationContext
         /// Gets the repository.
         /// </summary>
         /// <value>The repository.</value>
-        protected SidRepository Repository { get; }
+        public SidRepository Repository { get; }
 
         /// <summary>
         /// Gets the settings.
         /// </summary>
         /// <value>The settings.</value>
-        protected ISettings Settings { get; }
+        public ISettings Settings { get; }
 
         /// <summary>
         /// Gets the IDispatcher.
@@ -536,7 +536,7 @@ namespace ixrinia.ApplicationContext
         /// <value>The Dispatchers.</value>
         protected IDispatcher Dispatcher { get; }
 
-        protected IEventQueue EventQueue { get; }
+        public IEventQueue EventQueue { get; }
 
         /// <summary>
         /// Gets the logger.
@@ -740,7 +740,7 @@ namespace ixrinia.ApplicationContext
             return CreateDummyScreen();
         }
 
-        private Screen CreateDummyScreen()
+        public Screen CreateDummyScreen()
         {
             return ScreenFactory.CreateDummyScreen();
         }
@@ -911,6 +911,17 @@ namespace ixrinia.ApplicationContext
             MasterScreen = null;
             OnMasterScreenChanged(null);
         }
+
+        /// <summary>
+        /// Shows a dialog box (a modal popup screen) above the active screen, keeping the popups
+        /// already shown; <see cref="CloseDialogBox"/> removes it again.
+        /// </summary>
+        public void ProcessDialogBox(Screen screen) => ProcessScreen(screen, true, false);
+
+        /// <summary>
+        /// Closes the dialog box shown last by <see cref="ProcessDialogBox(Screen)"/>.
+        /// </summary>
+        public void CloseDialogBox() => CloseScreen(PopScreenOptions.PopScreens);
 
         /// <summary>
         /// Closes the current form.

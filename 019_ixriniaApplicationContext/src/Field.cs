@@ -2316,6 +2316,19 @@ namespace ixrinia.ApplicationContext
         }
 
         /// <summary>
+        /// Moves the focus from this control as its navigation key would: TabNext and Next to the
+        /// next control in tab order, TabPrevious and Previous to the previous one (wrapping round).
+        /// </summary>
+        public void SendActionKey(Actions action)
+        {
+            var controls = Screen.Controls.OfType<Field>().Where(f => f == this || (f.TabStop && f.Visible && f.Enabled)).OrderBy(f => f.TabIndex).ToList();
+            var index = controls.IndexOf(this);
+            var step = action == Actions.ctl_act_TabNext || action == Actions.ctl_act_Next ? 1 : -1;
+            if (index >= 0 && controls.Count > 1)
+                Screen.ActiveControl = controls[(index + step + controls.Count) % controls.Count];
+        }
+
+        /// <summary>
         /// *** ADMIN SPECIFIC ***
         /// </summary>
         [Browsable(false)]

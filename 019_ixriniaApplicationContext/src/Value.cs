@@ -585,7 +585,21 @@ namespace ixrinia.ApplicationContext
 		/// <summary>
 		/// The option a Disconnect without argument uses: the display.
 		/// </summary>
-		Default = Display
+		Default = Display,
+
+		/// <summary>
+		/// The names the runtime client (037) uses.
+		/// </summary>
+		DisconnectDisplayHost = Display,
+		DisconnectPrinterHost = Printer,
+		DisconnectBothSessions = Both,
+
+		/// <summary>
+		/// The web front end's (040) options: Login disconnects the remote and the local (file)
+		/// sessions, File only the local one.
+		/// </summary>
+		Login = 3,
+		File = 4
 	}
 
 	/// <summary>

@@ -11,6 +11,8 @@ using ixrinia.Fields;
 using System.Xml.Linq;
 using System.Diagnostics.CodeAnalysis;
 using ixrinia.Utilities;
+using ixrinia.Recognition;
+using ixrinia.Communications;
 
 namespace ixrinia.ApplicationContext
 {
@@ -187,6 +189,29 @@ namespace ixrinia.ApplicationContext
 
                 Properties.Add(new KeyValuePair<string, object>(propertyInfo.Name, value));
             }
+        }
+
+        /// <summary>
+        /// Creates the field on the screen under the given parent (the reverse of FromField); the
+        /// caller adds the children.
+        /// </summary>
+        public IField ToField(IScreen screen, IField parent)
+        {
+            var ourScreen = (Screen)screen;
+            var hostField = new HostField(ourScreen.HostScreen)
+            {
+                Class = ControlTypeHelper.ToFieldClass(ControlType), Type = ControlTypeHelper.ToFieldType(ControlType),
+                Row = HostRow, Column = HostColumn, Length = HostLength, Text = HostText,
+                ChoiceValues = ChoiceValues, ChoiceDescriptions = ChoiceDescriptions, IsAdded = true
+            };
+            hostField.FieldFormatWord = new FieldFormatWord(FFW);
+            Field field = ourScreen.FieldFactory.CreateFieldByType(ourScreen, hostField);
+            ((IField)field).Parent = parent;
+            if (field is IActiveXField activeX && !string.IsNullOrEmpty(CLSID)) activeX.CLSID = CLSID;
+            AddFieldToScreen(screen, field);
+            var metaInfo = ObjectMetaInfoRegistry.Get(field);
+            foreach (var property in Properties) SetPropertyValue(field, metaInfo, property.Key, property.Value);
+            return field;
         }
 
         /// <summary>

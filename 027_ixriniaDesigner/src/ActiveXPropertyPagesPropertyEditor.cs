@@ -27,7 +27,7 @@ namespace ixrinia.Designer
 
                 // Controls that don't implement IOleObject are silently ignored.
                 if (oleObject != null)
-                    oleObject.DoVerb(OLEIVERB_PROPERTIES, 0, null, 0, 0, 0);
+                    oleObject.DoVerb(OLEIVERB_PROPERTIES, System.IntPtr.Zero, null, 0, System.IntPtr.Zero, System.IntPtr.Zero);
             }
         }
     }

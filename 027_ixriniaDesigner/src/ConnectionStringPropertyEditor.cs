@@ -10,6 +10,7 @@ using System.Data.OleDb;
 using ixrinia.Objects;
 using ixrinia.Utilities;
 using ixrinia.Utilities.UI;
+using ixrinia.Utilities.Logging;
 
 namespace ixrinia.Designer
 {

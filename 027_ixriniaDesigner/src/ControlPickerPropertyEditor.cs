@@ -6,9 +6,7 @@ using ixrinia.Fields;
 using ixrinia.Fields.Interfaces;
 using ixrinia.Designer;
 using ixrinia.Utilities.UI;
-using ixrinia.Fields.Layout;
 
-using ft = ixrinia.Fields.FieldType;
 
 namespace ixrinia.Designer
 {

@@ -15,6 +15,7 @@ using ixrinia.Utilities;
 using ixrinia.Utilities.UI;
 using ixrinia.WpfControls;
 using System.Linq;
+using Orientation = System.Windows.Controls.Orientation;
 
 namespace ixrinia.Designer
 {

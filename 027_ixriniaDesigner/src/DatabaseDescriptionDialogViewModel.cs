@@ -8,9 +8,11 @@ using ixrinia.Repository.Interfaces;
 using ixrinia.Utilities;
 using ixrinia.Utilities.UI;
 using MSDASC;
+using ICredentialsProvider = ixrinia.Communications.ICredentialsProvider;
 using System;
 using System.Collections.ObjectModel;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Windows;
@@ -216,8 +218,8 @@ namespace ixrinia.Designer
         public Array ServerTypes
         { 
             // Enum.GetValues builds a new array on every read. These lists exist only to feed
-            // combo boxes.
-            get { return Enum.GetValues(typeof(DBServerType)); }
+            // combo boxes; a value named twice (the enums have alias names) is listed once.
+            get { return Enum.GetValues(typeof(DBServerType)).Cast<DBServerType>().Distinct().ToArray(); }
         }
  
         string m_Source = "";
@@ -244,7 +246,7 @@ namespace ixrinia.Designer
 
         public Array CursorLocations
         {
-            get { return Enum.GetValues(typeof(DBCursorLocation)); }
+            get { return Enum.GetValues(typeof(DBCursorLocation)).Cast<DBCursorLocation>().Distinct().ToArray(); }
         }
 
         DBCursorType m_CursorType;
@@ -260,7 +262,7 @@ namespace ixrinia.Designer
 
         public Array CursorTypes
         {
-            get { return Enum.GetValues(typeof(DBCursorType)); }
+            get { return Enum.GetValues(typeof(DBCursorType)).Cast<DBCursorType>().Distinct().ToArray(); }
         }
 
         DBLockType m_LockType = DBLockType.DBReadOnly;
@@ -276,7 +278,7 @@ namespace ixrinia.Designer
 
         public Array LockTypes
         {
-            get { return Enum.GetValues(typeof(DBLockType)); }
+            get { return Enum.GetValues(typeof(DBLockType)).Cast<DBLockType>().Distinct().ToArray(); }
         }
 
         DBCommandType m_CommandType = DBCommandType.DBCmdUnknown;
@@ -292,7 +294,7 @@ namespace ixrinia.Designer
 
         public Array CommandTypes
         {
-            get { return Enum.GetValues(typeof(DBCommandType)); }
+            get { return Enum.GetValues(typeof(DBCommandType)).Cast<DBCommandType>().Distinct().ToArray(); }
         }
 
         int m_SelectedIndex;
@@ -546,7 +548,7 @@ namespace ixrinia.Designer
             var connectionString = m_ExtendedConnectionString;
             // The string is passed by ref and may come back rewritten with parameters resolved
             // from the connection manager. Everything below uses the rewritten value.
-            var connection = DbConnectionFactory.Instance.ResolveConnectionParametersFromConnection(m_ConnectionManager, ref connectionString);
+            var connection = DdmHelper.ResolveConnectionParametersFromConnection(m_ConnectionManager, ref connectionString);
             var connectionParameters = new ixrinia.Communications.ConnectionParameters(connectionString);
 
             connectionParameters.TryGetValue("User ID", out string userId);
@@ -558,7 +560,7 @@ namespace ixrinia.Designer
             // created.
             if (string.IsNullOrEmpty(userId) || string.IsNullOrEmpty(password))
             {
-                if (!m_CredentialsProvider.GetCredentials(m_ServerType.ToString(), connection.Clone(), ref c))
+                if (!m_CredentialsProvider.GetCredentials(m_ServerType.ToString(), connection.Clone(), out c))
                 {
                     return false;
                 }

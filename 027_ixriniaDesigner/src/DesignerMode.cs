@@ -11,6 +11,9 @@ namespace ixrinia.Designer
         InsertingControl,
         PickingControl,
         DraggingRuler,
-        ControlPainter
+        ControlPainter,
+
+        // Idle: nothing is being inserted, moved or sized.
+        None = SelectingControls
     }
 }

@@ -21,6 +21,7 @@ using ixrinia.Objects;
 using ixrinia.Utilities;
 using ixrinia.Utilities.UI;
 using ixrinia.WpfControls;
+using Orientation = System.Windows.Controls.Orientation;
 
 namespace ixrinia.Designer
 {
@@ -282,7 +283,7 @@ namespace ixrinia.Designer
 				m_IsHitTestingForDrop = false;
 
 				// Calculate the point where the user dropped the item being dragged, inside the designer canvas
-				var parent = FormContainer.Form.Client;
+				Control parent = FormContainer.Form.Client;
 				if (DropParent.Control != null)
 					parent = DropParent.Control;
 
@@ -768,7 +769,7 @@ namespace ixrinia.Designer
 				// If we are in insert mode, create a new control and add it as a child to the current drop parent
 				if (ViewModel.Mode == DesignerMode.InsertingControl)
 				{
-					var parent = FormContainer.Form.Client;
+					Control parent = FormContainer.Form.Client;
 					if (DropParent.Control != null)
 						parent = DropParent.Control;
 
@@ -1801,10 +1802,10 @@ namespace ixrinia.Designer
 			double minorInterval = 0;
 			double majorInterval = 0;
 
-			// e.Parameter must be a RulerUnits or the cast throws. Centimeters and Percentage set
+			// e.Parameter must be a RulerUnits or the cast throws. Pixels and Percentage set
 			// their intervals; any other unit leaves all three at zero.
 			var units = (RulerUnits) e.Parameter;
-			if (units == RulerUnits.Centimeters)
+			if (units == RulerUnits.Pixels)
 			{
 				interval = 10;
 				minorInterval = 50;
@@ -2153,7 +2154,7 @@ namespace ixrinia.Designer
 			ViewModel.ControlsVisibilityChanged += OnControlsVisibilityChanged;
 			ViewModel.ControlsLockStateChanged += OnControlsLockStateChanged;
 
-			ViewModel.Selections.CollectionChanged += OnSelectionsCollectionChanged;
+			((INotifyCollectionChanged)ViewModel.Selections).CollectionChanged += OnSelectionsCollectionChanged;
 
 			// BUG: Added this workaround to get selection controls to come up for fileread properties
 			Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() =>
@@ -2627,7 +2628,7 @@ namespace ixrinia.Designer
 				FormContainer.Form.Arrange(new Rect(new Size(FormContainer.Form.Width, FormContainer.Form.Height)));
 
 			// Find the point of translation for the ruler guides
-			var dropParent = FormContainer.Form.Client;
+			Control dropParent = FormContainer.Form.Client;
 			if (DropParent?.Control != null)
 				dropParent = DropParent.Control;
 

@@ -100,7 +100,7 @@ namespace ixrinia.Designer
             ObservableFunctionKeyItemCollection.CollectionItemPropertyChanged += (sender, args) => OnControlPropertyChanged(args.Item, new PropertyChangedEventArgs(args.PropertyName));
 
             // Adds and removes in either collection go through one handler.
-            Form.ControlViewModels.CollectionChanged += OnControlsCollectionChanged;
+            ((System.Collections.Specialized.INotifyCollectionChanged)Form.ControlViewModels).CollectionChanged += OnControlsCollectionChanged;
             FunctionKeyBar.Children.CollectionChanged += OnControlsCollectionChanged;
 
             // Commands are registered before the menus that refer to them are set up, and both
@@ -113,8 +113,6 @@ namespace ixrinia.Designer
             UpdateProperties();
             CheckSelections();
         }
-
-        public List<SmartGuide> SmartGuides { get; set; }
 
         /// <summary>
         /// This toolbar toggle and the menu item below share the ControlPainter command, so both

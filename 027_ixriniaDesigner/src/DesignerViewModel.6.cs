@@ -327,8 +327,8 @@ namespace ixrinia.Designer
 					break;
 
 				case nameof(ControlViewModelBase.Visible):
-				case nameof(ControlViewModelBase.ActivePage):
-				case nameof(ControlViewModelBase.ActiveGroupIndex):
+				case nameof(TabControlViewModel.ActivePage):
+				case nameof(SmartNavViewModel.ActiveGroupIndex):
 					OnControlsVisibilityChanged();
 					break;
 			}

@@ -68,7 +68,7 @@ namespace ixrinia.Designer
 				if (s_DataTypes == null)
 				{
 					s_DataTypes = new List<Tuple<Format, string, string>>();
-					s_DataTypes.Add(new Tuple<Format, string, string>(Format.Alphanumeric, "Alphanumeric", "A"));
+					s_DataTypes.Add(new Tuple<Format, string, string>(Format.FormatAlphaShift, "Alphanumeric", "A"));
 					s_DataTypes.Add(new Tuple<Format, string, string>(Format.AlphabeticOnly, "Alphabetic Only", "X"));
 					s_DataTypes.Add(new Tuple<Format, string, string>(Format.NumericShift, "Numeric Shift", "N"));
 					s_DataTypes.Add(new Tuple<Format, string, string>(Format.NumericOnly, "Numeric Only", "Y"));

@@ -132,7 +132,7 @@ namespace ixrinia.Designer
 			var label = recordFormatField.Label;
 			if (!string.IsNullOrEmpty(label))
 			{
-				var charWidth = m_DisplaySettings.CurrentDisplayScheme[DisplayCategory.LabelText].CreateFont(screen.ScreenLayout.MaintainAspectRatio).Item1.Info.CharUpperCaseWidth;
+				var charWidth = m_DisplaySettings.CurrentDisplayScheme[DisplayCategory.UNKNOWNSTATIC].CreateFont(screen.ScreenLayout.MaintainAspectRatio).Item1.Info.CharUpperCaseWidth;
 				// Full-width characters take two cells, so each one is counted twice. For example,
 				// "ABC" plus two full-width characters counts as 7, and the label is 9 character
 				// widths wide including padding.
@@ -153,7 +153,7 @@ namespace ixrinia.Designer
 
 			//	Create the input control
 			//	We use the font char width to determine how wide to make the control, using the extra 1 to create a little extra space to bracket the text better
-			var controlCharWidth = m_DisplaySettings.CurrentDisplayScheme[DisplayCategory.InputText].CreateFont(screen.ScreenLayout.MaintainAspectRatio).Item1.Info.CharUpperCaseWidth;
+			var controlCharWidth = m_DisplaySettings.CurrentDisplayScheme[DisplayCategory.UNKNOWNUNPROTECTED].CreateFont(screen.ScreenLayout.MaintainAspectRatio).Item1.Info.CharUpperCaseWidth;
 			Designer.ControlCreationRectangle = new Rect(position, new Size((recordFormatField.Length + 1) * controlCharWidth, 18d));
 
 			var field = (Field)(Designer.AddControl(Designer.ControlCreationParent, recordFormatField.ControlType, true).Field);
@@ -170,14 +170,14 @@ namespace ixrinia.Designer
 
 			// Unknown data type codes fall back to alphanumeric. The letters must match those in
 			// FieldMappingViewModel.DataTypes.
-			var format = ixrinia.Fields.Format.Alphanumeric;
+			var format = ixrinia.Fields.Format.FormatAlphaShift;
 			switch (recordFormatField.Definition.DataType)
 			{
 				case "X":
 					format = ixrinia.Fields.Format.AlphabeticOnly;
 					break;
 				case "A":
-					format = ixrinia.Fields.Format.Alphanumeric;
+					format = ixrinia.Fields.Format.FormatAlphaShift;
 					break;
 				case "D":
 					format = ixrinia.Fields.Format.DigitsOnly;

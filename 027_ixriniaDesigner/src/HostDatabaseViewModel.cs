@@ -29,7 +29,7 @@ namespace ixrinia.Designer
         private const int QueryAsyncTimeout = 60 * 1000;
 
         private readonly IDispatcher m_Dispatcher;
-        private readonly RedirectedObservableCollection<RecordFormatFieldViewModel> m_HostFields = new RedirectedObservableCollection<RecordFormatFieldViewModel>();
+        private readonly RedirectedReadonlyObservableCollection<RecordFormatFieldViewModel> m_HostFields = new RedirectedReadonlyObservableCollection<RecordFormatFieldViewModel>();
         private ObservableCollection<HostFileObject> m_HostLibraries;
         private ObservableCollection<HostFileObject> m_HostFiles;
         private readonly ICommonUserConfiguration m_CommonUserCredentials;
@@ -450,13 +450,13 @@ namespace ixrinia.Designer
             // Lists all user libraries via the QSYS system library.
             var list = await HostFileObject.GetObjectsAsync(
                 Connection,
-                hostLibrary: "QSYS",
+                library: "QSYS",
                 name: "*ALLUSR",
                 type: "*LIB",
-                objAttribute: null,
-                timeout: QueryAsyncTimeout,
-                cancellationToken: cancellationToken,
-                internalCommonCredentials: m_InternalCommonCredentials
+                attributes: null,
+                millisecondsDelay: QueryAsyncTimeout,
+                cancelToken: cancellationToken,
+                commonCredentials: m_InternalCommonCredentials
             );
             return new ObservableCollection<HostFileObject>(list);
         }
@@ -482,13 +482,13 @@ namespace ixrinia.Designer
             // fields.
             var list = await HostFileObject.GetObjectsAsync(
                 Connection,
-                hostLibrary: HostLibrary,
+                library: HostLibrary,
                 name: "*ALL",
                 type: "*FILE",
-                objAttribute: "LF,PF",
-                timeout: QueryAsyncTimeout,
-                cancellationToken: cancellationToken,
-                internalCommonCredentials: m_InternalCommonCredentials
+                attributes: "LF,PF",
+                millisecondsDelay: QueryAsyncTimeout,
+                cancelToken: cancellationToken,
+                commonCredentials: m_InternalCommonCredentials
             );
             return new ObservableCollection<HostFileObject>(list);
         }

@@ -15,6 +15,25 @@ namespace ixrinia.Designer
         public HtmlEditorDialog()
         {
             InitializeComponent();
+            DataContextChanged += OnDataContextChanged;
+            textEditor.TextChanged += (sender, e) => { if (DataContext is HtmlEditorDialogViewModel viewModel) viewModel.HTML = textEditor.Text; };
+        }
+
+        /// <summary>
+        /// The editor's Text is no bindable property, so the HTML is copied in here and back on each
+        /// change; the dialog closes with the view model's DialogResult.
+        /// </summary>
+        private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (e.NewValue is HtmlEditorDialogViewModel viewModel)
+            {
+                textEditor.Text = viewModel.HTML ?? string.Empty;
+                viewModel.PropertyChanged += (s, args) =>
+                {
+                    if (args.PropertyName == "DialogResult" && viewModel.DialogResult.HasValue && IsVisible)
+                        DialogResult = viewModel.DialogResult;
+                };
+            }
         }
     }
 }

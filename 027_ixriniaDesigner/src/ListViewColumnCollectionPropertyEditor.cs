@@ -69,12 +69,12 @@ namespace ixrinia.Designer
         var preDialogSerializedData = this.SerializedListViewField;
         var postDialogSerializedData = this.ListView.Serialize();
         UndoManager.Add(new Undoable(
-          undoFunction: () =>
+          undo: () =>
           {
             this.ListView.Deserialize(preDialogSerializedData);
             return true;
           },
-          redoFunction: () =>
+          redo: () =>
           {
             this.ListView.Deserialize(postDialogSerializedData);
             return true;

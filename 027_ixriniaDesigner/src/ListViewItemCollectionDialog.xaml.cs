@@ -157,7 +157,7 @@ namespace ixrinia.Designer
             {
                 case "SelectedItem":
                 case "SelectedSubItem":
-                    var listViewItem = this.ViewModel.SelectedItem;
+                    var listViewItem = (ixrinia.ApplicationContext.ListViewItem)this.ViewModel.SelectedItem;
                     var column = ItemsDataGrid.Columns[0];
                     if (e.PropertyName == "SelectedSubItem" && ViewModel.SelectedSubItem != null)
                     {

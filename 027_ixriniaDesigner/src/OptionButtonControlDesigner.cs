@@ -18,7 +18,7 @@ namespace ixrinia.Designer
 			// The cast throws if the control is not a LookRadioButton, so this designer must only
 			// be attached to radio buttons.
 			LookRadioButton radioButton = (LookRadioButton)controlViewModel.Control;
-			return new InPlaceEditing(nameof(LookRadioButton.Caption), radioButton.TextBlockElement);
+			return new InPlaceEditing("Caption", radioButton.TextBlockElement);
 		}
 
 		public override List<SmartGuide> GetSmartGuides(ControlViewModelBase controlViewModel, Rect rect)

@@ -39,7 +39,7 @@ namespace ixrinia.Designer
 		{
 			// Selecting the picture box first loads its properties into the property grid, which
 			// the lookup below depends on.
-			Designer.AddSelection(pictureBoxViewModel);
+			Designer.AddSelection(pictureBoxViewModel, false);
 			PropertyItem? propertyItem = Designer.PropertyGrid.PropertyCollection.Properties.FirstOrDefault(x => x.Name == "Picture");
 			// If the grid exposes no "Picture" property, nothing happens and no dialog is shown.
 			if (propertyItem == null)

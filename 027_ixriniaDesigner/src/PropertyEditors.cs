@@ -18,6 +18,7 @@ using ixrinia.Communications;
 using ixrinia.Repository;
 using ixrinia.Controls;
 using System.ComponentModel;
+using FieldInfo = System.Reflection.FieldInfo;
 
 namespace ixrinia.Designer
 {

@@ -305,7 +305,7 @@ namespace ixrinia.Designer
 			}
 		}
 
-		readonly RedirectedObservableCollection<PropertyBase> m_RedirectedItemsSource = new RedirectedObservableCollection<PropertyBase>();
+		readonly RedirectedReadonlyObservableCollection<PropertyBase> m_RedirectedItemsSource = new RedirectedReadonlyObservableCollection<PropertyBase>();
 		/// <summary />
 		public IEnumerable<PropertyBase> ItemsSource
 		{

@@ -11,6 +11,7 @@ using System.Windows.Media;
 using ixrinia.Controls;
 using ixrinia.Utilities;
 using ixrinia.Utilities.UI;
+using DateTime = System.DateTime;
 
 namespace ixrinia.Designer
 {

@@ -40,7 +40,7 @@ namespace ixrinia.Designer
 		}
 		internal void ShowGroupsEditor(SmartNavViewModel smartNavViewModel)
 		{
-			Designer.AddSelection(smartNavViewModel);
+			Designer.AddSelection(smartNavViewModel, false);
 			// First throws if the selected control exposes no "Groups" property, so selection must
 			// come before the lookup.
 			new SmartNavGroupCollectionPropertyEditor(Designer.PropertyGrid.PropertyCollection.Properties.First(x => x.Name == "Groups")) { Designer = Designer }.ShowCollectionEditor();
@@ -92,7 +92,7 @@ namespace ixrinia.Designer
 					}
 					if (select)
 					{
-						Designer.AddSelection(group);
+						Designer.AddSelection(group, false);
 					}
 					return true;
 				});
@@ -115,7 +115,7 @@ namespace ixrinia.Designer
 			{
 				if (group.Index == groupIndex)
 				{
-					Designer.AddSelection(group);
+					Designer.AddSelection(group, false);
 					break;
 				}
 			}
@@ -219,7 +219,7 @@ namespace ixrinia.Designer
 							m_SmartNav = VisualHelper.FindParent<LookSmartNav>(listBoxItem);
 							listBoxItem.IsSelected = true;
 							SmartNavViewModel? parentViewModel = childViewModel.Parent as SmartNavViewModel;
-							Designer.AddSelection(parentViewModel);
+							Designer.AddSelection(parentViewModel, false);
 							return true;
 						}
 					}
@@ -236,7 +236,7 @@ namespace ixrinia.Designer
 								if (smartNavViewModel.ActiveGroupIndex >= 0)
 								{
 									SmartNavGroupViewModel childViewModel = smartNavViewModel.Groups[smartNavViewModel.ActiveGroupIndex];
-									Designer.AddSelection(childViewModel);
+									Designer.AddSelection(childViewModel, false);
 									return true;
 								}
 							}

@@ -1,4 +1,5 @@
 using System.Windows;
+using ixrinia.WpfControls;
 using System.Windows.Controls;
 using System.Windows.Input;
 
@@ -50,7 +51,7 @@ namespace ixrinia.Designer
                         // A control the designer refuses to append is deselected here so the list
                         // never shows a selection the canvas lacks.
                         if (viewModel.Designer.CanAppendSelect(item.Control))
-                            viewModel.Designer.AddSelection(item.Control, true);
+                            viewModel.Designer.AddSelection((ControlViewModel)item.Control, true);
                         else
                             ListView.SelectedItems.Remove(item);
                     }
@@ -129,10 +130,10 @@ namespace ixrinia.Designer
                                 return; // dropping on a control that does not share a parent, disallow it
 
                             // use the index of the item we've already dragged over
-                            newChildIndex = parent.Control.Children.IndexOf(dropItem.Control);
+                            newChildIndex = parent.Control.Children.IndexOf((ControlViewModel)dropItem.Control);
                         }
 
-                        int oldChildIndex = parent.Control.Children.IndexOf(item.Control);
+                        int oldChildIndex = parent.Control.Children.IndexOf((ControlViewModel)item.Control);
                         viewModel.ChangeTabOrder(parent, oldChildIndex, newChildIndex);
                     }
                 }

@@ -50,6 +50,15 @@ namespace ixrinia.Designer
             this.DialogResult = true;
         }
 
+        /// <summary>
+        /// The tree's selection is read-only for bindings, so the view model is told here.
+        /// </summary>
+        private void OnNodesSelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            if (ViewModel != null)
+                ViewModel.SelectedItem = e.NewValue;
+        }
+
         private void LoadWindowPosition()
         {
             var rect = DesignerSettings.CollectionEditorPosition;

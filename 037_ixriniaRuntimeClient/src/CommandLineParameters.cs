@@ -14,6 +14,8 @@ using ixrinia.Utilities.Logging;
 
 namespace ixrinia.RuntimeClient
 {
+	using Version = System.Version;
+
 	// http://msdn.microsoft.com/en-us/library/4k3dthy2(v=vs.110).aspx
 	public class CommandLineParameters
 	{
@@ -66,7 +68,7 @@ namespace ixrinia.RuntimeClient
 					// Leading backslashes are stripped before the URL test, so "\\file.txt"
 					// becomes "file.txt".
 					var value = arg.TrimStart('\\');
-					if (value.IsUrl())
+					if (Validate.IsUrl(value))
 					{
 						StartupUrl = value;
 					}

@@ -14,6 +14,7 @@ using ixrinia.Utilities.UI;
 using Encoding = System.Text.Encoding;
 using MessageBox = System.Windows.MessageBox;
 using ListBox = System.Windows.Controls.ListBox;
+using Action = System.Action;
 
 namespace ixrinia.RuntimeClient
 {

@@ -41,6 +41,33 @@ namespace ixrinia.RuntimeClient
         string m_TelnetPort;
         string m_TelnetSecurePort;
 
+        /// <summary>
+        /// Edits <paramref name="connection"/>; <paramref name="connections"/> are the others it may
+        /// group with, and <paramref name="onChanged"/> runs after each change.
+        /// </summary>
+        public ConnectionPropertiesViewModel(Connection connection, IEnumerable<Connection> connections, Action onChanged)
+            : base(connection)
+        {
+            Connections = connections ?? Enumerable.Empty<Connection>();
+            OnChangedCallback = onChanged;
+            HelpCommand = new DelegateCommand(() => HelpSingleton.Show(HelpUrl));
+            AddFtpListFormatCommand = new DelegateCommand(ExecuteAddFtpListFormtCommand);
+            RemoveFtpListFormatCommand = new DelegateCommand<FtpListFormatViewModel>(ExecuteRemoveFtpListFormatCommand);
+            AddFtpLibraryCommand = new DelegateCommand(ExecuteAddFtpLibraryCommand);
+            RemoveFtpLibraryCommand = new DelegateCommand<FtpLibraryViewModel>(ExecuteRemoveFtpLibraryCommand);
+            CommandSink.RegisterCommand(TopCommand, p => CanMoveToTop, p => DoMoveToTop());
+            CommandSink.RegisterCommand(UpCommand, p => CanMoveUp, p => DoMoveUp());
+            CommandSink.RegisterCommand(DownCommand, p => CanMoveDown, p => DoMoveDown());
+            CommandSink.RegisterCommand(BottomCommand, p => CanMoveToBottom, p => DoMoveToBottom());
+            CommandSink.RegisterCommand(AddToGroup, p => CanAddToGroup, p => DoAddToGroup());
+            CommandSink.RegisterCommand(RemoveFromGroup, p => CanRemoveFromGroup, p => DoRemoveFromGroup());
+        }
+
+        public ConnectionPropertiesViewModel(Connection connection, ixrinia.Repository.Interfaces.IConnectionManager connectionManager)
+            : this(connection, connectionManager.Connections, null)
+        {
+        }
+
         public Connection Connection
         {
             get { return Model; }
@@ -285,7 +312,7 @@ namespace ixrinia.RuntimeClient
 		public bool AutoIncrementDevice
 		{
 			get { return Connection.AutoIncrementDevice; }
-			set { Connection.SetProperty(x => x.AutoIncrementDevice, value); }
+			set { SetProperty(x => x.AutoIncrementDevice, value); }
 		}
 
 		/// <summary>
@@ -299,20 +326,20 @@ namespace ixrinia.RuntimeClient
 		public bool AutoSignon
 		{
 			get { return Connection.AutoSignon; }
-			set { Connection.SetProperty(x => x.AutoSignon, value); }
+			set { SetProperty(x => x.AutoSignon, value); }
 		}
 
         public int Calendar
         {
             get { return Connection.Calendar; }
-            set { Connection.SetProperty(x => x.Calendar, value); }
+            set { SetProperty(x => x.Calendar, value); }
         }
 
 
         public bool CaseSensitivePassword
         {
             get { return Connection.CaseSensitivePassword; }
-            set { Connection.SetProperty(x => x.CaseSensitivePassword, value); }
+            set { SetProperty(x => x.CaseSensitivePassword, value); }
         }
 
         /// <summary>
@@ -329,7 +356,7 @@ namespace ixrinia.RuntimeClient
                 m_CentralPort = value;
                 ushort port;
                 if (ushort.TryParse(value, out port))
-                    Connection.SetProperty(x => x.CentralPort, port);
+                    SetProperty(x => x.CentralPort, port);
             }
         }
 
@@ -341,7 +368,7 @@ namespace ixrinia.RuntimeClient
                 m_CentralSecurePort = value;
                 ushort port;
                 if (ushort.TryParse(value, out port))
-                    Connection.SetProperty(x => x.CentralSecurePort, port);
+                    SetProperty(x => x.CentralSecurePort, port);
             }
         }
 
@@ -357,7 +384,7 @@ namespace ixrinia.RuntimeClient
                 m_ClientCodePage = value;
                 ushort value2;
                 if (ushort.TryParse(value, out value2))
-                    Connection.SetProperty(x => x.ClientCodePage, (int)value2);
+                    SetProperty(x => x.ClientCodePage, (int)value2);
             }
         }
 
@@ -387,7 +414,7 @@ namespace ixrinia.RuntimeClient
         public ConnectionTypes ConnectionType
         {
             get { return Connection.ConnectionType; }
-            set { Connection.SetProperty(x => x.ConnectionType, value); }
+            set { SetProperty(x => x.ConnectionType, value); }
         }
 
         /// <summary>
@@ -418,19 +445,19 @@ namespace ixrinia.RuntimeClient
         public string CurrencySymbol
         {
             get { return Connection.CurrencySymbol; }
-            set { Connection.SetProperty(x => x.CurrencySymbol, value); }
+            set { SetProperty(x => x.CurrencySymbol, value); }
         }
 
         public string DateFormat
         {
             get { return Connection.DateFormat; }
-            set { Connection.SetProperty(x => x.DateFormat, value); }
+            set { SetProperty(x => x.DateFormat, value); }
         }
 
         public string DecimalSymbol
         {
             get { return Connection.DecimalSymbol; }
-            set { Connection.SetProperty(x => x.DecimalSymbol, value); }
+            set { SetProperty(x => x.DecimalSymbol, value); }
         }
 
         /// <summary>
@@ -440,7 +467,7 @@ namespace ixrinia.RuntimeClient
         public string DeviceName
         {
             get { return Connection.DeviceName; }
-            set { Connection.SetProperty(x => x.DeviceName, value, nameof(AutoIncrementDeviceEnabled)); }
+            set { SetProperty(x => x.DeviceName, value, nameof(AutoIncrementDeviceEnabled)); }
         }
 
         /// <summary>
@@ -450,7 +477,7 @@ namespace ixrinia.RuntimeClient
         public ConnectionDevices DeviceType
         {
             get { return Connection.DeviceType; }
-            set { Connection.SetProperty(x => x.DeviceType, value, nameof(IsDisplayDevice), nameof(IsPrinterDevice), 
+            set { SetProperty(x => x.DeviceType, value, nameof(IsDisplayDevice), nameof(IsPrinterDevice), 
                 nameof(PrinterWarningVisibility)); }
         }
 
@@ -462,7 +489,7 @@ namespace ixrinia.RuntimeClient
                 m_DRDAPort = value;
                 ushort port;
                 if (ushort.TryParse(value, out port))
-                    Connection.SetProperty(x => x.DRDAPort, port);
+                    SetProperty(x => x.DRDAPort, port);
             }
         }
 
@@ -474,7 +501,7 @@ namespace ixrinia.RuntimeClient
                 m_DRDASecurePort = value;
                 ushort port;
                 if (ushort.TryParse(value, out port))
-                    Connection.SetProperty(x => x.DRDASecurePort, port);
+                    SetProperty(x => x.DRDASecurePort, port);
             }
         }
 
@@ -489,19 +516,19 @@ namespace ixrinia.RuntimeClient
         public bool FtpAnonymousSignon
         {
             get { return Connection.FtpAnonymousSignon; }
-            set { Connection.SetProperty(x => x.FtpAnonymousSignon, value); }
+            set { SetProperty(x => x.FtpAnonymousSignon, value); }
         }
 
         public bool FtpAutoDownload
         {
             get { return Connection.FtpAutoDownload; }
-            set { Connection.SetProperty(x => x.FtpAutoDownload, value); }
+            set { SetProperty(x => x.FtpAutoDownload, value); }
         }
 
         public string FtpEmailAddress
         {
             get { return Connection.FtpEmailAddress; }
-            set { Connection.SetProperty(x => x.FtpEmailAddress, value); }
+            set { SetProperty(x => x.FtpEmailAddress, value); }
         }
 
         /// <summary>
@@ -555,7 +582,7 @@ namespace ixrinia.RuntimeClient
         public bool FtpPassiveMode
         {
             get { return Connection.FtpPassiveMode; }
-            set { Connection.SetProperty(x => x.FtpPassiveMode, value); }
+            set { SetProperty(x => x.FtpPassiveMode, value); }
         }
 
         public string FTPPort
@@ -566,7 +593,7 @@ namespace ixrinia.RuntimeClient
                 m_FTPPort = value;
                 ushort port;
                 if (ushort.TryParse(value, out port))
-                    Connection.SetProperty(x => x.FTPPort, port);
+                    SetProperty(x => x.FTPPort, port);
             }
         }
 
@@ -578,14 +605,14 @@ namespace ixrinia.RuntimeClient
                 m_FTPSecurePort = value;
                 ushort port;
                 if (ushort.TryParse(value, out port))
-                    Connection.SetProperty(x => x.FTPSecurePort, port);
+                    SetProperty(x => x.FTPSecurePort, port);
             }
         }
 
         public string FtpStartFolder
         {
             get { return Connection.FtpStartFolder; }
-            set { Connection.SetProperty(x => x.FtpStartFolder, value); }
+            set { SetProperty(x => x.FtpStartFolder, value); }
         }
 
         /// <summary>
@@ -610,19 +637,19 @@ namespace ixrinia.RuntimeClient
         public int HostCodePage
         {
             get { return Connection.HostCodePage; }
-            set { Connection.SetProperty(x => x.HostCodePage, value); }
+            set { SetProperty(x => x.HostCodePage, value); }
         }
 
         public string Icon
         {
             get { return Connection.Icon; }
-            set { Connection.SetProperty(x => x.Icon, value); }
+            set { SetProperty(x => x.Icon, value); }
         }
 
         public string InternetAddress
         {
             get { return Connection.InternetAddress; }
-            set { Connection.SetProperty(x => x.InternetAddress, value); }
+            set { SetProperty(x => x.InternetAddress, value); }
         }
 
         /// <summary>
@@ -633,7 +660,7 @@ namespace ixrinia.RuntimeClient
         public bool IsCentralSecure
         {
             get { return this.IsSecured || Connection.IsCentralSecure; }
-            set { Connection.SetProperty(x => x.IsCentralSecure, value); }
+            set { SetProperty(x => x.IsCentralSecure, value); }
         }
 
         public bool IsCustomSecured
@@ -649,13 +676,13 @@ namespace ixrinia.RuntimeClient
         public bool IsDRDASecure
         {
             get { return this.IsSecured || Connection.IsDRDASecure; }
-            set { Connection.SetProperty(x => x.IsDRDASecure, value); }
+            set { SetProperty(x => x.IsDRDASecure, value); }
         }
 
         public bool IsFTPSecure
         {
             get { return this.IsSecured || Connection.IsFTPSecure; }
-            set { Connection.SetProperty(x => x.IsFTPSecure, value); }
+            set { SetProperty(x => x.IsFTPSecure, value); }
         }
 
         public bool IsPrinterDevice
@@ -666,7 +693,7 @@ namespace ixrinia.RuntimeClient
         public bool IsRPCSecure
         {
             get { return this.IsSecured || Connection.IsRPCSecure; }
-            set { Connection.SetProperty(x => x.IsRPCSecure, value); }
+            set { SetProperty(x => x.IsRPCSecure, value); }
         }
 
         public virtual bool IsSecured
@@ -677,13 +704,13 @@ namespace ixrinia.RuntimeClient
         public bool IsSignonSecure
         {
             get { return this.IsSecured || Connection.IsSignonSecure; }
-            set { Connection.SetProperty(x => x.IsSignonSecure, value); }
+            set { SetProperty(x => x.IsSignonSecure, value); }
         }
 
         public bool IsTelnetSecure
         {
             get { return this.IsSecured || Connection.IsTelnetSecure; }
-            set { Connection.SetProperty(x => x.IsTelnetSecure, value); }
+            set { SetProperty(x => x.IsTelnetSecure, value); }
         }
 
         public bool IsUnsecured
@@ -694,25 +721,25 @@ namespace ixrinia.RuntimeClient
         public int Locale
         {
             get { return Connection.Locale; }
-            set { Connection.SetProperty(x => x.Locale, value); }
+            set { SetProperty(x => x.Locale, value); }
         }
 
         public string Name
         {
             get { return Connection.Name; }
-            set { Connection.SetProperty(x => x.Name, value); }
+            set { SetProperty(x => x.Name, value); }
         }
 
         public string NegativeSymbol
         {
             get { return Connection.NegativeSymbol; }
-            set { Connection.SetProperty(x => x.NegativeSymbol, value); }
+            set { SetProperty(x => x.NegativeSymbol, value); }
         }
 
         public int NLV
         {
             get { return Connection.NLV; }
-            set { Connection.SetProperty(x => x.NLV, value); }
+            set { SetProperty(x => x.NLV, value); }
         }
 
         public Visibility NotLicenseVisibility
@@ -723,19 +750,19 @@ namespace ixrinia.RuntimeClient
         public string NumericFormat
         {
             get { return Connection.NumericFormat; }
-            set { Connection.SetProperty(x => x.NumericFormat, value); }
+            set { SetProperty(x => x.NumericFormat, value); }
         }
 
         public string Password
         {
             get { return Connection.Password; }
-            set { Connection.SetProperty(x => x.Password, value); }
+            set { SetProperty(x => x.Password, value); }
         }
 
         public string PasswordConfirmation
         {
             get { return Connection.PasswordConfirmation; }
-            set { Connection.SetProperty(x => x.PasswordConfirmation, value); }
+            set { SetProperty(x => x.PasswordConfirmation, value); }
         }
 
         public bool PasswordEditingEnabled { get; set; }
@@ -743,31 +770,31 @@ namespace ixrinia.RuntimeClient
         public string PrinterBottomMargin
         {
             get { return Connection.PrinterBottomMargin; }
-            set { Connection.SetProperty(x => x.PrinterBottomMargin, value); }
+            set { SetProperty(x => x.PrinterBottomMargin, value); }
         }
 
         public bool PrinterCodePage899Support
         {
             get { return Connection.PrinterCodePage899Support; }
-            set { Connection.SetProperty(x => x.PrinterCodePage899Support, value); }
+            set { SetProperty(x => x.PrinterCodePage899Support, value); }
         }
 
         public string PrinterDefinitionFileName
         {
             get { return Connection.PrinterDefinitionFileName; }
-            set { Connection.SetProperty(x => x.PrinterDefinitionFileName, value); }
+            set { SetProperty(x => x.PrinterDefinitionFileName, value); }
         }
 
         public string PrinterDeviceName
         {
             get { return Connection.PrinterDeviceName; }
-            set { Connection.SetProperty(x => x.PrinterDeviceName, value); }
+            set { SetProperty(x => x.PrinterDeviceName, value); }
         }
 
         public PrinterEnvelopes PrinterEnvelope
         {
             get { return Connection.PrinterEnvelope; }
-            set { Connection.SetProperty(x => x.PrinterEnvelope, value); }
+            set { SetProperty(x => x.PrinterEnvelope, value); }
         }
 
         /// <summary>
@@ -788,7 +815,7 @@ namespace ixrinia.RuntimeClient
         public string PrinterFileName
         {
             get { return Connection.PrinterFileName; }
-            set { Connection.SetProperty(x => x.PrinterFileName, value); }
+            set { SetProperty(x => x.PrinterFileName, value); }
         }
 
         /// <summary>
@@ -803,7 +830,7 @@ namespace ixrinia.RuntimeClient
             {
                 if (Connection.PrinterFileType != value)
                 {
-                    Connection.SetProperty(x => x.PrinterFileType, value, nameof(PrinterPrintToTextFile));
+                    SetProperty(x => x.PrinterFileType, value, nameof(PrinterPrintToTextFile));
                     // GetFileNameWithoutExtension drops any folder part as well as the extension,
                     // so the new name holds only the file name.
                     string newFilename = System.IO.Path.GetFileNameWithoutExtension(this.PrinterFileName);
@@ -819,19 +846,19 @@ namespace ixrinia.RuntimeClient
         public string PrinterFontName
         {
             get { return Connection.PrinterFontName; }
-            set { Connection.SetProperty(x => x.PrinterFontName, value); }
+            set { SetProperty(x => x.PrinterFontName, value); }
         }
 
         public int PrinterFontSize
         {
             get { return Connection.PrinterFontSize; }
-            set { Connection.SetProperty(x => x.PrinterFontSize, value); }
+            set { SetProperty(x => x.PrinterFontSize, value); }
         }
 
         public PrinterFormFeeds PrinterFormFeed
         {
             get { return Connection.PrinterFormFeed; }
-            set { Connection.SetProperty(x => x.PrinterFormFeed, value); }
+            set { SetProperty(x => x.PrinterFormFeed, value); }
         }
 
         /// <summary>
@@ -851,7 +878,7 @@ namespace ixrinia.RuntimeClient
         public string PrinterLeftMargin
         {
             get { return Connection.PrinterLeftMargin; }
-            set { Connection.SetProperty(x => x.PrinterLeftMargin, value); }
+            set { SetProperty(x => x.PrinterLeftMargin, value); }
         }
 
         /// <summary>
@@ -870,20 +897,20 @@ namespace ixrinia.RuntimeClient
             {
                 if (value == "Auto")
                     value = string.Empty;
-                Connection.SetProperty(x => x.PrinterManufacturerMakeModel, value);
+                SetProperty(x => x.PrinterManufacturerMakeModel, value);
             }
         }
 
         public string PrinterMessageQueueLibrary
         {
             get { return Connection.PrinterMessageQueueLibrary; }
-            set { Connection.SetProperty(x => x.PrinterMessageQueueLibrary, value); }
+            set { SetProperty(x => x.PrinterMessageQueueLibrary, value); }
         }
 
         public string PrinterMessageQueueName
         {
             get { return Connection.PrinterMessageQueueName; }
-            set { Connection.SetProperty(x => x.PrinterMessageQueueName, value); }
+            set { SetProperty(x => x.PrinterMessageQueueName, value); }
         }
 
         /// <summary>
@@ -893,43 +920,43 @@ namespace ixrinia.RuntimeClient
         public string PrinterName
         {
             get { return string.IsNullOrEmpty(Connection.PrinterName) ? DefaultPrinterName : Connection.PrinterName; }
-            set { Connection.SetProperty(x => x.PrinterName, value == DefaultPrinterName ? string.Empty : value); }
+            set { SetProperty(x => x.PrinterName, value == DefaultPrinterName ? string.Empty : value); }
         }
 
         public int PrinterOrientation
         {
             get { return Connection.PrinterOrientation; }
-            set { Connection.SetProperty(x => x.PrinterOrientation, value); }
+            set { SetProperty(x => x.PrinterOrientation, value); }
         }
 
         public int PrinterPaperLength
         {
             get { return Connection.PrinterPaperLength; }
-            set { Connection.SetProperty(x => x.PrinterPaperLength, value); }
+            set { SetProperty(x => x.PrinterPaperLength, value); }
         }
 
         public PrinterPaperSizes PrinterPaperSize
         {
             get { return Connection.PrinterPaperSize; }
-            set { Connection.SetProperty(x => x.PrinterPaperSize, value); }
+            set { SetProperty(x => x.PrinterPaperSize, value); }
         }
 
         public PrinterPaperSources PrinterPaperSource1
         {
             get { return Connection.PrinterPaperSource1; }
-            set { Connection.SetProperty(x => x.PrinterPaperSource1, value); }
+            set { SetProperty(x => x.PrinterPaperSource1, value); }
         }
 
         public PrinterPaperSources PrinterPaperSource2
         {
             get { return Connection.PrinterPaperSource2; }
-            set { Connection.SetProperty(x => x.PrinterPaperSource2, value); }
+            set { SetProperty(x => x.PrinterPaperSource2, value); }
         }
 
         public int PrinterPaperWidth
         {
             get { return Connection.PrinterPaperWidth; }
-            set { Connection.SetProperty(x => x.PrinterPaperWidth, value); }
+            set { SetProperty(x => x.PrinterPaperWidth, value); }
         }
 
         /// <summary>
@@ -938,7 +965,7 @@ namespace ixrinia.RuntimeClient
         public bool PrinterPrintToFile
         {
             get { return Connection.PrinterPrintToFile; }
-            set { Connection.SetProperty(x => x.PrinterPrintToFile, value, nameof(PrinterPrintToTextFile), nameof(PrinterOverwriteFile)); }
+            set { SetProperty(x => x.PrinterPrintToFile, value, nameof(PrinterPrintToTextFile), nameof(PrinterOverwriteFile)); }
         }
 
         public bool PrinterPrintToTextFile { get { return Connection.PrinterPrintToTextFile; } }
@@ -946,13 +973,13 @@ namespace ixrinia.RuntimeClient
         public bool PrinterOverwriteFile
         {
             get { return Connection.PrinterOverwriteFile; }
-            set { Connection.SetProperty(x => x.PrinterOverwriteFile, value); }
+            set { SetProperty(x => x.PrinterOverwriteFile, value); }
         }
 
         public string PrinterRightMargin
         {
             get { return Connection.PrinterRightMargin; }
-            set { Connection.SetProperty(x => x.PrinterRightMargin, value); }
+            set { SetProperty(x => x.PrinterRightMargin, value); }
         }
 
         public Visibility PrinterScsExpanderVisibility
@@ -968,25 +995,25 @@ namespace ixrinia.RuntimeClient
         public int PrinterSCSFontSize
         {
             get { return Connection.PrinterSCSFontSize; }
-            set { Connection.SetProperty(x => x.PrinterSCSFontSize, value); }
+            set { SetProperty(x => x.PrinterSCSFontSize, value); }
         }
 
         public string PrinterTopMargin
         {
             get { return Connection.PrinterTopMargin; }
-            set { Connection.SetProperty(x => x.PrinterTopMargin, value); }
+            set { SetProperty(x => x.PrinterTopMargin, value); }
         }
 
         public string PrinterWorkstationCustomizationLibrary
         {
             get { return Connection.PrinterWorkstationCustomizationLibrary; }
-            set { Connection.SetProperty(x => x.PrinterWorkstationCustomizationLibrary, value); }
+            set { SetProperty(x => x.PrinterWorkstationCustomizationLibrary, value); }
         }
 
         public string PrinterWorkstationCustomizationName
         {
             get { return Connection.PrinterWorkstationCustomizationName; }
-            set { Connection.SetProperty(x => x.PrinterWorkstationCustomizationName, value); }
+            set { SetProperty(x => x.PrinterWorkstationCustomizationName, value); }
         }
 
         public Visibility RegionalExpanderVisibility
@@ -1006,7 +1033,7 @@ namespace ixrinia.RuntimeClient
                 m_RPCPort = value;
                 ushort port;
                 if (ushort.TryParse(value, out port))
-                    Connection.SetProperty(x => x.RPCPort, port);
+                    SetProperty(x => x.RPCPort, port);
             }
         }
 
@@ -1018,7 +1045,7 @@ namespace ixrinia.RuntimeClient
                 m_RPCSecurePort = value;
                 ushort port;
                 if (ushort.TryParse(value, out port))
-                    Connection.SetProperty(x => x.RPCSecurePort, port);
+                    SetProperty(x => x.RPCSecurePort, port);
             }
         }
 
@@ -1046,7 +1073,7 @@ namespace ixrinia.RuntimeClient
         public ScreenSizes ScreenSize
         {
             get { return Connection.ScreenSize; }
-            set { Connection.SetProperty(x => x.ScreenSize, value, nameof(ScreenSizeInt)); }
+            set { SetProperty(x => x.ScreenSize, value, nameof(ScreenSizeInt)); }
         }
 
         public int ScreenSizeInt
@@ -1064,7 +1091,7 @@ namespace ixrinia.RuntimeClient
             get { return Connection.Security; }
             set
             {
-                Connection.SetProperty(p => p.Security, value, nameof(IsSecured), nameof(IsUnsecured),
+                SetProperty(p => p.Security, value, nameof(IsSecured), nameof(IsUnsecured),
                     nameof(IsCustomSecured), nameof(IsSecured), nameof(IsCentralSecure),
                     nameof(IsTelnetSecure), nameof(IsDRDASecure), nameof(IsRPCSecure),  nameof(IsOpenlookSecure),  nameof(IsSignonSecure),
                     nameof(SecurityWarningVisibility));
@@ -1088,7 +1115,7 @@ namespace ixrinia.RuntimeClient
                 m_SignonPort = value;
                 ushort port;
                 if (ushort.TryParse(value, out port))
-                    Connection.SetProperty(x => x.SignonPort, port);
+                    SetProperty(x => x.SignonPort, port);
             }
         }
 
@@ -1100,7 +1127,7 @@ namespace ixrinia.RuntimeClient
                 m_SignonSecurePort = value;
                 ushort port;
                 if (ushort.TryParse(value, out port))
-                    Connection.SetProperty(x => x.SignonSecurePort, port);
+                    SetProperty(x => x.SignonSecurePort, port);
             }
         }
         public string OpenlookPort
@@ -1111,7 +1138,7 @@ namespace ixrinia.RuntimeClient
                 m_OpenLookPort = value;
                 ushort port;
                 if (ushort.TryParse(value, out port))
-                    Connection.SetProperty(x => x.OpenlookPort, port);
+                    SetProperty(x => x.OpenlookPort, port);
             }
         }
 
@@ -1123,14 +1150,14 @@ namespace ixrinia.RuntimeClient
                 m_OpenLookSecurePort = value;
                 ushort port;
                 if (ushort.TryParse(value, out port))
-                    Connection.SetProperty(x => x.OpenlookSecurePort, port);
+                    SetProperty(x => x.OpenlookSecurePort, port);
             }
         }
 
         public bool IsOpenlookSecure
         {
             get { return this.IsSecured || Connection.IsOpenlookSecure; }
-            set { Connection.SetProperty(x => x.IsOpenlookSecure, value); }
+            set { SetProperty(x => x.IsOpenlookSecure, value); }
         }
 
         public Visibility TcpipExpanderVisibility
@@ -1150,7 +1177,7 @@ namespace ixrinia.RuntimeClient
                 m_TelnetPort = value;
                 ushort port;
                 if (ushort.TryParse(value, out port))
-                    Connection.SetProperty(x => x.TelnetPort, port);
+                    SetProperty(x => x.TelnetPort, port);
             }
         }
 
@@ -1162,26 +1189,26 @@ namespace ixrinia.RuntimeClient
                 m_TelnetSecurePort = value;
                 ushort port;
                 if (ushort.TryParse(value, out port))
-                    Connection.SetProperty(x => x.TelnetSecurePort, port);
+                    SetProperty(x => x.TelnetSecurePort, port);
             }
         }
 
         public string ThousandsSymbol
         {
             get { return Connection.ThousandsSymbol; }
-            set { Connection.SetProperty(x => x.ThousandsSymbol, value); }
+            set { SetProperty(x => x.ThousandsSymbol, value); }
         }
 
         public short TimeoutSeconds
         {
             get { return Connection.TimeoutSeconds; }
-            set { Connection.SetProperty(x => x.TimeoutSeconds, value); }
+            set { SetProperty(x => x.TimeoutSeconds, value); }
         }
 
         public bool UseBatchMode
         {
             get { return Connection.UseBatchMode; }
-            set { Connection.SetProperty(x => x.UseBatchMode, value); }
+            set { SetProperty(x => x.UseBatchMode, value); }
         }
 
         /// <summary>
@@ -1191,13 +1218,13 @@ namespace ixrinia.RuntimeClient
         public bool UseCommonCredentials
         {
             get { return Connection.UseCommonCredentials && !UseKerberos; }
-            set { Connection.SetProperty(x => x.UseCommonCredentials, value, nameof(UseSpecificCredentials)); }
+            set { SetProperty(x => x.UseCommonCredentials, value, nameof(UseSpecificCredentials)); }
         }
 
         public bool UseKerberos
         {
             get { return Connection.UseKerberos; }
-            set { Connection.SetProperty(x => x.UseKerberos, value, nameof(UseCommonCredentials), nameof(UseSpecificCredentials)); }
+            set { SetProperty(x => x.UseKerberos, value, nameof(UseCommonCredentials), nameof(UseSpecificCredentials)); }
         }
 
         /// <summary>
@@ -1211,31 +1238,31 @@ namespace ixrinia.RuntimeClient
         public bool UsePrinterHostCharacterDensity
         {
             get { return Connection.UsePrinterHostCharacterDensity; }
-            set { Connection.SetProperty(x => x.UsePrinterHostCharacterDensity, value); }
+            set { SetProperty(x => x.UsePrinterHostCharacterDensity, value); }
         }
 
         public bool UsePrinterHostPaperSize
         {
             get { return Connection.UsePrinterHostPaperSize; }
-            set { Connection.SetProperty(x => x.UsePrinterHostPaperSize, value); }
+            set { SetProperty(x => x.UsePrinterHostPaperSize, value); }
         }
 
         public bool UsePrinterHPT
         {
             get { return Connection.UsePrinterHPT; }
-            set { Connection.SetProperty(x => x.UsePrinterHPT, value); }
+            set { SetProperty(x => x.UsePrinterHPT, value); }
         }
 
         public string Username
         {
             get { return Connection.Username; }
-            set { Connection.SetProperty(x => x.Username, value); }
+            set { SetProperty(x => x.Username, value); }
         }
 
         public ConnectionVerifyTypes Verify
         {
             get { return Connection.Verify; }
-            set { Connection.SetProperty(x => x.Verify, value); }
+            set { SetProperty(x => x.Verify, value); }
         }
 
         /// <summary>

@@ -456,7 +456,7 @@ namespace ixrinia.RuntimeClient
                     // FinishedSending in the finally pairs with this call even when sending
                     // throws.
                     PerformanceHelper.StartingSending();
-                    m_DisplayManager?.SendKey(e.AIDKey, null, e.AutoEnter);
+                    m_DisplayManager?.SendKey((VirtualKey)e.AIDKey, null, e.AutoEnter);
                 }
                 catch (HostDisconnectException)
                 {
@@ -493,7 +493,7 @@ namespace ixrinia.RuntimeClient
                     // supplied lambda, so a pending screen does not keep this object alive.
                     var wrappedAction = WeakEventHandler.Wrap<EventHandler<LoadedEventArgs>>(OnMasterScreenChanged, evt => args.Screen.Loaded -= evt);
 
-                    OnLoadedOnce(new WeakReference<IScreen>(args.Screen), wrappedAction);
+                    OnLoadedOnce(new ixrinia.Utilities.WeakReference<IScreen>(args.Screen), wrappedAction);
                 }
             }
             else
@@ -513,7 +513,7 @@ namespace ixrinia.RuntimeClient
                 {
                     var wrappedAction = WeakEventHandler.Wrap<EventHandler<LoadedEventArgs>>(OnActiveScreenChanged, eventHandler => args.Screen.Loaded -= eventHandler);
                     
-                    OnLoadedOnce(new WeakReference<IScreen>(args.Screen), wrappedAction);
+                    OnLoadedOnce(new ixrinia.Utilities.WeakReference<IScreen>(args.Screen), wrappedAction);
                 }
             }
             else
@@ -532,7 +532,7 @@ namespace ixrinia.RuntimeClient
                 {
                     var wrappedAction = WeakEventHandler.Wrap<EventHandler<LoadedEventArgs>>(OnBaseScreenChanged, eventHandler => args.Screen.Loaded -= eventHandler);
 
-                    OnLoadedOnce(new WeakReference<IScreen>(args.Screen), wrappedAction);
+                    OnLoadedOnce(new ixrinia.Utilities.WeakReference<IScreen>(args.Screen), wrappedAction);
                 }
             }
             else
@@ -543,7 +543,7 @@ namespace ixrinia.RuntimeClient
         /// Hooks Loaded so that the handler runs for the first event only. If the screen has
         /// already been collected nothing is hooked.
         /// </summary>
-        private static void OnLoadedOnce(WeakReference<IScreen> weakScreen, EventHandler<LoadedEventArgs> eventHandler)
+        private static void OnLoadedOnce(ixrinia.Utilities.WeakReference<IScreen> weakScreen, EventHandler<LoadedEventArgs> eventHandler)
         {
             //Remove event handler immediately after fire
             var screen = weakScreen.Target;
@@ -568,7 +568,7 @@ namespace ixrinia.RuntimeClient
             // own screen.
             if (form != null && form.CloseKey > 0)
             {
-                form.Screen.SubmitEvent(form.CloseKey);
+                form.Screen.SubmitEvent((HostKey)form.CloseKey);
             }
         }
 

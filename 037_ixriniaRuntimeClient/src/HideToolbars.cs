@@ -20,6 +20,7 @@ namespace ixrinia.RuntimeClient
 		HideMenuFullScreen = 1 << 8,
 		HideFunctionKeysFullScreen = 1 << 9,
 		HideStatusFullScreen = 1 << 10,
-		HideAll = ~0
+		HideAll = ~0,
+		None = HideNone
 	}
 }

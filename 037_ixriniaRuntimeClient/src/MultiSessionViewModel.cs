@@ -15,6 +15,8 @@ using ixrinia.RuntimeClient.Inspector;
 using ixrinia.Runtime;
 using ixrinia.Utilities;
 using ixrinia.Utilities.UI;
+using Action = System.Action;
+using System.Windows.Threading;
 
 namespace ixrinia.RuntimeClient
 {
@@ -592,7 +594,7 @@ namespace ixrinia.RuntimeClient
 		private void OnRuntimeControlOpenHostFile( object sender, OpenHostFileArgs args )
 		{
 			// Any change other than Add removes the file. The list is saved after every change.
-			if ( args.Change == MRUChange.Add )
+			if ( args.Change == OpenFileChange.Added )
 			{
 				MRUFiles.Add( args.HostFile, false );
 			}

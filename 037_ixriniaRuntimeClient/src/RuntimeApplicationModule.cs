@@ -25,6 +25,7 @@ using ixrinia.Utilities;
 using ixrinia.Utilities.Logging;
 using ixrinia.Utilities.Platform;
 using ixrinia.Utilities.UI;
+using ICredentialsProvider = ixrinia.Communications.ICredentialsProvider;
 
 namespace ixrinia.RuntimeClient
 {
@@ -174,7 +175,7 @@ namespace ixrinia.RuntimeClient
             // per-session registrations apply. The session and message popup are passed as typed
             // parameters.
             builder.Register<CreateRuntimeControlDelegate>(c => (parameters, session, messagePopup) =>
-                c.Resolve<SessionViewModel>((IComponentContext)session.LifetimeScope,
+                ((IComponentContext)session.LifetimeScope).Resolve<SessionViewModel>(
                     new TypedParameter(typeof(ISession), session),
                     new TypedParameter(typeof(IMessagePopup), messagePopup)));
         }
@@ -192,7 +193,7 @@ namespace ixrinia.RuntimeClient
         {
             base.LoadCommunications(builder);
 
-            builder.RegisterType<HttpWebRequestHelperFactory>().As<IHttpWebRequestHelperFactory>().SingleInstance();
+            builder.RegisterType<Services.HttpWebRequestHelperFactory>().As<IHttpWebRequestHelperFactory>().SingleInstance();
 
             builder.Register((c, p) =>
             {
@@ -288,6 +289,11 @@ namespace ixrinia.RuntimeClient
             builder.RegisterType<RuntimeSystemObject>()
                 .As<SystemObject>()
                 .InstancePerLifetimeScope();
+
+            // Script keys without wait go through the session's keyboard buffer, behind the keys
+            // the user typed.
+            builder.RegisterType<KeyIssuer>().As<ApplicationContext.IKeyIssuer>().InstancePerLifetimeScope();
+            builder.RegisterType<RuntimeKeyQueue>().As<IKeyQueue>().InstancePerLifetimeScope();
 
             builder.Register(c => WindowsClipboard.Default)
                 .As<IClipboard>()

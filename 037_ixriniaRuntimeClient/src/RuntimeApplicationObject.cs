@@ -13,6 +13,7 @@ using System;
 using ixrinia.Fields;
 using System.Windows;
 using System.Windows.Input;
+using Action = System.Action;
 
 namespace ixrinia.RuntimeClient
 {
@@ -364,7 +365,7 @@ namespace ixrinia.RuntimeClient
 		{
 			// The script event runs synchronously on the dispatcher, so its result is known before
 			// deciding whether to show the dialog.
-			var triggerResult = m_Dispatcher.Invoke(() => TriggerEvent("OnUnexpectedDisconnect", OnUnexpectedDisconnect));
+			var triggerResult = m_Dispatcher.Invoke(() => TriggerEvent("OnUnexpectedDisconnect", OnUnexpectedDisconnect), System.Windows.Threading.DispatcherPriority.Normal);
 
 			if (triggerResult != TriggerResult.Ignored)
 			{

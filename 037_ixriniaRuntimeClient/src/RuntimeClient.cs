@@ -19,6 +19,7 @@ using ixrinia.Repository.Interfaces;
 using ixrinia.Runtime;
 using ixrinia.Utilities;
 using ixrinia.Utilities.UI;
+using ixrinia.Utilities.Logging;
 
 namespace ixrinia.RuntimeClient
 {

@@ -184,7 +184,7 @@ namespace ixrinia.RuntimeClient
 					// (false), so a control that never loads cannot stall the init event.
 					cancellationTokenSource.Token.Register(() =>
 					{
-						activeXField.PropertyChanged -= ActiveXProperty_PropertyChanged;
+						((INotifyPropertyChanged)activeXField).PropertyChanged -= ActiveXProperty_PropertyChanged;
 						taskCompletionSource.TrySetResult(false);
 					});
 
@@ -194,15 +194,15 @@ namespace ixrinia.RuntimeClient
 						// non-empty error; both count as done (true), so an errored control is not
 						// logged as a failure.
 						if (args.PropertyName == nameof(IActiveXField.ComObject) && activeXField.ComObject != null ||
-							 args.PropertyName == nameof(IField.Error) && !string.IsNullOrEmpty(activeXField.Error))
+							 args.PropertyName == nameof(IActiveXField.Error) && !string.IsNullOrEmpty(activeXField.Error))
 						{
-							activeXField.PropertyChanged -= ActiveXProperty_PropertyChanged;
+							((INotifyPropertyChanged)activeXField).PropertyChanged -= ActiveXProperty_PropertyChanged;
 							taskCompletionSource.TrySetResult(true);
 						}
 					}
 					// ToList below forces this subscription to happen once per field now, before
 					// waiting starts.
-					activeXField.PropertyChanged += ActiveXProperty_PropertyChanged;
+					((INotifyPropertyChanged)activeXField).PropertyChanged += ActiveXProperty_PropertyChanged;
 
 					return taskCompletionSource;
 				}).ToList();
@@ -212,7 +212,7 @@ namespace ixrinia.RuntimeClient
 				// property changes from loading controls need; any false result means at least one
 				// control timed out.
 				var initResult =
-					Dispatcher.Run(() => Task.WhenAll(taskCompletionSources.Select(item => item.Task)))
+					Dispatcher.Run(() => Task.WhenAll(taskCompletionSources.Select(item => item.Task)), CancellationToken.None)
 					.Any(value => !value);
 
 				if (initResult)

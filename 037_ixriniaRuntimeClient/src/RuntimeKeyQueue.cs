@@ -1,4 +1,6 @@
 using ixrinia.ApplicationContext;
+using ixrinia.Utilities;
+using ixrinia.Utilities.Logging;
 
 namespace ixrinia.RuntimeClient
 {
@@ -10,7 +12,8 @@ namespace ixrinia.RuntimeClient
     {
         public IKeyboardBuffer KeyboardBuffer { get; }
 
-        public RuntimeKeyQueue(IKeyIssuer keyIssuer, IKeyboardBuffer keyboardBuffer) : base(keyIssuer, 100)
+        public RuntimeKeyQueue(IDisplayManager displayManager, IEventQueue eventQueue, ApplicationContext.IKeyIssuer keyIssuer, ILoggerFactory loggerFactory, IKeyboardBuffer keyboardBuffer)
+            : base(displayManager, eventQueue, keyIssuer, loggerFactory, 100)
         {
             KeyboardBuffer = keyboardBuffer;
         }
@@ -27,10 +30,13 @@ namespace ixrinia.RuntimeClient
             return true;
         }
 
-        protected override void AddLast(string aidKey)
+        protected override void AddLast(KeyPlusModifiers keyPlusModifiers)
         {
             // AID keys are also buffered so they stay in order behind earlier queued keystrokes.
-            KeyboardBuffer.Add(aidKey);
+            if (keyPlusModifiers.Key?.IsAidKey() == true)
+                KeyboardBuffer.Add(keyPlusModifiers.Text);
+            else
+                base.AddLast(keyPlusModifiers);
         }
 
     }

@@ -6,6 +6,7 @@ using ixrinia.Utilities;
 using ixrinia.Utilities.UI;
 using ixrinia.Utilities.UI.Automation;
 using ixrinia.Utilities.UI.MVVM;
+using WindowAutomationPeer = ixrinia.Utilities.UI.Automation.WindowAutomationPeer;
 
 namespace ixrinia.RuntimeClient
 {

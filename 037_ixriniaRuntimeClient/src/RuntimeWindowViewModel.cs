@@ -10,13 +10,14 @@ using ixrinia.RuntimeClient.Interfaces;
 using ixrinia.Runtime;
 using ixrinia.Utilities;
 using ixrinia.Utilities.UI.MVVM;
+using WindowClosedEventArgs = ixrinia.Utilities.UI.MVVM.WindowClosedEventArgs;
 
 namespace ixrinia.RuntimeClient
 {
     /// <summary>
     /// Represents a runtime window.
     /// </summary>
-    public class RuntimeWindowViewModel : ObservableObject, IRuntimeWindow, IRuntimeClient, ISessionEvents, IWindowCloseCancelable, ICommandSink
+    public class RuntimeWindowViewModel : ObservableObject, IRuntimeWindow, IRuntimeClient, ISessionEvents, Utilities.UI.MVVM.IWindowCloseCancelable, ICommandSink
     {
         #region Fields ...
 

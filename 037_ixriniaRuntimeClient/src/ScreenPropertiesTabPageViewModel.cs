@@ -121,9 +121,9 @@ namespace ixrinia.RuntimeClient
 
                 // The cast assumes every field on the screen is a Field. Any other field type
                 // throws an InvalidCastException here.
-                foreach (Field field in Screen.Fields.Cast<Field>())
+                foreach (Field @field in Screen.Fields.Cast<Field>())
                 {
-                    if (field.Class == FieldClass.TextCluster && field.Visible)
+                    if (@field.Class == FieldClass.TextCluster && @field.Visible)
                     {
                         if (info.Length > 0)
                         {
@@ -132,11 +132,11 @@ namespace ixrinia.RuntimeClient
 
                         // Surrounding whitespace is trimmed before masking, so the number of
                         // asterisks matches the trimmed length. Example: "  PASS " becomes "****".
-                        string text = field.HostText.Trim();
+                        string text = @field.HostText.Trim();
                         // The cluster itself can be shown while its host field is hidden. Its text
                         // is then replaced by asterisks, so hidden host text is never shown in the
                         // tab.
-                        if (!field.HostField.IsVisible)
+                        if (!@field.HostField.IsVisible)
                         {
                             text = new String('*', text.Length);
                         }

@@ -34,6 +34,7 @@ using ixrinia.Utilities;
 using ixrinia.Utilities.UI;
 using ixrinia.Utilities.UI.MVVM;
 using ixrinia.WpfControls;
+using Action = System.Action;
 
 namespace ixrinia.RuntimeClient
 {
@@ -360,15 +361,15 @@ namespace ixrinia.RuntimeClient
             get
             {
                 var activeScreen = DisplayManager.ActiveScreen;
-                var field = activeScreen?.Controls.FirstOrDefault(c => c.TabStop);
-                if (field == null)
+                var @field = activeScreen?.Controls.FirstOrDefault(c => c.TabStop);
+                if (@field == null)
                 {
                     activeScreen = DisplayManager.MasterScreen;
-                    field = activeScreen?.Controls.FirstOrDefault(c => c.TabStop);
+                    @field = activeScreen?.Controls.FirstOrDefault(c => c.TabStop);
                 }
                 // True only when neither the active screen nor the master screen has a tab stop
                 // control.
-                return field == null;
+                return @field == null;
             }
         }
 
@@ -1115,7 +1116,7 @@ namespace ixrinia.RuntimeClient
                 var screen = DisplayManager.ActiveScreen;
                 if (screen == null)
                     return null;
-                var errorMessageField = screen.Fields.FirstOrDefault(field => field.HostField.Type == FieldType.ErrorMessage);
+                var errorMessageField = screen.Fields.FirstOrDefault(@field => @field.HostField.Type == FieldType.ErrorMessage);
                 return errorMessageField;
             }
         }
@@ -1300,7 +1301,7 @@ namespace ixrinia.RuntimeClient
             if (param is AidKey)
             {
                 var aidKey = (AidKey) param;
-                KeyboardBuffer.Add(aidKey);
+                KeyboardBuffer.Add((VirtualKey)aidKey);
             }
         }
 

@@ -19,6 +19,7 @@ namespace ixrinia.RuntimeClient
 		public SetVariableDialog()
 		{
 			InitializeComponent();
+			SetBinding(BuiltinsProperty, new System.Windows.Data.Binding(nameof(Builtins)));
 
 			// Width is a fifth of the primary screen width; height follows content via
 			// SizeToContent.

@@ -8,7 +8,7 @@ using System.Windows.Input;
 using ixrinia.Objects;
 using ixrinia.Resources;
 using ixrinia.Runtime;
-using ixrinia.Runtime.Parser;
+using static ixrinia.Runtime.Parser;
 
 namespace ixrinia.RuntimeClient
 {

@@ -156,10 +156,10 @@ namespace ixrinia.RuntimeClient
             // Only focus and change events are recorded; every other event name is ignored.
             switch (eventName)
             {
-                case nameof(Field.OnGotFocus):
+                case nameof(ITextBoxField.OnGotFocus):
                     OnFocusChanged();
                     return;
-                case nameof(Field.OnChange):
+                case nameof(ITextBoxField.OnChange):
                     break;
                 default:
                     return;
@@ -301,7 +301,7 @@ namespace ixrinia.RuntimeClient
                 {
                     // Each line starts with a local timestamp, e.g. "[2024-01-05 09:03:07.125]
                     // <disconnected />".
-                    var line = DateTime.Now.ToString("[yyyy-MM-dd HH:mm:ss.fff] ") + text;
+                    var line = System.DateTime.Now.ToString("[yyyy-MM-dd HH:mm:ss.fff] ") + text;
                     var utf16 = Encoding.Unicode;
                     var utf8 = Encoding.UTF8;
                     var utf16Bytes = utf16.GetBytes(line);

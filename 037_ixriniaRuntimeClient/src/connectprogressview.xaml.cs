@@ -43,6 +43,8 @@ namespace ixrinia.RuntimeClient
 		public ConnectProgressView()
 		{
 			InitializeComponent();
+			SetBinding( AnimationCompletedProperty, nameof( AnimationCompleted ) );
+			SetBinding( IsAnimationReversedProperty, nameof( IsAnimationReversed ) );
 
 			Loaded += OnLoaded;
 		}

@@ -168,7 +168,7 @@ namespace ixrinia.RuntimeClient
         private void ResetButtonLayout()
         {
             ResponsivePanelBehaviour.ResetToFullSize(ButtonPanel);
-            this.InvalidateMeasureAndChildren();
+            VisualHelper.InvalidateMeasureAndChildren(this);
         }
 
         #endregion

@@ -18,6 +18,8 @@ using ixrinia.Utilities.Logging;
 
 namespace ixrinia.RuntimeClient.Deployment
 {
+   using Version = System.Version;
+
    public partial class DeploymentClientHandler
    {
       private CommandLineParameters CommandLineParameters { get; }

@@ -65,7 +65,7 @@ namespace ixrinia.RuntimeClient.Deployment
 			catch (Exception ex)
 			{
 				exception = ex;
-				Console.WriteLine(exception);
+				System.Console.WriteLine(exception);
 				return false;
 			}
 		}

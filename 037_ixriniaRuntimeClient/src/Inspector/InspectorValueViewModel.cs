@@ -11,6 +11,7 @@ using ixrinia.Fields;
 using ixrinia.Objects;
 using ixrinia.Runtime;
 using ixrinia.Utilities;
+using Action = System.Action;
 
 namespace ixrinia.RuntimeClient.Inspector
 {

@@ -39,7 +39,7 @@ namespace ixrinia.RuntimeClient.Inspector
 				{
 					// Text is first evaluated as an expression; only when evaluation fails is it
 					// stored as a literal string.
-					if (RuntimeEnvironment.TryCalculateExpression(stringValue, out var calculatedValue))
+					if (RuntimeEnvironment.TryCalculateExpression(stringValue, out var calculatedValue, out _))
 						Variable.Value = calculatedValue;
 					else
 						Variable.Value = new Objects.Value(stringValue);

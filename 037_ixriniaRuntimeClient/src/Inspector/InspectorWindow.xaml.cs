@@ -13,6 +13,7 @@ using ixrinia.Utilities.UI.Automation;
 using ixrinia.Configuration;
 using ixrinia.Designer;
 using ixrinia.Controls;
+using WindowAutomationPeer = ixrinia.Utilities.UI.Automation.WindowAutomationPeer;
 
 namespace ixrinia.RuntimeClient.Inspector
 {

@@ -16,6 +16,8 @@ using ixrinia.Utilities;
 using ixrinia.Utilities.UI;
 
 using Application = System.Windows.Application;
+using System.Windows.Threading;
+using DateTime = System.DateTime;
 
 namespace ixrinia.RuntimeClient.Inspector
 {

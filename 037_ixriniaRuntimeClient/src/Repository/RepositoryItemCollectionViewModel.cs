@@ -109,9 +109,9 @@ namespace ixrinia.RuntimeClient.Repository
         protected RepositoryItemCollectionViewModel(IRepositoryView<TModel> repositoryView, RepositoryItemViewModelBase<TModel>.ChangedDelegate onItemChanged, IModalDialogService modalDialogService, ISettings settings, bool initialise = true)
         {
             RepositoryView = repositoryView;
-            RepositoryView.RepositoryViewItemUpdated += WeakEventHandler.Wrap<RepositoryViewItemUpdatedArgs<TModel>>(OnRepositoryViewItemUpdated, eventHandler => repositoryView.RepositoryViewItemUpdated -= eventHandler);
-            RepositoryView.RepositoryViewReset += WeakEventHandler.Wrap<RepositoryViewResetArgs>(OnRepositoryViewReset, eventHandler => repositoryView.RepositoryViewReset -= eventHandler);
-            RepositoryView.RepositoryViewRemotelyUpdated += WeakEventHandler.Wrap<RepositoryViewUpdatedArgs>(OnRepositoryViewRemotelyUpdated, eventHandler => repositoryView.RepositoryViewRemotelyUpdated -= eventHandler);
+            RepositoryView.RepositoryViewItemUpdated += WeakEventHandler.Wrap<EventHandler<RepositoryViewItemUpdatedArgs<TModel>>>(OnRepositoryViewItemUpdated, eventHandler => repositoryView.RepositoryViewItemUpdated -= eventHandler);
+            RepositoryView.RepositoryViewReset += WeakEventHandler.Wrap<EventHandler<RepositoryViewResetArgs>>(OnRepositoryViewReset, eventHandler => repositoryView.RepositoryViewReset -= eventHandler);
+            RepositoryView.RepositoryViewRemotelyUpdated += WeakEventHandler.Wrap<EventHandler<RepositoryViewUpdatedArgs>>(OnRepositoryViewRemotelyUpdated, eventHandler => repositoryView.RepositoryViewRemotelyUpdated -= eventHandler);
             OnItemChanged = onItemChanged;
             ModalDialogService = modalDialogService;
             Settings = settings;

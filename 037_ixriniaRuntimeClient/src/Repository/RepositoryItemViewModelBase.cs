@@ -65,7 +65,7 @@ namespace ixrinia.RuntimeClient.Repository
 
         public FontWeight TextFontWeight => HasChanged ? FontWeights.Bold : FontWeights.Normal;
 
-        public bool IsDeleted
+        public virtual bool IsDeleted
         {
             get => m_IsDeleted;
             // Only an actual change of value runs OnChanged, which may mark the item changed and
@@ -80,7 +80,7 @@ namespace ixrinia.RuntimeClient.Repository
         /// If the record has been changed to allow for edits, it needs a lock.
         /// This returns the state of that lock
         /// </summary>
-        public LockStates LockState
+        public virtual LockStates LockState
         {
             get => m_LockState;
             set

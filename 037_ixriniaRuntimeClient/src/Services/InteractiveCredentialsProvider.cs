@@ -9,6 +9,8 @@ using ixrinia.Designer;
 using ixrinia.License;
 using ixrinia.Repository.Interfaces;
 using ixrinia.Utilities;
+using ICredentialsProvider = ixrinia.Communications.ICredentialsProvider;
+using System.Windows.Threading;
 
 namespace ixrinia.RuntimeClient.Services
 {

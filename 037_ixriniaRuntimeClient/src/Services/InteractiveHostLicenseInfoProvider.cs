@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 
 using ixrinia.License;
 using ixrinia.Utilities;
+using System.Windows.Threading;
 
 namespace ixrinia.RuntimeClient.Services
 {
@@ -18,7 +19,7 @@ namespace ixrinia.RuntimeClient.Services
 			m_Dispatcher = dispatcher ?? throw new ArgumentNullException(nameof(dispatcher));
 		}
 
-		public async Task<(bool PasswordChanged, string NewPassword)> PasswordExpiredAsync(string username, string password)
+		public async Task<(bool success, string password)> PasswordExpiredAsync(string username, string password)
 		{
 			var dialogViewModel = new PasswordExpiredDialogViewModel
 			{

@@ -89,13 +89,13 @@ namespace ixrinia.RuntimeClient.TransactionRecorder
                         {
                             switch (change.Change.Type)
                             {
-                                case Repository.TransactionChange.ChangeTypes.Literal:
+                                case ixrinia.Repository.TransactionChange.ChangeTypes.Literal:
                                     resource = "lookLiteralImage";
                                     break;
-                                case Repository.TransactionChange.ChangeTypes.Input:
+                                case ixrinia.Repository.TransactionChange.ChangeTypes.Input:
                                     resource = "lookInputImage";
                                     break;
-                                case Repository.TransactionChange.ChangeTypes.Output:
+                                case ixrinia.Repository.TransactionChange.ChangeTypes.Output:
                                     resource = "lookOutputImage";
                                     break;
                                 default:
@@ -195,6 +195,6 @@ namespace ixrinia.RuntimeClient.TransactionRecorder
         }
 
         internal virtual void InternalTriggerPropertyChanged(string propertyName)
-            => OnDynamicPropertyChanged(propertyName);
+            => OnPropertyChanged(propertyName);
     }
 }

@@ -21,10 +21,13 @@ using ixrinia.Utilities;
 using ixrinia.Utilities.UI;
 using ixrinia.Utilities.UI.MVVM;
 using TextDataFormat = ixrinia.Utilities.TextDataFormat;
+using Action = System.Action;
+using DateTime = System.DateTime;
+using WindowClosedEventArgs = ixrinia.Utilities.UI.MVVM.WindowClosedEventArgs;
 
 namespace ixrinia.RuntimeClient.TransactionRecorder
 {
-	public class TransactionRecorderWindowViewModel:ObservableObject, IWindowCloseCancelable, ICommandSink
+	public class TransactionRecorderWindowViewModel:ObservableObject, Utilities.UI.MVVM.IWindowCloseCancelable, ICommandSink
 	{
 		public CommandSink CommandSink { get; } = new();
 		public enum MessageImage { None, InProgress, StepCompleted, StepSkipped, Finished, Stopped, Error }
@@ -391,7 +394,7 @@ namespace ixrinia.RuntimeClient.TransactionRecorder
 				errorMessage = UIStrings.MandatoryTransactionName;
 				return false;
 			}
-			if (!Transaction.IsValidName(name))
+			if (!Validate.IsValidName(name))
 			{
 				errorMessage = UIStrings.InvalidTransactionName;
 			}

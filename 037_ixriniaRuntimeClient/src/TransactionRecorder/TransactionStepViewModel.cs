@@ -145,7 +145,7 @@ namespace ixrinia.RuntimeClient.TransactionRecorder
 			base.OnPropertyChanged(propertyName);
 			// The type icon depends on ExceptionStep, so its change notification is raised along
 			// with it.
-			if (propertyName == nameof(TransactionStepViewModel.ExceptionStep))
+			if (propertyName == nameof(TransactionStep.ExceptionStep))
 				OnPropertyChanged(nameof(TransactionStepViewModel.TypeIcon));
 		}
 	}

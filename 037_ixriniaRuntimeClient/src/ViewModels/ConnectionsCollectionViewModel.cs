@@ -10,6 +10,7 @@ using ixrinia.RuntimeClient.Repository;
 using ixrinia.Utilities;
 using Communications = ixrinia.Communications;
 using ixrinia.Resources;
+using ChangedDelegate = ixrinia.RuntimeClient.Repository.RepositoryItemViewModelBase<ixrinia.Repository.RepositoryPairedItem<ixrinia.Communications.Connection>>.ChangedDelegate;
 
 namespace ixrinia.RuntimeClient.ViewModels
 {

@@ -72,7 +72,7 @@ namespace ixrinia.Utilities.UI
 
             // Product types with no case here keep the current product image.
             string productLogoResource = null;
-            switch (versionInfo.License.ExecutingProductType)
+            switch (versionInfo.ProductType)
             {
                 case ProductType.SmartClient:
                     productLogoResource = "pack://application:,,,/ixrinia.IDE.Resources;Component/Graphics/General/NewlookSmartclient.png";

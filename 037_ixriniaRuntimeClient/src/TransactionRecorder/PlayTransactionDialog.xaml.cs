@@ -1,0 +1,15 @@
+using ixrinia.Utilities;
+
+namespace ixrinia.RuntimeClient.TransactionRecorder
+{
+	/// <summary>
+	/// Interaction logic for PlayTransactionDialog.xaml
+	/// </summary>
+	public partial class PlayTransactionDialog : IModalWindowView
+	{
+		public PlayTransactionDialog()
+		{
+			InitializeComponent();
+		}
+	}
+}
