@@ -1,9 +1,10 @@
 using ixrinia.Communications;
 using ixrinia.License;
-using ixrinia.License.HostLicenseManager;
+using static ixrinia.License.HostLicenseManager;
 using ixrinia.Resources;
 using ixrinia.RuntimeClient;
 using ixrinia.Utilities;
+using ICredentialsProvider = ixrinia.Communications.ICredentialsProvider;
 using ixrinia.Utilities.IO;
 using ixrinia.Utilities.Logging;
 using System;
@@ -134,7 +135,7 @@ namespace ixrinia.HostLicenseManager
                 licenseRemoteHost.VerifyCertificate += OnVerifyCertificate;
                 licenseRemoteHost.SetNewPassword(fileMappedLicenseBuffer.szNewPassword);
 
-                (string expiryDate, int usageLimit) = m_Dispatcher.Run(() => licenseRemoteHost.GetHostLicenseAsync());
+                (string expiryDate, int usageLimit) = m_Dispatcher.Run(() => licenseRemoteHost.GetHostLicenseAsync(), System.Threading.CancellationToken.None);
                 var licenseReservation = new AllocatedHostLicense
                 {
                     UsageLimit = usageLimit,
@@ -255,7 +256,7 @@ namespace ixrinia.HostLicenseManager
                 }
 
                 ILicenseRemoteHost licenseSession = licenseReservation.LicenseRemoteHost;
-                if (m_Dispatcher.Run(() => licenseSession.CheckHostLicenseAsync()))
+                if (m_Dispatcher.Run(() => licenseSession.CheckHostLicenseAsync(), System.Threading.CancellationToken.None))
                 {
                     // license is already installed, so just return
                     return 0;

@@ -20,6 +20,8 @@ namespace ixrinia.RuntimeClient
 		HideMenuFullScreen = 1 << 8,
 		HideFunctionKeysFullScreen = 1 << 9,
 		HideStatusFullScreen = 1 << 10,
+		// The tools that move and size a client: the SmartFrame (015) always hides them, its page places the clients.
+		HideBoundsManipulationTools = 1 << 11,
 		HideAll = ~0,
 		None = HideNone
 	}

@@ -86,6 +86,8 @@ namespace ixrinia.RuntimeClient
 		public MultiSessionView()
 		{
 			InitializeComponent();
+			// Commands the active session does not handle reach the shell's sink (bound in RuntimeWindow.xaml).
+			CommandBindings.AddRange(RuntimeCommands.CreateCommandSinkBindings());
 			this.Loaded += (sender, args) => 
 			{
 				if (LoadedCommand != null && LoadedCommand.CanExecute(null))

@@ -1,5 +1,8 @@
 using ixrinia.ApplicationContext;
+using ixrinia.Utilities;
 using ixrinia.Utilities.UI;
+using System.Linq;
+using System.Reflection;
 using System.Windows.Input;
 
 namespace ixrinia.RuntimeClient
@@ -85,5 +88,20 @@ namespace ixrinia.RuntimeClient
 		public static readonly UIRoutedCommand HelpAbout = new UIRoutedCommand();
 		public static readonly UIRoutedCommand ShowLicense = new UIRoutedCommand();
 		public static readonly UIRoutedCommand CheckForUpdates = new UIRoutedCommand();
+
+		/// <summary>
+		/// One CommandSinkBinding for each runtime command and for the application commands the
+		/// runtime view models register (Save, Print, Close). A view adds them to its CommandBindings;
+		/// its CommandSinkBinding.CommandSink is its view model's sink, and a command that sink does
+		/// not handle routes on to the views around it.
+		/// </summary>
+		public static CommandSinkBinding[] CreateCommandSinkBindings()
+		{
+			return typeof(RuntimeCommands).GetFields(BindingFlags.Public | BindingFlags.Static)
+				.Select(field => field.GetValue(null)).OfType<ICommand>()
+				.Concat(new ICommand[] { ApplicationCommands.Save, ApplicationCommands.Print, ApplicationCommands.Close })
+				.Select(command => new CommandSinkBinding { Command = command })
+				.ToArray();
+		}
 	}
 }

@@ -30,6 +30,8 @@ namespace ixrinia.RuntimeClient
         public RuntimeWindow()
         {
             InitializeComponent();
+            // Commands neither the session nor the shell handles reach the window's sink (Close, DefaultViewSize).
+            CommandBindings.AddRange(RuntimeCommands.CreateCommandSinkBindings());
 
             DataContextChanged += OnDataContextChanged;
             Loaded += OnLoaded;
@@ -88,6 +90,11 @@ namespace ixrinia.RuntimeClient
                     Mode = System.Windows.Data.BindingMode.TwoWay
                 });
                 SetBinding(HeightProperty, new System.Windows.Data.Binding("Height")
+                {
+                    Source = viewModel,
+                    Mode = System.Windows.Data.BindingMode.TwoWay
+                });
+                SetBinding(ClientSizeProperty, new System.Windows.Data.Binding("ClientSize")
                 {
                     Source = viewModel,
                     Mode = System.Windows.Data.BindingMode.TwoWay

@@ -42,6 +42,8 @@ namespace ixrinia.RuntimeClient
       public SessionView ()
       {
          InitializeComponent();
+         // The session's commands go to its view model's sink (bound in MultiSessionView's template).
+         CommandBindings.AddRange(RuntimeCommands.CreateCommandSinkBindings());
 
          //
          // Wire up event handler for key strokes to be forwarded to the host

@@ -2,9 +2,7 @@ using System;
 using ixrinia.Utilities.UI;
 using System.Windows;
 using ixrinia.RuntimeClient;
-using ixrinia.RuntimeClient.Actions;
 using ixrinia.RuntimeClient.Deployment;
-using IWin32Window = ixrinia.RuntimeClient.Interfaces.IWin32Window;
 
 namespace ixrinia.Client
 {

@@ -10,7 +10,14 @@ namespace ixrinia.RuntimeClient.Interfaces
         DesignerView,
         IdentifyView,
         GenerateDDSView,
-        ChangeHistoryView
+        ChangeHistoryView,
+        Designer = DesignerView,
+        Identify = IdentifyView,
+        // More names the IDE uses; Record opens a form on whatever tab it opens with.
+        Design = DesignerView,
+        GenerateDDS = GenerateDDSView,
+        ChangeManagement = ChangeHistoryView,
+        Record
     }
 
     /// <summary>
