@@ -5,6 +5,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Dynamic;
 using System.Threading;
 using System.Windows;
+using System.Windows.Threading;
 using ixrinia.ApplicationContext.Session;
 using ixrinia.Objects;
 using ixrinia.RuntimeClient;
@@ -132,7 +133,7 @@ namespace ixrinia.SmartFrame
         /// </summary>
         [SuppressMessage("Style", "IDE1006:Naming Styles", Justification = "JavaScript API method.")]
         public object GetDesiredClientSize(string id) =>
-            Dispatcher.Invoke(() => ConvertSizeToJSON(RuntimeClients.Get(id).DesiredClientSize));
+            Dispatcher.Invoke<string>(() => ConvertSizeToJSON(RuntimeClients.Get(id).DesiredClientSize));
 
         /// <summary>
         /// Runs synchronously on the dispatcher and blocks the script call until the client returns
@@ -220,7 +221,7 @@ namespace ixrinia.SmartFrame
 
         private TReturnType ExecuteMethod<TReturnType>(string id, Func<IRuntimeClient, TReturnType> func)
         {
-            return Dispatcher.Invoke(() =>
+            return Dispatcher.Invoke<TReturnType>(() =>
             {
                 var runtimeClient = RuntimeClients.Get(id);
                 return func(runtimeClient);

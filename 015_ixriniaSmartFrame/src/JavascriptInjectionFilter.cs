@@ -103,22 +103,19 @@ namespace ixrinia.SmartFrame
                     {
                         m_Offset = 0;
 
-                        // Limited to the free output space; e.g. a 300-char injection with 100
+                        // Limited to the free output space; e.g. a 300-byte injection with 100
                         // bytes free writes 100 now and queues 200.
-                        available = Math.Min(m_Injection.Length, dataOut.Length - dataOutWritten);
+                        var js = Encoding.UTF8.GetBytes(m_Injection);
+                        available = Math.Min(js.Length, dataOut.Length - dataOutWritten);
                         if (available > 0)
                         {
-                            var js = Encoding.UTF8.GetBytes(m_Injection);
-                            // The byte count is taken from string length, which equals the UTF-8
-                            // byte count only for ASCII scripts.
                             dataOut.Write(js, 0, (int)available);
                             dataOutWritten += available;
                         }
 
-                        if (available < m_Injection.Length)
+                        if (available < js.Length)
                         {
-                            string injection = m_Injection.Substring((int)available, (int)(m_Injection.Length - available));
-                            m_Overflow.AddRange(Encoding.UTF8.GetBytes(injection));
+                            m_Overflow.AddRange(new ArraySegment<byte>(js, (int)available, js.Length - (int)available));
                         }
                     }
                 }

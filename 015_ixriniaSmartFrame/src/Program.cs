@@ -9,6 +9,7 @@ using ixrinia.Utilities.Logging;
 using ixrinia.Utilities.UI;
 using System;
 using System.Runtime.CompilerServices;
+using IRuntimeClient = ixrinia.RuntimeClient.IRuntimeClient;
 
 namespace ixrinia.SmartFrame
 {

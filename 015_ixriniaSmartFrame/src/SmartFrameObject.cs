@@ -1,5 +1,4 @@
 using CefSharp;
-using CefSharp.Internals;
 using ixrinia.Utilities;
 using System;
 using System.Linq;

@@ -336,6 +336,17 @@ namespace ixrinia.SmartFrame
                 SetBinding(Window.WidthProperty, new Binding("Width") { Source = smartFrameWindowViewModel, Mode = BindingMode.TwoWay });
                 SetBinding(Window.HeightProperty, new Binding("Height") { Source = smartFrameWindowViewModel, Mode = BindingMode.TwoWay });
                 SmartFrameObject.SmartFrameWindowViewModel = smartFrameWindowViewModel;
+                // The window's own properties follow the view model: the page HTML, zoom, clients and commands.
+                SetBinding(RuntimeClientsProperty, new Binding { Source = smartFrameWindowViewModel });
+                SetBinding(HtmlProperty, new Binding("Html") { Source = smartFrameWindowViewModel });
+                SetBinding(FileNameProperty, new Binding("FileName") { Source = smartFrameWindowViewModel });
+                SetBinding(ZoomLevelProperty, new Binding("ZoomLevel") { Source = smartFrameWindowViewModel });
+                SetBinding(HideDeveloperToolsProperty, new Binding("HideDeveloperTools") { Source = smartFrameWindowViewModel, Mode = BindingMode.OneWay });
+                SetBinding(IsMouseOverZoomPopupProperty, new Binding("IsMouseOverZoomPopup") { Source = smartFrameWindowViewModel, Mode = BindingMode.TwoWay });
+                foreach (var command in new[] { BrowserReloadCommandProperty, CheckForUpdatesCommandProperty, PrintSmartFrameCommandProperty, PurgeClientsCommandProperty, ZoomShowCommandProperty, ZoomInCommandProperty, ZoomOutCommandProperty, ZoomResetCommandProperty })
+                {
+                    SetBinding(command, new Binding(command.Name) { Source = smartFrameWindowViewModel });
+                }
             }
         }
 
@@ -472,7 +483,7 @@ namespace ixrinia.SmartFrame
                 }
                 else
                 {
-                    DebugSingleton.Trace(Utilities.LogCategory.Trace, "Focus changed within the 'SmartFrame' but an associated runtime control couldn't be found.");
+                    DebugSingleton.Trace(Utilities.Logging.LogCategory.Trace, "Focus changed within the 'SmartFrame' but an associated runtime control couldn't be found.");
                 }
             }
         }
@@ -588,7 +599,7 @@ namespace ixrinia.SmartFrame
                 catch (Exception e)
                 {
                     // Don't propagate exceptions to outer application.
-                    DebugSingleton.Trace(LogCategory.Trace, $"{ixrinia.Resources.UIStrings.SmartFrame} Exception '{e.GetType().FullName}' occurred when processing tab key: {e.Message} ");
+                    DebugSingleton.Trace(Utilities.Logging.LogCategory.Trace, $"{ixrinia.Resources.UIStrings.SmartFrame} Exception '{e.GetType().FullName}' occurred when processing tab key: {e.Message} ");
                 }
             }
         }
@@ -729,7 +740,7 @@ namespace ixrinia.SmartFrame
                 focusScope = revealer;
             }
 
-            return focusScope?.FindTabbableChildren();
+            return focusScope == null ? null : VisualHelper.FindTabbableChildren(focusScope);
         }
 
         /// <summary>
@@ -917,7 +928,7 @@ namespace ixrinia.SmartFrame
                             CheckForUpdatesCommand?.Execute(null);
                             break;
                         case AboutBoxID:
-                            new HelpAboutDialog { DataContext = new HelpAboutDialogViewModel(ixrinia.License.LicenseSingleton.License), Owner = this }.ShowDialog();
+                            new ixrinia.RuntimeClient.Dialogs.HelpAboutDialog { DataContext = new HelpAboutDialogViewModel(ixrinia.License.LicenseSingleton.License), Owner = this }.ShowDialog();
                             break;
                         case PurgeClientsID:
                             if ((PurgeClientsCommand?.CanExecute(null) ?? false))
@@ -951,11 +962,11 @@ namespace ixrinia.SmartFrame
         /// </summary>
         private class WeakSmartFrameWindow
         {
-            private readonly WeakReference<SmartFrameWindow> m_WeakSmartWindowRef;
+            private readonly System.WeakReference<SmartFrameWindow> m_WeakSmartWindowRef;
 
             public WeakSmartFrameWindow(SmartFrameWindow smartFrameWindow)
             {
-                m_WeakSmartWindowRef = new WeakReference<SmartFrameWindow>(smartFrameWindow);
+                m_WeakSmartWindowRef = new System.WeakReference<SmartFrameWindow>(smartFrameWindow);
             }
 
             public void OnClientIsKeyboardFocusWithinChanged(object sender, DependencyPropertyChangedEventArgs args)

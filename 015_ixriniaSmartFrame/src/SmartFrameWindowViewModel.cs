@@ -16,10 +16,8 @@ using ixrinia.Resources;
 using ixrinia.RuntimeClient;
 using ixrinia.RuntimeClient.Deployment;
 using ixrinia.Utilities;
-using ixrinia.Utilities.Extensions;
 using ixrinia.Utilities.IO;
 using ixrinia.Utilities.Logging;
-using ixrinia.Utilities.Naming;
 using ixrinia.Utilities.UI;
 using ixrinia.Utilities.UI.MVVM;
 

@@ -1,5 +1,4 @@
 using CefSharp;
-using CefSharp.DevTools.Network;
 using CefSharp.Wpf;
 using System;
 

@@ -15,6 +15,8 @@ namespace ixrinia.Fields
         [System.ComponentModel.Browsable(false)] Text = PrintText,
         // The runtime client's (037) name for printing what is shown: the screen image.
         [System.ComponentModel.Browsable(false)] Auto = PrintImage,
+        // The SmartFrame's (015) name for the same: print the screen image.
+        [System.ComponentModel.Browsable(false)] PrintScreen = PrintImage,
     }
 
 }

@@ -9,7 +9,7 @@ namespace ixrinia.Runtime
     /// Represents a single action macro instruction that may contain conditional execution and/or 
     /// action.
     /// </summary>
-    public class Action
+    public class Action : System.ComponentModel.INotifyPropertyChanged
     {
         private ActionInfo m_ActionInfo;
         private string m_Label;
@@ -46,6 +46,16 @@ namespace ixrinia.Runtime
         }
 
         /// <summary>
+        /// Raised when the label, the condition or the action (and so the code text) changes.
+        /// </summary>
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+
+        protected void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+        }
+
+        /// <summary>
         /// The label associated with this macro action
         /// </summary>
         public string Label
@@ -55,6 +65,7 @@ namespace ixrinia.Runtime
             {
                 if (m_Label == value) return;
                 m_Label = value;
+                OnPropertyChanged(nameof(Label));
                 // Ordinal comparison, so only a literal apostrophe as the first character marks
                 // the step as a comment, whatever the current culture.
                 if (value.StartsWith("'", StringComparison.Ordinal))
@@ -88,6 +99,7 @@ namespace ixrinia.Runtime
             {
                 if (m_Condition == value) return;
                 m_Condition = value;
+                OnPropertyChanged(nameof(Condition));
             }
         }
 
@@ -102,6 +114,8 @@ namespace ixrinia.Runtime
             {
                 if (m_ActionInfo == value) return;
                 m_ActionInfo = value;
+                OnPropertyChanged(nameof(Info));
+                OnPropertyChanged(nameof(Code));
 
                 // Drops the old parameter list so the next read of Parameters rebuilds it from the
                 // new ActionInfo; old values are not carried across.

@@ -15,6 +15,17 @@ namespace ixrinia.Runtime
         /// <summary>
         /// A context run from the debugger's console (037 ConsoleWindowViewModel).
         /// </summary>
-        Debug = 8
+        Debug = 8,
+        /// <summary>
+        /// The runtime host is gone (044 Runtime after its host is disposed).
+        /// </summary>
+        Unloaded = 9,
+
+        // The names the IDE uses: idle (nothing runs, the source can be edited) and stopped at a
+        // breakpoint or a step.
+        Normal = Inactive,
+        Ready = Inactive,
+        Break = Paused,
+        Breakpoint = Paused
     }
 }

@@ -15,13 +15,18 @@ using System.IO;
 using System.Windows.Threading;
 using ixrinia.Utilities.UI;
 using ixrinia.License;
-using ixrinia.RuntimeClient.Interfaces.Conversion;
 using ixrinia.OpenAccess;
 using ixrinia.Communications;
 using System.Windows.Markup;
 using System.Collections.Generic;
 using IDebugger = ixrinia.Runtime.IDebugger;
 using BreakPointInfo = ixrinia.Runtime.BreakPointInfo;
+using IRuntimeClient = ixrinia.RuntimeClient.Interfaces.IRuntimeClient;
+using FormViewMode = ixrinia.RuntimeClient.Interfaces.FormViewMode;
+using ShowScreenEventArgs = ixrinia.RuntimeClient.Interfaces.ShowScreenEventArgs;
+using ShowHostScreenEventArgs = ixrinia.RuntimeClient.Interfaces.ShowHostScreenEventArgs;
+using LicenseException = ixrinia.License.LicenseException;
+using Action = System.Action;
 
 namespace ixrinia.NativeRuntimeClient
 {
@@ -46,7 +51,7 @@ namespace ixrinia.NativeRuntimeClient
             // Repository updates reload the host rules. The handler checks for a null host because
             // the window may already be closed.
             solution.Repository.SyncRecordUpdated += Repository_SyncRecordUpdated;
-            runtimeHost.IniFile = solution.Settings.IniFile;
+            runtimeHost.IniFile = solution.SettingsFileName;
             Loaded += OnLoaded;
             DataContextChanged += OnDataContextChanged;
             Closed += Runtime_Closed;
@@ -75,7 +80,8 @@ namespace ixrinia.NativeRuntimeClient
         }
 
         private RuntimeSettings RuntimeSettings
-            => RuntimeSettings.Current;
+            => m_RuntimeSettings ?? (m_RuntimeSettings = new RuntimeSettings(m_Solution.UserSettings, "Runtime"));
+        private RuntimeSettings m_RuntimeSettings;
 
         #endregion
 
@@ -320,7 +326,7 @@ namespace ixrinia.NativeRuntimeClient
 
         private void RuntimeHost_StateChanged(RuntimeClient.IDebugger.DebugState state)
         {
-            StateChanged?.Invoke(this, new StateChangedEventArgs(state));
+            StateChanged?.Invoke(this, new StateChangedEventArgs((DebugState)state));
         }
 
         /// <summary>
@@ -461,7 +467,7 @@ namespace ixrinia.NativeRuntimeClient
             get
             {
                 if (runtimeHost != null)
-                { return runtimeHost.CurrentDebugState; }
+                { return (DebugState)runtimeHost.CurrentDebugState; }
                 else
                 { return DebugState.Unloaded; }
             }
@@ -611,6 +617,15 @@ namespace ixrinia.NativeRuntimeClient
             { runtimeHost.DebugRunnable(runnable, bStepInto); }
         }
 
+        public virtual void Terminate()
+        {
+            if (runtimeHost != null)
+            {
+                runtimeHost.SetExitRequired();
+                runtimeHost.Stop();
+            }
+        }
+
         public virtual void StepOver()
         {
             if (runtimeHost != null)
@@ -644,7 +659,7 @@ namespace ixrinia.NativeRuntimeClient
             BreakPointInfo converted = new BreakPointInfo
             {
                 ScriptName = originalBreakPointInfo.ScriptName,
-                BreakReason = originalBreakPointInfo._BreakReason,
+                BreakReason = (BreakReason)originalBreakPointInfo._BreakReason,
                 CurrentLine = originalBreakPointInfo.CurrentLine,
                 CurrentPosition = originalBreakPointInfo.CurrentPosition
             };

@@ -17,4 +17,5 @@ public enum LogLevel
     Info = Information,
     Verbose = Trace,
     Warn = Warning,
+    Fatal = Critical,
 }

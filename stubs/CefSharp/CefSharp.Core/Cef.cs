@@ -31,6 +31,14 @@ namespace CefSharp
             IsInitialized = true;
             return true;
         }
+
+        /// <summary>
+        /// Ends the browser engine when the process exits.
+        /// </summary>
+        public static void Shutdown()
+        {
+            IsInitialized = false;
+        }
     }
 
     public static class CefSharpSettings

@@ -6,7 +6,7 @@ namespace CefSharp
     /// <summary>
     /// A browser that loads addresses and HTML text.
     /// </summary>
-    public interface IWebBrowser : IDisposable
+    public interface IWebBrowser : IDisposable, IChromiumWebBrowserBase
     {
         /// <summary>
         /// The address shown.

@@ -7,7 +7,7 @@ using System.Windows.Controls;
 
 namespace CefSharp.Wpf
 {
-    public class ChromiumWebBrowser : ContentControl, IWebBrowser
+    public partial class ChromiumWebBrowser : ContentControl, IWebBrowser
     {
         public static readonly DependencyProperty AddressProperty = DependencyProperty.Register(
             "Address", typeof(string), typeof(ChromiumWebBrowser), new FrameworkPropertyMetadata(null, OnAddressChanged));
@@ -60,6 +60,7 @@ namespace CefSharp.Wpf
         {
             m_Browser?.Dispose();
             m_Browser = null;
+            IsDisposed = true;
             Content = null;
             IsBrowserInitialized = false;
         }
@@ -69,6 +70,7 @@ namespace CefSharp.Wpf
             if (m_Browser == null)
             {
                 m_Browser = new WebBrowser();
+                HookBrowser(m_Browser);
                 Content = m_Browser;
                 IsBrowserInitialized = true;
                 Navigate(Address);
@@ -120,7 +122,7 @@ namespace CefSharp.Wpf
 
             if (m_Html != null)
             {
-                m_Browser.NavigateToString(m_Html.Length == 0 ? "<html></html>" : m_Html);
+                m_Browser.NavigateToString(FilterMainFrameHtml(m_Html.Length == 0 ? "<html></html>" : m_Html, url));
             }
             else if (!string.IsNullOrEmpty(url))
             {
