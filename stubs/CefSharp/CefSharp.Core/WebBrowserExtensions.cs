@@ -2,6 +2,18 @@
 // ixrinia calls.
 namespace CefSharp
 {
+    /// <summary>
+    /// What every browser control offers: its state and the browser behind it.
+    /// </summary>
+    public interface IChromiumWebBrowserBase
+    {
+        bool IsDisposed { get; }
+
+        bool CanExecuteJavascriptInMainFrame { get; }
+
+        IBrowser GetBrowser();
+    }
+
     public static class WebBrowserExtensions
     {
         /// <summary>
@@ -11,6 +23,14 @@ namespace CefSharp
         public static void LoadHtml(this IWebBrowser browser, string html, bool base64Encode)
         {
             browser.LoadHtml(html, "about:blank");
+        }
+
+        /// <summary>
+        /// The main frame of the browser's page, or null before the browser exists.
+        /// </summary>
+        public static IFrame GetMainFrame(this IChromiumWebBrowserBase browser)
+        {
+            return browser.GetBrowser()?.MainFrame;
         }
     }
 }
