@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using System.Web;
 using System.Web.Hosting;
 using System.Web.Http;
+using System.Web.Http.Dispatcher;
 using System.Web.Mvc;
 using System.Web.Routing;
 using System.Web.SessionState;
@@ -27,7 +30,11 @@ namespace obderio
 
             HostingEnvironment.RegisterVirtualPathProvider(new DynamicDisplayAttributesProvider(HostingEnvironment.VirtualPathProvider));
 
-            GlobalConfiguration.Configure(config => config.MapHttpAttributeRoutes());
+            GlobalConfiguration.Configure(config =>
+            {
+                config.Services.Replace(typeof(IAssembliesResolver), new ApplicationAssembliesResolver());
+                config.MapHttpAttributeRoutes();
+            });
 
             GlobalFilters.Filters.Add(new HandleAjaxRequestErrorAttribute());
             GlobalFilters.Filters.Add(new EnumerableValueProviderAttribute());
@@ -84,6 +91,15 @@ namespace obderio
         protected void Application_Error()
         {
             ErrorController.RedirectToGlobalErrorPage(new HttpContextWrapper(Context));
+        }
+
+        /// <summary>
+        /// The API controllers are this application's own: only its assembly is searched for them
+        /// (bin also holds the desktop libraries, whose WPF types cannot load where WPF is missing).
+        /// </summary>
+        private sealed class ApplicationAssembliesResolver : IAssembliesResolver
+        {
+            public ICollection<Assembly> GetAssemblies() => new[] { typeof(MvcApplication).Assembly };
         }
     }
 }

@@ -10,7 +10,7 @@ namespace ixrinia.IDE.NativeTools
         /// </summary>
         static DeploymentWizard()
         {
-           Runtime.InitialiseUnmanagedRuntimeClient();
+           NativeRuntimeClient.Runtime.InitialiseUnmanagedRuntimeClient();
         }
 
 		public static void ShowDialog()

@@ -7,7 +7,7 @@ namespace ixrinia.IDE.NativeTools
 	{
         static MergeRepository()
         {
-           Runtime.InitialiseUnmanagedRuntimeClient();
+           NativeRuntimeClient.Runtime.InitialiseUnmanagedRuntimeClient();
         }
 
 		/// <summary>

@@ -2,7 +2,7 @@ using System;
 
 namespace ixrinia.Configuration
 {
-    public interface IIniGeneralSettings : IGeneralSettings
+    public interface IIniGeneralSettings : IGeneralSettings, System.ComponentModel.INotifyPropertyChanged
     {
         bool IsReadOnly { get; }
 

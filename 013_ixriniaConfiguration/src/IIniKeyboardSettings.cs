@@ -6,7 +6,7 @@ namespace ixrinia.Configuration
     /// Keyboard settings kept in the solution .ini file; key schemes are the .nlk files beside it
     /// and the solution's own scheme inside it.
     /// </summary>
-    public interface IIniKeyboardSettings : IKeyboardSettings
+    public interface IIniKeyboardSettings : IKeyboardSettings, System.ComponentModel.INotifyPropertyChanged
     {
         bool IsReadOnly { get; }
 

@@ -51,6 +51,11 @@ namespace ixrinia.Configuration
             Load();
         }
 
+        /// <summary>
+        /// The user name an unset UserName falls back to: the Windows user.
+        /// </summary>
+        public static string GetDefaultUserName() => Environment.UserName;
+
         public string UserName { get; set; }
         public string Company { get; set; }
         public string SmartFrameURL { get; set; }

@@ -14,6 +14,22 @@ namespace ixrinia.Configuration
         /// </summary>
         public const int INTERMEDIATE_WAIT = 1000;
 
+        /// <summary>
+        /// The keys ClosePopup can be set to: none (closing the pop-up exits the session) or a
+        /// function key F1-F24.
+        /// </summary>
+        public static readonly VirtualKey[] m_ClosePopupOptions = BuildClosePopupOptions();
+
+        private static VirtualKey[] BuildClosePopupOptions()
+        {
+            var options = new VirtualKey[25];
+            for (int i = 1; i < options.Length; i++)
+            {
+                options[i] = VirtualKey.F1 + (i - 1);
+            }
+            return options;
+        }
+
         protected uint m_ClosePopupVirtualKey;
         /// <summary>Bit 0 centres the main window, bit 1 centres pop-ups.</summary>
         protected ushort m_Position;

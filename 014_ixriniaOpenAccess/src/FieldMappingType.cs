@@ -9,5 +9,9 @@ public enum FieldMappingType
   Output,
   Both,
   // Name ixrinia.ApplicationContext (019) uses.
-  [System.ComponentModel.Browsable(false)] InputAndOutput = Both
+  [System.ComponentModel.Browsable(false)] InputAndOutput = Both,
+  // Names ixrinia.IDE (042) uses: its DDS mappings toggle a row between a constant, a mapped field and an ignored one.
+  Constant = 3,
+  Mapped,
+  Ignore
 }

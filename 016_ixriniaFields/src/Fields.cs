@@ -2884,7 +2884,11 @@ namespace ixrinia.Fields
         [System.ComponentModel.Browsable(false)] DbcsOnly = FormatDbcsOnly,
         [System.ComponentModel.Browsable(false)] DbcsOpen = FormatDbcsOpen,
         [System.ComponentModel.Browsable(false)] DbcsEither = FormatDbcsEither,
-        [System.ComponentModel.Browsable(false)] DbcsGraphic = FormatDbcsGraphic
+        [System.ComponentModel.Browsable(false)] DbcsGraphic = FormatDbcsGraphic,
+
+        // Names ixrinia.IDE (042) uses when it sizes a DDS mapping for a property: text is alphanumeric (A), a number signed numeric (S).
+        [System.ComponentModel.Browsable(false)] DisplayText = FormatAlphaShift,
+        [System.ComponentModel.Browsable(false)] NumericField = FormatSignedNum
     }
 
     /// <summary>

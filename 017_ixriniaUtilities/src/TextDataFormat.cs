@@ -13,4 +13,7 @@ public enum TextDataFormat
     Xaml = 5,
     // Other name of the default text format (037's transaction recorder).
     PlainText = UnicodeText,
+    // Names the IDE uses for the ANSI and Unicode text formats.
+    ANSI = Text,
+    Unicode = UnicodeText,
 }

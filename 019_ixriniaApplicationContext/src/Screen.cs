@@ -2515,6 +2515,15 @@ namespace ixrinia.ApplicationContext
 
         IScreenID IScreen.ScreenID => this.ScreenID;
 
+        /// <summary>
+        /// The change history of the form: the revisions stored under its screen ID key, in
+        /// revision order. A form that was never saved has none.
+        /// </summary>
+        public System.Collections.ObjectModel.ObservableCollection<ChangeManagement.Revision> Revisions =>
+            ScreenID?.IsPersistent == true && Repository?.SharedDatabase != null
+                ? new ChangeManagement.ChangeManager(Repository.SharedDatabase).revisionHistory(ScreenID.Key).AllRevisions
+                : new System.Collections.ObjectModel.ObservableCollection<ChangeManagement.Revision>();
+
         public HostScreen HostScreen
         {
             [DebuggerStepThrough]

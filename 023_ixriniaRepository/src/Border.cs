@@ -11,7 +11,7 @@ namespace ixrinia.Repository
 	/// Eight border characters in the order TL, TM, TR, ML, MR, BL, BM, BR; the cached string must
 	/// be cleared on every change.
 	/// </summary>
-	public class Border : IBinarySerializable, ICopyable, IBorder, IEquatable<Border>
+	public class Border : DbItem, ICopyable, IBorder, IEquatable<Border>
 	{
 		public const ulong BF_CHANGED = 1UL;
 		public const ulong BF_DELETED = 2UL;
@@ -64,8 +64,6 @@ namespace ixrinia.Repository
 				return Characters.Replace(' ', '█');
 			}
 		}
-		public bool Deserializing { get; private set; }
-		public bool IsInvalid { get; private set; }
 		private void SetCharacter(int index, char @char)
 		{
 			m_Characters[index] = @char;
@@ -160,8 +158,6 @@ namespace ixrinia.Repository
 			}
 		}
 
-		public string Key { get; set; }
-
 		public void CopyFrom(ICopyable item)
 		{
 			CopyFrom(item as Border);
@@ -234,14 +230,14 @@ namespace ixrinia.Repository
 				throw new Exception("invalid border");
 			}
 		}
-		public void Deserialize(byte[] bytes)
+		protected override void InternalDeserialize(byte[] bytes)
 		{
 			Deserializing = true;
 			var definition = Encoding.Unicode.GetString(bytes);
 			Deserialize(definition);
 			Deserializing = false;
 		}
-		public byte[] Serialize()
+		public override byte[] Serialize()
 		{
 			var result = new StringBuilder();
 			ulong colour = 0;

@@ -12,14 +12,14 @@ namespace ixrinia.Repository
 	/// </summary>
 	public class BorderRules : IBorderRules
 	{
-		private readonly RepositoryItemCollection<Border> m_Borders;
+		private readonly DbItemCollection<Border> m_Borders;
 		private readonly IDispatcher m_Dispatcher;
 		public BorderRules(IRepositoryView<Border> bordersView, IDispatcher dispatcher)
 		{
-			m_Borders = new RepositoryItemCollection<Border>(bordersView);
+			m_Borders = new DbItemCollection<Border>(bordersView);
 			m_Dispatcher = dispatcher;
 		}
-		public virtual RepositoryItemCollection<Border> Borders
+		public virtual DbItemCollection<Border> Borders
 		{
 			get
 			{
@@ -36,7 +36,7 @@ namespace ixrinia.Repository
 
 		public void Save()
 		{
-			m_Borders.Save();
+			m_Borders.SaveItems();
 		}
 		public XElement Export()
 		{

@@ -15,7 +15,7 @@ namespace ixrinia.Repository
     public class CheckFieldRules : CheckFieldOptions, ICheckFieldRules
     {
         private readonly RepositoryItemWrapper<CheckFieldOptions> m_CheckFieldOptionsWrapper;
-        private readonly RepositoryItemCollection<CheckValue> m_CheckValues;
+        private readonly DbItemCollection<CheckValue> m_CheckValues;
         private readonly IDispatcher m_Dispatcher;
 
         public CheckFieldRules(IRepositoryItemView<CheckFieldOptions> checkFieldOptionsView,
@@ -23,11 +23,11 @@ namespace ixrinia.Repository
             IDispatcher dispatcher)
         {
             m_CheckFieldOptionsWrapper = new RepositoryItemWrapper<CheckFieldOptions>(this, checkFieldOptionsView);
-            m_CheckValues = new RepositoryItemCollection<CheckValue>(checkValuesView);
+            m_CheckValues = new DbItemCollection<CheckValue>(checkValuesView);
             m_Dispatcher = dispatcher;
         }
 
-        public virtual RepositoryItemCollection<CheckValue> CheckValues
+        public virtual DbItemCollection<CheckValue> CheckValues
         {
             get { return m_CheckValues; }
         }
@@ -86,8 +86,22 @@ namespace ixrinia.Repository
         public void Save()
         {
             m_CheckFieldOptionsWrapper.Save();
-            m_CheckValues.Save();
+            m_CheckValues.SaveItems();
         }
+
+        /// <summary>
+        /// Whether the rules hold changes not yet saved.
+        /// </summary>
+        public bool IsChanged { get; set; }
+
+        public bool IsLockedByUs => m_CheckFieldOptionsWrapper.IsLockedByUs;
+
+        public void Unlock() => m_CheckFieldOptionsWrapper.Unlock();
+
+        /// <summary>
+        /// Reads the options again from the repository, dropping edits that were not saved.
+        /// </summary>
+        public void Load() => m_CheckFieldOptionsWrapper.Load();
 
         public override string ToString()
         {

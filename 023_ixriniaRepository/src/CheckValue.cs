@@ -13,7 +13,7 @@ namespace ixrinia.Repository
     /// The binary form is Unicode text: hex flags, a number, the checked and unchecked choices in
     /// quotes, an empty quoted field, the default flag, then language IDs separated by semicolons.
     /// </summary>
-    public class CheckValue : DataValidatorBase, IBinarySerializable, ICopyable, ICheckValue, ILocales, IEquatable<CheckValue>
+    public class CheckValue : DbItem, ICopyable, ICheckValue, ILocales, IEquatable<CheckValue>
     {
         /// <summary>
         /// Check Value Flags 
@@ -78,11 +78,6 @@ namespace ixrinia.Repository
         public bool DefaultForLocale { get; set; }
 
         public bool CaseSensitive { get; set; }
-
-        /// <summary>
-        /// Dummy property so that this can be used as a RepositoryItem
-        /// </summary>
-        public string Key { get; set; }
 
         void ICopyable.CopyFrom(ICopyable item)
         {
@@ -184,7 +179,7 @@ namespace ixrinia.Repository
             }
         }
 
-        public void Deserialize(byte[] bytes)
+        protected override void InternalDeserialize(byte[] bytes)
         {
             Deserializing = true;
             var def = Encoding.Unicode.GetString(bytes);
@@ -192,11 +187,7 @@ namespace ixrinia.Repository
             Deserializing = false;
         }
 
-        public bool Deserializing { get; private set; }
-
-        public bool IsInvalid { get; private set; }
-
-        public byte[] Serialize()
+        public override byte[] Serialize()
         {
             var result = new StringBuilder();
             ulong flags = 0;

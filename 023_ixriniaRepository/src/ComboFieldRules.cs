@@ -73,6 +73,20 @@ namespace ixrinia.Repository
             m_ComboFieldOptionsWrapper.Save();
         }
 
+        /// <summary>
+        /// Whether the rules hold changes not yet saved.
+        /// </summary>
+        public bool IsChanged { get; set; }
+
+        public bool IsLockedByUs => m_ComboFieldOptionsWrapper.IsLockedByUs;
+
+        public void Unlock() => m_ComboFieldOptionsWrapper.Unlock();
+
+        /// <summary>
+        /// Reads the options again from the repository, dropping edits that were not saved.
+        /// </summary>
+        public void Load() => m_ComboFieldOptionsWrapper.Load();
+
         public override string ToString()
         {
             return "Combo Fields";

@@ -172,7 +172,7 @@ namespace ixrinia.Repository
         /// <summary>
         /// Has this item been changed since it was loaded or since the last time <see cref="IsChanged" /> was changed.
         /// </summary>
-        public bool IsChanged { get => m_DbItem.IsChanged; set => m_DbItem.IsChanged = value; }
+        public new bool IsChanged { get => m_DbItem.IsChanged; set => m_DbItem.IsChanged = value; }
 
         /// <summary>
         /// Is this item deleted.

@@ -176,6 +176,20 @@ namespace ixrinia.Repository
 			m_PromptButtonOptionsWrapper.Save();
 		}
 
+		/// <summary>
+		/// Whether the rules hold changes not yet saved.
+		/// </summary>
+		public bool IsChanged { get; set; }
+
+		public bool IsLockedByUs => m_PromptButtonOptionsWrapper.IsLockedByUs;
+
+		public void Unlock() => m_PromptButtonOptionsWrapper.Unlock();
+
+		/// <summary>
+		/// Reads the options again from the repository, dropping edits that were not saved.
+		/// </summary>
+		public void Load() => m_PromptButtonOptionsWrapper.Load();
+
 		public override string ToString()
 		{
 			return "Prompt Buttons";

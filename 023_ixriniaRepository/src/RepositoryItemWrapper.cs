@@ -50,6 +50,32 @@ namespace ixrinia.Repository
             }
         }
 
+        /// <summary>
+        /// The lock this wrapper holds on the item's record.
+        /// </summary>
+        private LockStates LockState { get; set; }
+
+        public bool IsLockedByUs => LockState == LockStates.Locked;
+
+        /// <summary>
+        /// Reads the model again from the view, dropping edits that were not saved.
+        /// </summary>
+        public void Load()
+        {
+            RepositoryItemView.TryLoad(Model);
+        }
+
+        /// <summary>
+        /// Releases the record lock, only when this wrapper holds it.
+        /// </summary>
+        public void Unlock()
+        {
+            if (IsLockedByUs && RepositoryItemView is IRepositoryItemLockState<TModel> locks)
+            {
+                LockState = locks.Unlock(Model);
+            }
+        }
+
         #endregion
 
         #region Event Handlers

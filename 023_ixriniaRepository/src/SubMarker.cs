@@ -14,7 +14,7 @@ namespace ixrinia.Repository
     /// A search marker that locates a subfile on screen by text, with an optional row and column
     /// window and the locales it applies to.
     /// </summary>
-    public class SubMarker : DataValidatorBase, IBinarySerializable, ICopyable, ISubMarker, ILocales, IEquatable<SubMarker>
+    public class SubMarker : DbItem, ICopyable, ISubMarker, ILocales, IEquatable<SubMarker>
     {
         /// <summary>
         /// Screen limits used to turn relative row and column positions into absolute ones during
@@ -124,11 +124,6 @@ namespace ixrinia.Repository
         }
 
         /// <summary>
-        /// Whether we are currently deserialising a <see cref="SubMarker"/> instance.
-        /// </summary>
-        public bool Deserializing { get; private set; }
-
-        /// <summary>
         /// The marker start row.
         /// </summary>
         public int StartRow { get; set; }
@@ -174,8 +169,6 @@ namespace ixrinia.Repository
                 return StartRow != 0;
             }
         }
-
-        public string Key { get; set; }
 
         /// <summary>
         /// The marker start column
@@ -473,7 +466,7 @@ namespace ixrinia.Repository
             }
         }
 
-        public void Deserialize(byte[] bytes)
+        protected override void InternalDeserialize(byte[] bytes)
         {
             Deserializing = true;
 
@@ -484,7 +477,7 @@ namespace ixrinia.Repository
             Deserializing = false;
         }
 
-        public byte[] Serialize()
+        public override byte[] Serialize()
         {
             StringBuilder sb = new StringBuilder();
 
@@ -700,11 +693,6 @@ namespace ixrinia.Repository
             // empty string.
             return lang.Substring(0, lang.Length - 1);
         }
-
-        /// <summary>
-        /// Whether the subfile marker was deserialized into an invalid subfile marker state.
-        /// </summary>
-        public bool IsInvalid { get; private set; }
 
         protected override void InnerValidate()
         {

@@ -14,7 +14,7 @@ namespace ixrinia.Repository
     public class SubfileRules : SubfileOptions, ISubfileRules
     {
         private readonly RepositoryItemWrapper<SubfileOptions> m_SubfileOptionsWrapper;
-        private readonly RepositoryItemCollection<SubMarker> m_SubMarkers;
+        private readonly DbItemCollection<SubMarker> m_SubMarkers;
         private readonly IDispatcher m_Dispatcher;
 
         public SubfileRules(
@@ -27,10 +27,10 @@ namespace ixrinia.Repository
             // The wrapper saves this instance itself, so option changes made here reach the
             // repository view when Save is called.
             m_SubfileOptionsWrapper = new RepositoryItemWrapper<SubfileOptions>(this, subfileOptionsView);
-            m_SubMarkers = new RepositoryItemCollection<SubMarker>(submarkersView);
+            m_SubMarkers = new DbItemCollection<SubMarker>(submarkersView);
         }
 
-        public RepositoryItemCollection<SubMarker> SubMarkers
+        public DbItemCollection<SubMarker> SubMarkers
         {
             get
             {
@@ -188,6 +188,26 @@ namespace ixrinia.Repository
                 m_SubfileOptionsWrapper.Save();
             });
         }
+
+        public void Save()
+        {
+            m_SubfileOptionsWrapper.Save();
+            m_SubMarkers.SaveItems();
+        }
+
+        /// <summary>
+        /// Whether the rules hold changes not yet saved.
+        /// </summary>
+        public bool IsChanged { get; set; }
+
+        public bool IsLockedByUs => m_SubfileOptionsWrapper.IsLockedByUs;
+
+        public void Unlock() => m_SubfileOptionsWrapper.Unlock();
+
+        /// <summary>
+        /// Reads the options again from the repository, dropping edits that were not saved.
+        /// </summary>
+        public void Load() => m_SubfileOptionsWrapper.Load();
 
         public override string ToString()
         {

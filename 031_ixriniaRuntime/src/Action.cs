@@ -56,6 +56,11 @@ namespace ixrinia.Runtime
         }
 
         /// <summary>
+        /// The macro this action belongs to (set when the macro takes the action in).
+        /// </summary>
+        public Macro Owner { get; internal set; }
+
+        /// <summary>
         /// The label associated with this macro action
         /// </summary>
         public string Label
@@ -153,7 +158,7 @@ namespace ixrinia.Runtime
 
                 foreach (ActionParameterInfo param in info.Parameters)
                 {
-                    ActionParameter parameter = new ActionParameter(param);
+                    ActionParameter parameter = new ActionParameter(param) { Owner = this };
                     m_Parameters.Add(parameter);
                 }
 
@@ -317,7 +322,7 @@ namespace ixrinia.Runtime
             action.m_Parameters = new System.Collections.Generic.List<ActionParameter>();
             foreach (ActionParameter parameter in this.Parameters)
             {
-                ActionParameter param = new ActionParameter(parameter.Info);
+                ActionParameter param = new ActionParameter(parameter.Info) { Owner = action };
                 action.m_Parameters.Add(param);
                 param.Value = parameter.Value;
             }

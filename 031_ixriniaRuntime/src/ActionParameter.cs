@@ -21,6 +21,11 @@ namespace ixrinia.Runtime
         public ActionParameterInfo Info { get; }
 
         /// <summary>
+        /// The action this parameter belongs to.
+        /// </summary>
+        public Action Owner { get; internal set; }
+
+        /// <summary>
         /// Gets or sets the value of the parameter
         /// </summary>
         public string Value

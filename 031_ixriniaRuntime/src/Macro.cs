@@ -50,6 +50,7 @@ namespace ixrinia.Runtime
 				while(!string.IsNullOrWhiteSpace(buffer))
 				{
 					var action = m_ActionManager.BuildAction(buffer, InitType.CREATE_FROM_BUFFER);
+					action.Owner = this;
 					m_Actions.Add(action);
 
 					var position = buffer.IndexOf('\n');
@@ -87,6 +88,7 @@ namespace ixrinia.Runtime
 					var macroAction = macro.Actions[i];
 					var action = new Action();
 					macroAction.CopyTo(action);
+					action.Owner = this;
 					actions[i] = action;
 				}
 				m_Actions.Clear();
@@ -111,11 +113,13 @@ namespace ixrinia.Runtime
 
 		public void Add(Action action)
 		{
+			action.Owner = this;
 			m_Actions.Add(action);
 		}
 
 		public void Insert(int position, Action action)
 		{
+			action.Owner = this;
 			m_Actions.Insert(position, action);
 		}
 

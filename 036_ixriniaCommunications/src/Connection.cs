@@ -1564,6 +1564,15 @@ namespace ixrinia.Communications
         #region Properties
 
         /// <summary>
+        /// Whether the connection has edits not yet saved; the IDE sets and clears it.
+        /// </summary>
+        public bool IsChanged
+        {
+            get { return m_IsChanged; }
+            set { m_IsChanged = value; }
+        }
+
+        /// <summary>
         /// Get or set the connection description.
         /// </summary>
         /// <remarks></remarks>

@@ -142,10 +142,22 @@ namespace obderio
 
                 try
                 {
-                    m_Worker?.Unload();
+                    // Unloaded from here: on Mono, HttpRuntime.UnloadAppDomain called across the
+                    // domains also unloads the calling domain.
+                    var domain = m_Worker?.Domain;
+                    if (domain != null)
+                    {
+                        AppDomain.Unload(domain);
+                    }
                 }
-                catch (Exception e) when (e is AppDomainUnloadedException || e is System.Runtime.Remoting.RemotingException)
+                catch (Exception e) when (e is AppDomainUnloadedException || e is System.Runtime.Remoting.RemotingException || e is CannotUnloadAppDomainException)
                 {
+                }
+                catch (ThreadAbortException)
+                {
+                    // Mono aborts the unloading thread once it has called into the domain; the
+                    // caller (the IDE) carries on.
+                    Thread.ResetAbort();
                 }
 
                 m_Worker = null;
@@ -388,7 +400,6 @@ namespace obderio
             public string RawUrl;
             public string Path;
             public string Query;
-            public string Protocol;
             public string[][] Headers;
             public byte[] Body;
             public string RemoteAddress;
@@ -418,7 +429,6 @@ namespace obderio
                     RawUrl = rawUrl,
                     Path = Uri.UnescapeDataString(queryIndex < 0 ? rawUrl : rawUrl.Substring(0, queryIndex)),
                     Query = queryIndex < 0 ? string.Empty : rawUrl.Substring(queryIndex + 1),
-                    Protocol = "HTTP/" + request.ProtocolVersion,
                     Headers = request.Headers.AllKeys.SelectMany(name => request.Headers.GetValues(name).Select(value => new[] { name, value })).ToArray(),
                     Body = body,
                     RemoteAddress = request.RemoteEndPoint.Address.ToString(),
@@ -496,10 +506,10 @@ namespace obderio
                 return workerRequest.Response;
             }
 
-            public void Unload()
-            {
-                HttpRuntime.UnloadAppDomain();
-            }
+            /// <summary>
+            /// Gets the application's domain.
+            /// </summary>
+            public AppDomain Domain => AppDomain.CurrentDomain;
 
             public override object InitializeLifetimeService()
             {
@@ -541,7 +551,8 @@ namespace obderio
 
             public override string GetHttpVerbName() => m_Request.Verb;
 
-            public override string GetHttpVersion() => m_Request.Protocol;
+            // The listener frames the response itself: ASP.NET must not write a chunked body.
+            public override string GetHttpVersion() => "HTTP/1.0";
 
             public override string GetProtocol() => "http";
 

@@ -4,10 +4,11 @@ using ixrinia.License;
 namespace obderio
 {
     /// <summary>
-    /// Counts the thin-client sessions of the application (sessions opened from a browser query
-    /// string). The embedded (developer) server serves one such session at a time, and none once
-    /// its licence has expired: a further session throws <see cref="LicenseException"/>, which the
-    /// error page shows as the licence error with the session to close.
+    /// Counts the thin-client sessions of the application (the browser sessions). None runs
+    /// without a valid licence, and none once it has expired. A server licence allows its
+    /// <see cref="IServerLocalLicense.ThinClientAllowedSessions"/>; any other licence (the
+    /// developer's, with which the embedded server runs) one at a time, the one the licence error
+    /// page offers to close. A session past the limit throws <see cref="LicenseException"/>.
     /// </summary>
     public class SessionMonitor : ISessionMonitor
     {
@@ -24,14 +25,19 @@ namespace obderio
         public int ThinClientTotalSessions { get; private set; }
 
         /// <summary>
-        /// Gets the number of sessions allowed at once: one, none with an expired licence.
+        /// Gets the number of sessions the licence allows at once.
         /// </summary>
         public int ThinClientAllowedSessions
         {
             get
             {
                 var license = LicenseSingleton.License;
-                return license != null && license.IsExpired ? 0 : 1;
+                if (license == null || !license.IsValid || license.IsExpired)
+                {
+                    return 0;
+                }
+
+                return license is IServerLocalLicense serverLicense ? serverLicense.ThinClientAllowedSessions : 1;
             }
         }
 

@@ -19,6 +19,7 @@ using System.Xml.Linq;
 using Application = System.Windows.Application;
 using MessageBox = System.Windows.MessageBox;
 using RegionInfo = ixrinia.Utilities.RegionInfo;
+using DateTime = System.DateTime;
 
 namespace ixrinia.IDE
 {
@@ -80,7 +81,7 @@ namespace ixrinia.IDE
             FileProgress = 0;
 
             var dlg = new ProgressDialog();
-            dlg.Owner = App.Current.MainWindow;
+            dlg.Owner = Application.Current.MainWindow;
             dlg.DialogText = UIStrings.Importing;
             dlg.IsCancellingEnabled = true;
             dlg.ShowProgressBar = true;
@@ -289,7 +290,7 @@ namespace ixrinia.IDE
             HostScreenData hostScreenData = new HostScreenData(presentationSpace, regionInfo, -1, cursorOffset, homeCursorOffset);
             // Screen creation and graph updates happen on the UI thread. Invoke blocks the worker
             // until they finish, so LastReceivedScreen is set before the next line is read.
-            App.Current.Dispatcher.Invoke(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 Screen screen = Graph.Solution.ScreenFactory.CreateScreen(hostScreenData, RecognitionFlags.GenerateFieldNames);
                 if (screenId != string.Empty)
@@ -382,12 +383,12 @@ namespace ixrinia.IDE
                 LastAidKey = element.Attribute("aidkey").Value;
                 Fields.FunctionKey key;
                 // The aid key text is matched case-insensitively against FunctionKey names with a
-                // "Key" prefix, e.g. "F3" gives KeyF3.
-                if (LastReceivedScreen != null && Enum.TryParse("Key" + LastAidKey, true, out key))
+                // "FunctionKey" prefix, e.g. "F3" gives FunctionKeyF3.
+                if (LastReceivedScreen != null && Enum.TryParse("FunctionKey" + LastAidKey, true, out key))
                 {
                     foreach (var item in LastReceivedScreen.FunctionKeys)
                     {
-                        if (item.OutputKey == key)
+                        if (item.OutputKey == (Fields.AidKey)key)
                         {
                             // NOTE: don't use element.Value for field name, that gets the contents of the element, not the attribute
                             var usage = new FieldUsage
@@ -422,7 +423,7 @@ namespace ixrinia.IDE
             string path = Path.GetDirectoryName(FileName);
             NlFileName = Path.Combine(path, line.Trim());
             HostScreenData hostScreenData = HostScreenData.LoadFromFile(NlFileName);
-            App.Current.Dispatcher.Invoke(() =>
+            Application.Current.Dispatcher.Invoke(() =>
             {
                 Screen screen = Graph.Solution.ScreenFactory.CreateScreen(hostScreenData, RecognitionFlags.GenerateFieldNames);
                 CreateGraphNodeFromScreen(screen);

@@ -28,84 +28,92 @@ namespace ixrinia.IDE
 
         public string TopLeftCharacter
         {
-            get { return Border.TopLeftCharacter; }
+            get { return Border.TopLeftCharacter.ToString(); }
             set
             {
                 // The value is written only when it differs, so setting the same character does
                 // not change the model.
-                if (value != Border.TopLeftCharacter)
-                    Border.TopLeftCharacter = value;
+                if (value != TopLeftCharacter)
+                    Border.TopLeftCharacter = ToCharacter(value);
             }
         }
 
         public string TopMiddleCharacter
         {
-            get { return Border.TopMiddleCharacter; }
+            get { return Border.TopMiddleCharacter.ToString(); }
             set
             {
-                if (value != Border.TopMiddleCharacter)
-                    Border.TopMiddleCharacter = value;
+                if (value != TopMiddleCharacter)
+                    Border.TopMiddleCharacter = ToCharacter(value);
             }
         }
 
         public string TopRightCharacter
         {
-            get { return Border.TopRightCharacter; }
+            get { return Border.TopRightCharacter.ToString(); }
             set
             {
-                if (value != Border.TopRightCharacter)
-                    Border.TopRightCharacter = value;
+                if (value != TopRightCharacter)
+                    Border.TopRightCharacter = ToCharacter(value);
             }
         }
 
         public string MiddleLeftCharacter
         {
-            get { return Border.MiddleLeftCharacter; }
+            get { return Border.MiddleLeftCharacter.ToString(); }
             set
             {
-                if (value != Border.MiddleLeftCharacter)
-                    Border.MiddleLeftCharacter = value;
+                if (value != MiddleLeftCharacter)
+                    Border.MiddleLeftCharacter = ToCharacter(value);
             }
         }
 
         public string MiddleRightCharacter
         {
-            get { return Border.MiddleRightCharacter; }
+            get { return Border.MiddleRightCharacter.ToString(); }
             set
             {
-                if (value != Border.MiddleRightCharacter)
-                    Border.MiddleRightCharacter = value;
+                if (value != MiddleRightCharacter)
+                    Border.MiddleRightCharacter = ToCharacter(value);
             }
         }
 
         public string BottomLeftCharacter
         {
-            get { return Border.BottomLeftCharacter; }
+            get { return Border.BottomLeftCharacter.ToString(); }
             set
             {
-                if (value != Border.BottomLeftCharacter)
-                    Border.BottomLeftCharacter = value;
+                if (value != BottomLeftCharacter)
+                    Border.BottomLeftCharacter = ToCharacter(value);
             }
         }
 
         public string BottomMiddleCharacter
         {
-            get { return Border.BottomMiddleCharacter; }
+            get { return Border.BottomMiddleCharacter.ToString(); }
             set
             {
-                if (value != Border.BottomMiddleCharacter)
-                    Border.BottomMiddleCharacter = value;
+                if (value != BottomMiddleCharacter)
+                    Border.BottomMiddleCharacter = ToCharacter(value);
             }
         }
 
         public string BottomRightCharacter
         {
-            get { return Border.BottomRightCharacter; }
+            get { return Border.BottomRightCharacter.ToString(); }
             set
             {
-                if (value != Border.BottomRightCharacter)
-                    Border.BottomRightCharacter = value;
+                if (value != BottomRightCharacter)
+                    Border.BottomRightCharacter = ToCharacter(value);
             }
+        }
+
+        /// <summary>
+        /// The border holds single characters; an empty text stands for a space.
+        /// </summary>
+        private static char ToCharacter(string value)
+        {
+            return string.IsNullOrEmpty(value) ? ' ' : value[0];
         }
 
         /// <summary>

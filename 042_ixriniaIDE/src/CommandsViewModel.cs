@@ -5,8 +5,6 @@ using System.Globalization;
 using System.Windows.Data;
 using ixrinia.Configuration;
 using ixrinia.Controls;
-using ixrinia.IDE.Controls;
-using ixrinia.IDE.Properties;
 using ixrinia.Utilities.UI;
 using ixrinia.Utilities;
 using System.Windows.Input;

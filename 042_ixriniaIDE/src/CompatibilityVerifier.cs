@@ -16,6 +16,8 @@ using ixrinia.Repository;
 using ixrinia.Repository.Interfaces;
 using ixrinia.Resources;
 using ixrinia.Utilities;
+using System.Windows.Threading;
+using DateTime = System.DateTime;
 
 namespace ixrinia.IDE
 {
@@ -213,7 +215,7 @@ namespace ixrinia.IDE
         {
             // find the group of items with duplicated names,
             var groups = from f in screen.Fields.Cast<Field>()
-                         where f.Type != HostFieldType.Unknown
+                         where f.Type != ControlType.Unknown
                          group f by f.Name
                          into g
                          where g.Count() > 1 && !string.IsNullOrEmpty(g.Key)

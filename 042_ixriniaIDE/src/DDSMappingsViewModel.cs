@@ -31,7 +31,7 @@ namespace ixrinia.IDE
 
 		#region Properties
 
-		private OpenAccessScreenInfo OpenAccessScreenInfo { get; }
+		private OpenAccessScreenInfo OpenAccessScreenInfo; // a field: the struct's setters are called on it
 
 		#region Commands
 

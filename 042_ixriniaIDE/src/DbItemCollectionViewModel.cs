@@ -223,7 +223,8 @@ namespace ixrinia.IDE
 		{
 			Model newModel = CreateNew();
 			newModel.IsChanged = true;
-			newModel.DbTable = m_RulesCollection.DbTable;
+			if (newModel is DbItem newDbItem && m_RulesCollection is DbItemCollection<Model> dbItems)
+				newDbItem.DbTable = dbItems.DbTable;
 			// New items go at index 0, so they appear at the top of the list.
 			m_RulesCollection.InsertItem(0, newModel);
 			// Found by Equals on the model; Active stays null when the filter hides the new item.
@@ -262,7 +263,8 @@ namespace ixrinia.IDE
 			var model = Active.RepositoryItem;
 			Model newModel = CreateDuplicate(model);
 			newModel.IsChanged = true;
-			newModel.DbTable = m_RulesCollection.DbTable;
+			if (newModel is DbItem newDbItem && m_RulesCollection is DbItemCollection<Model> dbItems)
+				newDbItem.DbTable = dbItems.DbTable;
 			// Inserting at the original's index puts the copy just above it and pushes the
 			// original down one place.
 			int index = m_RulesCollection.IndexOf(model);

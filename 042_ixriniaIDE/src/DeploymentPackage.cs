@@ -6,6 +6,7 @@ using System.Security;
 using System.Xml.Linq;
 using ixrinia.Resources;
 using ixrinia.Utilities;
+using DateTime = System.DateTime;
 
 namespace ixrinia.IDE
 {

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Net;
 using System.Windows;
 using System.Windows.Media;
+using DateTime = System.DateTime;
 
 namespace ixrinia.IDE
 {
@@ -648,7 +649,7 @@ namespace ixrinia.IDE
         /// <summary>
         /// Event to invoke when validation happens
         /// </summary>
-        public event ValidationHandler ValidationOccurred;
+        public event EventHandler<ValidationArgs> ValidationOccurred;
 
         /// <summary>
         /// Validate this object and return true for valid

@@ -1,5 +1,4 @@
 using ixrinia.Utilities;
-using ixrinia.Utilities.Diagnostics;
 using ixrinia.Utilities.IO;
 using ixrinia.Utilities.Platform;
 using NuGet;

@@ -32,7 +32,7 @@ namespace ixrinia.IDE
             Packages = new List<DeploymentPackage>();
         }
 
-        public event ValidationHandler ValidationOccurred;
+        public event EventHandler<ValidationArgs> ValidationOccurred;
 
         /// <summary>
         /// Errors are rebuilt on every call, and ValidationOccurred fires whether or not the

@@ -134,7 +134,7 @@ namespace ixrinia.IDE
             }
         }
 
-        public event ValidationHandler ValidationOccurred;
+        public event System.EventHandler<ValidationArgs> ValidationOccurred;
         public bool Validate()
         {
             // Errors is rebuilt on every call, so an error that has been corrected disappears at

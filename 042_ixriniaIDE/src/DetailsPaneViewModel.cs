@@ -133,6 +133,14 @@ namespace ixrinia.IDE
         {
         }
 
+        /// <summary>
+        /// The dialog services share the one view initialization service.
+        /// </summary>
+        public DetailsPaneViewModel(IDeveloperFrameViewModel frame, IViewInitializationService viewInitializationService)
+            : this(frame, new ModalDialogService(viewInitializationService), new ModelessDialogService(viewInitializationService), new MessageBoxService(), new FileDialogService())
+        {
+        }
+
         public DetailsPaneViewModel(IDeveloperFrameViewModel frame, IModalDialogService modalDialogService, IModelessDialogService modelessDialogService, IMessageBoxService messageBoxService, IFileDialogService fileDialogService)
         {
             Frame = frame;

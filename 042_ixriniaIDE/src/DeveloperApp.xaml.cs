@@ -155,7 +155,7 @@ namespace ixrinia.IDE
             if (!this.CommandLineParameters.Quiet)
             {
                 var splashFileName = "NewlookDeveloperSplash.png";
-                if (this.CommandLineParameters.Productype == License.ProductType.Enterprise || this.CommandLineParameters.Productype == License.ProductType.Professional)
+                if (this.CommandLineParameters.ProductType == License.ProductType.Enterprise || this.CommandLineParameters.ProductType == License.ProductType.Professional)
                 {
                     splashFileName = "NewlookEnterpriseSplash.png";
                 }

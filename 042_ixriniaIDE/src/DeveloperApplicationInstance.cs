@@ -3,12 +3,12 @@ using ixrinia.License;
 using ixrinia.RuntimeClient;
 using ixrinia.RuntimeClient.Services;
 using ixrinia.ApplicationContext;
-using ixrinia.Designer.Interfaces;
 using ixrinia.Utilities;
 using ixrinia.Utilities.Platform;
 using ixrinia.Utilities.UI;
 using ixrinia.Repository;
 using ixrinia.Configuration;
+using ICredentialsProvider = ixrinia.Communications.ICredentialsProvider;
 
 namespace ixrinia.IDE
 {
@@ -42,7 +42,7 @@ namespace ixrinia.IDE
 
         protected override ICredentialsProvider CreateCredentialsProvider()
         {
-            return new CommonCredentialsProvider(CommonUserConfiguration, ModalDialogService);
+            return new InteractiveCredentialsProvider(CommandLineParameters.ProductType, CommonUserConfiguration, ModalDialogService, Repository, Dispatcher);
         }
 
         protected override ICommonUserConfiguration CreateCommonUserConfiguration()
@@ -89,7 +89,7 @@ namespace ixrinia.IDE
             ILicenseProvider provider = base.CreateLicenseProvider();
             // The licence is picked from the product type given on the command line, replacing
             // whatever the base provider set.
-            provider.License = provider.LicenseFactory.CreateLicense(CommandLineParameters.Productype);
+            provider.License = provider.LicenseFactory.CreateLicense(CommandLineParameters.ProductType);
             return provider;
         }
 

@@ -16,6 +16,7 @@ namespace ixrinia.IDE
 	using ixrinia.Utilities.UI;
 	using Microsoft.Win32;
 	using System.Windows;
+	using ICredentialsProvider = ixrinia.Communications.ICredentialsProvider;
 
 	public class DeveloperApplicationModule : Module
 	{
@@ -42,7 +43,7 @@ namespace ixrinia.IDE
 		{
 			base.Load(builder);
 
-		    builder.RegisterModule(new ApplicationModule(this.CommandLineParameters.Productype, ClientType.IDE));
+		    builder.RegisterModule(new ApplicationModule(this.CommandLineParameters.ProductType, ClientType.IDE));
 			builder.RegisterModule<ActionsModule>();
 
 			// One initialization service instance is shared by the modal and the modeless dialog
@@ -58,7 +59,7 @@ namespace ixrinia.IDE
 			builder.Register(c => new ModalDialogService(viewInitializationService) { OwnerWindow = this.Window }).As<IModalDialogService>().InstancePerLifetimeScope();
 			builder.Register(c => new ModelessDialogService(viewInitializationService) { OwnerWindow = this.Window }).As<IModelessDialogService>().InstancePerLifetimeScope();
 			builder.Register(c => new FileDialogService { OwnerWindow = this.Window }).As<IFileDialogService>().InstancePerLifetimeScope();
-			builder.RegisterType<HostLicenseInfoProvider>().As<IHostLicenseInfoProvider>();
+			builder.RegisterType<InteractiveHostLicenseInfoProvider>().As<IHostLicenseInfoProvider>();
 
 			// D E V E L O P E R 
 
@@ -73,7 +74,7 @@ namespace ixrinia.IDE
 			// Resolves the settings first, so it fails if the solution has no settings loaded.
 			builder.Register(c => c.Resolve<ISettings>().Keyboard).AsSelf().ExternallyOwned();
 			builder.RegisterType<CommonUserConfiguration>().As<ICommonUserConfiguration>().SingleInstance();
-			builder.RegisterType<CommonCredentialsProvider>().As<ICredentialsProvider>().SingleInstance();
+			builder.RegisterType<InteractiveCredentialsProvider>().As<ICredentialsProvider>().WithParameter(new TypedParameter(typeof(ProductType), CommandLineParameters.ProductType)).SingleInstance();
 			builder.RegisterType<WindowsUserContext>().As<IUserContext>();
 
 			builder.RegisterType<WindowsClipboard>().As<IClipboard>().InstancePerLifetimeScope();

@@ -6,7 +6,7 @@ using System.Threading;
 using ixrinia.RuntimeClient;
 using Microsoft.Win32;
 using ixrinia.Utilities.UI;
-using ixrinia.Utilities.MRUFileList;
+using static ixrinia.Utilities.MRUFileList;
 using ixrinia.IDE.Helpers;
 using System.Windows.Input;
 
@@ -136,7 +136,7 @@ namespace ixrinia.IDE
                     }
                 }
             }
-            else showStartup = License.LicenseSingleton.License.IsPreTrial;
+            else showStartup = License.LicenseSingleton.License.IsPreTrial();
 
             if (showStartup)
             {
@@ -168,7 +168,7 @@ namespace ixrinia.IDE
             // The window keeps its default placement unless a position was stored under this key.
             if(RegistryHelper.LoadWindowPosition("\\IDE", out bounds))
             {
-                this.PositionWindow(bounds);
+                VisualHelper.PositionWindow(this, bounds);
             }
         }
 

@@ -10,6 +10,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
+using System.Windows.Threading;
 using ixrinia.Communications;
 using ixrinia.Configuration;
 using ixrinia.Controls;
@@ -32,6 +33,8 @@ using ixrinia.Utilities.Fonts;
 using ixrinia.Utilities.Logging;
 using ixrinia.Utilities.UI;
 
+using FormViewMode = ixrinia.RuntimeClient.Interfaces.FormViewMode;
+using BreakPointInfo = ixrinia.Runtime.BreakPointInfo;
 namespace ixrinia.IDE
 {
     /// <summary>
@@ -483,7 +486,7 @@ namespace ixrinia.IDE
             // matching removal there.
             INotifyCollectionChanged notifyFormsCollectionChanged = Repository.ScreenRecords;
             notifyFormsCollectionChanged.CollectionChanged += OnFormsCollectionChanged;
-            notifyFormsCollectionChanged = Repository.RunnableManager.Runnables;
+            notifyFormsCollectionChanged = (INotifyCollectionChanged)Repository.RunnableManager.Runnables;
             notifyFormsCollectionChanged.CollectionChanged += OnRunnablesCollectionChanged;
             DetailsPane.ViewClosed += OnViewClosed;
             DetailsPane.ViewsClosing += OnViewsClosing;
@@ -497,7 +500,7 @@ namespace ixrinia.IDE
             RegisterCommands();
 
             // Created last, after menus and commands exist.
-            ProductUpdater = new ProductUpdater(UserSettings.GlobalUserSettings);
+            ProductUpdater = new ProductUpdater(GlobalUserSettings.Instance);
         }
 
         private void RegisterCommands()
@@ -678,7 +681,7 @@ namespace ixrinia.IDE
 
         public void ShowPreferenceSettings()
         {
-            var settings = new PreferencesViewModel(DetailsPane, Solution.Settings.Preferences);
+            var settings = new PreferencesViewModel(DetailsPane, (IIniPreferenceSettings)Solution.Settings.Preferences);
             DetailsPane.Add(settings);
         }
 
@@ -796,7 +799,7 @@ namespace ixrinia.IDE
 
         public void ProvideFeedback()
         {
-            var dialog = new FeedbackDialogViewModel(UserSettings.GlobalUserSettings,
+            var dialog = new FeedbackDialogViewModel(GlobalUserSettings.Instance,
                                                      LicenseSingleton.License,
                                                      new TraceLogger(TraceMode.Verbose),
                                                      new HttpClientHandler());
@@ -817,7 +820,7 @@ namespace ixrinia.IDE
             {
                 if (!m_Emotion.HasValue)
                 {
-                    m_Emotion = FeedbackDialogViewModel.LoadMood(UserSettings.GlobalUserSettings);
+                    m_Emotion = FeedbackDialogViewModel.LoadMood(GlobalUserSettings.Instance);
                 }
 
                 return m_Emotion.Value;
@@ -879,14 +882,14 @@ namespace ixrinia.IDE
         /// </summary>
         public bool GetLicense()
         {
-            LicenseResult result = LicenseSingleton.License.Request();
+            LicenseResult result = LicenseSingleton.License.RequestResult();
 
             if (result == LicenseResult.Success)
             {
                 return true;
             }
 
-            if (LicenseSingleton.License.IsPreTrial)
+            if (LicenseSingleton.License.IsPreTrial())
             {
                 return false;
             }
@@ -1163,7 +1166,7 @@ namespace ixrinia.IDE
 
             INotifyCollectionChanged notifyFormsCollectionChanged = Repository.ScreenRecords;
             notifyFormsCollectionChanged.CollectionChanged -= OnFormsCollectionChanged;
-            notifyFormsCollectionChanged = Repository.RunnableManager.Runnables;
+            notifyFormsCollectionChanged = (INotifyCollectionChanged)Repository.RunnableManager.Runnables;
             notifyFormsCollectionChanged.CollectionChanged -= OnRunnablesCollectionChanged;
         }
 
@@ -1690,7 +1693,7 @@ namespace ixrinia.IDE
                 return;
             }
 
-            DatabaseDescriptionDialogViewModel dialog = new DatabaseDescriptionDialogViewModel();
+            DatabaseDescriptionDialogViewModel dialog = new DatabaseDescriptionDialogViewModel(Solution.ConnectionManager);
             DetailsPane.ModalDialogService.ShowDialog(dialog);
         }
 
@@ -2064,9 +2067,10 @@ namespace ixrinia.IDE
 
         private void ShowSupportDialog()
         {
-            SupportDialog dialog = new SupportDialog
+            RuntimeClient.Dialogs.SupportDialog dialog = new RuntimeClient.Dialogs.SupportDialog
             {
-                Owner = Application.Current.MainWindow
+                Owner = Application.Current.MainWindow,
+                DataContext = new RuntimeClient.Dialogs.SupportDialogViewModel(LicenseSingleton.License)
             };
 
             dialog.ShowDialog();
@@ -2366,7 +2370,7 @@ namespace ixrinia.IDE
                     Text = browser.Name,
                     Icon = new System.Windows.Controls.Image
                     {
-                        Source = browser.BitmapSource
+                        Source = browser.ImageSource
                     },
                     Command = DeveloperCommands.BrowserPreview,
                     CommandParameter = browser.Command
@@ -2381,7 +2385,7 @@ namespace ixrinia.IDE
                     CommandParameter = browser.Command,
                     Icon = new System.Windows.Controls.Image
                     {
-                        Source = browser.BitmapSource,
+                        Source = browser.ImageSource,
                         Width = 16,
                         Height = 16
                     }
@@ -2456,7 +2460,7 @@ namespace ixrinia.IDE
         {
             try
             {
-                string hostUri = SmartFrameViewModel.ConvertHtaFileName(DetailsPane.MessageBoxService, Solution.Settings.General.SmartFrameURL);
+                string hostUri = SmartFrameWindowViewModel.ConvertHtaFileName(DetailsPane.MessageBoxService, Solution.Settings.General.SmartFrameURL);
 
                 // An empty result ends the preview without an error message here.
                 if (string.IsNullOrEmpty(hostUri))
@@ -2558,7 +2562,7 @@ namespace ixrinia.IDE
 
         private static void OpenInBrowser(string url)
         {
-            InternetBrowserHelper.OpenInBrowser(url, message => { HintAssistant.Current?.ShowError(message); });
+            InternetBrowserHelper.OpenInBrowser(url, (_, message) => { HintAssistant.Current?.ShowError(message); });
         }
 
         /*** SCREEN PREVIEW COMMAND */
@@ -2759,7 +2763,7 @@ namespace ixrinia.IDE
 
             // Pre-trial users get the trial home page carrying their registration code. Everyone
             // else gets the normal home page.
-            string startupPageURL = LicenseSingleton.License.IsPreTrial ?
+            string startupPageURL = LicenseSingleton.License.IsPreTrial() ?
                                 trialURL : "http://go.start.example/version10/home";
 
             OpenStartPageURL(startupPageURL);

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using ixrinia.Controls;
-using ixrinia.IDE.Repository;
 using ixrinia.Configuration;
 using ixrinia.Repository;
 using ixrinia.Utilities.UI;

@@ -51,7 +51,7 @@ namespace ixrinia.IDE
                                 Name = "miNew",
                                 Text = UIStrings.MenuNew,
                                 IconSource = "{lookNewImage}",
-                                Children = new List<IMenuItemViewModel>
+                                Children = new ObservableCollection<IMenuItemViewModel>
                                 {
                                     new MenuItemViewModel
                                     {
@@ -62,7 +62,7 @@ namespace ixrinia.IDE
                                         Command = DeveloperCommands.NewSolution,
                                         IconSource = "{lookNewSolutionImage}"
                                     },
-                                    new SeperatorViewModel
+                                    new SeparatorViewModel
                                     {
                                         Name = "miNewSep1"
                                     },
@@ -87,7 +87,7 @@ namespace ixrinia.IDE
                                         Command = DeveloperCommands.NewMasterForm,
                                         IconSource = "{lookMasterFormImage}"
                                     },
-                                    new SeperatorViewModel
+                                    new SeparatorViewModel
                                     {
                                         Name = "miNewSep2"
                                     },
@@ -105,7 +105,7 @@ namespace ixrinia.IDE
                                         Command = DeveloperCommands.NewScript,
                                         IconSource = "{lookScriptImage}"
                                     },
-                                    new SeperatorViewModel
+                                    new SeparatorViewModel
                                     {
                                         Name = "miNewSep3"
                                     },
@@ -132,7 +132,7 @@ namespace ixrinia.IDE
                                 Command = DeveloperCommands.OpenAppGraph,
                                 IconSource = "{lookOpenImage}"
                             },
-                            new SeperatorViewModel
+                            new SeparatorViewModel
                             {
                                 Name = "miFileSep2"
                             },
@@ -149,7 +149,7 @@ namespace ixrinia.IDE
                                 Command = DeveloperCommands.CloseSolution,
                                 IconSource = "{lookCloseSolutionImage}"
                             },
-                            new SeperatorViewModel
+                            new SeparatorViewModel
                             {
                                 Name = "miFileSep3"
                             },
@@ -174,7 +174,7 @@ namespace ixrinia.IDE
                                 Command = DeveloperCommands.SaveAll,
                                 IconSource = "{lookSaveAllImage}"
                             },
-                            new SeperatorViewModel
+                            new SeparatorViewModel
                             {
                                 Name = "miFileSep4"
                             },
@@ -185,7 +185,7 @@ namespace ixrinia.IDE
                                 Command = DeveloperCommands.DeleteRepositoryItem,
                                 IconSource = "{lookDeleteImage}"
                             },
-                            new SeperatorViewModel
+                            new SeparatorViewModel
                             {
                                 Name = "miFileSep6"
                             },
@@ -194,7 +194,7 @@ namespace ixrinia.IDE
                                 Name = "miRecentSolutions",
                                 Text = UIStrings.MenuRecentSolutions,
                                 Command = DeveloperCommands.ShowRecentSolutions,
-                                Children = new List<IMenuItemViewModel>
+                                Children = new ObservableCollection<IMenuItemViewModel>
                                 {
                                     new MenuItemViewModel
                                     {
@@ -273,7 +273,7 @@ namespace ixrinia.IDE
                                     },
                                 }
                             },
-                            new SeperatorViewModel
+                            new SeparatorViewModel
                             {
                                 Name = "miFileSep7"
                             },
@@ -324,7 +324,7 @@ namespace ixrinia.IDE
                                 Command = ApplicationCommands.Redo,
                                 IconSource = "{lookRedoImage}"
                             },
-                            new SeperatorViewModel
+                            new SeparatorViewModel
                             {
                                 Name = "miEditSep1"
                             },
@@ -362,7 +362,7 @@ namespace ixrinia.IDE
                                 Text = UIStrings.MenuSelectAll,
                                 Command = ApplicationCommands.SelectAll
                             },
-                            new SeperatorViewModel
+                            new SeparatorViewModel
                             {
                                 Name = "miEditSep2"
                             },
@@ -396,7 +396,7 @@ namespace ixrinia.IDE
                     {
                         Name = "browserPreviewMenu",
                         Text = UIStrings.MenuBrowserPreview,
-                        Children = new List<IMenuItemViewModel> 
+                        Children = new ObservableCollection<IMenuItemViewModel>
                         {
                             new MenuItemViewModel
                             {
@@ -405,7 +405,7 @@ namespace ixrinia.IDE
                                 Command = DeveloperCommands.SmartFramePreview,
                                 IconSource = "{lookSmartFrameImage}"
                             },
-                            new SeperatorViewModel
+                            new SeparatorViewModel
                             {
                                 Name = "miBrowserPreviewSep1"
                             },
@@ -459,7 +459,7 @@ namespace ixrinia.IDE
                         Children = new ObservableCollection<IMenuItemViewModel>
                         {
                             BrowserPreviewMenu,
-                            new SeperatorViewModel
+                            new SeparatorViewModel
                             {
                                 Name = "miViewSep1"
                             },
@@ -470,7 +470,7 @@ namespace ixrinia.IDE
                                 Command = DeveloperCommands.ShowStartPage,
                                 IconSource = "{lookShowStartPageImage}"
                             },
-                            new SeperatorViewModel
+                            new SeparatorViewModel
                             {
                                 Name = "miViewSep2"
                             },
@@ -478,7 +478,7 @@ namespace ixrinia.IDE
                             {
                                 Name = "toolBarMenu",
                                 Text = UIStrings.MenuToolBars,
-                                Children = new List<IMenuItemViewModel> 
+                                Children = new ObservableCollection<IMenuItemViewModel>
                                 {
                                     Frame.ToolBars.ShowMacroEditorToolBarMenuItem,
                                     Frame.ToolBars.ShowDebuggingToolBarMenuItem,
@@ -488,7 +488,7 @@ namespace ixrinia.IDE
                                     Frame.ToolBars.ShowOrderToolBarMenuItem
                                 }
                             },
-                            new SeperatorViewModel
+                            new SeparatorViewModel
                             {
                                 Name = "miViewSep3"
                             },
@@ -540,7 +540,7 @@ namespace ixrinia.IDE
         /// with them so that no stray separator appears. This separator has no Name, so it is
         /// reachable only through RunRunnableSeperator.
         /// </summary>
-        private IMenuItemViewModel m_RunRunnableSeperator = new SeperatorViewModel
+        private IMenuItemViewModel m_RunRunnableSeperator = new SeparatorViewModel
         {
             IsVisible = false
         };
@@ -604,7 +604,7 @@ namespace ixrinia.IDE
                             RunRunnableSeperator,
                             RunRunnableMenuItem,
                             DebugRunnableMenuItem,
-                            new SeperatorViewModel
+                            new SeparatorViewModel
                             {
                                 Name = "miDebugSep1"
                             },
@@ -622,7 +622,7 @@ namespace ixrinia.IDE
                                 Command = DebuggerCommands.StopDebugging,
                                 IconSource = "{lookStopImage}"
                             },
-                            new SeperatorViewModel
+                            new SeparatorViewModel
                             {
                                 Name = "miDebugSep2"
                             },
@@ -654,7 +654,7 @@ namespace ixrinia.IDE
                                 Command = DebuggerCommands.StepToCursor,
                                 IconSource = "/ixrinia.IDE.Resources;Component/Graphics/MacroEditor/StepToCursor.png"
                             },
-                            new SeperatorViewModel
+                            new SeparatorViewModel
                             {
                                 Name = "miDebugSep3"
                             },
@@ -672,7 +672,7 @@ namespace ixrinia.IDE
                                 Command = DebuggerCommands.ClearAllBreakPoints,
                                 IconSource = "{lookClearBreakPointsImage}"
                             },
-                            new SeperatorViewModel
+                            new SeparatorViewModel
                             {
                                 Name = "miDebugSep4"
                             },
@@ -719,7 +719,7 @@ namespace ixrinia.IDE
                                 Command = DeveloperCommands.WSDL,
                                 IconSource = "{lookWebServiceDescriptionImage}"
                             },
-                            new SeperatorViewModel
+                            new SeparatorViewModel
                             {
                                 Name = "miToolsSep3"
                             },
@@ -727,7 +727,7 @@ namespace ixrinia.IDE
                             {
                                 Name = "miRepository",
                                 Text = UIStrings.MenuRepository,
-                                Children = new List<IMenuItemViewModel>
+                                Children = new ObservableCollection<IMenuItemViewModel>
                                 {
                                     new MenuItemViewModel
                                     {
@@ -752,7 +752,7 @@ namespace ixrinia.IDE
                                     }
                                 }
                             },
-                            new SeperatorViewModel
+                            new SeparatorViewModel
                             {
                                 Name = "miToolsSep4"
                             },
@@ -763,7 +763,7 @@ namespace ixrinia.IDE
                                 Command = DeveloperCommands.DeploymentWizard,
                                 IconSource = "{lookDeploymentImage}"
                             },
-                            new SeperatorViewModel
+                            new SeparatorViewModel
                             {
                                 Name = "miToolsSep5"
                             },
@@ -780,7 +780,7 @@ namespace ixrinia.IDE
                                 Command = DeveloperCommands.VerifyCompatibility,
                                 IconSource = "{lookCompatibilityImage}"
                             },
-                            new SeperatorViewModel
+                            new SeparatorViewModel
                             {
                                 Name = "miToolsSep6"
                             },
@@ -791,7 +791,7 @@ namespace ixrinia.IDE
                                 Command = DeveloperCommands.ExpressionBuilder,
                                 IconSource = "/ixrinia.IDE.Resources;Component/Graphics/ToolBar/ExpressionBuilder.png"
                             },
-                            new SeperatorViewModel
+                            new SeparatorViewModel
                             {
                                 Name = "miToolsSep7"
                             },
@@ -876,7 +876,7 @@ namespace ixrinia.IDE
                                     Name = "miHints",
                                     Text = UIStrings.MenuHints,
                                     IconSource = "{lookHintImage}",
-                                    Children = new List<IMenuItemViewModel>
+                                    Children = new ObservableCollection<IMenuItemViewModel>
                                     {
                                         new MenuItemViewModel
                                         {
@@ -896,7 +896,7 @@ namespace ixrinia.IDE
                                         }
                                     }
                                 },
-                                new SeperatorViewModel
+                                new SeparatorViewModel
                                 {
                                     Name = "miHelpSep1"
                                 },
@@ -923,7 +923,7 @@ namespace ixrinia.IDE
                                     CommandParameter = false,
                                     IconSource = "{lookLicenseImage}"
                                 },
-                                new SeperatorViewModel
+                                new SeparatorViewModel
                                 {
                                     Name = "miHelpSep3"
                                 },

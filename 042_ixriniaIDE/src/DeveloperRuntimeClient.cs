@@ -10,6 +10,11 @@ using System;
 using System.Collections.Specialized;
 using System.Windows;
 
+using IRuntimeClient = ixrinia.RuntimeClient.Interfaces.IRuntimeClient;
+using ShowScreenEventArgs = ixrinia.RuntimeClient.Interfaces.ShowScreenEventArgs;
+using ShowHostScreenEventArgs = ixrinia.RuntimeClient.Interfaces.ShowHostScreenEventArgs;
+using IDebugger = ixrinia.Runtime.IDebugger;
+using BreakPointInfo = ixrinia.Runtime.BreakPointInfo;
 namespace ixrinia.IDE
 {
     /// <summary>
@@ -58,7 +63,7 @@ namespace ixrinia.IDE
             new ApplicationRuntimeEnvironment
                 (
                     m_Solution.RunnableManager,
-                    new RuntimeManager(m_Solution.BreakPoints, Dispatcher, RuntimeContextFactory.Empty),
+                    new RuntimeManager(RuntimeContextFactory.Empty, null, Dispatcher),
                     new Builtins(null),
                     new GlobalObjectCollection(null),
                     null,
@@ -205,7 +210,11 @@ namespace ixrinia.IDE
             ActiveClient.ShowHostScreen += OnActiveRuntimeShowHostScreen;
             ActiveClient.Debugger.StateChanged += OnDebuggerStateChanged;
             ActiveClient.Debugger.BreakOccured += OnDebuggerBreakOccured;
-            ActiveClient.Debugger.EditSource += OnDebuggerEditSource;
+            // Only the native runtime asks for its source to be edited.
+            if (ActiveClient.Debugger is NativeRuntimeClient.Runtime nativeRuntime)
+            {
+                nativeRuntime.EditSource += OnDebuggerEditSource;
+            }
             ActiveClient.RunnableStarted += OnDebuggerRunnableStarted;
             ActiveClient.RunnableFinished += OnDebuggerRunnableFinished;
             ActiveClient.WindowClosed += OnActiveRuntimeClosed; 
@@ -372,6 +381,14 @@ namespace ixrinia.IDE
         public virtual void RunTo(int lineNumber)
         {
             ActiveClient?.Debugger.RunTo(lineNumber);
+        }
+
+        /// <summary>
+        ///   Ends the current execution at once.
+        /// </summary>
+        public virtual void Terminate()
+        {
+            ActiveClient?.Debugger.Terminate();
         }
 
         /// <summary>

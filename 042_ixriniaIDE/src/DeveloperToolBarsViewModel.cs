@@ -38,25 +38,25 @@ namespace ixrinia.IDE
 						new ToolBarItemViewModel() { Command = ApplicationCommands.Save, Text = Resources.UIStrings.MenuSave, IconSource = "{lookSaveImage}"  },
 						new ToolBarItemViewModel() { Command = DeveloperCommands.SaveAll, Text = Resources.UIStrings.MenuSaveAll, IconSource = "{lookSaveAllImage}"  },
 
-						new SeperatorViewModel(),
+						new SeparatorViewModel(),
 						new ToolBarItemViewModel() { Command = ApplicationCommands.Cut, Text = Resources.UIStrings.MenuCut, IconSource = "{lookCutImage}" },
 						new ToolBarItemViewModel() { Command = ApplicationCommands.Copy, Text = Resources.UIStrings.MenuCopy, IconSource = "{lookCopyImage}" },
 						new ToolBarItemViewModel() { Command = ApplicationCommands.Paste, Text = Resources.UIStrings.MenuPaste, IconSource = "{lookPasteImage}"  },
 						
-						new SeperatorViewModel(),
+						new SeparatorViewModel(),
 						new ToolBarItemViewModel() { Command = ApplicationCommands.Undo, Text = Resources.UIStrings.MenuUndo, IconSource = "{lookUndoImage}"  },
 						new ToolBarItemViewModel() { Command = ApplicationCommands.Redo, Text = Resources.UIStrings.MenuRedo, IconSource = "{lookRedoImage}"  },
 						
-						new SeperatorViewModel(),
+						new SeparatorViewModel(),
 						new ToolBarItemViewModel() { Command = DeveloperCommands.FindAll, Text = Resources.UIStrings.MenuFindAll, IconSource = "{lookFindAllImage}"  },
 						
-						new SeperatorViewModel(),
+						new SeparatorViewModel(),
 						new ToolBarItemViewModel() { Command = MacroEditorCommands.Find, Text = Resources.UIStrings.MenuFind, IconSource = "{lookFindImage}"  },
 						new ToolBarItemViewModel() { Command = MacroEditorCommands.Replace, Text = Resources.UIStrings.MenuReplace, IconSource = "{lookReplaceImage}"  },
 						new ToolBarItemViewModel() { Command = MacroEditorCommands.FindPrevious, Text = Resources.UIStrings.MenuFindPrevious, IconSource = "{lookFindPreviousImage}"  },
 						new ToolBarItemViewModel() { Command = MacroEditorCommands.FindNext, Text = Resources.UIStrings.MenuFindNext, IconSource = "{lookFindNextImage}"  },
 						
-						new SeperatorViewModel(),
+						new SeparatorViewModel(),
 						new ToolBarItemViewModel() { Command = ApplicationCommands.Help, Text = Resources.UIStrings.MenuHelp, IconSource = "{lookHelpImage}"  },
 					} };
 				return m_MainToolBar;
@@ -95,8 +95,8 @@ namespace ixrinia.IDE
 		/// together with the WPF toggle. Without it an empty divider would be left in the debugger
 		/// toolbar.
 		/// </summary>
-		public SeperatorViewModel m_ToggleWpfRuntimeSeparator = new SeperatorViewModel();
-		public SeperatorViewModel ToggleWpfRuntimeSeparator { get { return m_ToggleWpfRuntimeSeparator; } }
+		public SeparatorViewModel m_ToggleWpfRuntimeSeparator = new SeparatorViewModel();
+		public SeparatorViewModel ToggleWpfRuntimeSeparator { get { return m_ToggleWpfRuntimeSeparator; } }
 
 		public ToolBarViewModel DebuggerToolBar
 		{
@@ -116,21 +116,21 @@ namespace ixrinia.IDE
 						ToggleWpfRuntimeSeparator,
 						ToggleWpfRuntimeButton,
 						
-						new SeperatorViewModel(),
+						new SeparatorViewModel(),
 						new ToolBarItemViewModel() { Command = DebuggerCommands.BreakDebugging, Text = Resources.UIStrings.MenuBreak, IconSource = "{lookBreakImage}" },
 						new ToolBarItemViewModel() { Command = DebuggerCommands.StopDebugging, Text = Resources.UIStrings.MenuStop, IconSource = "{lookStopImage}" },
 						
-						new SeperatorViewModel(),
+						new SeparatorViewModel(),
 						new ToolBarItemViewModel() { Command = DebuggerCommands.StepInto, Text = Resources.UIStrings.MenuStepInto, IconSource = "{lookStepIntoImage}" },
 						new ToolBarItemViewModel() { Command = DebuggerCommands.StepOver, Text = Resources.UIStrings.MenuStepOver, IconSource = "{lookStepOverImage}" },
 						new ToolBarItemViewModel() { Command = DebuggerCommands.StepOut, Text = Resources.UIStrings.MenuStepOut, IconSource = "{lookStepOutImage}" },
 						new ToolBarItemViewModel() { Command = DebuggerCommands.StepToCursor, Text = Resources.UIStrings.MenuRunToCursor, IconSource = "/ixrinia.IDE.Resources;Component/Graphics/MacroEditor/StepToCursor.png" },
 						
-						new SeperatorViewModel(),
+						new SeparatorViewModel(),
 						new ToolBarItemViewModel() { Command = DebuggerCommands.ToggleBreakPoint, Text = Resources.UIStrings.MenuToggleBreakpoint, IconSource = "{lookToggleBreakPointImage}" },
 						new ToolBarItemViewModel() { Command = DebuggerCommands.ClearAllBreakPoints, Text = Resources.UIStrings.MenuClearAllBreakpoints, IconSource = "{lookClearBreakPointsImage}" },
 						
-						new SeperatorViewModel(),
+						new SeparatorViewModel(),
 						new ToolBarItemViewModel() { Command = DebuggerCommands.ShowNextAction, Text = Resources.UIStrings.MenuShowNextAction, IconSource = "{lookShowNextActionImage}" },
 					} };
 				return m_DebuggerToolBar;
@@ -148,7 +148,7 @@ namespace ixrinia.IDE
 				// caller.
 				m_BrowserPreviewToolBar = new ToolBarViewModel() { Name = "BrowserPreviewToolBar", IsVisible = false, Children = new ObservableCollection<MenuItemViewModel>() {
 						new ToolBarItemViewModel() { Command = DeveloperCommands.SmartFramePreview, Text = Resources.UIStrings.MenuPreviewSmartframe, IconSource = "{lookSmartFrameImage}" },
-						new SeperatorViewModel(),
+						new SeparatorViewModel(),
 						new ToolBarItemViewModel() { Command = DeveloperCommands.MobilePreview, Text = Resources.UIStrings.MenuPreviewMobile, IconSource = "{lookQRCodeImage}"  },
 					} };
 				return m_BrowserPreviewToolBar;
@@ -168,7 +168,7 @@ namespace ixrinia.IDE
 						new ToolBarItemViewModel() { Command = MacroEditorCommands.InsertRowAfter, Text = Resources.UIStrings.MenuInsertRowAfter, IconSource = "{lookInsertRowAfterImage}"  },
 						new ToolBarItemViewModel() { Command = MacroEditorCommands.DeleteRow, Text = Resources.UIStrings.MenuDeleteRow, IconSource = "{lookDeleteRowImage}"  },
 						
-						new SeperatorViewModel(),
+						new SeparatorViewModel(),
 						new ToolBarItemViewModel() { Command = MacroEditorCommands.CommentRow, Text = Resources.UIStrings.MenuCommentRow, IconSource = "{lookCommentImage}"  },
 						new ToolBarItemViewModel() { Command = MacroEditorCommands.UncommentRow, Text = Resources.UIStrings.MenuUncommentRow, IconSource = "{lookUncommentImage}"  },
 					} };
@@ -190,12 +190,12 @@ namespace ixrinia.IDE
 						new ToolBarItemViewModel() { Command = Designer.DesignerCommands.AlignCenter, Text = Resources.UIStrings.MenuAlignCenter, IconSource = "{lookAlignCenterImage}"  },
 						new ToolBarItemViewModel() { Command = Designer.DesignerCommands.AlignRight, Text = Resources.UIStrings.MenuAlignRight, IconSource = "{lookAlignRightImage}"  },
 						
-						new SeperatorViewModel(),
+						new SeparatorViewModel(),
 						new ToolBarItemViewModel() { Command = Designer.DesignerCommands.AlignTop, Text = Resources.UIStrings.MenuAlignTop, IconSource = "{lookAlignTopImage}"  },
 						new ToolBarItemViewModel() { Command = Designer.DesignerCommands.AlignMiddle, Text = Resources.UIStrings.MenuAlignMiddle, IconSource = "{lookAlignMiddleImage}"  },
 						new ToolBarItemViewModel() { Command = Designer.DesignerCommands.AlignBottom, Text = Resources.UIStrings.MenuAlignBottom, IconSource = "{lookAlignBottomImage}"  },
 						
-						new SeperatorViewModel(),
+						new SeparatorViewModel(),
 						new ToolBarItemViewModel() { Command = Designer.DesignerCommands.SizeSameWidth, Text = Resources.UIStrings.MenuSizeSameWidth, IconSource = "{lookSizeSameWidthImage}"  },
 						new ToolBarItemViewModel() { Command = Designer.DesignerCommands.SizeSameHeight, Text = Resources.UIStrings.MenuSizeSameHeight, IconSource = "{lookSizeSameHeightImage}"  },
 						new ToolBarItemViewModel() { Command = Designer.DesignerCommands.SizeSameBoth, Text = Resources.UIStrings.MenuSizeSameBoth, IconSource = "{lookSizeSameBothImage}"  },
@@ -217,7 +217,7 @@ namespace ixrinia.IDE
 						new ToolBarItemViewModel() { Command = Designer.DesignerCommands.HorizontalSpacingDecrease, Text = Resources.UIStrings.MenuHorzSpacingDecrease, IconSource = "{lookHorzSpaceDecreaseImage}"  },
 						new ToolBarItemViewModel() { Command = Designer.DesignerCommands.HorizontalSpacingRemove, Text = Resources.UIStrings.MenuHorzSpacingRemove, IconSource = "{lookHorzSpaceRemoveImage}"  },
 						
-						new SeperatorViewModel(),
+						new SeparatorViewModel(),
 						new ToolBarItemViewModel() { Command = Designer.DesignerCommands.VerticalSpacingMakeEqual, Text = Resources.UIStrings.MenuVertSpacingMakeEqual, IconSource = "{lookVertSpaceEqualImage}"  },
 						new ToolBarItemViewModel() { Command = Designer.DesignerCommands.VerticalSpacingIncrease, Text = Resources.UIStrings.MenuVertSpacingIncrease, IconSource = "{lookVertSpaceIncreaseImage}"  },
 						new ToolBarItemViewModel() { Command = Designer.DesignerCommands.VerticalSpacingDecrease, Text = Resources.UIStrings.MenuVertSpacingDecrease, IconSource = "{lookVertSpaceDecreaseImage}"  },

@@ -5,10 +5,8 @@ using System.Windows.Controls;
 using System.Collections.Specialized;
 
 using ixrinia.Runtime;
-using ixrinia.RuntimeClient.RCRepository;
 
 using ixrinia.IDE.Helpers;
-using ixrinia.IDE.Properties;
 using ixrinia.Utilities.UI;
 using ixrinia.Utilities;
 using ixrinia.Communications;

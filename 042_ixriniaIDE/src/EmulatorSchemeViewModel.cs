@@ -10,7 +10,6 @@ using ixrinia.Utilities.UI;
 using System.Windows;
 using System.ComponentModel;
 using System.Windows.Media;
-using ixrinia.WpfControls.GridView;
 using ixrinia.Controls;
 
 namespace ixrinia.IDE
@@ -95,8 +94,8 @@ namespace ixrinia.IDE
                 if (s_Fonts == null)
                 {
                     s_Fonts = new CollectionViewSource();
-                    s_Fonts.Source = FontEnumerator.AllFonts;
-                    s_Fonts.SortDescriptions.Add(new SortDescription("FontName", ListSortDirection.Ascending));
+                    s_Fonts.Source = InstalledFonts.AllFonts;
+                    s_Fonts.SortDescriptions.Add(new SortDescription("Name", ListSortDirection.Ascending));
                     s_Fonts.Filter += FilterMonospacedFonts;
                 }
                 return s_Fonts.View;
@@ -313,16 +312,16 @@ namespace ixrinia.IDE
 
         private void FilterMonospacedFonts(object sender, FilterEventArgs args)
         {
-            var f = (FontEnumerator.FontNameWithSizes)args.Item;
+            var f = (InstalledFonts.FontInfo)args.Item;
             // Only fixed-pitch fonts are accepted, so the terminal grid keeps uniform cell widths.
-            args.Accepted = f.FixedFont;
+            args.Accepted = f.IsFixedWidth;
         }
 
         #endregion
 
         #region IDataValidator members
 
-        public event ValidationHandler ValidationOccurred;
+        public event EventHandler<ValidationArgs> ValidationOccurred;
 
         public ImageSource ErrorImage
         {

@@ -1,5 +1,6 @@
 using ixrinia.Runtime;
 using ixrinia.Objects;
+using ixrinia.RuntimeClient;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;

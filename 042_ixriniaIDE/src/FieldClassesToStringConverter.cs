@@ -169,19 +169,19 @@ namespace ixrinia.IDE
 
             switch (state)
             {
-                case RecordStates.BaseUnlocked:
+                case RecordStates.Unlocked:
                     resourceKey = "lookUnlockedImage";
                     break;
-                case RecordStates.BaseLocked:
+                case RecordStates.Locked:
                     resourceKey = "lookLockedImage";
                     break;
-                case RecordStates.BaseLockFailed:
+                case RecordStates.LockFailed:
                     resourceKey = "lookLockFailedImage";
                     break;
-                case RecordStates.BaseReadError:
+                case RecordStates.Error:
                     resourceKey = "lookErrorImage";
                     break;
-                case RecordStates.BaseReadErrorLock:
+                case RecordStates.ErrorLocked:
                     resourceKey = "lookErrorLockedImage";
                     break;
             }

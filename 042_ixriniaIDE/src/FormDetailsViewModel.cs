@@ -18,6 +18,7 @@ using ixrinia.Utilities;
 using ixrinia.Utilities.UI;
 using Microsoft.Win32;
 
+using FormViewMode = ixrinia.RuntimeClient.Interfaces.FormViewMode;
 namespace ixrinia.IDE
 {
 	public class FormDetailsViewModel : DetailsViewModel
@@ -287,7 +288,7 @@ namespace ixrinia.IDE
                             if (DetailsPane.ShowSaveDialog(this, dialogViewModel))
                             {
                                 if (dialogViewModel.SaveDialogResult
-                                    == DialogResults.Save)
+                                    == SaveDialogResult.Save)
                                 {
                                     // After a save through the dialog, the screen is re-read from
                                     // the repository so the tab being entered sees the stored
@@ -625,7 +626,7 @@ namespace ixrinia.IDE
                 switch (saveOption)
                 {
                     case SaveOptions.Save:
-                        Screen.Save(Repository, author, description);
+                        Screen.Save(Repository);
                         break;
                     case SaveOptions.SaveAs:
                         if (!ShowSaveAsDialog(ref screenID))
@@ -634,7 +635,7 @@ namespace ixrinia.IDE
                         }
                         // Save As writes the screen under the ID chosen in the dialog; that may be
                         // a new ID or an existing one being replaced.
-                        Screen.SaveAs(Repository, screenID, 0, author, description);
+                        Screen.SaveAs(Repository, screenID);
                         break;
                     default:
                         return false;

@@ -180,7 +180,7 @@ namespace ixrinia.IDE
 			e.Handled = true;
 		}
 
-		private void OnScreenReloaded(object sender, ixrinia.Fields.ReloadEventArgs e)
+		private void OnScreenReloaded(object sender, ixrinia.Fields.ReloadedEventArgs e)
 		{
 			Unload();
 			Load();
@@ -1270,15 +1270,15 @@ namespace ixrinia.IDE
 
 				if (isattribute)
 				{
-					Border border = null;
+					System.Windows.Controls.Border border = null;
 
 					// Attributes are rubber bands around grayscale channel/host data
 					// reuse any existing or create a new one
 					if (m_IdentifyVisuals[fromOffset] != null)
 					{
-						if (m_IdentifyVisuals[fromOffset].GetType() == typeof(Border))
+						if (m_IdentifyVisuals[fromOffset].GetType() == typeof(System.Windows.Controls.Border))
 						{
-							border = (Border)m_IdentifyVisuals[fromOffset];
+							border = (System.Windows.Controls.Border)m_IdentifyVisuals[fromOffset];
 						}
 						else
 						{
@@ -1288,7 +1288,7 @@ namespace ixrinia.IDE
 					}
 					if (border == null)
 					{
-						border = new Border();
+						border = new System.Windows.Controls.Border();
 					}
 
 					// This border holds a 5x5 attribute image sized to one cell
@@ -1417,7 +1417,7 @@ namespace ixrinia.IDE
 				// If at screen ID position then show animated ellipse around field
 				if (data.IsScreenID == true)
 				{
-					Border border = CreateAnimatedBorder(element);
+					System.Windows.Controls.Border border = CreateAnimatedBorder(element);
 					element = border;
 				}
 
@@ -1836,7 +1836,7 @@ namespace ixrinia.IDE
 
 		// Animated border
 
-		public Border CreateAnimatedBorder(FrameworkElement element)
+		public System.Windows.Controls.Border CreateAnimatedBorder(FrameworkElement element)
 		{
 			Line dashLine = new Line()
 			{
@@ -1878,7 +1878,7 @@ namespace ixrinia.IDE
 			grid.Children.Add(element);
 			grid.Children.Add(dashLine);
 
-			Border border = new Border();
+			System.Windows.Controls.Border border = new System.Windows.Controls.Border();
 			border.Child = grid;
 			return border;
 		}

@@ -1,6 +1,6 @@
+using System.Collections.ObjectModel;
 using ixrinia.ApplicationContext;
 using ixrinia.Communications;
-using ixrinia.Controls.WPF;
 using ixrinia.Designer;
 using ixrinia.Recognition;
 using ixrinia.Repository;
@@ -180,9 +180,9 @@ namespace ixrinia.IDE
                 {
                     m_ToolsMenuItems = new List<IMenuItemViewModel>()
                     {
-                        new SeperatorViewModel() { Name="miToolsSep6" },
+                        new SeparatorViewModel() { Name="miToolsSep6" },
                         new MenuItemViewModel() { Name="miExportToNL", Text=UIStrings.MenuExportToNLFile, Command=IdentifyCommands.ExportToNL },
-                        new SeperatorViewModel() { Name="miToolsSep7" },
+                        new SeparatorViewModel() { Name="miToolsSep7" },
                         new MenuItemViewModel() { Name="miSetDefaultScreenID", Text=UIStrings.MenuSetDefaultScreenID, Command=IdentifyCommands.SetDefaultScreenID },
                         new MenuItemViewModel() { Name="miClearDefaultScreenID", Text=UIStrings.MenuClearDefaultScreenID, Command=IdentifyCommands.ClearDefaultScreenID }
                     };
@@ -329,19 +329,19 @@ namespace ixrinia.IDE
                     {
                         new HeaderViewModel() { Text = UIStrings.ScreenIdentification },
                         SetScreenIDMenuItem,
-                        new SeperatorViewModel(),
+                        new SeparatorViewModel(),
                         new HeaderViewModel() { Text = UIStrings.ScreenTools },
                         SetWindowAreaMenuItem,
                         SetGroupingMenuItem,
-                        new SeperatorViewModel(),
+                        new SeparatorViewModel(),
                         new HeaderViewModel(){ Text=UIStrings.FieldRecognition},
                         new MenuItemViewModel() { Text = UIStrings.IdentifyUnknown, Command = SetCategoryCommand, CommandParameter = FieldClass.Undefined, IsCheckable = true },
                         new MenuItemViewModel() { Text = UIStrings.IdentifyIgnore, Command = SetCategoryCommand, CommandParameter = FieldClass.Ignore, IsCheckable = true },
-                        new SeperatorViewModel(),
+                        new SeparatorViewModel(),
                         new MenuItemViewModel()
                         {
                             Text = UIStrings.IdentifyScreen,
-                            Children = new List<IMenuItemViewModel>()
+                            Children = new ObservableCollection<IMenuItemViewModel>()
                             {
                                 new MenuItemViewModel() { Text = UIStrings.IdentifyFunctionKey, Command = SetCategoryCommand, CommandParameter = FieldClass.FunctionKey, IsCheckable = true },
                                 new MenuItemViewModel() { Text = UIStrings.IdentifyMessage, Command = SetCategoryCommand, CommandParameter = FieldClass.Message, IsCheckable = true },
@@ -353,7 +353,7 @@ namespace ixrinia.IDE
                         new MenuItemViewModel()
                         {
                             Text = UIStrings.IdentifyField,
-                            Children = new List<IMenuItemViewModel>()
+                            Children = new ObservableCollection<IMenuItemViewModel>()
                             {
                                 new MenuItemViewModel() { Text = UIStrings.IdentifyCheckField, Command = SetCategoryCommand, CommandParameter = FieldClass.CheckField, IsCheckable = true },
                                 new MenuItemViewModel() { Text = UIStrings.IdentifyComboEntry, Command = SetCategoryCommand, CommandParameter = FieldClass.ComboEntry, IsCheckable = true },
@@ -374,7 +374,7 @@ namespace ixrinia.IDE
                         new MenuItemViewModel()
                         {
                             Text = UIStrings.IdentifyMenu,
-                            Children = new List<IMenuItemViewModel>()
+                            Children = new ObservableCollection<IMenuItemViewModel>()
                             {
                                 new MenuItemViewModel() { Text = UIStrings.IdentifyMenuEntry, Command = SetCategoryCommand, CommandParameter = FieldClass.MenuItemEntry, IsCheckable = true },
                                 new MenuItemViewModel() { Text = UIStrings.IdentifyMenuHeading, Command = SetCategoryCommand, CommandParameter = FieldClass.MenuCaption, IsCheckable = true },
@@ -384,7 +384,7 @@ namespace ixrinia.IDE
                         new MenuItemViewModel()
                         {
                             Text = UIStrings.IdentifySubfile,
-                            Children = new List<IMenuItemViewModel>()
+                            Children = new ObservableCollection<IMenuItemViewModel>()
                             {
                                 new MenuItemViewModel() { Text = UIStrings.IdentifySubfileData, Command = SetCategoryCommand, CommandParameter = FieldClass.SubfileDetailEntry, IsCheckable = true },
                                 new MenuItemViewModel() { Text = UIStrings.IdentifySubfileHeading, Command = SetCategoryCommand, CommandParameter = FieldClass.SubfileHeading, IsCheckable = true },
@@ -395,7 +395,7 @@ namespace ixrinia.IDE
                         new MenuItemViewModel()
                         {
                             Text = UIStrings.IdentifyCommand,
-                            Children = new List<IMenuItemViewModel>()
+                            Children = new ObservableCollection<IMenuItemViewModel>()
                             {
                                 new MenuItemViewModel() { Text = UIStrings.IdentifyCommandEntry, Command = SetCategoryCommand, CommandParameter = FieldClass.CommandEntry, IsCheckable = true },
                                 new MenuItemViewModel() { Text = UIStrings.IdentifyCommandPrompt, Command = SetCategoryCommand, CommandParameter = FieldClass.CommandPrompt, IsCheckable = true }
@@ -404,23 +404,23 @@ namespace ixrinia.IDE
                         new MenuItemViewModel()
                         {
                             Text = UIStrings.IdentifyMiscellaneous,
-                            Children = new List<IMenuItemViewModel>()
+                            Children = new ObservableCollection<IMenuItemViewModel>()
                             {
                                 new MenuItemViewModel() { Text = UIStrings.IdentifyHelpText, Command = SetCategoryCommand, CommandParameter = FieldClass.HelpText, IsCheckable = true },
                                 new MenuItemViewModel() { Text = UIStrings.IdentifyHyperlink, Command = SetCategoryCommand, CommandParameter = FieldClass.Hyperlink, IsCheckable = true },
                                 new MenuItemViewModel() { Text = UIStrings.IdentifyInstruction, Command = SetCategoryCommand, CommandParameter = FieldClass.Instruction, IsCheckable = true },
                                 new MenuItemViewModel() { Text = UIStrings.IdentifyLine, Command = SetCategoryCommand, CommandParameter = FieldClass.Line, IsCheckable = true },
                                 new MenuItemViewModel() { Text = UIStrings.IdentifyURL, Command = SetCategoryCommand, CommandParameter = FieldClass.URLAddress, IsCheckable = true },
-                                new SeperatorViewModel(),
+                                new SeparatorViewModel(),
                                 new MenuItemViewModel() { Text = UIStrings.IdentifyFixed, Command = SetCategoryCommand, CommandParameter = FieldClass.FixedText, IsCheckable = true }
                             }
                         },
 
-                        new SeperatorViewModel(),
+                        new SeparatorViewModel(),
                         new MenuItemViewModel() { Command = ApplicationCommands.Cut, Text = UIStrings.MenuCut, IconSource = "{lookCutImage}" },
                         new MenuItemViewModel() { Command = ApplicationCommands.Copy, Text = UIStrings.MenuCopy, IconSource = "{lookCopyImage}" },
                         new MenuItemViewModel() { Command = ApplicationCommands.Paste, Text = UIStrings.MenuPaste, IconSource = "{lookPasteImage}" },
-                        new SeperatorViewModel(),
+                        new SeparatorViewModel(),
                         new MenuItemViewModel() { Command = ApplicationCommands.Delete, Text = UIStrings.MenuDelete, IconSource = "{lookDeleteImage}" }
                     };
                 }
@@ -1302,9 +1302,9 @@ namespace ixrinia.IDE
                         }
 
                         FieldClass recognisedClass = identifyData.Class;
-                        // (FieldClass)(-1) stands for "not identified" and "mixed selection". It
+                        // unchecked((FieldClass)(-1)) stands for "not identified" and "mixed selection". It
                         // can never match a real category, so no menu item gets checked for it.
-                        FieldClass identifiedClass = identifyData.IsIdentified ? identifyData.Class : (FieldClass)(-1);
+                        FieldClass identifiedClass = identifyData.IsIdentified ? identifyData.Class : unchecked((FieldClass)(-1));
 
                         if (isFirst)
                         {
@@ -1315,7 +1315,7 @@ namespace ixrinia.IDE
                         {
                             if (recognisedClass != m_SelectedRecognisedClass)
                             {
-                                m_SelectedRecognisedClass = (FieldClass)(-1);
+                                m_SelectedRecognisedClass = unchecked((FieldClass)(-1));
                             }
 
                             // Unlike the recognised class, this compares the raw Class and not
@@ -1323,7 +1323,7 @@ namespace ixrinia.IDE
                             // therefore keep the identified class set.
                             if (identifyData.Class != m_SelectedIdentifiedClass)
                             {
-                                m_SelectedIdentifiedClass = (FieldClass)(-1);
+                                m_SelectedIdentifiedClass = unchecked((FieldClass)(-1));
                             }
                         }
 
@@ -1748,7 +1748,7 @@ namespace ixrinia.IDE
 
             // Category is set last, after the loop, so the value it shows is the recognised class
             // that every selected cell shares.
-            Properties.Category = m_SelectedRecognisedClass;
+            Properties.Category = (IdentifyProperties.CategoryType)m_SelectedRecognisedClass;
 
             PropertiesGridViewModel.SortCategories = false;
             PropertiesGridViewModel.SetInstance(Properties);
@@ -1772,7 +1772,7 @@ namespace ixrinia.IDE
 
             if (args.PropertyName.Equals("Category"))
             {
-                SetCategory(Properties.Category);
+                SetCategory((FieldClass)Properties.Category);
             }
         }
 

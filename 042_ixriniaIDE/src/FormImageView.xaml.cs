@@ -177,7 +177,7 @@ namespace ixrinia.IDE
     private RenderTargetBitmap RenderBitmapFrom(FormScreenShotView formContainer)
     {
       // wrap the form in a border so it doesn't look as if it's overlapping the others
-      var outerBorder = new Border
+      var outerBorder = new System.Windows.Controls.Border
       {
         BorderBrush = new SolidColorBrush(Color.FromRgb(51, 153, 255)),
         BorderThickness = new Thickness(1, 1, 1, 1),

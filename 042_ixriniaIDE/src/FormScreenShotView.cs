@@ -1,4 +1,3 @@
-using ixrinia.ApplicationContext.IDE;
 using ixrinia.IDE;
 using ixrinia.Objects;
 using System.Windows;

@@ -126,7 +126,7 @@ namespace ixrinia.IDE {
             }
         }
 
-        public IList<Connection> Connections {
+        public IReadOnlyList<Connection> Connections {
             get;
             private set;
         }
@@ -395,7 +395,7 @@ namespace ixrinia.IDE {
 
         #region IDataValidator
 
-        public event ValidationHandler ValidationOccurred;
+        public event EventHandler<ValidationArgs> ValidationOccurred;
 
         public IDictionary<String, String> Errors {
             get {

@@ -375,7 +375,7 @@ namespace ixrinia.IDE
 		}
 
 		#region IDataValidator
-		public event ValidationHandler ValidationOccurred;
+		public event EventHandler<ValidationArgs> ValidationOccurred;
 		public IDictionary<string, string> Errors => m_Errors ?? (m_Errors = new Dictionary<string, string>());
 		public bool Validate()
 		{

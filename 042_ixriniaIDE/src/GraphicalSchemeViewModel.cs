@@ -130,12 +130,12 @@ namespace ixrinia.IDE
 			get
 			{
 				// The font view is static and so is shared by every scheme view model; it is
-				// created and sorted by FontName only once.
+				// created and sorted by Name only once.
 				if (s_Fonts == null)
 				{
-					s_Fonts = new CollectionViewSource { Source = FontEnumerator.AllFonts };
+					s_Fonts = new CollectionViewSource { Source = InstalledFonts.AllFonts };
 
-					s_Fonts.SortDescriptions.Add(new SortDescription("FontName", ListSortDirection.Ascending));
+					s_Fonts.SortDescriptions.Add(new SortDescription("Name", ListSortDirection.Ascending));
 				}
 
 				// The monospaced filter is attached or detached on each read, depending on whether
@@ -223,7 +223,7 @@ namespace ixrinia.IDE
 		{
 			get
 			{
-				if(SelectedCategory.HasLinkedFonts)
+				if(SelectedCategory.HasLinkedFont)
 				{
 					string message = String.Format(UIStrings.LinkedFontMessage, SelectedCategory.LinkedFontAttribute.Name);
 					return message;
@@ -431,10 +431,10 @@ namespace ixrinia.IDE
 
 		void FilterMonospacedFonts(object sender, FilterEventArgs args)
 		{
-			// The view's source is FontEnumerator.AllFonts, so every item is expected to be a
-			// FontNameWithSizes.
-			var fontNameWithSizes = (FontEnumerator.FontNameWithSizes) args.Item;
-			args.Accepted = fontNameWithSizes.FixedFont;
+			// The view's source is InstalledFonts.AllFonts, so every item is expected to be a
+			// FontInfo.
+			var fontNameWithSizes = (InstalledFonts.FontInfo) args.Item;
+			args.Accepted = fontNameWithSizes.IsFixedWidth;
 		}
 
 		public ImageSource ErrorImage
@@ -470,6 +470,6 @@ namespace ixrinia.IDE
 		/// <summary>
 		/// Starts with an empty delegate, so raising the event needs no null check.
 		/// </summary>
-		public event ValidationHandler ValidationOccurred = delegate { };
+		public event EventHandler<ValidationArgs> ValidationOccurred = delegate { };
 	}
 }

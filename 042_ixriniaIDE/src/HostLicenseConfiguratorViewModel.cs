@@ -134,7 +134,7 @@ namespace ixrinia.IDE
         {
             string keyname =
                 "Software\\ixrinia\\newlook\\1.0\\License\\LastHostConfiguration";
-            RegistryKey keyroot = Registry.CurrentUser.CreateSubKey(keyname);
+            RegistryKey keyroot = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(keyname);
 
             if (keyroot != null)
             {
@@ -157,7 +157,7 @@ namespace ixrinia.IDE
         {
             string keyname =
                 "Software\\ixrinia\\newlook\\1.0\\License\\LastHostConfiguration";
-            RegistryKey keyroot = Registry.CurrentUser.CreateSubKey(keyname);
+            RegistryKey keyroot = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(keyname);
 
             if (keyroot != null)
             {

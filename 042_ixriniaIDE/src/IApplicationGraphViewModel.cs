@@ -4,7 +4,7 @@ using ixrinia.Utilities;
 using ixrinia.Utilities.UI;
 using ixrinia.Objects;
 using ixrinia.OpenAccess;
-using ixrinia.ResourceStrings;
+using ixrinia.Resources;
 using ixrinia.Recognition;
 
 namespace ixrinia.IDE {

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using ixrinia.Controls;
 using ixrinia.Utilities;
-using ixrinia.ResourceStrings;
+using ixrinia.Resources;
 using ixrinia.RuntimeClient;
 
 namespace ixrinia.IDE {
@@ -49,6 +49,8 @@ namespace ixrinia.IDE {
         bool CloseRelatedViews(Type type);
 
         bool CloseAllRules();
+
+        bool CloseAllSettings();
 
         IDetailsViewModel Find(object model);
 

@@ -4,7 +4,7 @@ using System.Windows;
 using ixrinia.Controls;
 using ixrinia.Repository;
 using ixrinia.Utilities;
-using ixrinia.ResourceStrings;
+using ixrinia.Resources;
 using ixrinia.Configuration;
 using ixrinia.CommunicationsX;
 

@@ -1,7 +1,7 @@
 using System.Windows;
 using ixrinia.Configuration;
 using ixrinia.Runtime;
-using ixrinia.ResourceStrings;
+using ixrinia.Resources;
 
 namespace ixrinia.IDE {
     /// <summary>

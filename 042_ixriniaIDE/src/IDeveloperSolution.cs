@@ -3,7 +3,7 @@ using ixrinia.ApplicationContext;
 using ixrinia.Configuration;
 using ixrinia.Repository;
 using ixrinia.RuntimeClient;
-using ixrinia.ResourceStrings;
+using ixrinia.Resources;
 
 namespace ixrinia.IDE {
     /// <summary>
@@ -18,5 +18,15 @@ namespace ixrinia.IDE {
         MRUScreenRecordsList FormsMRUList { get; }
 
         MRURunnablesList RunnablesMRUList { get; }
+
+        /// <summary>
+        /// Setting it opens the named solution; null closes it.
+        /// </summary>
+        new string SettingsFileName { get; set; }
+
+        /// <summary>
+        /// The settings of the solution's .ini file.
+        /// </summary>
+        new IIniSettings Settings { get; }
     }
 }

@@ -12,7 +12,7 @@ namespace ixrinia.IDE {
 
         ToolBarItemViewModel ToggleWpfRuntimeButton { get; }
 
-        SeperatorViewModel ToggleWpfRuntimeSeparator { get; }
+        SeparatorViewModel ToggleWpfRuntimeSeparator { get; }
 
         ToolBarItemViewModel RunWpfSolutionButton { get; }
 

@@ -50,7 +50,16 @@ namespace ixrinia.IDE
 
     public class TextBlockElement
     {
+        /// <summary>
+        /// Single-byte text is drawn one cell per character, DBCS text two cells per character.
+        /// </summary>
+        public enum TextType
+        {
+            MonoText,
+            DbcsText
+        }
+
         public string Text;
-        public int CharType;
+        public TextType CharType;
     };
 }

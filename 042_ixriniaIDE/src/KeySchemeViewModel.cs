@@ -196,7 +196,7 @@ namespace ixrinia.IDE
 		/// <summary>
 		/// Occurs when validation has occured.  This event will return any errors.        
 		/// </summary>
-		public event ValidationHandler ValidationOccurred;
+		public event System.EventHandler<ValidationArgs> ValidationOccurred;
 
 		#endregion // IDataValidate
 

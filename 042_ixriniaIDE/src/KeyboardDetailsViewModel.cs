@@ -201,12 +201,12 @@ namespace ixrinia.IDE
 
 		private void DoNew()
 		{
-			var allSchemesNames = (m_KeyboardSettings as IKeyboardSettings).KeySchemes.Select(item => item.Name);
+			var allSchemesNames = m_KeyboardSettings.KeySchemes.Select(item => item.Name);
 			// Duplicates also get a "New Scheme" name, e.g. "New Scheme (2)" when "New Scheme"
 			// exists.
 			var uniqueKeySchemeName = UniqueNameGenerator.NextUniqueName(allSchemesNames, "New Scheme", " ({0})");
 
-			(m_KeyboardSettings as IKeyboardSettings).NewKeyScheme(uniqueKeySchemeName);
+			m_KeyboardSettings.NewKeyScheme(uniqueKeySchemeName);
 
 			// The collection builds the view model when the scheme is added, so it is looked up by
 			// its unique name.
@@ -219,12 +219,12 @@ namespace ixrinia.IDE
 
 		private void DoDuplicate()
 		{
-			var allSchemesNames = (m_KeyboardSettings as IKeyboardSettings).KeySchemes.Select(item => item.Name);
+			var allSchemesNames = m_KeyboardSettings.KeySchemes.Select(item => item.Name);
 			var uniqueKeySchemeName = UniqueNameGenerator.NextUniqueName(allSchemesNames, "New Scheme", " ({0})");
 
 			if (SelectedKeyScheme != null)
 			{
-				(m_KeyboardSettings as IKeyboardSettings).DuplicateKeyScheme(uniqueKeySchemeName, SelectedKeyScheme.KeyScheme);
+				m_KeyboardSettings.DuplicateKeyScheme(uniqueKeySchemeName, SelectedKeyScheme.KeyScheme);
 
 				foreach (KeySchemeViewModel viewModel in KeySchemes)
 				{
@@ -260,8 +260,8 @@ namespace ixrinia.IDE
 
 			// Deleting the last item moves selection to the new last one; e.g. index 3 of 4
 			// becomes 2. An empty list leaves -1, so nothing is selected.
-			if (index >= (m_KeyboardSettings as IKeyboardSettings).KeySchemes.Count)
-				index = (m_KeyboardSettings as IKeyboardSettings).KeySchemes.Count - 1;
+			if (index >= m_KeyboardSettings.KeySchemes.Count)
+				index = m_KeyboardSettings.KeySchemes.Count - 1;
 
 			if (index >= 0)
 				SelectedKeyScheme = m_KeySchemeViewModels[index];

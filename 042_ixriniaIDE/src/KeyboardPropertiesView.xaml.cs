@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Windows.Controls.Primitives;
 using ixrinia.Configuration;
 using ixrinia.RuntimeClient;
-using ixrinia.Configuration.Keyboard;
 
 namespace ixrinia.IDE
 {

@@ -27,7 +27,7 @@ namespace ixrinia.IDE
         private string m_UnlockCode = "";
         private readonly ILocalLicense m_LocalLicense;
         private readonly IDeveloperHostLicense m_HostLicense;
-        private readonly HostLicenseConfigurationViewModel m_HostLicenseConfig;
+        private readonly HostLicenseConfiguratorViewModel m_HostLicenseConfig;
         private readonly Repository.Interfaces.IConnectionManager m_ConnectionManager;
         private readonly IRegistry m_Registry;
         private LicenseMode m_SelectedLicenseMode = LicenseMode.LocalLicense;
@@ -57,7 +57,7 @@ namespace ixrinia.IDE
             // switching modes never creates a new licence object.
             m_LocalLicense = m_LicenseProvider.LicenseFactory.CreateLocalLicense(m_CurrentLicense.ExecutingProductType);
             m_HostLicense = m_LicenseProvider.LicenseFactory.CreateDeveloperHostLicense(m_CurrentLicense.ExecutingProductType);
-            m_HostLicenseConfig = new HostLicenseConfigurationViewModel();
+            m_HostLicenseConfig = new HostLicenseConfiguratorViewModel();
             m_ConnectionManager = connectionManager;
             m_Registry = registry;
 
@@ -106,7 +106,7 @@ namespace ixrinia.IDE
                 {
                     // This calls Request on the local licence whenever the command state is
                     // queried, so it runs each time WPF re-evaluates the button.
-                    return m_LocalLicense.Request() == LicenseResult.Successful;
+                    return m_LocalLicense.RequestResult() == LicenseResult.Successful;
                 });
 
             ApplyHostLicenseCommand = new DelegateCommand(
@@ -602,7 +602,7 @@ namespace ixrinia.IDE
                     var result = LicenseResult.Undefined;
                     using (new WaitCursor())
                     {
-                        result = m_HostLicense.Request();
+                        result = m_HostLicense.RequestResult();
 
                         // A new password set by the expiry dialog is treated as accepted after the
                         // request and is saved, whatever result the request returned.
@@ -743,7 +743,7 @@ namespace ixrinia.IDE
                 // the host configuration is applied through that connection.
                 m_HostLicense.Connection.Username = m_HostLicense.Username;
                 m_HostLicense.Connection.Password = m_HostLicense.Password;
-                successful = m_HostLicenseConfig.ApplyHostLicenses(m_HostLicense);
+                successful = m_HostLicenseConfig.ApplyHostLicenses(m_HostLicense.Connection);
                 // The connection is saved only when applying succeeded and something actually
                 // changed.
                 if (successful && m_HostLicense.Connection.IsChanged)

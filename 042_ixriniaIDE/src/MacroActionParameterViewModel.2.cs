@@ -65,7 +65,7 @@ namespace ixrinia.IDE {
 
         public bool IsMultiline {
             get {
-                return Parameter.Info.ControlType == MacroActionParameterControlType.HeavyEdit;
+                return Parameter.Info.ControlType == ActionParameterControl.MultiLineEntry;
             }
         }
         #endregion
@@ -119,13 +119,13 @@ namespace ixrinia.IDE {
 
                 switch (group) {
                     case "ListOfConnections":
-                        return nameof(DatabaseDescriptionViewModel.Name);
+                        return "Name";
                     case "ListOfMacros":
-                        return nameof(MacroViewModel.Name);
+                        return "Name";
                     case "ListOfMacrosAndScript":
-                        return nameof(MacroViewModel.Name);
+                        return "Name";
                     case "ListOfAddedForms":
-                        return nameof(ModalForm.ScreenID) + "." + nameof(Identifier.Name);
+                        return "ScreenID.Name";
                 }
                 return string.Empty;
             }

@@ -44,7 +44,7 @@ namespace ixrinia.IDE {
 				if (value == Parameter.Value) { return; }
 
 				Parameter.Value = value;
-				((Runnable)Parameter.Owner.Owner).IsChanged = true;
+				((ixrinia.Repository.IDbRunnable)Parameter.Owner.Owner).IsChanged = true;
 				Validate();
 				OnPropertyChanged(nameof(Value));
 			}
@@ -102,7 +102,7 @@ namespace ixrinia.IDE {
 			return m_Errors.Count > 0;
 		}
 
-		public event ValidationHandler ValidationOccurred;
+		public event System.EventHandler<ValidationArgs> ValidationOccurred;
 
 		protected void OnValidationOccurred() { ValidationOccurred?.Invoke(this, new ValidationArgs(m_Errors)); }
 	}

@@ -327,7 +327,7 @@ namespace ixrinia.IDE
         /// </summary>
         public static Runtime.Action ActionFromClipboardText(ActionManager actionManager, Macro macro, string line)
         {
-            Runtime.Action action = actionManager.BuildBlankAction(macro);
+            Runtime.Action action = actionManager.BuildBlankAction();
             if (line.Length == 0)
             {
                 return action;

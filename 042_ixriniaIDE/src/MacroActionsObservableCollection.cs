@@ -6,8 +6,6 @@ using ixrinia.Utilities;
 using Action = ixrinia.Runtime.Action;
 
 namespace ixrinia.IDE {
-	internal delegate void ModifiedSpecialLastActionHandler(MacroActionViewModel sender);
-
 	// manage conversion between collection of macro actions and collection of macro action view models
 	public class MacroActionsObservableCollection : MvvmObservableCollection<Action, MacroActionViewModel> {
 		private Macro Macro { get; set; }
@@ -16,7 +14,7 @@ namespace ixrinia.IDE {
 		/// The trailing row wraps an empty action, shows "*" and is never numbered.
 		/// </summary>
 		private void AddSpecialLastAction() {
-			SpecialLastAction = new MacroActionViewModel(new Action(Macro, null, string.Empty, string.Empty, string.Empty)) {
+			SpecialLastAction = new MacroActionViewModel(new Action(null, string.Empty, string.Empty, string.Empty)) {
 				LineNumberText = "*"
 			};
 			ResetLineNumbers();

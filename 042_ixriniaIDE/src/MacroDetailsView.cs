@@ -127,7 +127,7 @@ namespace ixrinia.IDE
 			{
 				// ensure only one instance
 				m_LocalPosition = new FindPosition(value);
-				Dispatcher.BeginInvoke( new Action(() => 
+				Dispatcher.BeginInvoke( new System.Action(() => 
 				{
 					UpdateUIFromLocalPosition();
 				}), 
@@ -1022,7 +1022,7 @@ namespace ixrinia.IDE
 		private void LoadColumnWidths()
 		{
 			const string regKey = @"Software\ixrinia\newlook\10.6\Macro Editor";
-			RegistryKey rKey = Registry.CurrentUser.CreateSubKey(regKey);
+			RegistryKey rKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regKey);
 			if (null != rKey)
 			{
 				try
@@ -1100,7 +1100,7 @@ namespace ixrinia.IDE
 		private void SaveColumnWidths()
 		{
 			const string regKey = @"Software\ixrinia\newlook\10.6\Macro Editor";
-			RegistryKey rKey = Registry.CurrentUser.CreateSubKey(regKey);
+			RegistryKey rKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(regKey);
 			
 			if (null != rKey)
 			{

@@ -452,7 +452,7 @@ namespace ixrinia.IDE
                     case MacroDetailsView.Columns.Action:
                         // The action text recorded by ToString is rebuilt into an Action, and the
                         // row copies from it in place. The row view model itself is not replaced.
-                        Action action = this.RunnableManager.ActionManager.BuildAction(Macro, value);
+                        Action action = this.RunnableManager.ActionManager.BuildAction(value);
                         m_Actions[line].CopyFrom(action);
                         m_OldActionBuffer = value;
                         m_ActionValueChanged = false;
@@ -480,7 +480,7 @@ namespace ixrinia.IDE
         {
             foreach (Action action in this.Macro.Actions)
             {
-                if (action.Info != null && action.Info.RequiresEnterpriseLicense &&
+                if (action.Info != null && action.Info.RequiresNewlookLicense &&
                     license.ExecutingProductType != ProductType.Enterprise &&
                     license.ExecutingProductType != ProductType.DeveloperCommunity)
                     return true;
@@ -499,7 +499,7 @@ namespace ixrinia.IDE
                 if (info.Name == "Unsupported")
                     continue;
 
-                if (!info.RequiresEnterpriseLicense ||
+                if (!info.RequiresNewlookLicense ||
                     license.ExecutingProductType == ProductType.Enterprise ||
                     license.ExecutingProductType == ProductType.DeveloperCommunity)
                 {
@@ -566,7 +566,7 @@ namespace ixrinia.IDE
 
         private void AppendBlankAction()
         {
-            Action action = new Action(Macro, null, String.Empty, String.Empty, String.Empty);
+            Action action = new Action(null, String.Empty, String.Empty, String.Empty);
             this.SelectedActions.Clear();
 
             this.AppendAction(action);
@@ -751,7 +751,7 @@ namespace ixrinia.IDE
                 }
             }, () =>
             {
-                foreach (var item in selection.Reverse())
+                foreach (var item in Enumerable.Reverse(selection))
                 {
                     this.Macro.RemoveAt(item.Index);
                 }
@@ -786,7 +786,7 @@ namespace ixrinia.IDE
             int insert = activeAction.LineNumber;
             if (!beforeSelectedAction) ++insert;
 
-            Action action = new Action(Macro, null, String.Empty, String.Empty, String.Empty);
+            Action action = new Action(null, String.Empty, String.Empty, String.Empty);
             var undoable = new Undoable(() =>
             {
                 // Undo removes the action by reference, so it still works if the rows around it

@@ -1,4 +1,5 @@
 using ixrinia.Utilities;
+using ixrinia.Communications;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -449,14 +449,14 @@ namespace ixrinia.IDE
         void SetRegistry(string subkey, string value)
         {
             // CreateSubKey opens the key or creates it if absent.
-            var regkey = Registry.CurrentUser.CreateSubKey(REGKEY_SMARTCLIENT);
+            var regkey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(REGKEY_SMARTCLIENT);
             if (regkey != null)
             {
                 regkey.SetValue(subkey, value);   
             }
         }
 
-        public event ValidationHandler ValidationOccurred;
+        public event EventHandler<ValidationArgs> ValidationOccurred;
 
         #endregion
     }

@@ -10,7 +10,7 @@ namespace ixrinia.IDE
     /// </summary>
     public class PasswordExpiredDialogViewModel : ObservableObject, IDataValidator
     {
-        public event ValidationHandler ValidationOccurred;
+        public event System.EventHandler<ValidationArgs> ValidationOccurred;
 
         #region Fields
         private string m_OldPassword = string.Empty;

@@ -1,5 +1,4 @@
 using ixrinia.Configuration;
-using ixrinia.Utilities.UI.Controls;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 

@@ -1,11 +1,13 @@
 using System;
 using ixrinia.Resources;
 using ixrinia.Utilities;
+using ixrinia.Communications;
 using ixrinia.Controls;
 using System.Diagnostics;
 using System.Windows.Threading;
 using System.Windows;
 using System.Threading.Tasks;
+using DateTime = System.DateTime;
 
 
 namespace ixrinia.IDE
@@ -25,7 +27,7 @@ namespace ixrinia.IDE
         private IUserSettings UserSettings { get; }
         private HintAssistant HintAssistant => HintAssistant.Current;
 
-        private static string CurrentVersion => ProductVersion.VersionString;
+        private static string CurrentVersion => ixrinia.Version.NewlookVersion.FULLVERSION;
         private ProductUpdate? LastProductUpdate { get; set; }
         private ProductUpdaterSettings ProductUpdaterSettings { get; set; }
 
@@ -91,10 +93,10 @@ namespace ixrinia.IDE
         /// </summary>
         private static bool IsCurrentVersionUpToDate(string latestVersion)
         {
-            Version current;
-            Version latest;
+            System.Version current;
+            System.Version latest;
 
-            if (Version.TryParse(CurrentVersion, out current) && Version.TryParse(latestVersion, out latest))
+            if (System.Version.TryParse(CurrentVersion, out current) && System.Version.TryParse(latestVersion, out latest))
             {
                 return current >= latest;
             }

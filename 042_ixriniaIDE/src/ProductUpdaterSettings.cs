@@ -2,6 +2,7 @@ using ixrinia.Resources;
 using ixrinia.Utilities;
 using System;
 using System.Xml.Linq;
+using DateTime = System.DateTime;
 
 namespace ixrinia.IDE
 {

@@ -2,6 +2,7 @@ using System.Windows;
 using ixrinia.License;
 using ixrinia.Resources;
 using CefSharp;
+using CefSharp.Wpf;
 using ixrinia.ApplicationContext;
 using ixrinia.Controls;
 using ixrinia.RuntimeClient;
@@ -12,6 +13,7 @@ using ixrinia.Utilities.Fonts;
 using ixrinia.Repository;
 using ixrinia.NativeRuntimeClient;
 using ixrinia.Database;
+using ixrinia.Objects;
 
 namespace ixrinia.IDE
 {
@@ -38,7 +40,7 @@ namespace ixrinia.IDE
             }
 
             LookColor.LoadWindowsSystemColors();
-            Initialiser.InitializeObjectMetaInfoRegistry();
+            ObjectMetaInfoRegistry.Current.RegisterApplicationObjectMetaInfo();
             DebugSingleton.TraceHandler += DebugSingleton.TraceToFileHandler;
             TextExtent.Current = new Helpers.TextExtent();
             // Cef.Initialize is called before the frame that hosts the browser is created. Its

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using ixrinia.Repository;
 using ixrinia.Resources;
@@ -79,7 +80,7 @@ namespace ixrinia.IDE
             }
         }
 
-        public virtual Dictionary<int, string> KeyConstants
+        public virtual ReadOnlyDictionary<int, string> KeyConstants
         {
             get { return m_PromptButtonRules.KeyConstants; }
         }
@@ -185,7 +186,7 @@ namespace ixrinia.IDE
                 case "IsChanged":
                     // ChangeState follows the model's IsChanged flag, so the document's changed
                     // marker clears when the model is saved or reloaded.
-                    ChangeState = m_PromptButtonRules.IsChanged ? EnumChanged.Changed : EnumChanged.NotChanged;
+                    ChangeState = m_PromptButtonRules.IsChanged ? EnumChanged.HasChanged : EnumChanged.HasNotChanged;
                     break;
             }
         }

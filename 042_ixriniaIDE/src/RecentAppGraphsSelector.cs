@@ -5,7 +5,6 @@ using System.Windows;
 
 using ixrinia.Repository;
 using ixrinia.Repository.Interfaces;
-using ixrinia.Repository.Methods;
 using ixrinia.Resources;
 using ixrinia.Utilities;
 using ixrinia.Utilities.UI;
@@ -15,25 +14,16 @@ using ixrinia.IDE.Helpers;
 using ixrinia.Configuration;
 
 using Microsoft.Win32.SafeHandles;
-using ixrinia.IDE.Repository;
 using ixrinia.Controls;
 using System.Collections.Generic;
-using ixrinia.Common.Xml;
 using ixrinia.Fields.Interfaces;
-using lookEntity = ixrinia.Objects.Entity;
-using lookField = ixrinia.Objects.Field;
 using lookProperty = ixrinia.Objects.Property;
-using lookEntityCollection = ixrinia.Objects.EntityCollection;
-using ixrinia.IDE.NativeTools.TaskManager;
-using ixrinia.IDE.Controls;
 using ixrinia.Utilities.Fonts;
 using ixrinia.Database;
 using System.ComponentModel;
 using ixrinia.Utilities;
 using ixrinia.Utilities.UI;
-using ixrinia.Fields.Tools;
 using ixrinia.Communications;
-using ixrinia.RuntimeClient.RCRepository;
 using ixrinia.Configuration;
 
 namespace ixrinia.IDE

@@ -1,4 +1,4 @@
-using ixrinia.ResourceStrings;
+using ixrinia.Resources;
 
 namespace ixrinia.IDE {
     /// <summary>

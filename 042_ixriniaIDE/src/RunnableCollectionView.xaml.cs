@@ -1,7 +1,6 @@
 using ixrinia.Repository;
 using ixrinia.Runtime;
 using ixrinia.Resources;
-using ixrinia.Utilities.Common;
 
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows.Input;
 using ixrinia.Controls;
 using ixrinia.Repository;
-using ixrinia.Utilities.Common;
 using ixrinia.Runtime;
 using ixrinia.Resources;
 using ixrinia.RuntimeClient;
@@ -81,9 +80,17 @@ namespace ixrinia.IDE
                 var detailsViewModel = Selector.CreateDetailsViewModel(viewModel.RepositoryItem);
                 // The opened details pane takes on the item's unsaved state, so its changes are
                 // still tracked as pending.
-                detailsViewModel.ChangeState = viewModel.HasChanged ? EnumChanged.HasChanged : EnumChanged.NoChange;
+                detailsViewModel.ChangeState = viewModel.HasChanged ? EnumChanged.HasChanged : EnumChanged.HasNotChanged;
                 DetailsPane.Add(detailsViewModel);
             }
+        }
+
+        /// <summary>
+        /// A new runnable is made by the selector (a macro or a script).
+        /// </summary>
+        protected override IDbRunnable CreateNew()
+        {
+            return Selector.NewItem() as IDbRunnable;
         }
 
         protected override void New()

@@ -14,9 +14,10 @@ namespace ixrinia.IDE
     using ixrinia.RuntimeClient;
     using ixrinia.Repository;
     using ixrinia.Repository.Interfaces;
-    using ixrinia.Utilities.Commands;
     using ixrinia.Resources;
     using ixrinia.RuntimeClient.Interfaces;
+    using IDebugger = ixrinia.Runtime.IDebugger;
+    using IRuntimeClient = ixrinia.RuntimeClient.Interfaces.IRuntimeClient;
 
     public abstract partial class RunnableDetailsViewModel : DetailsViewModel
     {
@@ -28,7 +29,7 @@ namespace ixrinia.IDE
         };
 
         public static MenuItemViewModel[] FileMenuExtensions = new MenuItemViewModel[]{
-            new SeperatorViewModel(),
+            new SeparatorViewModel(),
             PrintRunnableMenuItem};
 
         private static readonly MenuItemViewModel FindMenuItem = new MenuItemViewModel
@@ -105,16 +106,16 @@ namespace ixrinia.IDE
 
 
         public static MenuItemViewModel[] EditMenuExtensions = new MenuItemViewModel[]{
-            new SeperatorViewModel(),
+            new SeparatorViewModel(),
             FindMenuItem,
             ReplaceMenuItem,
             FindNextMenuItem,
             FindPreviousMenuItem,
-            new SeperatorViewModel(),
+            new SeparatorViewModel(),
             InsertBeforeMenuItem,
             InsertRowAfterMenuItem,
             DeleteRowMenuItem,
-            new SeperatorViewModel(),
+            new SeparatorViewModel(),
             CommentRowMenuItem,
             UncommentRowMenuItem};
 
@@ -155,7 +156,7 @@ namespace ixrinia.IDE
             IDbItem dbItem = Runnable as IDbItem;
             if (dbItem != null && dbItem.IsPersistent == false)
             {
-                Runnable.IsChanged = false;
+                ((IDbRunnable)Runnable).IsChanged = false;
             }
             UpdateChangeState();
 
@@ -636,7 +637,7 @@ namespace ixrinia.IDE
         /// </summary>
         private void UpdateChangeState()
         {
-            if (Runnable.IsChanged)
+            if (((IDbRunnable)Runnable).IsChanged)
             {
                 ChangeState = EnumChanged.HasChanged;
             }
@@ -696,7 +697,7 @@ namespace ixrinia.IDE
         private void StartDebugging()
         {
             // save if changed
-            if (Runnable.IsChanged)
+            if (((IDbRunnable)Runnable).IsChanged)
             {
                 Save();
             }
@@ -717,7 +718,7 @@ namespace ixrinia.IDE
         private void StartWithoutDebugging()
         {
             // save if changed
-            if (Runnable.IsChanged)
+            if (((IDbRunnable)Runnable).IsChanged)
             {
                 Save();
             }
@@ -728,7 +729,7 @@ namespace ixrinia.IDE
         private void StepIntoDebugging()
         {
             // save if changed
-            if (Runnable.IsChanged)
+            if (((IDbRunnable)Runnable).IsChanged)
             {
                 Save();
             }

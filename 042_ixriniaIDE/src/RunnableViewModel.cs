@@ -5,7 +5,6 @@ using ixrinia.Runtime;
 using ixrinia.Repository;
 using ixrinia.Resources;
 using ixrinia.RuntimeClient;
-using ixrinia.Utilities.Common;
 using ixrinia.Utilities.UI;
 using ixrinia.Repository.Interfaces;
 

@@ -26,12 +26,12 @@ namespace ixrinia.IDE
 
         public int ScalingType
         {
-            get { return Display.ScalingType; }
+            get { return (int)Display.ScalingType; }
             set
             {
                 // IsScalingFixed is derived from the scaling type, so it is notified along with
                 // ScalingType.
-                if (value != this.ScalingType) { Display.ScalingType = value; OnPropertyChanged("ScalingType"); OnPropertyChanged("IsScalingFixed"); }
+                if (value != this.ScalingType) { Display.ScalingType = (DisplayScalingType)value; OnPropertyChanged("ScalingType"); OnPropertyChanged("IsScalingFixed"); }
             }
         }
 

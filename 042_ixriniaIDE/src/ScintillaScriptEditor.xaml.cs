@@ -790,7 +790,7 @@ namespace ixrinia.IDE
             // Deferred to Background priority so the WPF focus change finishes before keyboard
             // focus is handed to the hosted WinForms control. Focus is not taken when the main
             // window is inactive or while the properties view wants the user to edit the name.
-            this.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(()  =>
+            this.Dispatcher.BeginInvoke(DispatcherPriority.Background, new System.Action(()  =>
             {
                 var mainWindow = Application.Current.MainWindow;
 

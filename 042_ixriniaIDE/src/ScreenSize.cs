@@ -1,5 +1,5 @@
 using System;
-using ixrinia.ResourceStrings;
+using ixrinia.Resources;
 
 namespace ixrinia.IDE {
     /// <summary>

@@ -1,4 +1,3 @@
-using ixrinia.Embedded.DevSupport;
 using System.Windows;
 using System.Windows.Controls;
 

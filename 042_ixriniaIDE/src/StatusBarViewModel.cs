@@ -1,6 +1,5 @@
 using System.Windows;
 using ixrinia.Utilities;
-using ixrinia.Runtime.Settings;
 using ixrinia.Configuration;
 using ixrinia.Resources;
 

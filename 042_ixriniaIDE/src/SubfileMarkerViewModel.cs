@@ -13,7 +13,7 @@ namespace ixrinia.IDE
     {
         #region Helper Properties
 
-        internal ISubMarker SubMarker { get; private set; }
+        internal SubMarker SubMarker { get; private set; }
 
         #endregion
 

@@ -161,7 +161,7 @@ namespace ixrinia.IDE
                     break;
 
                 case "IsChanged":
-                    ChangeState = SubfileRules.IsChanged ? EnumChanged.Changed : EnumChanged.NotChanged;
+                    ChangeState = SubfileRules.IsChanged ? EnumChanged.HasChanged : EnumChanged.HasNotChanged;
                     break;
             }
         }

@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
-using ixrinia.Contracts;
 using ixrinia.Utilities;
 using System.Windows.Input;
 using ixrinia.Resources;
-using ixrinia.Windows.Input;
 using System.Windows;
 using System.Windows.Interop;
 using System.Reflection;

@@ -12,7 +12,6 @@ using System.Runtime.CompilerServices;
 using System.ComponentModel;
 using ixrinia.Utilities;
 using ixrinia.Utilities.UI;
-using ixrinia.Utilities.Interfaces;
 
 namespace ixrinia.IDE
 {

@@ -2,6 +2,8 @@ using ixrinia.ApplicationContext;
 using ixrinia.Designer;
 using ixrinia.Fields;
 using ixrinia.Resources;
+using ixrinia.Configuration;
+using ixrinia.Utilities;
 
 namespace ixrinia.IDE {
     public sealed class FormDesignViewModel : TabViewModel {
@@ -13,12 +15,25 @@ namespace ixrinia.IDE {
 
         #region Constructor
         public FormDesignViewModel( IScreen screen ) {
-            this.Designer = new DesignerViewModel( screen );
+            this.Designer = CreateDesigner( screen );
 
             // Status bar
             this.StatusBar = new FormDesignStatusBarViewModel( this.Designer );
         }
         #endregion Constructor
+
+        /// <summary>
+        /// The designer takes the solution's display settings, dialogs, clipboard and dispatcher
+        /// from the service provider the IDE pushed.
+        /// </summary>
+        private static DesignerViewModel CreateDesigner( IScreen screen ) {
+            var services = ServiceProvider.Current;
+            return new DesignerViewModel( screen,
+                services.GetService<ISettings>().Display,
+                services.GetService<IModalDialogService>(),
+                services.GetService<IClipboard>(),
+                services.GetService<IDispatcher>() );
+        }
 
         #region Properties
 
@@ -35,7 +50,7 @@ namespace ixrinia.IDE {
 
             set {
                 if (value != this.Screen) {
-                    this.Designer = new DesignerViewModel( value );
+                    this.Designer = CreateDesigner( value );
                     OnPropertyChanged( "Designer" );
                 }
             }

@@ -48,7 +48,7 @@ namespace ixrinia.IDE
 
             List<string> list = new List<string>();
             DeveloperApp app = (DeveloperApp)Application.Current;
-            foreach (Constant constant in app.Frame.RuntimeEnvironment.Constants)
+            foreach (Constant constant in ((IParserEnvironment)app.Frame.RuntimeEnvironment).Builtins.Constants)
             {
                 // The match is case-sensitive and exact. An unknown group yields an empty list,
                 // not null.

@@ -1,4 +1,5 @@
 using obderio.Models.WebApi;
+using obderio.Utility;
 using obderio.Web;
 using obderio.Web.Extensions;
 using obderio.Web.Swagger;

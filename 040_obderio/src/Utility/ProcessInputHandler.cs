@@ -4,6 +4,7 @@ using ixrinia.ApplicationContext;
 using ixrinia.Fields;
 using ixrinia.Objects;
 using ixrinia.Utilities;
+using obderio.Web;
 using static System.Convert;
 
 namespace obderio.Utility
@@ -232,12 +233,12 @@ namespace obderio.Utility
                 if ((int)extendedBuddyActionField.BuddyKey > 0)
                 {
                     targetScreen.ActiveControl = buddyControl;
-                    DisplayManager.Update(extendedBuddyActionField.BuddyKey, buddyControl);
+                    DisplayManager.Update((VirtualKey)extendedBuddyActionField.BuddyKey, buddyControl, null);
                 }
             }
             else
             {
-                DisplayManager.Update(VirtualKey.Enter, buddyControl);
+                DisplayManager.Update(VirtualKey.Enter, buddyControl, null);
             }
 
             return true;
@@ -263,7 +264,7 @@ namespace obderio.Utility
                     var eventName = action.InputAction.Trim('(', ')');
                     int eventCode;
 
-                    eventCode = actionField.Type.GetMetaInfoProperty(eventName)?.PropertyCode ?? -1;
+                    eventCode = actionField.ObjectMetaInfo.Properties[eventName]?.PropertyCode ?? -1;
                     switch ((FieldPropertyCodes)eventCode)
                     {
                         //Special native events that require user interactions to be emulated.
@@ -324,7 +325,7 @@ namespace obderio.Utility
                                         cell.Text = action.LastOption;
                                     }
 
-                                    DisplayManager.Update(VirtualKey.Enter, actionField);
+                                    DisplayManager.Update(VirtualKey.Enter, actionField, null);
                                 }
 
                                 break;
@@ -410,8 +411,8 @@ namespace obderio.Utility
 
             if (action.InputAction.StartsWith("{", StringComparison.Ordinal))
             {
-                var keyToIssue = VirtualKeyDescriptions.Parse(action.InputAction);
-                KeyIssuer.IssueKey(targetScreen, keyToIssue);
+                foreach (var keyToIssue in KeyParser.ParseKeys(action.InputAction))
+                    KeyIssuer.IssueKey(keyToIssue);
             }
         }
 

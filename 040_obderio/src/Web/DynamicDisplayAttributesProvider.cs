@@ -56,8 +56,8 @@ namespace obderio.Web
 		public override bool FileExists(string virtualPath)
 		{
 			// The stylesheet has no file on disk, so it is reported as existing here; otherwise
-			// requests for it would fail.
-			if (virtualPath.Equals(DynamicDisplayAttributesPath))
+			// requests for it would fail. The path comes app-relative ("~/...") or absolute ("/...").
+			if (System.Web.VirtualPathUtility.ToAppRelative(virtualPath).Equals(DynamicDisplayAttributesPath))
 			{
 				return true;
 			}
@@ -87,7 +87,7 @@ namespace obderio.Web
 
 		public override VirtualFile GetFile(string virtualPath)
 		{
-			if (virtualPath.Equals(DynamicDisplayAttributesPath))
+			if (System.Web.VirtualPathUtility.ToAppRelative(virtualPath).Equals(DynamicDisplayAttributesPath))
 			{
 				// The stream is not disposed here; it is returned through Open.
 				var memoryStream = new MemoryStream();

@@ -33,14 +33,17 @@ namespace obderio.Web
 		/// </summary>
 		public HttpAppObject(
 			DisplayManager displayManager,
-			HostInstance hostInstance,
+			RecognitionConfiguration hostInstance,
 			ISessionRequestStateManager stateManager,
 			IScreenFactory screenFactory,
 			ixrinia.Runtime.IRuntimeEnvironment runtimeEnvironment,
 			ILicenseProvider licenseProvider,
+			IDispatcher dispatcher,
+			Func<FtpObject> createFtpObject,
 			Func<RpcObject> createRpcObject,
-			Func<string, ixrinia.Fields.DBServerType, string, DbConnectionObject> createDbObject) :
-				base(displayManager, hostInstance, displayManager.Settings, displayManager.Repository, displayManager.EventQueue, runtimeEnvironment, licenseProvider, createRpcObject, createDbObject)
+			CreateTransactionPlayerDelegate createTransactionPlayer,
+			CreateDbConnectionObjectDelegate createDbObject) :
+				base(displayManager, null, hostInstance, displayManager.Settings, displayManager.Repository, displayManager.EventQueue, runtimeEnvironment, licenseProvider, dispatcher, createFtpObject, createRpcObject, createTransactionPlayer, createDbObject)
 		{
 			this.DisplayManager = displayManager;
 			this.StateManager = stateManager;
@@ -143,7 +146,7 @@ namespace obderio.Web
 			ixrinia.ApplicationContext.ControlCollection popupControls = popupScreen.Controls;
 			popupScreen.CssClass = string.Join(" ", popupScreen.CssClass, "look-inputbox");
 
-			int yControl = popupScreen.Below;
+			int yControl = popupScreen.Top + popupScreen.Height;
 
 			// Form Title
 			popupScreen.Title = sTitle;
@@ -204,9 +207,9 @@ namespace obderio.Web
 		/// <param name="connection"></param>
 		/// <param name="iAlreadyConnected"></param>
 		/// <returns></returns>
-		public override bool Connect(string connection, int iAlreadyConnected = 0)
+		public override bool Connect(string connection, int iAlreadyConnected = 0, string onFirstReceive = "")
 		{
-			if (base.Connect(connection, iAlreadyConnected))
+			if (base.Connect(connection, iAlreadyConnected, onFirstReceive))
 			{
 				// After a successful connect, this waits for the first host screen so the caller
 				// sees it on return.
@@ -225,7 +228,7 @@ namespace obderio.Web
 			bool fDoIt = false;
 			// Without a session or connection there is nothing to disconnect, so the call returns
 			// quietly.
-			Connection? connection = this.DisplayManager.Session?.Connection;
+			Connection? connection = this.DisplayManager.DisplayHostSession?.Connection;
 			if (null == connection)
 				return;
 
@@ -254,7 +257,7 @@ namespace obderio.Web
 
 			if (fDoIt == true)
 			{
-				this.DisplayManager.Session.Disconnect();
+				this.DisplayManager.DisplayHostSession.Disconnect();
 				// Form properties are refreshed only when a disconnect actually happened.
 				this.UpdateFormProperties();
 			}

@@ -38,7 +38,7 @@ namespace obderio.Web
 		/// </summary>
 		protected override ISettings InternalSettings { get; }
 
-		protected override ICredentialsProvider CreateCredentialsProvider()
+		protected override ixrinia.Communications.ICredentialsProvider CreateCredentialsProvider()
 		{
 			return new Helpers.GlobalCredentialsProvider(SharedSessionResources.Settings);
 		}
@@ -197,7 +197,7 @@ namespace obderio.Web
 
 		private IProcessInputHandler ProcessInputHandler
 		{
-			get { return m_ProcessInputHandler ?? (m_ProcessInputHandler = new ProcessInputHandler(DisplayManager, EventQueue, KeyIssuer)); }
+			get { return m_ProcessInputHandler ?? (m_ProcessInputHandler = new Utility.ProcessInputHandler(DisplayManager, EventQueue, KeyIssuer)); }
 		}
 
 		/// <summary>
@@ -246,13 +246,13 @@ namespace obderio.Web
 			// The setting is in seconds and is converted to milliseconds, e.g. 5 becomes 5000.
 			var DialogueTimeout = Settings.WaitForScreenDelay * 1000;
 			var displayManager = base.CreateDisplayManager();
-			displayManager.WaitForScreenInMilliseconds = DialogueTimeout;
+			displayManager.WaitForScreenDelayWhenBusy = System.TimeSpan.FromMilliseconds(DialogueTimeout);
 			return displayManager;
 		}
 
 		protected override ApplicationObject CreateApplicationObject()
 		{
-			return new HttpAppObject(DisplayManager, HostInstance, StateManager, ScreenFactory, RuntimeEnvironment, LicenseProvider, CreateRpcObject, CreateDbConnectionObject);
+			return new HttpAppObject(DisplayManager, HostInstance, StateManager, ScreenFactory, RuntimeEnvironment, LicenseProvider, Dispatcher, CreateFtpObject, CreateRpcObject, CreateTransactionPlayer, CreateDbConnectionObject);
 		}
 
 		protected override SystemObject CreateSystemObject()
@@ -415,10 +415,10 @@ namespace obderio.Web
 			// When input cannot be waited for, no popup can be answered, so the script or macro
 			// quits.
 			if (!StateManager.WaitForInputAllowed)
-				return ErrorAction.Quit;
+				return ErrorAction.ERROR_ACTION_FAIL_SILENTLY;
 
 			if (ClientType == ixrinia.Recognition.ClientType.Standalone)
-				return ErrorAction.Quit;
+				return ErrorAction.ERROR_ACTION_FAIL_SILENTLY;
 
 			var runnableName = runtimeContext.Runnable is IScript ? "Script" : "Macro";
 
@@ -460,11 +460,11 @@ namespace obderio.Web
 			{
 				if (popupButtonPushed == "yesButton")
 				{
-					return ErrorAction.Continue;
+					return ErrorAction.ERROR_ACTION_CONTINUE;
 				}
 			}
 
-			return ErrorAction.Abort;
+			return ErrorAction.ERROR_ACTION_FAIL;
 		}
 	}
 }

@@ -230,9 +230,9 @@ namespace obderio.Web
 
             // ExitRequired is set both before and after the state change, so the runtime sees the
             // exit request whichever of the two it checks first.
-            m_RuntimeEnvironment.RuntimeManager.ExitRequired = true;
+            m_RuntimeEnvironment.RuntimeManager.Terminate();
             CurrentThreadState = SessionThreadState.Aborted;
-            m_RuntimeEnvironment.RuntimeManager.ExitRequired = true;
+            m_RuntimeEnvironment.RuntimeManager.Terminate();
             // Wakes the session thread so it observes Aborted and throws. SyncThread then waits
             // for the Aborted signal and joins the thread.
             m_ThreadInputEvent.Set();

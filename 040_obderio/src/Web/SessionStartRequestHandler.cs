@@ -161,8 +161,8 @@ namespace obderio.Web
       {
         // Typed options run inside a pushed runtime context with no runnable, popped by the using
         // block.
-        var runtimeContext = new RuntimeContext( (IRunnable)null );
-        using (RuntimeEnvironment.RuntimeManager.Push( runtimeContext, null ))
+        var runtimeContext = new NullRuntimeContext();
+        using (RuntimeEnvironment.RuntimeManager.Push( runtimeContext ))
         {
           switch (queryOption.Type)
           {
@@ -233,12 +233,12 @@ namespace obderio.Web
     {
       // The text is split into a runnable file name and an action name; false means no runnable of
       // that name exists, which lets callers fall back.
-      ixrinia.Runtime.RuntimeEnvironment.SplitRunnableName( strText, out var fileName, out var actionName );
+      ixrinia.Runtime.Runnable.SplitRunnableName( strText, out var fileName, out var actionName );
 
       var runnable = RuntimeEnvironment.RunnableManager.Find( fileName );
       if (runnable != null)
       {
-        RuntimeEnvironment.Run( runnable, actionName, -1, false );
+        RuntimeEnvironment.Run( runnable, new RunOptions( actionName ) );
         return true;
       }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using ixrinia.Actions;
 using ixrinia.Repository;
 using ixrinia.Runtime;
 using ixrinia.Utilities;
@@ -15,7 +16,7 @@ namespace obderio.Web
         public SharedSessionResources(IHttpSettings settings)
         {
             Settings = settings;
-            Repository = new SidRepository(new ActionManager(), NullDispatcher.Instance, null);
+            Repository = new SidRepository(CreateActionManager(), NullDispatcher.Instance, null);
             if (!string.IsNullOrEmpty(settings.General.RepositoryShared))
             {
                 Repository.SharedFileName = settings.General.RepositoryShared;
@@ -25,6 +26,17 @@ namespace obderio.Web
             {
                 Repository.LocalFileName = settings.General.RepositoryUser;
             }
+        }
+
+        /// <summary>
+        /// The macro actions: the runtime's own and those of ixrinia.Actions (which the desktop
+        /// programs register through its ActionsModule).
+        /// </summary>
+        private static ActionManager CreateActionManager()
+        {
+            var actionManager = new ActionManager();
+            actionManager.RegisterActionsInAssembly(typeof(ActionsModule).Assembly);
+            return actionManager;
         }
 
         public SidRepository Repository { get; }

@@ -7,6 +7,9 @@ using ixrinia.RuntimeClient;
 using ixrinia.Utilities;
 using ixrinia.Utilities.UI;
 using static ixrinia.Resources.UIStrings;
+using ixrinia.Utilities.Platform;
+using File = System.IO.File;
+using Path = System.IO.Path;
 
 namespace ixrinia.IDE.Dialogs
 {
@@ -207,7 +210,8 @@ namespace ixrinia.IDE.Dialogs
                 throw new Exception(Error);
 
             // The old settings are read only to find the shared repository that must be copied.
-            IniSettings newSolutionSettings = new IniSettings() { IniFile = OldSolutionFileName };
+            IniSettings newSolutionSettings = new IniSettings(new SolutionUserSettings(), new WindowsUserContext());
+            newSolutionSettings.Load(OldSolutionFileName);
 
             if (CreateSolutionDirectory)
             {
@@ -224,7 +228,8 @@ namespace ixrinia.IDE.Dialogs
 
             // In the new solution, point these setting to the new location.
 
-            var newSettings = new IniSettings() { IniFile = NewSolutionFileName };
+            var newSettings = new IniSettings(new SolutionUserSettings(), new WindowsUserContext());
+            newSettings.Load(NewSolutionFileName);
             // Without this, the new solution would keep pointing at the old shared repository.
             newSettings.General.StoredRepositoryShared = NewSolutionRepositoryName;
             newSettings.General.Save();

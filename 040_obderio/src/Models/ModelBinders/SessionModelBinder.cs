@@ -83,6 +83,18 @@ namespace obderio.Models.ModelBinders
             return new SessionModel(session);
         }
 
+        protected override void OnModelUpdated(ControllerContext controllerContext, ModelBindingContext bindingContext)
+        {
+            // Without a session there is no model to validate (MVC 3 would validate it against a
+            // null container and throw).
+            if (bindingContext.Model == null)
+            {
+                return;
+            }
+
+            base.OnModelUpdated(controllerContext, bindingContext);
+        }
+
         protected override void BindProperty(ControllerContext controllerContext, ModelBindingContext bindingContext, PropertyDescriptor propertyDescriptor)
         {
             if (bindingContext.Model == null)

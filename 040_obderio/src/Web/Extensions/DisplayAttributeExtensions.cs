@@ -12,6 +12,11 @@ namespace obderio.Web.Extensions
     /// </summary>
     public static class DisplayAttributeExtensions
     {
+        /// <summary>
+        /// The name the background attribute has in the scheme (its resource text).
+        /// </summary>
+        private static string BackgroundName => ixrinia.Utilities.StringResource.Load(ixrinia.Resources.Strings.IDS_DSP_BACKGROUND);
+
         public static void WriteCss(this GraphicalAppearanceScheme displayAttributes, TextWriter writer)
         {
             foreach (var displayAttribute in displayAttributes)
@@ -70,6 +75,12 @@ namespace obderio.Web.Extensions
         /// </summary>
         private static (string, string) GetFontFamily(this DisplayAttribute displayAttribute)
         {
+            // GDI is Windows' own: elsewhere the system's font matching is System.Drawing's.
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+            {
+                return GetManagedFontFamily(displayAttribute);
+            }
+
             var (normalFont, underlineFont) = displayAttribute.CreateFont(false);
 
             var fontInfo = displayAttribute.IsFontUnderline ? underlineFont.Info : normalFont.Info;
@@ -86,7 +97,7 @@ namespace obderio.Web.Extensions
         {
             // The name is checked exactly, including case. This selector is not lowercased, while
             // every other selector is.
-            if (displayAttribute.Name == "Background")
+            if (displayAttribute.Name == BackgroundName)
             {
                 writer.WriteLine(".{0}", displayAttribute.CssName);
             }
@@ -144,9 +155,9 @@ namespace obderio.Web.Extensions
                 writer.WriteLine("cursor: hand;");
             }
 
-            if (displayAttribute.Name == "Background")
+            if (displayAttribute.Name == BackgroundName)
             {
-                var bgcolor = displayAttribute.BackgroundBlack.ToHtmlColorString();
+                var bgcolor = displayAttribute.BackgroundColors[(int)HostColors.Black].ToHtmlColorString();
                 writer.WriteLine("background-color: {0};", bgcolor);
             }
 
@@ -155,7 +166,7 @@ namespace obderio.Web.Extensions
 
             // These color rules come after the shared font rule. Each rule only sets color
             // properties, so the font settings still apply to every selector.
-            if (displayAttribute.Name != "Background")
+            if (displayAttribute.Name != BackgroundName)
             {
                 displayAttribute.WriteCssColorStyle(HostColors.Black, writer);
                 displayAttribute.WriteCssColorStyle(HostColors.Blue, writer);
@@ -238,6 +249,24 @@ namespace obderio.Web.Extensions
 
             writer.WriteLine(@"}");
             writer.WriteLine();
+        }
+
+        /// <summary>
+        /// The family System.Drawing matches for the attribute's font (the default face as in
+        /// CreateFont), and its generic family when it is one of the generic ones.
+        /// </summary>
+        private static (string, string) GetManagedFontFamily(DisplayAttribute displayAttribute)
+        {
+            var faceName = string.IsNullOrEmpty(displayAttribute.FontName) ? "Courier New" : displayAttribute.FontName;
+            using (var font = new System.Drawing.Font(faceName, Math.Max(1, displayAttribute.FontSize)))
+            {
+                var familyName = font.FontFamily.Name;
+                var genericName = familyName == System.Drawing.FontFamily.GenericMonospace.Name ? "monospace"
+                    : familyName == System.Drawing.FontFamily.GenericSerif.Name ? "serif"
+                    : familyName == System.Drawing.FontFamily.GenericSansSerif.Name ? "sans-serif"
+                    : string.Empty;
+                return (familyName, genericName);
+            }
         }
 
         /// <summary>

@@ -8,7 +8,7 @@ namespace obderio.Web.Helpers
     /// Hands out the one configured sign-on user and password for every request, whatever the
     /// description.
     /// </summary>
-    public class GlobalCredentialsProvider : ICredentialsProvider
+    public class GlobalCredentialsProvider : ICredentialsProvider, ixrinia.Communications.ICredentialsProvider
     {
         private readonly ICommonUserConfiguration m_UserConfiguration;
 
@@ -53,5 +53,12 @@ namespace obderio.Web.Helpers
         {
             return GetCommonCredentialsAsync(description, cancellationToken);
         }
+
+        // The session's host connections ask through ixrinia.Communications' form: the same user for every connection.
+        public bool GetCredentials(string description, ixrinia.Communications.Connection connection, out Credentials credentials, bool forceConfirmCredentials = false)
+            => GetCommonCredentials(description, out credentials);
+
+        public Task<Credentials?> GetCredentialsAsync(string description, ixrinia.Communications.Connection connection, CancellationToken cancellationToken, bool forceConfirmCredentials = false)
+            => GetCommonCredentialsAsync(description, cancellationToken);
     }
 }

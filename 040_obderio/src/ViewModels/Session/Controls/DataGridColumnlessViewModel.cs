@@ -5,7 +5,6 @@ using System.Web;
 using ixrinia.ApplicationContext;
 using ixrinia.Fields;
 using ixrinia.Utilities;
-using obderio.Web.Converters;
 using obderio.Web.Extensions;
 using obderio.Web.Helpers;
 

@@ -218,7 +218,7 @@ namespace obderio.ViewModels.Session.Controls
         {
             switch( Field.Alignment )
             {
-                case Alignment.Left:
+                case Alignment.AlignTopLeft:
                     SetVerticalAlignment( VerticalAlign.Top );
                     break;
 
@@ -261,7 +261,7 @@ namespace obderio.ViewModels.Session.Controls
                     Attributes.CssStyle[ "text-align" ] = "right";
                     break;
 
-                case Alignment.Right:
+                case Alignment.AlignNumeric:
                     SetVerticalAlignment( VerticalAlign.Middle );
                     Attributes.CssStyle[ "text-align" ] = "right";
                     break;

@@ -111,8 +111,8 @@ namespace obderio.ViewModels.Session.Controls
             // Button size is the caption size measured with the parent's layout plus padding.
             // Example: a caption 40x14 gives 55x20, which is then raised to the minimum height of
             // 21.
-            TabButtonWidth = field.Parent.Layout.CalculateTextSize(Field.Caption).Width + TabPaddingWidth;
-            TabButtonHeight = field.Parent.Layout.CalculateTextSize(Field.Caption).Height + TabPaddingHeight;
+            TabButtonWidth = ((ixrinia.Fields.Interfaces.IClassicFieldLayout)field.Parent.Layout).CalculateTextSize(Field.Caption).Width + TabPaddingWidth;
+            TabButtonHeight = ((ixrinia.Fields.Interfaces.IClassicFieldLayout)field.Parent.Layout).CalculateTextSize(Field.Caption).Height + TabPaddingHeight;
 
             TabButtonWidth = Math.Max(TabButtonWidth, MinTabWidth);
             TabButtonHeight = Math.Max(TabButtonHeight, MinTabHeight);

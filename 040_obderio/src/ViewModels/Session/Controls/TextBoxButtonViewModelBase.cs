@@ -32,7 +32,7 @@ namespace obderio.ViewModels.Session.Controls
             Attributes.CssStyle[HtmlTextWriterStyle.Top] = Convert.ToString(Field.Top) + "px";
 
             // Integer arithmetic: font size 8 gives 13 px and font size 10 gives 16 px (130 / 8).
-            var buttonWidth = 13 * Field.Layout.FontSize / 8;
+            var buttonWidth = 13 * ((ixrinia.Fields.Interfaces.IClassicFieldLayout)Field.Layout).FontSize / 8;
 
             // A field narrower than its button gets empty input and button collections and no
             // events.
