@@ -78,7 +78,8 @@ namespace ixrinia.Tests
 
             public void Dispose()
             {
-                Application.Dispose();
+                // The application's domain stays loaded until the test process ends: on Mono,
+                // unloading an ASP.NET domain leaves the process's later socket I/O hanging.
                 Host.Dispose();
                 Directory.Delete(m_Folder, true);
             }

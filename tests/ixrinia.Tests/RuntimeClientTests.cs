@@ -2,15 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Autofac;
 using ixrinia.ApplicationContext;
+using ixrinia.ApplicationContext.Session;
 using ixrinia.Communications;
 using ixrinia.Fields;
+using ixrinia.Objects;
 using ixrinia.OpenAccess;
 using ixrinia.Recognition;
+using ixrinia.Repository;
 using ixrinia.Runtime;
 using ixrinia.RuntimeClient;
 using ixrinia.RuntimeClient.Deployment;
 using ixrinia.RuntimeClient.Helpers;
+using ixrinia.RuntimeClient.TransactionRecorder;
 using ixrinia.Utilities;
 using ixrinia.Utilities.Logging;
 using Moq;
@@ -234,6 +239,78 @@ namespace ixrinia.Tests
             var file = Path.Combine(m_Folder, $"shop.{Environment.UserName}.nlrecording");
             Assert.Equal(file, recorder.RecordingFile);
             Assert.EndsWith("<disconnected />", File.ReadAllLines(file).Single());
+        }
+        // --- transaction recorder ----------------------------------------------------------------
+
+        [Fact]
+        public void TheRecorderMakesAStepOfEachScreenAndReportsTheInputAndKeyOfTheScreenShown()
+        {
+            ObjectMetaInfoRegistry.Current.RegisterApplicationObjectMetaInfo();
+            var solution = new ApplicationContextTests.TestSolution(m_Folder);
+            var builder = new ContainerBuilder();
+            builder.RegisterModule(new ApplicationContextTests.TestApplicationModule(solution));
+            using (solution.Repository)
+            using (var container = builder.Build())
+            {
+                // Host screens as the session's display manager makes them.
+                var screens = container.Resolve<ISessionProvider>().StartupSession.LifetimeScope.Resolve<IScreenFactory>();
+                var signOn = screens.CreateScreen(HostForm(solution.Repository, "Sign On"));
+                var menu = screens.CreateScreen(HostForm(solution.Repository, "Main Menu"));
+                var host = new Mock<IOpenAccessDisplayHostSession>();
+                var displayManager = new Mock<IDisplayManager>();
+                displayManager.Setup(d => d.DisplayHostSession).Returns(host.Object);
+                var steps = new List<Screen>();
+                var inputs = new List<string>();
+                var keys = new List<VirtualKey>();
+                // As the session view model starts recording.
+                using (var recorder = new TransactionRecorder(displayManager.Object, NullDispatcher.Instance))
+                {
+                    recorder.AddStep += (sender, e) => steps.Add(e.Screen);
+                    recorder.FieldChanged += (sender, e) => inputs.Add(((Field)e.Field).Text.Trim());
+                    recorder.SendScreen += (sender, e) => keys.Add(e.Key);
+
+                    displayManager.Raise(d => d.ReceivedScreen += null, new ScreenEventArgs(signOn));
+                    // As the display manager does when it shows the screen.
+                    signOn.IsEventsEnabled = true;
+                    var user = (TextBoxField)signOn.FindFieldByRowCol(5, 22);
+                    user.Text = "QSECOFR";
+                    user.Change();
+                    ((Field)signOn.FindFieldByRowCol(5, 10)).TriggerEvent("OnChange", null);
+                    displayManager.Raise(d => d.SendScreen += null, new SendScreenEventArgs(signOn, VirtualKey.Enter));
+                    displayManager.Raise(d => d.ReceivedScreen += null, new ScreenEventArgs(menu));
+                    user.Change();
+                    host.Setup(h => h.IsHostBusy).Returns(true);
+                    displayManager.Raise(d => d.ReceivedScreen += null, new ScreenEventArgs(menu));
+                }
+
+                Assert.Equal(new[] { signOn, menu }, steps);
+                Assert.Equal(new[] { "QSECOFR" }, inputs);
+                Assert.Equal(VirtualKey.Enter, Assert.Single(keys));
+                signOn.Dispose();
+                menu.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// A host screen whose form is saved in the solution as the designer saves it, with the
+        /// canvas layout: the classic layout measures fonts through Win32 GDI, which only Windows has.
+        /// </summary>
+        private static HostScreenData HostForm(SidRepository repository, string title)
+        {
+            var builder = new HostScreenData.Builder();
+            builder.AddTitle(0, 35, title);
+            builder.AddStaticField(5, 9, "User . . :");
+            builder.AddEntryField(5, 21, 10, "", DbcsType.Neither);
+            var data = builder.Build();
+            var form = new HostScreen(new RecognitionConfiguration(), repository, data);
+            SidFind.ApplyBestScreenID(form);
+            var screenID = new ScreenID { Name = title, Locale = LocalesHelper.LOCALE_ALL };
+            Assert.True(form.ExtractScreenID(screenID));
+            form.SetShort((ushort)ScreenPropertyCodes.LayoutEngine, (short)LayoutEngine.Canvas);
+            var record = repository.CreateEmpty(screenID);
+            (record.HostScreenData, record.ScreenBuffer) = form.Serialize();
+            repository.AddOrUpdate(record, null);
+            return data;
         }
     }
 }

@@ -1,0 +1,108 @@
+using System;
+using System.IO;
+using System.Linq;
+using ixrinia.Configuration;
+using ixrinia.IDE;
+using ixrinia.IDE.Dialogs;
+using ixrinia.License;
+using ixrinia.Repository;
+using ixrinia.RuntimeClient;
+using ixrinia.Utilities;
+using ixrinia.Utilities.IO;
+using ixrinia.Utilities.Platform;
+using Xunit;
+
+namespace ixrinia.Tests
+{
+    /// <summary>
+    /// The logic under the IDE's jobs (042) that needs no WPF: a new solution and a deployment
+    /// package. The application graph import runs only through WPF (a progress dialog and
+    /// Application.Current.Dispatcher in its worker) and is not tested here.
+    /// </summary>
+    public class IdeTests : IDisposable
+    {
+        private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "ixrinia ide " + Guid.NewGuid().ToString("N"));
+
+        private readonly string m_BasePath = DataPathResolver.BasePath;
+
+        public IdeTests()
+        {
+            Directory.CreateDirectory(m_Folder);
+            DataPathResolver.BasePath = m_Folder;
+        }
+
+        public void Dispose()
+        {
+            DataPathResolver.BasePath = m_BasePath;
+            Directory.Delete(m_Folder, true);
+        }
+
+        /// <summary>
+        /// A solution as installed: the settings file naming its repository relative to the data folder.
+        /// </summary>
+        private string InstalledSolution(string name)
+        {
+            var iniFile = Path.Combine(m_Folder, name + ".ini");
+            IniSettings.CreateIniFile(iniFile, name + ".sid");
+            SidRepository.Create(Path.Combine(m_Folder, name + ".sid"));
+            return iniFile;
+        }
+
+        [Fact]
+        public void ANewSolutionIsACopyOfTheDefaultThatOpensSavesAndClosesOnItsOwnRepository()
+        {
+            InstalledSolution("Default");
+            // As DeveloperFrameViewModel.NewSolution: the dialog copies Default.ini, then the solution opens it.
+            var dialog = new NewSolutionDialogViewModel(null, null) { OldSolutionFileName = Path.Combine(DataPathResolver.BasePath, "Default.ini"), NewSolutionName = "Shop" };
+            Assert.True(dialog.Valid, dialog.Error);
+            dialog.CopySolution();
+
+            using (var solution = new DeveloperSolution(new CommandLineParameters(), new LicenseProvider(), new WindowsUserContext(), () => null, NullDispatcher.Instance))
+            {
+                solution.SettingsFileName = dialog.NewSolutionFileName;
+
+                Assert.Equal(Path.Combine(m_Folder, "Shop", "Shop.ini"), solution.SettingsFileName);
+                Assert.True(solution.IsRepositoryLoaded);
+                Assert.Equal(Path.Combine(m_Folder, "Shop", "Shop.sid"), solution.Repository.SharedFileName);
+                solution.Repository.ConnectionManager.Save(solution.Repository.ConnectionManager.NewConnection("MAIN"));
+
+                solution.SettingsFileName = null;
+                Assert.False(solution.IsSolutionLoaded);
+                Assert.False(solution.IsRepositoryLoaded);
+
+                solution.SettingsFileName = dialog.NewSolutionFileName;
+                Assert.NotNull(solution.ConnectionManager.Find("MAIN"));
+            }
+        }
+
+        [Fact]
+        public void ADeploymentPackageHoldsTheSolutionsFilesAndTheProgramsItRunsOn()
+        {
+            var iniFile = InstalledSolution("shop");
+            File.WriteAllText(Path.Combine(m_Folder, "logo.bmp"), "BM");
+            File.WriteAllText(Path.Combine(m_Folder, "notes.txt"), "not shipped");
+            var install = Path.Combine(m_Folder, "install");
+            foreach (var file in DeploymentPublisher.DeploymentFiles)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(install, file)));
+                File.WriteAllText(Path.Combine(install, file), file);
+            }
+            // As DeploymentDetailsViewModel.DoNewPackage: the solution's files, then the user ticks the logo.
+            var package = new DeploymentPackage { Name = "Shop" };
+            package.AddFile(DataPathResolver.BasePath, iniFile);
+            package.AddFile(DataPathResolver.BasePath, Path.Combine(m_Folder, "shop.sid"));
+            var viewModel = new DeploymentPackageViewModel(null, package, null, null, null) { Description = "Shop floor" };
+            viewModel.Files.Children.Single(file => file.FileName == "logo.bmp").IsChecked = true;
+
+            var publisher = new DeploymentPublisher(new DeploymentPublisher.PackageBuilderWrapper(), new FileHelper(), new WindowsUserContext()) { InstallFolder = install };
+            publisher.Publish(viewModel.Model, m_Folder);
+
+            var nupkg = new NuGet.ZipPackage(Path.Combine(m_Folder, "Shop.nupkg"));
+            Assert.Equal("Shop", nupkg.Id);
+            Assert.Equal("Shop floor", nupkg.Description);
+            var shipped = DeploymentPublisher.DeploymentFiles.Select(file => Path.Combine(DeploymentPublisher.ResolvePackageTargetPath(file), Path.GetFileName(file)).Replace('/', '\\'));
+            Assert.Equal(new[] { @"lib\net45\logo.bmp", @"lib\net45\shop.ini", @"lib\net45\shop.sid" }.Concat(shipped).OrderBy(name => name),
+                nupkg.GetFiles().Select(file => file.Path.Replace('/', '\\')).OrderBy(name => name));
+        }
+    }
+}
