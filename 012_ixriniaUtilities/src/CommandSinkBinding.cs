@@ -7,7 +7,8 @@ namespace ixrinia.Utilities
 	/// <summary>
 	/// A CommandBinding that hands CanExecute and Executed to an ICommandSink. Setting the attached
 	/// CommandSink property on an element gives the sink to every CommandSinkBinding in the
-	/// element's CommandBindings (once the element has loaded, when it had not yet).
+	/// element's CommandBindings (once the element has loaded, when it had not yet); a new value replaces
+	/// the sink.
 	/// </summary>
 	public class CommandSinkBinding : CommandBinding
 	{
@@ -20,10 +21,13 @@ namespace ixrinia.Utilities
 			{
 				if (value == null)
 					throw new ArgumentNullException(nameof(value));
-				if (m_CommandSink != null)
-					throw new InvalidOperationException("The CommandSink of a CommandSinkBinding can be set only once.");
 
+				// A later sink replaces the earlier one: a template's view is kept when its content
+				// becomes another view model of the same type (the next session).
+				var first = m_CommandSink == null;
 				m_CommandSink = value;
+				if (!first)
+					return;
 
 				CanExecute += (sender, e) =>
 				{
@@ -88,7 +92,7 @@ namespace ixrinia.Utilities
 
 			foreach (CommandBinding commandBinding in commandBindings)
 			{
-				if (commandBinding is CommandSinkBinding sinkBinding && sinkBinding.CommandSink == null)
+				if (commandBinding is CommandSinkBinding sinkBinding)
 					sinkBinding.CommandSink = commandSink;
 			}
 		}

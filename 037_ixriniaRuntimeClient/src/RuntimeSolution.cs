@@ -59,7 +59,7 @@ namespace ixrinia.RuntimeClient
 		}
 
 
-		private List<RepositoryLoadErrorArgs> LoadErrors { get; } = new List<RepositoryLoadErrorArgs>();
+		protected List<RepositoryLoadErrorArgs> LoadErrors { get; } = new List<RepositoryLoadErrorArgs>();
 
 		/// <summary>
 		/// Initialises a new instance of the <see cref="RuntimeSolution"/> class.

@@ -276,8 +276,7 @@ namespace ixrinia.Tests
             }
         }
 
-        [Fact]
-        public void ASessionOfAConnectionShowsTheHostScreenAndSendsTheInputWithEnter()
+        private static void WithSession(Action<RecordingHost, HttpSession> test)
         {
             var folder = Path.Combine(Path.GetTempPath(), "obderio-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
@@ -298,16 +297,7 @@ namespace ixrinia.Tests
                 try
                 {
                     session.SyncDisplayState();
-                    var screen = (Screen)session.ActiveScreen;
-                    Assert.Equal("User . . :", ((Field)screen.FindFieldByRowCol(5, 10)).Text.Trim());
-
-                    // As the model binder sets the posted field, then the posted action.
-                    ((Field)screen.FindFieldByRowCol(5, 22)).Text = "QSECOFR";
-                    session.ProcessInput(new ActionConversionResult { InputAction = "{Enter}", InputScreen = InputScreenType.ActiveScreen, FocusScreen = InputScreenType.ActiveScreen });
-
-                    Assert.True(host.Received.TryTake(out var reply, TimeSpan.FromSeconds(30)));
-                    Assert.Equal(0xF1, reply[12]);
-                    Assert.Contains("QSECOFR", Encoding.GetEncoding(37).GetString(reply));
+                    test(host, session);
                 }
                 finally
                 {
@@ -316,6 +306,52 @@ namespace ixrinia.Tests
                     Directory.Delete(folder, true);
                 }
             }
+        }
+
+        [Fact]
+        public void ASessionOfAConnectionShowsTheHostScreenAndSendsTheInputWithEnter()
+        {
+            WithSession((host, session) =>
+            {
+                var screen = (Screen)session.ActiveScreen;
+                Assert.Equal("User . . :", ((Field)screen.FindFieldByRowCol(5, 10)).Text.Trim());
+
+                // As the model binder sets the posted field, then the posted action.
+                ((Field)screen.FindFieldByRowCol(5, 22)).Text = "QSECOFR";
+                session.ProcessInput(new ActionConversionResult { InputAction = "{Enter}", InputScreen = InputScreenType.ActiveScreen, FocusScreen = InputScreenType.ActiveScreen });
+
+                Assert.True(host.Received.TryTake(out var reply, TimeSpan.FromSeconds(30)));
+                Assert.Equal(0xF1, reply[12]);
+                Assert.Contains("QSECOFR", Encoding.GetEncoding(37).GetString(reply));
+            });
+        }
+
+        [Fact]
+        public void TheApiReadsSetsAndCallsTheObjectModelOfTheSignOnScreen()
+        {
+            WithSession((host, session) =>
+            {
+                var api = new obderio.Controllers.NewlookApiController(session) { Request = new HttpRequestMessage(), Configuration = new System.Web.Http.HttpConfiguration() };
+                string Call(Func<Task<System.Web.Http.IHttpActionResult>> action, string body = "")
+                {
+                    api.Request.Content = new StringContent(body);
+                    var response = action().Result.ExecuteAsync(CancellationToken.None).Result;
+                    return (int)response.StatusCode + " " + response.Content?.ReadAsStringAsync().Result;
+                }
+
+                Assert.Equal("200 \"Sign On\"", Call(() => api.Get("App/ActiveForm/Title")));
+                Assert.Equal("200 ", Call(() => api.Put("App/ActiveForm/ActiveControl/Text"), "\"QSECOFR\""));
+                Assert.Equal("200 \"QSECOFR\"", Call(() => api.Get("App/ActiveForm/ActiveControl/Text")));
+                Assert.Equal("QSECOFR", ((Field)((Screen)session.ActiveScreen).FindFieldByRowCol(5, 22)).Text);
+                Assert.Equal("200 true", Call(() => api.Post("App/GetPS"), "{\"row\": 5, \"column\": 22, \"width\": 10, \"height\": 1}"));
+                Assert.Equal("200 false", Call(() => api.Post("App/GetPS"), "[24, 80, 2, 1]"));
+
+                Call(() => api.Put("Greeting"), "\"hello\"");
+                var root = Newtonsoft.Json.Linq.JObject.Parse(Call(() => Task.FromResult(api.Index())).Substring(4));
+                Assert.Equal("hello", (string)root["Greeting"]);
+                Assert.Equal(1, (int)root["App"]["Forms"]["Count"]);
+                Assert.Equal("200 []", Call(() => api.GetWebServices()));
+            });
         }
     }
 
