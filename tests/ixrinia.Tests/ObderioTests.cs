@@ -340,6 +340,8 @@ namespace ixrinia.Tests
                 }
 
                 Assert.Equal("200 \"Sign On\"", Call(() => api.Get("App/ActiveForm/Title")));
+                // The title, the label and the entry field (the function key is no control).
+                Assert.Equal("200 3", Call(() => api.Get("App/ActiveForm/Controls/Count")));
                 Assert.Equal("200 ", Call(() => api.Put("App/ActiveForm/ActiveControl/Text"), "\"QSECOFR\""));
                 Assert.Equal("200 \"QSECOFR\"", Call(() => api.Get("App/ActiveForm/ActiveControl/Text")));
                 Assert.Equal("QSECOFR", ((Field)((Screen)session.ActiveScreen).FindFieldByRowCol(5, 22)).Text);

@@ -89,7 +89,7 @@ namespace ixrinia.Objects
         // Names ixrinia.ApplicationContext (019) uses: the ft* names of the field factory and the host-field names of the layout and recognition code. Names of a kind above are aliases; the others are new values from 200 up (distinct, as they meet in the same switch statements).
         [System.ComponentModel.Browsable(false)] ftUnknown = Unknown,
         [System.ComponentModel.Browsable(false)] ftMenuItem = MenuButton,
-        [System.ComponentModel.Browsable(false)] ftStaticTextField = Static,
+        [System.ComponentModel.Browsable(false)] ftStaticTextField = Label,
         [System.ComponentModel.Browsable(false)] ftGroupBox = Frame,
         [System.ComponentModel.Browsable(false)] ftRadioButton = OptionButton,
         [System.ComponentModel.Browsable(false)] ftCheckBox = CheckBox,
