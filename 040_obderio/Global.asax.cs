@@ -83,6 +83,14 @@ namespace obderio
             }
         }
 
+        /// <summary>
+        /// The start-up options of the new session (?connection= ?macro= ...), which AddSession reads.
+        /// </summary>
+        protected void Session_Start()
+        {
+            Session["QUERY_STRING"] = Request.QueryString;
+        }
+
         protected void Session_End()
         {
             new HttpApplicationWrapper(this).DestroyActiveSession();

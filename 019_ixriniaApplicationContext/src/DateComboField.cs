@@ -525,13 +525,13 @@ namespace ixrinia.ApplicationContext
 		}
 
 		[PropertyCategory(PropertyCategories.Misc)]
-		[DefaultValue(ControlType.ComboBox)]
+		[DefaultValue(ControlType.DateCombo)]
 		[Description("Gets the control's type.")]
 		[PropertyCode(FieldPropertyCodes.FieldType)]
 		[TypeConverter(typeof(EnumConverter<ControlType>))]
 		[Advanced]
 		public override ControlType Type {
-			get { return ControlType.ComboBox; }
+			get { return ControlType.DateCombo; }
 		}
 
 		[PropertyCategory(PropertyCategories.Misc)]

@@ -380,7 +380,7 @@ namespace ixrinia.ApplicationContext
         [PropertyCode(FieldPropertyCodes.ControlType)]
         [TypeConverter(typeof(EnumConverter<ControlType>))]
         [Advanced]
-        public override ControlType Type { get { return ControlType.Button; } }
+        public override ControlType Type { get { return ControlType.MenuButton; } }
 
         [PropertyCategory("Appearance")]
         [Description("Gets or sets a value which determines whether the HoverColor property should be used.")]

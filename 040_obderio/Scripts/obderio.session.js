@@ -4,6 +4,7 @@
 (function () {
     'use strict';
 
+    /* The key names of the function keys' AidKey names; PF1 to PF24 are F1 to F24. */
     var aidKeys = { PgUp: 'PageUp', PgDown: 'PageDown', Print: 'PrintScreen' };
     var events = { click: '(OnClick)', dblclick: '(OnDblClick)', change: '(OnChange)', gotfocus: '(OnGotFocus)',
         mouseover: '(OnMouseEnter)', mouseout: '(OnMouseExit)', dropdown: '(OnDropDown)',
@@ -130,7 +131,7 @@
         } else if (aid) {
             e.preventDefault();
             var name = aid.getAttribute('data-aidkey');
-            post('{' + (aidKeys[name] || name) + '}', aid);
+            post('{' + (aidKeys[name] || name.replace(/^PF(?=\d)/, 'F')) + '}', aid);
         }
     });
 

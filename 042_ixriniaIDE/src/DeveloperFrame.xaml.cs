@@ -9,6 +9,8 @@ using ixrinia.Utilities.UI;
 using static ixrinia.Utilities.MRUFileList;
 using ixrinia.IDE.Helpers;
 using System.Windows.Input;
+using System.Linq;
+using System.Reflection;
 
 namespace ixrinia.IDE
 {
@@ -35,6 +37,11 @@ namespace ixrinia.IDE
         public DeveloperFrame(CommandLineParameters commandLineParameters)
         {
             m_CommandLineParameters = commandLineParameters;
+            // The commands the view model registers reach its sink (CommandSinkBinding.CommandSink in the XAML) through these.
+            CommandBindings.AddRange(new[] { typeof(DeveloperCommands), typeof(DebuggerCommands), typeof(DeveloperRuntimeCommands) }
+                .SelectMany(type => type.GetFields(BindingFlags.Public | BindingFlags.Static)).Select(field => field.GetValue(null)).OfType<ICommand>()
+                .Concat(new ICommand[] { ApplicationCommands.Open, ApplicationCommands.Close, ApplicationCommands.Help })
+                .Select(command => new ixrinia.Utilities.CommandSinkBinding { Command = command }).ToArray());
 
             InitializeComponent();
             // Runs after InitializeComponent so the stored bounds are applied over anything the

@@ -103,6 +103,8 @@ namespace ixrinia.IDE
                     {
                         DataContext = viewModel
                     };
+                    // Exit and CloseWindow ask the frame to close; its closing runs WindowClosingCommand.
+                    viewModel.RequestCloseWindow += (sender, eventArgs) => frame.Close();
                     app.Run(frame);
                 }
             }

@@ -327,6 +327,38 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void EachControlOfTheSessionPageGetsAPartialViewThatTakesItsField()
+        {
+            WithSession((host, session) =>
+            {
+                var screen = (Screen)session.ActiveScreen;
+                // Besides the sign-on screen's fields, a menu button and a date field, which have partials of their own.
+                screen.Controls.Add("Menu", ixrinia.Objects.ControlType.MenuButton, "Menu");
+                screen.Controls.Add("Date", ixrinia.Objects.ControlType.DateCombo, null);
+                var folder = Path.GetDirectoryName(typeof(ObderioTests).Assembly.Location);
+                while (!File.Exists(Path.Combine(folder, "040_obderio", "Global.asax")))
+                {
+                    folder = Path.GetDirectoryName(folder);
+                }
+
+                var page = new obderio.ViewModels.Session.SessionViewModel(null, session.Resources.Settings, new obderio.Models.Session.SessionModel(session));
+                Assert.Equal("TopScreen", page.ActiveForm.ID);
+                var partials = page.ActiveForm.Screen.Controls.Where(field => field.Parent == null && field.Visible)
+                    .Select(field => (field, view: obderio.Views.Session.Controls.ControlFactory.ResolveUserControl(field))).Where(control => control.view != null).ToList();
+                foreach (var (field, view) in partials)
+                {
+                    // The view's @model must take the field, or MVC refuses the partial and the page fails.
+                    var model = File.ReadLines(Path.Combine(folder, "040_obderio", view.Substring(2))).First().Substring("@model ".Length);
+                    Assert.True(typeof(ixrinia.Fields.IField).Assembly.GetType(model, true).IsInstanceOfType(field), view + " " + field.GetType().Name);
+                }
+
+                Assert.Equal(new[] { "LabelControl", "LabelControl", "TextBoxControl", "MenuButtonControl", "DateComboBoxControl" }, partials.Select(control => Path.GetFileNameWithoutExtension(control.view)));
+                Assert.Contains("User", new obderio.ViewModels.Session.Controls.LabelViewModel(null, session.Resources.Settings, (ixrinia.Fields.ILabelField)screen.FindFieldByRowCol(5, 10)).HtmlText.ToString());
+                Assert.All(page.FunctionKeys.Where(key => key.Details != null), key => Assert.True(File.Exists(Path.Combine(folder, "040_obderio", key.ImagePath.Substring(2))), key.ImagePath));
+            });
+        }
+
+        [Fact]
         public void TheApiReadsSetsAndCallsTheObjectModelOfTheSignOnScreen()
         {
             WithSession((host, session) =>
