@@ -18,7 +18,7 @@ namespace ixrinia.Runtime
 		public Macro(ActionManager actionManager, string name)
 		{
 			m_ActionManager = actionManager;
-			m_Actions = new List<Action>();
+			m_Actions = new ObservableRangedCollection<Action>();
 
 			Name = name;
 			// Macros created by name are hidden from the smart client by default.
@@ -28,7 +28,7 @@ namespace ixrinia.Runtime
 		protected Macro(ActionManager actionManager)
 		{
 			m_ActionManager = actionManager;
-			m_Actions = new List<Action>();
+			m_Actions = new ObservableRangedCollection<Action>();
 		}
 
 		#endregion
@@ -105,7 +105,8 @@ namespace ixrinia.Runtime
 
 		#region Properties
 
-		public List<Action> Actions => m_Actions;
+		// Observable: the IDE's macro editor follows inserts and removals through it.
+		public ObservableRangedCollection<Action> Actions => m_Actions;
 
 		#endregion
 
@@ -293,7 +294,7 @@ namespace ixrinia.Runtime
 		#region Data members
 
 		private readonly ActionManager m_ActionManager;
-		private readonly List<Action> m_Actions;
+		private readonly ObservableRangedCollection<Action> m_Actions;
 
 		#endregion
 	}

@@ -584,10 +584,11 @@ namespace ixrinia.RuntimeClient
 
 		public void Clear()
 		{
-			m_BreakPoints.Clear();
 			// Clearing the in-memory list raises only Reset, which saves nothing, so the store is
-			// wiped here for every runnable, including ones not currently loaded.
+			// wiped here for every runnable, including ones not currently loaded; first, so the
+			// runtime that reloads its breakpoints on that Reset finds none.
 			m_BreakPointStore.Clear();
+			m_BreakPoints.Clear();
 		}
 
 		public bool Contains(BreakPoint item)

@@ -1,4 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
+using System.Linq;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -13,6 +15,11 @@ namespace ixrinia.IDE
     /// </summary>
     public DetailsPaneView()
     {
+      // The commands the selected view model registers reach its sink (CommandSinkBinding.CommandSink in the XAML) through these.
+      CommandBindings.AddRange(new[] { typeof(DeveloperCommands), typeof(DebuggerCommands), typeof(MacroEditorCommands) }
+        .SelectMany(type => type.GetFields(BindingFlags.Public | BindingFlags.Static)).Select(field => field.GetValue(null)).OfType<ICommand>()
+        .Concat(new ICommand[] { ApplicationCommands.Print, ApplicationCommands.Help, ApplicationCommands.Cut, ApplicationCommands.Copy, ApplicationCommands.Paste, ApplicationCommands.SelectAll, ApplicationCommands.Undo, ApplicationCommands.Redo })
+        .Select(command => new CommandSinkBinding { Command = command }).ToArray());
       this.InitializeComponent();
       // Preview handlers run on the tunnelling pass, so Save and SaveAs reach the active
       // document's sink before any child element can claim them.

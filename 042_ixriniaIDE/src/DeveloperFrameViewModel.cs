@@ -2274,7 +2274,7 @@ namespace ixrinia.IDE
         {
             get
             {
-                return DetailsPane.SelectedItem is RunnableDetailsViewModel;
+                return DetailsPane.SelectedItem is RunnableDetailsViewModel runnableDetails && runnableDetails.ToggleBreakPointCommand.CanExecute(null);
             }
         }
 

@@ -59,6 +59,10 @@ namespace ixrinia.IDE
             this.RunnableBreakPoints.CollectionChanged += this.OnRunnableBreakPointsCollectionChanged;
 
             this.UndoManager = new UndoManager();
+            // As FormDetailsViewModel: each recorded edit (a cell, an argument, a row), undo or redo changes the macro.
+            this.UndoManager.UndoItemAdded += this.OnMacroEdited;
+            this.UndoManager.UndoOccurred += this.OnMacroEdited;
+            this.UndoManager.RedoOccurred += this.OnMacroEdited;
             this.SelectedActions = new ObservableCollection<MacroActionViewModel>();
 
             this.AvailableActionInfos = DetermineAllowableActions(license);
@@ -365,6 +369,12 @@ namespace ixrinia.IDE
                     }
                 }
             }
+        }
+
+        private void OnMacroEdited(object sender, EventArgs args)
+        {
+            ((IDbRunnable)Runnable).IsChanged = true;
+            ChangeState = EnumChanged.HasChanged;
         }
 
         private void CreateUndoRedo()

@@ -277,6 +277,12 @@ namespace ixrinia.IDE
                 // position and length of the line the caret or execution marker is on.
                 editor.LineOffset = editor.ScintillaDocument.NativeInterface.PositionFromLine(line);
                 editor.LineLength = editor.ScintillaDocument.NativeInterface.LineLength(line);
+
+                // A line set from outside (a break, a call stack frame, Find All) moves the caret there.
+                if (editor.IsLoaded && editor.ScintillaDocument.NativeInterface.LineFromPosition(editor.ScintillaDocument.CurrentPos) != line)
+                {
+                    editor.GotoLine(line);
+                }
             }
         }
 

@@ -1,6 +1,7 @@
 namespace ixrinia.IDE
 {
     #region Namespaces
+    using System.Linq;
     using ixrinia.Repository;
     using ixrinia.Runtime;
     using ixrinia.Utilities;
@@ -87,10 +88,15 @@ namespace ixrinia.IDE
         /// </summary>
         protected override void ToggleBreakPoint()
         {
-            var breakPoint = new BreakPoint(Runnable.Name, Line);
-            if (!RunnableBreakPoints.Remove(breakPoint))
+            // Matched by line, as the editor's margin does: its breakpoints carry the line's offset and length.
+            var breakPoint = RunnableBreakPoints.FirstOrDefault(item => item.LineNumber == Line);
+            if (breakPoint != null)
             {
-                RunnableBreakPoints.Add(breakPoint);
+                RunnableBreakPoints.Remove(breakPoint);
+            }
+            else
+            {
+                RunnableBreakPoints.Add(new BreakPoint(Runnable.Name, Line));
             }
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using ixrinia.Configuration;
@@ -6,6 +7,7 @@ using ixrinia.IDE;
 using ixrinia.IDE.Dialogs;
 using ixrinia.License;
 using ixrinia.Repository;
+using ixrinia.Runtime;
 using ixrinia.RuntimeClient;
 using ixrinia.Utilities;
 using ixrinia.Utilities.IO;
@@ -15,8 +17,8 @@ using Xunit;
 namespace ixrinia.Tests
 {
     /// <summary>
-    /// The logic under the IDE's jobs (042) that needs no WPF: a new solution and a deployment
-    /// package. The application graph import runs only through WPF (a progress dialog and
+    /// The logic under the IDE's jobs (042) that needs no WPF: a new solution, a macro and its
+    /// breakpoint, and a deployment package. The application graph import runs only through WPF (a progress dialog and
     /// Application.Current.Dispatcher in its worker) and is not tested here.
     /// </summary>
     public class IdeTests : IDisposable
@@ -72,6 +74,45 @@ namespace ixrinia.Tests
 
                 solution.SettingsFileName = dialog.NewSolutionFileName;
                 Assert.NotNull(solution.ConnectionManager.Find("MAIN"));
+            }
+        }
+
+        [Fact]
+        public void AMacroMadeInTheIdeKeepsItsActionsAndItsBreakPointReachesTheRuntime()
+        {
+            var iniFile = InstalledSolution("Logic");
+            var name = "Greet " + Guid.NewGuid().ToString("N");
+            using (var solution = new DeveloperSolution(new CommandLineParameters(), new LicenseProvider(), new WindowsUserContext(), () => null, NullDispatcher.Instance))
+            {
+                solution.SettingsFileName = iniFile;
+                // As MacrosSelector.NewItem, then MacroDetailsViewModel: a blank row takes an action of
+                // ixrinia.Actions and a parameter; its rows follow the macro's changes. Saved as InternalSave does.
+                var macro = solution.RunnableManager.CreateMacro(name);
+                var changes = new List<string>();
+                macro.Actions.CollectionChanged += (sender, args) => changes.Add(args.Action + " at " + args.NewStartingIndex);
+                var action = new Runtime.Action(null, string.Empty, string.Empty, string.Empty);
+                macro.Insert(0, action);
+                action.Info = solution.RunnableManager.ActionManager.FindActionInfo("MsgBox");
+                action.Parameters[1].Value = "\"Hello\"";
+                solution.RunnableManager.Save(macro);
+                solution.RunnableManager.Unlock(macro);
+                Assert.Equal(new[] { "Add at 0" }, changes);
+
+                // As RunnableDetailsViewModel.RunnableBreakPoints (the frame's breakpoints are the solution's)
+                // and MacroDetailsViewModel on a row's breakpoint: the runtime reads it under the macro's name.
+                var breakPoints = new FilteredObservableCollection<BreakPoint>(solution.BreakPoints, breakPoint => breakPoint.RunnableName == name);
+                breakPoints.Add(new BreakPoint(name, 0, false));
+                Assert.Equal(new[] { 0 }, new RegistryBreakPointSource(new Registry()).ForRunnable(name, false).Select(breakPoint => breakPoint.LineNumber));
+
+                solution.SettingsFileName = null;
+                solution.SettingsFileName = iniFile;
+                var stored = (Macro)solution.RunnableManager.Find(name);
+                Assert.Equal("MsgBox", stored.Actions.Single().Info.Name);
+                Assert.Equal("\"Hello\"", stored.Actions.Single().Parameters[1].Value);
+                Assert.Contains(new BreakPoint(name, 0, false), solution.BreakPoints);
+
+                solution.BreakPoints.Remove(new BreakPoint(name, 0, false));
+                Assert.Empty(new RegistryBreakPointSource(new Registry()).ForRunnable(name, false));
             }
         }
 

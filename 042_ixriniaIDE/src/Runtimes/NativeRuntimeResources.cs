@@ -12,9 +12,13 @@ namespace ixrinia.IDE.Runtimes
     {
         private readonly NativeRuntimeClient.Runtime m_Runtime;
 
+        private bool m_Closed;
+
         public NativeRuntimeResources(ISolution solution)
         {
             m_Runtime = new NativeRuntimeClient.Runtime(solution);
+            // Heard before the IDE's own handler, which disposes these resources while the window is closing.
+            m_Runtime.WindowClosed += (sender, args) => m_Closed = true;
         }
 
         public IRuntimeClient RuntimeClient => m_Runtime;
@@ -26,7 +30,7 @@ namespace ixrinia.IDE.Runtimes
         /// </summary>
         public void Dispose()
         {
-            if (!m_Runtime.IsWindowClosed)
+            if (!m_Closed && !m_Runtime.IsWindowClosed)
             {
                 m_Runtime.CloseWindow();
             }
