@@ -34,6 +34,12 @@ namespace ixrinia.Controls
         public static readonly DependencyProperty DurationProperty = DependencyProperty.Register("Duration", typeof(Duration), typeof(Revealer),
             new FrameworkPropertyMetadata(new Duration(TimeSpan.FromSeconds(0.2))));
 
+        /// <summary>
+        /// True while an IsExpanded change animates; false once the animation ends (037's properties panels close on that).
+        /// </summary>
+        public static readonly DependencyProperty IsAnimatingProperty = DependencyProperty.Register("IsAnimating", typeof(bool), typeof(Revealer),
+            new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
         public Revealer()
         {
             ClipToBounds = true;
@@ -63,6 +69,12 @@ namespace ixrinia.Controls
             set => SetValue(DurationProperty, value);
         }
 
+        public bool IsAnimating
+        {
+            get => (bool)GetValue(IsAnimatingProperty);
+            set => SetValue(IsAnimatingProperty, value);
+        }
+
         private static object CoercePercentVisible(DependencyObject d, object value)
         {
             double percent = (double)value;
@@ -79,6 +91,8 @@ namespace ixrinia.Controls
                 Duration = revealer.Duration,
                 FillBehavior = FillBehavior.HoldEnd
             };
+            animation.Completed += (sender, args) => revealer.IsAnimating = false;
+            revealer.IsAnimating = true;
             revealer.BeginAnimation(PercentVisibleProperty, animation);
         }
 

@@ -65,6 +65,11 @@ namespace ixrinia.RuntimeClient
             InitializeComponent();
 
             DataContextChanged += OnDataContextChanged;
+            // The FTP list buttons run the view model's commands through these properties.
+            SetBinding(AddFtpListFormatCommandProperty, nameof(AddFtpListFormatCommand));
+            SetBinding(RemoveFtpListFormatCommandProperty, nameof(RemoveFtpListFormatCommand));
+            SetBinding(AddFtpLibraryCommandProperty, nameof(AddFtpLibraryCommand));
+            SetBinding(RemoveFtpLibraryCommandProperty, nameof(RemoveFtpLibraryCommand));
 
             // A SortDescription with no property name sorts the date format entries by the items
             // themselves. It is added before ItemsSource is set, so the order holds once the list

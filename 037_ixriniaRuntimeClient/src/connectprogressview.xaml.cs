@@ -16,7 +16,7 @@ namespace ixrinia.RuntimeClient
 
 		/// <summary>
 		/// Chooses the backwards storyboard instead of the forwards one; it is only read when the
-		/// view loads, so it must be set before then.
+		/// view loads or takes the next view model, so it must be set before then.
 		/// </summary>
 		public static readonly DependencyProperty IsAnimationReversedProperty = DependencyProperty.Register( nameof( IsAnimationReversed ),
 			typeof( bool ), typeof( ConnectProgressView ), new UIPropertyMetadata( false ) );
@@ -47,6 +47,13 @@ namespace ixrinia.RuntimeClient
 			SetBinding( IsAnimationReversedProperty, nameof( IsAnimationReversed ) );
 
 			Loaded += OnLoaded;
+			// The overlay presenter keeps this view when the next progress view model replaces the
+			// current one, so the storyboard starts again for it (after its bindings are updated).
+			DataContextChanged += ( sender, e ) =>
+			{
+				if( IsLoaded && e.NewValue != null )
+					Dispatcher.BeginInvoke( System.Windows.Threading.DispatcherPriority.Loaded, new System.Action( () => OnLoaded( this, null ) ) );
+			};
 		}
 
 		#endregion

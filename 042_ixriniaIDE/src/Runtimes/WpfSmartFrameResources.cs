@@ -7,9 +7,11 @@ namespace ixrinia.IDE.Runtimes
 {
     /// <summary>
     /// The SmartFrame hosted inside the IDE for a preview of the solution's SmartFrame page.
-    /// Stand-in: the in-process SmartFrame runtime (015 driving 037's older in-process runtime) is
-    /// not part of this build, so creating it says so; the preview caller shows the message as a
-    /// hint. With the WPF toggle off the SmartFrame URL is started as its own process.
+    /// Stand-in: 015's SmartFrameWindowViewModel wants a deployment client updater (Squirrel) that
+    /// only 015's own start registers, with its own SmartFrame licence, and builds its clients
+    /// through 015's private Program.CreateRuntimeViewModel, so creating it here says so; the
+    /// preview caller shows the message as a hint. With the WPF toggle off the SmartFrame URL is
+    /// started as its own process.
     /// </summary>
     public class WpfSmartFrameResources : IRuntimeResources
     {
