@@ -346,6 +346,16 @@ namespace ixrinia.IDE
 				return;
 			}
 
+			// The row commands act on the view model's SelectedActions, which follow the list.
+			if(DataContext is MacroDetailsViewModel viewModel)
+			{
+				viewModel.SelectedActions.Clear();
+				foreach(MacroActionViewModel action in actionsListView.SelectedItems)
+				{
+					viewModel.SelectedActions.Add(action);
+				}
+			}
+
 			if(actionsListView.SelectedItems.Count == 1)
 			{
 				ActivateRow(actionsListView.SelectedItem);

@@ -77,7 +77,7 @@ namespace ixrinia.RuntimeClient.TransactionRecorder {
         private void OnSplitterDragCompleted(object sender, DragCompletedEventArgs e) {
             if(ReferenceEquals(sender, Splitter)) {
                 // The height of row 3 after the drag is stored as the new splitter position.
-                SplitterPosition = (int)RootGrid.RowDefinitions[3].ActualHeight;
+                SetCurrentValue(SplitterPositionProperty, (int)RootGrid.RowDefinitions[3].ActualHeight); // keeps the style binding to the options
             }
         }
 
@@ -87,6 +87,8 @@ namespace ixrinia.RuntimeClient.TransactionRecorder {
             // Scrolls the newly selected item into view, also when selection is set in code.
             if(treeViewItem != null && treeViewItem.IsSelected) {
                 treeViewItem.BringIntoView();
+                // A click in the tree selects the item in the view model too (TreeView.SelectedItem cannot be bound).
+                if(DataContext is TransactionRecorderWindowViewModel viewModel && treeViewItem.DataContext is TransactionItemViewModelBase item) viewModel.SelectedItem = item;
             }
         }
     }
