@@ -16,9 +16,9 @@ namespace ixrinia.IDE
     public DetailsPaneView()
     {
       // The commands the selected view model registers reach its sink (CommandSinkBinding.CommandSink in the XAML) through these.
-      CommandBindings.AddRange(new[] { typeof(DeveloperCommands), typeof(DebuggerCommands), typeof(MacroEditorCommands) }
+      CommandBindings.AddRange(new[] { typeof(DeveloperCommands), typeof(DebuggerCommands), typeof(MacroEditorCommands), typeof(RulesCommands) }
         .SelectMany(type => type.GetFields(BindingFlags.Public | BindingFlags.Static)).Select(field => field.GetValue(null)).OfType<ICommand>()
-        .Concat(new ICommand[] { ApplicationCommands.Print, ApplicationCommands.Help, ApplicationCommands.Cut, ApplicationCommands.Copy, ApplicationCommands.Paste, ApplicationCommands.SelectAll, ApplicationCommands.Undo, ApplicationCommands.Redo })
+        .Concat(new ICommand[] { ApplicationCommands.Print, ApplicationCommands.Help, ApplicationCommands.Cut, ApplicationCommands.Copy, ApplicationCommands.Paste, ApplicationCommands.SelectAll, ApplicationCommands.Undo, ApplicationCommands.Redo, ApplicationCommands.New, ApplicationCommands.Delete })
         .Select(command => new CommandSinkBinding { Command = command }).ToArray());
       this.InitializeComponent();
       // Preview handlers run on the tunnelling pass, so Save and SaveAs reach the active
