@@ -44,6 +44,8 @@ namespace ixrinia.RuntimeClient
          InitializeComponent();
          // The session's commands go to its view model's sink (bound in MultiSessionView's template).
          CommandBindings.AddRange(RuntimeCommands.CreateCommandSinkBindings());
+         // The toolbar tray shows the session's main toolbar.
+         DataContextChanged += (sender, e) => MainToolBarTray.ItemsSource = e.NewValue is SessionViewModel session ? new[] { session.ToolBars.MainToolBar } : null;
 
          //
          // Wire up event handler for key strokes to be forwarded to the host

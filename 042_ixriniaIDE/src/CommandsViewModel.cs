@@ -160,9 +160,10 @@ namespace ixrinia.IDE
                         ChangeState = EnumChanged.HasChanged;
                         OnPropertyChanged("MaxCommands");
                         break;
-                    // History edits only mark the view dirty. History itself is not re-raised.
+                    // History edits mark the view dirty; History is re-raised so the list refreshes.
                     case "History":
                         ChangeState = EnumChanged.HasChanged;
+                        OnPropertyChanged("History");
                         break;
                     default:
                         break;
