@@ -523,17 +523,7 @@ namespace ixrinia.ApplicationContext
         [NewlookMethod]
         public virtual void FtpConnect(string name, string connectString)
         {
-            var ftp = m_FtpObjectFactory();
-            try
-            {
-                ftp.Connect(name, ConnectServer.FTP, connectString);
-            }
-            catch
-            {
-                ftp.Dispose();
-                throw;
-            }
-            m_RuntimeEnvironment.Globals.Add(ftp);
+            AddConnected(m_FtpObjectFactory(), name, ConnectServer.FTP, connectString);
         }
 
         /// <summary>
@@ -542,17 +532,25 @@ namespace ixrinia.ApplicationContext
         [NewlookMethod]
         public virtual void RpcConnect(string name, string connectString)
         {
-            var rpc = m_RpcObjectFactory();
+            AddConnected(m_RpcObjectFactory(), name, ConnectServer.UNIT, connectString);
+        }
+
+        /// <summary>
+        /// Connects the object and adds it to the globals; an object that fails to connect is
+        /// disposed.
+        /// </summary>
+        private void AddConnected<T>(T connectObject, string name, ConnectServer server, string connectString) where T : ConnectObject, IDisposable
+        {
             try
             {
-                rpc.Connect(name, ConnectServer.UNIT, connectString);
+                connectObject.Connect(name, server, connectString);
             }
             catch
             {
-                rpc.Dispose();
+                connectObject.Dispose();
                 throw;
             }
-            m_RuntimeEnvironment.Globals.Add(rpc);
+            m_RuntimeEnvironment.Globals.Add(connectObject);
         }
 
         /// <summary>
