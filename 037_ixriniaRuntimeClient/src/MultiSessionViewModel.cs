@@ -516,8 +516,8 @@ namespace ixrinia.RuntimeClient
 			{
 				return resolvedRuntime;
 			}
-			// Every session shares the same MessagePopup instance.
-			var newRuntime = CreateRuntimeControlCallback( CommandLineParameters, session, MessagePopup );
+			// Every session shares the same MessagePopup instance and the shell's menus.
+			var newRuntime = CreateRuntimeControlCallback( CommandLineParameters, session, MessagePopup, Menus );
 			newRuntime.PropertyChanged += OnRuntimeControlPropertyChanged;
 			newRuntime.OpenHostFile += OnRuntimeControlOpenHostFile;
 			newRuntime.ShowScreen += OnRuntimeControlShowScreen;

@@ -172,12 +172,13 @@ namespace ixrinia.RuntimeClient
             builder.RegisterType<RuntimeWindowViewModel>().AsSelf().As<IRuntimeWindow>().SingleInstance();
             builder.RegisterType<MultiSessionViewModel>().AsSelf().As<IRuntimeShell>().InstancePerLifetimeScope();
             // Each runtime control is resolved from the session's own lifetime scope, so
-            // per-session registrations apply. The session and message popup are passed as typed
-            // parameters.
-            builder.Register<CreateRuntimeControlDelegate>(c => (parameters, session, messagePopup) =>
+            // per-session registrations apply. The session, message popup and the shell's menus are
+            // passed as typed parameters.
+            builder.Register<CreateRuntimeControlDelegate>(c => (parameters, session, messagePopup, menus) =>
                 ((IComponentContext)session.LifetimeScope).Resolve<SessionViewModel>(
                     new TypedParameter(typeof(ISession), session),
-                    new TypedParameter(typeof(IMessagePopup), messagePopup)));
+                    new TypedParameter(typeof(IMessagePopup), messagePopup),
+                    new TypedParameter(typeof(IRuntimeMenusViewModel), menus)));
         }
 
         protected override void LoadRuntime(ContainerBuilder builder)

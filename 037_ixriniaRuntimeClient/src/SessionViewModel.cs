@@ -75,6 +75,7 @@ namespace ixrinia.RuntimeClient
 
         protected ISaveScreenHelper SaveScreenHelper { get; }
         private IMessagePopup MessagePopup { get; } 
+        private IRuntimeMenusViewModel Menus { get; }
         private ShowWebHelpHelper ShowWebHelp { get; }
         private RecognitionConfiguration RecognitionConfiguration { get; }
         private CertificateViewModel DisplayCertificate { get; set; }
@@ -592,6 +593,7 @@ namespace ixrinia.RuntimeClient
             IFileDialogService fileDialogService,
             IPrintService printService,
             IMessagePopup messagePopup,
+            IRuntimeMenusViewModel menus,
             CommandLineParameters commandLineParameters,
             RecognitionConfiguration recognitionConfiguration)
         {
@@ -610,6 +612,7 @@ namespace ixrinia.RuntimeClient
             FileDialogService = fileDialogService;
             PrintService = printService;
             MessagePopup = messagePopup;
+            Menus = menus;
             RecognitionConfiguration = recognitionConfiguration;
 
             RuntimeEnvironment.Error += OnRuntimeEnvironmentError;
@@ -2036,6 +2039,8 @@ namespace ixrinia.RuntimeClient
 
             ToolBars.ShowDeveloperTools = hasDeveloperOptions;
             ToolBars.ShowTransactionRecorder = hasEditTransactions;
+            Menus.ShowDeveloperTools = hasDeveloperOptions;
+            Menus.ShowTransactionRecorder = hasEditTransactions;
         }
 
         protected virtual void RegisterCommands()

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
@@ -46,6 +47,10 @@ namespace ixrinia.RuntimeClient
          CommandBindings.AddRange(RuntimeCommands.CreateCommandSinkBindings());
          // The toolbar tray shows the session's main toolbar.
          DataContextChanged += (sender, e) => MainToolBarTray.ItemsSource = e.NewValue is SessionViewModel session ? new[] { session.ToolBars.MainToolBar } : null;
+         // Ctrl+Shift+C opens the console through OpenConsoleCommand (bound in MultiSessionView's template).
+         var openConsole = new KeyBinding { Gesture = new KeyGesture(Key.C, ModifierKeys.Control | ModifierKeys.Shift) };
+         BindingOperations.SetBinding(openConsole, InputBinding.CommandProperty, new Binding(nameof(OpenConsoleCommand)) { Source = this });
+         InputBindings.Add(openConsole);
 
          //
          // Wire up event handler for key strokes to be forwarded to the host
