@@ -128,9 +128,9 @@ namespace ixrinia.SmartFrame
 
         /// <summary>
         /// Each runtime session gets its own container; it is disposed when that session's view
-        /// model closes.
+        /// model closes. The IDE's SmartFrame preview builds its clients here too.
         /// </summary>
-        static IRuntimeClient CreateRuntimeViewModel(SmartFrameWindow window, IRuntimeWindow runtimeWindow, CommandLineParameters commandLineParameters, SmartFrameClientOptions options, IDispatcher dispatcher)
+        public static IRuntimeClient CreateRuntimeViewModel(SmartFrameWindow window, IRuntimeWindow runtimeWindow, CommandLineParameters commandLineParameters, SmartFrameClientOptions options, IDispatcher dispatcher)
         {
             var builder = new ContainerBuilder();
             builder.RegisterModule(new RuntimeApplicationModule(window, commandLineParameters, LicenseSingleton.LicenseProvider, DebugSingleton.LoggerFactory, dispatcher));

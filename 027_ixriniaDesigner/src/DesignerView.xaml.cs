@@ -115,6 +115,11 @@ namespace ixrinia.Designer
 		/// </summary>
 		public DesignerView()
 		{
+			// The commands the view model registers reach its sink (CommandSinkBinding.CommandSink where the view is placed)
+			// through these; Undo and Redo reach it through the preview handlers below.
+			CommandBindings.AddRange(typeof(DesignerCommands).GetFields(BindingFlags.Public | BindingFlags.Static).Select(field => field.GetValue(null)).OfType<ICommand>()
+				.Concat(new ICommand[] { ApplicationCommands.Cut, ApplicationCommands.Copy, ApplicationCommands.Paste, ApplicationCommands.SelectAll, ApplicationCommands.Delete })
+				.Select(command => new CommandSinkBinding { Command = command }).ToArray());
 			InitializeComponent();
 
 			IsHitTestVisible = true;

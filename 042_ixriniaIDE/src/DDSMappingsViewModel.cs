@@ -207,8 +207,8 @@ namespace ixrinia.IDE
 					}
 					// A missing type, length, field, mapto or default attribute, or a bad value,
 					// throws. The catch below then keeps only the rows parsed so far. "datatype"
-					// alone falls back to "A".
-					var model = new FieldMapping(null, (FieldMappingType) Enum.Parse(typeof(FieldMappingType), (string) element.Attribute("type")), type, int.Parse((string) element.Attribute("length")), (string) element.Attribute("field"), (string) element.Attribute("mapto"), (string) element.Attribute("default"));
+					// falls back to "A" and "decimals" to 0.
+					var model = new FieldMapping(null, (FieldMappingType) Enum.Parse(typeof(FieldMappingType), (string) element.Attribute("type")), type, int.Parse((string) element.Attribute("length")), (string) element.Attribute("field"), (string) element.Attribute("mapto"), (string) element.Attribute("default")) { Decimals = (int?) element.Attribute("decimals") ?? 0 };
 					var mapping = new FieldMappingViewModel(model, ValidateFieldName);
 					mapping.Validate();
 					Mappings.Add(mapping);

@@ -6,6 +6,7 @@ using ixrinia.Configuration;
 using ixrinia.IDE;
 using ixrinia.IDE.Dialogs;
 using ixrinia.License;
+using ixrinia.Recognition;
 using ixrinia.Repository;
 using ixrinia.Runtime;
 using ixrinia.RuntimeClient;
@@ -18,7 +19,7 @@ namespace ixrinia.Tests
 {
     /// <summary>
     /// The logic under the IDE's jobs (042) that needs no WPF: a new solution, a macro and its
-    /// breakpoint, and a deployment package. The application graph import runs only through WPF (a progress dialog and
+    /// breakpoint, a form's DDS mappings, and a deployment package. The application graph import runs only through WPF (a progress dialog and
     /// Application.Current.Dispatcher in its worker) and is not tested here.
     /// </summary>
     public class IdeTests : IDisposable
@@ -114,6 +115,23 @@ namespace ixrinia.Tests
                 solution.BreakPoints.Remove(new BreakPoint(name, 0, false));
                 Assert.Empty(new RegistryBreakPointSource(new Registry()).ForRunnable(name, false));
             }
+        }
+
+        [Fact]
+        public void TheDdsMappingsOfAFormReadBackAsTheyWereSet()
+        {
+            // As the Generate DDS tab (GenerateDDSViewModel.DDSMappings over the screen's OA): a new row made a signed
+            // numeric of two decimals is written to the screen's mappings, which the tab reads when the form opens again.
+            var oa = new OpenAccessScreenInfo(new HostObject());
+            var mappings = new DDSMappingsViewModel(oa, null);
+            mappings.AddMappingCommand.Execute(null);
+            mappings.SelectedMapping.FieldName = "AMOUNT";
+            mappings.SelectedMapping.DataTypeDdsCode = "S";
+            mappings.SelectedMapping.Length = 9;
+            mappings.SelectedMapping.Decimals = 2;
+
+            var reopened = new DDSMappingsViewModel(oa, null).Mappings.Single();
+            Assert.Equal(new object[] { "AMOUNT", "S", 9, 2 }, new object[] { reopened.FieldName, reopened.DataTypeDdsCode, reopened.Length, reopened.Decimals });
         }
 
         [Fact]
