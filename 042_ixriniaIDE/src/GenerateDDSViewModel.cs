@@ -146,15 +146,20 @@ namespace ixrinia.IDE
 		/// </summary>
 		public async Task<IList<Result>> GenerateDDSAsync(Connection connection, DdsGenerator ddsGenerator)
 		{
-			string results = await ddsGenerator.GenerateAsync(connection, CancellationToken.None, m_CommonUserConfiguration);
-			GeneratedDDS = new NotifyTaskCompletion<string>(ddsGenerator.GetSourceAsync(connection, ddsGenerator.SourceLibrary, ddsGenerator.SourceFile, ddsGenerator.ObjectFile, CancellationToken.None, m_CommonUserConfiguration));
-			GeneratedCode = new NotifyTaskCompletion<string>(ddsGenerator.GetSourceAsync(connection, ddsGenerator.SourceLibrary, "QRPGOASRC", ddsGenerator.ObjectFile, CancellationToken.None, m_CommonUserConfiguration));
-			// IsGenerating is only cleared on success; if GenerateAsync throws, the throbber stays
-			// visible and the command stays disabled.
-			RequiresAttention = false;
-			IsGenerating = false;
-			GenerateCommand.RaiseCanExecuteChanged();
-			return ParseResults(results);
+			try
+			{
+				string results = await ddsGenerator.GenerateAsync(connection, CancellationToken.None, m_CommonUserConfiguration);
+				GeneratedDDS = new NotifyTaskCompletion<string>(ddsGenerator.GetSourceAsync(connection, ddsGenerator.SourceLibrary, ddsGenerator.SourceFile, ddsGenerator.ObjectFile, CancellationToken.None, m_CommonUserConfiguration));
+				GeneratedCode = new NotifyTaskCompletion<string>(ddsGenerator.GetSourceAsync(connection, ddsGenerator.SourceLibrary, "QRPGOASRC", ddsGenerator.ObjectFile, CancellationToken.None, m_CommonUserConfiguration));
+				RequiresAttention = false;
+				return ParseResults(results);
+			}
+			finally
+			{
+				// IsGenerating is cleared also when GenerateAsync throws, so a failed run can be retried.
+				IsGenerating = false;
+				GenerateCommand.RaiseCanExecuteChanged();
+			}
 		}
 
 		/// <summary>
