@@ -555,12 +555,21 @@ namespace ixrinia.ApplicationContext
 
         /// <summary>
         /// Opens a database connection of the given server type and adds it to the globals under
-        /// its name.
+        /// its name; a connection that fails to connect is disposed.
         /// </summary>
         [NewlookMethod]
         public virtual void DbConnect(string name, int server, string connectString)
         {
             var connection = m_DbObjectDelegate(name, (DBServerType)server, connectString);
+            try
+            {
+                connection.Connect();
+            }
+            catch
+            {
+                connection.Dispose();
+                throw;
+            }
             m_RuntimeEnvironment.Globals.Add(connection);
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Data.Odbc;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -478,6 +479,39 @@ namespace ixrinia.Tests
             Assert.True(provider.RemoveChildSession("Session2"));
             Assert.Equal(1, provider.SessionCount);
             Assert.Throws<ObjectDisposedException>(() => second.LifetimeScope.Resolve<DisplayManager>());
+        }
+
+        [Fact]
+        public void AScriptConnectsToTheDatabaseAndReadsTheRowsOfAQuery()
+        {
+            using (var connection = new OdbcConnection("DSN=ixrinia_test;UID=ixrinia;Password=ixrinia;"))
+            using (var command = new OdbcCommand("DROP TABLE IF EXISTS ixr_customers; CREATE TABLE ixr_customers (id integer, name varchar(20)); INSERT INTO ixr_customers VALUES (?, ?), (?, ?)", connection))
+            {
+                foreach (var value in new object[] { 1, "Ann", 2, "Bob" })
+                {
+                    command.Parameters.Add(new OdbcParameter { Value = value });
+                }
+                connection.Open();
+                command.ExecuteNonQuery();
+            }
+            var script = m_Solution.Repository.RunnableManager.CreateScript("Customers");
+            script.Source = "function names() {\n" +
+                            "  App.DbConnect(\"Shop\", 1, \"DSN=ixrinia_test;UID=ixrinia;Password=ixrinia;\");\n" +
+                            "  var rows = Shop.Open(\"Rows\", \"SELECT id, name FROM ixr_customers ORDER BY id\");\n" +
+                            "  var names = [];\n" +
+                            "  for (rows.Move(1); !rows.EOF; rows.Move(3)) names.push(rows.name);\n" +
+                            "  return names.join(\",\");\n" +
+                            "}\n";
+            m_Solution.Repository.RunnableManager.Save(script);
+            var environment = StartupSession.RuntimeEnvironment;
+            var errors = new List<string>();
+            environment.Error += (context, error) => { errors.Add(error.Description); return ErrorAction.ERROR_ACTION_FAIL_SILENTLY; };
+
+            var result = environment.RuntimeManager.Execute(environment, environment.RunnableManager.Find("Customers"), "names", new object[0], out var names, null, ExecuteOptions.None);
+
+            Assert.Empty(errors);
+            Assert.Equal(ExecuteResult.Success, result);
+            Assert.Equal("Ann,Bob", names);
         }
 
         [Fact]

@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Threading;
 using Acornima;
@@ -73,10 +75,18 @@ namespace ixrinia.WindowsScriptHost
             }
 
             ScriptStarted?.Invoke();
+            Engine engine = null;
+            // A global added while the script runs (App.DbConnect adds its connection) is given
+            // to the engine at once, so the same call can use it by name.
+            NotifyCollectionChangedEventHandler added = (sender, e) => AddGlobals(engine, e.NewItems);
             try
             {
-                m_Engine = new Engine(options => options.CancellationToken(m_Interrupt.Token).CatchClrExceptions());
-                AddGlobals(m_Engine);
+                m_Engine = engine = new Engine(options => options.CancellationToken(m_Interrupt.Token).CatchClrExceptions());
+                AddGlobals(engine, m_Context.Globals?.Globals);
+                if (m_Context.Globals != null)
+                {
+                    m_Context.Globals.CollectionChanged += added;
+                }
 
                 JsValue completion = JsValue.Undefined;
                 foreach (var loaded in m_Scripts.Where(s => IsJScript(LanguageOf(s.Type))))
@@ -124,6 +134,10 @@ namespace ixrinia.WindowsScriptHost
             }
             finally
             {
+                if (m_Context.Globals != null)
+                {
+                    m_Context.Globals.CollectionChanged -= added;
+                }
                 ScriptFinished?.Invoke();
             }
         }
@@ -209,14 +223,14 @@ namespace ixrinia.WindowsScriptHost
             }
         }
 
-        private void AddGlobals(Engine engine)
+        private void AddGlobals(Engine engine, IEnumerable globals)
         {
-            if (m_Context.Globals == null)
+            if (globals == null)
             {
                 return;
             }
 
-            foreach (var global in m_Context.Globals.Globals)
+            foreach (var global in globals)
             {
                 var name = ObjectMetaInfo.GetName(global);
                 if (!string.IsNullOrEmpty(name))
