@@ -5,6 +5,7 @@ using System.Web;
 using System.Web.Hosting;
 using System.Web.Http;
 using System.Web.Http.Dispatcher;
+using System.Web.Http.WebHost;
 using System.Web.Mvc;
 using System.Web.Routing;
 using System.Web.SessionState;
@@ -36,6 +37,14 @@ namespace obderio
                 config.MapHttpAttributeRoutes();
             });
 
+            // The Web API's routes (the only ones yet) give their requests the caller's session.
+            // Their route data always names Web API's own route handler, so each is wrapped in a
+            // route that names one whose handler requires session state.
+            foreach (var route in new List<RouteBase>(RouteTable.Routes))
+            {
+                RouteTable.Routes.Insert(0, new SessionRouteHandler(route));
+            }
+
             GlobalFilters.Filters.Add(new HandleAjaxRequestErrorAttribute());
             GlobalFilters.Filters.Add(new EnumerableValueProviderAttribute());
             ModelBinderProviders.BinderProviders.Add(new FieldModelBinder());
@@ -50,17 +59,6 @@ namespace obderio
                 "Default",
                 "{controller}/{action}/{id}",
                 new { controller = "Session", action = "ActiveSession", id = UrlParameter.Optional });
-        }
-
-        /// <summary>
-        /// The Web API works on the caller's session too.
-        /// </summary>
-        protected void Application_PostAuthorizeRequest()
-        {
-            if (Request.AppRelativeCurrentExecutionFilePath.StartsWith("~/api/", StringComparison.OrdinalIgnoreCase))
-            {
-                Context.SetSessionStateBehavior(SessionStateBehavior.Required);
-            }
         }
 
         /// <summary>
@@ -108,6 +106,43 @@ namespace obderio
         private sealed class ApplicationAssembliesResolver : IAssembliesResolver
         {
             public ICollection<Assembly> GetAssemblies() => new[] { typeof(MvcApplication).Assembly };
+        }
+
+        /// <summary>
+        /// A Web API route whose requests work on the caller's session: their handler requires
+        /// session state, which IIS and Mono both honour. It only matches requests; links are
+        /// made by the route it wraps.
+        /// </summary>
+        private sealed class SessionRouteHandler : RouteBase, IRouteHandler
+        {
+            private readonly RouteBase m_Route;
+
+            public SessionRouteHandler(RouteBase route)
+            {
+                m_Route = route;
+            }
+
+            public override RouteData GetRouteData(HttpContextBase httpContext)
+            {
+                var data = m_Route.GetRouteData(httpContext);
+                if (data?.RouteHandler is HttpControllerRouteHandler)
+                {
+                    data.RouteHandler = this;
+                }
+
+                return data;
+            }
+
+            public override VirtualPathData GetVirtualPath(RequestContext requestContext, RouteValueDictionary values) => null;
+
+            public IHttpHandler GetHttpHandler(RequestContext requestContext) => new SessionControllerHandler(requestContext.RouteData);
+        }
+
+        private sealed class SessionControllerHandler : HttpControllerHandler, IRequiresSessionState
+        {
+            public SessionControllerHandler(RouteData routeData) : base(routeData)
+            {
+            }
         }
     }
 }

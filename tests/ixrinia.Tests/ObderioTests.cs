@@ -27,10 +27,11 @@ namespace ixrinia.Tests
 {
     /// <summary>
     /// The web front end (obderio) as the IDE starts it: its EmbeddedServer on 127.0.0.1 serving the
-    /// 040_obderio folder, with a repository holding a connection to the 5250 host stand-in. Here
-    /// the server has no licence (ObdeRioDeveloperLicense over a local licence that cannot be read),
-    /// so the session monitor allows no browser session: every page that needs one answers with the
-    /// licence error, and the host is never contacted.
+    /// 040_obderio folder, with a repository holding a connection to the 5250 host stand-in and a
+    /// display scaling of 125 %. Here the server has no licence (ObdeRioDeveloperLicense over a
+    /// local licence that cannot be read), so the session monitor allows no browser session: every
+    /// page or API request that needs one answers with the licence error, and the host is never
+    /// contacted.
     /// </summary>
     public class ObderioTests : IClassFixture<ObderioTests.Server>
     {
@@ -66,6 +67,7 @@ namespace ixrinia.Tests
 
                 var settings = new HttpSettings();
                 settings.General.StoredRepositoryShared = sid;
+                settings.Display.ScalingPercentage = 125;
                 Application = new EmbeddedServer(settings, null, ApplicationFolder(), 18100, 18199, false, true);
                 Application.Start();
             }
@@ -186,7 +188,7 @@ namespace ixrinia.Tests
         }
 
         [Fact]
-        public void TheApiCannotOpenItsSessionWithoutALicence()
+        public void TheApiMeetsTheLicenceGateOnTheCallersSession()
         {
             using (var browser = Browser())
             {
@@ -201,11 +203,27 @@ namespace ixrinia.Tests
 
                 foreach (var answer in answers)
                 {
-                    // The controller asks for the caller's session in its constructor; refused, it
-                    // cannot be created.
+                    // The controller opens the caller's session in its constructor; the session
+                    // monitor refuses it, so the controller cannot be created.
                     Assert.Equal(HttpStatusCode.InternalServerError, answer.StatusCode);
-                    Assert.Contains("NewlookApiController", Text(answer));
+                    Assert.Contains("\"ExceptionType\":\"ixrinia.License.LicenseException\"", Text(answer));
                 }
+
+                Assert.Equal(0, m_Server.Host.Connections);
+            }
+        }
+
+        [Fact]
+        public void ThePagesLoadTheScalingOfTheSettings()
+        {
+            using (var browser = Browser())
+            {
+                var page = Text(browser.GetAsync("Session/ActiveSession").Result);
+                var css = string.Concat(System.Text.RegularExpressions.Regex.Matches(page, "<link rel=\"stylesheet\" type=\"text/css\" href=\"([^\"]+)\"")
+                    .Cast<System.Text.RegularExpressions.Match>().Select(link => Text(browser.GetAsync(link.Groups[1].Value.TrimStart('/')).Result)));
+                var start = css.IndexOf(".look-scaled" + Environment.NewLine + "{", StringComparison.Ordinal);
+                Assert.True(start >= 0);
+                Assert.Contains("transform: scale(1.25,1.25);", css.Substring(start, css.IndexOf('}', start) - start));
             }
         }
 

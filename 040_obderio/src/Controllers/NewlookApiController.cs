@@ -4,6 +4,7 @@ using obderio.Web;
 using obderio.Web.Extensions;
 using obderio.Web.Swagger;
 using ixrinia.ApplicationContext;
+using ixrinia.License;
 using ixrinia.Objects;
 using ixrinia.Repository;
 using ixrinia.Repository.Interfaces;
@@ -37,7 +38,7 @@ namespace obderio.Controllers
 
                 return session;
             }
-            catch (Exception)
+            catch (Exception ex) when (!(ex is LicenseException))
             {
                 throw new HttpResponseException(new HttpResponseMessage(HttpStatusCode.NotFound)
                 {
