@@ -95,10 +95,11 @@ namespace Insight_Import_Tool
                 }
                 
             }
-            // Only the base stream is moved; any text the reader has already buffered is not
-            // discarded here.
+            // The base stream is moved back and the text the reader has already buffered is
+            // dropped, so the second pass starts at the first line.
             m_logReader.BaseStream.Seek(0, SeekOrigin.Begin);
             m_logReader.BaseStream.Position = 0;
+            m_logReader.DiscardBufferedData();
         }
 
         /// <summary>

@@ -123,12 +123,13 @@ namespace ixrinia.Configuration
 
             // Rooted paths are kept as given; other paths are passed through
             // DataPathResolver.AbsoluteToRelative before being stored.
+            string previousIniFile = InternalIniFile.FileName;
             InternalIniFile.FileName = Path.IsPathRooted(iniFilePath) ? iniFilePath : DataPathResolver.AbsoluteToRelative(iniFilePath);
 
-            // At this point the shared file already points at the new path, so a failure here
-            // leaves it repointed without a reload.
+            // A refused file puts the previous path back, so it never becomes the settings file.
             if (!IsIniFileValid)
             {
+                InternalIniFile.FileName = previousIniFile;
                 throw new Exception("Invalid settings file: '" + iniFilePath + "'.");
             }
 
@@ -150,6 +151,7 @@ namespace ixrinia.Configuration
             Display.Load();
             General.Load();
             Keyboard.Load();
+            ((IniPreferenceSettings)Preferences).Load();
             LoadPreferenceSettings(Preferences);
         }
 
@@ -196,13 +198,13 @@ namespace ixrinia.Configuration
         }
 
         /// <summary>
-        /// Make a new <see cref="PreferenceSettings" /> object
+        /// Make a new <see cref="IniPreferenceSettings" /> object
         /// </summary>
         protected override PreferenceSettings CreatePreferenceSettings()
         {
             // Reads the INI at creation time, so preferences reflect whichever file is current
             // when the base class first builds them.
-            var preferences = new PreferenceSettings();
+            var preferences = new IniPreferenceSettings(this);
             LoadPreferenceSettings(preferences);
             return preferences;
         }

@@ -338,8 +338,8 @@ namespace ixrinia.Communications
 
         /// <summary>
         /// Field format words are keyed by linear offset. Row 2, column 10 on an 80-column screen
-        /// gives 2*80+10 = 170. The length is passed through unchanged, and the file and builder
-        /// paths pass 0.
+        /// gives 2*80+10 = 170. The length is passed through unchanged, and the builder path
+        /// passes 0.
         /// </summary>
         private void AddFieldFormatWord(int row, int column, uint length, FieldFormatWord ffw, params FieldControlWord[] fcws)
         {
@@ -648,8 +648,7 @@ namespace ixrinia.Communications
                     fcws.Append(string.Format(",C{0:X4}", fcw.RawValue));
                 }
 
-                // The length is written for readability only. ParseLine reads and discards the
-                // third number, so reloaded fields are added with length 0.
+                // ParseLine reads the length back as the third number.
                 writer.Write("UN,{0},{1},{2},F{3:X4}{4}\r\n",
                     row, col, fieldLength, ffw.RawValue, fcws.ToString());
             }
@@ -981,11 +980,11 @@ namespace ixrinia.Communications
                     return true;
 
                 default:
-                    // The field-definition branch reads row, column and length, where length is
-                    // read but ignored. What follows is a comma list of A and F items.
+                    // The field-definition branch reads row, column and length. What follows is
+                    // a comma list of A and F items.
                     row = (int)ParseNum(reader, true);
                     column = (int)ParseNum(reader, true);
-                    ParseNum(reader, false);
+                    uint length = (uint)ParseNum(reader, false);
 
                     // Check the main app is old
                     if (dVersion <= 3.1)
@@ -1000,7 +999,7 @@ namespace ixrinia.Communications
                     // is neither.
                     while (ParseComma(reader))
                     {
-                        if (!ParseAlign(reader) && !ParseFFW(reader, row, column))
+                        if (!ParseAlign(reader) && !ParseFFW(reader, row, column, length))
                         {
                             break;
                         }
@@ -1469,7 +1468,7 @@ namespace ixrinia.Communications
             return false;
         }
 
-        private bool ParseFFW(TextReader reader, int row, int column)
+        private bool ParseFFW(TextReader reader, int row, int column, uint length)
         {
             ParseWhitespace(reader);
 
@@ -1527,8 +1526,7 @@ namespace ixrinia.Communications
                 fcws.Add(fcw);
             }
 
-            // Fields read from a file are stored with length 0.
-            AddFieldFormatWord(row, column, 0, fieldFormatWord, fcws.ToArray());
+            AddFieldFormatWord(row, column, length, fieldFormatWord, fcws.ToArray());
             return true;
         }
 

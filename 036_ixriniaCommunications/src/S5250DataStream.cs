@@ -2141,9 +2141,9 @@ namespace ixrinia.Communications
 					if (stripNulls)
 						while (m_screen[fPos] == 0)
 						{
-							fPos = PrevPos(fPos);
 							if (fPos == pos)
 								return;
+							fPos = PrevPos(fPos);
 						}
 
 				if (!transparentData(f))

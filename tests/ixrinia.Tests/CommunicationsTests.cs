@@ -184,6 +184,22 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public async Task OneCharacterInTheFirstPositionOfAFieldIsSentWithoutTheNullsAfterIt()
+        {
+            using (var host = new FakeHost(SignOnScreen(), new ClientData(new byte[1])))
+            using (var session = NewSession())
+            {
+                await ConnectToSignOnAsync(session, host);
+
+                session.SendString("2", true);
+                session.SendKey(VirtualKey.Return);
+
+                Assert.True(host.Received.TryTake(out var reply, Timeout));
+                Assert.Equal(new byte[] { 6, 24, 0xF1, 0x11, 6, 23, 0xF2, 0xFF, 0xEF }, reply.Skip(10).ToArray());
+            }
+        }
+
+        [Fact]
         public async Task DisconnectRaisesDisconnectedAndEndsTheSession()
         {
             using (var host = new FakeHost(SignOnScreen(), new ClientData(new byte[1])))
@@ -306,6 +322,7 @@ namespace ixrinia.Tests
                 Assert.Equal("User . . :", data.ExtractText(5, 10, 10));
                 var field = data.GetFieldInfo(5, 22);
                 Assert.Equal(5 * 80 + 22, field.Start);
+                Assert.Equal(10, field.Length);
                 Assert.False(field.Ffw.IsBypass);
             }
         }

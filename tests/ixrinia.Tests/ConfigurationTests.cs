@@ -105,6 +105,40 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void PreferencesChangedAsTheIdePageDoesAreSavedToTheSolutionAndReadBack()
+        {
+            var iniFile = NewSolution();
+            // As DeveloperFrameViewModel.ShowPreferenceSettings and PreferencesViewModel.InternalSave.
+            var preferences = (IIniPreferenceSettings)Open(iniFile).Preferences;
+            var other = Open(iniFile);
+            preferences.HelpToolbars = false;
+            preferences.ConfirmExit = false;
+            preferences.IntermediateWait = 250;
+            preferences.Save();
+
+            // The solution opened again in settings that had read it before.
+            other.Load(iniFile);
+            var reloaded = other.Preferences;
+
+            Assert.False(reloaded.HelpToolbars);
+            Assert.False(reloaded.ConfirmExit);
+            Assert.True(reloaded.ConfirmDelete);
+            Assert.Equal(250, reloaded.IntermediateWait);
+        }
+
+        [Fact]
+        public void AFileThatIsNoSolutionIsRefusedAndNotTakenAsTheSettingsFile()
+        {
+            var notASolution = Path.Combine(m_Folder, "Notes.ini");
+            File.WriteAllText(notASolution, "[General]\r\nLabelDescription=Notes\r\n");
+            var settings = new IniSettings(new SolutionUserSettings(), new TestUser());
+
+            Assert.ThrowsAny<Exception>(() => settings.Load(notASolution));
+
+            Assert.Null(settings.IniFile);
+        }
+
+        [Fact]
         public void TheNextSchemeFileCountsTheNumberUp()
         {
             Assert.Equal(Path.Combine(m_Folder, "Dark1.nlg"), IniSettings.MakeNextFile(Path.Combine(m_Folder, "Dark.nlg")));

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Insight_Import_Tool;
 using Xunit;
@@ -31,6 +32,25 @@ namespace ixrinia.Tests
             Assert.Equal("[2021-03-04 10:15:31.410] <used row=\"1\" column=\"11\"/>", lines[2]);
             Assert.Equal("[2021-03-04 10:15:31.400] <sent cursor=\"94\" aidkey=\"Enter\"/>", lines[3]);
             Assert.Equal("[2021-03-04 10:15:32.000] <disconnected/>", lines[4]);
+        }
+
+        [Fact]
+        public void ALogWithItsCcsidBeforeTheScreensConvertsAlike()
+        {
+            string log = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "session.log");
+            string[] lines = File.ReadAllLines(log);
+            string early = Path.GetTempFileName();
+            try
+            {
+                // The ccsid line moves from the end to just after the first line.
+                File.WriteAllLines(early, new[] { lines[0], lines[lines.Length - 1] }.Concat(lines.Skip(1).Take(lines.Length - 2)));
+
+                Assert.Equal(new InsightRecording(log).ToString(), new InsightRecording(early).ToString());
+            }
+            finally
+            {
+                File.Delete(early);
+            }
         }
     }
 }
