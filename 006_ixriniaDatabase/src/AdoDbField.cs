@@ -42,36 +42,36 @@ namespace ixrinia.Database
             switch ((DBTYPEENUM)(int)this.Properties[DbFieldProperty.TYPE])
             {
                 case DBTYPEENUM.DBTYPE_BOOL:
-                    this.SetDataItem(Convert.ToBoolean((object)value));
+                    this.SetDataItem(Convert.ToBoolean(value.ToObject()));
                     break;
                 case DBTYPEENUM.DBTYPE_I2:
-                    this.SetDataItem(Convert.ToInt16((object)value));
+                    this.SetDataItem(Convert.ToInt16(value.ToObject()));
                     break;
                 case DBTYPEENUM.DBTYPE_UI2:
-                    this.SetDataItem(Convert.ToUInt16((object)value));
+                    this.SetDataItem(Convert.ToUInt16(value.ToObject()));
                     break;
                 case DBTYPEENUM.DBTYPE_I4:
-                    this.SetDataItem(Convert.ToInt32((object)value));
+                    this.SetDataItem(Convert.ToInt32(value.ToObject()));
                     break;
                 case DBTYPEENUM.DBTYPE_UI4:
-                    this.SetDataItem(Convert.ToUInt32((object)value));
+                    this.SetDataItem(Convert.ToUInt32(value.ToObject()));
                     break;
                 case DBTYPEENUM.DBTYPE_I8:
-                    this.SetDataItem(Convert.ToInt64((object)value));
+                    this.SetDataItem(Convert.ToInt64(value.ToObject()));
                     break;
                 case DBTYPEENUM.DBTYPE_UI8:
-                    this.SetDataItem(Convert.ToUInt64((object)value));
+                    this.SetDataItem(Convert.ToUInt64(value.ToObject()));
                     break;
                 case DBTYPEENUM.DBTYPE_DECIMAL:
                 case DBTYPEENUM.DBTYPE_NUMERIC:
                 case DBTYPEENUM.DBTYPE_VARNUMERIC:
-                    this.SetDataItem(Convert.ToDecimal((object)value));
+                    this.SetDataItem(Convert.ToDecimal(value.ToObject()));
                     break;
                 case DBTYPEENUM.DBTYPE_STR:
                 case DBTYPEENUM.DBTYPE_WSTR:
                 case DBTYPEENUM.DBTYPE_VARSTR:
                 case DBTYPEENUM.DBTYPE_VARWSTR:
-                    this.SetDataItem(Convert.ToString((object)value));
+                    this.SetDataItem(Convert.ToString(value.ToObject()));
                     break;
                 case DBTYPEENUM.DBTYPE_DATE:
                 // All five date and time codes, FILETIME included, are written as DateTime.
@@ -79,7 +79,7 @@ namespace ixrinia.Database
                 case DBTYPEENUM.DBTYPE_DBDATE:
                 case DBTYPEENUM.DBTYPE_DBTIME:
                 case DBTYPEENUM.DBTYPE_DBTIMESTAMP:
-                    this.SetDataItem(Convert.ToDateTime((object)value));
+                    this.SetDataItem(Convert.ToDateTime(value.ToObject()));
                     break;
                 default:
                     throw new DatabaseException(DbErrorCode.NOTSUPPORTED);

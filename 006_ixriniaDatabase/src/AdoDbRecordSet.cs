@@ -531,8 +531,7 @@ namespace ixrinia.Database {
         public override void AddNew() {
             var row = DataTable.NewRow();
 
-            // The new row is added as Added and is not sent to the database here; Update only
-            // accepts local changes.
+            // The new row is added as Added and is not sent to the database here; Update writes it.
             DataTable.Rows.Add(row);
         }
 
@@ -604,8 +603,46 @@ namespace ixrinia.Database {
             return name;
         }
 
+        /// <summary>
+        /// Writes every row added or changed since the last Update to the table, then accepts the
+        /// changes locally. With no adapter the changes are only local.
+        /// </summary>
         public override void Update() {
+            if (DataAdapter != null) {
+                foreach (DataRow row in DataTable.Rows) {
+                    if (row.RowState == DataRowState.Added || row.RowState == DataRowState.Modified) {
+                        using var command = CreateUpdateCommand(row);
+                        command.Transaction = ((AdoDbConnection)ActiveConnection).Transaction;
+                        command.ExecuteNonQuery();
+                    }
+                }
+            }
+
             DataTable.AcceptChanges();
+        }
+
+        /// <summary>
+        /// The database numbers auto-increment columns itself, so they are never written. An added
+        /// row inserts the other columns that hold a value, so the rest take the table's defaults;
+        /// a changed row sets the other columns and is found by its original primary key.
+        /// </summary>
+        protected IDbCommand CreateUpdateCommand(DataRow row) {
+            var added = row.RowState == DataRowState.Added;
+            var columns = DataTable.Columns.Cast<DataColumn>().Where(column => !column.AutoIncrement && !(added && row.IsNull(column))).ToList();
+            var keys = added ? new DataColumn[0] : DataTable.PrimaryKey;
+            var tableName = GetTableName(DataSet);
+            var command = CreateCommand(added
+                ? @"INSERT INTO " + tableName + @" (" + string.Join(@", ", columns.Select(column => column.ColumnName)) + @") VALUES (" + string.Join(@", ", columns.Select(column => @"?")) + @")"
+                : @"UPDATE " + tableName + @" SET " + string.Join(@", ", columns.Select(column => column.ColumnName + @" = ?")) + @" WHERE " + string.Join(@" AND ", keys.Select(column => column.ColumnName + @" = ?")));
+            // The "?" placeholders bind by position: the values first, then the original keys.
+            foreach (var (column, version) in columns.Select(column => (column, DataRowVersion.Current)).Concat(keys.Select(column => (column, DataRowVersion.Original)))) {
+                var param = command.CreateParameter();
+                param.ParameterName = "@" + column.ColumnName;
+                param.Value = row[column, version];
+                command.Parameters.Add(param);
+            }
+
+            return command;
         }
 
         public override void CancelUpdate() {

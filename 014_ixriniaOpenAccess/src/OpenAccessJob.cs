@@ -94,8 +94,9 @@ namespace ixrinia.OpenAccess
 			isNewMarkerScreen = false;
 
       // The namespace text at row 4, column 29 identifies the marker screen; the comparison
-      // ignores case, and any other screen returns false before job settings are touched.
-      string ns = screenData.ExtractText(4, 29, 38);
+      // ignores case and the blanks around it, and any other screen returns false before job
+      // settings are touched.
+      string ns = screenData.ExtractText(4, 29, 38).Trim();
       if (string.Compare(ns, HttpWwwIxriniaComOpenaccess, StringComparison.OrdinalIgnoreCase) != 0)
         return false;
 

@@ -439,7 +439,8 @@ namespace ixrinia.ApplicationContext
                 var loggerFactory = c.Resolve<ILoggerFactory>();
                 CreateDbConnectionDelegate adoDbDelegate = connectionString => AdoDbConnection.Create(connectionString, loggerFactory);
                 // The older native DDM connection is not built; the managed one serves DDM whatever Features.UseManagedDdm says.
-                var ddmDelegate = (CreateDbConnectionDelegate) (connectionString => c.Resolve<Func<String, DdmDatabaseConnectionV2>>()(connectionString));
+                var createDdmConnection = c.Resolve<Func<String, DdmDatabaseConnectionV2>>();
+                var ddmDelegate = (CreateDbConnectionDelegate) (connectionString => createDdmConnection(connectionString));
                 return new DbConnectionFactory(loggerFactory, new Dictionary<DBServerType, CreateDbConnectionDelegate>
                 {
                     {DBServerType.ADO, adoDbDelegate }, {DBServerType.DDM, ddmDelegate}

@@ -13,6 +13,7 @@ using ixrinia.ApplicationContext;
 using ixrinia.ApplicationContext.Session;
 using ixrinia.Communications;
 using ixrinia.Configuration;
+using ixrinia.Database;
 using ixrinia.Fields;
 using ixrinia.License;
 using ixrinia.Objects;
@@ -478,6 +479,22 @@ namespace ixrinia.Tests
             Assert.True(provider.RemoveChildSession("Session2"));
             Assert.Equal(1, provider.SessionCount);
             Assert.Throws<ObjectDisposedException>(() => second.LifetimeScope.Resolve<DisplayManager>());
+        }
+
+        [Fact]
+        public void TheSessionsConnectionFactoryConnectsToADdmHost()
+        {
+            // The factory pools the connection given back; it closes it when its scope ends.
+            using (var host = new As400RecioTests.DdmHost())
+            using (var scope = StartupSession.LifetimeScope.BeginLifetimeScope())
+            using (var connection = scope.Resolve<IDbConnectionFactory>()
+                .Create(DBServerType.DDM, $"Network Address=127.0.0.1;User ID=tester;Password=secret;Network Port={host.Port};"))
+            {
+                connection.Connect();
+
+                Assert.Equal(System.Data.ConnectionState.Open, connection.State);
+                Assert.Equal("TESTER", host.UserId);
+            }
         }
 
         [Fact]

@@ -37,7 +37,7 @@ namespace ixrinia.Tests
         /// written out in host bytes. It answers the attribute and security exchange, S38OPEN,
         /// S38GETK, S38GET (next) and S38CLOSE; a missing key gets CPF5006.
         /// </summary>
-        private sealed class DdmHost : IDisposable
+        internal sealed class DdmHost : IDisposable
         {
             private const int RecordLength = 29;
             private readonly TcpListener m_Listener = new TcpListener(IPAddress.Loopback, 0);

@@ -42,19 +42,20 @@ namespace ixrinia.Tests
             }
         }
 
-        private static List<int> Ids(string table)
+        /// <summary>The rows of the table read back with a fresh query, as "id name qty".</summary>
+        private static List<string> Rows(string table)
         {
-            var ids = new List<int>();
+            var rows = new List<string>();
             using (var connection = OpenDirect())
-            using (var command = new OdbcCommand("SELECT id FROM " + table + " ORDER BY id", connection))
+            using (var command = new OdbcCommand("SELECT id, name, qty FROM " + table + " ORDER BY id", connection))
             using (var reader = command.ExecuteReader())
             {
                 while (reader.Read())
                 {
-                    ids.Add(reader.GetInt32(0));
+                    rows.Add(string.Join(" ", reader.GetInt32(0), reader.GetString(1), reader.IsDBNull(2) ? "-" : reader.GetInt32(2).ToString()));
                 }
             }
-            return ids;
+            return rows;
         }
 
         private static void CreateTable(string table)
@@ -63,8 +64,8 @@ namespace ixrinia.Tests
             {
                 Execute(connection, "DROP TABLE IF EXISTS " + table);
                 Execute(connection, "CREATE TABLE " + table + " (id serial PRIMARY KEY, name varchar(20), qty integer)");
-                Execute(connection, "INSERT INTO " + table + " VALUES (?, ?, ?), (?, ?, ?), (?, ?, ?)",
-                    1, "alpha", 10, 2, "beta", 20, 3, "gamma", 30);
+                Execute(connection, "INSERT INTO " + table + " (name, qty) VALUES (?, ?), (?, ?), (?, ?)",
+                    "alpha", 10, "beta", 20, "gamma", 30);
             }
         }
 
@@ -94,22 +95,28 @@ namespace ixrinia.Tests
                 recordSet.AddNew();
                 recordSet.Move(DBMoveOption.LAST);
                 recordSet.Fields[1].Value = new Value("delta");
+                recordSet.Move(DBMoveOption.FIRST);
+                recordSet.Move(DBMoveOption.NEXT);
+                recordSet.Fields[2].Value = new Value(25);
                 recordSet.Update();
                 Assert.Equal(4, recordSet.RecordCount);
-                Assert.Equal("delta", Name(recordSet));
+                Assert.Equal(25, (int)recordSet.Fields[2].Value);
+
+                // The added row takes the table's next id; the changed row keeps its own.
+                Assert.Equal(new[] { "1 alpha 10", "2 beta 25", "3 gamma 30", "4 delta -" }, Rows("ixr_items"));
 
                 // A delete in a transaction that is rolled back leaves the table as it was.
                 connection.BeginTransaction();
                 recordSet.Move(DBMoveOption.FIRST);
                 recordSet.Delete();
                 connection.RollbackTransaction();
-                Assert.Equal(new[] { 1, 2, 3 }, Ids("ixr_items"));
+                Assert.Equal(4, Rows("ixr_items").Count);
 
                 // A delete outside a transaction removes that one row from the table.
                 recordSet.Move(DBMoveOption.FIRST);
                 Assert.Equal("beta", Name(recordSet));
                 recordSet.Delete();
-                Assert.Equal(new[] { 1, 3 }, Ids("ixr_items"));
+                Assert.Equal(new[] { "1 alpha 10", "3 gamma 30", "4 delta -" }, Rows("ixr_items"));
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -7,6 +8,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
+using Autofac;
 using ixrinia.Communications;
 using ixrinia.OpenAccess;
 using ixrinia.Recognition;
@@ -193,6 +195,87 @@ namespace ixrinia.Tests
                     await Task.Delay(20);
                 }
                 Assert.Equal("OK", finished);
+            }
+        }
+
+        /// <summary>
+        /// A 5250 host stand-in that sends the start screen of the host's Open Access handler (the
+        /// marker screen: the namespace at row 4, column 29 and the job number at row 6, column 13)
+        /// and then stays connected, taking what the client sends.
+        /// </summary>
+        private sealed class MarkerHost : FakeServerBase
+        {
+            public MarkerHost() : base(IPAddress.Loopback, 0, 0)
+            {
+                StartSessionAsync();
+            }
+
+            protected override FakeSessionBase CreateSession(NetworkStream tcpStream) => new MarkerSession(tcpStream);
+
+            private sealed class MarkerSession : FakeSessionBase
+            {
+                public MarkerSession(NetworkStream tcpStream) : base(tcpStream, NullLoggerFactory.Instance)
+                {
+                }
+
+                public override Task SendInitialScreenAsync()
+                {
+                    var record = new List<byte> { 0, 0, 0x12, 0xA0, 0, 0, 0x04, 0, 0, 0x03, 0x04, 0x40, 0x04, 0x11, 0x00, 0x08, 0x01, 0x07, 0x00, 0x00, 0x00, 0x18, 0x00, 0x00, 0x00 };
+                    foreach (var (row, column, text) in new[] { (5, 30, "http://www.ixrinia.com/openaccess"), (7, 14, "654321") })
+                    {
+                        record.AddRange(new byte[] { 0x11, (byte)row, (byte)column });
+                        record.AddRange(Encoding.GetEncoding(37).GetBytes(text));
+                    }
+                    record.AddRange(new byte[] { 0x04, 0x52, 0x00, 0x00 });
+                    record[0] = (byte)(record.Count >> 8);
+                    record[1] = (byte)record.Count;
+                    record.AddRange(new byte[] { 0xFF, 0xEF });
+                    return SendScreenAsync(new HostData("Marker", record.ToArray()));
+                }
+
+                public override Task<bool> ProcessCommandAsync(byte[] data) => Task.FromResult(true);
+            }
+        }
+
+        [Fact]
+        public void AMarkerScreenFromTheHostSwitchesTheSessionToOpenAccess()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "oa-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var solution = new ApplicationContextTests.TestSolution(folder);
+            var builder = new ContainerBuilder();
+            builder.RegisterModule(new ApplicationContextTests.TestApplicationModule(solution));
+            try
+            {
+                using (var container = builder.Build())
+                using (var webServices = new OpenAccessHost())
+                using (var host = new MarkerHost())
+                using (var session = container.Resolve<IOpenAccessDisplayHostSession>())
+                {
+                    var jobScreen = new TaskCompletionSource<JobData>();
+                    session.Updated += update =>
+                    {
+                        if (update.ScreenData is JobData jobData)
+                            jobScreen.TrySetResult(jobData);
+                    };
+                    var connection = new Connection
+                    {
+                        InternetAddress = "127.0.0.1", TelnetPort = (ushort)host.Port, OpenlookPort = (ushort)webServices.Port,
+                        DeviceType = ConnectionDevices.Display5250, DeviceName = string.Empty, ScreenSize = ScreenSizes.Size24x80,
+                        HostCodePage = 37, TimeoutSeconds = 10
+                    };
+                    Assert.True(session.ConnectAsync(connection).Wait(TimeSpan.FromSeconds(20)));
+
+                    // The job of the marker screen is taken, and the screen comes from the Open Access web service.
+                    Assert.True(jobScreen.Task.Wait(TimeSpan.FromSeconds(20)));
+                    Assert.Equal("654321", session.OpenAccessJob.JobNumber);
+                    AssertCustomerScreen(Apply(jobScreen.Task.Result));
+                }
+            }
+            finally
+            {
+                solution.Repository.Dispose();
+                Directory.Delete(folder, true);
             }
         }
 
