@@ -379,6 +379,12 @@ namespace ixrinia.ApplicationContext
                                     value = (string)xProperty;
                                 }
                             }
+                            else if (propInfo.PropertyType == typeof(LookColor))
+                            {
+                                // Colours are written in their text form (LookColor.ToString),
+                                // which the XSD reader cannot convert; LookColor reads it back.
+                                value = new LookColor((string)xProperty);
+                            }
                             else
                             {
                                 if (xProperty.Value == null)

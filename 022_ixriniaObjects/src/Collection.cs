@@ -637,13 +637,14 @@ public class Collection : ObservableObject, IObjectMetaInfoAccessor, INotifyColl
         }
 
         // The byte list type is built at run time from ItemType, so dynamic dispatch picks its Add
-        // and Serialize; only primitive item types get this far, others return null.
+        // and Serialize; only primitive item types get this far, others return null. The item is
+        // passed as dynamic, so Add is bound to its run-time type (an object argument finds no Add).
         dynamic byteList = Activator.CreateInstance(typeof(ByteList<>).MakeGenericType(list.ItemType));
         // The enumerator already turns the sentinel into null, so the sentinel check below never
         // matches and null items reach the byte list as plain nulls.
         foreach (var item in list)
         {
-            byteList.Add(ReferenceEquals(item, NullObject) ? null : item);
+            byteList.Add(ReferenceEquals(item, NullObject) ? null : (dynamic)item);
         }
 
         return byteList.Serialize();

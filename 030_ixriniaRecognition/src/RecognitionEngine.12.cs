@@ -996,7 +996,8 @@ namespace ixrinia.Recognition
             {
                 HostField field = m_Screen.Fields[i];
 
-                if (field.IsZapped || field.Class == FieldClass.FC_END || field.Type != FieldType.Unknown)
+                // A field added in the editor stays untyped: the form builds it from its class.
+                if (field.IsZapped || field.IsAdded || field.Class == FieldClass.FC_END || field.Type != FieldType.Unknown)
                     continue;
 
                 switch (field.Class)

@@ -30,7 +30,8 @@ namespace ixrinia.Recognition
                 if (i < m_Screen.FieldCount - 1)
                     nextField = m_Screen.Fields[i + 1];
 
-                if (field.Class == FieldClass.Unknown)
+                // Fields added in the editor are built from their class, untyped (see CheckFieldTypes).
+                if (field.Class == FieldClass.Unknown || field.IsAdded)
                     continue;
 
                 // Zap FC's if not showing choices

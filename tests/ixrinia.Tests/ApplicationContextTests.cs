@@ -8,6 +8,8 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading.Tasks;
+using System.Xml;
+using System.Xml.Serialization;
 using Autofac;
 using ixrinia.ApplicationContext;
 using ixrinia.ApplicationContext.Session;
@@ -498,6 +500,66 @@ namespace ixrinia.Tests
             grid.Source = "customers";
             var database = Assert.Throws<NewlookRuntimeEnumException<RuntimeErrors>>(() => grid.DataBind());
             Assert.Equal((int)RuntimeErrors.LicenseMissing78, database.ErrorCode);
+        }
+
+        /// <summary>
+        /// A form made in the IDE (AddedFormsSelector.NewItem: a design screen), with the canvas layout.
+        /// </summary>
+        private static Screen DesignForm(ApplicationInstance instance) =>
+            instance.ScreenFactory.CreateScreen(new CreateScreenOptions { IsDesignMode = true, Layout = LayoutEngine.Canvas });
+
+        [Fact]
+        public void AFormWithSeveralControlsIsSavedAsAndReopens()
+        {
+            using (var instance = new TestInstance(m_Solution))
+            {
+                var form = DesignForm(instance);
+                // As DesignerViewModel.AddControl inserts controls (a caption for those that have
+                // one); then they are put in the reverse stacking order.
+                var types = new[] { ControlType.TextBox, ControlType.Label, ControlType.CommandButton, ControlType.CheckBox };
+                var controls = types.Select((type, i) => form.Controls.Add(string.Empty, type,
+                    ObjectMetaInfoRegistry.Get(type).Properties.Find("Caption") != null ? "Caption" : null, 10, 10 + 30 * i, 100, 20, null)).ToList();
+                controls.ForEach(control => control.ZOrder = types.Length - controls.IndexOf(control));
+
+                // As FormDetailsViewModel.SaveForm with Save As: the ID is extracted, then the form saved under it.
+                var screenID = new ScreenID { Name = "Orders", AnyClient = true };
+                Assert.True(form.ExtractScreenID(screenID));
+                form.SaveAs(m_Solution.Repository, screenID);
+
+                // As FormsSelector opens a saved added form: the same controls in the same order.
+                var reopened = instance.ScreenFactory.DesignScreen(m_Solution.Repository.ScreenIDs.Single(id => id.Name == "Orders"));
+                Assert.Equal(controls.Select(control => control.ID).Reverse(), reopened.ZOrder);
+                Assert.Equal(controls.Select(control => control.ID + " " + control.Type), reopened.Controls.Cast<IField>().OrderBy(control => control.ID).Select(control => control.ID + " " + control.Type));
+            }
+        }
+
+        [Fact]
+        public void CopiedControlsPasteWithTheirColours()
+        {
+            using (var instance = new TestInstance(m_Solution))
+            {
+                var form = DesignForm(instance);
+                var text = (Field)form.Controls.Add(string.Empty, ControlType.TextBox, null, 10, 10, 100, 20, null);
+                var button = (Field)form.Controls.Add(string.Empty, ControlType.CommandButton, "Caption", 10, 40, 100, 20, null);
+                text.BackColor = LookColor.RGB(0x12, 0x34, 0x56);
+                button.BackColor = new LookColor(ixrinia.Utilities.SystemColors.ButtonFace);
+
+                // As DesignerViewModel.DoCopy: the selection as XML of XmlFieldSerializers.
+                var copied = new[] { text, button }.Select(field => new XmlFieldSerializer(field, true, true)).ToList();
+                var clipboard = new StringWriter();
+                using (var writer = new XmlTextWriter(clipboard))
+                    new XmlSerializer(copied.GetType()).Serialize(writer, copied);
+
+                // As DoPaste and PasteField: read back, each made a control of the form.
+                List<XmlFieldSerializer> read;
+                using (var reader = new XmlTextReader(new StringReader(clipboard.ToString())) { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null })
+                    read = (List<XmlFieldSerializer>)new XmlSerializer(typeof(List<XmlFieldSerializer>)).Deserialize(reader);
+                var pasted = read.Select(serializer => (Field)serializer.ToField(form, null)).ToList();
+
+                Assert.Equal(new[] { text.GetType(), button.GetType() }, pasted.Select(field => field.GetType()));
+                Assert.Equal(new[] { text.BackColor, button.BackColor }, pasted.Select(field => field.BackColor));
+                Assert.Equal(4, form.Controls.Cast<IField>().Select(field => field.ID).Distinct().Count());
+            }
         }
     }
 }
