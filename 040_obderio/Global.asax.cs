@@ -5,6 +5,7 @@ using System.Web;
 using System.Web.Hosting;
 using System.Web.Http;
 using System.Web.Http.Dispatcher;
+using System.Web.Http.ExceptionHandling;
 using System.Web.Http.WebHost;
 using System.Web.Mvc;
 using System.Web.Routing;
@@ -15,6 +16,7 @@ using obderio.Web;
 using obderio.Web.Attributes;
 using obderio.Web.Extensions;
 using obderio.Web.Helpers;
+using ixrinia.License;
 
 namespace obderio
 {
@@ -34,6 +36,7 @@ namespace obderio
             GlobalConfiguration.Configure(config =>
             {
                 config.Services.Replace(typeof(IAssembliesResolver), new ApplicationAssembliesResolver());
+                config.Services.Replace(typeof(IExceptionHandler), new LicenceRefusalHandler());
                 config.MapHttpAttributeRoutes();
             });
 
@@ -136,6 +139,21 @@ namespace obderio
             public override VirtualPathData GetVirtualPath(RequestContext requestContext, RouteValueDictionary values) => null;
 
             public IHttpHandler GetHttpHandler(RequestContext requestContext) => new SessionControllerHandler(requestContext.RouteData);
+        }
+
+        /// <summary>
+        /// The licence gate's refusal of an API request is not made a Web API error answer: it goes
+        /// on to Application_Error, which answers with the licence page as it does for the pages.
+        /// </summary>
+        private sealed class LicenceRefusalHandler : ExceptionHandler
+        {
+            public override void Handle(ExceptionHandlerContext context)
+            {
+                if (context.Exception.GetBaseException() is LicenseException)
+                {
+                    context.Result = null;
+                }
+            }
         }
 
         private sealed class SessionControllerHandler : HttpControllerHandler, IRequiresSessionState

@@ -204,9 +204,9 @@ namespace ixrinia.Tests
                 foreach (var answer in answers)
                 {
                     // The controller opens the caller's session in its constructor; the session
-                    // monitor refuses it, so the controller cannot be created.
-                    Assert.Equal(HttpStatusCode.InternalServerError, answer.StatusCode);
-                    Assert.Contains("\"ExceptionType\":\"ixrinia.License.LicenseException\"", Text(answer));
+                    // monitor refuses it, and the answer is the pages' licence page.
+                    Assert.Equal(HttpStatusCode.OK, answer.StatusCode);
+                    Assert.Contains("look-license-error", Text(answer));
                 }
 
                 Assert.Equal(0, m_Server.Host.Connections);

@@ -46,7 +46,8 @@ namespace obderio.Controllers
         /// <returns>Returns the Error ActionResult.</returns>
         public ActionResult GlobalError(int statusCode, Exception exception)
         {
-            if (IsEmbedded && exception is LicenseException)
+            // An API request's refusal comes wrapped by the Web API's controller activator.
+            if (IsEmbedded && exception?.GetBaseException() is LicenseException)
             {
                 return EmbeddedRemoteAccessError(exception);
             }
