@@ -633,37 +633,50 @@ namespace ixrinia.Communications.Legacy
                 this.m_bScreenChanged = true;
                 if (this.m_bFormatted)
                 {
-                    if (this.m_screen[0] < 32u || this.m_screen[0] > 63u)
+                    int baddr = 0;
+                    while (this.m_screen[baddr] < 32u || this.m_screen[baddr] > 63u)
                     {
-                        this.incBA(0);
-                    }
-                    if ((this.m_screen[0] & 0x20) == 0)
-                    {
-                        bool cursorSet = false;
-                        this.mdt_clear(0);
-                        do
+                        baddr = this.incBA(baddr);
+                        if (baddr == 0)
                         {
-                            this.incBA(0);
-                            if (!cursorSet)
-                            {
-                                base.SetCursor(0);
-                                cursorSet = true;
-                            }
-                            if (this.m_screen[0] < 32u || this.m_screen[0] > 63u)
-                            {
-                                this.m_iWritepos = 0;
-                                base.writec(0);
-                            }
+                            break;
                         }
-                        while (this.m_screen[0] < 32u || this.m_screen[0] > 63u);
                     }
-                    else
+                    int sbaddr = baddr;
+                    bool cursorSet = false;
+                    do
                     {
-                        do
+                        if ((this.m_screen[baddr] & 0x20) == 0)
                         {
-                            this.incBA(0);
+                            this.mdt_clear(baddr);
+                            do
+                            {
+                                baddr = this.incBA(baddr);
+                                if (!cursorSet)
+                                {
+                                    base.SetCursor(baddr);
+                                    cursorSet = true;
+                                }
+                                if (this.m_screen[baddr] < 32u || this.m_screen[baddr] > 63u)
+                                {
+                                    this.m_iWritepos = baddr;
+                                    base.writec(0);
+                                }
+                            }
+                            while (this.m_screen[baddr] < 32u || this.m_screen[baddr] > 63u);
                         }
-                        while (this.m_screen[0] < 32u || this.m_screen[0] > 63u);
+                        else
+                        {
+                            do
+                            {
+                                baddr = this.incBA(baddr);
+                            }
+                            while (this.m_screen[baddr] < 32u || this.m_screen[baddr] > 63u);
+                        }
+                    }
+                    while (baddr != sbaddr);
+                    if (!cursorSet)
+                    {
                         base.SetCursor(0);
                     }
                 }
@@ -857,7 +870,7 @@ namespace ixrinia.Communications.Legacy
                 {
                     int fieldStart = m_fft.FieldStart(field);
                     int i = fieldStart;
-                    while (m_screen[i] < 32 || m_screen[i] >= 64)
+                    while (i < m_Client.Rows * m_Client.Columns && (m_screen[i] < 32 || m_screen[i] >= 64))
                     {
                         ITelnetClient client = m_Client;
                         int columns = m_Client.Columns;
@@ -943,16 +956,23 @@ namespace ixrinia.Communications.Legacy
         {
             using (new HostDataStream.Lock(this))
             {
-                this.incBA(baddr0);
-                if (this.m_screen[baddr0] < 32u || this.m_screen[baddr0] > 63u || (this.m_screen[baddr0] & 32) != 0)
+                int baddr = baddr0;
+                do
                 {
-                    return 0;
+                    baddr = this.incBA(baddr);
+                    if (this.m_screen[baddr] < 32u || this.m_screen[baddr] > 63u || this.m_fft.FFW(this.m_fft.Fld((uint)(baddr + 1))).Bypass != 0u)
+                    {
+                        continue;
+                    }
+                    int next = this.incBA(baddr);
+                    if (this.m_screen[next] >= 32u && this.m_screen[next] <= 63u)
+                    {
+                        continue;
+                    }
+                    return next;
                 }
-                if (this.m_screen[baddr0] >= 32u && this.m_screen[baddr0] <= 63u)
-                {
-                    return 0;
-                }
-                return baddr0;
+                while (baddr != baddr0);
+                return 0;
             }
         }
 
