@@ -88,10 +88,23 @@ namespace ixrinia.Controls
             m_Grid = (Grid)GetTemplateChild("PART_Grid");
             if (m_Grid != null)
             {
+                var selectedColor = SelectedColor.ToMediaColor();
+                var matched = false;
                 foreach (var child in m_Grid.Children)
                 {
                     if (child is RadioButton swatchButton)
                     {
+                        // The current colour is synced before the handler is attached, so no
+                        // Checked notification is raised for it.
+                        if (!matched && swatchButton.Background is SolidColorBrush swatchBrush && selectedColor.Equals(swatchBrush.Color))
+                        {
+                            swatchButton.IsChecked = true;
+                            matched = true;
+                        }
+                        else if (swatchButton.IsChecked == true)
+                        {
+                            swatchButton.IsChecked = false;
+                        }
                         // Handlers are attached on each template application and never removed, so
                         // reapplying the same grid's template subscribes a button twice.
                         swatchButton.Checked += OnSwatchButtonChecked;
