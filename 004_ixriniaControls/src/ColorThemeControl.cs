@@ -58,7 +58,7 @@ namespace ixrinia.Controls
             // unchecked.
             if (sd.m_Grid != null)
             {
-                Color bc = sd.SelectedColor!.ToMediaColor();
+                Color? bc = sd.SelectedColor?.ToMediaColor();
                 foreach (Object? child in sd.m_Grid.Children)
                 {
                     RadioButton? rb = child as RadioButton;
