@@ -131,6 +131,10 @@ namespace ixrinia.Controls
 
             // Names that match no public property, such as an empty name meaning "all changed",
             // find nothing and trigger no validation.
+            if (e.PropertyName == null)
+            {
+                return;
+            }
             var propertyInfo = m_ItemDataContext.GetType().GetProperty(e.PropertyName);
             if (propertyInfo != null)
             {
