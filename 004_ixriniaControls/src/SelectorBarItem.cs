@@ -588,9 +588,9 @@ namespace ixrinia.Controls
                     if (popup != null)
                     {
                         SelectorBar selectorBar = popup.ChildSelectorBar;
-                        if (selectorBar != null)
+                        if (selectorBar != null && selectorBar.Items.Count > 0)
                         {
-                            (selectorBar.Items[0] as SelectorBarItem).Focus();
+                            (selectorBar.Items[0] as SelectorBarItem)?.Focus();
                         }
                     }
                     e.Handled = true;
