@@ -194,6 +194,8 @@ namespace ixrinia.Controls
 
             // A backward search with no earlier match, or after a miss (-1), starts from the last
             // character.
+            if (m_FindOffset >= documentText.Length)
+                m_FindOffset = -1;
             if (direction == LogicalDirection.Backward && m_FindOffset <= 0)
             {
 				m_FindOffset = documentText.Length - 1;
@@ -285,6 +287,6 @@ namespace ixrinia.Controls
 			return null;
 		}
 
-		private int m_FindOffset;
+		private int m_FindOffset = -1;
 	}
 }
