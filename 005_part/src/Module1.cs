@@ -3170,8 +3170,8 @@ internal unsafe partial class Module1
             {
                 if (cch < 0)
                 {
-                    sbyte* end = dest;
-                    if (*dest != 0)
+                    sbyte* end = (sbyte*)buffer;
+                    if (*end != 0)
                     {
                         do
                         {
@@ -3180,7 +3180,7 @@ internal unsafe partial class Module1
                         while (*end != 0);
                     }
 
-                    cch = (int)((nint)end - (nint)dest + 1);
+                    cch = (int)((nint)end - (nint)buffer + 1);
                 }
 
                 strncpy(dest, (sbyte*)buffer, (uint)cch);
