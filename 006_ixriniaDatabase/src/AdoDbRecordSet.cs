@@ -448,7 +448,7 @@ namespace ixrinia.Database {
                 case DBSeekOption.FIRSTEQ: {
                     // The key is inserted into the filter expression unquoted, so it must already
                     // be a literal valid in a DataTable expression.
-                    var filter = "key == " + key;
+                    var filter = "key = " + key;
                     var foundRows = DataTable.Select(filter);
                     if (foundRows.Length == 0) {
                         break;
@@ -468,7 +468,7 @@ namespace ixrinia.Database {
                 }
 
                 case DBSeekOption.LASTEQ: {
-                    var filter = "key == " + key;
+                    var filter = "key = " + key;
                     var foundRows = DataTable.Select(filter);
                     if (foundRows.Length == 0) {
                         break;
