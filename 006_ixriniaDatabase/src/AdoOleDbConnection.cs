@@ -187,6 +187,7 @@ namespace ixrinia.Database {
                 if (field == null) return;
 
                 var modeValue = field.ToString();
+                if (int.TryParse(modeValue, out _)) return;
                 var values = Enum.GetValues(typeof(ModeType));
                 // Reversed so later enum members are matched first. Their display names must be
                 // removed before shorter names they contain are tried. For example, matching
