@@ -47,7 +47,7 @@ namespace ixrinia.Database
             stopWatch.Start();
             try
             {
-                InnerLoad(loadRowCallback, CancellationToken.None);
+                InnerLoad(loadRowCallback, cancellationToken);
             }
             finally
             {
@@ -72,7 +72,7 @@ namespace ixrinia.Database
                     loadRowCallback(rowIndex, data);
 
                     rowIndex++;
-                } while (this.TryMove(DBMoveOption.NEXT) && !EOF);
+                } while (!cancellationToken.IsCancellationRequested && this.TryMove(DBMoveOption.NEXT) && !EOF);
             }
 
             // Rewinds to the first row so the caller does not find the cursor left at the end.
