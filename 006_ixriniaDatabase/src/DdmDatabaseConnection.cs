@@ -161,7 +161,7 @@ namespace ixrinia.Database
                 // A zero handle means failure. The cause is read from the library's last-error
                 // state, and codes that are not treated as errors fall through to the assignments
                 // below.
-                if (handle.ToInt32() == 0)
+                if (handle == IntPtr.Zero)
                 {
                     ThrowIfLastDDMCallInError();
                 }
@@ -438,16 +438,23 @@ namespace ixrinia.Database
                     break;
             }
             var handle = D.Database.OpenFile(m_Handle, source, D.FileType.KEYED, openType, D.CommitLockLevel.COMMIT_LOCK_LEVEL_DEFAULT, m_BinAsChar!=0);
-            if (handle.ToInt32() == 0)
+            if (handle == IntPtr.Zero)
             {
                 ThrowIfLastDDMCallInError();
             }
-            // If locking fails, the file is closed before the error is raised, so no native file
+            // If locking fails, the file is closed as the error is raised, so no native file
             // handle is left open.
             if (lockType != D.LockType.NO_LOCK && D.Database.Lock(handle, lockType) != D.ReturnCode.NOERROR)
             {
-                D.Database.CloseFile(handle);
-                ThrowIfLastDDMCallInError();
+                try
+                {
+                    ThrowIfLastDDMCallInError();
+                }
+                finally
+                {
+                    D.Database.CloseFile(handle);
+                }
+                throw new DatabaseException(DbErrorCode._ERROR);
             }
             // The record set starts positioned on the first record.
             D.Database.MoveFirst(handle);
