@@ -50,8 +50,7 @@ public class DdmDatabaseField : DbField
                 break;
             case DBTYPEENUM.DBTYPE_DECIMAL:
             case DBTYPEENUM.DBTYPE_NUMERIC:
-                // The decimal branch writes 0 and does not use the incoming value.
-                decimal dec = 0.0m;
+                decimal dec = (decimal) value;
                 SetFieldDecimal(dec);
                 break;
             case DBTYPEENUM.DBTYPE_STR:
@@ -298,8 +297,8 @@ public class DdmDatabaseField : DbField
                 }
 
                 // Time values are given the date 0001-01-01. Microseconds are turned into
-                // milliseconds by multiplying by 1000.
-                dt = new ixrinia.Utilities.DateTime(new System.DateTime(1, 1, 1, hour, minute, second, microsecond * 1000));
+                // milliseconds by dividing by 1000.
+                dt = new ixrinia.Utilities.DateTime(new System.DateTime(1, 1, 1, hour, minute, second, microsecond / 1000));
                 break;
             
             case DBTYPEENUM.DBTYPE_DBTIMESTAMP:
