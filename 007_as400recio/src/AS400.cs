@@ -58,6 +58,8 @@ public class AS400 : Object {
 		vrm_ = systemObject.vrm_;
 		ccsid_ = systemObject.ccsid_;
 		nPort_ = systemObject.nPort_;
+		secure_ = systemObject.secure_;
+		m_CreateTcpClientCallback = systemObject.m_CreateTcpClientCallback;
 	}
 
 	public override void Dispose() {
