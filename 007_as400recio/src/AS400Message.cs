@@ -77,6 +77,7 @@ public class AS400Message : Object
 		// The CString and CTime references are shared with the source, while the substitution
 		// bytes are copied.
 		msgFile_         = message.msgFile_;
+		msgReply_        = message.msgReply_;
 		msgID_           = message.msgID_;
 		msgLib_          = message.msgLib_;
 		msgSeverity_     = message.msgSeverity_;
@@ -98,6 +99,7 @@ public class AS400Message : Object
 		msgType_         = message.msgType_;
 		msgHelp_         = message.msgHelp_;
 		calendar_        = message.calendar_;
+		msgReply_        = message.msgReply_;
 		return this;
 	}
 
