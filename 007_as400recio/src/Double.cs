@@ -17,7 +17,8 @@ namespace as400recio
 			double dValue;
 			// If the text does not parse, the value stays 0.0 and no error is raised.
 			if(double.TryParse(
-			   value.c_str(), out dValue)) {
+			   value.c_str(), NumberStyles.Float | NumberStyles.AllowThousands,
+			   CultureInfo.InvariantCulture, out dValue)) {
 			   m_value = dValue;
 			}
 		}
