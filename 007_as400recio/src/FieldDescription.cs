@@ -153,23 +153,23 @@ namespace as400recio
 		}
 
 		/// <summary>
-		/// Keywords come in a fixed order: ALIAS, ALWNULL, COLHDG, REFFLD, TEXT. Only ALWNULL ends
-		/// with a space, so the other keywords follow on without one.
+		/// Keywords come in a fixed order: ALIAS, ALWNULL, COLHDG, REFFLD, TEXT. Each keyword ends
+		/// with a space, so the keywords stay separated.
 		/// </summary>
 		public CString getFieldFunctions()
 		{
 			CString fieldFunctions = new CString();
 
 			if (alias_.Compare("") != 0)
-				fieldFunctions = fieldFunctions + "ALIAS(" + alias_ + ")";
+				fieldFunctions = fieldFunctions + "ALIAS(" + alias_ + ") ";
 			if (allowNull_)
 				fieldFunctions = fieldFunctions + "ALWNULL ";
 			if (columnHeading_.Compare("") != 0)
-				fieldFunctions = fieldFunctions + "COLHDG(" + columnHeading_ + ")";
+				fieldFunctions = fieldFunctions + "COLHDG(" + columnHeading_ + ") ";
 			if (refFld_.Compare("") != 0)
-				fieldFunctions = fieldFunctions + "REFFLD(" + refFld_ + ")";
+				fieldFunctions = fieldFunctions + "REFFLD(" + refFld_ + ") ";
 			if (text_.Compare("") != 0)
-				fieldFunctions = fieldFunctions + "TEXT(" + text_ + ")";
+				fieldFunctions = fieldFunctions + "TEXT(" + text_ + ") ";
 			return new CString(fieldFunctions);
 		}
 
