@@ -110,7 +110,13 @@ namespace as400recio {
 							equal = false;
 						}
 					}
-					else if (key[i] != recKey[i]) {
+					else if (key[i] is Number && recKey[i] is Number) {
+						// Other numbers (binary, float, double) are compared by value.
+						if (!((Number)key[i]).toString().Equals(((Number)recKey[i]).toString())) {
+							equal = false;
+						}
+					}
+					else if (!object.Equals(key[i], recKey[i])) {
 						equal = false;
 					}
 				}
