@@ -427,6 +427,11 @@ namespace as400recio
                     request = DDMRequestDataStream.getRequestS38GETD(dclName_, pRecordFormat_, 8, 3, 0, recordNumber, system_);
                 sendRequestAndReceiveReplies(request, server_.newCorrelationId());
                 request = null;
+                int rc = replys_[0].getCodePoint();
+                if ((rc == 0xD402) && (replys_.GetSize() > 1))
+                    handleErrorReply(replys_, 1);
+                else if (rc != 0xD405)
+                    handleErrorReply(replys_, 0);
                 CArray<Record> records = new CArray<Record>();
                 // As in positionCursorInFile, only the first parsed record is returned.
                 processReadReply(replys_, records);
