@@ -580,8 +580,6 @@ namespace as400recio
             CArray<CString> keyFieldNames = pRecordFormat_.getKeyFieldNames();
             for (int i = 0; i < numberOfKeyFields; i++)
             {
-                // keyFieldNames is the format's shared names buffer, which getFieldNames also
-                // overwrites.
                 keyFields[i] = this.getField(keyFieldNames[i]);
             }
 
@@ -988,8 +986,8 @@ namespace as400recio
                                 throw new Exception("Could not cast pfd to AS400Text");
 
                             // The length is the depended-on value, and the new text type is built
-                            // with CCSID 0 rather than the original field's encoding.
-                            tempDataType = new AS400Text(originalOffset, 0, 'A');
+                            // with the original field's encoding.
+                            tempDataType = new AS400Text(originalOffset, ((AS400Text)dt).getCcsid(), 'A');
                         }
 
                         // The new data type is stored in the shared field description, so it
@@ -1069,9 +1067,8 @@ namespace as400recio
             }
             else
             {
-                // The copy length is the size of contents, not the record length, so contents
-                // longer than the record, or any offset above 0, overruns the buffer.
-                _System.arraycopy(contents, offset, as400Data_, 0, contents.GetSize());
+                // The copy length is the record length, as in the constructor.
+                _System.arraycopy(contents, offset, as400Data_, 0, as400Data_.GetSize());
                 for (int k = 0; k < isConvertedToCpp_.GetSize(); k++)
                 {
                     isConvertedToCpp_[k] = false;
@@ -1174,10 +1171,14 @@ namespace as400recio
             }
 
             fields_[index] = pValue;
-            // A non-null value never clears a null flag set earlier.
+            // A non-null value clears a null flag set earlier.
             if (pValue == null)
             {
                 nullFieldMap_[index] = true;
+            }
+            else
+            {
+                nullFieldMap_[index] = false;
             }
 
             // The supplied object is kept by reference and becomes the cached value.
