@@ -193,7 +193,7 @@ namespace as400recio
         public CArray<CString> getFieldNames()
         {
             int numberOfNames = fieldDescriptions_.GetSize();
-            // names is shared with getKeyFieldNames, so each call overwrites what the other
+            // names is reused by each call, so a later call overwrites what an earlier one
             // returned.
             names.SetSize(numberOfNames);
             for (int i = 0; i < numberOfNames; i++)
@@ -332,14 +332,15 @@ namespace as400recio
         public CArray<CString> getKeyFieldNames()
         {
             int numberOfKeyFields = keyFieldDescriptions_.GetSize();
-            // The array is the shared names buffer, so results from getFieldNames are overwritten.
-            names.SetSize(numberOfKeyFields);
+            // A new array is built on each call, so results from getFieldNames are left intact.
+            CArray<CString> keyNames = new CArray<CString>();
+            keyNames.SetSize(numberOfKeyFields);
             for (int i = 0; i < numberOfKeyFields; i++)
             {
-                names[i] = keyFieldDescriptions_[i].getFieldName();
+                keyNames[i] = keyFieldDescriptions_[i].getFieldName();
             }
 
-            return names;
+            return keyNames;
         }
 
         /*
