@@ -58,9 +58,9 @@ namespace as400recio
         /// <param name="anArray">The CObArray into which the components get copied.</param>
         public void copyInto(CObArray anArray)
         {
-            // This copies every slot up to capacity, not only the elementCount_ used ones, so
-            // anArray must accept indexes up to capacity() - 1. It fills from the last index down.
-            int n = (int)data_.GetSize();
+            // This copies only the elementCount_ used slots, so anArray must accept indexes up to
+            // size() - 1. It fills from the last index down.
+            int n = elementCount_;
             while (n-- > 0)
                 anArray[n] = data_.GetAt((int)n);
         }
@@ -85,8 +85,10 @@ namespace as400recio
         /// <param name="newSize">The new size</param>
         public void setSize(int newSize)
         {
-            // This changes capacity() only; size() keeps returning elementCount_.
+            // This changes capacity(); size() is lowered only when newSize is below elementCount_.
             data_.SetSize((int)newSize, -1);
+            if (newSize < elementCount_)
+                elementCount_ = newSize;
         }
 
         /// <summary>
