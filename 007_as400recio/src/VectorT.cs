@@ -158,7 +158,7 @@ namespace as400recio
 		public void removeElementAt(int index)
 		{
 			// Shifts later elements down and lowers the capacity by one along with the count.
-			data_.RemoveAt(index, 0);
+			data_.RemoveAt(index, 1);
 			elementCount_--;
 		}
 
