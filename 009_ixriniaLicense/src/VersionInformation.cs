@@ -2,6 +2,7 @@ using ixrinia.Utilities;
 using ixrinia.Utilities.Logging;
 using System;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace ixrinia.License
 {
@@ -23,9 +24,9 @@ namespace ixrinia.License
          get
          {
             string buildDate = ixrinia.Version.NewlookVersion.GetBuildDate();
-            // Takes the four characters starting at index 7 of the build date as the final year,
-            // so the build date string must be at least 11 characters long.
-            return "1995-" + buildDate.Substring(7, 4);
+            // Takes the first run of four digits in the build date as the final year,
+            // so the build date string must contain a four-digit year.
+            return "1995-" + Regex.Match(buildDate, @"\d{4}").Value;
          }
       }
       public ProductType ProductType { get; }
