@@ -62,14 +62,14 @@ namespace ixrinia.Version
                 if (v2Split.Count == i) return 1;
                 if (v1Split[i] == v2Split[i]) continue;
                 // In lexicographical mode the ordinal check runs first, so "9" beats "10" there.
-                // Numeric comparison only decides when that check returns false.
+                // Numeric comparison decides only outside that mode.
                 if (Lexicographical && string.CompareOrdinal(v1Split[i], v2Split[i]) > 0)
                 {
                     return 1;
                 }
                 else
                 {
-                    if (CompareVersionNumber(v1Split[i], v2Split[i]))
+                    if (!Lexicographical && CompareVersionNumber(v1Split[i], v2Split[i]))
                         return 1;
                 }
 
