@@ -171,7 +171,10 @@ namespace ixrinia.Utilities
 						// the new model; otherwise a new one is converted.
 						var viewModelBase = viewModel as ViewModelBase<TModelItem>;
 						if (viewModelBase != null)
+						{
 							viewModelBase.SetModel(modelItem);
+							continue;
+						}
 						else
 						{
 							var item = (modelItem == null && !m_ConvertNulls) ? null : Converter(modelItem);
@@ -190,8 +193,7 @@ namespace ixrinia.Utilities
 
 							ViewModels[insertPosition] = item;
 						}
-						// Also runs after SetModel, so the callback sees the view model even
-						// though it is still in the list.
+						// Runs only when the old view model has been replaced in the list.
 						if (viewModel != null && ViewModelRemoved != null)
 						{
 							ViewModelRemoved(viewModel);
