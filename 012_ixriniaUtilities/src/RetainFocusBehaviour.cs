@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Input;
+using System.Windows.Media;
 using ixrinia.Utilities.UI;
 
 namespace ixrinia.Utilities
@@ -60,9 +61,8 @@ private static bool HasAttachedKeyboardGotFocusEvent { get; set; } = false;
 /// <param name="scope"><see cref="UIElement"/> to set the focus to.</param>
 public static void SetFocusOnActiveElementInScope(UIElement scope)
 {
-// Reads FocusManager's focused element for scope, not RetainedFocusedElement, which this class
-// keeps.
-IInputElement retainedFocusedElement = FocusManager.GetFocusedElement(scope);
+// Reads the RetainedFocusedElement that this class keeps for scope.
+IInputElement retainedFocusedElement = GetRetainedFocusedElement(scope);
 if (retainedFocusedElement != null)
 {
 Keyboard.Focus(retainedFocusedElement);
@@ -206,9 +206,9 @@ IInputElement elementWithFocus = e.NewFocus;
 // The public setter only accepts UIElement, so this cast fails only when the property is set on
 // some other DependencyObject directly.
 UIElement element = (UIElement)dependencyObject;
-// Only the element itself or its visual descendants are recorded; focus that reaches the handler
-// through any other route is ignored.
-if (!element.IsAncestorOf((DependencyObject)elementWithFocus))
+// A visual focus target is recorded only if it is the element itself or one of its visual
+// descendants; a non-visual target goes on to be stored as null below.
+if (elementWithFocus is Visual && !element.IsAncestorOf((DependencyObject)elementWithFocus))
 {
 return;
 }
