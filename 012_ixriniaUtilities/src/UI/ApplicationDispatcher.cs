@@ -225,7 +225,7 @@ namespace ixrinia.Utilities.UI
 		/// </summary>
 		public void Yield()
 		{
-			Dispatcher.Yield();
+			Yield(DispatcherPriority.Background);
 		}
 
 		/// <summary>
@@ -234,7 +234,9 @@ namespace ixrinia.Utilities.UI
 		/// <param name="priority">Specifies the set of operations to be processed.</param>
 		public void Yield(DispatcherPriority priority)
 		{
-			Dispatcher.Yield(priority);
+			DispatcherFrame frame = new DispatcherFrame();
+			Dispatcher.CurrentDispatcher.BeginInvoke(priority, new Action(() => frame.Continue = false));
+			Dispatcher.PushFrame(frame);
 		}
 
 		[DebuggerHidden]
