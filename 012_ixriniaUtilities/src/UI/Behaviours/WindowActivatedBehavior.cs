@@ -24,7 +24,7 @@ namespace ixrinia.Utilities.UI.Behaviours
 
             // Nothing to do if the window is already active or the flag was cleared; this also
             // stops the SetCurrentValue below from re-entering the activation path.
-            if (behavior.AssociatedObject.IsActive || !behavior.Activated)
+            if (behavior.AssociatedObject is null || behavior.AssociatedObject.IsActive || !behavior.Activated)
             {
                 return;
             }
