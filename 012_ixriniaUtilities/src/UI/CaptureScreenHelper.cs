@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media.Imaging;
@@ -41,10 +42,9 @@ namespace ixrinia.Utilities.UI
 		{
 			int    sourceX      = 0;
 			int    sourceY      = 0;
-			// SystemParameters gives the primary screen size in device-independent units, and the
-			// cast drops fractions, e.g. 1365.33 becomes 1365.
-			int    imageWidth   = (int)SystemParameters.PrimaryScreenWidth;
-			int    imageHeight  = (int)SystemParameters.PrimaryScreenHeight;
+			// GetSystemMetrics gives the primary screen size in pixels (SM_CXSCREEN = 0, SM_CYSCREEN = 1).
+			int    imageWidth   = GetSystemMetrics(0);
+			int    imageHeight  = GetSystemMetrics(1);
 			using (Bitmap screenBitmap = new Bitmap(imageWidth, imageHeight, System.Drawing.Imaging.PixelFormat.Format32bppArgb))
 			{
 				// Capture the screen
@@ -54,14 +54,29 @@ namespace ixrinia.Utilities.UI
 					graphics.CopyFromScreen(sourceX, sourceY, 0, 0, screenBitmap.Size);
 
 					// Create the CaptureImage used to encode the screen capture
-					BitmapSource captureImage = Imaging.CreateBitmapSourceFromHBitmap(screenBitmap.GetHbitmap(),
-						IntPtr.Zero,
-						Int32Rect.Empty,
-						BitmapSizeOptions.FromEmptyOptions());
-					return captureImage;
+					IntPtr hBitmap = screenBitmap.GetHbitmap();
+					try
+					{
+						BitmapSource captureImage = Imaging.CreateBitmapSourceFromHBitmap(hBitmap,
+							IntPtr.Zero,
+							Int32Rect.Empty,
+							BitmapSizeOptions.FromEmptyOptions());
+						return captureImage;
+					}
+					finally
+					{
+						DeleteObject(hBitmap);
+					}
 				}
 			}
 		}
 		#endregion   // Public Methods
+
+		[DllImport("gdi32.dll")]
+		[return: MarshalAs(UnmanagedType.Bool)]
+		private static extern bool DeleteObject(IntPtr hObject);
+
+		[DllImport("user32.dll")]
+		private static extern int GetSystemMetrics(int nIndex);
 	}
 }
