@@ -55,7 +55,7 @@ namespace ixrinia.Utilities.UI
         {
             // While an execution is in progress the command reports itself disabled, which blocks
             // re-entry from repeated clicks.
-            return !m_IsExecuting && CanExecute((T)parameter);
+            return !m_IsExecuting && (parameter != null || default(T) == null) && CanExecute((T)parameter);
         }
 
         void ICommand.Execute(object parameter)  //calls execute on self
