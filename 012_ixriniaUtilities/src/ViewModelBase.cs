@@ -136,7 +136,7 @@ namespace ixrinia.Utilities
 		{
 			// An empty property name means every property changed, so it is passed on without
 			// validating.
-			if (args.PropertyName == String.Empty)
+			if (String.IsNullOrEmpty(args.PropertyName))
 			{
 				OnPropertyChanged(String.Empty);
 			}
