@@ -97,8 +97,8 @@ namespace ixrinia.Configuration
         /// </summary>
         public ReadOnlyColors BackgroundColors
         {
-            // Built once on first use from slots 0 to 7; the list copies references, so it stays
-            // tied to the array only while LoadDefaults does not replace the entries.
+            // Built once on first use from slots 0 to 7; the list copies references, and
+            // LoadDefaults resets the entries in place, so it stays tied to the array.
             get { return m_BackgroundColors ??
                          (m_BackgroundColors = new ReadOnlyColors(m_ScreenAttributes.Take(8).ToList())); }
         }
@@ -149,10 +149,15 @@ namespace ixrinia.Configuration
         /// </summary>
         public void LoadDefaults()
         {
-            // Replaces each slot with a new object, so ReadOnlyColors views cached before this
-            // call keep pointing at the old attributes.
+            // Resets existing slots in place, so ReadOnlyColors views cached before this call
+            // stay tied to the scheme's attributes.
             for (int index = 0; index < 16; ++index)
-                m_ScreenAttributes[index] = GetDefaultAttribute(index);
+            {
+                if (m_ScreenAttributes[index] == null)
+                    m_ScreenAttributes[index] = GetDefaultAttribute(index);
+                else
+                    m_ScreenAttributes[index].Copy(GetDefaultAttribute(index));
+            }
         }
 
         /// <summary>
@@ -291,15 +296,15 @@ namespace ixrinia.Configuration
 
 
         /// <summary>
-        /// The size is the text before the first dot; with no dot, IndexOf gives -1 and Substring
-        /// throws, and a non-numeric prefix yields 0.
+        /// The size is the text before the first dot; with no dot, or a non-numeric prefix, the
+        /// size is 0.
         /// </summary>
         public int FontSize
         {
             get
             {
                 var index = m_Font.IndexOf(".", StringComparison.Ordinal);
-                int.TryParse(m_Font.Substring(0, index), out var res);
+                int.TryParse(m_Font.Substring(0, Math.Max(index, 0)), out var res);
                 return res;
             }
             set
@@ -309,7 +314,7 @@ namespace ixrinia.Configuration
                     var index = m_Font.IndexOf(".", StringComparison.Ordinal);
                     // Keeps everything from the first dot on, e.g. "10.Courier.bold" set to 12
                     // becomes "12.Courier.bold".
-                    var subStr = m_Font.Remove(0, index);
+                    var subStr = index < 0 ? "." + m_Font : m_Font.Remove(0, index);
                     m_Font = value + subStr;
                     OnPropertyChanged("FontSize");
                 }
