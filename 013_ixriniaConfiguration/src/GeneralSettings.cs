@@ -98,7 +98,7 @@ namespace ixrinia.Configuration
         }
 
         /// <summary>
-        /// Falls back to the options URL when none is stored; the result is always passed through
+        /// Falls back to the options URL when none is stored; a non-empty result is passed through
         /// rooted-path resolution.
         /// </summary>
         public string SmartFrameURL
@@ -113,7 +113,7 @@ namespace ixrinia.Configuration
                         url = optionsUrl;
                 }
 
-                if (!Path.IsPathRooted(url))
+                if (!string.IsNullOrEmpty(url) && !Path.IsPathRooted(url))
                     url = DataPathResolver.RelativeToAbsolute(url);
 
                 return url;
