@@ -408,8 +408,8 @@ namespace ixrinia.Configuration
         {
             DisplayAttribute defaultAttribute = GetDefaultAttribute(category);
             this[category].Copy(defaultAttribute, true);
-            // Changed is cleared here even though an attribute was just reset.
-            Changed = false;
+            // An attribute was just reset, so the scheme counts as changed.
+            Changed = true;
         }
 
         /// <summary>
