@@ -61,7 +61,7 @@ namespace ixrinia.Configuration
 
                 // Each value has the form "codepage,"command"", so element 1 is the command with
                 // its quotes removed; a value without a comma throws here.
-                string[] strBuffer = buffer.ToString().TrimStart().Split(',');
+                string[] strBuffer = buffer.ToString().TrimStart().Split(new[] { ',' }, 2);
                 m_GlobalHistory.Add(strBuffer[1].TrimStart().Trim('"'));
             }
 
