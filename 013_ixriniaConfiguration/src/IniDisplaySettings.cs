@@ -148,11 +148,11 @@ namespace ixrinia.Configuration
             m_MenuDisabledImage = sbMenuDisabledImage.ToString();
 
 
-            // Three keys are read into the same buffer in turn, so only the last read reaches
-            // m_MenuTrans; Save writes only MaskColor.
+            // Three keys are read in turn, each falling back to the value found so far, so the
+            // last key present wins; Save writes only MaskColor.
             IniFile.GetString("Rules", "TransColor", "0x00C0C0C0", value);
-            IniFile.GetString("Menus", "MenuTransColor", "0x00C0C0C0", value);
-            IniFile.GetString("Menus", "MaskColor", "0x00C0C0C0", value);
+            IniFile.GetString("Menus", "MenuTransColor", value.ToString(), value);
+            IniFile.GetString("Menus", "MaskColor", value.ToString(), value);
             m_MenuTrans = new LookColor(value.ToString());
 
             m_MenuOptions = (ushort)IniFile.GetInt("Menus", "Options", 1);
