@@ -188,7 +188,7 @@ namespace ixrinia.Configuration
                         {
                             return null;
                         }
-                        keyMappedTo = keyStr;
+                        keyMappedTo = keyMap.KeyText;
                     }
 
                     // Give custom key maps precendence, e.g. CTRL+F1 then HELP
