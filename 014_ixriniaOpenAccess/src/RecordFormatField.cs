@@ -649,7 +649,7 @@ namespace ixrinia.OpenAccess
             {
                 switch (value2)
                 {
-                    case "*RECF":
+                    case "*REFC":
                         context.Logger.Error("OA: CCSID(*REFC) not yet supported.");
                         return;
                     case "*MIN":
