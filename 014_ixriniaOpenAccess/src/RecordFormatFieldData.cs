@@ -114,9 +114,8 @@ public class RecordFormatFieldData
       ccsid = CcsidProvider.CCSID; // job's
 
     DbcsType sourceDbcsType = Definition.DataType == "G" ? DbcsType.HexData : DbcsType.HexSquote;
-    // This assignment goes through the Value setter, which sets IsDecoded to true, so an encoded
-    // field ends up flagged as decoded after this call.
-    Value = HexDecoder.HexEncode(Value, sourceDbcsType, ccsid);
+    // This assignment bypasses the Value setter, so the field stays flagged as encoded after this call.
+    m_Value = HexDecoder.HexEncode(Value, sourceDbcsType, ccsid);
   }
 
   /// <summary>
