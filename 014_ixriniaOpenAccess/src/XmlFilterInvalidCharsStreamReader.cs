@@ -50,7 +50,7 @@ public class XmlFilterInvalidCharsStreamReader : TextReader
 
   /// <summary>
   /// Invalid XML characters are removed in place by shifting the rest of the read left. NUL
-  /// characters are kept. The return value is the shortened count, so callers must use that and not
+  /// characters are removed as well. The return value is the shortened count, so callers must use that and not
   /// count.
   /// </summary>
   private int FilterInvalidXmlChars(char[] buffer, int index, int count, int length)
@@ -60,7 +60,7 @@ public class XmlFilterInvalidCharsStreamReader : TextReader
 
     for (int i = index; i < index + length; i++)
     {
-      if (buffer[i] != 0 && !XmlConvert.IsXmlChar(buffer[i]))
+      if (!XmlConvert.IsXmlChar(buffer[i]))
       {
         // The loop index steps back after each shift so that the character moved into this slot is
         // checked too.
