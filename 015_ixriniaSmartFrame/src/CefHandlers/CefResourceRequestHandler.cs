@@ -73,9 +73,9 @@ namespace ixrinia.SmartFrame.CefHandlers
 
         public bool OnResourceResponse(IWebBrowser chromiumWebBrowser, IBrowser browser, IFrame frame, IRequest request, IResponse response)
         {
-            // True is passed back when there is no inner handler.
+            // False is passed back when there is no inner handler.
             return ResourceRequestHandler?.OnResourceResponse(chromiumWebBrowser, browser, frame, request, response)
-                   ?? true;
+                   ?? false;
         }
 
         public IResponseFilter GetResourceResponseFilter(IWebBrowser chromiumWebBrowser, IBrowser browser, IFrame frame, IRequest request, IResponse response)
