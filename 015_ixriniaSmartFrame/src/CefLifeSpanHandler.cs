@@ -53,7 +53,8 @@ namespace ixrinia.SmartFrame
                         browserControl.ConsoleWriteError($"Unable to open: {targetUrl}");
                         browserControl.ConsoleWriteError(message);
                     });
-                    break;
+                    newBrowser = null;
+                    return true;
 
                 default:
                     // The warning is written only when the popup is actually blocked, matching the
