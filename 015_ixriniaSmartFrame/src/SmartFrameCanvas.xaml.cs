@@ -118,7 +118,7 @@ namespace ixrinia.SmartFrame
                 return {
                     id: $clientObject.data('id'),
                     rect: $clientObject[0].getBoundingClientRect(),
-                    visible: window.getComputedStyle($clientObject[0]) !== 'none'
+                    visible: window.getComputedStyle($clientObject[0]).display !== 'none'
                 };
             }).toArray();
 
