@@ -53,7 +53,7 @@ namespace ixrinia.SmartFrame
                         // closing.
                         var result = Dispatcher
                             .Run(() => ClosingCallback.ExecuteAsync())
-                            ?.Result?.ToString();
+                            ?.Result?.Result?.ToString();
 
                         // Only a result reading as true or false decides; any other value, a
                         // missing callback or a thrown error lets the window close.
