@@ -610,15 +610,20 @@ namespace ixrinia.SmartFrame
                 {
                     runtimeClient.Close();
 
+                    // A client whose Close did not finish stays in both collections, so
+                    // CloseAllClients can still close it.
+                    if (!runtimeClient.IsClosed)
+                    {
+                        continue;
+                    }
+
                     if (runtimeClient is INotifyPropertyChanged notifyPropertyChanged)
                     {
                         notifyPropertyChanged.PropertyChanged -= OnRuntimeClientOnPropertyChanged;
                     }
 
                     m_RuntimeDictionary.Remove(clientUpdate.Id);
-                    // Runtimes is pruned by IsClosed rather than by identity, so a client whose
-                    // Close did not finish stays in Runtimes even though it has left the
-                    // dictionary.
+                    // Runtimes is pruned by IsClosed rather than by identity.
                     Runtimes.RemoveWhere(client => client.IsClosed);
                 }
             }
