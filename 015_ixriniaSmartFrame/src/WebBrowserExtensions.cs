@@ -32,7 +32,7 @@ namespace ixrinia.SmartFrame
         /// </summary>
         private static string EscapeMessage(string message)
         {
-            return message?.Replace("\\", "\\\\").Replace("\"", "\\\"");
+            return message?.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r", "\\r");
         }
 
         private static void ConsoleWriteInternal(this IWebBrowser browser, string jsCode)
