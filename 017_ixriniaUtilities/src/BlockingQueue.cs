@@ -82,7 +82,10 @@ namespace ixrinia.Utilities
                 while (this.open == true && this.Count == 0)
                 {
                     if (false == Monitor.Wait(this.SyncRoot, timeout))
-                        throw new System.InvalidOperationException("Timeout");
+                    {
+                        value = null;
+                        return false;
+                    }
                 }
                 if (this.open == false)
                 {
