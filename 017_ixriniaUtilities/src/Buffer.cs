@@ -130,7 +130,9 @@ namespace ixrinia.Utilities
         }
         public BufferWriter(BufferWriter original)
         {
-            Stream = new MemoryStream(original.Stream.GetBuffer());
+            Stream = new MemoryStream();
+            original.Stream.WriteTo(Stream);
+            Stream.Position = original.Stream.Position;
             CreatedStream = true;
         }
 
