@@ -113,8 +113,24 @@ namespace ixrinia.Utilities
             // Get generic type
             Type type = typeof(T);
 
+            // Single-byte types have no BitConverter method, so copy the raw bytes directly
+            if (type == typeof(byte) || type == typeof(sbyte))
+            {
+                T[] items = new T[bytes.Length];
+                Buffer.BlockCopy(bytes, 0, items, 0, bytes.Length);
+                AddRange(items);
+                return;
+            }
+
+            // Serialize writes each char UTF-8 encoded, so chars are decoded the same way
+            if (type == typeof(char))
+            {
+                AddRange((T[])(object)new System.Text.UTF8Encoding().GetChars(bytes));
+                return;
+            }
+
             // Get size of this type
-            int typeSize = Marshal.SizeOf(type);
+            int typeSize = Buffer.ByteLength(new T[1]);
 
             // The method name is built from the type name, for example System.Int32 becomes
             // "ToInt32". A type with no such BitConverter method throws here, on the first call
