@@ -46,10 +46,10 @@ namespace ixrinia.Utilities
             }
             set
             {
-                // When the new name and the cached password are both blank, the whole Sign On key
-                // is deleted and no single value is written. The cached password stays null until
-                // SignonPassword has been read or set.
-                if (!RemoveSignOnRegistryKeyIfEmpty(value, CachedPassword))
+                // When the new name and the stored password are both blank, the whole Sign On key
+                // is deleted and no single value is written. The password is read through
+                // SignonPassword, so a stored one is loaded before the check.
+                if (!RemoveSignOnRegistryKeyIfEmpty(value, SignonPassword))
                 {
                     if (string.IsNullOrWhiteSpace(value))
                     {
@@ -92,7 +92,7 @@ namespace ixrinia.Utilities
             }
             set
             {
-                if (!RemoveSignOnRegistryKeyIfEmpty(CachedUsername, value))
+                if (!RemoveSignOnRegistryKeyIfEmpty(SignonUsername, value))
                 {
                     if (string.IsNullOrWhiteSpace(value))
                     {
