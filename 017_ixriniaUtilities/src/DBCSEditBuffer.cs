@@ -784,6 +784,8 @@ namespace ixrinia.Utilities
                     else
                     {
                         j = overwrite(j, ' ');
+                        if (j == -1)
+                            return -1;
                         bDbcsMode = false;
                     }
                     iIndex = Math.Max(iIndex, j + 1);
