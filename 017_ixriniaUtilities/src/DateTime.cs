@@ -562,7 +562,7 @@ namespace ixrinia.Utilities
                 }
                 else if (this.Matches(format, i, "f", true))
                 {
-                    output.Append(m_DateTime.ToString("F"));
+                    output.Append(m_DateTime.ToString("%F"));
                     i += 1;
                 }
                 else if (this.Matches(format, i, "tt", true)) // am/pm Designator
@@ -631,6 +631,8 @@ namespace ixrinia.Utilities
 
             // We assume that a lower case 'm' will always mean minutes
             tShortTimePattern = tShortTimePattern.Replace('m', 'n');
+            // Swap 'h' and 'H', because here lower case is 24-hour and upper case 12-hour.
+            tShortTimePattern = new string(tShortTimePattern.Select(c => c == 'h' ? 'H' : (c == 'H' ? 'h' : c)).ToArray());
             return ToString(longDatePattern + " " + tShortTimePattern);
         }
 
@@ -881,7 +883,7 @@ namespace ixrinia.Utilities
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return m_DateTime.GetHashCode();
         }
         #endregion
     }
