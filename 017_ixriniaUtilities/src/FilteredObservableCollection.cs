@@ -174,7 +174,9 @@ namespace ixrinia.Utilities {
                     } else if(nPresentIndex != nSourceIndex) {
                         // Present somewhere else - move in.
                         items.RemoveAt(nPresentIndex);
-                        nSourceIndex--;
+                        if(nPresentIndex < nSourceIndex) {
+                            nSourceIndex--;
+                        }
                         items.Insert(nSourceIndex,item);
                     }
                     // Provisional value; ReIndexFilteredItems renumbers all non-negative entries
@@ -254,7 +256,7 @@ namespace ixrinia.Utilities {
                             throw new ArgumentException("New items present in Remove?!","info");
                         }
                         for(int i = 0;i<info.OldItems.Count;i++) {
-                            int nSourceIndex = info.OldStartingIndex + i;
+                            int nSourceIndex = info.OldStartingIndex;
                             var item = (TItem)info.OldItems[i];
                             // The view entry is found by equality, not by its mapped position.
                             if(this.Contains(item)) {
