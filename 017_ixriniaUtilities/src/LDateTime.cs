@@ -285,24 +285,24 @@ namespace ixrinia.Utilities
                     pszBuffer += $"{m_Date.GetJulian()}";
                     iFormat += 1;
                 }
-                else if (string.Compare(iFormat.ToString(), 0, "hh", 0, 2, StringComparison.OrdinalIgnoreCase) == 0)
-                {
-                    pszBuffer += $"{hour:D2}";
-                    iFormat += 2;
-                }
-                else if (string.Compare(iFormat.ToString(), 0, "h", 0, 1, StringComparison.OrdinalIgnoreCase) == 0)
-                {
-                    pszBuffer += $"{hour}";
-                    iFormat += 1;
-                }
-                else if (string.CompareOrdinal(iFormat.ToString(), 0, "HH", 0, 2) == 0)
+                else if (string.CompareOrdinal(iFormat.ToString(), 0, "hh", 0, 2) == 0)
                 {
                     pszBuffer += $"{hour12:D2}";
                     iFormat += 2;
                 }
-                else if (string.CompareOrdinal(iFormat.ToString(), 0, "H", 0, 1) == 0)
+                else if (string.CompareOrdinal(iFormat.ToString(), 0, "h", 0, 1) == 0)
                 {
                     pszBuffer += $"{hour12}";
+                    iFormat += 1;
+                }
+                else if (string.CompareOrdinal(iFormat.ToString(), 0, "HH", 0, 2) == 0)
+                {
+                    pszBuffer += $"{hour:D2}";
+                    iFormat += 2;
+                }
+                else if (string.CompareOrdinal(iFormat.ToString(), 0, "H", 0, 1) == 0)
+                {
+                    pszBuffer += $"{hour}";
                     iFormat += 1;
                 }
                 else if (string.Compare(iFormat.ToString(), 0, "nn", 0, 2) == 0)
@@ -505,6 +505,7 @@ namespace ixrinia.Utilities
             while (pszEraName[0] != '\0')
             {
                 if (string.CompareOrdinal(pszEraName.MakeString(), " ") == 0 ||
+                    string.CompareOrdinal(pszEraName.MakeString(), ",") == 0 ||
                     string.CompareOrdinal(pszEraName.MakeString(), @"\") == 0 ||
                     string.CompareOrdinal(pszEraName.MakeString(), "/") == 0 ||
                     string.CompareOrdinal(pszEraName.MakeString(), ".") == 0 ||
