@@ -65,6 +65,7 @@ public class LTime
 
     const char Hour = 'h';
     const char Minute = 'n';
+    const char Minute_m = 'm';
     const char Second = 's';
     const char Nanosecond = 'f';
     const char Marker = 't';
@@ -162,7 +163,7 @@ public class LTime
     {
         LongToTime(m_Time, out pHour, out pMinute, out pSecond);
         // The time parts are unpacked from the stored seconds into the outputs before this return.
-        return false;
+        return true;
     }
 
     /// <summary>
@@ -1125,11 +1126,21 @@ public class LTime
             pszAutoFormat = string.Format(pszAutoFormat, pResFormat[0]);
         }
 
-        // Fields with no typed item default to 0. Text is parsed as given, and a marker does not
-        // move the hour.
+        // Fields with no typed item default to 0. Text is parsed as given, and a PM marker moves
+        // an hour below 12 into the afternoon.
         if (nH != -1 && nH < nInputItemCount)
         {
-            nHour = int.Parse(pResTime[nH]);
+            if (!int.TryParse(pResTime[nH], out nHour))
+                return TimeResult.Error;
+
+            if (nHour < 12 && nMarker != -1 && nMarker < nInputItemCount
+                && (string.Equals(pResTime[nMarker], m_PM, StringComparison.OrdinalIgnoreCase)
+                    || string.Equals(pResTime[nMarker], m_P, StringComparison.OrdinalIgnoreCase)
+                    || string.Equals(pResTime[nMarker], "PM", StringComparison.OrdinalIgnoreCase)
+                    || string.Equals(pResTime[nMarker], "P", StringComparison.OrdinalIgnoreCase)))
+            {
+                nHour += 12;
+            }
         }
         else
         {
@@ -1138,7 +1149,8 @@ public class LTime
 
         if (nM != -1 && nM < nInputItemCount)
         {
-            nMinute = int.Parse(pResTime[nM]);
+            if (!int.TryParse(pResTime[nM], out nMinute))
+                return TimeResult.Error;
         }
         else
         {
@@ -1147,7 +1159,8 @@ public class LTime
 
         if (nS != -1 && nS < nInputItemCount)
         {
-            nSecond = int.Parse(pResTime[nS]);
+            if (!int.TryParse(pResTime[nS], out nSecond))
+                return TimeResult.Error;
         }
         else
         {
@@ -1156,7 +1169,8 @@ public class LTime
 
         if (nNP != -1 && nNP < nInputItemCount)
         {
-            nNanosecond = int.Parse(pResTime[nNP]);
+            if (!int.TryParse(pResTime[nNP], out nNanosecond))
+                return TimeResult.Error;
         }
         else
         {
@@ -1289,8 +1303,9 @@ public class LTime
 
     /// <summary>
     /// Reads one token from the format into pszFormatToken and advances ppszBuffer past it. A run
-    /// of the same field letter (h, n, s, f, t in any case) becomes one token, so "hhh" stays a
-    /// single three-letter token and then matches no field. "AM/PM" and "A/P" are matched whole.
+    /// of the same field letter (h, n, s, f, t in any case, or a lower-case m) becomes one token,
+    /// so "hhh" stays a single three-letter token and then matches no field. "AM/PM" and "A/P" are
+    /// matched whole.
     /// Anything else is gathered as literal text up to the next field letter. The token ends with
     /// char.MinValue, so an empty token at the end of the format stops the callers' loops.
     /// </summary>
@@ -1309,9 +1324,9 @@ public class LTime
                 pLocalFormatToken++;
             }
         }
-        else if (char.ToLower((char)ppszBuffer) is Minute)
+        else if (char.ToLower((char)ppszBuffer) is Minute || (char)ppszBuffer is Minute_m)
         {
-            while (char.ToLower((char)ppszBuffer) is Minute)
+            while (char.ToLower((char)ppszBuffer) is Minute || (char)ppszBuffer is Minute_m)
             {
                 pLocalFormatToken.Value = (char)ppszBuffer++;
                 pLocalFormatToken++;
@@ -1341,7 +1356,7 @@ public class LTime
                 pLocalFormatToken++;
             }
         }
-        else if (string.Compare(ppszBuffer.ToString(), 0, AMPM2, 0, AMPM2.Length) == 0)
+        else if (string.Compare(ppszBuffer.ToString(), 0, AMPM2, 0, AMPM2.Length, StringComparison.OrdinalIgnoreCase) == 0)
         {
             pLocalFormatToken.Copy(ppszBuffer.ToString(), AMPM2.Length);
             pLocalFormatToken += AMPM2.Length;
@@ -1361,10 +1376,11 @@ public class LTime
                    && (inquote
                        || (char.ToLower((char)ppszBuffer) != Hour
                            && char.ToLower((char)ppszBuffer) != Minute
+                           && (char)ppszBuffer != Minute_m
                            && char.ToLower((char)ppszBuffer) != Second
                            && char.ToLower((char)ppszBuffer) != Nanosecond
                            && char.ToLower((char)ppszBuffer) != Marker
-                           && string.Compare(ppszBuffer.ToString(), 0, AMPM2, 0, AMPM2.Length) != 0
+                           && string.Compare(ppszBuffer.ToString(), 0, AMPM2, 0, AMPM2.Length, StringComparison.OrdinalIgnoreCase) != 0
                            && string.Compare(ppszBuffer.ToString(), 0, AMPM1, 0, AMPM1.Length) != 0)))
             {
                 // A double quote toggles quoting. While quoted, field letters are copied as
