@@ -75,7 +75,9 @@ namespace ixrinia.Utilities.Logging
             Thread.CurrentThread.Priority = ThreadPriority.Lowest;
 
             while(await m_MessageBufferBlock.OutputAvailableAsync())
-                if(m_MessageBufferBlock.TryReceiveAll(out var toLogs)) WriteToLog(toLogs);
+                if(m_MessageBufferBlock.TryReceiveAll(out var toLogs))
+                    try { WriteToLog(toLogs); }
+                    catch(Exception) { }
         }
 
         #region Dispose
