@@ -82,7 +82,9 @@ namespace ixrinia.Utilities
         
         public static string FormatMessage(string message)
         {
-            return FormatMessage(DateTime.Now, Thread.CurrentThread.ManagedThreadId, message);
+#pragma warning disable CS0618
+            return FormatMessage(DateTime.Now, AppDomain.GetCurrentThreadId(), message);
+#pragma warning restore CS0618
         }
 
         public static string FormatMessage(DateTime dateTime, int threadId, string message)
