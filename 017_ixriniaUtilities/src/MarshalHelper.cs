@@ -236,7 +236,7 @@ namespace ixrinia.Utilities
                     {
                         // Reverses exactly Marshal.SizeOf(field type) bytes, so a 2-byte field AB
                         // CD becomes CD AB.
-                        Array.Reverse(data, offset + field.Offset, Marshal.SizeOf(f.FieldType));
+                        Array.Reverse(data, offset + field.Offset, Marshal.SizeOf(f.FieldType.IsEnum ? Enum.GetUnderlyingType(f.FieldType) : f.FieldType));
                     }
                 }
             }
