@@ -59,17 +59,18 @@ namespace ixrinia.Utilities
                 // Example: 3 idle items and a request for 5 yield the 3 pooled items, then 2 new
                 // ones.
                 var rentedItemCount = Math.Min(m_Items.Count, itemCount);
-
-                for (var index = 0; index < rentedItemCount; index++)
-                    yield return m_Items[index];
-
-                // The lock is held for the whole enumeration, and pooled items are removed from
-                // the list only after the last one is yielded.
-                for (var index = rentedItemCount; index < itemCount; index++)
-                    yield return new TItem();
+                var rentedItems = m_Items.GetRange(0, rentedItemCount);
 
                 //Take out those taken out of pool
                 m_Items.RemoveRange(0, rentedItemCount);
+
+                for (var index = 0; index < rentedItemCount; index++)
+                    yield return rentedItems[index];
+
+                // The lock is held for the whole enumeration, and pooled items are removed from
+                // the list before the first one is yielded.
+                for (var index = rentedItemCount; index < itemCount; index++)
+                    yield return new TItem();
             }
         }
 
