@@ -54,10 +54,13 @@ namespace ixrinia.Utilities
 
 				if (left < right)
 				{
-					// With the class constraint, == compares references, so this stops when both
-					// scans land on the same object.
-					if (arr[left] == arr[right])
-						return right;
+					// When both scans land on items the comparer rates equal to the pivot, the item
+					// at right already belongs in the upper part, so the right scan steps past it.
+					if (comparer.Compare(arr[left], arr[right]) == 0)
+					{
+						right--;
+						continue;
+					}
 
 					// Move takes the item at left out and inserts it at right, shifting the items
 					// in between one place toward left.
