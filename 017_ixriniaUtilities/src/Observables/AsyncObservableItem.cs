@@ -55,7 +55,7 @@ namespace ixrinia.Utilities.Observables
 			{
 				// Failures from the delegate or the task go to the observers rather than to the
 				// caller, which never awaits.
-				OnError(ex);
+				m_Dispatcher.Invoke(() => { OnError(ex); });
 			}
 		}
 	}
