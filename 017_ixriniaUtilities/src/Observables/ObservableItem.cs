@@ -102,7 +102,7 @@ namespace ixrinia.Utilities.Observables
 		protected virtual void OnNext(TObservableType value)
 		{
 			// Observers are notified on whatever thread sets the value; the list has no locking.
-			m_Observers.ForEach(observer => { observer.OnNext(value); });
+			new List<IObserver<TObservableType>>(m_Observers).ForEach(observer => { observer.OnNext(value); });
 
 			if(CompletedOnUpdate)
 			{
@@ -112,7 +112,7 @@ namespace ixrinia.Utilities.Observables
 
 		protected virtual void OnError(Exception exception)
 		{
-			m_Observers.ForEach(observer => { observer.OnError(exception); });
+			new List<IObserver<TObservableType>>(m_Observers).ForEach(observer => { observer.OnError(exception); });
 
 			if(CompletedOnUpdate)
 			{
@@ -124,7 +124,7 @@ namespace ixrinia.Utilities.Observables
 		{
 			// After completion the item accepts no more subscribers; any later Subscribe gets a
 			// handle that does nothing.
-			m_Observers.ForEach(observer => { observer.OnCompleted(); });
+			new List<IObserver<TObservableType>>(m_Observers).ForEach(observer => { observer.OnCompleted(); });
 			m_Observers.Clear();
 			AllowNewSubcribers = false;
 		}
