@@ -25,7 +25,7 @@ namespace ixrinia.Utilities.Observables
 		#region Fields
 
 		/// <summary>
-		/// Each item is a key, so adding the same instance twice makes Add throw.
+		/// Each item is a key, so the same instance is subscribed only once.
 		/// </summary>
 		private readonly IDictionary<TItemType, TEventHandler> m_EventHandlers =
 			new ConcurrentDictionary<TItemType, TEventHandler>();
@@ -102,7 +102,7 @@ namespace ixrinia.Utilities.Observables
 			{
 				// Elements that are not of the item type, including nulls, are skipped without
 				// being subscribed.
-				if(!(enumerable is TItemType typedItem)) continue;
+				if(!(enumerable is TItemType typedItem) || m_EventHandlers.ContainsKey(typedItem)) continue;
 				var eventReceiver = Subscribe(typedItem);
 				m_EventHandlers.Add(typedItem, eventReceiver);
 			}
