@@ -5,7 +5,7 @@ namespace ixrinia.Utilities;
 /// </summary>
 public enum RegistrySection : ulong
 {
-    ClassesRoot = 0x08000000,
+    ClassesRoot = 0x80000000,
     User = 0x80000001,
     LocalMachine = 0x80000002,
     CurrentUser = User,
