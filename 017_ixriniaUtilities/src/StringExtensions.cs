@@ -18,24 +18,25 @@ namespace ixrinia.Utilities // Alias to ixrinia.Utilities
         /// <returns>start index of a C-style numeric format or -1 if not found</returns>
         static int MatchNumericFormat(string printfFormatString, int startIndex, out int formatIndex)
         {
-            // Formats are tried in list order, not by their position in the string, and the first
-            // one found wins.
+            // Every format is tried, and the one that occurs earliest in the string wins.
             String[] numericFormat = { "%d", "%02d", "%03d", "%04d", "%05d", "%06d", "%07d", "%08d", "%09d" };
+            int bestIndex = -1;
+            int bestFormat = -1;
             for (formatIndex = 0; formatIndex < numericFormat.Length; formatIndex++)
             {
                 int index = printfFormatString.IndexOf(numericFormat[formatIndex], startIndex, StringComparison.Ordinal);
-                if (index >= 0)
+                if (index >= 0 && (bestIndex < 0 || index < bestIndex))
                 {
                     // Turns the list index into the digit count: "%03d" at index 2 returns 3, and
                     // "%d" returns 1.
-                    formatIndex++;  // Want number of digits which is formatIndex-1
-                    return index;
+                    bestFormat = formatIndex + 1;  // Want number of digits which is formatIndex-1
+                    bestIndex = index;
                 }
             }
 
             // -1 means no numeric field was found after startIndex.
-            formatIndex = -1;
-            return -1;
+            formatIndex = bestFormat;
+            return bestIndex;
         }
 
         /// <summary>
@@ -56,8 +57,10 @@ namespace ixrinia.Utilities // Alias to ixrinia.Utilities
             while (iStart < printfFormatString.Length)
             {
                 int iLoc = printfFormatString.IndexOf("%ls", iStart, StringComparison.Ordinal);
+                int numFieldSize;
+                int iNum = MatchNumericFormat(printfFormatString, iStart, out numFieldSize);
 
-                if (iLoc >= 0)
+                if (iLoc >= 0 && (iNum < 0 || iLoc < iNum))
                 {
                     if (iLoc > iStart)
                         dotNetFormatString += printfFormatString.Substring(iStart, iLoc - iStart);
@@ -67,8 +70,7 @@ namespace ixrinia.Utilities // Alias to ixrinia.Utilities
                 }
                 else
                 {
-                    int numFieldSize;
-                    iLoc = MatchNumericFormat(printfFormatString, iStart, out numFieldSize);
+                    iLoc = iNum;
 
                     if (iLoc >= 0)
                     {
