@@ -100,8 +100,8 @@ namespace ixrinia.Utilities
             m_ScreenFile = strLine;
             m_ResultsFile = strLine + ".xml";
             // Drops the last three characters, so "main.scr" gives "main." and lines shorter than
-            // three characters throw.
-            m_ScreenName = strLine.Substring(0, strLine.Length - 3);
+            // three characters give an empty name.
+            m_ScreenName = strLine.Substring(0, Math.Max(0, strLine.Length - 3));
         }
 
         public string ScreenFile
