@@ -161,8 +161,7 @@ namespace ixrinia.Utilities
             }
 
             // Collects every uncommitted item, newest first, down to the most recent group. With
-            // nothing added since the last commit the array is empty, and an empty group with this
-            // description is still pushed.
+            // nothing added since the last commit the array is empty, and no group is pushed.
             var commitPointElements = this.m_UndoStack.TakeWhile(undoable => !(undoable is CompoundUndo)).ToArray();
             var compoundUndo = new CompoundUndo(commitPointElements, description);
 
@@ -173,7 +172,10 @@ namespace ixrinia.Utilities
                 this.m_UndoStack.Pop();
             }
 
-            this.m_UndoStack.Push(compoundUndo);
+            if (commitPointElements.Length > 0)
+            {
+                this.m_UndoStack.Push(compoundUndo);
+            }
 
             this.IsCommitRequired = false;
         }
@@ -185,6 +187,11 @@ namespace ixrinia.Utilities
         {
             // The current top entry marks where the transaction starts. On dispose, everything
             // pushed above it is wrapped into one group. m_UndoCount is not changed here.
+            if (this.IsCommitRequired)
+            {
+                Commit("Unknown");
+            }
+
             return new UndoTransaction(this, this.m_UndoStack.FirstOrDefault(), description);
         }
 
@@ -414,10 +421,12 @@ namespace ixrinia.Utilities
             private UndoManager UndoManager { get; }
             private IUndoable LastUndo { get; }
             private string Description { get; }
+            private int StartCount { get; }
 
             public UndoTransaction(UndoManager undoManager, IUndoable lastUndo, string description)
             {
                 UndoManager = undoManager;
+                StartCount = undoManager.m_UndoCount;
                 LastUndo = lastUndo;
                 Description = description;
             }
@@ -441,6 +450,7 @@ namespace ixrinia.Utilities
                 if (undoables.Count > 0)
                 {
                     undoStack.Push(new CompoundUndo(undoables, Description));
+                    UndoManager.m_UndoCount = StartCount + 1;
                 }
 
                 // The wrapped items now form a group, so a following Undo does not also commit
