@@ -230,7 +230,8 @@ namespace ixrinia.Utilities
 
             // Searches for the next '@' that indicates username is available
             index = newUrl.IndexOf('@', start);
-            if (index != -1)
+            int indexSlash = newUrl.IndexOf('/', start);
+            if (index != -1 && (indexSlash == -1 || index < indexSlash))
             {
                 pUrl.Username = newUrl.Substring(start, index - start);
                 // Skips past '@'
@@ -301,7 +302,7 @@ namespace ixrinia.Utilities
             // search for port delimiter
             index = pUrl.Host.IndexOf(':');
 
-            if (index != -1)
+            if (index != -1 && pUrl.Scheme != UrlScheme.FILE)
             {
                 string port = pUrl.Host.Substring(index + 1);
 
@@ -321,7 +322,7 @@ namespace ixrinia.Utilities
             }
 
             // validate the hostname
-            if (!IsValidHost(pUrl.Host))
+            if (pUrl.Scheme != UrlScheme.FILE && !IsValidHost(pUrl.Host))
             {
                 return null;
             }
