@@ -39,10 +39,9 @@ namespace ixrinia.Utilities
                     str.Append(";");
                 }
 
-                // A value or description holding a quote, '=', ';' or ',' is wrapped so that
-                // AddList can read it back. '|' is not in this list, although AddList splits on
-                // it.
-                var quotable = new char[] { '\"', '=', '\"', ';', ',' };
+                // A value or description holding a quote, '=', '|', ';' or ',' is wrapped so that
+                // AddList can read it back.
+                var quotable = new char[] { '\"', '=', '|', ';', ',' };
                 var val = vd.Value;
                 var desc = vd.Description;
                 if (val.IndexOfAny(quotable) >= 0)
