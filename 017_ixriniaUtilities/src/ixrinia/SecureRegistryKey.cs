@@ -259,7 +259,7 @@ namespace ixrinia
         {
             if (this.m_pUserSID != IntPtr.Zero)
             {
-                FreeSid(this.m_pUserSID);
+                LocalFree(this.m_pUserSID);
             }
             if (this.m_pACL != IntPtr.Zero)
             {
@@ -304,9 +304,9 @@ namespace ixrinia
             EA.grfAccessMode = (UInt32)ACCESS_MODE.SET_ACCESS;
             EA.grfInheritance = (UInt32)ACCESS_INHERITANCE.NO_INHERITANCE;
             EA.Trustee = new TRUSTEE();
-            EA.Trustee.TrusteeForm = TRUSTEE_FORM.TRUSTEE_IS_SID;
+            EA.Trustee.TrusteeForm = TRUSTEE_FORM.TRUSTEE_IS_NAME;
             EA.Trustee.TrusteeType = TRUSTEE_TYPE.TRUSTEE_IS_USER;
-            EA.Trustee.Name = Marshal.PtrToStringAuto(this.m_pUserSID);
+            EA.Trustee.Name = user;
             EA.Trustee.MultipleTrusteeOperation = SecureRegistryKey.MULTIPLE_TRUSTEE_OPERATION.NO_MULTIPLE_TRUSTEE;
             EA.Trustee.pMultipleTrustee = IntPtr.Zero;
 
