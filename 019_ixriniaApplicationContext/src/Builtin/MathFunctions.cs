@@ -313,9 +313,9 @@ namespace ixrinia.ApplicationContext.Builtin
         {
             Value arg = args[0];
 
-            // A new time-seeded Random is made on each call, so calls close together can give the
-            // same number.
-            Random pRand = new Random();
+            // One time-seeded Random is shared across calls, so successive calls continue a single
+            // sequence.
+            Random pRand = s_Rand;
 
             if (!arg.IsNumeric && !arg.IsNull)
             {
@@ -339,7 +339,10 @@ namespace ixrinia.ApplicationContext.Builtin
                 }
             }
 
-            arg = Objects.Value.From(pRand.NextDouble());
+            lock (pRand)
+            {
+                arg = Objects.Value.From(pRand.NextDouble());
+            }
             // Stored so a later call with zero can return it again.
             s_fLastRnd = (double)arg;
             return arg;
@@ -356,9 +359,9 @@ namespace ixrinia.ApplicationContext.Builtin
                         // Splits off the signed fraction so rounding is half away from zero: 2.5
                         // gives 3 and -2.5 gives -3.
                         double fv = ModFraction(dv);
-                        // Casting to int truncates toward zero; doubles outside the int range do
-                        // not keep their value here.
-                        dv = (int)dv;
+                        // Math.Truncate drops the fraction toward zero and keeps the full double
+                        // range.
+                        dv = Math.Truncate(dv);
                         if (fv >= .5)
                         {
                             dv += 1;
@@ -400,7 +403,7 @@ namespace ixrinia.ApplicationContext.Builtin
             {
                 case ixrinia.Objects.Value.vType.Int:
                     // Zero counts as positive, so Sgn never returns 0 in any branch.
-                    if ((int)arg >= 0)
+                    if ((long)arg >= 0)
                     {
                         arg = Objects.Value.From((Int64)1);
                     }
@@ -529,6 +532,7 @@ namespace ixrinia.ApplicationContext.Builtin
         /// Shared by every caller in the process, with no locking around it.
         /// </summary>
         private static double s_fLastRnd = 0;
+        private static readonly Random s_Rand = new Random();
         private static double ModFraction(double value)
         {
             if (System.Math.Sign(value) < 0)
