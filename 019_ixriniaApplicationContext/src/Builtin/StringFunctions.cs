@@ -89,9 +89,8 @@ namespace ixrinia.ApplicationContext.Builtin
 				return Value.MakeError();
 			}
 
-			// This initial buffer of null characters is only kept when the target is empty, and
-			// the trim below does not remove them because it trims spaces only.
-			string result = new string('\0', length);
+			// This initial empty value is only kept when the target is empty.
+			string result = string.Empty;
 
 			// Leading spaces are dropped before centring, so " ab" and "ab" centre the same way.
 			string target = (args[0].IsNull) ? string.Empty : StringHelper.SkipSpaces((string)args[0]);
@@ -823,6 +822,7 @@ namespace ixrinia.ApplicationContext.Builtin
 					int p = StringHelper.IndexNotOf(value, ' ', pos);
 					if (p < 0)
 					{
+						newValue.Append(value.Substring(pos));
 						break;
 					}
 					if (p > pos)
