@@ -109,8 +109,7 @@ namespace ixrinia.ApplicationContext.ChangeManagement
 		}
 
 		/// <summary>
-		/// Writes every unsaved revision under a freshly drawn number; SaveState is not changed
-		/// here.
+		/// Writes every unsaved revision under a freshly drawn number and marks it as saved.
 		/// </summary>
 		public void save()
 		{
@@ -124,6 +123,7 @@ namespace ixrinia.ApplicationContext.ChangeManagement
 						revision.save(memStream);
 
 						m_Database.Insert(14, string.Format("{0}_{1}", m_Key, nextRevisionNumber()), memStream.ToArray());
+						revision.SaveState = RevisionState.SAVED;
 					}
 				}
 			}
