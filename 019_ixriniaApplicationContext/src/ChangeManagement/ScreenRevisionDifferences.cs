@@ -107,7 +107,7 @@ namespace ixrinia.ApplicationContext.ChangeManagement
 
         /// <summary>
         /// Deletes every stored history whose key starts with the given key, then drops the cached
-        /// one so the next revisionHistory call builds a fresh one from the database.
+        /// ones under that key so the next revisionHistory call builds a fresh one from the database.
         /// </summary>
         public void erase(string key)
         {
@@ -126,7 +126,7 @@ namespace ixrinia.ApplicationContext.ChangeManagement
                 {
                     string revisionHistoryKey = m_Database.CurrentKey(14);
 
-                    if(string.Compare(revisionHistoryKey.Substring(0, key.Length), key) != 0)
+                    if(revisionHistoryKey.Length < key.Length || string.Compare(revisionHistoryKey.Substring(0, key.Length), key) != 0)
                     { break; }
                     else
                     { revisionHistories.Add(revisionHistoryKey); }
@@ -139,7 +139,8 @@ namespace ixrinia.ApplicationContext.ChangeManagement
                 { m_Database.Delete(14, revisionHistoryKey); }
             }
 
-            m_RevisionHistories.Remove(key);
+            foreach(string cachedKey in m_RevisionHistories.Keys.Where(historyKey => historyKey.StartsWith(key)).ToList())
+            { m_RevisionHistories.Remove(cachedKey); }
         }
     };
 
