@@ -881,14 +881,18 @@ namespace ixrinia.ApplicationContext
         }
         else
         {
-          // The choices are split on '|' as well as ';', so either separator works here. Only the
-          // first entry is compared.
+          // The choices are split on '|' as well as ';', so either separator works here. The first
+          // entry means checked, and the third means indeterminate while TriState is on.
           string input = this.Choices.Replace('|', ';');
           string[] values = input.Split(';');
           string value = input;
           if (values.Length >= 1)
           {
             value = values[0];
+          }
+          if (this.TriState && values.Length >= 3 && System.String.Compare(value, this.Value, System.StringComparison.OrdinalIgnoreCase) != 0 && System.String.Compare(values[2], this.Value, System.StringComparison.OrdinalIgnoreCase) == 0)
+          {
+            return new bool?();
           }
           return new bool?(System.String.Compare(value, this.Value, System.StringComparison.OrdinalIgnoreCase) == 0);
         }
