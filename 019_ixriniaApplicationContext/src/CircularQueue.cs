@@ -43,10 +43,10 @@ namespace ixrinia.ApplicationContext
 
 		public TAnyType Dequeue()
 		{
-			// An empty queue returns Activator.CreateInstance<TAnyType>() instead of throwing,
+			// An empty queue returns default(TAnyType) instead of throwing,
 			// e.g. 0 for int.
 			if(Count == 0)
-			   return Activator.CreateInstance<TAnyType>();
+			   return default(TAnyType);
 			
 			TAnyType temp = Peek();
 			m_EventQueue.RemoveAt(0);
@@ -56,7 +56,7 @@ namespace ixrinia.ApplicationContext
 		public TAnyType Peek()
 		{
 			if(Count == 0)
-			   return Activator.CreateInstance<TAnyType>();
+			   return default(TAnyType);
 			
 			return m_EventQueue.FirstOrDefault();
 		}
