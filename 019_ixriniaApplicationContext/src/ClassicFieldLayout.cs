@@ -582,10 +582,11 @@ namespace ixrinia.ApplicationContext
 			if (Marshal.SizeOf(typeof(Win32Pinvoke.LOGFONT)) == Win32Pinvoke.GetObject(Font.Handle, Marshal.SizeOf(typeof(Win32Pinvoke.LOGFONT)), lpLogFont))
 			{
 				// Example: lfHeight -16 at 75% gives 12. Integer division truncates, and the
-				// result is clamped to at least 1 so the font never collapses to zero size.
+				// height and any non-zero width are clamped to at least 1 so the font never
+				// collapses to zero size. A zero width keeps the default aspect.
 				int width = Math.Abs(lpLogFont.lfWidth) * percent / 100;
 				int height = Math.Abs(lpLogFont.lfHeight) * percent / 100;
-				lpLogFont.lfWidth = Math.Max(1, width);
+				lpLogFont.lfWidth = lpLogFont.lfWidth == 0 ? 0 : Math.Max(1, width);
 				// A negative height asks GDI for character height rather than cell height, so the
 				// scaled size excludes internal leading.
 				lpLogFont.lfHeight = -Math.Max(1, height);
