@@ -714,7 +714,8 @@ namespace ixrinia.ApplicationContext
                                             {
                                                 int dx = screen[previous].HostField.AlignColumn - screen[j].HostField.AlignColumn;
                                                 int dy = screen[previous].HostField.AlignRow - screen[j].HostField.AlignRow;
-                                                layoutArray[indx] = new Point(ppt.X - dx, ppt.Y - dy);
+                                                ppt = new Point(ppt.X - dx, ppt.Y - dy);
+                                                layoutArray[indx] = ppt;
                                             }
                                             previous = j;
                                         }
@@ -726,6 +727,10 @@ namespace ixrinia.ApplicationContext
                                     if (ppt.X == 0 && ppt.Y == 0)
                                     {
                                         layoutArray[indx] = new Point(-1, -1);
+                                    }
+                                    else
+                                    {
+                                        layoutArray[indx] = ppt;
                                     }
                                 }
                             }
