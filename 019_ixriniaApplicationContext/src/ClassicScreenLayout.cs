@@ -847,7 +847,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                     continue;
                 }
                 if (p.X == 0 && p.Y == 0)
-                    offsets[index] = new Point(screen[i].HostField.OutColumn - screen[i].HostField.AlignColumn,
+                    offsets[index] = p = new Point(screen[i].HostField.OutColumn - screen[i].HostField.AlignColumn,
                                                screen[i].HostField.OutRow - screen[i].HostField.AlignRow);
                 if (p.X != 0 || p.Y != 0) {
                     CheckChoiceOffset(i, FieldType.Choice, FieldClass.None, ref p);
@@ -924,7 +924,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                             if ((screen[nextFldIndex].HostField.Flags & 0x01000000) == 0x01000000) {
                                 int colOffset = screen[last].HostField.AlignColumn - screen[nextFldIndex].HostField.AlignColumn;
                                 int rowOffset = screen[last].HostField.AlignRow - screen[nextFldIndex].HostField.AlignRow;
-                                offsets[index] = new Point(p.X - colOffset, p.Y - rowOffset);
+                                offsets[index] = p = new Point(p.X - colOffset, p.Y - rowOffset);
                             }
                             last = nextFldIndex;
                         }
@@ -935,6 +935,8 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                     CheckChoiceOffset(i, FieldType.None, FieldClass.Choice, ref p);
                     if (p.X == 0 && p.Y == 0)
                         offsets[index] = new Point(-1, -1);
+                    else
+                        offsets[index] = p;
                 }
             }
             // Apply maximum offsets
