@@ -20,16 +20,18 @@ namespace ixrinia.ApplicationContext
             IntPtr hDC = Win32Pinvoke.GetDC(IntPtr.Zero);
             try
             {
-                FontHandle font = new FontHandle(fontInfo.LogFont);
-                IntPtr hFont = Win32Pinvoke.SelectObject(hDC, font.Handle);
+                using (FontHandle font = new FontHandle(fontInfo.LogFont))
+                {
+                    IntPtr hFont = Win32Pinvoke.SelectObject(hDC, font.Handle);
 
-                Size size = new Size();
-                ResourceCache._GetTextExtentPoint(hDC, text, text.Length, ref size);
+                    Size size = new Size();
+                    ResourceCache._GetTextExtentPoint(hDC, text, text.Length, ref size);
 
-                // Restores the font that was previously selected before the DC is released.
-                if (IntPtr.Zero != hFont)
-                    Win32Pinvoke.SelectObject(hDC, hFont);
-                return size;
+                    // Restores the font that was previously selected before the DC is released.
+                    if (IntPtr.Zero != hFont)
+                        Win32Pinvoke.SelectObject(hDC, hFont);
+                    return size;
+                }
             }
             finally
             {
