@@ -1022,7 +1022,7 @@ namespace ixrinia.ApplicationContext
                 }
             }
 
-            return null;
+            return base.GetPropertyValue(propertyName, index);
         }
 
         public override void SetPropertyValue(string propertyName, int[] index, object value)
