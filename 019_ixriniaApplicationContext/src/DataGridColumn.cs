@@ -1103,6 +1103,9 @@ namespace ixrinia.ApplicationContext {
                 case ColumnProperties.ColumnPrpVisible:
                     m_Visible = null;
                     break;
+                case ColumnProperties.ColumnPrpReffld:
+                    m_RefField = String.Empty;
+                    break;
                 default:
                     break;
             }
@@ -1385,7 +1388,7 @@ namespace ixrinia.ApplicationContext {
             this.m_DataField                    = column.m_DataField                 ;
             this.m_DateFormat                   = column.m_DateFormat                ;
             this.m_RefField                     = column.m_RefField                  ;
-            this.m_ValueList                    = column.m_ValueList                 ;
+            this.m_ValueList                    = (string[])column.m_ValueList.Clone();
             this.m_Choices                      = column.m_Choices                   ;
             this.m_ColumnID                     = column.m_ColumnID                  ;
             this.m_Length                       = column.m_Length                    ;
