@@ -534,7 +534,7 @@ namespace ixrinia.ApplicationContext
                 return false;
             }
 
-            DataGridRow row = m_Grid.Rows.Get(recordIndex);
+            DataGridRow row = m_Grid.Rows.Find(recordIndex);
             if (row == null)
             {
                 return false;
