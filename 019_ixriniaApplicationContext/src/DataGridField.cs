@@ -3627,7 +3627,7 @@ namespace ixrinia.ApplicationContext
 					{
 						// If the first candidate field is unprotected, no fields are aligned at
 						// all.
-						if (field.IsProtected)
+						if (!field.IsProtected)
 						{
 							return;
 						}
