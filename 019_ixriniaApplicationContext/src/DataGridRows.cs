@@ -114,7 +114,10 @@ namespace ixrinia.ApplicationContext
             // Removing before inserting keeps later rows at their indexes, so this replaces the
             // slot instead of shifting the rows after it.
             if (rowIndex < Count)
+            {
+                RemoveFromRowMap(Get(rowIndex));
                 RemoveAt(rowIndex);
+            }
 
             Insert(rowIndex, row);
 
@@ -651,10 +654,11 @@ namespace ixrinia.ApplicationContext
                 .ForEach(row => row.TriggerPropertyChangedInCells(propertyNames));
 
         /// <summary>
-        /// Unlike the cell version, this does not skip null slots.
+        /// Like the cell version, this skips null slots.
         /// </summary>
         internal void TriggerPropertyChangedInRows(string propertyName) =>
             (this.Cast<DataGridRow>())
+                .Where(row => row != null)
                 .Select(row => row as DataGridRow)
                 .ForEach(row => row.TriggerPropertyChanged(propertyName));
 
