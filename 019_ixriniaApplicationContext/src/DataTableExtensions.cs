@@ -43,15 +43,15 @@ namespace ixrinia.ApplicationContext
                 var cellValues = new List<string>();
                 foreach (var column in dataTable.Columns)
                 {
-                    // Only string cells are quoted. Other values use their default ToString, so
-                    // numbers follow the current culture and nulls become empty text.
+                    // Only string cells are single-quoted. Other values are written as JSON
+                    // literals, so numbers are culture-invariant and nulls become null.
                     if (row[column.Name] is string)
                     {
                         cellValues.Add(ToJavascriptString(row[column.Name]));
                     }
                     else
                     {
-                        cellValues.Add($"{row[column.Name]}");
+                        cellValues.Add(JsonConvert.SerializeObject(row[column.Name]));
                     }
                 }
                 sbi.Append(String.Join(",", cellValues));
@@ -139,8 +139,8 @@ namespace ixrinia.ApplicationContext
                     targetType = typeof(string);
                     break;
                 case ColumnType.Number:
-                    // Number maps to int, so fractional values are converted to int before output.
-                    targetType = typeof(int);
+                    // Number maps to double, so fractional values are kept.
+                    targetType = typeof(double);
                     break;
                 case ColumnType.Boolean:
                     targetType = typeof(bool);
