@@ -70,15 +70,18 @@ namespace ixrinia.ApplicationContext
             // Disconnect runs before the connection is disposed, so recordsets opened through this
             // instance are disposed first. Any exception, including the open-transaction error
             // from Disconnect, is only traced and not rethrown. If Disconnect throws,
-            // m_DbConnection.Dispose is not reached.
+            // m_DbConnection.Dispose still runs.
             try
             {
                 Disconnect();
-                m_DbConnection.Dispose();
             }
             catch (Exception ex)
             {
                 DebugSingleton.Trace(LogCategory.error, "Exception in 'DbConnection.Dispose': {0}. ", ex.Message);
+            }
+            finally
+            {
+                m_DbConnection.Dispose();
             }
         }
 
