@@ -157,9 +157,9 @@ namespace ixrinia.ApplicationContext
                 {
                     m_RecordSet.Update();
                 }
-
-                m_RecordSet = null;
             }
+
+            m_RecordSet = null;
 
             ClearRecords();
             m_Fields = null;
@@ -977,9 +977,10 @@ namespace ixrinia.ApplicationContext
                         // the open error is thrown.
                         if (field == null)
                         {
+                            var source = m_RecordSet.Source;
                             Disconnect();
                             throw new NewlookRuntimeEnumException<RuntimeErrors>(
-                                RuntimeErrors.RUNTIMEERROR_FILEOPEN, m_RecordSet.Source);
+                                RuntimeErrors.RUNTIMEERROR_FILEOPEN, source);
                         }
 
                         var innerField = new InnerDbField
