@@ -98,6 +98,7 @@ namespace ixrinia.ApplicationContext
 			try
 			{
 				m_DbRecordSet.Move(moveOption);
+				RememberOriginalValues();
 				return true;
 			}
 			catch (Exception)
@@ -239,8 +240,8 @@ namespace ixrinia.ApplicationContext
 		{
 			// Order matters: the object is dropped from the connection's globals first, then the
 			// snapshot is refreshed while the record set is still reachable, then it is disposed.
-			// m_Connection must be set, which the single-argument constructor never does.
-			m_Connection.Globals.Remove(this);
+			// m_Connection is not set by the single-argument constructor, so the globals step is skipped then.
+			m_Connection?.Globals.Remove(this);
 			RememberOriginalValues();
 			Dispose();
 		}
