@@ -362,23 +362,23 @@ namespace ixrinia.ApplicationContext
 		}
 
 		/// <summary>
-		/// Typed bool while its default is "8"; the property code, not the CLR type, identifies the
+		/// Typed short with a default of "8"; the property code, not the CLR type, identifies the
 		/// property to scripts.
 		/// </summary>
 		[PropertyCode(Fields.FieldPropertyCodes.RP_FONTSIZE)]
 		[DefaultValue("8")]
-		public bool FontSize
+		public short FontSize
 		{
 			get;
 			set;
 		}
 
 		/// <summary>
-		/// Typed bool with a numeric default; Top and Width, by contrast, are short.
+		/// Typed short with a numeric default, like Top and Width.
 		/// </summary>
 		[PropertyCode(Fields.FieldPropertyCodes.HEIGHT)]
 		[DefaultValue(0)]
-		public bool Height
+		public short Height
 		{
 			get;
 			set;
@@ -386,7 +386,7 @@ namespace ixrinia.ApplicationContext
 
 		[PropertyCode(Fields.FieldPropertyCodes.LEFT)]
 		[DefaultValue(0)]
-		public bool Left
+		public short Left
 		{
 			get;
 			set;
