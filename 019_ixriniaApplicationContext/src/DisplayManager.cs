@@ -1348,11 +1348,12 @@ namespace ixrinia.ApplicationContext
 
             var taskCompletionSource = new TaskCompletionSource<bool>();
 
+            bool completed = false;
             using (WaitWhileBusyCancelToken?.Register(() => taskCompletionSource.SetResult(true)) ?? default)
             {
                 async Task<bool> WaitWhileBusyAsync()
                 {
-                    if ((condition?.Invoke() ?? true) || IsBusy)
+                    if ((condition?.Invoke() ?? false) || IsBusy)
                         return await taskCompletionSource.Task.ConfigureAwait(false);
 
                     return false;
@@ -1361,7 +1362,7 @@ namespace ixrinia.ApplicationContext
                 try
                 {
                     BusyStateChanged += BusyStateChangedHandler;
-                    Dispatcher.Run(WaitWhileBusyAsync);
+                    completed = Dispatcher.Run(WaitWhileBusyAsync, CancellationToken.None);
                 }
                 finally
                 {
@@ -1375,7 +1376,7 @@ namespace ixrinia.ApplicationContext
                 }
             }
 
-            return false;
+            return completed;
         }
 
         /// <summary>
@@ -1844,7 +1845,7 @@ namespace ixrinia.ApplicationContext
 
             // The chain is detached without disposing (false), so every screen can be reloaded and
             // processed again below.
-            OnActiveScreenChanged(baseScreen, null);
+            OnActiveScreenChanged(ActiveScreen, null);
             SetBaseScreen(null, false);
 
             for (screen = baseScreen; screen != null; screen = above)
@@ -1956,7 +1957,7 @@ namespace ixrinia.ApplicationContext
                 oldScreen.Dispose();
             }
 
-            m_ScreenStack.Add(ActiveScreen);
+            m_ScreenStack.Add(BaseScreen);
 
             // The screen is added to the stack first, so clearing the active screen does not
             // dispose it.
@@ -2132,6 +2133,8 @@ namespace ixrinia.ApplicationContext
                 }
 
                 i++;
+                if (i >= caption.Length)
+                    break;
                 switch (Char.ToUpper(caption[i]))
                 {
                     case 'N':
