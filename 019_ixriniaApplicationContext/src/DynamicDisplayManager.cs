@@ -174,7 +174,7 @@ namespace ixrinia.ApplicationContext
 		{
 			// A dialog box goes through the base screen processing, so it is pushed like a screen;
 			// init events are then raised by the ProcessScreen override below.
-			base.ProcessScreen(screen, pushScreen);
+			ProcessScreen(screen, pushScreen);
 		}
 		#endregion
 
