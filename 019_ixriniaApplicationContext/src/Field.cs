@@ -1398,7 +1398,7 @@ namespace ixrinia.ApplicationContext
         protected virtual void Dispose(bool dispose)
         {
             // Release Layout object
-            if (Features.CacheLayoutObjects.IsEnabled && m_Layout != null)
+            if (dispose && Features.CacheLayoutObjects.IsEnabled && m_Layout != null)
             {
                 this.Screen.ScreenLayout.ReleaseFieldLayout(m_Layout);
                 m_Layout = null;
@@ -2425,7 +2425,7 @@ namespace ixrinia.ApplicationContext
                 for (int index = 0; index < text.Length - 1; index++)
                 {
                     index = text.IndexOf('&', index);
-                    if (index < 0)
+                    if (index < 0 || index >= text.Length - 1)
                     {
                         break;
                     }
