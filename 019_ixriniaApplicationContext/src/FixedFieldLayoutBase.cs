@@ -514,9 +514,10 @@ namespace ixrinia.ApplicationContext
                 // of creating a new one. A negative lfHeight means character height in GDI.
                 if (logFont.lfWidth == avgCharWidth && logFont.lfHeight == -avgCharHeight)
                 {
-                    // When no fallback was made, the shared cached font is stored directly, and
-                    // disposing this layout will then dispose the cache entry.
-                    Font = (defaultScaledFont != null) ? FontHandle.Copy(defaultScaledFont) : font;
+                    // When no fallback was made, a copy of the shared cached font is stored, so
+                    // disposing this layout leaves the cache entry untouched.
+                    Font = (defaultScaledFont != null) ? FontHandle.Copy(defaultScaledFont) : FontHandle.Copy(font);
+                    defaultScaledFont?.Dispose();
                     return;
                 }
             }
@@ -542,6 +543,9 @@ namespace ixrinia.ApplicationContext
             {
                 Font = FontHandle.Copy(defaultScaledFont);
             }
+
+            scaledFont?.Dispose();
+            defaultScaledFont?.Dispose();
         }
 
         /// <summary>
