@@ -177,6 +177,7 @@ namespace ixrinia.ApplicationContext
                     null));
 
                 await m_FtpClient.ConnectAsync(m_CancellationToken.Token).ConfigureAwait(false);
+                m_CurrentNameFormat = -1;
 
                 // Post-connect commands run inside the same try block, so a failure in setting the
                 // name format or the start folder is reported as a connect failure.
@@ -519,8 +520,8 @@ namespace ixrinia.ApplicationContext
 
         public async Task SetNameFormatAsync(int format)
         {
-            // The cached value is not reset on a new connection, so reconnecting with the same
-            // instance skips the command.
+            // The cached value is reset on each new connection, so the command is sent once per
+            // session for a given format.
             if (format == m_CurrentNameFormat)
                 return;
 
