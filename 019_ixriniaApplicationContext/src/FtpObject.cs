@@ -239,7 +239,7 @@ namespace ixrinia.ApplicationContext
         public void NewFolder(string name, string location)
         {
             ResetServerResponse();
-            var path = CreateAbsolutePath(m_Ftp.WorkingDirectory, name);
+            var path = CreateAbsolutePath(string.IsNullOrEmpty(location) ? m_Ftp.WorkingDirectory : location, name);
             Dispatcher.Run(() => m_Ftp.NewFolderAsync(path), m_CancellationToken.Token);
             ActiveFolder.ContentsRefreshRequired();
         }
@@ -290,14 +290,14 @@ namespace ixrinia.ApplicationContext
             var connectParams = new ConnectionParameters(ConnectionString);
             // The download folder is checked only for relative file names. A rooted fileName is
             // used as is, because Path.Combine returns the rooted part.
-            if (!Path.IsPathRooted(fileName) && connectParams.TryGetValue("Download Folder", out downloadFolderName) && !Directory.Exists(downloadFolderName))
+            if (!Path.IsPathRooted(fileName) && connectParams.TryGetValue("Download Folder", out downloadFolderName) && !Directory.Exists(DataPathResolver.RelativeToAbsolute(downloadFolderName)))
             {
                 // This dereferences Connection, so it assumes Connect has succeeded.
                 throw new FtpException(RuntimeErrors.DIRECTORY_NOT_FOUND, Connection.Name);
             }
 
             ResetServerResponse();
-            var localPath = String.IsNullOrEmpty(downloadFolderName) ? DataPathResolver.RelativeToAbsolute(fileName) : Path.Combine(downloadFolderName, fileName);
+            var localPath = String.IsNullOrEmpty(downloadFolderName) ? DataPathResolver.RelativeToAbsolute(fileName) : Path.Combine(DataPathResolver.RelativeToAbsolute(downloadFolderName), fileName);
 
             var remotePath = CreateAbsolutePath(folder, fileName);
 
