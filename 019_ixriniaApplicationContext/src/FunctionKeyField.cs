@@ -294,7 +294,7 @@ namespace ixrinia.ApplicationContext
             // Converts the AidKey code numerically into a HostKey. This assumes both enums use the
             // same numbers.
             var key = (HostKey)Enum.ToObject(typeof(HostKey), b);
-            this.Screen.SubmitEvent(key);
+            if (SendKey) this.Screen.SubmitEvent(key);
         }
 
         string IObjectMetaInfoAccessor.ObjectName
