@@ -228,8 +228,8 @@ namespace ixrinia.ApplicationContext
                 var encodedPostValues = from item in postValues select item.Key + '=' + WebUtility.UrlEncode(item.Value);
                 return string.Join("&", encodedPostValues);
             }
-            // Empty or null data yields an empty string, which for GET clears any query already in
-            // the URL.
+            // Empty or null data yields an empty string; GET then keeps any query already in the
+            // URL.
             return string.Empty;
         }
 
@@ -263,7 +263,7 @@ namespace ixrinia.ApplicationContext
                 // below) but takes neither this query branch nor the POST body branch.
                 if (requestOptions.Method == HttpMethod.Get)
                 {
-                    if (requestOptions.Data != null)
+                    if (requestOptions.Data != null && requestOptions.Data.Count > 0)
                     {
                         requestUri = new UriBuilder(requestUri) { Query = EncodeParams(requestOptions.Data) }.Uri;
                     }
@@ -352,7 +352,8 @@ namespace ixrinia.ApplicationContext
             {
                 // Domain is a host suffix test, e.g. "example.com" matches host "api.example.com";
                 // Path is a prefix test on path plus query.
-                var domainMatch = (Domain == "*" || url.Host.EndsWith(Domain, StringComparison.Ordinal));
+                var domainMatch = (Domain == "*" || url.Host.Equals(Domain, StringComparison.Ordinal)
+                    || url.Host.EndsWith(Domain.StartsWith(".") ? Domain : "." + Domain, StringComparison.Ordinal));
                 var pathMatch = (Path == "*" || url.PathAndQuery.StartsWith(Path, StringComparison.Ordinal));
                 return domainMatch && pathMatch;
             }
