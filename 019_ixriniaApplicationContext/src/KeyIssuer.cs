@@ -61,7 +61,7 @@ namespace ixrinia.ApplicationContext
             if (keyPlusModifiers.Key.HasValue && keyPlusModifiers.Key.Value.IsAidKey())
             {
                 var key = keyPlusModifiers.Key.Value;
-                if (keyPlusModifiers.Shift)
+                if (keyPlusModifiers.Shift && key >= VirtualKey.F1 && key <= VirtualKey.F12)
                 {
                     var raw = key;
                     // Shift plus F1-F12 maps to F13-F24, so the key value is moved up by 12; this
