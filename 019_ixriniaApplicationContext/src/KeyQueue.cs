@@ -63,7 +63,7 @@ namespace ixrinia.ApplicationContext
                 {                    
                     // An AID key sent successfully needs no queueing; one that fails is queued, so
                     // it is retried on the next drain.
-                    if (!wait && IssueKey(keyPlusModifiers))
+                    if (!wait && m_KeyQueue.Count == 0 && IssueKey(keyPlusModifiers))
                     {
                         //  All done!  No need to queue.
                         continue;
@@ -74,7 +74,7 @@ namespace ixrinia.ApplicationContext
                     continue;
                 }
                 
-                if (!wait)
+                if (!wait && m_KeyQueue.Count == 0)
                 {
                     //  Not an aid key so there is no need to wait for the screen.
                     IssueKey(keyPlusModifiers);
