@@ -85,7 +85,16 @@ namespace ixrinia.ApplicationContext
         {
             get
             {
-                return ValueFromDescription(Text);
+                string text = Text;
+                foreach (KeyValuePair<string, string> listItem in InternalCombinedList)
+                {
+                    (string value, string description) = SplitTextIntoValueDescription(listItem.Key);
+                    if (string.CompareOrdinal(value, text) == 0)
+                    {
+                        return string.IsNullOrEmpty(description) ? value : description;
+                    }
+                }
+                return text;
             }
         }
 
@@ -1208,7 +1217,8 @@ namespace ixrinia.ApplicationContext
                 var newList = LoadListFromDataTable(value);
                 // A non-blank current text is appended so the shown value stays in the loaded
                 // list.
-                if (!string.IsNullOrWhiteSpace(m_ListBasedField.Text))
+                if (!string.IsNullOrWhiteSpace(m_ListBasedField.Text)
+                    && !newList.Any(item => string.CompareOrdinal(m_ListBasedField.SplitTextIntoValueDescription(item.Key).Item1, m_ListBasedField.Text) == 0))
                 {
                     newList.Add(new KeyValuePair<string, string>(m_ListBasedField.Text, string.Empty));
                 }
