@@ -285,7 +285,7 @@ namespace ixrinia.ApplicationContext
         public override object List
         {
             get { return base.List; }
-            set { base.List = value; }
+            set { base.List = value; m_Text = null; }
         }
 
         /// <summary>
@@ -591,7 +591,9 @@ namespace ixrinia.ApplicationContext
         [NewlookMethod]
         public override int Clear()
         {
-            return base.Clear();
+            int result = base.Clear();
+            m_Text = null;
+            return result;
         }
 
         #endregion
