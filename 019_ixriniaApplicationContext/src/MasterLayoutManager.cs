@@ -147,7 +147,7 @@ namespace ixrinia.ApplicationContext
                     || Math.Abs(logFont.lfWidth) > width)
                 {
                     defaultWidth = Math.Max(1, this.Width);
-                    defaultHeight = Math.Max(1, this.Width);
+                    defaultHeight = Math.Max(1, this.Height);
                     logFont.lfWidth = Math.Max(1, Win32Pinvoke.MulDiv(avgCharWidth + charAdd, width, defaultWidth) - charAdd);
                     logFont.lfHeight = -Math.Max(1, Win32Pinvoke.MulDiv(avgCharHeight + charAdd, height, defaultHeight) - charAdd);
 
