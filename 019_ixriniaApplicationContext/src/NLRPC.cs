@@ -674,7 +674,12 @@ namespace ixrinia.ApplicationContext
 			int bytesRead = 0;
 			try
 			{
-				bytesRead = m_ClientStream.Read( buffer, 0, MAX_BUFFERLEN );
+				bytesRead = ReadFully(buffer, 0, 4);
+				var replyLength = (buffer[0] << 24) | (buffer[1] << 16) | (buffer[2] << 8) | buffer[3];
+				if (replyLength > buffer.Length)
+					Array.Resize(ref buffer, replyLength);
+				if (bytesRead == 4 && replyLength > 4)
+					bytesRead += ReadFully(buffer, 4, replyLength - 4);
 
 				if (DUMP_INOUT)
 				{
@@ -950,6 +955,19 @@ namespace ixrinia.ApplicationContext
 			}
 		}
 
+		private int ReadFully(byte[] buffer, int offset, int count)
+		{
+			int total = 0;
+			while (total < count)
+			{
+				var n = m_ClientStream.Read(buffer, offset + total, count - total);
+				if (n <= 0)
+					break;
+				total += n;
+			}
+			return total;
+		}
+
 		private TcpClient ConnectWithTimeout(IPAddress ipRemoteAddress, int port, TimeSpan timeout)
 		{
 			var client = new TcpClient(ipRemoteAddress.AddressFamily);
@@ -990,19 +1008,35 @@ namespace ixrinia.ApplicationContext
 					}
 				}
 
+				Exception lastError = null;
+				bool connected = false;
 				while (e.MoveNext())
 				{
 					var addr = (IPAddress)e.Current;
-					var tcpClient = ConnectWithTimeout(addr, connection.RPCPort, 
-						TimeSpan.FromSeconds(connection.TimeoutSeconds));
+					TcpClient tcpClient;
+					try
+					{
+						tcpClient = ConnectWithTimeout(addr, connection.RPCPort, 
+							TimeSpan.FromSeconds(connection.TimeoutSeconds));
+					}
+					catch (Exception ex)
+					{
+						lastError = ex;
+						continue;
+					}
 
 					if (tcpClient.Connected)
 					{
 						m_Client = tcpClient;
 						m_ClientStream = m_Client.GetStream();
+						connected = true;
 						break;
 					}
 				
+				}
+				if (!connected && lastError != null)
+				{
+					throw new RpcException(RuntimeErrors.RuntimeGeneralException, lastError);
 				}
 			}
 			catch(RpcException) { throw; }
