@@ -854,7 +854,7 @@ namespace ixrinia.ApplicationContext
 
 			// Row and column are combined into a linear index using the presentation-space width.
 			// Example: row 2, column 5 with 80 columns gives 165.
-			var linkPosition = HostField.Link.OutRow * Screen.PsCols + HostField.Link.OutColumn;
+			var linkPosition = HostField.Link != null ? HostField.Link.OutRow * Screen.PsCols + HostField.Link.OutColumn : -1;
 			// The upper bound allows a value equal to rows times columns, one past the last cell.
 			if ( Link != null && linkPosition >= 0 && linkPosition <= (Screen.PsRows * Screen.PsCols) )
 			{
