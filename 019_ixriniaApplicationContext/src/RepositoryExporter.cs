@@ -161,7 +161,7 @@ namespace ixrinia.ApplicationContext
                 // Logic\Scripts\<name>.vb, next to its XML file in Logic.
                 var ext = "."+script.ScriptLanguage.ToLower();
 
-                var path = Path.Combine("Logic\\Scripts", script.Name+ext);
+                var path = Path.Combine("Logic\\Scripts", PathHelper.ValidFileName(script.Name+ext));
                 using (StreamWriter writer = File.CreateText(Path.Combine(m_ExportPath, path)))
                 {
                     writer.Write(script.Source);
