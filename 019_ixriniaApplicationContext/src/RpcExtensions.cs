@@ -331,6 +331,7 @@ namespace ixrinia.ApplicationContext
                     pPtr = ptr1;
                     iParm++;
                 }
+            }
                 if (pSaveProc != null)
                 {
                     // See if what we declared is the same except for certain entities
@@ -341,7 +342,7 @@ namespace ixrinia.ApplicationContext
                         pNewProc.Name = sProcedure;
                         if (!String.IsNullOrEmpty(sAlias))
                             pNewProc.Alias = sAlias;
-                        else pNewProc = null; // no alias, no need to store this definition
+                        else pNewProc.Alias = null;
                         if (!String.IsNullOrEmpty(sLibrary))
                             pNewProc.LibName = sLibrary;
                         else pNewProc.LibName = null;
@@ -357,7 +358,6 @@ namespace ixrinia.ApplicationContext
                         throw new NewlookRuntimeEnumException<RuntimeErrors>(RuntimeErrors.METHOD_ALREADY_DECLARED, sProcedure);
                     }
                 }
-            }
         }
         #endregion
     }
