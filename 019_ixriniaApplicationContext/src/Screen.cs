@@ -338,9 +338,9 @@ namespace ixrinia.ApplicationContext
                     // anchor then becomes the last entry, so later fields append after it.
                     if (field.HostField.Type == FieldType.Frame)
                     {
-                        // The shift runs from iCount-1 down to 1, moving the just-inserted frame's
-                        // slot aside. For example [A,B,F] becomes [F,A,B].
-                        for (int j = list.iCount - 1; j > 0; j--)
+                        // The shift runs from the frame's slot down to 1, moving the entries before
+                        // it aside. For example [A,B,F] becomes [F,A,B].
+                        for (int j = FindList(list, field.ID); j > 0; j--)
                             list.pList[j] = list.pList[j - 1];
 
                         list.pList[0] = field.ID;
@@ -3190,25 +3190,25 @@ namespace ixrinia.ApplicationContext
 
             public void OnHostScreenFieldAdded(HostField pHostField)
             {
-                Screen screen = m_Screen.Target;
+                m_Screen.TryGetTarget(out Screen screen);
                 screen?.OnHostScreenFieldAdded(pHostField);
             }
 
             public void OnHostScreenFieldMoved(HostField pHostField, int iFromIndex, int iToIndex)
             {
-                Screen screen = m_Screen.Target;
+                m_Screen.TryGetTarget(out Screen screen);
                 screen?.OnHostScreenFieldMoved(pHostField, iFromIndex, iToIndex);
             }
 
             public void OnHostScreenFieldDeleted(HostField pHostField)
             {
-                Screen screen = m_Screen.Target;
+                m_Screen.TryGetTarget(out Screen screen);
                 screen?.OnHostScreenFieldDeleted(pHostField);
             }
 
             public void OnHostScreenFieldsReset()
             {
-                Screen screen = m_Screen.Target;
+                m_Screen.TryGetTarget(out Screen screen);
                 screen?.OnHostScreenFieldsReset();
             }
         }
@@ -3912,9 +3912,9 @@ namespace ixrinia.ApplicationContext
                 {
                     DebugSingleton.Trace(LogCategory.IBMiConnector, "OA: Mapping {0} -> {1}", fieldMapping.FieldName, fieldMapping.MapTo);
 
-                    // The result is written only when TryCalculateExpression returns false, and
-                    // the success path is traced as an error.
-                    if (!RuntimeEnvironment.TryCalculateExpression(fieldMapping.MapTo, out Value result, out int errorPosition, new CalculateExpressionOptions { EvaluationForProperties = true }))
+                    // The result is written only when TryCalculateExpression succeeds, and
+                    // a failure is traced as an error.
+                    if (RuntimeEnvironment.TryCalculateExpression(fieldMapping.MapTo, out Value result, out int errorPosition, new CalculateExpressionOptions { EvaluationForProperties = true }))
                     {
                         string value = ((string) result).StripDbcsShiftChars();
 
