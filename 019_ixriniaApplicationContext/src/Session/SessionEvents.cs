@@ -105,11 +105,11 @@ namespace ixrinia.ApplicationContext.Session
                 m_SessionEventTriggered -= value;    
 
                 // After the last handler is removed the field becomes null, not an empty list, so
-                // this check is never true and the underlying subscriptions stay attached.
+                // the underlying subscriptions are detached when the field is null.
                 if (m_SessionEventsAttached)
                 {
                     // Dettach when the event queue is empty
-                    if (m_SessionEventTriggered?.GetInvocationList().Length == 0)
+                    if (m_SessionEventTriggered == null)
                     {
                         m_SessionEventsAttached = false;
 
