@@ -350,6 +350,6 @@ namespace ixrinia.ApplicationContext
 
         ObjectMetaInfo IObjectMetaInfoAccessor.ObjectMetaInfo => StaticObjectMetaInfo;
 
-        string IObjectMetaInfoAccessor.ObjectName { get; }
+        string IObjectMetaInfoAccessor.ObjectName => SystemObjectName;
     }
 }
