@@ -471,7 +471,7 @@ namespace ixrinia.ApplicationContext
                 // Assigning the same value again does nothing. This keeps the variable from being
                 // rewritten, and HasChanged from being set, when UpdateVariableValue feeds back
                 // the current text.
-                if (base.Text != value)
+                if (base.Text != value && Text != value)
                 {
                     base.Text = value;
 
