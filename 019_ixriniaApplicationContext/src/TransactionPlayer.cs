@@ -528,14 +528,18 @@ namespace ixrinia.ApplicationContext
 			if (step.Paths.Count == 0)
 				return null;
 
-			// Advances the data cursor forward until it reaches an entry keyed by the current
-			// step's name. It never moves backwards, so data entries that are skipped are not
-			// revisited.
-			while (m_CurrentDataStep < m_Data.Steps.Count)
+			// Searches forward from the data cursor for an entry keyed by the current step's
+			// name, and moves the cursor there only when one is found. It never moves backwards,
+			// so data entries that are skipped are not revisited.
+			int dataStep = m_CurrentDataStep;
+			while (dataStep < m_Data.Steps.Count)
 			{
-				if (m_Data.Steps[m_CurrentDataStep].Key == step.Name)
+				if (m_Data.Steps[dataStep].Key == step.Name)
+				{
+					m_CurrentDataStep = dataStep;
 					break;
-				m_CurrentDataStep++;
+				}
+				dataStep++;
 			}
 
 			if (step.Paths.Count == 1)
@@ -543,8 +547,8 @@ namespace ixrinia.ApplicationContext
 
 			// With several paths, the data entry's value names the path to take. If no entry
 			// matched, the step's default path is used, and null is returned when there is none.
-			if (m_CurrentDataStep < m_Data.Steps.Count)
-				return step.FindPath(m_Data.Steps[m_CurrentDataStep].Value);
+			if (dataStep < m_Data.Steps.Count)
+				return step.FindPath(m_Data.Steps[dataStep].Value);
 
 			if (!string.IsNullOrEmpty(step.DefaultPath)) return step.FindPath(step.DefaultPath);
 
