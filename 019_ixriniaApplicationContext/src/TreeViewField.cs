@@ -416,10 +416,11 @@ namespace ixrinia.ApplicationContext
 
 			if (node != null)
 			{
-				// Expands ancestors from the nearest parent upward, and stops at the first parent
-				// that is already expanded or at the root.
-				for (ITreeViewNode parent = node.ParentNode; parent != null && !parent.Expanded; parent = parent.ParentNode)
-					parent.Expanded = true;
+				// Expands ancestors from the nearest parent upward, and walks all the way to the
+				// root so that every collapsed ancestor is expanded.
+				for (ITreeViewNode parent = node.ParentNode; parent != null; parent = parent.ParentNode)
+					if (!parent.Expanded)
+						parent.Expanded = true;
 
 				// Set after expanding, so the node is reachable when it becomes the top row.
 				FirstVisibleNode = node;
