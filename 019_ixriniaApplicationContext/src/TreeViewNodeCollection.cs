@@ -231,12 +231,14 @@ namespace ixrinia.ApplicationContext
             }
         }
         /// <summary>
-        /// Only the node itself is unlinked; its descendants stay in the flat list and key index. A
+        /// The node and all its descendants are removed from the flat list and key index. A
         /// non-TreeViewNode item throws a null reference here.
         /// </summary>
         public override void Remove(object item)
         {
             TreeViewNode node = item as TreeViewNode; 
+            while (node.Children.Count > 0)
+                Remove(node.Children[0]);
             if (node.ParentNode!=null)
                 node.ParentNode.Children.Remove(node);
 
@@ -273,15 +275,15 @@ namespace ixrinia.ApplicationContext
         }
 
         /// <summary>
-        /// oldIndex indexes the flat collection but is passed as a child index of the node's
-        /// parent; the two only agree when the flat order matches that sibling list.
+        /// oldIndex indexes the flat collection; the node's own index among its parent's children
+        /// is used for the move.
         /// </summary>
         public override void Move(int oldIndex, int newIndex)
         {
             TreeViewNode node = (TreeViewNode)this[oldIndex];
             // Selection is saved before and restored after the change event.
             bool isSelected = node.Selected;
-            node.ParentNode.Move(oldIndex, newIndex);
+            node.ParentNode.Move(node.ParentNode.Children.IndexOf(node), newIndex);
             OnNodeCollectionChanged();
             node.Selected = isSelected;
         }
