@@ -520,7 +520,7 @@ namespace ixrinia.ApplicationContext
             {
                 PropertyMetaInfo propInfo = metaInfo.Properties.Find(pair.Key);
 
-                if (propInfo == null) continue;
+                if (propInfo == null || pair.Value == null) continue;
 
                 XElement xprop = new XElement("Property", new XAttribute("Key", pair.Key));
 
