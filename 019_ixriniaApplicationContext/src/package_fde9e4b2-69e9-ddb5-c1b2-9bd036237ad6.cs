@@ -302,6 +302,7 @@ namespace ixrinia.ApplicationContext
           // i is the zero-based argument position; error messages report i + 1.
           i++;
         }
+      }
 
         // Redeclaring a name only succeeds if the return type, library, name, alias and parameter
         // list all match the existing declaration. Then the old one is deleted and the placeholder
@@ -341,7 +342,6 @@ namespace ixrinia.ApplicationContext
             else throw new NewlookRuntimeEnumException<RuntimeErrors>(RuntimeErrors.CallDeclareExists, sProcedure);
           }
         }
-      }
     }
 
     private ixrinia.Objects.Collection CreateResultCollection(RpcException exception)
@@ -604,7 +604,7 @@ namespace ixrinia.ApplicationContext
         nCount++;
       }
 
-      if (nCount < Parmlist.Count - 1)
+      if (nCount < Parmlist.Count)
         throw new ActionException(RuntimeErrors.CallCallArgCountTooFew, procedure);
 
       LValue[] argsArray = new Runtime.LValue[arrParameters.Count];
