@@ -159,8 +159,8 @@ namespace ixrinia.Actions
         argsIterator = index;
         j++;
       }
-      // Compares against Count - 1, so one argument fewer than declared still passes this check.
-      if (j < parms.Count - 1)
+      // Compares against Count, so any argument fewer than declared fails this check.
+      if (j < parms.Count)
       {
         throw new ActionException(RuntimeErrors.NOT_ENOUGH_PARAMS, procedure);
       }
