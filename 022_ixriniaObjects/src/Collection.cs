@@ -286,7 +286,7 @@ public class Collection : ObservableObject, IObjectMetaInfoAccessor, INotifyColl
             // Event args are built before the write so they still carry the replaced item. The new
             // value is given as passed, not as the sentinel.
             var args = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, value,
-                m_List[index], index);
+                this[index], index);
             if (value == null)
             {
                 m_List[index] = NullObject;
@@ -330,7 +330,8 @@ public class Collection : ObservableObject, IObjectMetaInfoAccessor, INotifyColl
         m_List.Add(_object);
         InvalidateObjectMetaInfo();
         OnCollectionChanged(this,
-            new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, _object, result));
+            new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add,
+                ReferenceEquals(_object, NullObject) ? null : _object, result));
         OnPropertyChanged("Count");
         return result;
     }
@@ -375,7 +376,7 @@ public class Collection : ObservableObject, IObjectMetaInfoAccessor, INotifyColl
         // Args are built before the list changes so they carry the item at oldIndex. RemoveAt
         // followed by Insert places it at newIndex in the shortened list, which matches Move
         // semantics for both directions.
-        var args = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Move, m_List[oldIndex], newIndex,
+        var args = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Move, this[oldIndex], newIndex,
             oldIndex);
         var _object = m_List[oldIndex];
         m_List.RemoveAt(oldIndex);
@@ -436,7 +437,8 @@ public class Collection : ObservableObject, IObjectMetaInfoAccessor, INotifyColl
             item = NullObject;
         }
 
-        var args = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, index);
+        var args = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add,
+            ReferenceEquals(item, NullObject) ? null : item, index);
         m_List.Insert(index, item);
         InvalidateObjectMetaInfo();
         OnCollectionChanged(this, args);
@@ -462,7 +464,7 @@ public class Collection : ObservableObject, IObjectMetaInfoAccessor, INotifyColl
     /// <param name="index">The index.</param>
     public virtual void RemoveAt(int index)
     {
-        var args = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, m_List[index], index);
+        var args = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, this[index], index);
         m_List.RemoveAt(index);
         InvalidateObjectMetaInfo();
         OnCollectionChanged(this, args);
@@ -476,12 +478,14 @@ public class Collection : ObservableObject, IObjectMetaInfoAccessor, INotifyColl
     /// <param name="index2">The index2.</param>
     public virtual void Swap(int index1, int index2)
     {
-        // Swap invalidates metadata but raises no collection or Count event, so bound views are
-        // not told about the exchange.
+        // Swap invalidates metadata and raises a Replace event for each of the two positions, so
+        // bound views are told about the exchange.
         var d = m_List[index1];
         m_List[index1] = m_List[index2];
         m_List[index2] = d;
         InvalidateObjectMetaInfo();
+        OnCollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, this[index1], this[index2], index1));
+        OnCollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, this[index2], this[index1], index2));
     }
 
     #endregion
@@ -592,14 +596,14 @@ public class Collection : ObservableObject, IObjectMetaInfoAccessor, INotifyColl
         if (instance is Collection collection)
         {
             var list = collection.m_List;
-            // Writes straight to the inner list, so a null value is stored as is rather than as
-            // the sentinel, and no collection event is raised.
+            // Writes through the indexer, so a null value is stored as the sentinel and a
+            // collection event is raised.
             var index = collection.m_List.FindIndex(item => ObjectPredicate(propertyMetaInfo.Name, item));
             // FindIndex returns -1 when no name matches; the upper bound always holds for a found
             // index.
             if (index >= 0 && index < list.Count)
             {
-                list[index] = value;
+                collection[index] = value;
                 // The replaced item may have had a different name, so the property list must be
                 // rebuilt.
                 collection.InvalidateObjectMetaInfo();
