@@ -94,18 +94,27 @@ namespace ixrinia.Objects
             {
                 Array args = (Array)input;
                 // Only one-dimensional arrays are converted element by element; elements that fail
-                // to convert become null. The cast to object[] throws for arrays of value types
-                // such as int[].
+                // to convert become null, and a null that cannot be stored in the destination
+                // element type makes the conversion return false.
                 if (args.Rank == 1 && outputType.GetArrayRank() == 1 && outputType.GetElementType() != null)
                 {
-                    object[] convertedArray = Array.ConvertAll((object[])input, arrayItem =>
+                    object[] sourceArray = new object[args.Length];
+                    args.CopyTo(sourceArray, 0);
+                    object[] convertedArray = Array.ConvertAll(sourceArray, arrayItem =>
                     {
                         object outputItem = null;
                         TryConvert(arrayItem, outputType.GetElementType(), out outputItem);
                         return outputItem;
                     });
                     Array destinationArray = Array.CreateInstance(outputType.GetElementType(), args.Length);
-                    Array.Copy(convertedArray, destinationArray, args.Length);
+                    try
+                    {
+                        Array.Copy(convertedArray, destinationArray, args.Length);
+                    }
+                    catch (Exception)
+                    {
+                        return false;
+                    }
                     output = destinationArray;
                     return true;
                 }
