@@ -98,12 +98,14 @@ namespace ixrinia.Objects
         }
 
         /// <summary>
-        /// This hash comes from the list reference, so two equal Index values usually give
-        /// different hashes.
+        /// This hash comes from the positions, so two equal Index values give the same hash.
         /// </summary>
         public override int GetHashCode()
         {
-            return m_Indicies.GetHashCode();
+            int hash = 17;
+            foreach (int i in m_Indicies)
+                hash = unchecked(hash * 31 + i);
+            return hash;
         }
     }
 }
