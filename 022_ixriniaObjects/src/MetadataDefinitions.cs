@@ -839,9 +839,9 @@ namespace ixrinia.Objects
 
             public VRecordDefinition Build()
             {
-                // If nothing was added, the list is null, and Count or enumeration on the result
-                // will throw.
-                var result = new VRecordDefinition(Name, m_ElementDefinitions);
+                // If nothing was added, the list is null, and the shared empty list is used
+                // instead.
+                var result = new VRecordDefinition(Name, m_ElementDefinitions ?? EmptyDefinitionsList);
 
                 m_ElementDefinitions = null;
 
