@@ -151,6 +151,12 @@ namespace ixrinia.Objects
                 if (method.GetParameters().Length >= parameters.Length)
                     return method;
             }
+            foreach (MethodInfo method in m_MethodInfo)
+            {
+                var methodParameters = method.GetParameters();
+                if (methodParameters.Length > 0 && methodParameters[methodParameters.Length - 1].IsParams())
+                    return method;
+            }
             return m_MethodInfo[0];
         }
         // Invoke the method via this meta information.
