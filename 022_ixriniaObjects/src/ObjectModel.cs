@@ -41,9 +41,8 @@ namespace ixrinia.Objects
 		public static object EvaluateObjectMetaInfo(ObjectMetaInfo omi, object instance, int currentDepth, int maxDepth = 10,
 				bool enumAsStrings = true)
 		{
-			// Only exact equality stops the recursion, so a currentDepth that starts above
-			// maxDepth never hits the limit.
-			if (currentDepth == maxDepth) return new OutOfReachModel();
+			// Any currentDepth at or above maxDepth stops the recursion.
+			if (currentDepth >= maxDepth) return new OutOfReachModel();
 			if (instance is IList list) return List(list, currentDepth, maxDepth, enumAsStrings);
 			return ObjectMetaInfoDictionary(omi, instance, currentDepth, maxDepth, enumAsStrings);
 		}
