@@ -141,7 +141,7 @@ namespace ixrinia.Objects
         }
 
         public PropertyMetaInfo(PropertyDescriptor descriptor, Attribute[] attributes)
-            : base(descriptor)
+            : base(descriptor, MergeAttributeCollections(descriptor, attributes).ToArray())
         {
             Initialise(descriptor, MergeAttributeCollections(descriptor, attributes));
         }
@@ -377,10 +377,10 @@ namespace ixrinia.Objects
 
         public override void ResetValue(object obj)
         {
-            // A reset goes straight to the wrapped descriptor and bypasses the delegates and the
-            // lookup by name.
+            // A reset writes the default through SetValue, so the delegates and the lookup by
+            // name apply.
             if (this.DefaultValue != null)
-            {   m_Descriptor.SetValue(obj, this.DefaultValue);
+            {   SetValue(obj, this.DefaultValue);
             }
         }
 
