@@ -224,6 +224,11 @@ namespace ixrinia.Objects
                     m_DotNetBufferWriter.Write(boolValue);
                     break;
 
+                case PropertyType.PT_CHAR:
+                    byte charValue = value.Type == TypeCode.NLVT_UINT8 ? (byte)(UInt64)value : (byte)(Int64)value;
+                    m_DotNetBufferWriter.Write(new byte[] { charValue }, 1);
+                    break;
+
                 case PropertyType.PT_SHORT:
                     Int16 shortValue = (Int16)value;
                     m_DotNetBufferWriter.Write(shortValue);
@@ -354,6 +359,9 @@ namespace ixrinia.Objects
 
                 case PropertyType.PT_DOUBLE:
                     return 8;
+
+                case PropertyType.PT_CHAR:
+                    return 1;
 
                 case PropertyType.PT_BOOL:
                     return 2;
