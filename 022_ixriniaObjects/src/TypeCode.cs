@@ -130,7 +130,7 @@ namespace ixrinia.Objects
         /// </summary>
         public override int GetHashCode()
         {
-            Name.GetHashCode();
+            Name?.GetHashCode();
             return (int)Type;
         }
 
