@@ -142,6 +142,7 @@ namespace ixrinia.Repository.CIndex
             var previousKey = previousItem != null ? GetKeyCallback(previousItem) : null;
             var newKey = DbTable.CreateKey(previousKey);
             DbTable.ChangeKey(key, newKey);
+            WasModified = true;
             SetKeyCallback(item, newKey);
             RepositoryViewItemUpdated?.Invoke(this, new RepositoryViewItemUpdatedArgs<TItem>(item, RepositoryItemUpdateState.Updated, key));
         }
