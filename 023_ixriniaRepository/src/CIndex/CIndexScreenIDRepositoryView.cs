@@ -42,7 +42,8 @@ namespace ixrinia.Repository.CIndex
             // moved are put back before rethrowing, so all three keep one key.
             if (string.CompareOrdinal(previousItemKey, newKey) != 0)
             {
-                if (m_PropertiesTable.Contains(previousItemKey))
+                var propertiesMoved = m_PropertiesTable.Contains(previousItemKey);
+                if (propertiesMoved)
                 {
                     try
                     {
@@ -63,7 +64,7 @@ namespace ixrinia.Repository.CIndex
                     catch (Exception)
                     {
                         DbTable.ChangeKey(newKey, previousItemKey);
-                        m_PropertiesTable.ChangeKey(newKey, previousItemKey);
+                        if (propertiesMoved) m_PropertiesTable.ChangeKey(newKey, previousItemKey);
                         throw;
                     }
                 }
@@ -81,11 +82,11 @@ namespace ixrinia.Repository.CIndex
             {
                 var keyWasSet = !string.IsNullOrWhiteSpace(oldKey);
                 var key = InternalAddOrUpdate(item, previousItem, nextItem);
-                // A null key from a failed key generation also lands here and is passed to the
-                // side-table rekeys.
-                if (!string.IsNullOrEmpty(oldKey) && string.CompareOrdinal(oldKey, key) != 0)
+                // A null key from a failed key generation leaves the side tables untouched.
+                if (!string.IsNullOrEmpty(oldKey) && !string.IsNullOrEmpty(key) && string.CompareOrdinal(oldKey, key) != 0)
                 {
-                    if (m_PropertiesTable.Contains(oldKey))
+                    var propertiesRekeyed = m_PropertiesTable.Contains(oldKey);
+                    if (propertiesRekeyed)
                     {
                         try
                         {
@@ -106,7 +107,7 @@ namespace ixrinia.Repository.CIndex
                         catch (Exception)
                         {
                             DbTable.ChangeKey(key, oldKey);
-                            m_PropertiesTable.ChangeKey(key, oldKey);
+                            if (propertiesRekeyed) m_PropertiesTable.ChangeKey(key, oldKey);
                             throw;
                         }
                     }
