@@ -220,7 +220,7 @@ namespace ixrinia.Repository
                         // The search uses the old name, as the entry for the old transaction was
                         // built from it.
                         int index = FindTransactionWebService(oldTransaction);
-                        if (index >= 0 && string.IsNullOrWhiteSpace(oldTransaction.WebServiceName))
+                        if (index >= 0 && !string.IsNullOrWhiteSpace(oldTransaction.WebServiceName))
                         {
                             m_CombinedWebServices.RemoveAt(index);
                         }
@@ -296,7 +296,7 @@ namespace ixrinia.Repository
         {
             WebService webService = (WebService) sender;
 
-            if (!Validate.IsValidName(webService.Name))
+            if (!Validate.IsValidName(args.Name))
             {
                 args.Accepted = false;
             }
