@@ -219,8 +219,6 @@ namespace ixrinia.Repository
 
         public virtual void Save()
         {
-            if (IsLockedByUs)
-                Lock();
             byte[] definition = Serialize();
             // Update for an existing key, Insert for a new one; the key must be set before saving.
             if (m_Table.Contains(m_Key))
