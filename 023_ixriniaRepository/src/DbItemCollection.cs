@@ -402,6 +402,9 @@ namespace ixrinia.Repository
                         break;
                     }
 
+                    if (result < 0)
+                        break;
+
                     updatedIndex++;
                 }
             }
