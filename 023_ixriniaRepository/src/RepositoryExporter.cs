@@ -228,7 +228,7 @@ namespace ixrinia.Repository
                         // The script file extension is the lower-cased language name, which needs
                         // the Logic\Scripts folder created by CreateDirectories.
                         string ext = "." + script.ScriptLanguage.ToLower();
-                        string filename = Path.Combine("Logic\\Scripts", script.Name + ext);
+                        string filename = Path.Combine("Logic\\Scripts", PathHelper.ValidFileName(script.Name + ext));
 
                         // The path is relative to the export folder, so the script sits beside the
                         // runnable's XML file.
