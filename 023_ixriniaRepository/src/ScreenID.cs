@@ -1265,6 +1265,8 @@ namespace ixrinia.Repository
             m_MasterForm = item.m_MasterForm;
             m_IsInvalid = item.IsInvalid;
             m_GeneratedForm = item.m_GeneratedForm;
+            m_IsVerified1 = item.m_IsVerified1;
+            m_IsVerified2 = item.m_IsVerified2;
             m_HostLibrary = item.m_HostLibrary;
             m_DisplayFile = item.m_DisplayFile;
             m_RecordFormat = item.m_RecordFormat;
