@@ -577,10 +577,9 @@ namespace ixrinia.Repository
                 UpdateSyncProperty(DbTableID.Rules, "ChangeManagement", syncblock.m_RulesChangeManagementCount, ref m_SyncBlock.m_RulesChangeManagementCount);
                 UpdateSyncProperty(DbTableID.Parameters, null, syncblock.m_TransactionsCount, ref m_SyncBlock.m_TransactionsCount);
 
-                // The stored block then replaces the in-memory one wholesale, including
-                // ModifiedCount, so the next call returns early until another save changes the
-                // file.
-                MarshalHelper.Copy(syncblock, ref m_SyncBlock);
+                // The stored ModifiedCount is then taken over, so the next call returns early
+                // until another save changes the file.
+                m_SyncBlock.m_ModifiedCount = syncblock.m_ModifiedCount;
             }
         }
 
