@@ -17,7 +17,7 @@ namespace ixrinia.Utilities.COM
         /// </summary>
         public const uint E_NOINTERFACE = 0x80004002;
 
-        public const uint E_INVALIDARG = 0x08007005;
+        public const uint E_INVALIDARG = 0x80070057;
 
         public const uint E_POINTER = 0x80004003;
 
