@@ -111,7 +111,7 @@ namespace ixrinia.Utilities.COM
         /// </summary>
         private ComMemberInfo(ITypeInfo typeInfo, FUNCDESC funcDesc)
         {
-            this.DispId = (short)funcDesc.memid;
+            this.DispId = funcDesc.memid;
             typeInfo.GetDocumentation(funcDesc.memid, out string name, out string description, out int helpContext, out string helpFile);
             this.Description = description;
             // GetNames fills the member name first, then parameter names; 100 slots cap how many
@@ -168,7 +168,7 @@ namespace ixrinia.Utilities.COM
                     this.ComType = vtProcessedType;
                     this.Type = elemplus;
                 }
-                else if ((structure.desc.paramdesc.wParamFlags & PARAMFLAG.PARAMFLAG_FIN) == PARAMFLAG.PARAMFLAG_FIN)
+                else if (this.MemberType == ComMember.Method && (structure.desc.paramdesc.wParamFlags & PARAMFLAG.PARAMFLAG_FIN) == PARAMFLAG.PARAMFLAG_FIN)
                 {
                     if (this.MemberType == ComMember.Method)
                     {
