@@ -85,6 +85,8 @@ namespace ixrinia.Utilities.COM
         /// </summary>
         public override object Invoke(object obj, BindingFlags bindingFlags, Binder binder, object[] parameters, CultureInfo culture)
         {
+            if ((bindingFlags & (BindingFlags.InvokeMethod | BindingFlags.CreateInstance | BindingFlags.GetField | BindingFlags.SetField | BindingFlags.GetProperty | BindingFlags.SetProperty | BindingFlags.PutDispProperty | BindingFlags.PutRefDispProperty)) == 0)
+                bindingFlags |= BindingFlags.InvokeMethod;
             return ComObject.GetType().InvokeMember(this.Name, bindingFlags, binder, ComObject, parameters, culture);
         }
 
