@@ -20,9 +20,13 @@ namespace ixrinia.Designer
         {
             get
             {
+                // Values that differ across the selection give null, shown empty as in the base editor.
+                if (this.Value == null)
+                    return string.Empty;
+
                 // Unlike the setter there is no try here, so a Value that isn't a boxed int
-                // throws.
-                Codepage codepage = CodePageList.CodePages.FirstOrDefault(x => x.Id == (int)this.Value);
+                // matches no code page.
+                Codepage codepage = CodePageList.CodePages.FirstOrDefault(x => this.Value is int && x.Id == (int)this.Value);
 
                 return codepage != null ? codepage.DisplayName : this.Value?.ToString() + " - Unsupported CCSID";
             }
