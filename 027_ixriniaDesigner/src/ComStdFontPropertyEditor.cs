@@ -34,8 +34,9 @@ namespace ixrinia.Designer
                 {
                     m_IsExpanded = value;
                     OnPropertyChanged("IsExpanded");
-                    // ExpandedVisibility depends on IsExpanded and is raised with it.
+                    // ExpandedVisibility and NotExpandedVisibility depend on IsExpanded and are raised with it.
                     OnPropertyChanged("ExpandedVisibility");
+                    OnPropertyChanged("NotExpandedVisibility");
                 }
             }
         }
