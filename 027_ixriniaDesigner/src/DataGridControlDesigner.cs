@@ -430,7 +430,8 @@ namespace ixrinia.Designer
 					designerView.ControlDesignerCaptureMouse(this, control, true);
 					designerView.ReleaseMouseCapture();
 
-					Thumb columnSplitter = m_HitTestColumnHeader.FindParent<Thumb>();
+					Thumb columnSplitter = m_HitTestColumnHeader?.Template?.FindName(
+						"PART_RightHeaderGripper", m_HitTestColumnHeader) as Thumb;
 					if (columnSplitter != null)
 					{
 						MouseButtonEventArgs eventArgs = new MouseButtonEventArgs(
@@ -450,14 +451,14 @@ namespace ixrinia.Designer
 		{
 			// Stays true even when no resize happened, so the default handling is skipped for
 			// every mouse-up on the grid.
-			if (m_IsResizingColumn && m_HitTestColumn != null)
+			if (m_IsResizingColumn)
 			{
-				int oldWidth = m_HitTestColumn.Model.Width;
+				int oldWidth = m_HitTestColumn?.Model.Width ?? 0;
 				// The header's rendered width is truncated to whole pixels, e.g. 120.7 becomes
 				// 120.
-				int newWidth = (int)m_HitTestColumnHeader.ActualWidth;
+				int newWidth = (int)(m_HitTestColumnHeader?.ActualWidth ?? 0);
 
-				if (oldWidth != newWidth)
+				if (m_HitTestColumn != null && oldWidth != newWidth)
 				{
 					DataGridViewModel dataGridViewModel = (DataGridViewModel)control.DataContext;
 					// Read before ResizeColumn so the hint is shown only if auto-fit was on before
