@@ -421,9 +421,18 @@ namespace ixrinia.Designer
                 History.AddItem(m_ConnectionString);
             }
                             
-            // Earlier objects are dropped before connecting. If the attempt fails partway, the
+            // Earlier objects are closed and dropped before connecting. If the attempt fails partway, the
             // populate methods then find null or false and draw nothing stale from the previous
             // connection.
+            if (m_RecordsetObj != null && m_RecordsetObj.State != (int)ObjectStateEnum.adStateClosed)
+            {
+                m_RecordsetObj.Close();
+            }
+            if (m_ConnectionObj != null && m_ConnectionObj.State != (int)ObjectStateEnum.adStateClosed)
+            {
+                m_ConnectionObj.Close();
+            }
+            Close();
             m_ConnectionObj = null;
             m_RecordsetObj = null;
             m_DbNavigation = null;
@@ -504,6 +513,7 @@ namespace ixrinia.Designer
                 if (!string.IsNullOrEmpty(m_Source))
                 {
                     m_RecordsetObj = new RecordsetClass();
+                    m_RecordsetObj.CursorLocation = (m_CursorLocation == DBCursorLocation.DBUseServer) ? CursorLocationEnum.adUseServer : CursorLocationEnum.adUseClient;
                     CommandTypeEnum cmdType = GetADODBCommandType(this.m_CommandType);
                     CursorTypeEnum csrType = GetADODBCursorType(this.m_CursorType);
                     LockTypeEnum lockType = GetADODBLockType(this.m_LockType);
@@ -517,10 +527,13 @@ namespace ixrinia.Designer
                     catch (Exception)
                     {
                         // A failing source open reports its own message and returns false. The
-                        // connection stays assigned in m_ConnectionObj but is not shown, because
-                        // the caller clears the trees on false.
+                        // connection is closed and both objects are dropped, and the caller
+                        // clears the trees on false.
                         Directory.SetCurrentDirectory(strStore);
                         MessageBox.Show("Failed to connect to the source. Check the source name & connection information.", strMessageCaption, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                        m_RecordsetObj = null;
+                        m_ConnectionObj.Close();
+                        m_ConnectionObj = null;
                         return false;
                     }
                 }
@@ -529,6 +542,8 @@ namespace ixrinia.Designer
             {
                 Directory.SetCurrentDirectory(strStore);
                 MessageBox.Show("Error connecting to ADO server", strMessageCaption, MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                m_RecordsetObj = null;
+                m_ConnectionObj = null;
                 return false;
             }
 
@@ -1203,8 +1218,9 @@ namespace ixrinia.Designer
                     tviDateModify.Header = "Date Modified : " + (rstTableSchema.Fields[DataTypeEnum.adBSTR].Value)?.ToString();
                     tviTable.Items.Add(tviDateModify);
 
-                    // This index schema is opened without restrictions for each table.
-                    _Recordset rstIndexSchema = connectionObj.OpenSchema(SchemaEnum.adSchemaIndexes, Missing.Value, Missing.Value);
+                    // This index schema is restricted to the current table.
+                    object[] indexParam = { null, null, null, null, tviTable.Header };
+                    _Recordset rstIndexSchema = connectionObj.OpenSchema(SchemaEnum.adSchemaIndexes, indexParam, Missing.Value);
                     TreeViewItem tviIndexes = new TreeViewItem();
                     tviIndexes.Header = "Indexes";
                     tviTable.Items.Add(tviIndexes);

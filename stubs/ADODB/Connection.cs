@@ -15,6 +15,7 @@ namespace ADODB
         string Provider { get; set; }
         string Version { get; }
         int Attributes { get; set; }
+        int State { get; }
         Properties Properties { get; }
         void Open(string ConnectionString = "", string UserID = "", string Password = "", int Options = -1);
         Recordset OpenSchema(SchemaEnum Schema, object Restrictions, object SchemaID);
@@ -46,6 +47,7 @@ namespace ADODB
         public string Provider { get => (string)Com.Provider; set => Com.Provider = value; }
         public string Version => (string)Com.Version;
         public int Attributes { get => (int)Com.Attributes; set => Com.Attributes = value; }
+        public int State => (int)Com.State;
         public Properties Properties => new Properties(Com.Properties);
 
         public void Open(string ConnectionString = "", string UserID = "", string Password = "", int Options = -1)

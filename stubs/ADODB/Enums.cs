@@ -20,6 +20,12 @@ namespace ADODB
         adLockBatchOptimistic = 4
     }
 
+    public enum ObjectStateEnum
+    {
+        adStateClosed = 0,
+        adStateOpen = 1
+    }
+
     public enum CursorLocationEnum
     {
         adUseNone = 1,

@@ -8,6 +8,7 @@ namespace ADODB
         CursorTypeEnum CursorType { get; set; }
         LockTypeEnum LockType { get; set; }
         bool EOF { get; }
+        int State { get; }
         Fields Fields { get; }
         Properties Properties { get; }
         object Filter { get; set; }
@@ -41,6 +42,7 @@ namespace ADODB
         public CursorTypeEnum CursorType { get => (CursorTypeEnum)(int)Com.CursorType; set => Com.CursorType = (int)value; }
         public LockTypeEnum LockType { get => (LockTypeEnum)(int)Com.LockType; set => Com.LockType = (int)value; }
         public bool EOF => (bool)Com.EOF;
+        public int State => (int)Com.State;
         public Fields Fields => new Fields(Com.Fields);
         public Properties Properties => new Properties(Com.Properties);
         public object Filter { get => (object)Com.Filter; set => Com.Filter = value; }
