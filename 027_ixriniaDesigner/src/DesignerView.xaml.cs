@@ -320,6 +320,16 @@ namespace ixrinia.Designer
 
 		private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
 		{
+			// Stop listening to the previous view model
+			var oldViewModel = e.OldValue as DesignerViewModel;
+			if (oldViewModel != null)
+			{
+				oldViewModel.PropertyChanged -= OnDesignerViewModelPropertyChanged;
+				oldViewModel.ControlsVisibilityChanged -= OnControlsVisibilityChanged;
+				oldViewModel.ControlsLockStateChanged -= OnControlsLockStateChanged;
+				((INotifyCollectionChanged)oldViewModel.Selections).CollectionChanged -= OnSelectionsCollectionChanged;
+			}
+
 			// Initialize
 			Initialize();
 		}
@@ -2130,28 +2140,45 @@ namespace ixrinia.Designer
 			UpdateFormSelection();
 
 			// Hook mouse events
+			PreviewMouseLeftButtonDown -= OnPreviewMouseLeftButtonDown;
 			PreviewMouseLeftButtonDown += OnPreviewMouseLeftButtonDown;
+			PreviewMouseLeftButtonUp -= OnPreviewMouseLeftButtonUp;
 			PreviewMouseLeftButtonUp += OnPreviewMouseLeftButtonUp;
+			MouseLeftButtonUp -= OnMouseLeftButtonUp;
 			MouseLeftButtonUp += OnMouseLeftButtonUp;
+			MouseDoubleClick -= OnMouseDoubleClick;
 			MouseDoubleClick += OnMouseDoubleClick;
+			MouseRightButtonDown -= OnMouseRightButtonDown;
 			MouseRightButtonDown += OnMouseRightButtonDown;
+			PreviewMouseMove -= OnPreviewMouseMove;
 			PreviewMouseMove += OnPreviewMouseMove;
+			MouseMove -= OnMouseMove;
 			MouseMove += OnMouseMove;
+			MouseLeave -= OnMouseLeave;
 			MouseLeave += OnMouseLeave;
+			PreviewMouseWheel -= OnPreviewMouseWheel;
 			PreviewMouseWheel += OnPreviewMouseWheel;
 
 			// Hook cursor events
+			QueryCursor -= OnQueryCursor;
 			QueryCursor += OnQueryCursor;
 
 			// Hook preview keyboard/mouse events
+			PreviewKeyDown -= OnPreviewKeyDown;
 			PreviewKeyDown += OnPreviewKeyDown;
+			PreviewKeyUp -= OnPreviewKeyUp;
 			PreviewKeyUp += OnPreviewKeyUp;
 
 			// Hook splitter events
+			TabOrderSplitter.DragStarted -= OnSplitterDragStarted;
 			TabOrderSplitter.DragStarted += OnSplitterDragStarted;
+			TabOrderSplitter.DragCompleted -= OnSplitterDragCompleted;
 			TabOrderSplitter.DragCompleted += OnSplitterDragCompleted;
+			HostDatabaseSplitter.DragStarted -= OnSplitterDragStarted;
 			HostDatabaseSplitter.DragStarted += OnSplitterDragStarted;
+			HostDatabaseSplitter.DragCompleted -= OnSplitterDragCompleted;
 			HostDatabaseSplitter.DragCompleted += OnSplitterDragCompleted;
+			PropertyGridSplitter.DragCompleted -= OnSplitterDragCompleted;
 			PropertyGridSplitter.DragCompleted += OnSplitterDragCompleted;
 
 			// Monitor changes to view model
@@ -2801,13 +2828,19 @@ namespace ixrinia.Designer
 			m_InPlaceOriginalText = null;
 			m_InPlaceField = controlSelection.TargetViewModel.Field;
 			if (m_InPlaceField == null)
+			{
+				m_InPlaceEditing = null;
 				return false;
+			}
 			var property = m_InPlaceField.GetType().GetProperty(m_InPlaceEditing.PropertyName);
 			// The property is read as a string; a property of another type fails this cast.
 			if (null != property) m_InPlaceOriginalText = (string)property.GetValue(m_InPlaceField, null);
 			var textElement = m_InPlaceEditing.TextElement;
 			if (textElement == null)
+			{
+				m_InPlaceEditing = null;
 				return false;
+			}
 
 			// Position and prepare a text box where we will put the new text; if the text element is a text box, make
 			// sure we mirror the border appearance and prevent that the text box hides itself behind the border
