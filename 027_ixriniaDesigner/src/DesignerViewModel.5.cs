@@ -208,7 +208,7 @@ namespace ixrinia.Designer
             // 0 so a small parent cannot produce a negative size.
             if (targetControl.Parent is FormViewModel)
             {
-                gutterRect = new Rect(DesignerSettings.FormGutter.Left - Form.ClientMargin.Left, DesignerSettings.FormGutter.Top - Form.ClientMargin.Top, Math.Max(0, Form.ActualSize.Width - Form.ClientMargin.Left - DesignerSettings.FormGutter.Right), Math.Max(0, Form.ActualSize.Height - Form.ClientMargin.Top - DesignerSettings.FormGutter.Bottom));
+                gutterRect = new Rect(DesignerSettings.FormGutter.Left - Form.ClientMargin.Left, DesignerSettings.FormGutter.Top - Form.ClientMargin.Top, Math.Max(0, Form.ActualSize.Width - DesignerSettings.FormGutter.Left - DesignerSettings.FormGutter.Right), Math.Max(0, Form.ActualSize.Height - DesignerSettings.FormGutter.Top - DesignerSettings.FormGutter.Bottom));
             }
             else
             {
