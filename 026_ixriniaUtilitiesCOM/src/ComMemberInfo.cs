@@ -96,10 +96,7 @@ namespace ixrinia.Utilities.COM
         private ComMemberInfo(ITypeInfo typeInfo, VARDESC varDesc)
         {
             this.m_TypeInfo = typeInfo;
-
-            // The member id is truncated to 16 bits, so ids above 0x7FFF or with high bits set are
-            // stored as different values.
-            this.DispId = (short)varDesc.memid;
+            this.DispId = varDesc.memid;
             this.MemberType = ComMember.Variable;
             this.ComType = (VarEnum)varDesc.elemdescVar.tdesc.vt;
             this.Type = VariantHelper.ConvertVarEnumToType(this.ComType);
