@@ -121,6 +121,27 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void AdoRecordSetSeeksFirstAndLastEqualKey()
+        {
+            using (var connection = OpenDirect())
+            {
+                Execute(connection, "DROP TABLE IF EXISTS ixr_keyed");
+                Execute(connection, "CREATE TABLE ixr_keyed (id integer, name varchar(20), key integer)");
+                Execute(connection, "INSERT INTO ixr_keyed VALUES (?, ?, ?), (?, ?, ?), (?, ?, ?)",
+                    1, "alpha", 1, 2, "beta", 2, 3, "gamma", 2);
+            }
+            using (var connection = CreateFactory().Create(DBServerType.ADO, ConnectionString))
+            {
+                connection.Connect();
+                var recordSet = connection.Open("keyed", "SELECT id, name, key FROM ixr_keyed ORDER BY id", 0, 0, 0, 0);
+                recordSet.Seek("2", DBSeekOption.FIRSTEQ);
+                Assert.Equal("beta", Name(recordSet));
+                recordSet.Seek("2", DBSeekOption.LASTEQ);
+                Assert.Equal("gamma", Name(recordSet));
+            }
+        }
+
+        [Fact]
         public void BadConnectionStringGivesDatabaseException()
         {
             using (var connection = CreateFactory().Create(DBServerType.ADO, "DSN=no_such_dsn;UID=nobody;Password=none;"))
