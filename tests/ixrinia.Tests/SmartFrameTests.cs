@@ -99,6 +99,21 @@ namespace ixrinia.Tests
             Assert.Equal("2", result["A"]);
         }
 
+        [Fact]
+        public void Page_closing_callback_that_answers_false_keeps_the_window_open()
+        {
+            var callback = new Moq.Mock<IJavascriptCallback>();
+            callback.Setup(c => c.CanExecute).Returns(true);
+            callback.Setup(c => c.ExecuteAsync(Moq.It.IsAny<object[]>()))
+                .Returns(System.Threading.Tasks.Task.FromResult(new JavascriptResponse { Success = true, Result = false }));
+            var frame = new SmartFrameObject(null, new ixrinia.Utilities.NullDispatcher(), null);
+            frame.RegisterOnClosingCallback(callback.Object);
+
+            // The window asks InternalOnClosing before it closes.
+            var onClosing = typeof(SmartFrameObject).GetMethod("InternalOnClosing", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            Assert.False((bool)onClosing.Invoke(frame, null));
+        }
+
         private static string RunFilter(JavascriptInjectionFilter filter, string html, int outputSize, int chunkSize)
         {
             byte[] input = Encoding.UTF8.GetBytes(html);
