@@ -114,6 +114,13 @@ namespace ixrinia.Tests
             Assert.False((bool)onClosing.Invoke(frame, null));
         }
 
+        [Fact]
+        public void Resource_handler_without_an_inner_handler_lets_each_response_load()
+        {
+            // True would make CEF retry the request, so the page would never load.
+            Assert.False(new ixrinia.SmartFrame.CefHandlers.CefResourceRequestHandler(null).OnResourceResponse(null, null, null, null, null));
+        }
+
         private static string RunFilter(JavascriptInjectionFilter filter, string html, int outputSize, int chunkSize)
         {
             byte[] input = Encoding.UTF8.GetBytes(html);
