@@ -116,12 +116,20 @@ namespace ixrinia.Controls
             if (m_Grid != null)
             {
                 // Each swatch's DataContext must be a LookColor or null; another type makes the
-                // cast in the handler throw.
+                // cast in the handler throw. The current colour is synced before the handler is
+                // attached, so no Checked notification is raised for it.
+                Color? bc = SelectedColor?.ToMediaColor();
+                bool matched = false;
                 foreach (Object? child in m_Grid.Children)
                 {
                     RadioButton? rb = child as RadioButton;
                     if (rb != null)
                     {
+                        if (!matched && rb.Background is SolidColorBrush b && bc.Equals(b.Color))
+                        {
+                            rb.IsChecked = true;
+                            matched = true;
+                        }
                         rb.Checked += OnSwatchButtonChecked;
                     }
                 }
