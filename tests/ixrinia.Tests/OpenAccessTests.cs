@@ -78,6 +78,25 @@ namespace ixrinia.Tests
             }
         }
 
+        [Fact]
+        public async Task AJobFileWithNulCharactersReplaysWithoutThem()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "oa-" + Guid.NewGuid().ToString("N") + ".nljob");
+            File.WriteAllText(file, File.ReadAllText(JobFile).Replace("Bolt and Nut", "Bolt and Nut\0\0"));
+            try
+            {
+                using (var host = new OpenAccessLocalHost(file, NullLoggerFactory.Instance))
+                {
+                    await host.ConnectAsync(CancellationToken.None);
+                    AssertCustomerScreen(Apply(Assert.IsType<JobData>(host.ScreenData)));
+                }
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
         /// <summary>
         /// A loopback stand-in for the host's Open Access web services: OAGet.php answers the job
         /// of the saved file, the record format URLs and OAGetDDSmsg.php its formats and message
