@@ -127,6 +127,17 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void ACommandWithCommasKeepsItsWholeTextInTheSolutionHistory()
+        {
+            var iniFile = NewSolution();
+            var settings = Open(iniFile);
+            settings.Commands.Add("CALL PGM(ORDERS) PARM('A','B')");
+            settings.Commands.Save();
+
+            Assert.Equal(new[] { "CALL PGM(ORDERS) PARM('A','B')" }, Open(iniFile).Commands.History.ToArray());
+        }
+
+        [Fact]
         public void AFileThatIsNoSolutionIsRefusedAndNotTakenAsTheSettingsFile()
         {
             var notASolution = Path.Combine(m_Folder, "Notes.ini");
