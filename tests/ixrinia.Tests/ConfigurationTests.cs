@@ -138,6 +138,15 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void TheMenuMaskColourOfAnOlderSolutionFileIsRead()
+        {
+            var iniFile = NewSolution();
+            File.AppendAllText(iniFile, "\r\n[Menus]\r\nMenuTransColor=0x00FF00FF\r\n");
+
+            Assert.Equal(new LookColor("0x00FF00FF"), Open(iniFile).Display.MenuMaskColor);
+        }
+
+        [Fact]
         public void AFileThatIsNoSolutionIsRefusedAndNotTakenAsTheSettingsFile()
         {
             var notASolution = Path.Combine(m_Folder, "Notes.ini");
