@@ -147,6 +147,23 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void ACategoryResetToItsDefaultsIsSavedToTheSchemeFile()
+        {
+            var schemeFile = Path.Combine(m_Folder, "Dark.nlg");
+            var scheme = new GraphicalAppearanceScheme { Name = "Dark", File = schemeFile };
+            scheme[DisplayCategory.FIXEDTEXT].ForegroundColors[0] = new LookColor(0, 200, 0);
+            scheme.Save();
+
+            // As GraphicalSchemeViewModel.ResetToDefaults on the scheme read back.
+            var loaded = GraphicalAppearanceScheme.LoadFrom(schemeFile);
+            loaded.ApplyDefaults(loaded[DisplayCategory.FIXEDTEXT]);
+            loaded.Save();
+
+            Assert.True(GraphicalAppearanceScheme.GetDefaultAttribute(DisplayCategory.FIXEDTEXT)
+                .Compare(GraphicalAppearanceScheme.LoadFrom(schemeFile)[DisplayCategory.FIXEDTEXT]));
+        }
+
+        [Fact]
         public void AFileThatIsNoSolutionIsRefusedAndNotTakenAsTheSettingsFile()
         {
             var notASolution = Path.Combine(m_Folder, "Notes.ini");
