@@ -164,6 +164,17 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void AnEmulatorFontWithoutSizeReadsAsSizeZeroAndTakesANewSize()
+        {
+            var scheme = new EmulatorAppearanceScheme { Font = "Courier New" };
+
+            Assert.Equal(0, scheme.FontSize);
+            scheme.FontSize = 12;
+            Assert.Equal("12.Courier New", scheme.Font);
+            Assert.Equal("Courier New", scheme.FontName);
+        }
+
+        [Fact]
         public void AFileThatIsNoSolutionIsRefusedAndNotTakenAsTheSettingsFile()
         {
             var notASolution = Path.Combine(m_Folder, "Notes.ini");
