@@ -105,8 +105,8 @@ namespace as400recio {
 						}
 					}
 					else if (key[i] is Decimal && recKey[i] is Decimal) {
-						// Decimals are compared with the Decimal equality operator.
-						if (!(key[i] as Decimal == recKey[i] as Decimal)) {
+						// Decimals are compared by value.
+						if ((key[i] as Decimal).doubleValue() != (recKey[i] as Decimal).doubleValue()) {
 							equal = false;
 						}
 					}
