@@ -18,7 +18,8 @@ namespace as400recio
 		{
 			float dValue;
 			if(float.TryParse(
-			   value.c_str(), out dValue)) {
+			   value.c_str(), NumberStyles.Float | NumberStyles.AllowThousands,
+			   CultureInfo.InvariantCulture, out dValue)) {
 			   m_value = dValue;
 			}
 		}
