@@ -45,9 +45,8 @@ namespace as400recio
 
 		public void copyInto(CArray<dataType> anArray)
 		{
-			// Copies every slot up to capacity, not only the used ones, so anArray must hold at
-			// least capacity() items.
-			int i = data_.GetSize();
+			// Copies only the used slots, so anArray must hold at least size() items.
+			int i = elementCount_;
 			while (i-- > 0)
 			{
 				anArray[i] = data_.GetAt(i);
@@ -63,9 +62,10 @@ namespace as400recio
 
 		public void setSize(int newSize)
 		{
-			// Resizes capacity directly without adjusting elementCount_, so shrinking below size()
-			// leaves the count too high.
+			// Resizes capacity; size() is lowered only when newSize is below elementCount_.
 			data_.SetSize(newSize, -1);
+			if (newSize < elementCount_)
+				elementCount_ = newSize;
 		}
 
 		public int capacity()
