@@ -215,6 +215,24 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void CopiedSystemConnectsToDdmHost()
+        {
+            using (var host = new DdmHost())
+            {
+                var system = new R.AS400(() => new TelnetTcpClient(NullLoggerFactory.Instance));
+                system.setSystemName(new R.CString("127.0.0.1"));
+                system.setUserId(new R.CString("tester"));
+                system.setPassword(new R.CString("secret"));
+                system.setPort(host.Port);
+                system.setCcsid(37);
+                var copy = new R.AS400(system);
+                Assert.NotNull(copy.connect("as-ddm"));
+                Assert.Equal("TESTER", host.UserId);
+                copy.Dispose();
+            }
+        }
+
+        [Fact]
         public void ZonedAndPackedDecimalsUseHostDigitsSignAndScale()
         {
             var bytes = Bytes(5);
