@@ -233,6 +233,24 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void RecordsWithTheSameKeyValuesHaveEqualKeys()
+        {
+            var format = new R.RecordFormat("RATEREC");
+            format.addFieldDescription(new R.ZonedDecimalFieldDescription(new R.AS400ZonedDecimal(5, 0), "CUSTNO"));
+            format.addFieldDescription(new R.FloatFieldDescription(new R.AS400Float8(), new R.CString("RATE")));
+            format.addKeyFieldDescription(new R.CString("CUSTNO"));
+            format.addKeyFieldDescription(new R.CString("RATE"));
+            var file = new R.KeyedFile();
+            file.records_.Add(format.getNewRecord());
+
+            R.Record first = format.getNewRecord(Packed("F0F0F0F4F2" + "3FF8000000000000"));
+            R.Record same = format.getNewRecord(Packed("F0F0F0F4F2" + "3FF8000000000000"));
+            R.Record other = format.getNewRecord(Packed("F0F0F0F4F2" + "4004000000000000"));
+            Assert.True(file.compareKeys(first.getKeyFields(), same.getKeyFields()));
+            Assert.False(file.compareKeys(first.getKeyFields(), other.getKeyFields()));
+        }
+
+        [Fact]
         public void ZonedAndPackedDecimalsUseHostDigitsSignAndScale()
         {
             var bytes = Bytes(5);
