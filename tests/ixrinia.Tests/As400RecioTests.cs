@@ -251,6 +251,22 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void HostNumberTextIsReadWhateverTheLocale()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(1.5, new R.Double(new R.CString("1.5")).doubleValue());
+                Assert.Equal(2.25f, new R.Float(new R.CString("2.25")).floatValue());
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void ZonedAndPackedDecimalsUseHostDigitsSignAndScale()
         {
             var bytes = Bytes(5);
