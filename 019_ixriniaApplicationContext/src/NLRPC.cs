@@ -912,7 +912,12 @@ namespace ixrinia.ApplicationContext
 			var buffer  = new byte[MAX_BUFFERLEN];
 			try
 			{
-				var bytesRead = m_ClientStream.Read( buffer, 0, MAX_BUFFERLEN );
+				var bytesRead = ReadFully(buffer, 0, 4);
+				var replyLength = (buffer[0] << 24) | (buffer[1] << 16) | (buffer[2] << 8) | buffer[3];
+				if (replyLength > buffer.Length)
+					Array.Resize(ref buffer, replyLength);
+				if (bytesRead == 4 && replyLength > 4)
+					bytesRead += ReadFully(buffer, 4, replyLength - 4);
 				
 				if (DUMP_INOUT)
 				{					
