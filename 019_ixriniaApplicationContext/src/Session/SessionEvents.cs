@@ -166,7 +166,7 @@ namespace ixrinia.ApplicationContext.Session
                 if (m_SessionExternalEventsAttached)
                 {
                     // Dettach when the event queue is empty
-                    if (m_SessionExternalEventTriggered?.GetInvocationList().Length == 0)
+                    if (m_SessionExternalEventTriggered == null)
                     {
                         m_SessionExternalEventsAttached = false;
 
