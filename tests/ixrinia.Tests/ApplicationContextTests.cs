@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Serialization;
 using Autofac;
+using Moq;
 using ixrinia.ApplicationContext;
 using ixrinia.ApplicationContext.Session;
 using ixrinia.Communications;
@@ -610,6 +611,23 @@ namespace ixrinia.Tests
                 Assert.Equal(new[] { text.GetType(), button.GetType() }, pasted.Select(field => field.GetType()));
                 Assert.Equal(new[] { text.BackColor, button.BackColor }, pasted.Select(field => field.BackColor));
                 Assert.Equal(4, form.Controls.Cast<IField>().Select(field => field.ID).Distinct().Count());
+            }
+        }
+
+        [Fact]
+        public void AFunctionKeyThatDoesNotSendItsKeyIsClickedWithoutSubmitting()
+        {
+            using (var instance = new TestInstance(m_Solution))
+            {
+                var form = DesignForm(instance);
+                var key = (FunctionKeyField)form.FunctionKeys.Add("Exit", "Exit", (int)AidKey.PF3);
+                key.SendKey = false;
+                var submitted = new List<HostKey>();
+                form.Submit += (sender, args) => submitted.Add(args.AIDKey);
+
+                key.Click();
+
+                Assert.Empty(submitted);
             }
         }
     }
