@@ -630,5 +630,19 @@ namespace ixrinia.Tests
                 Assert.Empty(submitted);
             }
         }
+
+        [Fact]
+        public void ShiftMovesOnlyTheKeysF1ToF12UpToF13ToF24()
+        {
+            var displayManager = new Mock<IDisplayManager>();
+            var sent = new List<VirtualKey>();
+            displayManager.Setup(d => d.SendKey(It.IsAny<VirtualKey>(), null, null)).Callback<VirtualKey, IField, IField>((key, focus, autoEnter) => sent.Add(key));
+            var issuer = new KeyIssuer(displayManager.Object, new Mock<IRuntimeManager>().Object, NullLoggerFactory.Instance);
+
+            issuer.IssueKey(new KeyPlusModifiers("F1", true, false, false));
+            issuer.IssueKey(new KeyPlusModifiers("Enter", true, false, false));
+
+            Assert.Equal(new[] { (int)VirtualKey.F13, (int)VirtualKey.Return }, sent.Select(key => (int)key));
+        }
     }
 }
