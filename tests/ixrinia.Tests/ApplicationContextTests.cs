@@ -644,5 +644,30 @@ namespace ixrinia.Tests
 
             Assert.Equal(new[] { (int)VirtualKey.F13, (int)VirtualKey.Return }, sent.Select(key => (int)key));
         }
+
+        [Fact]
+        public void KeysIssuedWithoutWaitingFollowAnAidKeyStillInTheQueue()
+        {
+            var displayManager = new Mock<IDisplayManager>();
+            displayManager.Setup(d => d.ActiveScreen).Returns(new Mock<IScreen>().Object);
+            var issuer = new Mock<ApplicationContext.IKeyIssuer>();
+            var sent = new List<string>();
+            var hostReady = false;
+            issuer.Setup(i => i.IssueKey(It.IsAny<KeyPlusModifiers>())).Returns<KeyPlusModifiers>(key =>
+            {
+                if (hostReady)
+                    sent.Add(key.Text);
+                return hostReady;
+            });
+            var queue = new KeyQueue(displayManager.Object, new Mock<IEventQueue>().Object, issuer.Object, NullLoggerFactory.Instance);
+
+            // The host refuses the Enter, so it waits in the queue; the keys typed after it go behind it.
+            queue.IssueKeys("{Enter}", 0, false);
+            hostReady = true;
+            queue.IssueKeys("ab", 0, false);
+            queue.ProcessQueuedKeys();
+
+            Assert.Equal(new[] { "{Enter}", "a", "b" }, sent);
+        }
     }
 }
