@@ -669,5 +669,18 @@ namespace ixrinia.Tests
 
             Assert.Equal(new[] { "{Enter}", "a", "b" }, sent);
         }
+
+        [Fact]
+        public void ARemovedTreeNodeTakesItsChildrenWithIt()
+        {
+            var nodes = new TreeViewNodeCollection();
+            var parent = nodes.Add("Orders", null, TreeViewNodeRelationship.Child, "orders");
+            nodes.Add("Order 1", parent, TreeViewNodeRelationship.Child, "order1");
+
+            nodes.Remove("orders");
+
+            Assert.Equal(0, nodes.Count);
+            Assert.Null(nodes.FindByKey("order1"));
+        }
     }
 }
