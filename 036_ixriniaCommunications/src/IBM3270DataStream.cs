@@ -1166,9 +1166,9 @@ namespace ixrinia.Communications
                 {
                     StartPos = this.m_fft.FieldStart(iFld);
                     endpos = StartPos;
-                    while (((this.m_screen[endpos] < 32) 
-                                || (this.m_screen[endpos] >= 64)) 
-                                && (endpos < (this.m_Client.Rows * this.m_Client.Columns)))
+                    while ((endpos < (this.m_Client.Rows * this.m_Client.Columns)) 
+                                && ((this.m_screen[endpos] < 32) 
+                                || (this.m_screen[endpos] >= 64)))
                     {
                         endpos = (endpos + 1);
                     }
@@ -1250,9 +1250,25 @@ namespace ixrinia.Communications
         
         private int next_unprotected(int baddr0)
         {
+            int baddr;
+            int next;
             using (new HostDataStreamBase.Lock(this))
             {
-                this.incBA(baddr0);
+                baddr = baddr0;
+                do
+                {
+                    baddr = this.incBA(baddr);
+                    next = this.incBA(baddr);
+                    if ((((this.m_screen[baddr] >= 32) 
+                                && (this.m_screen[baddr] <= 63)) 
+                                && (this.m_fft.FFW(this.m_fft.Fld(((uint)((baddr + 1))))).Bypass == 0) 
+                                && ((this.m_screen[next] < 32) 
+                                || (this.m_screen[next] > 63))))
+                    {
+                        return next;
+                    }
+                }
+                while ((baddr != baddr0));
                 return 0;
             }
         }
