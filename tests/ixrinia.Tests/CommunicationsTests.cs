@@ -242,6 +242,32 @@ namespace ixrinia.Tests
             }
         }
 
+        [Fact]
+        public async Task ProgramTabIn3270WriteGoesToTheNextUnprotectedField()
+        {
+            // Erase/write: an unprotected field with its attribute at address 10, then address 0,
+            // a program tab and "Z", which lands in the field's first position, 11.
+            var write = new byte[] { 0xF5, 0xC3, 0x11, 0x40, 0x4A, 0x1D, 0x40, 0x11, 0x40, 0x40, 0x05, 0xE9, 0xFF, 0xEF };
+            var connection = DisplayConnection(0);
+            connection.DeviceType = ConnectionDevices.Display3270;
+            using (var host = new FakeHost(new HostData("Write", write), new ClientData(new byte[1])))
+            using (var session = NewSession())
+            {
+                var screen = new TaskCompletionSource<HostScreenData>();
+                session.Updated += update =>
+                {
+                    if (update.ScreenData != null && update.ScreenData.ExtractText(0, 0, 80).Contains("Z"))
+                    {
+                        screen.TrySetResult(update.ScreenData);
+                    }
+                };
+                connection.TelnetPort = (ushort)host.Port;
+                await WithTimeout(session.ConnectAsync(connection).ContinueWith(t => { t.Wait(); return true; }));
+
+                Assert.Equal(11, (await WithTimeout(screen.Task)).ExtractText(0, 0, 80).IndexOf('Z'));
+            }
+        }
+
         /// <summary>
         /// A 5250 record (header with the given status bytes, header length and opcode) ended by
         /// IAC EOR.
