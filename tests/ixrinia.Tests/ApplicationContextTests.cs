@@ -426,6 +426,12 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void RoundKeepsANumberBeyondTheIntegerRange()
+        {
+            Assert.Equal(3000000000.0, (double)Calculate(StartupSession, "Round(3000000000.4)"));
+        }
+
+        [Fact]
         public void ARecordedTransactionPlaysAgainstTheHost()
         {
             using (var host = new FakeHost(SignOnScreen(), new ClientData(new byte[1]), Screen5250("Main", "Main Menu", "Ready", "WELCOME")))
