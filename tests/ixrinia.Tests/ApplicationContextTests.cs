@@ -286,11 +286,13 @@ namespace ixrinia.Tests
         /// <summary>
         /// Saves a form without host screen (one made in the designer), with the canvas layout.
         /// </summary>
-        private void SaveAddedForm(string name)
+        private void SaveAddedForm(string name, bool popup = false)
         {
             var repository = m_Solution.Repository;
             var screen = new HostScreen(new RecognitionConfiguration(), repository);
             screen.SetShort((ushort)ScreenPropertyCodes.LayoutEngine, (short)LayoutEngine.Canvas);
+            if (popup)
+                screen.SetBoolean((ushort)ScreenPropertyCodes.Popup, true);
             var record = repository.CreateEmpty(new ScreenID { Name = name, Locale = LocalesHelper.LOCALE_ALL, Flags = ScreenIDOptions.HasNoPS });
             record.ScreenBuffer = screen.Serialize().Item2;
             repository.AddOrUpdate(record, null);
@@ -429,6 +431,29 @@ namespace ixrinia.Tests
         public void RoundKeepsANumberBeyondTheIntegerRange()
         {
             Assert.Equal(3000000000.0, (double)Calculate(StartupSession, "Round(3000000000.4)"));
+        }
+
+        [Fact]
+        public void ADialogOverAFormSubmitsOnceAfterAViewChangeAndStaysWithItsForm()
+        {
+            SaveAddedForm("Orders");
+            SaveAddedForm("Confirm", popup: true);
+            SaveAddedForm("Detail");
+            var displayManager = DisplayManagerOf(StartupSession);
+            displayManager.OpenForm("Orders", null);
+            displayManager.OpenForm("Confirm", null);
+            int submits = 0;
+            displayManager.Submit += (sender, args) => submits++;
+
+            displayManager.RenewAllScreens();
+            displayManager.ActiveScreen.SubmitEvent(HostKey.Enter);
+            Assert.Equal(1, submits);
+
+            // A form opened over the dialog and closed again brings back the form under it.
+            displayManager.OpenForm("Detail", null);
+            displayManager.CloseForm();
+            Assert.Equal("Orders", displayManager.BaseScreen.ScreenID?.Name);
+            Assert.False(displayManager.BaseScreen.Disposed);
         }
 
         [Fact]
