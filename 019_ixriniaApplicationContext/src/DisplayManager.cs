@@ -1578,7 +1578,7 @@ namespace ixrinia.ApplicationContext
                 Dispatcher.Run(async () =>
                 {
                     return await taskCompletionSource.Task.ConfigureAwait(false);
-                });
+                }, CancellationToken.None);
             }
         }
 
