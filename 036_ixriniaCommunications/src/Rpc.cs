@@ -498,6 +498,20 @@ namespace ixrinia.Communications
             }
         }
 
+        private async Task<int> SendReceiveReplyAsync(byte[] request, byte[] reply)
+        {
+            // A reply may come in several TCP segments: read on until its length (first 4 bytes, big-endian) is in.
+            var len = await m_TcpClient.SendReceiveAsync(request, request.Length, reply, reply.Length).ConfigureAwait(false);
+            while (len < reply.Length && (len < 4 || len < ((reply[0] << 24) | (reply[1] << 16) | (reply[2] << 8) | reply[3])))
+            {
+                var read = await m_TcpClient.ReceiveAsync(reply, len, reply.Length - len, default).ConfigureAwait(false);
+                if (read <= 0)
+                    break;
+                len += read;
+            }
+            return len;
+        }
+
         private string[] SetResponseProperty(int messageCount, Stream stream)
         {
             List<string> messages = new List<string>();
@@ -548,7 +562,7 @@ namespace ixrinia.Communications
                     }
 
                     var buffer = new byte[MAX_BUFFERLEN];
-                    var len = await m_TcpClient.SendReceiveAsync(bytes, bytes.Length, buffer, buffer.Length).ConfigureAwait(false);
+                    var len = await SendReceiveReplyAsync(bytes, buffer).ConfigureAwait(false);
 
                     if (DUMP_INOUT)
                     {
@@ -769,7 +783,7 @@ namespace ixrinia.Communications
                     }
 
                     var buffer = new byte[MAX_BUFFERLEN];
-                    var len = await m_TcpClient.SendReceiveAsync(bytes, bytes.Length, buffer, buffer.Length).ConfigureAwait(false);
+                    var len = await SendReceiveReplyAsync(bytes, buffer).ConfigureAwait(false);
 
                     if (DUMP_INOUT)
                     {
@@ -860,7 +874,7 @@ namespace ixrinia.Communications
                     }
 
                     var outBytes = new byte[MAX_BUFFERLEN];
-                    var len = await m_TcpClient.SendReceiveAsync(bytes, bytes.Length, outBytes, outBytes.Length).ConfigureAwait(false);
+                    var len = await SendReceiveReplyAsync(bytes, outBytes).ConfigureAwait(false);
 
                     if (DUMP_INOUT)
                     {
@@ -957,7 +971,7 @@ namespace ixrinia.Communications
                     var bytes = stream.ToArray();
 
                     var outBytes = new byte[Marshal.SizeOf(typeof(START_SERVER_REPLY))];
-                    var len = await m_TcpClient.SendReceiveAsync(bytes, bytes.Length, outBytes, outBytes.Length).ConfigureAwait(false);
+                    var len = await SendReceiveReplyAsync(bytes, outBytes).ConfigureAwait(false);
 
                     if (DUMP_INOUT)
                     {
@@ -1043,7 +1057,7 @@ namespace ixrinia.Communications
                 }
 
                 var responseBuffer = new byte[Marshal.SizeOf(typeof(EXCHANGE_REPLY))];
-                var len = await m_TcpClient.SendReceiveAsync(requestBytes, requestBytes.Length, responseBuffer, responseBuffer.Length).ConfigureAwait(false);
+                var len = await SendReceiveReplyAsync(requestBytes, responseBuffer).ConfigureAwait(false);
 
                 if (DUMP_INOUT)
                 {
