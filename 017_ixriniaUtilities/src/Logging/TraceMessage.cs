@@ -14,7 +14,9 @@ namespace ixrinia.Utilities.Logging
 		    // The time and thread are recorded when the message is created, not when it is written
 		    // by the background writer.
 		    TimeStamp = DateTime.Now;
-		    ThreadId = Thread.CurrentThread.ManagedThreadId;
+#pragma warning disable CS0618
+		    ThreadId = AppDomain.GetCurrentThreadId();
+#pragma warning restore CS0618
 		    LogLevel = logLevel;
 		    FormattableString = formattableString ?? throw new ArgumentNullException(nameof(formattableString));
 		    Exception = exception;
