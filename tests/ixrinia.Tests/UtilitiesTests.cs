@@ -180,3 +180,30 @@ namespace ixrinia.Tests
         }
     }
 }
+
+namespace ixrinia.Tests
+{
+    using System.Collections.Generic;
+    using System.Collections.ObjectModel;
+    using System.Linq;
+    using System.Threading.Tasks;
+
+    public class UtilitiesBaseTests
+    {
+        private class Named
+        {
+            public string Name;
+        }
+
+        [Fact]
+        public void QuickSortEndsWhenTwoItemsAreRatedEqual()
+        {
+            var items = new ObservableCollection<Named>(new[] { "b", "a", "b", "c", "a" }.Select(name => new Named { Name = name }));
+
+            var sort = Task.Run(() => items.QuickSort(Comparer<Named>.Create((x, y) => string.CompareOrdinal(x.Name, y.Name))));
+
+            Assert.True(sort.Wait(5000), "The sort did not end.");
+            Assert.Equal(new[] { "a", "a", "b", "b", "c" }, items.Select(item => item.Name));
+        }
+    }
+}
