@@ -205,5 +205,31 @@ namespace ixrinia.Tests
             Assert.True(sort.Wait(5000), "The sort did not end.");
             Assert.Equal(new[] { "a", "a", "b", "b", "c" }, items.Select(item => item.Name));
         }
+
+        [Fact]
+        public void UndoManagerUndoesEveryStepAfterAnEmptyCommitAndATransaction()
+        {
+            var value = 0;
+            var manager = new UndoManager();
+            value = 1;
+            manager.Add(() => { value = 0; return true; }, () => { value = 1; return true; });
+            manager.Commit("Set to 1");
+            manager.Commit("Nothing added");
+
+            using (manager.CreateTransaction("Set to 3"))
+            {
+                value = 2;
+                manager.Add(() => { value = 1; return true; }, () => { value = 2; return true; });
+                manager.Commit("Set to 2");
+                value = 3;
+                manager.Add(() => { value = 2; return true; }, () => { value = 3; return true; });
+            }
+
+            manager.Undo();
+            Assert.Equal(1, value);
+            manager.Undo();
+            Assert.Equal(0, value);
+            Assert.False(manager.CanUndo);
+        }
     }
 }
