@@ -231,5 +231,13 @@ namespace ixrinia.Tests
             Assert.Equal(0, value);
             Assert.False(manager.CanUndo);
         }
+
+        [Fact]
+        public void ByteListReadsBackBoolByteAndCharItems()
+        {
+            Assert.Equal(new[] { true, false, true }, new ByteList<bool>(new ByteList<bool> { true, false, true }.Serialize()));
+            Assert.Equal(new byte[] { 1, 200, 3 }, new ByteList<byte>(new ByteList<byte> { 1, 200, 3 }.Serialize()));
+            Assert.Equal("A\u00E9\u20AC", new string(new ByteList<char>(new ByteList<char> { 'A', '\u00E9', '\u20AC' }.Serialize()).ToArray()));
+        }
     }
 }
