@@ -239,5 +239,28 @@ namespace ixrinia.Tests
             Assert.Equal(new byte[] { 1, 200, 3 }, new ByteList<byte>(new ByteList<byte> { 1, 200, 3 }.Serialize()));
             Assert.Equal("A\u00E9\u20AC", new string(new ByteList<char>(new ByteList<char> { 'A', '\u00E9', '\u20AC' }.Serialize()).ToArray()));
         }
+
+        [Fact]
+        public void ClearingTheSignOnUserNameKeepsTheStoredPassword()
+        {
+            var registry = new MemoryRegistry();
+            new CommonUserConfiguration(registry) { SignonUsername = "bob", SignonPassword = "s3cret" };
+
+            new CommonUserConfiguration(registry).SignonUsername = "";
+
+            Assert.Equal("s3cret", new CommonUserConfiguration(registry).SignonPassword);
+        }
+
+        private class MemoryRegistry : IRegistry
+        {
+            private readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();
+
+            public RegistryValue[] EnumerateValues(RegistrySection section, string key) => throw new NotSupportedException();
+            public void SetValue(RegistrySection section, string key, string name, RegistryType type, object value, RegistryOption option = RegistryOption.CreateAlways) => m_Values[name] = value;
+            public object GetValue(RegistrySection section, string key, string name, RegistryType type) => m_Values.TryGetValue(name, out var value) ? value : null;
+            public bool TryGetValue(RegistrySection section, string key, string name, RegistryType type, out object value) => m_Values.TryGetValue(name, out value);
+            public void DeleteValue(RegistrySection section, string key, string name) => m_Values.Remove(name);
+            public void DeleteKey(RegistrySection section, string key) => m_Values.Clear();
+        }
     }
 }
