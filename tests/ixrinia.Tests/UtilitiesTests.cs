@@ -251,6 +251,19 @@ namespace ixrinia.Tests
             Assert.Equal("s3cret", new CommonUserConfiguration(registry).SignonPassword);
         }
 
+        [Fact]
+        public void LTimeReadsAndWritesMMinutesAndAnAfternoonMarker()
+        {
+            var time = new LTime(0x0409);
+
+            Assert.Equal(TimeResult.Ok, time.StringToTime("3:05 PM", "h:mm tt", out var hour, out var minute, out _, out _, out _));
+            Assert.Equal(15, hour);
+            Assert.Equal(5, minute);
+
+            time.TimeToString(15, 5, 0, 0, "hh:mm:ss", out var text);
+            Assert.Equal("15:05:00", text);
+        }
+
         private class MemoryRegistry : IRegistry
         {
             private readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();
