@@ -248,9 +248,6 @@ namespace ixrinia.Repository
         
         public virtual void SaveItem(TDbItemType dbItem)
         {
-            if (dbItem.IsLockedByUs)
-                dbItem.Lock();
-            
             RepositoryView.AddOrUpdate(dbItem, null, null);
             
             // With numeric keys the new key may not fall at the item's position, so the list is
