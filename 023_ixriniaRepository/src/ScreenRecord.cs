@@ -172,13 +172,6 @@ namespace ixrinia.Repository
         {
             ScreenID.IsInvalid = false;
 
-            // If the record is held by us but the lock cannot be renewed, nothing is written.
-            // IsInvalid is already cleared by then.
-            if (ScreenID.IsLockedByUs && !ScreenID.Lock())
-            {
-                return;
-            }
-
             this.SavePS(database);
             this.SaveProperties(database);
 
