@@ -243,6 +243,35 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void ARecordSavedWhileLockedIsFreeForAnotherOpenAfterOneUnlock()
+        {
+            string file = FileName("locks.sid");
+            using (var repository = Open(file, create: true))
+            {
+                SaveForm(repository, "Orders", OrderEntry());
+                repository.Filters.Filters.AddItem(new Filter { SearchString = "Total" });
+                repository.Filters.Save();
+            }
+
+            using (var first = Open(file))
+            using (var second = Open(file))
+            {
+                var screenID = first.ScreenIDs.Single();
+                Assert.True(screenID.Lock());
+                first.AddOrUpdate(first.FindByScreenID(screenID));
+                screenID.Unlock();
+
+                var filter = first.Filters.Filters.Single();
+                Assert.True(filter.Lock());
+                first.Filters.Filters.SaveItem(filter);
+                first.Filters.Filters.UnlockItems();
+
+                Assert.False(second.SharedDatabase.IsSemLocked(screenID.Key));
+                Assert.False(second.SharedDatabase.IsRecordLocked((int)filter.DbTable.TableID, filter.Key));
+            }
+        }
+
+        [Fact]
         public void OpeningAFileThatIsNoRepositoryGivesASidException()
         {
             string file = FileName("notes.sid");
