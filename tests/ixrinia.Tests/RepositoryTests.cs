@@ -272,6 +272,28 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void ARulesChangeSavedAfterAnotherOpenSavedReachesThatOpen()
+        {
+            string file = FileName("sync.sid");
+            using (Open(file, create: true)) { }
+
+            using (var first = Open(file))
+            using (var second = Open(file))
+            {
+                var firstSync = SyncRecord.CreateFrom(first.SharedDatabase);
+                var secondSync = SyncRecord.CreateFrom(second.SharedDatabase);
+                var changedKeys = new System.Collections.Generic.List<string>();
+                secondSync.SyncRecordRemotelyChanged += (sender, args) => changedKeys.Add(args.Key);
+
+                secondSync.UpdateAndSave(DbTableID.Macros);
+                firstSync.UpdateInfoAndSave("General");
+                secondSync.Resynchronise();
+
+                Assert.Contains("General", changedKeys);
+            }
+        }
+
+        [Fact]
         public void OpeningAFileThatIsNoRepositoryGivesASidException()
         {
             string file = FileName("notes.sid");
