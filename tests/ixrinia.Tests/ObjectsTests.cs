@@ -128,6 +128,22 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void NullItemsOfACollectionReachListenersAndItsNamedPropertiesAsNull()
+        {
+            var list = new Collection("List");
+            list.Add(new Collection("Inner"));
+            var newItems = new System.Collections.Generic.List<object>();
+            list.CollectionChanged += (sender, args) => newItems.Add(args.NewItems[0]);
+
+            list.Add(null);
+            ObjectMetaInfo.SetProperty(list, "Inner", null);
+
+            Assert.Equal(new object[] { null, null }, newItems);
+            Assert.Null(list[0]);
+            Assert.NotNull(list.ObjectMetaInfo.Properties);
+        }
+
+        [Fact]
         public void PropertyBagRoundTripsThroughPropertyWriterAndReader()
         {
             var bag = new PropertyBag();
