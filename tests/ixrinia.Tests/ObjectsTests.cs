@@ -144,6 +144,14 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void ArraysThatCannotBeConvertedGiveFalse()
+        {
+            Assert.True(Value.Converter.TryConvert(new[] { 1, 2 }, typeof(long[]), out object longs));
+            Assert.Equal(new[] { 1L, 2L }, longs);
+            Assert.False(Value.Converter.TryConvert(new[] { "1", "x" }, typeof(int[]), out _));
+        }
+
+        [Fact]
         public void PropertyBagRoundTripsThroughPropertyWriterAndReader()
         {
             var bag = new PropertyBag();
