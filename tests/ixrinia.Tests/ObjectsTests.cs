@@ -196,6 +196,15 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void ARecordDefinitionBuiltWithoutElementsMakesAnEmptyRecord()
+        {
+            // As an empty JSON object is read into a record.
+            var record = new VRecord(new VRecordDefinition.Builder().Build());
+
+            Assert.Equal(0, record.Count);
+        }
+
+        [Fact]
         public void RecordDefinitionBuildsRecordsWhoseElementsCanBeRead()
         {
             var builder = new VRecordDefinition.Builder { Name = "Customer" };
