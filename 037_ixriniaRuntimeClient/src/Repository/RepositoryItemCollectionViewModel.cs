@@ -581,6 +581,9 @@ namespace ixrinia.RuntimeClient.Repository
                         break;
                     }
 
+                    if (itemComparison < 0)
+                        break;
+
                     updateCollectionIndex++;
                 }
             }
