@@ -105,12 +105,18 @@ namespace as400recio {
 						}
 					}
 					else if (key[i] is Decimal && recKey[i] is Decimal) {
-						// Decimals are compared with the Decimal equality operator.
-						if (!(key[i] as Decimal == recKey[i] as Decimal)) {
+						// Decimals are compared by value.
+						if ((key[i] as Decimal).doubleValue() != (recKey[i] as Decimal).doubleValue()) {
 							equal = false;
 						}
 					}
-					else if (key[i] != recKey[i]) {
+					else if (key[i] is Number && recKey[i] is Number) {
+						// Other numbers (binary, float, double) are compared by value.
+						if (!((Number)key[i]).toString().Equals(((Number)recKey[i]).toString())) {
+							equal = false;
+						}
+					}
+					else if (!object.Equals(key[i], recKey[i])) {
 						equal = false;
 					}
 				}

@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Serialization;
 using Autofac;
+using Moq;
 using ixrinia.ApplicationContext;
 using ixrinia.ApplicationContext.Session;
 using ixrinia.Communications;
@@ -285,11 +286,13 @@ namespace ixrinia.Tests
         /// <summary>
         /// Saves a form without host screen (one made in the designer), with the canvas layout.
         /// </summary>
-        private void SaveAddedForm(string name)
+        private void SaveAddedForm(string name, bool popup = false)
         {
             var repository = m_Solution.Repository;
             var screen = new HostScreen(new RecognitionConfiguration(), repository);
             screen.SetShort((ushort)ScreenPropertyCodes.LayoutEngine, (short)LayoutEngine.Canvas);
+            if (popup)
+                screen.SetBoolean((ushort)ScreenPropertyCodes.Popup, true);
             var record = repository.CreateEmpty(new ScreenID { Name = name, Locale = LocalesHelper.LOCALE_ALL, Flags = ScreenIDOptions.HasNoPS });
             record.ScreenBuffer = screen.Serialize().Item2;
             repository.AddOrUpdate(record, null);
@@ -422,6 +425,35 @@ namespace ixrinia.Tests
             Assert.Equal(m_Solution.Repository.SharedFileName, (string)Calculate(session, "App.SharedSid"));
             Assert.Equal((int)ClientType.Runtime, (int)Calculate(session, "App.Client"));
             Assert.Equal(Environment.UserName, (string)Calculate(session, "System.UserName"));
+        }
+
+        [Fact]
+        public void RoundKeepsANumberBeyondTheIntegerRange()
+        {
+            Assert.Equal(3000000000.0, (double)Calculate(StartupSession, "Round(3000000000.4)"));
+        }
+
+        [Fact]
+        public void ADialogOverAFormSubmitsOnceAfterAViewChangeAndStaysWithItsForm()
+        {
+            SaveAddedForm("Orders");
+            SaveAddedForm("Confirm", popup: true);
+            SaveAddedForm("Detail");
+            var displayManager = DisplayManagerOf(StartupSession);
+            displayManager.OpenForm("Orders", null);
+            displayManager.OpenForm("Confirm", null);
+            int submits = 0;
+            displayManager.Submit += (sender, args) => submits++;
+
+            displayManager.RenewAllScreens();
+            displayManager.ActiveScreen.SubmitEvent(HostKey.Enter);
+            Assert.Equal(1, submits);
+
+            // A form opened over the dialog and closed again brings back the form under it.
+            displayManager.OpenForm("Detail", null);
+            displayManager.CloseForm();
+            Assert.Equal("Orders", displayManager.BaseScreen.ScreenID?.Name);
+            Assert.False(displayManager.BaseScreen.Disposed);
         }
 
         [Fact]
@@ -611,6 +643,75 @@ namespace ixrinia.Tests
                 Assert.Equal(new[] { text.BackColor, button.BackColor }, pasted.Select(field => field.BackColor));
                 Assert.Equal(4, form.Controls.Cast<IField>().Select(field => field.ID).Distinct().Count());
             }
+        }
+
+        [Fact]
+        public void AFunctionKeyThatDoesNotSendItsKeyIsClickedWithoutSubmitting()
+        {
+            using (var instance = new TestInstance(m_Solution))
+            {
+                var form = DesignForm(instance);
+                var key = (FunctionKeyField)form.FunctionKeys.Add("Exit", "Exit", (int)AidKey.PF3);
+                key.SendKey = false;
+                var submitted = new List<HostKey>();
+                form.Submit += (sender, args) => submitted.Add(args.AIDKey);
+
+                key.Click();
+
+                Assert.Empty(submitted);
+            }
+        }
+
+        [Fact]
+        public void ShiftMovesOnlyTheKeysF1ToF12UpToF13ToF24()
+        {
+            var displayManager = new Mock<IDisplayManager>();
+            var sent = new List<VirtualKey>();
+            displayManager.Setup(d => d.SendKey(It.IsAny<VirtualKey>(), null, null)).Callback<VirtualKey, IField, IField>((key, focus, autoEnter) => sent.Add(key));
+            var issuer = new KeyIssuer(displayManager.Object, new Mock<IRuntimeManager>().Object, NullLoggerFactory.Instance);
+
+            issuer.IssueKey(new KeyPlusModifiers("F1", true, false, false));
+            issuer.IssueKey(new KeyPlusModifiers("Enter", true, false, false));
+
+            Assert.Equal(new[] { (int)VirtualKey.F13, (int)VirtualKey.Return }, sent.Select(key => (int)key));
+        }
+
+        [Fact]
+        public void KeysIssuedWithoutWaitingFollowAnAidKeyStillInTheQueue()
+        {
+            var displayManager = new Mock<IDisplayManager>();
+            displayManager.Setup(d => d.ActiveScreen).Returns(new Mock<IScreen>().Object);
+            var issuer = new Mock<ApplicationContext.IKeyIssuer>();
+            var sent = new List<string>();
+            var hostReady = false;
+            issuer.Setup(i => i.IssueKey(It.IsAny<KeyPlusModifiers>())).Returns<KeyPlusModifiers>(key =>
+            {
+                if (hostReady)
+                    sent.Add(key.Text);
+                return hostReady;
+            });
+            var queue = new KeyQueue(displayManager.Object, new Mock<IEventQueue>().Object, issuer.Object, NullLoggerFactory.Instance);
+
+            // The host refuses the Enter, so it waits in the queue; the keys typed after it go behind it.
+            queue.IssueKeys("{Enter}", 0, false);
+            hostReady = true;
+            queue.IssueKeys("ab", 0, false);
+            queue.ProcessQueuedKeys();
+
+            Assert.Equal(new[] { "{Enter}", "a", "b" }, sent);
+        }
+
+        [Fact]
+        public void ARemovedTreeNodeTakesItsChildrenWithIt()
+        {
+            var nodes = new TreeViewNodeCollection();
+            var parent = nodes.Add("Orders", null, TreeViewNodeRelationship.Child, "orders");
+            nodes.Add("Order 1", parent, TreeViewNodeRelationship.Child, "order1");
+
+            nodes.Remove("orders");
+
+            Assert.Equal(0, nodes.Count);
+            Assert.Null(nodes.FindByKey("order1"));
         }
     }
 }

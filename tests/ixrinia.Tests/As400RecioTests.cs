@@ -215,6 +215,58 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void CopiedSystemConnectsToDdmHost()
+        {
+            using (var host = new DdmHost())
+            {
+                var system = new R.AS400(() => new TelnetTcpClient(NullLoggerFactory.Instance));
+                system.setSystemName(new R.CString("127.0.0.1"));
+                system.setUserId(new R.CString("tester"));
+                system.setPassword(new R.CString("secret"));
+                system.setPort(host.Port);
+                system.setCcsid(37);
+                var copy = new R.AS400(system);
+                Assert.NotNull(copy.connect("as-ddm"));
+                Assert.Equal("TESTER", host.UserId);
+                copy.Dispose();
+            }
+        }
+
+        [Fact]
+        public void RecordsWithTheSameKeyValuesHaveEqualKeys()
+        {
+            var format = new R.RecordFormat("RATEREC");
+            format.addFieldDescription(new R.ZonedDecimalFieldDescription(new R.AS400ZonedDecimal(5, 0), "CUSTNO"));
+            format.addFieldDescription(new R.FloatFieldDescription(new R.AS400Float8(), new R.CString("RATE")));
+            format.addKeyFieldDescription(new R.CString("CUSTNO"));
+            format.addKeyFieldDescription(new R.CString("RATE"));
+            var file = new R.KeyedFile();
+            file.records_.Add(format.getNewRecord());
+
+            R.Record first = format.getNewRecord(Packed("F0F0F0F4F2" + "3FF8000000000000"));
+            R.Record same = format.getNewRecord(Packed("F0F0F0F4F2" + "3FF8000000000000"));
+            R.Record other = format.getNewRecord(Packed("F0F0F0F4F2" + "4004000000000000"));
+            Assert.True(file.compareKeys(first.getKeyFields(), same.getKeyFields()));
+            Assert.False(file.compareKeys(first.getKeyFields(), other.getKeyFields()));
+        }
+
+        [Fact]
+        public void HostNumberTextIsReadWhateverTheLocale()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(1.5, new R.Double(new R.CString("1.5")).doubleValue());
+                Assert.Equal(2.25f, new R.Float(new R.CString("2.25")).floatValue());
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void ZonedAndPackedDecimalsUseHostDigitsSignAndScale()
         {
             var bytes = Bytes(5);

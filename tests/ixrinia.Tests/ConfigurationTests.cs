@@ -127,6 +127,54 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void ACommandWithCommasKeepsItsWholeTextInTheSolutionHistory()
+        {
+            var iniFile = NewSolution();
+            var settings = Open(iniFile);
+            settings.Commands.Add("CALL PGM(ORDERS) PARM('A','B')");
+            settings.Commands.Save();
+
+            Assert.Equal(new[] { "CALL PGM(ORDERS) PARM('A','B')" }, Open(iniFile).Commands.History.ToArray());
+        }
+
+        [Fact]
+        public void TheMenuMaskColourOfAnOlderSolutionFileIsRead()
+        {
+            var iniFile = NewSolution();
+            File.AppendAllText(iniFile, "\r\n[Menus]\r\nMenuTransColor=0x00FF00FF\r\n");
+
+            Assert.Equal(new LookColor("0x00FF00FF"), Open(iniFile).Display.MenuMaskColor);
+        }
+
+        [Fact]
+        public void ACategoryResetToItsDefaultsIsSavedToTheSchemeFile()
+        {
+            var schemeFile = Path.Combine(m_Folder, "Dark.nlg");
+            var scheme = new GraphicalAppearanceScheme { Name = "Dark", File = schemeFile };
+            scheme[DisplayCategory.FIXEDTEXT].ForegroundColors[0] = new LookColor(0, 200, 0);
+            scheme.Save();
+
+            // As GraphicalSchemeViewModel.ResetToDefaults on the scheme read back.
+            var loaded = GraphicalAppearanceScheme.LoadFrom(schemeFile);
+            loaded.ApplyDefaults(loaded[DisplayCategory.FIXEDTEXT]);
+            loaded.Save();
+
+            Assert.True(GraphicalAppearanceScheme.GetDefaultAttribute(DisplayCategory.FIXEDTEXT)
+                .Compare(GraphicalAppearanceScheme.LoadFrom(schemeFile)[DisplayCategory.FIXEDTEXT]));
+        }
+
+        [Fact]
+        public void AnEmulatorFontWithoutSizeReadsAsSizeZeroAndTakesANewSize()
+        {
+            var scheme = new EmulatorAppearanceScheme { Font = "Courier New" };
+
+            Assert.Equal(0, scheme.FontSize);
+            scheme.FontSize = 12;
+            Assert.Equal("12.Courier New", scheme.Font);
+            Assert.Equal("Courier New", scheme.FontName);
+        }
+
+        [Fact]
         public void AFileThatIsNoSolutionIsRefusedAndNotTakenAsTheSettingsFile()
         {
             var notASolution = Path.Combine(m_Folder, "Notes.ini");

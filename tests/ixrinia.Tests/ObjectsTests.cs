@@ -128,6 +128,30 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void NullItemsOfACollectionReachListenersAndItsNamedPropertiesAsNull()
+        {
+            var list = new Collection("List");
+            list.Add(new Collection("Inner"));
+            var newItems = new System.Collections.Generic.List<object>();
+            list.CollectionChanged += (sender, args) => newItems.Add(args.NewItems[0]);
+
+            list.Add(null);
+            ObjectMetaInfo.SetProperty(list, "Inner", null);
+
+            Assert.Equal(new object[] { null, null }, newItems);
+            Assert.Null(list[0]);
+            Assert.NotNull(list.ObjectMetaInfo.Properties);
+        }
+
+        [Fact]
+        public void ArraysThatCannotBeConvertedGiveFalse()
+        {
+            Assert.True(Value.Converter.TryConvert(new[] { 1, 2 }, typeof(long[]), out object longs));
+            Assert.Equal(new[] { 1L, 2L }, longs);
+            Assert.False(Value.Converter.TryConvert(new[] { "1", "x" }, typeof(int[]), out _));
+        }
+
+        [Fact]
         public void PropertyBagRoundTripsThroughPropertyWriterAndReader()
         {
             var bag = new PropertyBag();
@@ -169,6 +193,15 @@ namespace ixrinia.Tests
             Assert.Equal(123456, copy.Get(3, 0));
             Assert.Equal("Grüße", copy.Get(4, string.Empty));
             Assert.Equal(new byte[] { 1, 2, 3 }, copy.Get(5, (byte[])null));
+        }
+
+        [Fact]
+        public void ARecordDefinitionBuiltWithoutElementsMakesAnEmptyRecord()
+        {
+            // As an empty JSON object is read into a record.
+            var record = new VRecord(new VRecordDefinition.Builder().Build());
+
+            Assert.Equal(0, record.Count);
         }
 
         [Fact]

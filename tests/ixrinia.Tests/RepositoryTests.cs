@@ -243,6 +243,57 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void ARecordSavedWhileLockedIsFreeForAnotherOpenAfterOneUnlock()
+        {
+            string file = FileName("locks.sid");
+            using (var repository = Open(file, create: true))
+            {
+                SaveForm(repository, "Orders", OrderEntry());
+                repository.Filters.Filters.AddItem(new Filter { SearchString = "Total" });
+                repository.Filters.Save();
+            }
+
+            using (var first = Open(file))
+            using (var second = Open(file))
+            {
+                var screenID = first.ScreenIDs.Single();
+                Assert.True(screenID.Lock());
+                first.AddOrUpdate(first.FindByScreenID(screenID));
+                screenID.Unlock();
+
+                var filter = first.Filters.Filters.Single();
+                Assert.True(filter.Lock());
+                first.Filters.Filters.SaveItem(filter);
+                first.Filters.Filters.UnlockItems();
+
+                Assert.False(second.SharedDatabase.IsSemLocked(screenID.Key));
+                Assert.False(second.SharedDatabase.IsRecordLocked((int)filter.DbTable.TableID, filter.Key));
+            }
+        }
+
+        [Fact]
+        public void ARulesChangeSavedAfterAnotherOpenSavedReachesThatOpen()
+        {
+            string file = FileName("sync.sid");
+            using (Open(file, create: true)) { }
+
+            using (var first = Open(file))
+            using (var second = Open(file))
+            {
+                var firstSync = SyncRecord.CreateFrom(first.SharedDatabase);
+                var secondSync = SyncRecord.CreateFrom(second.SharedDatabase);
+                var changedKeys = new System.Collections.Generic.List<string>();
+                secondSync.SyncRecordRemotelyChanged += (sender, args) => changedKeys.Add(args.Key);
+
+                secondSync.UpdateAndSave(DbTableID.Macros);
+                firstSync.UpdateInfoAndSave("General");
+                secondSync.Resynchronise();
+
+                Assert.Contains("General", changedKeys);
+            }
+        }
+
+        [Fact]
         public void OpeningAFileThatIsNoRepositoryGivesASidException()
         {
             string file = FileName("notes.sid");

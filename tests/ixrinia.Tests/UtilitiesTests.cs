@@ -180,3 +180,100 @@ namespace ixrinia.Tests
         }
     }
 }
+
+namespace ixrinia.Tests
+{
+    using System.Collections.Generic;
+    using System.Collections.ObjectModel;
+    using System.Linq;
+    using System.Threading.Tasks;
+
+    public class UtilitiesBaseTests
+    {
+        private class Named
+        {
+            public string Name;
+        }
+
+        [Fact]
+        public void QuickSortEndsWhenTwoItemsAreRatedEqual()
+        {
+            var items = new ObservableCollection<Named>(new[] { "b", "a", "b", "c", "a" }.Select(name => new Named { Name = name }));
+
+            var sort = Task.Run(() => items.QuickSort(Comparer<Named>.Create((x, y) => string.CompareOrdinal(x.Name, y.Name))));
+
+            Assert.True(sort.Wait(5000), "The sort did not end.");
+            Assert.Equal(new[] { "a", "a", "b", "b", "c" }, items.Select(item => item.Name));
+        }
+
+        [Fact]
+        public void UndoManagerUndoesEveryStepAfterAnEmptyCommitAndATransaction()
+        {
+            var value = 0;
+            var manager = new UndoManager();
+            value = 1;
+            manager.Add(() => { value = 0; return true; }, () => { value = 1; return true; });
+            manager.Commit("Set to 1");
+            manager.Commit("Nothing added");
+
+            using (manager.CreateTransaction("Set to 3"))
+            {
+                value = 2;
+                manager.Add(() => { value = 1; return true; }, () => { value = 2; return true; });
+                manager.Commit("Set to 2");
+                value = 3;
+                manager.Add(() => { value = 2; return true; }, () => { value = 3; return true; });
+            }
+
+            manager.Undo();
+            Assert.Equal(1, value);
+            manager.Undo();
+            Assert.Equal(0, value);
+            Assert.False(manager.CanUndo);
+        }
+
+        [Fact]
+        public void ByteListReadsBackBoolByteAndCharItems()
+        {
+            Assert.Equal(new[] { true, false, true }, new ByteList<bool>(new ByteList<bool> { true, false, true }.Serialize()));
+            Assert.Equal(new byte[] { 1, 200, 3 }, new ByteList<byte>(new ByteList<byte> { 1, 200, 3 }.Serialize()));
+            Assert.Equal("A\u00E9\u20AC", new string(new ByteList<char>(new ByteList<char> { 'A', '\u00E9', '\u20AC' }.Serialize()).ToArray()));
+        }
+
+        [Fact]
+        public void ClearingTheSignOnUserNameKeepsTheStoredPassword()
+        {
+            var registry = new MemoryRegistry();
+            new CommonUserConfiguration(registry) { SignonUsername = "bob", SignonPassword = "s3cret" };
+
+            new CommonUserConfiguration(registry).SignonUsername = "";
+
+            Assert.Equal("s3cret", new CommonUserConfiguration(registry).SignonPassword);
+        }
+
+        [Fact]
+        public void LTimeReadsAndWritesMMinutesAndAnAfternoonMarker()
+        {
+            var time = new LTime(0x0409);
+
+            Assert.Equal(TimeResult.Ok, time.StringToTime("3:05 PM", "h:mm tt", out var hour, out var minute, out _, out _, out _));
+            Assert.Equal(15, hour);
+            Assert.Equal(5, minute);
+
+            time.TimeToString(15, 5, 0, 0, "hh:mm:ss", out var text);
+            Assert.Equal("15:05:00", text);
+        }
+
+        private class MemoryRegistry : IRegistry
+        {
+            private readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();
+
+            public RegistryValue[] EnumerateValues(RegistrySection section, string key) => throw new NotSupportedException();
+            public void SetValue(RegistrySection section, string key, string name, RegistryType type, object value, RegistryOption option = RegistryOption.CreateAlways) => m_Values[name] = value;
+            public object GetValue(RegistrySection section, string key, string name, RegistryType type) => m_Values.TryGetValue(name, out var value) ? value : null;
+            public bool TryGetValue(RegistrySection section, string key, string name, RegistryType type, out object value) => m_Values.TryGetValue(name, out value);
+            public void DeleteValue(RegistrySection section, string key, string name) => m_Values.Remove(name);
+            public void DeleteKey(RegistrySection section, string key) => m_Values.Clear();
+        }
+    }
+}
