@@ -170,12 +170,7 @@ namespace ixrinia.Tests
         {
             using (var host = new DdmHost())
             {
-                var system = new R.AS400(() => new TelnetTcpClient(NullLoggerFactory.Instance));
-                system.setSystemName(new R.CString("127.0.0.1"));
-                system.setUserId(new R.CString("tester"));
-                system.setPassword(new R.CString("secret"));
-                system.setPort(host.Port);
-                system.setCcsid(37);
+                var system = NewSystem(host.Port);
                 Assert.NotNull(system.connect("as-ddm"));
                 Assert.Equal("TESTER", host.UserId);
 
@@ -214,17 +209,23 @@ namespace ixrinia.Tests
             }
         }
 
+        private static R.AS400 NewSystem(int port)
+        {
+            var system = new R.AS400(() => new TelnetTcpClient(NullLoggerFactory.Instance));
+            system.setSystemName(new R.CString("127.0.0.1"));
+            system.setUserId(new R.CString("tester"));
+            system.setPassword(new R.CString("secret"));
+            system.setPort(port);
+            system.setCcsid(37);
+            return system;
+        }
+
         [Fact]
         public void CopiedSystemConnectsToDdmHost()
         {
             using (var host = new DdmHost())
             {
-                var system = new R.AS400(() => new TelnetTcpClient(NullLoggerFactory.Instance));
-                system.setSystemName(new R.CString("127.0.0.1"));
-                system.setUserId(new R.CString("tester"));
-                system.setPassword(new R.CString("secret"));
-                system.setPort(host.Port);
-                system.setCcsid(37);
+                var system = NewSystem(host.Port);
                 var copy = new R.AS400(system);
                 Assert.NotNull(copy.connect("as-ddm"));
                 Assert.Equal("TESTER", host.UserId);
