@@ -170,7 +170,7 @@ namespace ixrinia.Tests
             Assert.Empty(store.LoadRunnableBreakPoints("Menu", false));
         }
 
-        private class MemoryRegistry : IRegistry
+        internal class MemoryRegistry : IRegistry
         {
             public Dictionary<string, object> Values { get; } = new Dictionary<string, object>();
 

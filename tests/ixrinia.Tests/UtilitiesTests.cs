@@ -243,7 +243,7 @@ namespace ixrinia.Tests
         [Fact]
         public void ClearingTheSignOnUserNameKeepsTheStoredPassword()
         {
-            var registry = new MemoryRegistry();
+            var registry = new RuntimeClientTests.MemoryRegistry();
             new CommonUserConfiguration(registry) { SignonUsername = "bob", SignonPassword = "s3cret" };
 
             new CommonUserConfiguration(registry).SignonUsername = "";
@@ -262,18 +262,6 @@ namespace ixrinia.Tests
 
             time.TimeToString(15, 5, 0, 0, "hh:mm:ss", out var text);
             Assert.Equal("15:05:00", text);
-        }
-
-        private class MemoryRegistry : IRegistry
-        {
-            private readonly Dictionary<string, object> m_Values = new Dictionary<string, object>();
-
-            public RegistryValue[] EnumerateValues(RegistrySection section, string key) => throw new NotSupportedException();
-            public void SetValue(RegistrySection section, string key, string name, RegistryType type, object value, RegistryOption option = RegistryOption.CreateAlways) => m_Values[name] = value;
-            public object GetValue(RegistrySection section, string key, string name, RegistryType type) => m_Values.TryGetValue(name, out var value) ? value : null;
-            public bool TryGetValue(RegistrySection section, string key, string name, RegistryType type, out object value) => m_Values.TryGetValue(name, out value);
-            public void DeleteValue(RegistrySection section, string key, string name) => m_Values.Remove(name);
-            public void DeleteKey(RegistrySection section, string key) => m_Values.Clear();
         }
     }
 }
