@@ -820,7 +820,7 @@ namespace ixrinia.Designer
                 {
                     return -1;
                 }
-                else if ((controlViewModel1.Top + controlViewModel1.ActualSize.Height) >= controlViewModel2.Top)
+                else if ((controlViewModel2.Top + controlViewModel2.ActualSize.Height) < controlViewModel1.Top)
                 {
                     return 1;
                 }
@@ -829,7 +829,7 @@ namespace ixrinia.Designer
                 {
                     return -1;
                 }
-                else if ((controlViewModel1.Left + controlViewModel1.ActualSize.Width) >= controlViewModel2.Left)
+                else if ((controlViewModel2.Left + controlViewModel2.ActualSize.Width) < controlViewModel1.Left)
                 {
                     return 1;
                 }
