@@ -422,10 +422,10 @@ namespace ixrinia.Designer
 			if(lockMenuItem != null)
 			{
 				// only display for valid selections, if any selection can be locked
-				if(Selections.Any(s => s.Field?.ObjectMetaInfo?.ControlSizing != ControlSizingMode.Absolute))
+				if(Selections.Any(s => s.Field != null && s.Field.ObjectMetaInfo?.ControlSizing != ControlSizingMode.Absolute))
 				{
 					// if any selection isn't locked, it can be, so display the lock menu item
-					bool lockItem = Selections.Any(s => !s.Field.Locked);
+					bool lockItem = Selections.Any(s => s.Field != null && !s.Field.Locked);
 
 					// update display text and icon
 					lockMenuItem.Text = lockItem ? UIStrings.MenuLockControls : UIStrings.MenuUnlockControls;
