@@ -51,7 +51,7 @@ namespace ixrinia.Designer
                 // With no label list loaded, the runnables are shown through a view sorted by
                 // name.
                 CollectionViewSource collection = new CollectionViewSource();
-                collection.Source = RunnableManager.Runnables;
+                collection.Source = RunnableManager?.Runnables;
                 collection.SortDescriptions.Add(new SortDescription("Name", ListSortDirection.Ascending));
                 return collection.View;
             }
@@ -68,7 +68,7 @@ namespace ixrinia.Designer
                         return LabelsOrFunctions.Find(name => name.Equals(this.Text));
 
                     // Otherwise, find the model.
-                    return RunnableManager.Find(this.Text);
+                    return RunnableManager?.Find(this.Text);
                 }
                 
                 // Reset the selected item.
@@ -102,7 +102,7 @@ namespace ixrinia.Designer
                         // The part before the first dot names the runnable, so "Main.Start" loads
                         // the labels or functions of "Main".
                         string macroName = value.Substring(0, indexOf);
-                        IRunnable runnable = RunnableManager.Find(macroName);
+                        IRunnable runnable = RunnableManager?.Find(macroName);
 
                         if (runnable != null)
                         {
