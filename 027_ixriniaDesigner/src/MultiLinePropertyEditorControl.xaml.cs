@@ -71,14 +71,21 @@ namespace ixrinia.Designer
 
 		/// <summary>
 		/// Capture moving to this control or to an element inside the text box, such as its
-		/// scrollbar, keeps the popup open; anything else, or no capture at all, closes it.
+		/// scrollbar, keeps the popup open; an element inside the text box releasing capture
+		/// restores the subtree capture; anything else, or no capture at all, closes it.
 		/// </summary>
 		static void OnLostMouseCapture(object sender, MouseEventArgs e)
 		{
 			var popup = (MultiLinePropertyEditorControl)sender;
 			if (!Equals(Mouse.Captured, popup))
 			{
-				if (Mouse.Captured == null || !popup.MultiTextBox.IsAncestorOf((DependencyObject)Mouse.Captured))
+				var source = e.OriginalSource as DependencyObject;
+				if (Mouse.Captured == null && popup.Popup.IsOpen && source != null && popup.MultiTextBox.IsAncestorOf(source))
+				{
+					Mouse.Capture(popup, CaptureMode.SubTree);
+					e.Handled = true;
+				}
+				else if (Mouse.Captured == null || !popup.MultiTextBox.IsAncestorOf((DependencyObject)Mouse.Captured))
 				{
 					popup.Popup.IsOpen = false;
 				}
