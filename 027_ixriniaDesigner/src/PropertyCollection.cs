@@ -138,7 +138,7 @@ namespace ixrinia.Designer
             Dictionary<string, PropertyCategory> categoryFromName = new Dictionary<string, PropertyCategory>();
             foreach (var propertyMetaInfo in objectMetaInfo.Properties)
             {
-                if(!ShouldShowProperty(instance, propertyMetaInfo))
+                if(!ShouldShowProperty(instance, propertyMetaInfo) || propertyMetaInfo.Category == null)
                 {
                     continue;
                 }
@@ -404,6 +404,11 @@ namespace ixrinia.Designer
                             }
                         }
                     }
+                }
+
+                foreach (var category in Categories)
+                {
+                    category.PropertyChanged += OnCategoryPropertyChanged;
                 }
             }
         }
