@@ -123,7 +123,7 @@ namespace ixrinia.Designer
 
       // if a SQL property is being updated, look up the connection and data
       // and pre-populate the dialog.
-      string sValue = this.Value.ToString();
+      string sValue = this.Value?.ToString();
       // Only a value shaped like =SQL(...) is parsed back; any other value opens the dialog empty.
       if (!string.IsNullOrEmpty(sValue) && sValue.StartsWith(@"=SQL(") && sValue.EndsWith(")"))
       {
@@ -170,8 +170,8 @@ namespace ixrinia.Designer
     {
       get 
       {
-        // The cast to int assumes Value is a boxed int; a null Value throws here.
-        var foundLocale = this.ItemsSource.Cast<Locale>().FirstOrDefault(x => x.Id == (int)this.Value);
+        // The cast to int assumes Value is a boxed int; a null Value matches no locale.
+        var foundLocale = this.ItemsSource.Cast<Locale>().FirstOrDefault(x => this.Value != null && x.Id == (int)this.Value);
         return (foundLocale != null) ? foundLocale.DisplayName : this.Value?.ToString() + " - Unsupported Locale";
       }
       set 
