@@ -712,9 +712,9 @@ namespace ixrinia.Designer
 					controller.SelectedItem = item;
 					controller.ScrollIntoView(item);
 
-					if (IsKeyboardFocusWithin)
+					container = controller.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
+					if (IsKeyboardFocusWithin || m_ForceFocus)
 					{
-						container = controller.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
 						if (container != null)
 						{
 							if ((m_ForceFocus) || (!container.IsKeyboardFocusWithin))
