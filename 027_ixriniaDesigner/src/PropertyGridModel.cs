@@ -131,15 +131,14 @@ namespace ixrinia.Designer
 		public int CompareTo(object obj)
 		{
 			var other = obj as PropertyCategory;
-			// When both categories are named "General", the result is 1 from either side, so the
-			// order of the two is not consistent.
-			if (other is null || other.Name == "General")
+			// When both categories are named "General", they compare as equal.
+			if (other is null || (other.Name == "General" && Name != "General"))
 			{
 				return 1;
 			}
 			else if (Name == "General")
 			{
-				return -1;
+				return other.Name == "General" ? 0 : -1;
 			}
 			return string.Compare(Name, other.Name, StringComparison.Ordinal);
 		}
