@@ -721,6 +721,7 @@ namespace ixrinia.Designer
             });
 
             m_Instances.Add(id);
+            m_CommonValue = null;
             Restriction = GetEffectiveRestriction();
         }
 
