@@ -82,7 +82,7 @@ namespace ixrinia.Designer
                 // In pixel units the loop starts at the tick that is a whole number of intervals
                 // back from Offset. For example, an Offset of 35 with an Interval of 10 starts at
                 // -30. Percentage units start at 0.
-                intervalTimes = -(int)(Offset / Interval) * Interval;
+                intervalTimes = -(int)((Offset * 100.0 / ZoomPercentage) / Interval) * Interval;
             }
             // The loop has no end condition of its own. It stops once a tick reaches the far edge
             // or, in percent, after 100. An Interval of zero or less would never get there.
@@ -240,7 +240,7 @@ namespace ixrinia.Designer
             // The target's far corner is tracked in ruler coordinates, so moving or resizing the
             // target redraws the ruler. LayoutUpdated fires often, and this check limits redraws
             // to real changes.
-            var size = Target.TranslatePoint(new Point(Target.Width, Target.Height), this);
+            var size = Target.TranslatePoint(new Point(Target.ActualWidth, Target.ActualHeight), this);
             if (!TargetSize.Equals(size))
             {
                 TargetSize = size;
