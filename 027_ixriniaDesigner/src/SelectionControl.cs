@@ -465,10 +465,10 @@ namespace ixrinia.Designer
                 }
 
                 // The rect is rounded to whole units before it is compared and raised, so
-                // sub-pixel mouse motion that rounds back to OriginalRect raises no events.
+                // sub-pixel mouse motion that rounds back to the current TargetRect raises no events.
                 Rect testRect = RoundRect(new Rect(left, top, width, height));
 
-                if (!testRect.Equals(this.OriginalRect))
+                if (!testRect.Equals(this.TargetRect))
                 {
                     this.TargetRect = testRect;
 
