@@ -33,8 +33,8 @@ namespace ixrinia.Designer
     {
       ControlDesigner cd = SelectionViewModel.Designer.GetControlDesigner(TargetViewModel);
 
-      this.TargetParent = cd.GetParent(TargetControl);
-      this.Visibility = TargetControl.IsVisible ? Visibility.Visible : Visibility.Hidden;
+      this.TargetParent = TargetControl != null ? cd.GetParent(TargetControl) : null;
+      this.Visibility = TargetControl?.IsVisible == true ? Visibility.Visible : Visibility.Hidden;
       canvas.Children.Add(this);
       this.SetValue(Panel.ZIndexProperty, 5);
 
