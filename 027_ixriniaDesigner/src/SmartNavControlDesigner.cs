@@ -80,16 +80,16 @@ namespace ixrinia.Designer
 					// The name must be unique across every control on the form, not just within
 					// this navigation control.
 					string name = UniqueNameGenerator.NextUniqueControlName(Designer.Form.ControlViewModels.Select(controlViewModel => controlViewModel.Field.Name), @"Group");
-					// On the first redo savedID is null and an ID is assigned; later redos pass
-					// the recorded ID so the group comes back under the same ID.
-					SmartNavGroupViewModel? group = smartNavViewModel!.AddGroup(name, name, savedID);
-					savedID = group!.ID;
-					smartNavViewModel.ActiveGroupIndex = group.Index;
 					smartNavViewModel = Designer.Form.FindControl(savedParentID) as SmartNavViewModel;
 					if (smartNavViewModel == null)
 					{
 						return false;
 					}
+					// On the first redo savedID is null and an ID is assigned; later redos pass
+					// the recorded ID so the group comes back under the same ID.
+					SmartNavGroupViewModel? group = smartNavViewModel.AddGroup(name, name, savedID);
+					savedID = group!.ID;
+					smartNavViewModel.ActiveGroupIndex = group.Index;
 					if (select)
 					{
 						Designer.AddSelection(group, false);
