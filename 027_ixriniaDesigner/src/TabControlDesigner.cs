@@ -207,7 +207,7 @@ public class TabControlDesigner : ControlDesigner {
 		HitTestResult result = VisualTreeHelper.HitTest(control, e.GetPosition(control));
 		if (result != null) {
 			// If we clicked on the NewTabPageViewModel add a new TabPageViewModel and select it.
-			if (result.VisualHit.FindParent<TabItem>() is TabItem tabItem && tabItem.DataContext is NewTabPageViewModel) {
+			if (!m_Reordering && result.VisualHit.FindParent<TabItem>() is TabItem tabItem && tabItem.DataContext is NewTabPageViewModel) {
 				TabControlViewModel tabControlViewModel = control.DataContext as TabControlViewModel;
 				AddTabPage(tabControlViewModel, true);
 				e.Handled = true;
@@ -216,8 +216,8 @@ public class TabControlDesigner : ControlDesigner {
 			}
 		}
 
-		// The undo entries for each step in OnMouseMove are grouped here under one "Tab Order"
-		// commit.
+		// The steps in OnMouseMove record no undo; the whole drag is recorded here under one
+		// "Tab Order" commit.
 		if (m_Reordering) {
 			// End reordering
 			if (m_DraggedTabPage.Parent is TabControlViewModel tabControlViewModel) {
@@ -297,7 +297,8 @@ public class TabControlDesigner : ControlDesigner {
 		// under the pointer, one step per header crossed.
 		if (m_TabControl.SelectedIndex != i) {
 			TabControlViewModel tabControlViewModel = m_DraggedTabPage.Parent as TabControlViewModel;
-			ReorderTabPage(tabControlViewModel, m_TabControl.SelectedIndex, i);
+			tabControlViewModel.ReorderTabPage(m_DraggedTabPage, i);
+			tabControlViewModel.ActivePage = m_DraggedTabPage;
 		}
 
 		designerView.Cursor = ReorderHorizontalCursor;
