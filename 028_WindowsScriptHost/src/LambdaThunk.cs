@@ -24,6 +24,7 @@ public class LambdaThunk : IDisposable
     {
       Module1.cmm((std.cj*) mLambdaFunction);
       Module1.delete((void*) mLambdaFunction, 40U);
+      this.m_LambdaFunction = null;
     }
     GC.KeepAlive((object) this);
   }
