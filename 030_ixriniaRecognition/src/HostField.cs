@@ -582,10 +582,8 @@ namespace ixrinia.Recognition
 		{
 			get
 			{
-				// Unprotected fields are always visible. A protected field is visible only when
-				// its attribute allows display.
-				if (!HostAttribute.IsProtected)
-					return true;
+				// Protected or unprotected, a field is visible only when its attribute allows
+				// display.
 				return HostAttribute.IsDisplay;
 			}
 		}
