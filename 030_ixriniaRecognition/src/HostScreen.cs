@@ -1546,9 +1546,9 @@ namespace ixrinia.Recognition
             if (this.PSRows != s.PSRows || this.PSColumns != s.PSColumns)
                 return new Rectangle(0, 0, this.PSColumns - 1, this.PSRows - 1);
 
-            // The rectangle starts inverted, with left and top at the maximum and width and height
-            // of zero, so the first difference sets the bounds through Math.Min and Math.Max.
-            Rectangle rect = new Rectangle(this.PSColumns - 1, this.PSRows - 1, 0, 0);
+            // The rectangle starts inverted, with left and top at the maximum and right and bottom
+            // at zero, so the first difference sets the bounds through Math.Min and Math.Max.
+            Rectangle rect = Rectangle.FromLTRB(this.PSColumns - 1, this.PSRows - 1, 0, 0);
             int iPosFirst = 0;
             int iPosSecond = 0;
 
@@ -2626,6 +2626,8 @@ namespace ixrinia.Recognition
                     if (this.Fields[j].IsSet(FieldPropertyCodes.PROP_FLD_INTERNAL_PARENT))
                         this.Fields[j].Parent = this.FindFieldByID((uint)this.Fields[j].GetLong(
                             FieldPropertyCodes.PROP_FLD_INTERNAL_PARENT, 0));
+
+                    break;
                 }
 
                 // Once applied, the record is deleted, together with any other FC_END records for
@@ -2788,7 +2790,8 @@ namespace ixrinia.Recognition
                 for (int i = 0; i < this.m_Fields.Count; i++)
                 {
                     if (this.Fields[i].Class != FieldClass.FC_END &&
-                        this.Fields[i].GetShort(FieldPropertyCodes.PROP_FLD_INTERNAL_BUNDLE_ID, 0) == Bundle2)
+                        (this.Fields[i].GetShort(FieldPropertyCodes.PROP_FLD_INTERNAL_BUNDLE_ID, 0) == Bundle2 ||
+                        this.Fields[i].GetShort(FieldPropertyCodes.PROP_FLD_INTERNAL_BUNDLE_ID, 0) == Bundle1))
                     {
                         this.Fields[i].SetShort(FieldPropertyCodes.PROP_FLD_INTERNAL_BUNDLE_ID, (short)Bundle1);
 
