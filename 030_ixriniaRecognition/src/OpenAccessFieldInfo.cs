@@ -23,12 +23,12 @@ namespace ixrinia.Recognition
         public int CCSID
         {
             // Zero means unset: the setter removes the property for zero, so 0 is never stored.
-            get { return m_HostObject.IsSet( ( ushort ) PK.CCSID ) ? m_HostObject.GetShort( ( ushort ) PK.CCSID, 0 ) : 0; }
+            get { return m_HostObject.IsSet( ( ushort ) PK.CCSID ) ? ( ushort ) m_HostObject.GetShort( ( ushort ) PK.CCSID, 0 ) : 0; }
             set
             {
                 if ( value != 0 )
                 {
-                    // Cast to short: values above 32767 wrap and read back negative.
+                    // Cast to short: values above 32767 wrap and are read back as unsigned.
                     m_HostObject.SetShort( ( ushort ) PK.CCSID, ( short ) value );
                 }
                 else
