@@ -571,7 +571,7 @@ namespace ixrinia.Recognition
 									if (find.StartIndex + find.MatchedOffset > 0)
 									{
 										m_Screen.SplitField(field, find.StartIndex + find.MatchedOffset);
-										find.TextLength -= find.StartIndex + find.MatchedOffset;
+										find.TextLength -= find.MatchedOffset;
 										find.StartIndex = find.MatchedOffset = 0;
 										iField++;
 										field = m_Screen.Fields[iField];
@@ -691,7 +691,7 @@ namespace ixrinia.Recognition
 			find.MatchedChars = new char[find.FindString.Length];
 			int iFind = 0;
 			int iText = startIndex;
-			while (iFind < find.FindLength)
+			while (iFind < find.FindString.Length)
 			{
 				if (iText >= text.Length)
 					return false;
@@ -1009,10 +1009,10 @@ namespace ixrinia.Recognition
 					if (pField == null)
 					{
 						pField = m_Screen.MoveField(enterKeyFound, okKeyFound);
+						// Row 99 places the added key after all real rows when no other button exists;
+						// otherwise it takes the row of the field now after it.
+						pField.Row = (okKeyFound == -1) ? 99 : m_Screen.Fields[okKeyFound + 1].Row;  // default values for added key
 					}
-					// Row 99 places the added key after all real rows when no other button exists;
-					// otherwise it takes the row of the field now after it.
-					pField.Row = (okKeyFound == -1) ? 99 : m_Screen.Fields[okKeyFound + 1].Row;  // default values for added key
 				}
 				else
 				{
