@@ -439,9 +439,9 @@ namespace ixrinia.Recognition
             }
 
             // We can't have a subfile row that's only padding - it can't be a subfile
-            HostField field = m_Screen.Fields[iBgn];
-            // iBgn is read before anything checks iBgn <= iEnd. A row whose fields were all
-            // trimmed still reaches this Fields[iBgn] read.
+            HostField field = iBgn <= iEnd ? m_Screen.Fields[iBgn] : null;
+            // field is null when every field on the row was trimmed; it is only read when
+            // iBgn <= iEnd.
             if(iBgn == iEnd && field.IsPadding())
             {  // not a subfile row
                continue;
@@ -877,7 +877,7 @@ namespace ixrinia.Recognition
                   // Splits just after the first hyphen of the "- -" or "-  -" gap. With iBgn 0 and
                   // the gap at 7, the first part is 8 characters long. The loop then works on the
                   // remainder.
-                  m_Screen.SplitField(field, iEnd - iBgn + 1);
+                  m_Screen.SplitField(field, iEnd + 1);
                }
             }
             // Bit 0x01000000 is set again only when more than one hyphen run was trimmed; it tells
