@@ -608,7 +608,7 @@ namespace ixrinia.Recognition
 
         // The second letter must be a single character followed by a blank or the end of the text.
         // So "A-Z" passes and "A-Zoo" fails.
-        if (Char.IsLetter(text[cp]))
+        if (!Char.IsLetter(text[cp]))
           return false;
 
         cp++;
