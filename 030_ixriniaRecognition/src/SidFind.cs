@@ -23,7 +23,7 @@ namespace ixrinia.Recognition {
 		/// True if it succeeds, false if it fails. 
 		/// </returns>
 		public static bool ApplyDefaultScreenID(HostScreen screen, IScreenID defaultScreenID) {
-            // The default applies only if the first ID string is found; scanning stops at the
+            // The default applies only if every ID string is found; scanning stops at the
             // first ID string that is missing.
             bool bFoundDefaultScreenID = false;
 
@@ -52,10 +52,11 @@ namespace ixrinia.Recognition {
 						actual_char_exists = true;
 				}
 				// Stop at the first ID string that isn't found on the screen
-				if (!actual_char_exists || i != len)
+				if (!actual_char_exists || i != len) {
+					bFoundDefaultScreenID = false;
 					break;
-				// A result of true means at least one leading ID string matched; later strings are
-				// not required.
+				}
+				// A result of true means every ID string matched.
 				bFoundDefaultScreenID = true;
 			}
 
@@ -63,7 +64,7 @@ namespace ixrinia.Recognition {
 				// Clear all existing screenid's, we are placing our own default
 				ClearExistingScreenIDs(screen);
 
-				// All ID strings are marked, including any that were not checked.
+				// All ID strings are marked.
 				foreach (IdString ids in defaultScreenID.IdStrings) {
 					int start = (ids.Row * screen.PSColumns) + ids.Column;
 					int end = ids.Match.Length;
