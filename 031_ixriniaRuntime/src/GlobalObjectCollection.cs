@@ -48,7 +48,7 @@ namespace ixrinia.Runtime
         {
             // If the list was never created there is nothing to dispose. Returning here avoids
             // running the loaders only to tear them down.
-            if (m_InternalGlobals == null)
+            if (!disposing || m_InternalGlobals == null)
             {
                 return;
             }
