@@ -232,10 +232,9 @@ namespace ixrinia.Runtime
 			}
 
 			/// <summary>
-			/// This clone starts with an empty index; any index set on the original is not carried
-			/// over.
+			/// This clone keeps a copy of any index set on the original.
 			/// </summary>
-			public override LValueInternal Clone() => new LObjectValue(m_Object, m_PropertyName, m_Callback);
+			public override LValueInternal Clone() => new LObjectValue(m_Object, m_PropertyName, m_Callback) { m_Index = new Index(m_Index) };
 		}
 
 		private class LVariableValue : LValueInternal
@@ -361,9 +360,9 @@ namespace ixrinia.Runtime
 			}
 
 			/// <summary>
-			/// Like the object target, the clone does not keep the index.
+			/// Like the object target, the clone keeps a copy of the index.
 			/// </summary>
-			public override LValueInternal Clone() => new LRecordValue(m_Record, m_ElementName, m_Callback);
+			public override LValueInternal Clone() => new LRecordValue(m_Record, m_ElementName, m_Callback) { m_Index = new Index(m_Index) };
 		}
 
 		#endregion
