@@ -1175,6 +1175,7 @@ namespace ixrinia.Runtime
 							return DebugCommandResult.Abort;
 
 						case DebugCommand.Break:
+							m_DebugResultChangedEvent.Set();
 							return DebugCommandResult.None;
 
 						case DebugCommand.Continue:
