@@ -45,7 +45,7 @@ namespace ixrinia.Runtime
                 // yields 5 seconds. Unparseable values leave the timeout at zero.
                 if (int.TryParse(eventTimeout, out var milliseconds))
                 {
-                    EventTimeout = new TimeSpan(0, 0, 0, milliseconds);
+                    EventTimeout = new TimeSpan(0, 0, 0, 0, milliseconds);
                 }
             }
         }
@@ -407,7 +407,9 @@ namespace ixrinia.Runtime
 
         public void Break()
         {
-            if (!CanExecuteDebugCommand)
+            // Break is accepted while running freely, including after a Continue.
+            if (Current == null || CurrentDebugState != DebugState.Running ||
+                (CurrentDebugCommand != DebugCommand.None && CurrentDebugCommand != DebugCommand.Continue))
                 return;
 
             CurrentDebugCommand = DebugCommand.Break;
