@@ -216,9 +216,9 @@ namespace ixrinia.Common
         [return: MarshalAs(UnmanagedType.U1)]
         public static unsafe bool deleteObject(void* hObj, sbyte* szFile, int iLine)
         {
-            // When the cache is empty, nothing is deleted and the call still reports success.
+            // When the cache is empty, the handle cannot be a cached one, so it is deleted at once.
             if (size() <= 0)
-                return true;
+                return (0 != DeleteObject(hObj));
 
             using (new ObjectLock(s_CriticalSection))
             {
