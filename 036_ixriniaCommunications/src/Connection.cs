@@ -876,8 +876,8 @@ namespace ixrinia.Communications
                     InternetAddress = xelement.Element("Address").Value;
                     m_DeviceName = xelement.Element("DisplayDevice").Value;
                     // The property setter also recomputes m_DeviceNameExpanded from the printer
-                    // device. Because it runs after the display device is read, the expanded name
-                    // reflects the printer device.
+                    // device. The expanded name is recomputed for the device type once DeviceType
+                    // has been read.
                     PrinterDeviceName = xelement.Element("PrinterDevice").Value;
                     m_AutoIncrementDevice = bool.Parse(xelement.Element("AutoIncrement").Value);
                     m_UseBatchMode = bool.Parse(xelement.Element("BatchMode").Value);
@@ -885,6 +885,7 @@ namespace ixrinia.Communications
                     // every per-service secure flag, which is why the explicit secure attributes
                     // are read after it.
                     DeviceType = EnumHelper<ConnectionDevices>.Parse(xelement.Element("DeviceType").Value);
+                    ExpandDeviceName();
                     m_ScreenSize = EnumHelper<ScreenSizes>.Parse(xelement.Element("ScreenSize").Value);
                     m_TimeoutSeconds = short.Parse(xelement.Element("Timeout").Value);
                     // For Unsecured or Secured, this overwrites all seven secure flags; the
@@ -1212,9 +1213,9 @@ namespace ixrinia.Communications
                         m_Tcpip.sTelnetPort = (ushort)iPort;
                     }
                     RegionInfo info;
-                    // Regional values are collected into a fresh RegionInfo, which replaces
-                    // m_RegionInfo wholesale at the end of this case.
-                    info = default;
+                    // Regional values are applied to a copy of the current RegionInfo, which
+                    // replaces m_RegionInfo at the end of this case.
+                    info = m_RegionInfo;
                     if (parameters.TryGetValue(CSP_DISPLAYDEVICE, out var text6))
                     {
                         m_DeviceName = (m_DeviceNameExpanded = text6);
@@ -1551,6 +1552,7 @@ namespace ixrinia.Communications
                 connection.m_AutoSignon = true;
                 connection.m_Username = url2.Username;
                 connection.m_Password = url2.Password;
+                connection.m_PasswordConfirmation = url2.Password;
             }
 
             // This sets COF_TEMP, marking the connection as temporary. Serialize masks this bit
@@ -2700,6 +2702,7 @@ namespace ixrinia.Communications
             // with empty lists.
             m_FileTransfer.pListFormats.Clear();
             m_FileTransfer.pLibraries.Clear();
+            m_Group.Connections.Clear();
 
             var bufferReader = new BufferReader(new MemoryStream(buffer));
             // The fixed-size CONREC header comes first in the buffer; its sProps count bounds the
