@@ -181,7 +181,7 @@ namespace ixrinia.Communications
       /* Otherwise treat the value as a mask, by breaing it up into multiple strings
          separated by '|', combining those found in the conversions table */
 
-      string[] values = value.Split('|');  // split into separate strings
+      string[] values = (value ?? String.Empty).Split('|');  // split into separate strings
 
       // Setting iValue to be blank in case nothing gets caught in the loop below.
       iValue = ((Int32)0);
