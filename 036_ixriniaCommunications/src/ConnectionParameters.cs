@@ -80,9 +80,16 @@ namespace ixrinia.Communications
         return false;
       }
       bool validationFailed;
-      // Parsing runs in full only to collect the failure flag. A repeated name throws here rather
-      // than returning false.
-      CreateConnectionParameters(connectionString, out validationFailed);
+      // Parsing runs in full only to collect the failure flag. A repeated name is reported as
+      // invalid.
+      try
+      {
+        CreateConnectionParameters(connectionString, out validationFailed);
+      }
+      catch (ArgumentException)
+      {
+        return false;
+      }
       return validationFailed == false;
     }
 
