@@ -92,9 +92,8 @@ namespace ixrinia.Communications
             }
             catch (IOException)
             {
-                // A read error is turned into one dummy byte, so the loop continues instead of
-                // ending as on a close.
-                return new byte[] { 0x00 };
+                // A read error is treated like a close, so the loop ends.
+                return null;
             }
         }
 
