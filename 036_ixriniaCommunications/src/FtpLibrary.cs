@@ -28,7 +28,7 @@ namespace ixrinia.Communications
 
     public override int GetHashCode()
     {
-      return base.GetHashCode();
+      return Library == null ? 0 : Library.GetHashCode();
     }
 
   }
@@ -61,7 +61,10 @@ namespace ixrinia.Communications
     }
     public override int GetHashCode()
     {
-      return base.GetHashCode();
+      unchecked
+      {
+        return ((FtpFolder == null ? 0 : FtpFolder.GetHashCode()) * 397) ^ FtpListFormatType.GetHashCode();
+      }
     }
   }
 
