@@ -91,9 +91,11 @@ namespace ixrinia.Communications
 
             OnConnecting(connection);
 
+            Connection connectionInProgress = null;
             try
             {
                 m_ConnectionInProgress = new Connection();
+                connectionInProgress = m_ConnectionInProgress;
                 m_ConnectionInProgress.Copy(connection);
                 m_ConnectionInProgress.ExpandDeviceName();
 
@@ -110,9 +112,9 @@ namespace ixrinia.Communications
             }
             catch (Exception ex)
             {
-                // Handlers may receive null here, because InternalConnectAsync clears the
-                // in-progress copy before its exception reaches this point.
-                OnConnectFailed(m_ConnectionInProgress, ExceptionDispatchInfo.Capture(ex));
+                // The in-progress copy is held locally, because InternalConnectAsync clears the
+                // field before its exception reaches this point.
+                OnConnectFailed(connectionInProgress, ExceptionDispatchInfo.Capture(ex));
                 IsClientBusy = false;
                 throw;
             }
