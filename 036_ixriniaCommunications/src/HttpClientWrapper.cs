@@ -30,8 +30,8 @@ namespace ixrinia.Communications
         }
 
         /// <summary>
-        /// Only handlers implementing IHttpClientHandler expose credentials; any other handler
-        /// makes both get and set throw.
+        /// Only handlers implementing IHttpClientHandler or deriving from HttpClientHandler expose
+        /// credentials; any other handler makes both get and set throw.
         /// </summary>
         public ICredentials Credentials
         {
@@ -40,12 +40,20 @@ namespace ixrinia.Communications
                 {
                     return handler.Credentials;
                 }
+                if (RequestHandler is HttpClientHandler clientHandler)
+                {
+                    return clientHandler.Credentials;
+                }
                 throw new InvalidOperationException();
             }
             set {
                 if (RequestHandler is IHttpClientHandler handler)
                 {
                     handler.Credentials = value;
+                }
+                else if (RequestHandler is HttpClientHandler clientHandler)
+                {
+                    clientHandler.Credentials = value;
                 }
                 else
                 {
