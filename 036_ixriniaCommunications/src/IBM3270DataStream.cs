@@ -456,12 +456,7 @@ namespace ixrinia.Communications
                 if (((buf[1] & 1) != 0))
                 {
                     this.m_bScreenChanged = true;
-                    if (((this.m_screen[0] >= 32) 
-                                && (this.m_screen[0] <= 63)))
-                    {
-                        this.mdt_clear(0);
-                    }
-                    this.incBA(0);
+                    this.m_fft.ClearAllMDT();
                 }
                 lastCmd = true;
                 lastZpt = false;
@@ -583,12 +578,33 @@ namespace ixrinia.Communications
                                 return;
                             }
                             int pos = this.m_iWritepos;
+                            int size = (this.m_iRows * this.m_iCols);
+                            int attrPos = pos;
+                            int n = 0;
+                            while (((this.m_screen[attrPos] < 32) 
+                                        || (this.m_screen[attrPos] > 63)) 
+                                        && (n < size))
+                            {
+                                attrPos = this.decBA(attrPos);
+                                n = (n + 1);
+                            }
+                            bool unprot = ((n == size) || this.isUnprotectedAttr(attrPos));
+                            this.m_bScreenChanged = true;
                             do
                             {
-                                this.newpos((pos + 1));
-                                pos = this.m_iWritepos;
+                                if (((this.m_screen[pos] >= 32) 
+                                            && (this.m_screen[pos] <= 63)))
+                                {
+                                    unprot = this.isUnprotectedAttr(pos);
+                                }
+                                else if (unprot)
+                                {
+                                    this.m_screen[pos] = 0;
+                                }
+                                pos = this.incBA(pos);
                             }
-                            while ((pos < eraseTo));
+                            while ((pos != eraseTo));
+                            this.newpos(eraseTo);
                             lastCmd = true;
                             lastZpt = false;
                             break;
@@ -871,42 +887,43 @@ namespace ixrinia.Communications
                 this.m_bScreenChanged = true;
                 if (this.m_bFormatted)
                 {
-                    if (((this.m_screen[0] < 32) 
-                                || (this.m_screen[0] > 63)))
-                    {
-                        this.incBA(0);
-                    }
                     cursorSet = false;
                     attr = (byte)this.m_screen[0];
-                    if (((attr & 32) == 0))
+                    int size = (this.m_iRows * this.m_iCols);
+                    int start = 0;
+                    while ((start < size) 
+                                && ((this.m_screen[start] < 32) 
+                                || (this.m_screen[start] > 63)))
                     {
-                        this.mdt_clear(0);
-                        do
-                        {
-                            this.incBA(0);
-                            if ((cursorSet == false))
-                            {
-                                this.SetCursor(0);
-                                cursorSet = true;
-                            }
-                            if (((this.m_screen[0] < 32) 
-                                        || (this.m_screen[0] > 63)))
-                            {
-                                this.m_iWritepos = 0;
-                                this.writec(0);
-                            }
-                        }
-                        while ((this.m_screen[0] < 32) 
-                                    || (this.m_screen[0] > 63));
+                        start = (start + 1);
                     }
-                    else
+                    if ((start < size))
                     {
+                        int pos = start;
+                        bool unprot = false;
                         do
                         {
-                            this.incBA(0);
+                            if (((this.m_screen[pos] >= 32) 
+                                        && (this.m_screen[pos] <= 63)))
+                            {
+                                unprot = ((this.m_screen[pos] & 32) == 0);
+                                if (unprot)
+                                {
+                                    this.mdt_clear(pos);
+                                }
+                            }
+                            else if (unprot)
+                            {
+                                if ((cursorSet == false))
+                                {
+                                    this.SetCursor(pos);
+                                    cursorSet = true;
+                                }
+                                this.m_screen[pos] = 0;
+                            }
+                            pos = this.incBA(pos);
                         }
-                        while ((this.m_screen[0] < 32) 
-                                    || (this.m_screen[0] > 63));
+                        while ((pos != start));
                     }
                     if (!cursorSet)
                     {
@@ -985,6 +1002,12 @@ namespace ixrinia.Communications
                     this.m_screen[screenpos] = (byte)(this.m_screen[screenpos] & 254);
                 }
             }
+        }
+        
+        private bool isUnprotectedAttr(int attrPos)
+        {
+            int f = this.m_fft.Fld(((uint)((attrPos + 1))));
+            return ((f >= 0) && (this.m_fft.FFW(f).Bypass == 0));
         }
         
         private int convertAttributeTo5250(byte fa, byte efa_gr, byte efa_fg)
