@@ -374,8 +374,7 @@ namespace ixrinia.Communications
                 szDriver = (string)property?.Value;
             }
 
-            // Stops when no driver is found. The driver name decides only whether lookup goes on;
-            // the table is searched by the printer argument.
+            // Stops when no driver is found. The table is searched by the driver name.
             if (string.IsNullOrEmpty(szDriver))
             {
                 return string.Empty;
@@ -386,18 +385,17 @@ namespace ixrinia.Communications
                 return string.Empty;
             }
 
-            // Tries an exact ordinal match first. TryGetValue throws ArgumentNullException when
-            // printer is null.
-            if (m_PrinterDefinitions.TryGetValue(printer, out string typeAndModel))
+            // Tries an exact ordinal match first.
+            if (m_PrinterDefinitions.TryGetValue(szDriver, out string typeAndModel))
             {
                 return typeAndModel;
             }
 
-            // Otherwise returns the first key, in ordinal order, that begins with printer. For
+            // Otherwise returns the first key, in ordinal order, that begins with the driver name. For
             // example, "HP LaserJet" matches "HP LaserJet 4000" before "HP LaserJet 5000".
             foreach (var keyValuePair in m_PrinterDefinitions)
             {
-                if (keyValuePair.Key.StartsWith(printer, StringComparison.Ordinal))
+                if (keyValuePair.Key.StartsWith(szDriver, StringComparison.Ordinal))
                 {
                     return keyValuePair.Value;
                 }
