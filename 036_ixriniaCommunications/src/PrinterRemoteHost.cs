@@ -256,9 +256,9 @@ namespace ixrinia.Communications
                     szppr1 = $"{m_chVar}{m_szVarPprSrc1}{m_chVarValue}{(char) bPpr1}";
                 }
                 m_PrinterLogger.Info("ProcessCmd, PaperSource1 0x{0:X}", bPpr1);
-                // Encoding.ASCII turns characters above 0x7F into '?', so the 0xFF bytes and
-                // source values of 128 or more do not reach the host as built.
-                await telnetClient.SendDataAsync(Encoding.ASCII.GetBytes(szppr1), cancellationToken);
+                // Latin-1 keeps each character as one byte, so the 0xFF bytes and source values
+                // of 128 or more reach the host as built.
+                await telnetClient.SendDataAsync(Encoding.GetEncoding("iso-8859-1").GetBytes(szppr1), cancellationToken);
 
                 // paper source 2
                 string szppr2;
@@ -276,7 +276,7 @@ namespace ixrinia.Communications
                     szppr2 = $"{m_chVar}{m_szVarPprSrc2}{m_chVarValue}{(char) bPpr2}";
                 }
                 m_PrinterLogger.Info("ProcessCmd, PaperSource2 0x{0:X}", bPpr2);
-                await telnetClient.SendDataAsync(Encoding.ASCII.GetBytes(szppr2), cancellationToken);
+                await telnetClient.SendDataAsync(Encoding.GetEncoding("iso-8859-1").GetBytes(szppr2), cancellationToken);
 
                 // envelope
                 string szenv;
@@ -294,7 +294,7 @@ namespace ixrinia.Communications
                     szenv = $"{m_chVar}{m_szVarEnvelope}{m_chVarValue}{(char) bEnv}";
                 }
                 m_PrinterLogger.Info("ProcessCmd, Envelope 0x{0:X}", bEnv);
-                await telnetClient.SendDataAsync(Encoding.ASCII.GetBytes(szenv), cancellationToken);
+                await telnetClient.SendDataAsync(Encoding.GetEncoding("iso-8859-1").GetBytes(szenv), cancellationToken);
 
                 // 899 support
                 var ascii899 = telnetClient.Connection.PrinterCodePage899Support ? "1" : "2";
