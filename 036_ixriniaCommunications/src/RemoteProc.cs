@@ -149,9 +149,9 @@ namespace ixrinia.Communications {
         public override int GetHashCode() {
 			iReturns.GetHashCode();
 			pParmList.GetHashCode();
-			LibName.GetHashCode();
-			Name.GetHashCode();
-			return Alias.GetHashCode();
+			LibName?.GetHashCode();
+			Name?.GetHashCode();
+			return Alias?.GetHashCode() ?? 0;
         }
     }
 }
