@@ -484,7 +484,15 @@ namespace ixrinia.Communications
 
         public void Disconnect(bool ignoreExceptions)
         {
-            EndJob();
+            try
+            {
+                EndJob();
+            }
+            catch (RpcException)
+            {
+                if (!ignoreExceptions)
+                    throw;
+            }
 
             try
             {
