@@ -1341,7 +1341,7 @@ namespace ixrinia.Communications
 									m_DatastreamLogger.Warn($"{(WtdOrders)c} WTD: Write overflow.");
 									sense_code = SenseErrorCode.WritePastDisplayEnd;
 								}
-								else if (incWTDOrderAt(ref wtdCommand, wtdOrderAt, 3 + iWidth) > wtdOrderStart)
+								else if (incWTDOrderAt(wtdCommand, wtdOrderAt, 3 + iWidth) > wtdOrderStart)
 								{
 									m_DatastreamLogger.Warn($"{(WtdOrders)c} WTD: Invalid Length");
 									sense_code = SenseErrorCode.PrematureDSTerm;
@@ -2362,7 +2362,7 @@ namespace ixrinia.Communications
 					// Mod-11 weights run 1 (rightmost), 2, 3, 4, 5, 6, 7, then back to 2. Mod-10
 					// weights alternate 1, 2, 1, 2 from the right.
 					if (iMod == 11) /* Mod 11 */
-						iMultiplier = (iMultiplier % 6) + 2;
+						iMultiplier = (iMultiplier == 7) ? 2 : iMultiplier + 1;
 					else /* Must be 10 - No need to check */
 						iMultiplier = (iMultiplier & 1) + 1;
 				}
@@ -2438,8 +2438,8 @@ namespace ixrinia.Communications
 						m_fft.ClearNonBypassMDT();
 						break;
 					case 6:
-						m_fft.ClearNonBypassMDT();
 						nullNonBypassFields(true);
+						m_fft.ClearNonBypassMDT();
 						break;
 					case 4:
 						nullNonBypassFields(true);
@@ -2620,7 +2620,7 @@ namespace ixrinia.Communications
 					byte bAttr;
 					// Values 32 to 63 are attribute bytes. Any other cell value falls back to the
 					// attribute kept in the format table.
-					if (m_screen[pos] >= 32 && m_screen[pos] <= 63)
+					if (pos >= 0 && m_screen[pos] >= 32 && m_screen[pos] <= 63)
 						bAttr = (byte)m_screen[pos];
 					else
 						bAttr = m_fft.FieldAttr(i);
@@ -2717,7 +2717,7 @@ namespace ixrinia.Communications
 					byte[] temp = new byte[m_Client.Columns];
 
 					for (int j = 0; j < m_Client.Columns; j++)
-						temp[j] = (byte)screenImage[j];
+						temp[j] = tempScreen[j];
 
 					putBuffer(ATTRStructOh, ATTRStructOh.Length);
 					putBuffer(temp, m_Client.Columns);
