@@ -59,11 +59,11 @@ namespace ixrinia.Communications
 					{
 						if (Connection.PrinterFileType == 1)
 						{
-							type = SCSType.PRINTER_TEXT;
+							type = SCSType.TEXT_FILE;
 						}
 						else
 						{
-							type = SCSType.PRINTER_XPS;
+							type = SCSType.PDF_FILE;
 						}
 					}
 					else
