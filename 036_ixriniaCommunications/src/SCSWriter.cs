@@ -304,6 +304,9 @@ namespace ixrinia.Communications
             iNN = it;
             ++it;
 
+            if (m_vInput.ConsumedLength - itStart.Position < iNN + 1)
+                return false;
+
             // A length of 1 or less means no value byte follows; iVal then stays 0.
             if (iNN > 1)
             {
@@ -396,17 +399,17 @@ namespace ixrinia.Communications
                         case 0x29: // set character density
                             if (iNN == 4)
                             {
-                                if ((m_vInput.End() - it).Position < 4)
+                                if ((m_vInput.End() - it).Position < 2)
                                 {
                                     Logger.Trace("           - Ctl=D2 - SCD (not complete)");
                                     return false;
                                 }
 
-                                int iCType = (it+0<<8) + (it+1); it += 2;
+                                int iCType = 0;
                                 int iDensity = (it+0<<8) + (it+1); it += 2;
 
-                                // Only a density type of 0 is applied; other types are read and
-                                // ignored.
+                                // The two bytes after 0x29 hold only the density; no density
+                                // type is sent, so it stays 0.
                                 if (iCType == 0)
                                 {
                                     Logger.Trace("           - Ctl=D2 - SCD (CharDensity={0})", iCType);
@@ -687,9 +690,9 @@ namespace ixrinia.Communications
                             // When the run ends after the first byte, that byte is kept as is,
                             // without transcoding.
                             usUni = it;
-                            ++it;
-                            if (it != m_vOutput.End())
+                            if (it + 1 != m_vOutput.End())
                             {
+                                ++it;
                                 usUni = (ushort)(usUni << 8 | (byte)it);
                                 usUni = pTranscoder.EtoU(usUni, ref bDummy);
                                 // Each two-byte character is counted once more, so the column
