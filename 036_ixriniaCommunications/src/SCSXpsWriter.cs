@@ -94,7 +94,7 @@ namespace ixrinia.Communications
                         // Swap height and width
                         pageSize = new Size(pageSize.Height, pageSize.Width);
                     }
-                    // One inch of padding on every side. It is subtracted again from the paginator
+                    // One inch of padding on every side. The paginator applies it inside the page
                     // size below.
                     var pagePadding = new Thickness(96);
 
@@ -138,9 +138,9 @@ namespace ixrinia.Communications
 
                         // Configure paginator for page size.
                         var paginator = ((IDocumentPaginatorSource)document).DocumentPaginator;
-                        // Letter, for example, gives 816 - 192 = 624 by 1056 - 192 = 864 when it
+                        // Letter, for example, gives 816 by 1056 when it
                         // is not swapped.
-                        paginator.PageSize = new Size(pageSize.Width - (pagePadding.Left + pagePadding.Right), pageSize.Height - (pagePadding.Top + pagePadding.Bottom));
+                        paginator.PageSize = new Size(pageSize.Width, pageSize.Height);
 
                         // This runs inside Dispatcher.Invoke because FlowDocument and its
                         // paginator must be created and used on the dispatcher thread.
@@ -322,7 +322,7 @@ namespace ixrinia.Communications
 
         /// <summary>
         /// Maps the configured orientation to the flag endDoc uses to decide whether to swap width
-        /// and height. In Auto, more than 100 columns selects the non-swapping branch unless the
+        /// and height. In Auto, 100 columns or fewer selects the non-swapping branch unless the
         /// host paper size is used. Unlisted values return true.
         /// </summary>
         private bool IsPrinterOrientationLandscape()
@@ -334,7 +334,7 @@ namespace ixrinia.Communications
                 case PrinterOrientations.Landscape:
                     return false;
                 case PrinterOrientations.Auto:
-                    return !m_bHostPaperSize && m_iColsPerPage > 100;
+                    return !m_bHostPaperSize && m_iColsPerPage <= 100;
                 default:
                     return true;
             }
