@@ -114,7 +114,7 @@ namespace ixrinia.Communications
 					int readForHeader = this.BatchModeWorkHeaderSize - m_headerLengthReceived;
 					if( readForHeader > 0 )
 					{
-						m_WorkHeaderStream.Write( buffer, 0, readForHeader );
+						m_WorkHeaderStream.Write( bufferPos.RemainingBuffer(), 0, readForHeader );
 						m_headerLengthReceived = this.BatchModeWorkHeaderSize;
 					}
 					bufferLeft -= readForHeader;
@@ -168,7 +168,7 @@ namespace ixrinia.Communications
 
 			if (bufferLeft > 0)
 			{
-				m_WorkHeaderStream.Write( buffer, 0, bufferLeft );
+				m_WorkHeaderStream.Write( bufferPos.RemainingBuffer(), 0, bufferLeft );
 				m_headerLengthReceived = (ushort)bufferLeft + m_headerLengthReceived;
 			}
 
