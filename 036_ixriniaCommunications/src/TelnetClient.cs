@@ -245,9 +245,11 @@ namespace ixrinia.Communications
             m_InputIterator = m_InputIterator + 1;
 
 
-            if (m_InputCount < 4)
+            while (m_InputCount < 4)
             {
-                if (!await GetDataWithTimeoutAsync(0, CancellationToken.None).ConfigureAwait(false))
+                Array.Copy(m_InputBuffer, m_InputIterator.Position, m_InputBuffer, 0, m_InputCount);
+                m_InputIterator = new BufferIterator<Byte>(m_InputBuffer);
+                if (!await GetDataWithTimeoutAsync(m_InputCount, CancellationToken.None).ConfigureAwait(false))
                 {
                     throw new HostException(HostError.TelnetNegotiation);
                 }
@@ -276,6 +278,8 @@ namespace ixrinia.Communications
                 {
                     UInt32 dwTick = unchecked((UInt32)Environment.TickCount);
                     LoggerExtensions.DebugAPI(m_Logger, "Incomplete telnet command", 0);
+                    Array.Copy(m_InputBuffer, m_InputIterator.Position, m_InputBuffer, 0, m_InputCount);
+                    m_InputIterator = new BufferIterator<Byte>(m_InputBuffer);
 
                     while ((UInt32)Environment.TickCount < dwTick + 5000u)
                     {
@@ -291,6 +295,17 @@ namespace ixrinia.Communications
                     }
                 }
                 int Command = GetCommand();
+                if (Command == 0 && m_InputCount > 0)
+                {
+                    Array.Copy(m_InputBuffer, m_InputIterator.Position, m_InputBuffer, 0, m_InputCount);
+                    m_InputIterator = new BufferIterator<Byte>(m_InputBuffer);
+                    if (!await GetDataWithTimeoutAsync(m_InputCount, cancellationToken).ConfigureAwait(false))
+                    {
+                        throw new HostException(HostError.TelnetNegotiation);
+                    }
+
+                    continue;
+                }
                 if (Command < 0)
                 {
                     if (HasValidScreenSize)
@@ -375,6 +390,13 @@ namespace ixrinia.Communications
             length = (length << 16) + ((Byte)(m_InputIterator - 2) << 8) + (Byte)(m_InputIterator - 1);
             if ((Byte)(m_InputIterator - 2) == 0x27)
             {
+                if (!HasSubNegotiationEnd())
+                {
+                    m_InputCount += 4;
+                    m_InputIterator = m_InputIterator - 4;
+                    return 0;
+                }
+
                 var i = 0;
                 var sText = (string)m_InputIterator;
 
@@ -439,6 +461,24 @@ namespace ixrinia.Communications
             return -1;
         }
 
+        private bool HasSubNegotiationEnd()
+        {
+            for (var j = 0; j + 1 < m_InputCount; j++)
+            {
+                if ((byte)(m_InputIterator + j) == 0xff)
+                {
+                    if ((byte)(m_InputIterator + j + 1) != 0xff)
+                    {
+                        return true;
+                    }
+
+                    j++;
+                }
+            }
+
+            return false;
+        }
+
         protected virtual async Task SendCommandAsync(Byte commandCode, Byte commandOption, CancellationToken cancellationToken)
         {
             var data = new byte[] { 0xFF, 0, 0 };
@@ -483,7 +523,7 @@ namespace ixrinia.Communications
                 case ConnectionVerifyTypes.Verify:
                     return sslPolicyErrors == SslPolicyErrors.None;
                 case ConnectionVerifyTypes.TryToVerify:
-                    return false;
+                    return sslPolicyErrors == SslPolicyErrors.None;
             }
 
             return false;
