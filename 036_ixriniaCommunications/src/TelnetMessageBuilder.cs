@@ -158,7 +158,7 @@ namespace ixrinia.Communications
                                 CommandOption = subnegotiationOption,
                                 SubOption     = subOption,
                                 Data          = aposCommand,
-                                DataLength    = end.Position - aposCommand.Position
+                                DataLength    = end.Position - aposCommand.Position - MinTelnetMsgSize
                             },
                             null
                         );
@@ -226,9 +226,9 @@ namespace ixrinia.Communications
         }
 
         /// <summary>
-        /// Collects data up to the next IAC. The block counts as complete only when that IAC is
-        /// followed by EOR, and only then does the cursor move to the IAC, so the EOR is consumed
-        /// as a command in the next pass.
+        /// Collects data up to the next IAC that is not doubled. The block counts as complete when
+        /// that IAC is followed by a command byte such as EOR, and only then does the cursor move
+        /// to the IAC, so the command is consumed in the next pass.
         /// </summary>
         private TelnetBlock BuildTelnetBlock()
         {
@@ -244,9 +244,15 @@ namespace ixrinia.Communications
                 }
 
                 nextIacIterator = ( m_BufferIterator + 1 ).Find( TelnetCommand.IAC, m_BufferIterator.Remaining - 1 );
+
+                // Escaped IAC pairs inside the block are stepped over so they stay part of the data.
+                while ( nextIacIterator != null && nextIacIterator.Remaining > 2 && ( nextIacIterator + 1 ) == TelnetCommand.IAC )
+                {
+                    nextIacIterator = ( nextIacIterator + 2 ).Find( TelnetCommand.IAC, nextIacIterator.Remaining - 2 );
+                }
             }
 
-            var isComplete = nextIacIterator != null && nextIacIterator.Remaining > 1 && ( nextIacIterator + 1 ) == TelnetCommand.EOR;
+            var isComplete = nextIacIterator != null && nextIacIterator.Remaining > 1 && ( nextIacIterator + 1 ) != TelnetCommand.IAC;
 
             var block = new TelnetBlock
             {
