@@ -352,12 +352,12 @@ namespace ixrinia.Communications
                 AggregatedSslStream networkStream = new AggregatedSslStream(m_TcpClient.GetStream(), m_DataStreamLogger);
 
                 // The client stream.
-                SslStream sslStream = new SslStream(networkStream, false, remoteCertificateValidationCallback, null, EncryptionPolicy.AllowNoEncryption);
+                SslStream sslStream = new SslStream(networkStream, false, remoteCertificateValidationCallback, null, EncryptionPolicy.RequireEncryption);
 
                 m_CommsApiLogger.Info($"Pre AuthenticateClient - Host name: {ipHostEntry.HostName}");
 
                 // Initiate authentication process
-                await sslStream.AuthenticateAsClientAsync(ipHostEntry.HostName, null, SslProtocols, CheckCertificateRevocation).ConfigureAwait(false);
+                await sslStream.AuthenticateAsClientAsync(IPAddress.TryParse(internetAddress, out _) ? ipHostEntry.HostName : internetAddress, null, SslProtocols, CheckCertificateRevocation).ConfigureAwait(false);
 
                 // Set the network stream to the "secure" network stream
                 m_NetworkStream = sslStream;
