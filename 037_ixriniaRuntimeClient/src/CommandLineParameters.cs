@@ -149,15 +149,15 @@ namespace ixrinia.RuntimeClient
 		}
 
 		/// <summary>
-		/// MemberwiseClone shares the list instances, so as written AddRange appends each list to
-		/// itself, doubling its items in both the original and the clone.
+		/// MemberwiseClone shares the list instances, so the clone is given its own copies of the
+		/// applied, invalid and warning parameter lists.
 		/// </summary>
 		public CommandLineParameters Clone()
 		{
 			var clone = (CommandLineParameters)MemberwiseClone();
-			clone.AppliedParameterList.AddRange(AppliedParameterList);
-			clone.InvalidParametersList.AddRange(InvalidParametersList);
-			clone.WarningParametersList.AddRange(WarningParametersList);
+			clone.AppliedParameterList = new List<string>(AppliedParameterList);
+			clone.InvalidParametersList = new List<string>(InvalidParametersList);
+			clone.WarningParametersList = new List<string>(WarningParametersList);
 			return clone;
 		}
 
@@ -290,9 +290,9 @@ namespace ixrinia.RuntimeClient
 					"-d<debug options>",
 				};
 
-		public List<string> AppliedParameterList { get; } = new List<string>();
-		public List<string> InvalidParametersList { get; } = new List<string>();
-		public List<string> WarningParametersList { get; } = new List<string>();
+		public List<string> AppliedParameterList { get; private set; } = new List<string>();
+		public List<string> InvalidParametersList { get; private set; } = new List<string>();
+		public List<string> WarningParametersList { get; private set; } = new List<string>();
 
 		#endregion
 
