@@ -831,9 +831,9 @@ namespace ixrinia.RuntimeClient
                 if (Connection.PrinterFileType != value)
                 {
                     SetProperty(x => x.PrinterFileType, value, nameof(PrinterPrintToTextFile));
-                    // GetFileNameWithoutExtension drops any folder part as well as the extension,
-                    // so the new name holds only the file name.
-                    string newFilename = System.IO.Path.GetFileNameWithoutExtension(this.PrinterFileName);
+                    // ChangeExtension with null drops only the extension, so any folder part is
+                    // kept in the new name.
+                    string newFilename = System.IO.Path.ChangeExtension(this.PrinterFileName, null);
                     switch (Connection.PrinterFileType)
                     {
                         case 0: PrinterFileName = newFilename + ".txt"; break;
@@ -1094,6 +1094,7 @@ namespace ixrinia.RuntimeClient
                 SetProperty(p => p.Security, value, nameof(IsSecured), nameof(IsUnsecured),
                     nameof(IsCustomSecured), nameof(IsSecured), nameof(IsCentralSecure),
                     nameof(IsTelnetSecure), nameof(IsDRDASecure), nameof(IsRPCSecure),  nameof(IsOpenlookSecure),  nameof(IsSignonSecure),
+                    nameof(IsFTPSecure),
                     nameof(SecurityWarningVisibility));
             }
         }
