@@ -115,9 +115,9 @@ namespace ixrinia.RuntimeClient.Deployment
 			// the loading constructor.
 			xmlDocument.Add(
 				new XElement(DeploymentNodeName,
-					new XAttribute(SquirrelUrlOrPathAttributeName, this.SquirrelUrlOrPath),
-					new XAttribute(NameAttributeName, this.Name),
-					new XAttribute(TitleAttributeName, this.Title),
+					new XAttribute(SquirrelUrlOrPathAttributeName, this.SquirrelUrlOrPath ?? string.Empty),
+					new XAttribute(NameAttributeName, this.Name ?? string.Empty),
+					new XAttribute(TitleAttributeName, this.Title ?? string.Empty),
 					new XAttribute(UpdateModeAttributeName, this.UpdateMode),
 					new XElement(ShortCutsNodeName,
 						this.Shortcuts.Select(FromShortcut)
