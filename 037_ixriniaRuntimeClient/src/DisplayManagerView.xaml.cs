@@ -263,9 +263,9 @@ namespace ixrinia.RuntimeClient
                 {
                     // Takes a snapshot of the whole view at 96 DPI and shows it in place of the
                     // live forms while they are hidden. It is frozen so it cannot be changed
-                    // afterwards. The sizes are truncated to whole pixels.
+                    // afterwards. The sizes are truncated to whole pixels, with at least one pixel.
                     var rendered = new RenderTargetBitmap(
-                        (int)displayManagerView.ActualWidth, (int)displayManagerView.ActualHeight,
+                        Math.Max(1, (int)displayManagerView.ActualWidth), Math.Max(1, (int)displayManagerView.ActualHeight),
                         96, 96, PixelFormats.Pbgra32
                     );
                     rendered.Render(displayManagerView);
