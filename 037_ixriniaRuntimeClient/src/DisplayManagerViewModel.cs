@@ -282,9 +282,9 @@ namespace ixrinia.RuntimeClient
             get { return ActiveContainer.IsEnabled; }
             set
             {
-                // PopupContainer is created in the constructor and never null, so this always
-                // targets the popup container even when no popup is shown.
-                if (PopupContainer != null)
+                // Targets the popup container while a popup screen is shown, otherwise the base
+                // container.
+                if (PopupContainer.ActiveScreen != null)
                     PopupContainer.IsEnabled = value;
                 else
                     BaseContainer.IsEnabled = value;
