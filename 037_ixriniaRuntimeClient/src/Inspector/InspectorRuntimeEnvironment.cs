@@ -314,9 +314,9 @@ namespace ixrinia.RuntimeClient.Inspector
 
         private void SelectVariableItem(Variable variable)
         {
-            // SingleOrDefault throws if two items match this case-insensitive name, for example a
-            // global object and a variable.
-            InspectorItemViewModelBase variableItem = GlobalItems.SingleOrDefault(item => string.Equals(item.Name, variable.Name, StringComparison.OrdinalIgnoreCase));
+            // Only variable items are searched, and the first one matching this case-insensitive
+            // name is selected.
+            InspectorItemViewModelBase variableItem = GlobalItems.OfType<InspectorVariableViewModel>().FirstOrDefault(item => string.Equals(item.Name, variable.Name, StringComparison.OrdinalIgnoreCase));
             if (variableItem != null)
             {
                 InspectorWindow.SelectedAllItem = InspectorWindow.AllItems.FirstOrDefault(allItem => allItem.Value == variableItem);
