@@ -32,11 +32,13 @@ namespace ixrinia.RuntimeClient.Inspector
 				new FrameworkPropertyMetadata((bool) false, OnIsEditingChanged));
 
 		/// <summary>
-		/// Both raising and clearing the flag start editing; FindParent must find an
+		/// Only raising the flag starts editing; FindParent must find an
 		/// InspectorWindow, or the next line throws on null.
 		/// </summary>
 		private static void OnIsEditingChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs dependencyPropertyChangedEventArgs)
 		{
+			if (!(bool) dependencyPropertyChangedEventArgs.NewValue)
+				return;
 			var thisControl = (InspectorTreeViewItem) dependencyObject;
 			var label = thisControl.FindVisualChild<TextBlock>();
 			var inspectorWindow = thisControl.FindParent<InspectorWindow>();
