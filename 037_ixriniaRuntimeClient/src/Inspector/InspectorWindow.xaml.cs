@@ -163,6 +163,7 @@ namespace ixrinia.RuntimeClient.Inspector
 			{
 				m_IsEditingValue = true;
 				BeginEditing(textBlock);
+				if(m_EditingControl == null) EditState = InspectorEditState.None;
 			}
 			else
 			{
