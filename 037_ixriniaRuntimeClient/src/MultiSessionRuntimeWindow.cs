@@ -167,32 +167,34 @@ namespace ixrinia.RuntimeClient
         /// </summary>
         private void EnsureWindowIsVisible()
         {
+            var virtualLeft = SystemParameters.VirtualScreenLeft;
+            var virtualTop = SystemParameters.VirtualScreenTop;
             var virtualWidth = SystemParameters.VirtualScreenWidth;
             var virtualHeight = SystemParameters.VirtualScreenHeight;
             // With virtualWidth 1920 and Left 1905, Left becomes 1920 minus ActualWidth, so the
             // right edge lines up with the screen edge.
-            if (Left >= virtualWidth-20)
+            if (Left >= virtualLeft + virtualWidth-20)
             {
                 // top Left corner is off screen
-                Left = virtualWidth-ActualWidth;
+                Left = virtualLeft + virtualWidth-ActualWidth;
             }
 
-            if (Left + ActualWidth <= 20)
+            if (Left + ActualWidth <= virtualLeft + 20)
             {
                 // top left and bottom right corners are off screen
-                Left = 0;
+                Left = virtualLeft;
             }
 
-            if (Top >= virtualHeight-20)
+            if (Top >= virtualTop + virtualHeight-20)
             {
                 // top Left corner is off screen
-                Top = virtualHeight - ActualHeight;
+                Top = virtualTop + virtualHeight - ActualHeight;
             }
 
-            if (Top + ActualHeight <= 20)
+            if (Top + ActualHeight <= virtualTop + 20)
             {
                 // top left and bottom right corners are off screen
-                Top = 0;
+                Top = virtualTop;
             }
         }
         #endregion
