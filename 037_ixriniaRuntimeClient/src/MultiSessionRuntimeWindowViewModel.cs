@@ -293,12 +293,12 @@ namespace ixrinia.RuntimeClient
 
         protected virtual void RegisterCommands()
         {
-            // The Close command calls the inner Close directly. It skips WindowClosing and
-            // SaveWindowPosition, which CloseWindow performs.
+            // The Close command goes through CloseWindow, which raises WindowClosing and
+            // performs SaveWindowPosition.
             CommandSink.RegisterCommand(
                 ApplicationCommands.Close,
                 parameter => true,
-                parameter => MultiSessionViewModel.Close());
+                parameter => CloseWindow());
 
             CommandSink.RegisterCommand(RuntimeCommands.DefaultViewSize,
                 param => CanDefaultViewSize(),
