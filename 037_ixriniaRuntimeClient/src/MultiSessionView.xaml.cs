@@ -128,9 +128,14 @@ namespace ixrinia.RuntimeClient
 				return;
 			}
 
-			if (RuntimeControlPropertyChangeNotifier != null && runtimeControl != RuntimeControlPropertyChangeNotifier.PropertySource)
+			if (RuntimeControlPropertyChangeNotifier != null && runtimeControl == RuntimeControlPropertyChangeNotifier.PropertySource)
 			{
 				return;
+			}
+
+			if (RuntimeControlPropertyChangeNotifier != null)
+			{
+				this.RuntimeControlPropertyChangeNotifier.ValueChanged -= this.OnRuntimeControlClientSizeValueChanged;
 			}
 
 			this.RuntimeControlPropertyChangeNotifier = new PropertyChangeNotifier(runtimeControl, SessionView.DesiredClientSizeProperty);
@@ -198,7 +203,7 @@ namespace ixrinia.RuntimeClient
 
 		public void TriggerCustomEvent(string name, object value)
 		{
-			this.OnSessionExternalEventTriggered(this, new SessionExternalEventArgs(name, string.Empty, null));
+			this.OnSessionExternalEventTriggered(this, new SessionExternalEventArgs(name, string.Empty, value));
 		}
 
 		private event EventHandler<SessionEventArgs> m_SessionEventTriggered;
@@ -212,6 +217,7 @@ namespace ixrinia.RuntimeClient
 			{
 				this.SessionProvider.Where(item => item is ISessionEvents).Cast<ISessionEvents>().ForEach(session =>
 				{
+					session.SessionEventTriggered -= this.OnSessionEventTriggered;
 					session.SessionEventTriggered += this.OnSessionEventTriggered;
 				});
 
@@ -254,6 +260,7 @@ namespace ixrinia.RuntimeClient
 			{
 				this.SessionProvider.Cast<ISessionEvents>().ForEach(session =>
 				{
+					session.SessionExternalEventTriggered -= this.OnSessionExternalEventTriggered;
 					session.SessionExternalEventTriggered += this.OnSessionExternalEventTriggered;
 				});
 
