@@ -494,6 +494,7 @@ namespace ixrinia.RuntimeClient
 				removedRuntime.RunnableFinished -= OnRuntimeControlRunnableFinished;
 
 				m_RuntimeControls.Remove( e.RemovedSession );
+				Runtimes.Remove( removedRuntime );
 			}
 			RefreshSessionMenuItems();
 		}
@@ -579,9 +580,11 @@ namespace ixrinia.RuntimeClient
 						break;
 
 					case "FunctionKeyMenuItems":
-						// Function key items are taken from whichever session raised the event,
-						// whether or not it is the active one.
-						Menus.FunctionMenu.Children = runtimeControl.FunctionKeyMenuItems;
+						// Function key items are taken only from the active session.
+						if ( ReferenceEquals( runtimeControl, ActiveSession ) )
+						{
+							Menus.FunctionMenu.Children = runtimeControl.FunctionKeyMenuItems;
+						}
 						break;
 				}
 			}
