@@ -16,11 +16,11 @@ namespace ixrinia.RuntimeClient.Repository
         {
             if (other is RepositoryPairedItemViewModelBase<TModel> item)
             {
-                // Copies of differing locality return -1 from either side, so this order is not
-                // symmetric; only same-locality items compare by key.
+                // Shared copies sort before local ones, as in CompareRepositoryItemKey; only
+                // same-locality items compare by key.
                 if (Model.IsLocal != item.Model.IsLocal)
                 {
-                    return -1;
+                    return Model.IsLocal ? 1 : -1;
                 }
 
                 return base.CompareTo(other);
