@@ -154,6 +154,7 @@ namespace ixrinia.RuntimeClient
 
 		public virtual bool Lock()
 		{
+			var result = true;
 			var dbItem = Model as IDbItem;
 
 			if (dbItem != null)
@@ -169,7 +170,8 @@ namespace ixrinia.RuntimeClient
 						// bindings that every property may have changed.
 						if (dbItem.IsPersistent && lockableItem.LockState != LockStates.Locked)
 						{
-							if (lockableItem.Lock())
+							result = lockableItem.Lock();
+							if (result)
 							{
 								dbItem.Load();
 								OnPropertyChanged(String.Empty);
@@ -185,9 +187,8 @@ namespace ixrinia.RuntimeClient
 				}
 			}
 
-			// Returns true whether or not a lock was obtained; callers cannot tell failure from
-			// this value.
-			return true;
+			// Returns false when a lock attempt on a persisted item fails; otherwise true.
+			return result;
 		}
 
 		private ILockState ModelLockState { get; set; }
