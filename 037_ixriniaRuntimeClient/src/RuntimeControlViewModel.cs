@@ -1816,15 +1816,15 @@ namespace ixrinia.RuntimeClient
 						switch (sessionOption.Type)
 						{
 							case SessionStartupType.Connection:
-								startup = Validate.IsNewlookUrl(sessionOption.Value) ? RunStartupUrl(sessionOption.Value) : RunStartupConnection(sessionOption.Value);
+								startup |= Validate.IsNewlookUrl(sessionOption.Value) ? RunStartupUrl(sessionOption.Value) : RunStartupConnection(sessionOption.Value);
 								break;
 
 							case SessionStartupType.File:
-								startup = RunStartupFile(sessionOption.Value);
+								startup |= RunStartupFile(sessionOption.Value);
 								break;
 
 							case SessionStartupType.Form:
-								startup = RunStartupForm(sessionOption.Value);
+								startup |= RunStartupForm(sessionOption.Value);
 								break;
 
 							case SessionStartupType.Runnable:
