@@ -629,6 +629,13 @@ namespace ixrinia.RuntimeClient
 
 			// Any current session is dropped first, subject to the disconnect confirmation.
 			this.ExecuteDisconnect();
+			if (this.DisplayManager.Session.IsConnectedRemotely)
+			{
+				return;
+			}
+
+			// A certificate from an earlier session must not describe the new one.
+			this.Certificate = null;
 			try
 			{
 				// Connection failures that surface through this call are shown as a popup instead
@@ -1346,7 +1353,7 @@ namespace ixrinia.RuntimeClient
 				IMenuItemViewModel menuItem = children.FirstOrDefault(x => x.Children.Count > 0 && x.Name == runnable.Group);
 				if (menuItem == null)
 				{
-					menuItem = new MenuItemViewModel { Text = runnable.Group };
+					menuItem = new MenuItemViewModel { Name = runnable.Group, Text = runnable.Group };
 					children.Add(menuItem);
 				}
 
