@@ -215,6 +215,10 @@ namespace ixrinia.RuntimeClient
             {
                 ICategoryRules rules = Repository.Categories;
                 var categories = new List<AppliedGlobalRule>();
+                if (HostScreen == null)
+                {
+                    return categories;
+                }
 
                 AddGlobalRule(categories, UIStrings.RecogniseCheckBoxes, rules.RecogniseCheckBoxes, HostScreen.RecogniseCheckBoxes);
                 AddGlobalRule(categories, UIStrings.RecogniseComboBoxes, rules.RecogniseComboBoxes, HostScreen.RecogniseComboBoxes);
