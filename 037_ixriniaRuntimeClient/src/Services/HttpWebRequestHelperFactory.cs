@@ -73,8 +73,7 @@ namespace ixrinia.RuntimeClient.Services
 					var securityAlertViewModel = new SecurityAlertDialogViewModel(name, certificateViewModel) { Address = requestUri.Scheme + "://" + requestUri.Authority };
 					Dispatcher.Invoke(new Action(() =>
 					{
-						var canceled = false;
-						if (ModalDialogService.ShowDialog(securityAlertViewModel) == canceled)
+						if (ModalDialogService.ShowDialog(securityAlertViewModel) != true)
 						{
 							result = false;
 						}
