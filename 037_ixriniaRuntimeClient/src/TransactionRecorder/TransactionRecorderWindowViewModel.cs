@@ -1395,7 +1395,7 @@ namespace ixrinia.RuntimeClient.TransactionRecorder
         private void OnDisconnected(object sender, EventArgs e)
         {
             EditableTransaction.DoesDisconnect = true;
-            SelectedItem = EditableTransaction.Steps.Last();
+            SelectedItem = EditableTransaction.Steps.LastOrDefault();
         }
 
 		private void SynchroniseSelectedStep(ApplicationContext.Screen screen)
