@@ -299,6 +299,12 @@ namespace ixrinia.RuntimeClient
             {
                 lock (s_RecordingFileLock)
                 {
+                    var recordingFile = this.RecordingFile;
+                    if (recordingFile is null)
+                    {
+                        return;
+                    }
+
                     // Each line starts with a local timestamp, e.g. "[2024-01-05 09:03:07.125]
                     // <disconnected />".
                     var line = System.DateTime.Now.ToString("[yyyy-MM-dd HH:mm:ss.fff] ") + text;
@@ -311,7 +317,7 @@ namespace ixrinia.RuntimeClient
                     var utf8Line = new string(utf8Chars);
                     // The file is opened for append and closed on every line, so records already
                     // written stay in the file if the process ends.
-                    using (var sw = new StreamWriter(this.RecordingFile, true))
+                    using (var sw = new StreamWriter(recordingFile, true))
                     {
                         sw.WriteLine(utf8Line);
                     }
