@@ -118,17 +118,26 @@ namespace ixrinia.WpfControls
 					{
 						// Remove old, add new
 						ControlViewModel oldChild = this.Controls.Where(item => item.Field == oldField).FirstOrDefault();
+						int oldFormIndex = -1;
 						if (oldChild != null)
 						{
+							oldFormIndex = this.Form.ControlViewModels.ToList().IndexOf(oldChild);
 							this.Controls.Remove(oldChild);
 							this.RemoveChild(oldChild);
 						}
 						IField newField = eventArgs.NewItems[0] as IField;
 						if (newField != null && newField.ParentID == Owner.ID)
 						{
-							// The new control goes to the old item's index in the form's list, not
-							// to the bottom.
-							this.CreateChild(newField, eventArgs.OldStartingIndex);
+							// The new control goes to the old control's index in the form's control
+							// list when known, otherwise to the bottom.
+							if (oldFormIndex >= 0)
+							{
+								this.CreateChild(newField, oldFormIndex);
+							}
+							else
+							{
+								this.CreateChild(newField);
+							}
 						}
 					}
 					break;
@@ -141,9 +150,15 @@ namespace ixrinia.WpfControls
 					{
 						throw new NotSupportedException("Move operations only supported for one item at a time.");
 					}
-					// The indices come from the field list and are applied to this collection
-					// unchanged.
-					this.Controls.Move(eventArgs.OldStartingIndex, eventArgs.NewStartingIndex);
+					// The moved control's new position follows the order of this owner's fields in
+					// the field list.
+					IField movedField = eventArgs.NewItems[0] as IField;
+					ControlViewModel movedChild = this.Controls.FirstOrDefault(item => item.Field == movedField);
+					if (movedChild != null)
+					{
+						int newIndex = this.Fields.TakeWhile(f => f != movedField).Count(f => this.Controls.Any(c => c.Field == f && c != movedChild));
+						this.Controls.Move(this.Controls.IndexOf(movedChild), newIndex);
+					}
 					break;
 				case NotifyCollectionChangedAction.Reset:
 					ResetChildren();
