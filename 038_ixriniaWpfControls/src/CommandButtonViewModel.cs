@@ -52,8 +52,8 @@ namespace ixrinia.WpfControls
                 // With no caption, the grid follows the picture's own alignment instead of the
                 // caption alignment.
                 if (!HasCaption) return ImageHorizontalAlignment;
-                // RightMiddle and any other value not listed here fall to Center.
-                // TextHorizontalAlignment, by contrast, maps RightMiddle to Right.
+                // Any value not listed here falls to Center.
+                // TextHorizontalAlignment maps the values the same way.
                 switch (Field.Alignment)
                 {
                     case Fields.Alignment.Left:
@@ -62,6 +62,7 @@ namespace ixrinia.WpfControls
                         return System.Windows.HorizontalAlignment.Left;
                     case Fields.Alignment.Right:
                     case Fields.Alignment.RightBottom:
+                    case Fields.Alignment.RightMiddle:
                     case Fields.Alignment.RightTop:
                         return System.Windows.HorizontalAlignment.Right;
                     default:
@@ -207,9 +208,9 @@ namespace ixrinia.WpfControls
         {
             get
             {
-                // When the themed chrome is collapsed the background is transparent, so the themed
+                // When the themed chrome is visible the background is transparent, so the themed
                 // look cannot be painted over. A null BackColor yields a null brush.
-                if (ThemeVisibility == Visibility.Collapsed)
+                if (ThemeVisibility == Visibility.Visible)
                     return new SolidColorBrush(Colors.Transparent);
                 var color = ((IBackColorFacet)Field).BackColor;
                 return color?.ToSolidColorBrush();
