@@ -416,8 +416,8 @@ namespace ixrinia.WpfControls
 
         public double ActualWidth
         {
-            // Falls back to Width until a measured width is stored. After a reset to NaN, this
-            // returns NaN rather than Width.
+            // Falls back to Width until a measured width is stored. After a reset, this
+            // returns Width again.
             get { return (m_ActualWidth == null) ? Width : (double)m_ActualWidth; }
             set
             {
@@ -446,7 +446,7 @@ namespace ixrinia.WpfControls
             if (args.PropertyName == "Width") // We need to reset the ActualWidth in this case.
             {
                 // A new field width makes any stored measured width stale.
-                m_ActualWidth = Double.NaN;
+                m_ActualWidth = null;
             }
                 
 
@@ -465,7 +465,7 @@ namespace ixrinia.WpfControls
         {
             // The measured width is cleared before the base class rescales, so the old width is
             // not reused at the new scale.
-            m_ActualWidth = Double.NaN;
+            m_ActualWidth = null;
             base.ScaleControl();
             OnPropertyChanged("FontSize");
             OnPropertyChanged("Padding");
