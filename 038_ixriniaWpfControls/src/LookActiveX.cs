@@ -24,7 +24,11 @@ namespace ixrinia.WpfControls
             DefaultStyleKey = typeof(LookActiveX);
             // A hidden control may never get its template applied, so it is forced on load to make
             // the control exist anyway.
-            Loaded += (sender, args) => { if (Visibility != Visibility.Visible && m_WinFormsHost == null) ApplyTemplate(); };
+            Loaded += (sender, args) =>
+            {
+                if (Visibility != Visibility.Visible && m_WinFormsHost == null) ApplyTemplate();
+                else if (m_ActiveXWrapper == null) CreateActiveX();
+            };
         }
 
         public object ComObject
@@ -64,10 +68,14 @@ namespace ixrinia.WpfControls
 
             m_WinFormsHost = (WindowsFormsHost)GetTemplateChild("PART_WinFormsHost");
 
-            // Unloading the host disposes the wrapper, so reloading requires applying the template
-            // again.
-            WeakEventManager<WindowsFormsHost, RoutedEventArgs>.AddHandler(m_WinFormsHost, "Unloaded", (sender, e) => CleanupActiveX());
+            // Unloading the host disposes the wrapper; Loaded creates it again.
+            WeakEventManager<WindowsFormsHost, RoutedEventArgs>.RemoveHandler(m_WinFormsHost, "Unloaded", OnHostUnloaded);
+            WeakEventManager<WindowsFormsHost, RoutedEventArgs>.AddHandler(m_WinFormsHost, "Unloaded", OnHostUnloaded);
+            CreateActiveX();
+        }
 
+        private void CreateActiveX()
+        {
             if (m_WinFormsHost != null)
             {
                 try
@@ -119,6 +127,11 @@ namespace ixrinia.WpfControls
                     OnError(err);
                 }
             }
+        }
+
+        private void OnHostUnloaded(object sender, RoutedEventArgs e)
+        {
+            CleanupActiveX();
         }
 
         private void CleanupActiveX()
