@@ -56,13 +56,14 @@ namespace ixrinia.WpfControls
         private static void OnBorderColorPropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             var border = sender as LookBorder;
-            // The change handlers do nothing until a DataContext is set, so values given earlier
-            // are applied only at the next change or template apply.
+            // The brush is set on the control itself; the template's border must bind to
+            // BorderBrush to show it.
+            if (border != null)
+                border.BorderBrush = new SolidColorBrush((Color)e.NewValue);
+            // The other change work waits until a DataContext is set, so it is applied only at
+            // the next change or template apply.
             if (border?.DataContext != null)
             {
-                // The brush is set on the control itself; the template's border must bind to
-                // BorderBrush to show it.
-                border.BorderBrush = new SolidColorBrush((Color)e.NewValue);
                 border.SetBorderColors();
             }
         }
