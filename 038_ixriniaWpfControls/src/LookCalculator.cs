@@ -114,7 +114,7 @@ namespace ixrinia.WpfControls
         #region IsError
 
         /// <summary>
-        /// Set only by SetError and cleared only by Clear and ClearAll. While it is true,
+        /// Set only by SetError and cleared by Clear, ClearAll and each new calculation. While it is true,
         /// CalculatePending does not rewrite Text, so the error message stays on display.
         /// </summary>
         public static readonly DependencyProperty IsErrorProperty = DependencyProperty.Register("IsError", typeof(bool), typeof(LookCalculator), new PropertyMetadata(false));
@@ -461,6 +461,7 @@ namespace ixrinia.WpfControls
         /// </summary>
         void CalculatePending()
         {
+            IsError = false;
             switch (m_PendingCommand)
             {
                 // Returns before Text is rewritten, so = with nothing pending leaves the typed
@@ -596,9 +597,13 @@ namespace ixrinia.WpfControls
                 case CalculatorCommand.SqRoot:
                 case CalculatorCommand.Percent:
                 case CalculatorCommand.Reciprocal:
+                    CalculatorCommand savedCommand = m_PendingCommand;
+                    double savedValue = m_PendingValue;
                     m_PendingCommand = command;
                     m_PendingValue = this.Value; ;
                     CalculatePending();
+                    m_PendingCommand = savedCommand;
+                    m_PendingValue = savedValue;
                     m_ClearNumber = true;
                     break;
                 // Afterwards m_PendingValue holds the right operand just typed, or the old left
