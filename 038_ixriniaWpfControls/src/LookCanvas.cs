@@ -42,7 +42,7 @@ namespace ixrinia.WpfControls
         /// <summary>
         /// Identifies the ItemTemplateSelector dependency property.
         /// </summary>
-        public static readonly DependencyProperty ItemTemplateSelectorProperty = DependencyProperty.RegisterAttached("IsComment", typeof(DataTemplateSelector), typeof(LookCanvas), new UIPropertyMetadata(null));
+        public static readonly DependencyProperty ItemTemplateSelectorProperty = DependencyProperty.RegisterAttached("ItemTemplateSelector", typeof(DataTemplateSelector), typeof(LookCanvas), new UIPropertyMetadata(null));
 
         /// <summary>
         /// Gets or sets the template selector for control templates.
@@ -129,12 +129,18 @@ namespace ixrinia.WpfControls
 
         protected override void OnChildControlViewModelRemoved(ControlViewModel viewModel)
         {
-            m_Canvas.Children.Remove(viewModel.Control);
+            if (m_Canvas != null)
+            {
+                m_Canvas.Children.Remove(viewModel.Control);
+            }
         }
 
         protected override void OnChildControlViewModelsReset()
         {
-            m_Canvas.Children.Clear();
+            if (m_Canvas != null)
+            {
+                m_Canvas.Children.Clear();
+            }
             // Visual children are cleared before the base reset runs.
             base.OnChildControlViewModelsReset();
         }
