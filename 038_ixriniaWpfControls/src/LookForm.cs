@@ -343,7 +343,7 @@ namespace ixrinia.WpfControls
 
             foreach (DependencyObject child in children)
             {
-                IInputElement focusControl = FindFocusElement(child);
+                IInputElement focusControl = FindFocusElement(child, ref firstFocusableElement);
                 if (focusControl != null)
                 {
                     return focusControl;
