@@ -177,7 +177,7 @@ namespace ixrinia.WpfControls
             {
                 m_OverflowPopup.IsOpen = !m_OverflowPopup.IsOpen;
 
-                if (m_OverflowPopup.IsOpen)
+                if (m_OverflowPopup.IsOpen && m_OverflowPanel.Children.Count > 0)
                 {
                     (m_OverflowPanel.Children[0] as LookFunctionKey).Focus();
                 }
