@@ -312,14 +312,14 @@ namespace ixrinia.WpfControls
 			// This replacement must come first, because the chart call templates carry the other
 			// placeholders.
 			sb.Replace("[RENDER_CHART_CALL]", MaterialDesign ? m_MaterialBarChartCall : m_ClassicBarChartCall);
-			sb.Replace("[ENABLED]", this.IsEnabled ? "true" : "false");
+			sb.Replace("[enabled]", this.IsEnabled ? "true" : "false");
 			sb.Replace("[TITLE]", EncodeJsString(Title));
 			// The invariant culture keeps "." as the decimal separator, so 250.5 is never written
 			// as "250,5".
 			sb.Replace("[CHART_WIDTH]",
-					ChartWidth.ToString(CultureInfo.InvariantCulture));
+					ChartWidth.ToString(CultureInfo.InvariantCulture) + "px");
 			sb.Replace("[CHART_HEIGHT]",
-					ChartHeight.ToString(CultureInfo.InvariantCulture));
+					ChartHeight.ToString(CultureInfo.InvariantCulture) + "px");
 			// The enum name is lower-cased, so None becomes "none".
 			sb.Replace("[ANIMATION]",
 					ChartAnimation.ToString().ToLower());
