@@ -157,7 +157,7 @@ namespace ixrinia.WpfControls
       "  </script>\n" +
       "</head>\n" +
       "<body>\n" +
-      "  <div id=\"chart_div\" style=\"width:[CHART_WIDTH]; height:[CHART_HEIGHT]\"></div>\n" +
+      "  <div id=\"chart_div\" style=\"width:[CHART_WIDTH]px; height:[CHART_HEIGHT]px\"></div>\n" +
       "</body>\n" +
       "</html>\n");
 
@@ -166,7 +166,7 @@ namespace ixrinia.WpfControls
             builder.Replace(@"[CHART_WIDTH]", ChartWidth.ToString(CultureInfo.InvariantCulture));
             builder.Replace(@"[CHART_HEIGHT]", ChartHeight.ToString(CultureInfo.InvariantCulture));
             builder.Replace(@"[IS_3D]", Is3D.ToString().ToLower());
-            builder.Replace(@"[DATA_SOURCE]", !string.IsNullOrEmpty(DataTable) ? DataTable : "{}");
+            builder.Replace(@"[DATA_SOURCE]", !string.IsNullOrEmpty(DataTable) ? DataTable.Replace("<", "\\u003c").Replace(">", "\\u003e").Replace("&", "\\u0026") : "{}");
             builder.Replace(@"[DOMAIN_AXIS]", EncodeJsString(DomainAxis));
             builder.Replace(@"[DATA_AXIS]", EncodeJsString(DataAxis));
 
