@@ -70,8 +70,8 @@ namespace ixrinia.WpfControls
                                                    "</body>\n" +
                                                    "</html>\n");
             // An empty Source gives an iframe with no src attribute, so an empty frame. A relative
-            // or malformed Source makes the Uri constructor throw here, outside the try below.
-            html.Replace("[IFrameSource]", String.IsNullOrEmpty(Source) ? String.Empty : $"src=\"{new Uri(Source).AbsoluteUri}\"");
+            // or malformed Source also gives an iframe with no src attribute.
+            html.Replace("[IFrameSource]", Uri.TryCreate(Source, UriKind.Absolute, out Uri sourceUri) ? $"src=\"{sourceUri.AbsoluteUri}\"" : String.Empty);
             String pageSource = html.ToString();
 
             try
