@@ -272,6 +272,13 @@ namespace ixrinia.WpfControls
         private void OnDownloadCompleted(Object sender,
                                          EventArgs e)
         {
+            if (!ReferenceEquals(sender, m_RemoteImage) && sender is BitmapImage staleImage)
+            {
+                staleImage.DownloadCompleted -= OnDownloadCompleted;
+                staleImage.DownloadFailed -= OnDownloadFailed;
+                return;
+            }
+
             if (m_RemoteImage != null)
             {
                 m_IsDownloading = false;
@@ -289,6 +296,13 @@ namespace ixrinia.WpfControls
         private void OnDownloadFailed(Object sender,
                                       EventArgs e)
         {
+            if (!ReferenceEquals(sender, m_RemoteImage) && sender is BitmapImage staleImage)
+            {
+                staleImage.DownloadCompleted -= OnDownloadCompleted;
+                staleImage.DownloadFailed -= OnDownloadFailed;
+                return;
+            }
+
             if (m_RemoteImage != null)
             {
                 m_IsDownloading = false;
@@ -309,6 +323,8 @@ namespace ixrinia.WpfControls
             }
 
             m_IsDownloading = false;
+            // A download still running for the previous picture is now stale.
+            m_RemoteImage = null;
             // Despite its name, true here means no failure has happened yet; LoadInvalidImage sets
             // it to false.
             m_IsInvalidImageLoaded = true;
