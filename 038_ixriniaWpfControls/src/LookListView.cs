@@ -581,6 +581,7 @@ namespace ixrinia.WpfControls
                     m_EditTextBox.PreviewMouseDown += OnTextBoxPreviewMouseDown;
 
                     System.Windows.Input.Keyboard.Focus(m_EditTextBox);
+                    IsEditing = true;
                 }
             }
         }
@@ -621,6 +622,7 @@ namespace ixrinia.WpfControls
                 // stays tracked as the active edit.
                 m_EditTextBox = null;
                 m_SavedText = null;
+                IsEditing = false;
 
                 EventHelper.TriggerEventCommand(this, AfterLabelEditCommand, null);
             }
