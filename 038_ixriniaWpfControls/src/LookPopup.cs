@@ -17,6 +17,7 @@ namespace ixrinia.WpfControls
 		public LookPopup()
 		{
 			DefaultStyleKey = typeof(LookPopup);
+			Scale = 1.0;
 			Closing += OnClosing;
 		}
 
