@@ -278,8 +278,8 @@ namespace ixrinia.WpfControls
 					// or selection inside it is not reset.
 					if (controlElement is { IsKeyboardFocusWithin: false })
 					{
-						// This line uses Form without a null check, unlike the branch above.
-						var newFocusElement = Form.FindFocusElement(controlViewModel.Control);
+						// Without a Form there is no focus element to look up, so focus stays where it is.
+						var newFocusElement = Form?.FindFocusElement(controlViewModel.Control);
 						if (newFocusElement != null)
 						{
 							FocusHelper.GiveFocusIfActive(newFocusElement);
