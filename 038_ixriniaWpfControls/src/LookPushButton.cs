@@ -174,9 +174,9 @@ namespace ixrinia.WpfControls
 
          public override object GetPattern(PatternInterface patternInterface)
          {
-            // Automation clients get the Value pattern, backed by this peer, and no Invoke
-            // pattern. All other patterns come from ButtonAutomationPeer.
-            return patternInterface == PatternInterface.Value ? this : patternInterface == PatternInterface.Invoke ? null : base.GetPattern(patternInterface);
+            // Automation clients get the Value pattern, backed by this peer. All other patterns,
+            // Invoke included, come from ButtonAutomationPeer.
+            return patternInterface == PatternInterface.Value ? this : base.GetPattern(patternInterface);
          }
 
        
