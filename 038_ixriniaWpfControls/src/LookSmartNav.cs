@@ -197,12 +197,13 @@ namespace ixrinia.WpfControls
         }
 
         /// <summary>
-        /// Clears the flag on whatever is selected when the Unselected event arrives. If
-        /// SelectedItem is already null by then, nothing changes.
+        /// Clears the flag on the item whose container raised the Unselected event. If that
+        /// item is not a SmartNavGroupViewModel, nothing changes.
         /// </summary>
         private void OnItemUnselected(object sender, RoutedEventArgs e)
         {
-            SmartNavGroupViewModel item = (SmartNavGroupViewModel)m_ItemsListBox.SelectedItem;
+            ListBoxItem container = e.OriginalSource as ListBoxItem;
+            SmartNavGroupViewModel item = container != null ? m_ItemsListBox.ItemContainerGenerator.ItemFromContainer(container) as SmartNavGroupViewModel : null;
             if (item != null)
             {
                 item.IsSelected = false;
