@@ -362,6 +362,8 @@ namespace ixrinia.WpfControls
             }
             catch (Exception exc)
             {
+                if (weakSubfile.TryGetTarget(out var failedSubfile))
+                    failedSubfile.m_DelayedActiveCell = null;
                 DebugSingleton.Trace(LogLevel.Error, "Error in 'DelaySetFocus': " + exc.Message);
             }
         }
@@ -1188,22 +1190,22 @@ namespace ixrinia.WpfControls
             // When a bound command accepts, it runs and the routed command is marked handled, so
             // nothing beneath runs it too. Otherwise the routed command goes on to its usual
             // target.
-            if (e.Command == ApplicationCommands.Copy && CopyCommand.CanExecute(e))
+            if (e.Command == ApplicationCommands.Copy && CopyCommand?.CanExecute(e) == true)
             {
                 CopyCommand.Execute(e);
                 e.Handled = true;
             }
-            else if (e.Command == ApplicationCommands.Cut && CutCommand.CanExecute(e))
+            else if (e.Command == ApplicationCommands.Cut && CutCommand?.CanExecute(e) == true)
             {
                 CutCommand.Execute(e);
                 e.Handled = true;
             }
-            else if (e.Command == ApplicationCommands.Delete && DeleteCommand.CanExecute(e))
+            else if (e.Command == ApplicationCommands.Delete && DeleteCommand?.CanExecute(e) == true)
             {
                 DeleteCommand.Execute(e);
                 e.Handled = true;
             }
-            else if (e.Command == ApplicationCommands.Paste && PasteCommand.CanExecute(e))
+            else if (e.Command == ApplicationCommands.Paste && PasteCommand?.CanExecute(e) == true)
             {
                 PasteCommand.Execute(e);
                 e.Handled = true;
