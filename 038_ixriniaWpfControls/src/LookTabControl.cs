@@ -235,7 +235,7 @@ namespace ixrinia.WpfControls
                     {
                         try
                         {
-                            m_TabControl.SelectedItem = restoreTabItem.DataContext;
+                            m_TabControl.SelectedItem = restoreTabItem?.DataContext;
                         }
                         finally
                         {
@@ -386,9 +386,9 @@ namespace ixrinia.WpfControls
             if (!m_CheckForWindowedControls)
                 return false;
 
-            // A forced selection is already in flight; starting another would overwrite the tab to
-            // restore.
-            if (m_ForceCreateTabItem != null || m_RestoreTabItem != null)
+            // A forced selection is already in flight; starting another would replace the page
+            // being built.
+            if (m_ForceCreateTabItem != null)
                 return false;
 
             var selectedTabItem = (TabItem)m_TabControl.ItemContainerGenerator.ContainerFromItem(m_TabControl.SelectedItem);
