@@ -89,6 +89,8 @@ namespace ixrinia.WpfControls
 
             // Find our parent TabControl
             var parentTC = VisualHelper.FindParent<TabControl>(this, null);
+            if (parentTC == null)
+                return;
 
             // Find our parentTC's TabItem whose DataContext is this TabPage.
             // (Prior to TC becoming rewritten, this was a TabItem inside our visual tree
