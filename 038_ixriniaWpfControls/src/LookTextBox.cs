@@ -180,6 +180,12 @@ namespace ixrinia.WpfControls
 			if (newViewModel != null)
 			{
 				newViewModel.PropertyChanged += OnViewModelTextPropertyChanged;
+				if (m_PasswordBox != null && m_PasswordBox.Password != newViewModel.Text)
+				{
+					m_PasswordBox.PasswordChanged -= OnPasswordChanged;
+					m_PasswordBox.Password = newViewModel.Text;
+					m_PasswordBox.PasswordChanged += OnPasswordChanged;
+				}
 			}
 		}
 
