@@ -52,7 +52,7 @@ namespace ixrinia.WpfControls
         private static void OnFirstVisibleNodePropertyChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)
         {
             LookTreeView tv = sender as LookTreeView;
-            if (tv != null)
+            if (tv != null && tv.m_TreeView != null)
             {
                 // Only containers that are already generated are found, so a node inside a
                 // collapsed or virtualized branch is not scrolled into view.
@@ -275,7 +275,8 @@ namespace ixrinia.WpfControls
                 // The command can set IsCancelled on the result to stop label editing from
                 // starting.
                 CommandTriggerResult res = new CommandTriggerResult();
-                NodeDoubleClickCommand.Execute(res);
+                if (NodeDoubleClickCommand != null)
+                    NodeDoubleClickCommand.Execute(res);
                 if (!res.IsCancelled == true)
                 {
                     // Check to see if we're doing an edit, which is driven off a double click.
