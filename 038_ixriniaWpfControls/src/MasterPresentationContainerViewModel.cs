@@ -60,8 +60,7 @@ namespace ixrinia.WpfControls
             get { return m_MasterScreen; }
             set
             {
-                // Setting the same screen again does not keep the current form: it clears
-                // MasterForm while m_MasterScreen stays set, so DisplayForm then returns null.
+                // Setting the same screen again keeps the current form.
                 if (!Equals(value, m_MasterScreen))
                 {
                     m_MasterScreen = value;
@@ -73,7 +72,7 @@ namespace ixrinia.WpfControls
                         MasterForm.ChildForm = base.DisplayForm;
                     }
                 }
-                else
+                else if (value == null)
                 {
                     MasterForm = null;
                 }
