@@ -93,18 +93,24 @@ namespace ixrinia.WpfControls
                         {
                             picker.SelectedBrush = new SolidColorBrush(color);
                             int index = -1;
+                            int position = 0;
                             // Searches 14 shades of each swatch. Index stays -1 when no shade
                             // matches, which clears the list selection. The break leaves only the
                             // inner loop, so a later matching swatch overrides an earlier one.
                             foreach (var swatch in MaterialSwatches.Swatches)
                             {
+                                bool listed = picker.UsePrimaryColors || swatch.Color(11) != Colors.Transparent;
                                 for (int c = 0; c < 14; c++)
                                 {
-                                    if (swatch.Color(c) == color)
+                                    if (listed && swatch.Color(c) == color)
                                     {
-                                        index = MaterialSwatches.Swatches.IndexOf(swatch);
+                                        index = position;
                                         break;
                                     }
+                                }
+                                if (listed)
+                                {
+                                    position++;
                                 }
                             }
 
