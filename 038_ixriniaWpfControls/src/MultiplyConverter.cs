@@ -24,9 +24,9 @@ namespace ixrinia.WpfControls
             if (s != null)
             {
                 double p;
-                // The string parameter is parsed with the current thread culture, not the culture
+                // The string parameter is parsed with the invariant culture, not the culture
                 // passed in.
-                if (double.TryParse(s, out p))
+                if (double.TryParse(s, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out p))
                     parameter = p;
             }
 
