@@ -68,6 +68,11 @@ namespace ixrinia.WpfControls
 				OnPropertyChanged(nameof(DisplayForm));
 				OnPropertyChanged(nameof(FunctionKeyBar));
 				OnPropertyChanged(nameof(BackgroundBrush));
+				OnPropertyChanged(nameof(Caption));
+				OnPropertyChanged(nameof(Message));
+				OnPropertyChanged(nameof(Visible));
+				OnPropertyChanged(nameof(CloseKey));
+				OnPropertyChanged(nameof(IsCloseable));
 			}
 		}
 
@@ -237,7 +242,7 @@ namespace ixrinia.WpfControls
 				// The new form is stored straight in the field, because the DisplayForm setter
 				// would dispose the previous value again.
 				m_DisplayForm = new FormViewModel(ActiveScreen, IsDesigner);
-				PropertyChangedEventManager.AddHandler(m_DisplayForm, OnDisplayFormPropertyChanged, "ActiveControl");
+				PropertyChangedEventManager.AddHandler(m_DisplayForm, OnDisplayFormPropertyChanged, string.Empty);
 			}
 
 			void OnScreenActiveControlPropertyChanged(object sender, PropertyChangedEventArgs args)
