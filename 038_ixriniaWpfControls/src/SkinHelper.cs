@@ -63,7 +63,7 @@ namespace ixrinia.WpfControls
         }
 
         /// <summary>
-        /// The metadata type is Color, yet the accessors cast to and from string, so only Color
+        /// The metadata type is Color, and the accessors convert to and from string, so only Color
         /// values reach the callback.
         /// </summary>
         public static readonly DependencyProperty MaterialPrimaryColorProperty = DependencyProperty.RegisterAttached(
@@ -71,12 +71,12 @@ namespace ixrinia.WpfControls
 
         public static string GetMaterialPrimaryColor(DependencyObject obj)
         {
-            return (string)obj.GetValue(MaterialPrimaryColorProperty);
+            return ((System.Windows.Media.Color)obj.GetValue(MaterialPrimaryColorProperty)).ToString();
         }
 
         public static void SetMaterialPrimaryColor(DependencyObject obj, string value)
         {
-            obj.SetValue(MaterialPrimaryColorProperty, value);
+            obj.SetValue(MaterialPrimaryColorProperty, (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(value));
         }
 
         private static void OnMaterialPrimaryColorPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
@@ -94,12 +94,12 @@ namespace ixrinia.WpfControls
 
         public static string GetMaterialSecondaryColor(DependencyObject obj)
         {
-            return (string)obj.GetValue(MaterialSecondaryColorProperty);
+            return ((System.Windows.Media.Color)obj.GetValue(MaterialSecondaryColorProperty)).ToString();
         }
 
         public static void SetMaterialSecondaryColor(DependencyObject obj, string value)
         {
-            obj.SetValue(MaterialSecondaryColorProperty, value);
+            obj.SetValue(MaterialSecondaryColorProperty, (System.Windows.Media.Color)System.Windows.Media.ColorConverter.ConvertFromString(value));
         }
 
         private static void OnMaterialSecondaryColorPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
