@@ -239,7 +239,7 @@ namespace ixrinia.WpfControls
             // state.
             foreach (ContentPresenter cp in m_ItemsHolderPanel.Children)
             {
-                cp.Visibility = cp.Content == selectedItem ? Visibility.Visible : Visibility.Collapsed;
+                cp.Visibility = cp == newChild ? Visibility.Visible : Visibility.Collapsed;
             }
         }
 
