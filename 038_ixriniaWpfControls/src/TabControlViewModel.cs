@@ -47,7 +47,7 @@ namespace ixrinia.WpfControls
 		{
 			Children = new ChildControlCollection(form, this, field.TabPages);
 
-			if (Children.Count > 0)
+			if (TabPages.Count > 0)
 			{
 				// Children must be assigned first, because TabPages wraps it. This read also
 				// creates the filtered collection that TabPagesPlusNewTab returns at runtime.
