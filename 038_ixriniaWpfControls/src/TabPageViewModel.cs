@@ -496,6 +496,8 @@ namespace ixrinia.WpfControls
 				OnPropertyChanged(nameof(HoverImage));
 				OnPropertyChanged(nameof(SelectedImage));
 				OnPropertyChanged(nameof(TabImageVisibility));
+				OnPropertyChanged(nameof(TabImageWidth));
+				OnPropertyChanged(nameof(TabImageHeight));
 			}
 
 			// Returns true for every event, including ones it ignores. The weak event manager
