@@ -303,8 +303,12 @@ namespace ixrinia.WpfControls
     private void OnNodePropertyChanged(object sender, PropertyChangedEventArgs e)
     {
       // Names are relayed unchanged, so a model property only refreshes a binding here if it has
-      // the same name, such as Text or Checked.
+      // the same name, such as Text or Checked. Icon also refreshes IconVisibility, derived from it.
       OnPropertyChanged(e.PropertyName);
+      if (e.PropertyName == nameof(ITreeViewNode.Icon))
+      {
+        OnPropertyChanged(nameof(IconVisibility));
+      }
     }
 
     public virtual event PropertyChangedEventHandler PropertyChanged;
@@ -765,7 +769,7 @@ namespace ixrinia.WpfControls
         break;
 
       case nameof(ITreeViewField.Nodes):
-        OnPropertyChanged(nameof(RootNodes));
+        RecreateAllNodes();
         break;
       }
     }
