@@ -291,7 +291,7 @@ namespace obderio.Controllers
                 {
                     if (matchedWebService is TransactionWebService transactionWebService)
                     {
-                        outputValue = httpSession?.TransactionCall(transactionWebService.TransactionName, parameterValues != null ? parameterValues.Cast<string>().ToArray() : null);
+                        outputValue = httpSession?.TransactionCall(transactionWebService.TransactionName, parameterValues != null ? parameterValues.Select(p => p == null || p is string ? (string)p : JsonConvert.SerializeObject(p)).ToArray() : null);
                     }
                     else
                     {
