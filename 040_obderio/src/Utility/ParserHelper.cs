@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
@@ -54,7 +55,7 @@ namespace obderio.Utility
                         return varName;
                     }
 
-                    return s;
+                    return s is IFormattable formattable ? formattable.ToString(null, CultureInfo.InvariantCulture) : s;
                 }).ToArray();
                 sb.Append("(" + string.Join(",", parameters) + ")");
             }
