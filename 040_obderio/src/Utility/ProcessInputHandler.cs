@@ -121,7 +121,10 @@ namespace obderio.Utility
                 }
             }
 
-            targetFocusScreen.ActiveControl = focusField;
+            if (targetFocusScreen != null)
+            {
+                targetFocusScreen.ActiveControl = focusField;
+            }
         }
 
         private void RequestOpenAccessDataSourcesRange(DataGridField dataGridField, int pageNumber)
