@@ -191,7 +191,7 @@ namespace obderio.ViewModels.Session.Controls
                 // In order to force right alignment the caption is 'DBCS shifted' and padded with spaces to its
                 // length at the point of definition. The captions must be rendered in this way. Sorry.
                 if( cell.Alignment == DataGridAlignment.Right )
-                    cellText = cell.Text.PadLeft( cell.Length, '\x0a0' ).StripDbcsShiftChars();
+                    cellText = cell.Text.PadLeft( cell.Length, '\x0a0' ).StripDbcsShiftChars().Replace( ' ', '\x0a0' ).Replace( '-', '−' );
             }
             return cellText;
         }
