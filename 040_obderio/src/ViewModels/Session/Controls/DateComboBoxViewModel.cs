@@ -53,7 +53,7 @@ namespace obderio.ViewModels.Session.Controls
             // DateTime.MinValue marks an unset date; FormattedText then stays null and is not
             // formatted.
             if (fixedDate != global::System.DateTime.MinValue)
-                FormattedText = fixedDate.ToString(Field.DisplayDateFormat, CultureInfo.CurrentUICulture);
+                FormattedText = fixedDate.ToString(DateTime.ConvertToDotNetFormatString(Field.DisplayDateFormat), CultureInfo.CurrentUICulture);
 
             // The field's display format is turned into a .NET format first and then into jQuery
             // UI syntax, so the picker and the server-formatted text use the same pattern.
