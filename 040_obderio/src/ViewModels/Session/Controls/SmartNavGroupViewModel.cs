@@ -103,12 +103,15 @@ namespace obderio.ViewModels.Session.Controls
         /// </summary>
         public static LookColor GetGradientColor(LookColor color)
         {
-            // Result is 255 - (255 - c - 2.75) / 2.375 for each channel c.
+            // Result is 255 - (255 - c - 2.75) / 2.375 for each channel c, capped at 255.
             double red = (255 - color.R - 2.75) / 2.375;
             double green = (255 - color.G - 2.75) / 2.375;
             double blue = (255 - color.B - 2.75) / 2.375;
 
-            return new LookColor((byte)(255 - red), (byte)(255 - green), (byte)(255 - blue));
+            return new LookColor(
+                (byte)System.Math.Min(255.0, 255 - red),
+                (byte)System.Math.Min(255.0, 255 - green),
+                (byte)System.Math.Min(255.0, 255 - blue));
         }
 
         #endregion
