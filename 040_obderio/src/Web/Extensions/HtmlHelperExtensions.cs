@@ -194,6 +194,7 @@ namespace obderio.Web.Extensions
                 }
             }
 
+            viewData.Model = model;
             return helper.Partial(partialViewName, model, viewData);
         }
 
