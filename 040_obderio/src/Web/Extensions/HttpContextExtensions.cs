@@ -32,10 +32,10 @@ namespace obderio.Web.Extensions
             var aspFilterSessionId = context.Request.Params["HTTP_ASPFILTERSESSIONID"];
             if (!string.IsNullOrEmpty(aspFilterSessionId))
             {
-                // Takes the text between the last "(" and the first ")". With "(a)(b)" the last
-                // "(" is at 3 and the first ")" at 2, so the length is -2 and Substring throws.
+                // Takes the text between the last "(" and the first ")" that follows it. With
+                // "(a)(b)" this yields "b".
                 var first = aspFilterSessionId.LastIndexOf("(", StringComparison.Ordinal);
-                var last = aspFilterSessionId.IndexOf(")", StringComparison.Ordinal);
+                var last = first == -1 ? -1 : aspFilterSessionId.IndexOf(")", first, StringComparison.Ordinal);
 
                 if (first != -1 && last != -1)
                 {
