@@ -153,6 +153,10 @@ namespace obderio.Web.Helpers
                 textToUpdate = htmlEncodeFunc(textToUpdate.Substring(0, noJotkeyChar)) +
                     "<u>" + textToUpdate[noJotkeyChar] + "</u>" + htmlEncodeFunc(textToUpdate.Substring(noJotkeyChar + 1));
             }
+            else
+            {
+                textToUpdate = htmlEncodeFunc(textToUpdate);
+            }
             return textToUpdate;
         }
 
