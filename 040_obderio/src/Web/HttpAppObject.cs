@@ -476,7 +476,7 @@ namespace obderio.Web
 			{
 				
 				var val = sourceObject.GetType().InvokeMember(element.Name, System.Reflection.BindingFlags.GetField, null, sourceObject, null);
-				vrecord.Set(element.Name, Value.From(val.ToString()));
+				vrecord.Set(element.Name, Value.From(val?.ToString() ?? string.Empty));
 			}
 			recordValue = Value.From(vrecord);
 		}
