@@ -82,12 +82,24 @@ namespace obderio.Web
             var queryValues = queryStringCollection.GetValues( queryKey );
             if (queryValues != null)
             {
-              validQueryOptionList.AddRange( queryValues.Select( value => new
+              validQueryOptionList.AddRange( queryValues.Where( value => !string.IsNullOrWhiteSpace( value ) ).Select( value => new
               {
                 Key = queryKey,
                 Value = value
               } ) );
             }
+          }
+        }
+        else
+        {
+          var bareValues = queryStringCollection.GetValues( item );
+          if (bareValues != null)
+          {
+            validQueryOptionList.AddRange( bareValues.Where( value => !string.IsNullOrWhiteSpace( value ) ).Select( value => new
+            {
+              Key = value,
+              Value = string.Empty
+            } ) );
           }
         }
       }
