@@ -83,9 +83,8 @@ namespace ixrinia.Communications
         /// </returns>
         public override int GetHashCode()
         {
-            // Mixing in the base hash makes two equal iterators hash differently, since base is
-            // per instance.
-            return base.GetHashCode() ^ Buffer.GetHashCode() ^ Position;
+            // Hashes only the buffer and position, the same fields that Equals compares.
+            return Buffer.GetHashCode() ^ Position;
         }
 
         /// <summary>
@@ -186,9 +185,8 @@ namespace ixrinia.Communications
 
         public static BufferIterator<T> operator --(BufferIterator<T> iterator)
         {
-            // Stepping back is refused at the end position as well, even though it would land
-            // inside the buffer.
-            if (iterator.AtEnd)
+            // Stepping back is refused at position zero, since it would land before the buffer.
+            if (iterator.Position <= 0)
             { throw new ArgumentOutOfRangeException(); }
             --iterator.Position;
             return iterator;
