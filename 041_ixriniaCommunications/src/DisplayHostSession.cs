@@ -75,6 +75,7 @@ namespace ixrinia.Communications
             lock (LockObject) {
                 cancellationTokenSource = m_CancellationTokenSource;
                 m_CancellationTokenSource = null;
+                UpdatedTask = null;
             }
 
             // This ends the background loop started by StartTelnetTask. A null source means no
