@@ -602,7 +602,15 @@ namespace ixrinia.Communications
             m_FieldFormatWordsUsed--;
             for (int i = field; i < (used-1); i++)
             {
-                m_FormatTable[i] = m_FormatTable[i + 1];
+                m_FormatTable[i].FieldStart = m_FormatTable[i + 1].FieldStart;
+                m_FormatTable[i].FieldEnd = m_FormatTable[i + 1].FieldEnd;
+                m_FormatTable[i].InputLength = m_FormatTable[i + 1].InputLength;
+                m_FormatTable[i].FieldAttr = m_FormatTable[i + 1].FieldAttr;
+                m_FormatTable[i].Ffw = m_FormatTable[i + 1].Ffw;
+                m_FormatTable[i].FcwsUsed = m_FormatTable[i + 1].FcwsUsed;
+                m_FormatTable[i].Ccsid = m_FormatTable[i + 1].Ccsid;
+                m_FormatTable[i].IsRightToLeft = m_FormatTable[i + 1].IsRightToLeft;
+                m_FormatTable[i + 1].Fcws.CopyTo(m_FormatTable[i].Fcws, 0);
             }
 
             return true;
