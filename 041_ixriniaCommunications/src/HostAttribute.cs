@@ -88,14 +88,12 @@ namespace ixrinia.Communications
             {
                 return false;
             }
-            // base.Equals is Object.Equals, which compares references. Equals is therefore true
-            // only for the same instance, while == compares bits. GetHashCode also varies per
-            // instance.
-            return base.Equals(obj) && m_dwAttributeBits == p.m_dwAttributeBits;
+            // Equals compares the packed bits, like ==. GetHashCode is derived from the same bits.
+            return m_dwAttributeBits == p.m_dwAttributeBits;
         }
         public override int GetHashCode()
         {
-            return base.GetHashCode() ^ (int)m_dwAttributeBits;
+            return (int)m_dwAttributeBits;
         }
 
         /// <summary>
