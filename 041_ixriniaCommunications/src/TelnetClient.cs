@@ -240,9 +240,11 @@ public class TelnetClient : ITelnetClient, IDisposable
 
         m_InputCount--;
         m_InputIterator += 1;
-        if (m_InputCount < 4)
+        while (m_InputCount < 4)
         {
-            if (await GetDataAsync(offset: 0, cancellationToken: CancellationToken.None).ConfigureAwait(continueOnCapturedContext: false) == false)
+            Array.Copy(sourceArray: m_InputBuffer, sourceIndex: m_InputIterator.Position, destinationArray: m_InputBuffer, destinationIndex: 0, length: m_InputCount);
+            m_InputIterator = new BufferIterator<byte>(array: m_InputBuffer);
+            if (await GetDataAsync(offset: m_InputCount, cancellationToken: CancellationToken.None).ConfigureAwait(continueOnCapturedContext: false) == false)
             {
                 throw new HostException(Errors.PWTCPIPCONN107);
             }
