@@ -87,14 +87,14 @@ namespace ixrinia.Communications
 			{
 				IntPtr pByteArray = h.AddrOfPinnedObject();
 				uint dwWritten = 0;
-				// A failure aborts the job and the exception is not passed on, so callers are
-				// never told the write failed.
+				// A failure aborts the job and the exception is passed on to the caller.
 				if (!WritePrinter(m_hPrinter, pByteArray, (uint)byteArray.Length, out dwWritten))
 					throw new Win32Exception(Marshal.GetLastWin32Error());
 			}
 			catch (Exception)
 			{
 				this.Abort ();
+				throw;
 			}
 			finally
 			{
