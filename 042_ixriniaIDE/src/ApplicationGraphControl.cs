@@ -328,13 +328,13 @@ namespace ixrinia.IDE
             ApplicationGraphViewModel viewModel = DataContext as ApplicationGraphViewModel;
             if (viewModel == null)
                 return;
+            AddHandler(GraphNodeControl.NodeExpandedEvent, new RoutedEventHandler(OnNodeExpanded));
+            AddHandler(GraphNodeControl.NodeSelectedEvent, new RoutedEventHandler(OnNodeSelected));
+            AddHandler(GraphNodeControl.NodeOpenedEvent, new RoutedEventHandler(OnNodeOpened));
             // Loaded can fire again when the control is re-parented. Once the root exists, the
             // tree is not built a second time.
             if (RootNode != null)
                 return;
-            AddHandler(GraphNodeControl.NodeExpandedEvent, new RoutedEventHandler(OnNodeExpanded));
-            AddHandler(GraphNodeControl.NodeSelectedEvent, new RoutedEventHandler(OnNodeSelected));
-            AddHandler(GraphNodeControl.NodeOpenedEvent, new RoutedEventHandler(OnNodeOpened));
             RootNode = CreateNodeControl(null, viewModel.RootNode);
             // The root is an anchor for top-level nodes and is never shown.
             RootNode.Visibility = Visibility.Hidden;
@@ -618,6 +618,7 @@ namespace ixrinia.IDE
             {
                 OnNodesReset(child);
             }
+            nodeControl.ChildNodes.Clear();
             if (nodeControl != RootNode)
             {
                 Canvas.Children.Remove(nodeControl);
@@ -628,6 +629,9 @@ namespace ixrinia.IDE
             foreach (GraphLinkControl link in nodeControl.Links)
             {
                 Canvas.Children.Remove(link);
+                GraphLink graphLink = link.DataContext as GraphLink;
+                if (graphLink != null)
+                    m_Links.Remove(graphLink);
             }
             nodeControl.Links.Clear();
             Relayout(false);
