@@ -128,9 +128,12 @@ namespace ixrinia.IDE
                 }
 
                 // mark app as verified and save current version of the prod
-                var settings = new CompatibilityReportSettings(DateTime.Now, "10.6.4.43211");
-                Solution.UserSettings.SetSection("CompatibilityReport", settings.ToXElement());
-                Solution.UserSettings.Save();
+                if (!worker.CancellationPending)
+                {
+                    var settings = new CompatibilityReportSettings(DateTime.Now, "10.6.4.43211");
+                    Solution.UserSettings.SetSection("CompatibilityReport", settings.ToXElement());
+                    Solution.UserSettings.Save();
+                }
             }
             catch (Exception ex)
             {
