@@ -117,7 +117,7 @@ namespace ixrinia.IDE
       var newWidth = this.lvConnections.ActualWidth - 12;
       var gridView = this.lvConnections.View as GridView;
       newWidth -= gridView.Columns[0].ActualWidth;
-      newWidth -= gridView.Columns[1].ActualWidth;
+      newWidth = Math.Max(0, newWidth);
       gridView.Columns[1].Width = newWidth;
     }
   }
