@@ -252,9 +252,15 @@ namespace ixrinia.IDE
 		{
 			if (m_Children != null)
 			{
-				// Checked entries come first, then by name. The collection is replaced rather than
-				// reordered, and no change is raised for Children.
-				this.m_Children = new ObservableCollection<DeploymentFileViewModel>(this.m_Children.OrderBy(x => !x.IsChecked).ThenBy(x => x.FileName).ToList());
+				// Checked entries come first, then by name. The collection is reordered in place,
+				// so bound views keep the same instance.
+				var sorted = this.m_Children.OrderBy(x => !x.IsChecked).ThenBy(x => x.FileName).ToList();
+				for (var i = 0; i < sorted.Count; i++)
+				{
+					var oldIndex = this.m_Children.IndexOf(sorted[i]);
+					if (oldIndex != i)
+						this.m_Children.Move(oldIndex, i);
+				}
 				foreach (var child in m_Children)
 					child.Sort();
 			}
