@@ -19,10 +19,10 @@ namespace ixrinia.IDE
         public class PackageBuilderWrapper : IPackageBuilder
         {
             /// <summary>
-            /// Each wrapper holds one NuGet PackageBuilder for its whole lifetime, so repeated
-            /// publishes through it add to the same builder.
+            /// Each wrapper holds one NuGet PackageBuilder per package; a fresh builder is
+            /// started after each save, so repeated publishes do not share content.
             /// </summary>
-            private PackageBuilder InternalPackageBuilder { get; } = new PackageBuilder();
+            private PackageBuilder InternalPackageBuilder { get; set; } = new PackageBuilder();
 
             /// <summary>
             /// Apply package metadata
@@ -47,6 +47,7 @@ namespace ixrinia.IDE
             public void Save(Stream stream)
             {
                 InternalPackageBuilder.Save(stream);
+                InternalPackageBuilder = new PackageBuilder();
             }
         }
         #endregion
