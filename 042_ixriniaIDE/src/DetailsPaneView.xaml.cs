@@ -59,6 +59,8 @@ namespace ixrinia.IDE
       bool handled = false;
       // The sink reports whether it owns the command; Handled is set only if it does, so an
       // unowned command can still be answered elsewhere.
+      if (CommandSink == null)
+        return;
       e.CanExecute = CommandSink.CanExecuteCommand(command, e.Parameter, out handled);
       e.Handled = handled;
       // Routing is stopped even when the sink did not handle the command, so CanExecute is not
@@ -72,6 +74,8 @@ namespace ixrinia.IDE
     void ExecuteCommand(ExecutedRoutedEventArgs e, ICommand command)
     {
       bool handled = false;
+      if (CommandSink == null)
+        return;
       CommandSink.ExecuteCommand(command, e.Parameter, out handled);
       e.Handled = handled;
     }
@@ -84,7 +88,7 @@ namespace ixrinia.IDE
       get
       {
         // Returns null when no sink is attached to this element, and CanExecuteCommand and
-        // ExecuteCommand dereference it without a check.
+        // ExecuteCommand then leave the command to its normal routing.
         var sink = GetValue(CommandSinkBinding.CommandSinkProperty) as ICommandSink;
         return sink;
       }
