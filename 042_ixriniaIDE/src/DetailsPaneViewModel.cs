@@ -460,7 +460,7 @@ namespace ixrinia.IDE
         {
             // Views without unsaved changes are skipped; the first cancelled or failed prompt ends
             // the loop with false.
-            var views = Items.Where(view => view.IsViewOfRepository);
+            var views = Items.Where(view => view.IsViewOfRepository).ToList();
 
             foreach (var view in views.Where(view => view.CanSave))
             {
