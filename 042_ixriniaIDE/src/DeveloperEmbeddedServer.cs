@@ -45,6 +45,7 @@ namespace ixrinia.IDE
                         m_EmbeddedServer.Port > Configuration.OptionsSingleton.Options.ObderioPortEnd ||
                         m_EmbeddedServer.LocalOnly == Configuration.OptionsSingleton.Options.ObderioAllowRemote)
                     {
+                        m_EmbeddedServer.Stop();
                         m_EmbeddedServer = null;
                     }
                     else
