@@ -1560,9 +1560,9 @@ namespace ixrinia.IDE
         {
             using (new WaitCursor())
             {
-                // Returns early only when neither the runtime nor the smart frame agrees to close.
+                // Returns early when either the runtime or the smart frame refuses to close.
                 // Both are asked again below, after the open views are closed.
-                if (!CloseRuntime() && !CloseSmartFrame())
+                if (!CloseRuntime() || !CloseSmartFrame())
                 {
                     return false;
                 }
