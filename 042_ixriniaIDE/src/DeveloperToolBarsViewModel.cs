@@ -110,7 +110,7 @@ namespace ixrinia.IDE
 				// therefore changes this toolbar. The WPF run and debug buttons are not children
 				// here, so they stay off this toolbar until a caller adds them, for example
 				// through AppendItems.
-				m_DebuggerToolBar = new ToolBarViewModel() { Name = "DebuggerToolBar", IsVisible = false, Children = new List<MenuItemViewModel>() {
+				m_DebuggerToolBar = new ToolBarViewModel() { Name = "DebuggerToolBar", IsVisible = false, Children = new ObservableCollection<MenuItemViewModel>() {
 						RunSolutionButton, 
 						DebugSolutionButton,
 						ToggleWpfRuntimeSeparator,
