@@ -832,10 +832,6 @@ namespace ixrinia.IDE
 
                 // No changes have been done at that point as the commit
                 // has been requested before the Save.
-                if (IsInRepository)
-                {
-                    ReloadScreen();
-                }
                 return false;
             }
         }
