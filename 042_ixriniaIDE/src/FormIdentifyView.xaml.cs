@@ -811,14 +811,26 @@ namespace ixrinia.IDE
 			if (m_IdentifyVisuals != null)
 			{
 				// The array slots are cleared here, but CreateCanvas allocates a new array anyway.
-				for (int i = PS.Rows * PS.Columns - 1; i >= 0; i--)
+				for (int i = m_IdentifyVisuals.Length - 1; i >= 0; i--)
 				{
+					if (m_IdentifyVisuals[i] != null)
+						canvas.Children.Remove(m_IdentifyVisuals[i]);
 					m_IdentifyVisuals[i] = null;
 				}
 			}
+			foreach (FrameworkElement element in m_GroupVisuals)
+				canvas.Children.Remove(element);
+			m_GroupVisuals.Clear();
 
 			// Also clear out window area and carets
+			if (m_WindowArea != null)
+				canvas.Children.Remove(m_WindowArea);
 			m_WindowArea = null;
+			if (m_Caret != null)
+			{
+				m_Caret.Visibility = Visibility.Collapsed;
+				canvas.Children.Remove(m_Caret);
+			}
 			m_Caret = null;
 		}
 
