@@ -972,11 +972,13 @@ namespace ixrinia.IDE
                     // round-trip.
                     if (ch == 0xA0)
                     {
+                        data.IsNewText = false;
                         data.IsNewAttribute = true;
                         data.Character = (char)0x20;
                     }
                     else
                     {
+                        data.IsNewAttribute = false;
                         data.IsNewText = true;
                         data.Character = ch;
                     }
@@ -1072,9 +1074,8 @@ namespace ixrinia.IDE
             // column, and that cell must not be an unprotected attribute.
             if (ch > 0 && DBCS.IsDBCSCharacter(m_Screen.HostPage, ch))
             {
-                // This checks CaretColumn, not the col argument, so when OverwriteText calls it,
-                // the last-column check looks at the caret and not at the cell being written.
-                if (CaretColumn >= ps.Columns - 1)
+                // The last-column check looks at the cell being written.
+                if (col >= ps.Columns - 1)
                 {
                     return false;
                 }
@@ -1318,10 +1319,9 @@ namespace ixrinia.IDE
                                 m_SelectedRecognisedClass = unchecked((FieldClass)(-1));
                             }
 
-                            // Unlike the recognised class, this compares the raw Class and not
-                            // identifiedClass. An unidentified cell whose Class matches can
-                            // therefore keep the identified class set.
-                            if (identifyData.Class != m_SelectedIdentifiedClass)
+                            // Like the recognised class, this compares identifiedClass, so an
+                            // unidentified cell clears the identified class.
+                            if (identifiedClass != m_SelectedIdentifiedClass)
                             {
                                 m_SelectedIdentifiedClass = unchecked((FieldClass)(-1));
                             }
