@@ -164,6 +164,17 @@ namespace ixrinia.IDE
                 if (m_ViewMode == value) { return; }
                 m_ViewMode = value;
                 OnPropertyChanged("View");
+                OnPropertyChanged("Title");
+                OnPropertyChanged("Name");
+                OnPropertyChanged("Description");
+                OnPropertyChanged("Icon");
+                OnPropertyChanged("TabIconImagePath");
+                OnPropertyChanged("OrderButtonsVisible");
+                OnPropertyChanged("VerifyFormsVisibility");
+                OnPropertyChanged("CanMoveTop");
+                OnPropertyChanged("CanMovePrevious");
+                OnPropertyChanged("CanMoveNext");
+                OnPropertyChanged("CanMoveBottom");
             }
         }
 
