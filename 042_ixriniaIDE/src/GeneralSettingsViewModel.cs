@@ -40,6 +40,7 @@ namespace ixrinia.IDE
 			m_ConfirmPassword = userConfiguration.SignonPassword;
 
 			AttachCommonUserConfigurationPropertyChangedHandler();
+			UpdateOriginalPaths();
 			}
 
 		#endregion // Constructor(s)
