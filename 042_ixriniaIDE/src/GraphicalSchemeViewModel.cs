@@ -142,6 +142,7 @@ namespace ixrinia.IDE
 				// the selected category is limited to fixed fonts.
 				if (SelectedCategory.UsesOnlyFixedFonts)
 				{
+					s_Fonts.Filter -= FilterMonospacedFonts;
 					s_Fonts.Filter += FilterMonospacedFonts;
 				}
 				else
@@ -429,7 +430,7 @@ namespace ixrinia.IDE
 			SelectedBackgroundHostColor = ixrinia.Communications.HostColors.BlackHigh;
 		}
 
-		void FilterMonospacedFonts(object sender, FilterEventArgs args)
+		static void FilterMonospacedFonts(object sender, FilterEventArgs args)
 		{
 			// The view's source is InstalledFonts.AllFonts, so every item is expected to be a
 			// FontInfo.
