@@ -60,8 +60,8 @@ namespace ixrinia.IDE.Helpers
                 // 500, left becomes 1420.
                 var width = Math.Min(Math.Abs(rect.Width), SystemParameters.PrimaryScreenWidth);
                 var height = Math.Min(Math.Abs(rect.Height), SystemParameters.PrimaryScreenHeight);
-                var left = Math.Min(Math.Abs(rect.Left), SystemParameters.PrimaryScreenWidth - Math.Abs(rect.Width));
-                var top = Math.Min(Math.Abs(rect.Top), SystemParameters.PrimaryScreenHeight - Math.Abs(rect.Height));
+                var left = Math.Min(Math.Abs(rect.Left), SystemParameters.PrimaryScreenWidth - width);
+                var top = Math.Min(Math.Abs(rect.Top), SystemParameters.PrimaryScreenHeight - height);
 
                 rect =  new Rect(left, top, width, height);
                 return true;
