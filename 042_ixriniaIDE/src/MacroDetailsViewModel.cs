@@ -191,10 +191,10 @@ namespace ixrinia.IDE
                     // final action. With an empty list the bound becomes -1 and ElementAt throws.
                     Line = Math.Min(m_FocusPosition.Line, this.Actions.Count() - 1);
                     Column = (MacroDetailsView.Columns)m_FocusPosition.Column;
-                    // This reads FocusPosition.Line, the unclamped value, not the clamped Line.
+                    // This reads the clamped Line, not the unclamped FocusPosition.Line.
                     // Setting Line to a different value re-enters this setter through the Line
                     // property before this point is reached.
-                    ActiveAction = this.Actions.ElementAt(FocusPosition.Line);
+                    ActiveAction = this.Actions.ElementAt(Line);
                     ActiveAction.ClearParameterSelections();
                     if (m_FocusPosition.Column == (int)MacroDetailsView.Columns.Arguments)
                     {
