@@ -127,10 +127,10 @@ namespace ixrinia.IDE
                 Resources.UIStrings.Cancel, false, 
                 ResourceHelper.LoadImage("lookWarningIcon", "lookDefaultImage"));
 
-            // A null result (dialog closed without choosing) counts as consent here; only an
-            // explicit false cancels the import.
+            // Only an explicit true starts the import; a null result (dialog closed without
+            // choosing) or false cancels it.
             DialogResult result = ModalDialogService.ShowDialog<ConfirmationDialogViewModel>(confirm);
-            if (result == false)
+            if (result != true)
             { 
                 return;
             }
@@ -228,9 +228,9 @@ namespace ixrinia.IDE
             }
             else
             {
-                // This adds to the bound collection from the worker thread, not through
-                // ReportProgress.
-                ImportedItems.Add(topic);
+                // This adds to the bound collection on the UI thread through the dispatcher, not
+                // through ReportProgress.
+                System.Windows.Application.Current.Dispatcher.Invoke((Action)(() => ImportedItems.Add(topic)));
             }
 
             // The short pause between callbacks throttles the import.
