@@ -24,7 +24,8 @@ namespace ixrinia.IDE
         /// </summary>
         protected override void OnClosed(EventArgs e)
         {
-            (DataContext as IRequestCloseViewModel).Close();
+            (DataContext as IRequestCloseViewModel)?.Close();
+            base.OnClosed(e);
         }
     }
 }
