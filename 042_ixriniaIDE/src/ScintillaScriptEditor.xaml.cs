@@ -2,6 +2,7 @@ using ixrinia.Runtime;
 using ixrinia.Scintilla;
 using ScintillaNet;
 using System;
+using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Text;
@@ -54,6 +55,8 @@ namespace ixrinia.IDE
 
             this.windowsFormsHost.Child = this.ScintillaDocument;
 
+            this.SetCurrentValue(BreakPointsProperty, new ObservableCollection<BreakPoint>());
+
             LoadBreakPoints();
             LoadMarkers();
 
@@ -84,7 +87,7 @@ namespace ixrinia.IDE
 
         public static readonly DependencyProperty BreakPointsProperty =
          DependencyProperty.Register("BreakPoints", typeof(System.Collections.Generic.IList<BreakPoint>),
-         typeof(ScintillaScriptEditor), new FrameworkPropertyMetadata(new System.Collections.Generic.List<BreakPoint>(), OnBreakPointsChanged));
+         typeof(ScintillaScriptEditor), new FrameworkPropertyMetadata(null, OnBreakPointsChanged));
 
         static void OnBreakPointsChanged(
           DependencyObject sender, DependencyPropertyChangedEventArgs e)
@@ -104,8 +107,8 @@ namespace ixrinia.IDE
                 }
 
                 // Markers are rebuilt before the new collection is subscribed, so a null new value
-                // still clears the old breakpoint glyphs; LoadBreakPoints enumerates BreakPoints,
-                // so a null value reaching it throws.
+                // still clears the old breakpoint glyphs; LoadBreakPoints treats a null
+                // BreakPoints as empty.
                 scriptEditor.LoadBreakPoints();
 
                 if (e.NewValue != null)
@@ -625,7 +628,7 @@ namespace ixrinia.IDE
         {
             ScintillaDocument.NativeInterface.MarkerDeleteAll(this.MARKER_BP);
 
-            foreach (var breakPoint in BreakPoints)
+            foreach (var breakPoint in BreakPoints ?? Enumerable.Empty<BreakPoint>())
             {
                 ScintillaDocument.NativeInterface.MarkerAdd(breakPoint.LineNumber, MARKER_BP);
             }
