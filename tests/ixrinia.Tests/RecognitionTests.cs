@@ -176,6 +176,19 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void HidesTheTextOfANonDisplayEntryField()
+        {
+            var builder = new HostScreenData.Builder();
+            builder.AddStaticField(6, 2, "Password  . . . . . .");
+            builder.AddEntryField(6, 24, 10, "secret", HostColors.Green, HostAttributes.Underline, HostAttributes.Protected | HostAttributes.Display);
+            HostField password = Live(Recognise(Repository(), builder.Build()), 6, 25);
+
+            Assert.True(password.IsHiddenEntry);
+            Assert.False(password.HasText);
+            Assert.Equal("", password.VisibleText);
+        }
+
+        [Fact]
         public void KeepsAnIdentifiedClassThroughSaveAndLoad()
         {
             IRepository repository = Repository();
