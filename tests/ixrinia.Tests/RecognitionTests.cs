@@ -209,5 +209,16 @@ namespace ixrinia.Tests
             Assert.True(instruction.IsIdentified);
             Assert.Equal("Type options, press Enter.", instruction.Text);
         }
+
+        [Fact]
+        public void AppliesADefaultScreenIDOnlyWhenAllItsStringsAreShown()
+        {
+            HostScreen screen = Recognise(Repository(), WorkWithItems().Build());
+            var title = new IdString { Row = 0, Column = 33, Match = "Work with Items" };
+            var missing = new IdString { Row = 20, Column = 2, Match = "Missing" };
+
+            Assert.True(SidFind.ApplyDefaultScreenID(screen, Mock.Of<IScreenID>(i => i.IdStrings == new List<IdString> { title })));
+            Assert.False(SidFind.ApplyDefaultScreenID(screen, Mock.Of<IScreenID>(i => i.IdStrings == new List<IdString> { title, missing })));
+        }
     }
 }
