@@ -257,6 +257,37 @@ namespace ixrinia.Tests
             }
         }
 
+        [Fact]
+        public void TheDebuggerBreaksARunningMacro()
+        {
+            var actions = new ActionManager();
+            var lines = new[] { "\"\",\"\",\"SetValue\",\"n\",\"0\"" }
+                .Concat(Enumerable.Repeat("\"\",\"\",\"SetValue\",\"n\",\"n + 1\"", 5000)).ToArray();
+            var main = BuildMacro(actions, "Main", lines);
+            var environment = CreateEnvironment(new RunnableList(main), new ShopObject(), new BreakPointList(new BreakPoint("Main", 1)), new TestThreadDispatcher());
+            var debugger = environment.RuntimeManager;
+            debugger.IsDebuggingEnabled = true;
+            var breaks = new BlockingQueue<BreakPointInfo>();
+            debugger.BreakOccured += (s, e) => breaks.Add(e.BreakPointInfo);
+
+            var run = Task.Run(() => environment.Run(main, new RunOptions()));
+            try
+            {
+                breaks.Take();
+                debugger.Continue();
+                debugger.Break();
+
+                Assert.Equal(DebugState.Paused, debugger.CurrentDebugState);
+                Assert.True(breaks.Take().CurrentLine < 5000u);
+                Assert.False(run.IsCompleted);
+            }
+            finally
+            {
+                debugger.Stop();
+                run.Wait(TimeSpan.FromSeconds(10));
+            }
+        }
+
         /// <summary>
         /// Items handed from the macro's thread to the test's, with a timeout so a test never hangs.
         /// </summary>
