@@ -73,6 +73,8 @@ namespace ixrinia.Communications
     {
       m_ConnectedRemotely = false;
       m_HasOutstandingPSUpdates = false;
+      lock (LockObject)
+        UpdatedTask = null;
       base.Disconnect(exception);
     }
 
