@@ -355,10 +355,10 @@ namespace ixrinia.Communications
 
                 var clientAuthenticationStream = new SslStream(inputStream, false, remoteCertificateValidationCallback, null, EncryptionPolicy.RequireEncryption);
                 m_CommsApiLogger.Trace("Pre AuthenticateClient - Host name: " + ipHostEntry.HostName + ".");
-                // The host name from resolution is used for certificate name matching. For a
-                // literal IP this may be a reverse-lookup name or the address text. SslProtocols
-                // None lets the platform pick the protocol.
-                await clientAuthenticationStream.AuthenticateAsClientAsync(ipHostEntry.HostName, null, SslProtocols, CheckCertificateRevocation).ConfigureAwait(false);
+                // The certificate is matched against the requested host name. For a literal IP
+                // the resolved name is used: a reverse-lookup name or the address text.
+                // SslProtocols None lets the platform pick the protocol.
+                await clientAuthenticationStream.AuthenticateAsClientAsync(IPAddress.TryParse(internetAddress, out _) ? ipHostEntry.HostName : internetAddress, null, SslProtocols, CheckCertificateRevocation).ConfigureAwait(false);
                 m_NetworkStream = clientAuthenticationStream;
                 var securityDetails = SecurityDetails.FromSslStream(clientAuthenticationStream);
                 m_CommsApiLogger.Trace("Returned security Details: '" + securityDetails.EncryptionProtocolAsString + "' - " + securityDetails.KeyExchangeAsString + " - " + securityDetails.EncryptionAlgorithmAsString + ".");
