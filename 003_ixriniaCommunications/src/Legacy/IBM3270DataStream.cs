@@ -279,11 +279,7 @@ namespace ixrinia.Communications.Legacy
                 if ((buf[1] & 0x01) != 0)
                 {
                     this.m_bScreenChanged = true;
-                    if (this.m_screen[0] >= 32u && this.m_screen[0] <= 63u)
-                    {
-                        this.mdt_clear(0);
-                    }
-                    this.incBA(0);
+                    this.m_fft.ClearAllMDT();
                 }
 
                 bool lastWasOrder = true;
@@ -383,12 +379,29 @@ namespace ixrinia.Communications.Legacy
                                     return;
                                 }
                                 int pos = this.m_iWritepos;
+                                int attrPos = pos;
+                                int n = 0;
+                                while ((this.m_screen[attrPos] < 32u || this.m_screen[attrPos] > 63u) && n < this.m_iRows * this.m_iCols)
+                                {
+                                    attrPos = this.decBA(attrPos);
+                                    n++;
+                                }
+                                bool unprotected = n == this.m_iRows * this.m_iCols || this.isUnprotectedAttr(attrPos);
+                                this.m_bScreenChanged = true;
                                 do
                                 {
-                                    this.newpos(pos + 1);
-                                    pos = this.m_iWritepos;
+                                    if (this.m_screen[pos] >= 32u && this.m_screen[pos] <= 63u)
+                                    {
+                                        unprotected = this.isUnprotectedAttr(pos);
+                                    }
+                                    else if (unprotected)
+                                    {
+                                        this.m_screen[pos] = 0;
+                                    }
+                                    pos = this.incBA(pos);
                                 }
-                                while (pos < endAddress);
+                                while (pos != endAddress);
+                                this.newpos(endAddress);
                                 lastWasOrder = true;
                                 lastTabWrapped = false;
                                 break;
@@ -741,6 +754,12 @@ namespace ixrinia.Communications.Legacy
                 this.m_iWritepos = 0;
                 this.m_bFormatted = false;
             }
+        }
+
+        private bool isUnprotectedAttr(int attrPos)
+        {
+            int field = this.m_fft.Fld((uint)(attrPos + 1));
+            return field >= 0 && this.m_fft.FFW(field).Bypass == 0;
         }
 
         private void mdt_clear(int screenpos)
