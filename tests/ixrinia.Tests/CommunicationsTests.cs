@@ -200,6 +200,32 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public async Task WriteThatNullsModifiedFieldsClearsTheTypedField()
+        {
+            // Write to display with CC1 0xC0 (null the modified input fields, then reset their
+            // MDTs), then "Z" at row 1, column 1.
+            var nullModified = Record(0x00, 0x00, 0x03, new byte[] { 0x04, 0x11, 0xC0, 0x08, 0x11, 0x01, 0x01, 0xE9 });
+            using (var host = new FakeHost(SignOnScreen(), new ClientData(new byte[1]), new HostData("Null", nullModified), new ClientData(new byte[1])))
+            using (var session = NewSession())
+            {
+                await ConnectToSignOnAsync(session, host);
+                var screen = new TaskCompletionSource<HostScreenData>();
+                session.Updated += update =>
+                {
+                    if (update.ScreenData != null && update.ScreenData.ExtractText(0, 0, 1) == "Z")
+                    {
+                        screen.TrySetResult(update.ScreenData);
+                    }
+                };
+
+                session.SendString("QSECOFR", true);
+                session.SendKey(VirtualKey.Return);
+
+                Assert.DoesNotContain("QSECOFR", (await WithTimeout(screen.Task)).ExtractText(5, 22, 10));
+            }
+        }
+
+        [Fact]
         public async Task DisconnectRaisesDisconnectedAndEndsTheSession()
         {
             using (var host = new FakeHost(SignOnScreen(), new ClientData(new byte[1])))
