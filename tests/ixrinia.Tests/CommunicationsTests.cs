@@ -295,6 +295,45 @@ namespace ixrinia.Tests
         }
 
         /// <summary>
+        /// Connects a 3270 display session to a stand-in host that sends the given writes; returns
+        /// the first screen whose first row holds "Z".
+        /// </summary>
+        private static async Task<HostScreenData> Connect3270Async(DisplayHostSession session, FakeHost host)
+        {
+            var screen = new TaskCompletionSource<HostScreenData>();
+            session.Updated += update =>
+            {
+                if (update.ScreenData != null && update.ScreenData.ExtractText(0, 0, 80).Contains("Z"))
+                {
+                    screen.TrySetResult(update.ScreenData);
+                }
+            };
+            var connection = DisplayConnection(host.Port);
+            connection.DeviceType = ConnectionDevices.Display3270;
+            await WithTimeout(session.ConnectAsync(connection).ContinueWith(t => { t.Wait(); return true; }));
+            return await WithTimeout(screen.Task);
+        }
+
+        // Erase/write: an unprotected field with its attribute at address 10 (FA 0xC1 has the
+        // MDT on) and "ABC" in it from address 11.
+        private static readonly byte[] FieldWithAbc = { 0xF5, 0xC3, 0x11, 0x40, 0x4A, 0x1D, 0xC1, 0xC1, 0xC2, 0xC3, 0xFF, 0xEF };
+
+        [Fact]
+        public async Task EraseUnprotectedToAddressIn3270NullsTheFieldUpToTheStopAddress()
+        {
+            // Write: address 11, erase unprotected to address 20, then "Z" there.
+            var write = new byte[] { 0xF1, 0xC2, 0x11, 0x40, 0x4B, 0x12, 0x40, 0xD4, 0xE9, 0xFF, 0xEF };
+            using (var host = new FakeHost(new HostData("Field", FieldWithAbc), new HostData("Erase", write), new ClientData(new byte[1])))
+            using (var session = NewSession())
+            {
+                var text = (await Connect3270Async(session, host)).ExtractText(0, 0, 80);
+
+                Assert.DoesNotContain("ABC", text);
+                Assert.Equal(20, text.IndexOf('Z'));
+            }
+        }
+
+        /// <summary>
         /// A 5250 record (header with the given status bytes, header length and opcode) ended by
         /// IAC EOR.
         /// </summary>
