@@ -333,6 +333,22 @@ namespace ixrinia.Tests
             }
         }
 
+        [Fact]
+        public async Task ResetMdtIn3270WriteClearsTheModifiedTagOfTheField()
+        {
+            // Write with WCC 0x03 (restore the keyboard, reset the MDTs), putting "Z" at address
+            // 0.
+            var write = new byte[] { 0xF1, 0x03, 0x11, 0x40, 0x40, 0xE9, 0xFF, 0xEF };
+            using (var host = new FakeHost(new HostData("Field", FieldWithAbc), new HostData("Reset", write), new ClientData(new byte[1])))
+            using (var session = NewSession())
+            {
+                var field = (await Connect3270Async(session, host)).GetFieldInfo(0, 11);
+
+                Assert.Equal(11, field.Start);
+                Assert.False(field.Ffw.IsModifiedDataTag);
+            }
+        }
+
         /// <summary>
         /// A 5250 record (header with the given status bytes, header length and opcode) ended by
         /// IAC EOR.
