@@ -150,10 +150,9 @@ namespace ixrinia.RuntimeClient.Repository
 
                 using (RepositoryView.BeginGroup())
                 {
-                    // The || short-circuits. If any deletion reached the store,
-                    // InternalAddOrUpdate is skipped on this save, while its changed items still
-                    // get Saved() below.
-                    if (InternalDeleteItems() || InternalAddOrUpdate())
+                    // The | operator runs both steps, so deletions and changes both reach the
+                    // store before the items are marked Saved() below.
+                    if (InternalDeleteItems() | InternalAddOrUpdate())
                         UnlockItems();
 
                     ViewModels.ForEach(viewModel => viewModel.Saved());
@@ -320,7 +319,8 @@ namespace ixrinia.RuntimeClient.Repository
         protected virtual void Delete(TViewModel viewModel)
         {
             viewModel.IsDeleted = true;
-            OnInternalItemChanged(viewModel, ChangeAction.Modified);
+            if (!OnInternalItemChanged(viewModel, ChangeAction.Modified))
+                viewModel.IsDeleted = false;
         }
 
         protected virtual void OnViewModelsCollectionChanged(NotifyCollectionChangedEventArgs args)
@@ -554,8 +554,8 @@ namespace ixrinia.RuntimeClient.Repository
 
         /// <summary>
         /// This assumes the view models sort in the same order as the stored list, because it walks
-        /// the fresh list only once. An item locked by us with no match runs the index to the end,
-        /// and every later locked item is then skipped too.
+        /// the fresh list only once. An item locked by us with no match stops the scan at the first
+        /// stored item that sorts after it, so later locked items are still checked.
         /// </summary>
         private void StripLockedItems(IList<TModel> updatedCollection)
         {
