@@ -1898,8 +1898,8 @@ namespace ixrinia.RuntimeClient
         /// A valid certificate is always accepted. Otherwise the connection's Verify setting
         /// decides: Allow accepts, Deny rejects, and any other value asks the user. The dialog is
         /// marshalled to the UI thread with a synchronous Invoke because the verify callback is
-        /// raised from the connection's thread and must return a result. Only an explicit false
-        /// from the dialog rejects; a null result still accepts.
+        /// raised from the connection's thread and must return a result. Only an explicit true
+        /// from the dialog accepts.
         /// </summary>
         private bool VerifyCertificateInternal(Connection connection, CertificateViewModel certificateViewModel)
         {
@@ -1922,7 +1922,7 @@ namespace ixrinia.RuntimeClient
                     Dispatcher.Invoke(new Action(() =>
                     {
                         var dialogResult = ModalDialogService.ShowDialog(securityAlertViewModel);
-                        if (dialogResult == false)
+                        if (dialogResult != true)
                             result = false;
                     }));
 
