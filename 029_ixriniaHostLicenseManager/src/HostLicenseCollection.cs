@@ -328,7 +328,7 @@ namespace ixrinia.HostLicenseManager
                     var securityAlertViewModel = new SecurityAlertDialogViewModel(connection.Name, certificateViewModel);
                     m_Dispatcher.Invoke(new Action(() =>
                     {
-                        if (ModalDialogService.ShowDialog(securityAlertViewModel) == false)
+                        if (ModalDialogService.ShowDialog(securityAlertViewModel) != true)
                         {
                             result = false;
                         }
