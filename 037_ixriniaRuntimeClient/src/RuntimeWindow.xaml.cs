@@ -197,20 +197,22 @@ namespace ixrinia.RuntimeClient
         {
             // Window can get off the top or bottom of the display.
 
+            double virtualScreenLeft = SystemParameters.VirtualScreenLeft;
+            double virtualScreenTop = SystemParameters.VirtualScreenTop;
             double virtualScreenWidth = SystemParameters.VirtualScreenWidth;
             double virtualScreenHeight = SystemParameters.VirtualScreenHeight;
 
             // The 20-pixel threshold pulls the window back when less than about 20 pixels of it
             // would still be on the virtual screen, on any side. Positions are measured against
-            // the virtual screen size, with no offset for monitors at negative coordinates.
-            if (Left >= virtualScreenWidth - 20)
-                Left = virtualScreenWidth - ActualWidth;
-            if (Left + ActualWidth <= 20)
-                Left = 0;
-            if (Top >= virtualScreenHeight - 20)
-                Top = virtualScreenHeight - ActualHeight;
-            if (Top + ActualHeight <= 20)
-                Top = 0;
+            // the virtual screen, whose origin is negative with monitors left of or above the primary.
+            if (Left >= virtualScreenLeft + virtualScreenWidth - 20)
+                Left = virtualScreenLeft + virtualScreenWidth - ActualWidth;
+            if (Left + ActualWidth <= virtualScreenLeft + 20)
+                Left = virtualScreenLeft;
+            if (Top >= virtualScreenTop + virtualScreenHeight - 20)
+                Top = virtualScreenTop + virtualScreenHeight - ActualHeight;
+            if (Top + ActualHeight <= virtualScreenTop + 20)
+                Top = virtualScreenTop;
         }
 
         #endregion private ...
