@@ -240,6 +240,25 @@ namespace ixrinia.Tests
             Assert.Equal(file, recorder.RecordingFile);
             Assert.EndsWith("<disconnected />", File.ReadAllLines(file).Single());
         }
+
+        // --- sessions of the shell -------------------------------------------------------------
+
+        [Fact]
+        public void EachHandlerGetsASessionsExternalEventOnceWithItsValue()
+        {
+            var session = new Mock<ISession>();
+            var sessions = new Mock<ISessionProvider>();
+            sessions.Setup(p => p.GetEnumerator()).Returns(() => new List<ISession> { session.Object }.GetEnumerator());
+            var events = new MultiSessionEvents(sessions.Object, null);
+            var values = new List<object>();
+            events.SessionExternalEventTriggered += (sender, e) => values.Add(e.EventValue);
+            events.SessionExternalEventTriggered += (sender, e) => values.Add(e.EventValue);
+
+            session.Raise(s => s.SessionExternalEventTriggered += null, new SessionExternalEventArgs("Session1", "Saved", 1));
+            events.TriggerCustomEvent("Ready", 2);
+
+            Assert.Equal(new object[] { 1, 1, 2, 2 }, values);
+        }
         // --- transaction recorder ----------------------------------------------------------------
 
         [Fact]
