@@ -1426,6 +1426,7 @@ namespace ixrinia.RuntimeClient
 			OnPropertyChanged(nameof(ErrorToolTip));
 
 			EmulatorViewModel.ConnectionState = EmulatorViewModel.ConnectionStates.Disconnected;
+			Certificate = null;
 
 			// Tell emulator status changed
 			EmulatorViewModel.UpdateOIA();
