@@ -433,7 +433,7 @@ namespace ixrinia.WpfControls
 			// A new designed width invalidates the measured width so the next measurement is
 			// reported again; this runs before the base handler so listeners see the reset value.
 			if (e.PropertyName == "Width")
-				m_ActualWidth = Double.NaN;
+				m_ActualWidth = null;
 
 			base.OnFieldPropertyChanged(sender, e);
 
@@ -468,7 +468,7 @@ namespace ixrinia.WpfControls
 		{
 			// Scaling changes the font and so the measured width; the cached width is reset before
 			// the base rescales.
-			m_ActualWidth = Double.NaN;
+			m_ActualWidth = null;
 			base.ScaleControl();
 			OnPropertyChanged("FontSize");
 		}
