@@ -148,8 +148,11 @@ namespace ixrinia.WpfControls
 
         protected override void OnChildControlViewModelsReset()
         {
-            m_LayoutPanel.Children.Clear();
-            m_OverflowPanel.Children.Clear();
+            if (m_LayoutPanel != null)
+            {
+                m_LayoutPanel.Children.Clear();
+                m_OverflowPanel.Children.Clear();
+            }
             base.OnChildControlViewModelsReset();
         }
         #endregion
