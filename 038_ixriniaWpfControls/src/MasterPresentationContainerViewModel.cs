@@ -86,6 +86,10 @@ namespace ixrinia.WpfControls
                 OnPropertyChanged(nameof(FunctionKeyBar));
                 OnPropertyChanged(nameof(BackgroundBrush));
                 OnPropertyChanged(nameof(ScalingType));
+                OnPropertyChanged(nameof(Message));
+                OnPropertyChanged(nameof(Visible));
+                OnPropertyChanged(nameof(CloseKey));
+                OnPropertyChanged(nameof(IsCloseable));
             }
         }
 
