@@ -163,5 +163,29 @@ namespace ixrinia.Tests
             Assert.Equal(new[] { @"lib\net45\logo.bmp", @"lib\net45\shop.ini", @"lib\net45\shop.sid" }.Concat(shipped).OrderBy(name => name),
                 nupkg.GetFiles().Select(file => file.Path.Replace('/', '\\')).OrderBy(name => name));
         }
+
+        [Fact]
+        public void EachPackageThePublisherMakesHoldsOnlyItsOwnFiles()
+        {
+            // As DeploymentDetailsViewModel publishing two packages in turn through its one publisher.
+            var install = Path.Combine(m_Folder, "install");
+            foreach (var file in DeploymentPublisher.DeploymentFiles)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(install, file)));
+                File.WriteAllText(Path.Combine(install, file), file);
+            }
+            var publisher = new DeploymentPublisher(new DeploymentPublisher.PackageBuilderWrapper(), new FileHelper(), new WindowsUserContext()) { InstallFolder = install };
+            foreach (var name in new[] { "Shop", "Depot" })
+            {
+                File.WriteAllText(Path.Combine(m_Folder, name + ".ini"), name);
+                var package = new DeploymentPackage { Name = name, Description = name };
+                package.AddFile(DataPathResolver.BasePath, Path.Combine(m_Folder, name + ".ini"));
+                publisher.Publish(package, m_Folder);
+            }
+
+            var depot = new NuGet.ZipPackage(Path.Combine(m_Folder, "Depot.nupkg")).GetFiles().Select(file => file.Path.Replace('/', '\\'));
+            Assert.Contains(@"lib\net45\Depot.ini", depot);
+            Assert.DoesNotContain(@"lib\net45\Shop.ini", depot);
+        }
     }
 }
