@@ -187,5 +187,20 @@ namespace ixrinia.Tests
             Assert.Contains(@"lib\net45\Depot.ini", depot);
             Assert.DoesNotContain(@"lib\net45\Shop.ini", depot);
         }
+
+        [Fact]
+        public void ThePackagesFileTreeShowsItsSortAndTheFilesAddedAfterIt()
+        {
+            // As DeploymentPackageViewModel: the tree shows a folder's children, sorts them ticked first, then adds a file.
+            File.WriteAllText(Path.Combine(m_Folder, "a.txt"), "a");
+            File.WriteAllText(Path.Combine(m_Folder, "b.txt"), "b");
+            var root = new DeploymentFileViewModel(new DeploymentPackage(), m_Folder, m_Folder, true);
+            var shown = root.Children;
+            shown.Single(file => file.FileName == "b.txt").IsChecked = true;
+            root.Sort();
+            root.Add(m_Folder, "c.txt", false);
+
+            Assert.Equal(new[] { "b.txt", "a.txt", "c.txt" }, shown.Select(file => file.FileName));
+        }
     }
 }
