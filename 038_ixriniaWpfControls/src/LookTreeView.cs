@@ -361,6 +361,7 @@ namespace ixrinia.WpfControls
                         m_EditTextBox.PreviewMouseDown += OnTextBoxPreviewMouseDown;
                         Keyboard.Focus(m_EditTextBox);
                         m_EditTextBox.SelectAll();
+                        IsEditing = true;
                     }
                 }
             });
@@ -391,6 +392,7 @@ namespace ixrinia.WpfControls
                     }
                     m_EditTextBox = null;
                     m_SavedText = null;
+                    IsEditing = false;
                     EventHelper.TriggerEventCommand(this, AfterLabelEditCommand);
                 }
             }
