@@ -535,7 +535,15 @@ namespace ixrinia.ApplicationContext
 		}
 		public void Disconnect(bool ignoreExceptions)
 		{
-			EndJob();
+			try
+			{
+				EndJob();
+			}
+			catch (RpcException)
+			{
+				if (!ignoreExceptions)
+					throw;
+			}
 			try
 			{
 				if (m_ClientStream != null)
