@@ -82,17 +82,16 @@ namespace ixrinia.ApplicationContext
         }
 
         /// <summary>
-        /// Only Alias determines the hash; the other calls have no effect on the result, and a null
-        /// Alias throws.
+        /// Only Alias determines the hash; the other calls have no effect on the result.
         /// </summary>
         public override int GetHashCode()
         {
             iReturns.GetHashCode();
             pParmList.GetHashCode();
-            LibName.GetHashCode();
-            Name.GetHashCode();
+            LibName?.GetHashCode();
+            Name?.GetHashCode();
 
-            return Alias.GetHashCode();
+            return Alias?.GetHashCode() ?? 0;
         }
     }
 
