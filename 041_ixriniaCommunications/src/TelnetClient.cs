@@ -273,6 +273,8 @@ public class TelnetClient : ITelnetClient, IDisposable
                 uint dwTick = (uint)Environment.TickCount;
                 
                 TraceAPI.TraceAPI(m_Logger, cszCaption: "Incomplete telnet command", 0);
+                Array.Copy(sourceArray: m_InputBuffer, sourceIndex: m_InputIterator.Position, destinationArray: m_InputBuffer, destinationIndex: 0, length: m_InputCount);
+                m_InputIterator = new BufferIterator<byte>(array: m_InputBuffer);
 
                 while ((uint)Environment.TickCount < dwTick + 5000u)
                 {
@@ -312,6 +314,15 @@ public class TelnetClient : ITelnetClient, IDisposable
             else if (cmd != 0)
             {
                 throw new HostException(Errors.PWTCPIPCONN107);
+            }
+            else if (m_InputCount > 0)
+            {
+                Array.Copy(sourceArray: m_InputBuffer, sourceIndex: m_InputIterator.Position, destinationArray: m_InputBuffer, destinationIndex: 0, length: m_InputCount);
+                m_InputIterator = new BufferIterator<byte>(array: m_InputBuffer);
+                if (!await GetDataAsync(offset: m_InputCount, cancellationToken: cancellationToken).ConfigureAwait(continueOnCapturedContext: false))
+                {
+                    throw new HostException(Errors.PWTCPIPCONN107);
+                }
             }
         }
 
@@ -370,6 +381,12 @@ public class TelnetClient : ITelnetClient, IDisposable
         switch ((byte)(m_InputIterator - 2))
         {
             case 39 /* NEW-ENVIRON */:
+                    if (!HasSubNegotiationEnd())
+                    {
+                        m_InputCount += 4;
+                        m_InputIterator -= 4;
+                        return 0;
+                    }
 
                     int iterator = 0;
                     string varDevBuffer = (string)m_InputIterator;
@@ -438,6 +455,23 @@ public class TelnetClient : ITelnetClient, IDisposable
         return -1;
     }
 
+    private bool HasSubNegotiationEnd()
+    {
+        for (int i = 0; i + 1 < m_InputCount; i++)
+        {
+            if ((byte)(m_InputIterator + i) == 255)
+            {
+                if ((byte)(m_InputIterator + i + 1) != 255)
+                {
+                    return true;
+                }
+                i++;
+            }
+        }
+
+        return false;
+    }
+
     protected virtual async Task SendCommandAsync(byte commandCode, byte commandOption, CancellationToken cancellationToken)
     {
         byte[] szCmdBuffer =
@@ -472,6 +506,7 @@ public class TelnetClient : ITelnetClient, IDisposable
                 return true;
             }
             case ConnectionVerifyTypes.Verify:
+            case ConnectionVerifyTypes.VerifyAndAsk:
             {
                 return sslPolicyErrors == SslPolicyErrors.None;   
             }
