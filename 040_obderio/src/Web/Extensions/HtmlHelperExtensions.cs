@@ -211,6 +211,7 @@ namespace obderio.Web.Extensions
             var viewData = helper.MergeDataDictionary(viewDataDictionary);
             viewData.TemplateInfo = new TemplateInfo { HtmlFieldPrefix = name };
 
+            viewData.Model = model;
             return helper.Partial(partialViewName, model, viewData);
         }
 
