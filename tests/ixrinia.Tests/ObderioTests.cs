@@ -377,6 +377,14 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void ABareQueryValueStartsAsAnyTypeAndAnEmptyTypedOneIsDropped()
+        {
+            // As ASP.NET parses "?STANDIN&connection=": the bare value has no key.
+            var options = QueryOption.BuildListFromQueryString(new NameValueCollection { { null, "STANDIN" }, { "connection", "" } });
+            Assert.Equal(new[] { "Auto STANDIN" }, options.Select(option => option.Type + " " + option.Value));
+        }
+
+        [Fact]
         public void TheApiReadsSetsAndCallsTheObjectModelOfTheSignOnScreen()
         {
             WithSession((host, session) =>
