@@ -377,6 +377,12 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void ACaptionWithoutAnAccessKeyIsStillHtmlEncoded()
+        {
+            Assert.Equal("Qty &lt; 10", obderio.Web.Helpers.HtmlStringHelper.EncodeTextWithMnumonic("Qty < 10"));
+        }
+
+        [Fact]
         public void ABareQueryValueStartsAsAnyTypeAndAnEmptyTypedOneIsDropped()
         {
             // As ASP.NET parses "?STANDIN&connection=": the bare value has no key.
