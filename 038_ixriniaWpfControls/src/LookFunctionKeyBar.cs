@@ -148,8 +148,11 @@ namespace ixrinia.WpfControls
 
         protected override void OnChildControlViewModelsReset()
         {
-            m_LayoutPanel.Children.Clear();
-            m_OverflowPanel.Children.Clear();
+            if (m_LayoutPanel != null)
+            {
+                m_LayoutPanel.Children.Clear();
+                m_OverflowPanel.Children.Clear();
+            }
             base.OnChildControlViewModelsReset();
         }
         #endregion
@@ -177,7 +180,7 @@ namespace ixrinia.WpfControls
             {
                 m_OverflowPopup.IsOpen = !m_OverflowPopup.IsOpen;
 
-                if (m_OverflowPopup.IsOpen)
+                if (m_OverflowPopup.IsOpen && m_OverflowPanel.Children.Count > 0)
                 {
                     (m_OverflowPanel.Children[0] as LookFunctionKey).Focus();
                 }

@@ -200,6 +200,32 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public async Task WriteThatNullsModifiedFieldsClearsTheTypedField()
+        {
+            // Write to display with CC1 0xC0 (null the modified input fields, then reset their
+            // MDTs), then "Z" at row 1, column 1.
+            var nullModified = Record(0x00, 0x00, 0x03, new byte[] { 0x04, 0x11, 0xC0, 0x08, 0x11, 0x01, 0x01, 0xE9 });
+            using (var host = new FakeHost(SignOnScreen(), new ClientData(new byte[1]), new HostData("Null", nullModified), new ClientData(new byte[1])))
+            using (var session = NewSession())
+            {
+                await ConnectToSignOnAsync(session, host);
+                var screen = new TaskCompletionSource<HostScreenData>();
+                session.Updated += update =>
+                {
+                    if (update.ScreenData != null && update.ScreenData.ExtractText(0, 0, 1) == "Z")
+                    {
+                        screen.TrySetResult(update.ScreenData);
+                    }
+                };
+
+                session.SendString("QSECOFR", true);
+                session.SendKey(VirtualKey.Return);
+
+                Assert.DoesNotContain("QSECOFR", (await WithTimeout(screen.Task)).ExtractText(5, 22, 10));
+            }
+        }
+
+        [Fact]
         public async Task DisconnectRaisesDisconnectedAndEndsTheSession()
         {
             using (var host = new FakeHost(SignOnScreen(), new ClientData(new byte[1])))
@@ -265,6 +291,61 @@ namespace ixrinia.Tests
                 await WithTimeout(session.ConnectAsync(connection).ContinueWith(t => { t.Wait(); return true; }));
 
                 Assert.Equal(11, (await WithTimeout(screen.Task)).ExtractText(0, 0, 80).IndexOf('Z'));
+            }
+        }
+
+        /// <summary>
+        /// Connects a 3270 display session to a stand-in host that sends the given writes; returns
+        /// the first screen whose first row holds "Z".
+        /// </summary>
+        private static async Task<HostScreenData> Connect3270Async(DisplayHostSession session, FakeHost host)
+        {
+            var screen = new TaskCompletionSource<HostScreenData>();
+            session.Updated += update =>
+            {
+                if (update.ScreenData != null && update.ScreenData.ExtractText(0, 0, 80).Contains("Z"))
+                {
+                    screen.TrySetResult(update.ScreenData);
+                }
+            };
+            var connection = DisplayConnection(host.Port);
+            connection.DeviceType = ConnectionDevices.Display3270;
+            await WithTimeout(session.ConnectAsync(connection).ContinueWith(t => { t.Wait(); return true; }));
+            return await WithTimeout(screen.Task);
+        }
+
+        // Erase/write: an unprotected field with its attribute at address 10 (FA 0xC1 has the
+        // MDT on) and "ABC" in it from address 11.
+        private static readonly byte[] FieldWithAbc = { 0xF5, 0xC3, 0x11, 0x40, 0x4A, 0x1D, 0xC1, 0xC1, 0xC2, 0xC3, 0xFF, 0xEF };
+
+        [Fact]
+        public async Task EraseUnprotectedToAddressIn3270NullsTheFieldUpToTheStopAddress()
+        {
+            // Write: address 11, erase unprotected to address 20, then "Z" there.
+            var write = new byte[] { 0xF1, 0xC2, 0x11, 0x40, 0x4B, 0x12, 0x40, 0xD4, 0xE9, 0xFF, 0xEF };
+            using (var host = new FakeHost(new HostData("Field", FieldWithAbc), new HostData("Erase", write), new ClientData(new byte[1])))
+            using (var session = NewSession())
+            {
+                var text = (await Connect3270Async(session, host)).ExtractText(0, 0, 80);
+
+                Assert.DoesNotContain("ABC", text);
+                Assert.Equal(20, text.IndexOf('Z'));
+            }
+        }
+
+        [Fact]
+        public async Task ResetMdtIn3270WriteClearsTheModifiedTagOfTheField()
+        {
+            // Write with WCC 0x03 (restore the keyboard, reset the MDTs), putting "Z" at address
+            // 0.
+            var write = new byte[] { 0xF1, 0x03, 0x11, 0x40, 0x40, 0xE9, 0xFF, 0xEF };
+            using (var host = new FakeHost(new HostData("Field", FieldWithAbc), new HostData("Reset", write), new ClientData(new byte[1])))
+            using (var session = NewSession())
+            {
+                var field = (await Connect3270Async(session, host)).GetFieldInfo(0, 11);
+
+                Assert.Equal(11, field.Start);
+                Assert.False(field.Ffw.IsModifiedDataTag);
             }
         }
 

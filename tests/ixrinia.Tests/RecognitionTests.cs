@@ -176,6 +176,19 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void HidesTheTextOfANonDisplayEntryField()
+        {
+            var builder = new HostScreenData.Builder();
+            builder.AddStaticField(6, 2, "Password  . . . . . .");
+            builder.AddEntryField(6, 24, 10, "secret", HostColors.Green, HostAttributes.Underline, HostAttributes.Protected | HostAttributes.Display);
+            HostField password = Live(Recognise(Repository(), builder.Build()), 6, 25);
+
+            Assert.True(password.IsHiddenEntry);
+            Assert.False(password.HasText);
+            Assert.Equal("", password.VisibleText);
+        }
+
+        [Fact]
         public void KeepsAnIdentifiedClassThroughSaveAndLoad()
         {
             IRepository repository = Repository();
@@ -195,6 +208,17 @@ namespace ixrinia.Tests
             Assert.Equal(FieldClass.Instruction, instruction.Class);
             Assert.True(instruction.IsIdentified);
             Assert.Equal("Type options, press Enter.", instruction.Text);
+        }
+
+        [Fact]
+        public void AppliesADefaultScreenIDOnlyWhenAllItsStringsAreShown()
+        {
+            HostScreen screen = Recognise(Repository(), WorkWithItems().Build());
+            var title = new IdString { Row = 0, Column = 33, Match = "Work with Items" };
+            var missing = new IdString { Row = 20, Column = 2, Match = "Missing" };
+
+            Assert.True(SidFind.ApplyDefaultScreenID(screen, Mock.Of<IScreenID>(i => i.IdStrings == new List<IdString> { title })));
+            Assert.False(SidFind.ApplyDefaultScreenID(screen, Mock.Of<IScreenID>(i => i.IdStrings == new List<IdString> { title, missing })));
         }
     }
 }
