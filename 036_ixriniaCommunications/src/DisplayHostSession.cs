@@ -63,10 +63,14 @@ namespace ixrinia.Communications
       : base(configuration, credentialsProvider, hostFactory, loggerFactory)
     { }
 
-    public override async Task ConnectAsync(Connection connection)
+    /// <summary>
+    /// The session is marked remote before the Connected handlers and the worker run, so the first
+    /// host screen is already handled as a remote one.
+    /// </summary>
+    protected override void OnConnected()
     {
-      await base.ConnectAsync(connection).ConfigureAwait(false);
       m_ConnectedRemotely = true;
+      base.OnConnected();
     }
 
     protected override void Disconnect(ExceptionDispatchInfo exception)
