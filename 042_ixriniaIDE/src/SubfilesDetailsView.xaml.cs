@@ -20,7 +20,8 @@ namespace ixrinia.IDE
 
         public void OnLoaded(object sender, RoutedEventArgs e)
         {
-            if (this.IsLoaded)
+            this.Loaded -= OnLoaded;
+            if (!this.IsLoaded)
             {
                 return;
             }
