@@ -54,9 +54,9 @@ namespace ixrinia.IDE {
                     return;
 
                 m_SelectedTest = value;
-                // First() throws if the chosen test has no screens; a null test clears the
+                // A chosen test with no screens, or a null test, clears the
                 // selected screen. The screen is set before SelectedTest is notified.
-                SelectedTestScreen = m_SelectedTest?.Screens.First();
+                SelectedTestScreen = m_SelectedTest?.Screens.FirstOrDefault();
                 OnPropertyChanged("SelectedTest");
             }
         }
