@@ -27,6 +27,7 @@ namespace ixrinia.IDE
     private static string strMessageCaption = "WSDL Browser Error";
 
     private ArrayList m_TreeContents;
+    private ArrayList m_TypesInProgress = new ArrayList();
 
     private ObservableCollection<TreeViewItem> _WSDLNodes;
     private ObservableRegistryCollection _URLHistory;
@@ -222,6 +223,7 @@ namespace ixrinia.IDE
     /// </summary>
     public ArrayList GetWSDLTree(string URL)
     {
+      m_TypesInProgress.Clear();
       // Create a web request for the specified URL.
       WebRequest myReq = WebRequest.Create(URL);
 
@@ -316,17 +318,21 @@ namespace ixrinia.IDE
 
         OperationOutput outputMsg = operations[j].Messages.Output;
 
-        TVItem tviOutput = new TVItem("Output");
-        tviOutput.bFontFold = true;
-        tviOperation.Children.Add(tviOutput);
+        // A one-way operation has no output message.
+        if (outputMsg != null)
+        {
+          TVItem tviOutput = new TVItem("Output");
+          tviOutput.bFontFold = true;
+          tviOperation.Children.Add(tviOutput);
 
-        TVItem tviMsgNameOut = new TVItem("Message Name: " + outputMsg.Message.Name);
-        tviMsgNameOut.bFontFold = true;
-        tviOutput.Children.Add(tviMsgNameOut);
+          TVItem tviMsgNameOut = new TVItem("Message Name: " + outputMsg.Message.Name);
+          tviMsgNameOut.bFontFold = true;
+          tviOutput.Children.Add(tviMsgNameOut);
 
-        HandleDocumentationNode(outputMsg, tviOutput);
+          HandleDocumentationNode(outputMsg, tviOutput);
 
-        PopulateMessageInfo(tviMsgNameOut, outputMsg);
+          PopulateMessageInfo(tviMsgNameOut, outputMsg);
+        }
 
 
         if (operations[j].ParameterOrder != null)
@@ -426,6 +432,33 @@ namespace ixrinia.IDE
       return xsct;
     }
 
+    /// <summary>
+    /// Returns the namespace bound to prefix in the declarations of item, the inline schemas or the
+    /// description, or the prefix itself when none binds it.
+    /// </summary>
+    private static string ResolvePrefix(string prefix, XmlSchemaObject item, ServiceDescription sd)
+    {
+      ArrayList scopes = new ArrayList();
+      scopes.Add(item.Namespaces);
+      for (int i = 0; i < sd.Types.Schemas.Count; i++)
+      {
+        scopes.Add(sd.Types.Schemas[i].Namespaces);
+      }
+      scopes.Add(sd.Namespaces);
+
+      foreach (System.Xml.Serialization.XmlSerializerNamespaces scope in scopes)
+      {
+        if (scope == null)
+          continue;
+        foreach (XmlQualifiedName xqn in scope.ToArray())
+        {
+          if (xqn.Name == prefix)
+            return xqn.Namespace;
+        }
+      }
+      return prefix;
+    }
+
     private void HandleRestriction(XmlSchemaComplexContentRestriction xsccr, TVItem tviMsgPartType, ServiceDescription sd)
     {
       for (int attrIndex = 0; attrIndex < xsccr.Attributes.Count; attrIndex++)
@@ -461,8 +494,8 @@ namespace ixrinia.IDE
             // Remove the namespace.
             string typeNameOnly = shortName.Substring(shortName.LastIndexOf(':') + 1);
 
-            // Strip the type off, leaving only the namespace.
-            string strNamespaceOnly = shortName.Substring(0, shortName.LastIndexOf(':'));
+            // Strip the type off and map the remaining prefix to its namespace.
+            string strNamespaceOnly = ResolvePrefix(shortName.Substring(0, shortName.LastIndexOf(':')), xsa, sd);
 
             // Create the XmlQualifiedName entry.
             XmlQualifiedName xqn = new XmlQualifiedName(typeNameOnly, strNamespaceOnly);
@@ -501,8 +534,10 @@ namespace ixrinia.IDE
     {
       for (int j = 0; j < schemaSeq.Items.Count; j++)
       {
-        // Each item is cast to an element, so the sequence must contain only elements.
-        XmlSchemaElement element = (XmlSchemaElement)schemaSeq.Items[j];
+        // Only element items are shown; other particles are skipped.
+        XmlSchemaElement element = schemaSeq.Items[j] as XmlSchemaElement;
+        if (element == null)
+          continue;
         TVItem tviElement = new TVItem(element.Name);
         tviElement.bFontFold = true;
         tviMsgPartType.Children.Add(tviElement);
@@ -531,6 +566,11 @@ namespace ixrinia.IDE
       // Ignore any built in types.
       if (strBuiltIn == typeName.Namespace)
         return;
+
+      // A type already being expanded on this path is not expanded again.
+      if (m_TypesInProgress.Contains(typeName))
+        return;
+      m_TypesInProgress.Add(typeName);
 
 
       // Iterate over the schemas.
@@ -599,6 +639,7 @@ namespace ixrinia.IDE
         }
       }
 
+      m_TypesInProgress.Remove(typeName);
     }
 
 
