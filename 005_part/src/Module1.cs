@@ -842,7 +842,7 @@ internal unsafe partial class Module1
 
     internal static void DestroyStringArray(as400recio.CStringArray* array)
     {
-        bqv((as400recio.cv*)array);
+        bqv((as400recio.CStringArrayBase*)array);
     }
 
     internal static int GetErrorMessage(as400recio.CException* exception, char* lpszError, uint nMaxError, uint* pnHelpContext)
@@ -905,7 +905,7 @@ internal unsafe partial class Module1
         LeaveMonitor((Monitor*)*(int*)nativeLock);
     }
 
-    internal static void delete(void* A_0, void* A_1)
+    internal static void delete(void* block, void* place)
     {
     }
 
@@ -950,7 +950,7 @@ internal unsafe partial class Module1
 
     internal static void DestroyObArray(as400recio.CObArray* array)
     {
-        bum((as400recio.gi*)array);
+        bum((as400recio.CObArrayBase*)array);
     }
 
     internal static int GetInternalErrorReturnCode(InternalErrorException* exception)
@@ -990,7 +990,7 @@ internal unsafe partial class Module1
 
     internal static void DestroyByteArray(as400recio.CByteArray* array)
     {
-        bug((as400recio.cw*)array);
+        bug((as400recio.CByteArrayBase*)array);
     }
 
     internal static int GetConnectionDroppedReturnCode(ConnectionDroppedException* exception)
@@ -1202,7 +1202,7 @@ internal unsafe partial class Module1
         return (as400recio.CObject*)vy;
     }
 
-    internal static int GetArraySize(as400recio.cx* array)
+    internal static int GetArraySize(as400recio.CArrayBase* array)
     {
         return *(int*)((nint)array + 8);
     }
@@ -1294,10 +1294,10 @@ internal unsafe partial class Module1
 
     internal static AS400Message* GetFirstMessage(AS400Exception* exception)
     {
-        return bzj((as400recio.hk*)((nint)exception + 60), 0);
+        return bzj((as400recio.CArrayOfAS400Message*)((nint)exception + 60), 0);
     }
 
-    internal static void CopyByteArrayContents(as400recio.hl* dest, as400recio.hl* src)
+    internal static void CopyByteArrayContents(as400recio.CArrayOfByte* dest, as400recio.CArrayOfByte* src)
     {
         if ((nint)dest != (nint)src)
         {
@@ -1319,7 +1319,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static void CopyMessageArray(as400recio.hk* dest, as400recio.hk* src)
+    internal static void CopyMessageArray(as400recio.CArrayOfAS400Message* dest, as400recio.CArrayOfAS400Message* src)
     {
         if ((nint)dest != (nint)src)
         {
@@ -1424,7 +1424,7 @@ internal unsafe partial class Module1
 
     internal static DDMS38IOFB* CopyIofb(DDMS38IOFB* iofb, DDMS38IOFB* source)
     {
-        bvo((as400recio.cw*)iofb);
+        bvo((as400recio.CByteArrayBase*)iofb);
         cfe((std.cy*)((nint)iofb + 4), (std.cy*)((nint)source + 4));
         *(int*)((nint)iofb + 24) = *(int*)((nint)source + 24);
         return iofb;
@@ -1451,7 +1451,7 @@ internal unsafe partial class Module1
 
     internal static void DestroyCacheRecords(DDMRecordCache* cache)
     {
-        ceu((as400recio.hv*)((nint)cache + 12));
+        ceu((as400recio.CArrayOfRecordPointer*)((nint)cache + 12));
     }
 
     internal static void DestroySequentialFile(SequentialFile* file)
@@ -1459,17 +1459,17 @@ internal unsafe partial class Module1
         ccw((AS400File*)file);
     }
 
-    internal static void GetRecordsFromReplies(AS400File* file, as400recio.hu* replys_, as400recio.hv* recordsArray)
+    internal static void GetRecordsFromReplies(AS400File* file, as400recio.CArrayOfReply* replys_, as400recio.CArrayOfRecordPointer* recordsArray)
     {
         CopyRecordArray(recordsArray, cde(file, replys_));
     }
 
     internal static void DestroyIofb(DDMS38IOFB* iofb)
     {
-        bug((as400recio.cw*)iofb);
+        bug((as400recio.CByteArrayBase*)iofb);
     }
 
-    internal static void CopyRecordArray(as400recio.hv* dest, as400recio.hv* src)
+    internal static void CopyRecordArray(as400recio.CArrayOfRecordPointer* dest, as400recio.CArrayOfRecordPointer* src)
     {
         if ((nint)dest != (nint)src)
         {
@@ -1491,7 +1491,7 @@ internal unsafe partial class Module1
         }
     }
 
-    internal static int AddMessage(as400recio.hk* messages, AS400Message* newElement)
+    internal static int AddMessage(as400recio.CArrayOfAS400Message* messages, AS400Message* newElement)
     {
         int index = *(int*)((nint)messages + 8);
         bzc(messages, index + 1, -1);
@@ -1499,7 +1499,7 @@ internal unsafe partial class Module1
         return index;
     }
 
-    internal static void SetMessageAtGrow(as400recio.hk* messages, int nIndex, AS400Message* newElement)
+    internal static void SetMessageAtGrow(as400recio.CArrayOfAS400Message* messages, int nIndex, AS400Message* newElement)
     {
         if (nIndex >= *(int*)((nint)messages + 8))
         {
@@ -1783,7 +1783,7 @@ internal unsafe partial class Module1
                 {
                     if (index < *(int*)((nint)correlations + 36))
                     {
-                        buo((as400recio.gi*)((nint)correlations + 12), index, 1);
+                        buo((as400recio.CObArrayBase*)((nint)correlations + 12), index, 1);
                         *(int*)((nint)correlations + 36) = *(int*)((nint)correlations + 36) + -1;
                     }
 
@@ -1872,7 +1872,7 @@ internal unsafe partial class Module1
 
     internal static void CopyToByteArray(ByteArrayOutputStream* stream, as400recio.CByteArray* ba)
     {
-        buh((as400recio.cw*)ba, *(int*)((nint)stream + 40), -1);
+        buh((as400recio.CByteArrayBase*)ba, *(int*)((nint)stream + 40), -1);
         bxv((as400recio.CByteArray*)((nint)stream + 16), 0, ba, 0, *(int*)((nint)stream + 40));
     }
 
@@ -2038,7 +2038,7 @@ internal unsafe partial class Module1
         *(sbyte*)((nint)cache + 9) = 0;
         *(int*)((nint)cache + 4) = -1;
         *(int*)((nint)cache + 32) = 0;
-        ces((as400recio.hv*)((nint)cache + 12), 0, -1);
+        ces((as400recio.CArrayOfRecordPointer*)((nint)cache + 12), 0, -1);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -2729,7 +2729,7 @@ internal unsafe partial class Module1
         {
             if (index < *(int*)((nint)vector + 36))
             {
-                buo((as400recio.gi*)((nint)vector + 12), index, 1);
+                buo((as400recio.CObArrayBase*)((nint)vector + 12), index, 1);
                 *(int*)((nint)vector + 36) = *(int*)((nint)vector + 36) + -1;
             }
 
@@ -3973,7 +3973,7 @@ internal unsafe partial class Module1
     [SecuritySafeCritical]
     internal static void InitializeDefaultAppDomain(g.LanguageSupport* languageSupport)
     {
-        SetHandleString((jz*)languageSupport, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+        SetHandleString((StringHandleHolder*)languageSupport, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
         dco();
     }
 
@@ -3981,7 +3981,7 @@ internal unsafe partial class Module1
     [SecurityCritical]
     internal static void InitializeUninitializer(g.LanguageSupport* languageSupport)
     {
-        SetHandleString((jz*)languageSupport, "The C++ module failed to load during registration for the unload events.\n");
+        SetHandleString((StringHandleHolder*)languageSupport, "The C++ module failed to load during registration for the unload events.\n");
         RegisterModuleUninitializer(new System.EventHandler(DomainUnload));
     }
 
@@ -4014,11 +4014,11 @@ internal unsafe partial class Module1
     [PrePrepareMethod]
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
     [SecurityCritical]
-    internal static void DomainUnload(object A_0, System.EventArgs A_1)
+    internal static void DomainUnload(object sender, System.EventArgs e)
     {
         if ((initialized != 0) && (System.Threading.Interlocked.Exchange(ref uninitialized, 1) == 0))
         {
-            var lastDomain = System.Threading.Interlocked.Decrement(ref bnf) == 0;
+            var lastDomain = System.Threading.Interlocked.Decrement(ref appDomainCount) == 0;
 
             UninitializeAppDomain();
 
@@ -4036,7 +4036,7 @@ internal unsafe partial class Module1
     {
         try
         {
-            var lastDomain = System.Threading.Interlocked.Decrement(ref bnf) == 0;
+            var lastDomain = System.Threading.Interlocked.Decrement(ref appDomainCount) == 0;
 
             UninitializeAppDomain();
 
@@ -4058,14 +4058,14 @@ internal unsafe partial class Module1
     [SecurityCritical]
     internal static g.LanguageSupport* ConstructLanguageSupport(g.LanguageSupport* languageSupport)
     {
-        AllocateHandle((jz*)languageSupport);
+        AllocateHandle((StringHandleHolder*)languageSupport);
         return languageSupport;
     }
 
     [SecurityCritical]
     internal static void DestroyLanguageSupport(g.LanguageSupport* languageSupport)
     {
-        FreeHandle((jz*)languageSupport);
+        FreeHandle((StringHandleHolder*)languageSupport);
     }
 
     [ReliabilityContract(Consistency.WillNotCorruptState, Cer.Success)]
@@ -4079,7 +4079,7 @@ internal unsafe partial class Module1
 
         try
         {
-            SetHandleString((jz*)languageSupport, "The C++ module failed to load.\n");
+            SetHandleString((StringHandleHolder*)languageSupport, "The C++ module failed to load.\n");
 
             RuntimeHelpers.PrepareConstrainedRegions();
             try
@@ -4087,7 +4087,7 @@ internal unsafe partial class Module1
             }
             finally
             {
-                System.Threading.Interlocked.Increment(ref bnf);
+                System.Threading.Interlocked.Increment(ref appDomainCount);
                 incremented = true;
             }
 
@@ -4100,7 +4100,7 @@ internal unsafe partial class Module1
                 Cleanup(languageSupport, exception);
             }
 
-            ThrowModuleLoadException(GetHandleString((jz*)languageSupport), exception);
+            ThrowModuleLoadException(GetHandleString((StringHandleHolder*)languageSupport), exception);
         }
         catch
         {
@@ -4109,12 +4109,12 @@ internal unsafe partial class Module1
                 Cleanup(languageSupport, null);
             }
 
-            ThrowModuleLoadException(GetHandleString((jz*)languageSupport), (System.Exception)null);
+            ThrowModuleLoadException(GetHandleString((StringHandleHolder*)languageSupport), (System.Exception)null);
         }
     }
 
     [SecuritySafeCritical]
-    internal static string GetHandleString(jz* handleHolder)
+    internal static string GetHandleString(StringHandleHolder* handleHolder)
     {
         nint handlePointer = new System.IntPtr(*(int*)handleHolder);
         GCHandle handle = (GCHandle)handlePointer;
@@ -4124,7 +4124,7 @@ internal unsafe partial class Module1
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static jz* SetHandleString(jz* handleHolder, string t)
+    internal static StringHandleHolder* SetHandleString(StringHandleHolder* handleHolder, string t)
     {
         nint handlePointer = new System.IntPtr(*(int*)handleHolder);
         GCHandle handle = (GCHandle)handlePointer;
@@ -4134,7 +4134,7 @@ internal unsafe partial class Module1
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static void FreeHandle(jz* handleHolder)
+    internal static void FreeHandle(StringHandleHolder* handleHolder)
     {
         nint handlePointer = new System.IntPtr(*(int*)handleHolder);
         GCHandle handle = (GCHandle)handlePointer;
@@ -4144,7 +4144,7 @@ internal unsafe partial class Module1
 
     [SecuritySafeCritical]
     [DebuggerStepThrough]
-    internal static jz* AllocateHandle(jz* handleHolder)
+    internal static StringHandleHolder* AllocateHandle(StringHandleHolder* handleHolder)
     {
         System.IntPtr handle = (System.IntPtr)GCHandle.Alloc((object)null);
         *(int*)handleHolder = (int)handle.ToPointer();
