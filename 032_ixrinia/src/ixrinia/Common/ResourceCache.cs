@@ -59,7 +59,7 @@ namespace ixrinia.Common
                 IntPtr value = new IntPtr(hHandle);
                 // Mixes the type into the hash so entries with the same handle but different types
                 // tend to land in different buckets.
-                int hash = ((ResourceType)nType).GetHashCode() * 17
+                int hash = nType.GetHashCode() * 17
                     + value.GetHashCode();
 
                 GC.KeepAlive(this);
@@ -170,9 +170,7 @@ namespace ixrinia.Common
         {
             using (new ObjectLock(s_CriticalSection))
             {
-                void* hdc = GetDC(hwnd);
-
-                return hdc;
+                return GetDC(hwnd);
             }
         }
 
@@ -180,9 +178,7 @@ namespace ixrinia.Common
         {
             using (new ObjectLock(s_CriticalSection))
             {
-                int ret = ReleaseDC(hwnd, hdc);
-
-                return ret;
+                return ReleaseDC(hwnd, hdc);
             }
         }
 
@@ -468,7 +464,7 @@ namespace ixrinia.Common
                 {
                     // Type 0 (AnyResource) matches entries of any type; the first entry with a
                     // matching handle wins.
-                    if ((((s_Cache[ixFind].nType == nType) || ((int)nType == 0)) &&
+                    if ((((s_Cache[ixFind].nType == nType) || (nType == ResourceType.AnyResource)) &&
                         (s_Cache[ixFind].hHandle == hHandle)))
                         return s_Cache[ixFind];
                 }
@@ -482,7 +478,7 @@ namespace ixrinia.Common
                 int ixFind;
                 for (ixFind = 0; ixFind < s_Cache.Count; ixFind++)
                 {
-                    if ((((s_Cache[ixFind].nType == nType) || ((int)nType == 0)) &&
+                    if ((((s_Cache[ixFind].nType == nType) || (nType == ResourceType.AnyResource)) &&
                         (0 == String.Compare(s_Cache[ixFind].strName, strName, StringComparison.OrdinalIgnoreCase))))
                         return s_Cache[ixFind];
                 }

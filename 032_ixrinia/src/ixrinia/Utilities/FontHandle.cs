@@ -62,7 +62,7 @@ namespace ixrinia.Utilities
 
         public static FontHandle Copy(FontHandle font)
         {
-            if (null == (Object)font)
+            if (null == font)
                 return null;
 
             // Builds the copy from the handle, so it holds its own duplicated font rather than
@@ -129,7 +129,7 @@ namespace ixrinia.Utilities
         {
             get
             {
-                if (null == (Object)m_FontInfo)
+                if (null == m_FontInfo)
                 {
                     IntPtr myHandle = Handle;
                     // Details are fetched once and then kept; the cache returns the same FontInfo
