@@ -29,16 +29,15 @@ namespace ixrinia.Utilities
                 LOGFONT lf = new LOGFONT();
                 int logPixelsY;
 
-                // Despite its name, this variable holds the screen device context, which is
-                // released once the resolution has been read.
-                IntPtr hWnd = Win32Pinvoke.GetDC(IntPtr.Zero);
+                // The screen device context is released once the resolution has been read.
+                IntPtr hScreenDC = Win32Pinvoke.GetDC(IntPtr.Zero);
                 if (Features.DisableSystemDpi.IsEnabled)
                 {
                     logPixelsY = 96;
                 }
                 else
                 {
-                    logPixelsY = Win32Pinvoke.GetDeviceCaps(hWnd, (int)DeviceCaps.LOGPIXELSY);
+                    logPixelsY = Win32Pinvoke.GetDeviceCaps(hScreenDC, (int)DeviceCaps.LOGPIXELSY);
                 }
 
                 lf.lfFaceName = "Tahoma";
@@ -53,7 +52,7 @@ namespace ixrinia.Utilities
                 lf.lfQuality = FontQuality.ANTIALIASED_QUALITY;
                 lf.lfPitchAndFamily = FontPitchAndFamily.VARIABLE_PITCH;
 
-                Win32Pinvoke.ReleaseDC(IntPtr.Zero, hWnd);
+                Win32Pinvoke.ReleaseDC(IntPtr.Zero, hScreenDC);
                 s_DefaultLogFont = new FontHandle(lf);
             }
 
