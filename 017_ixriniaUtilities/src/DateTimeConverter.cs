@@ -146,7 +146,7 @@ namespace ixrinia.Utilities
         //------------------------------------------------------------------------------
         [DllImport("oleaut32.dll")]
         public static extern int VarDateFromUI8(
-            [In] ulong varInt64,
+            [In] ulong varUInt64,
             out double date);
 
         //------------------------------------------------------------------------------
@@ -154,7 +154,7 @@ namespace ixrinia.Utilities
         //------------------------------------------------------------------------------
         [DllImport("oleaut32.dll")]
         public static extern int VarDateFromR8(
-            [In] double varInt64,
+            [In] double varDouble,
             out double date);
 
         //------------------------------------------------------------------------------
@@ -162,7 +162,7 @@ namespace ixrinia.Utilities
         //------------------------------------------------------------------------------
         [DllImport("oleaut32.dll")]
         public static extern int VarDateFromDec(
-            [In] DECIMAL varInt64,
+            [In] DECIMAL varDecimal,
             out double date);
 
         //------------------------------------------------------------------------------
@@ -170,7 +170,7 @@ namespace ixrinia.Utilities
         //------------------------------------------------------------------------------
         [DllImport("oleaut32.dll")]
         public static extern int VarI4FromDate(
-            [In] double varInt64,
+            [In] double varDate,
             out int value);
 
         //------------------------------------------------------------------------------
@@ -178,7 +178,7 @@ namespace ixrinia.Utilities
         //------------------------------------------------------------------------------
         [DllImport("oleaut32.dll")]
         public static extern int VarI8FromDate(
-            [In] double varInt64,
+            [In] double varDate,
             out long value);
 
         //------------------------------------------------------------------------------
@@ -186,7 +186,7 @@ namespace ixrinia.Utilities
         //------------------------------------------------------------------------------
         [DllImport("oleaut32.dll")]
         public static extern int VarR8FromDate(
-            [In] double varInt64,
+            [In] double varDate,
             out double value);
         #endregion
 
