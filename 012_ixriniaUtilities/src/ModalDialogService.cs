@@ -57,8 +57,7 @@ namespace ixrinia.Utilities
 				// Keeps an arrow cursor for as long as the modal dialog is open.
 				using (new ArrowCursor())
 				{
-					var dialogResult = dialog.ShowDialog();
-					return dialogResult;
+					return dialog.ShowDialog();
 				}
 			}, DispatcherPriority.Background);
 		}

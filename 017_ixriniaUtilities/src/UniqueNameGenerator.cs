@@ -27,8 +27,7 @@ namespace ixrinia.Utilities
             // value.
             if (!allNumbers.Any())
             {
-                string newName = string.Format("{0}{1}", initialName, 1);
-                return newName;
+                return string.Format("{0}{1}", initialName, 1);
             }
 
             int numberMin = allNumbers.Min();

@@ -33,8 +33,7 @@ namespace ixrinia.Utilities
                     .Select(x => x.GetPropertyValue("Caption")).FirstOrDefault();
                 // A query that returns no rows, or a null Caption, gives "Unknown" here; the OS
                 // version string is used only when WMI throws.
-                var returned = firstOrDefault?.ToString() ?? "Unknown";
-                return returned;
+                return firstOrDefault?.ToString() ?? "Unknown";
             }
             catch (Exception)
             {
