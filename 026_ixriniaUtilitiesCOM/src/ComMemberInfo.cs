@@ -345,8 +345,8 @@ namespace ixrinia.Utilities.COM
 
             if (vtType == VarEnum.VT_PTR)
             {
-                TYPEDESC desc2 = (TYPEDESC)Marshal.PtrToStructure(typeDesc.lpValue, typeof(TYPEDESC));
-                return GetDataType(typeInfo, desc2, out vtType);
+                TYPEDESC pointedToDesc = (TYPEDESC)Marshal.PtrToStructure(typeDesc.lpValue, typeof(TYPEDESC));
+                return GetDataType(typeInfo, pointedToDesc, out vtType);
             }
 
             type = VariantHelper.ConvertVarEnumToType(vtType);
@@ -355,11 +355,11 @@ namespace ixrinia.Utilities.COM
             {
                 // A user-defined type is resolved only when the href fits in 32 bits; otherwise
                 // the generic mapped type is kept.
-                bool is32BitProcess = (typeDesc.lpValue.ToInt64() >> 32) <= 0L;
-                if (is32BitProcess)
+                bool hrefFitsIn32Bits = (typeDesc.lpValue.ToInt64() >> 32) <= 0L;
+                if (hrefFitsIn32Bits)
                 {
-                    int num = typeDesc.lpValue.ToInt32();
-                    typeInfo.GetRefTypeInfo(num, out ITypeInfo rTypeInfo);
+                    int href = typeDesc.lpValue.ToInt32();
+                    typeInfo.GetRefTypeInfo(href, out ITypeInfo rTypeInfo);
                     if (rTypeInfo != null)
                     {
                         rTypeInfo.GetDocumentation(-1, out string name, out _, out _, out _);
