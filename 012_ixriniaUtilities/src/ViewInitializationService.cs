@@ -63,7 +63,7 @@ namespace ixrinia.Utilities
 		/// </summary>
 		private Type ResolveViewType<TViewModel>(TViewModel viewModel)
 		{
-			var viewModelType = (Type)viewModel.GetType();
+			var viewModelType = viewModel.GetType();
 			Type viewType;
 			do
 			{

@@ -1505,9 +1505,9 @@ public class LTime
     static private void LongToTime(long lTime, out int piHour, out int piMinute, out int piSecond)
     {
         // The hour is not wrapped here; TimeToLong keeps the stored value below 86400.
-        piHour = (int)(lTime / (long)3600);
-        piMinute = (int)(lTime % (long)3600 / (long)60);
-        piSecond = (int)(lTime % (long)60);
+        piHour = (int)(lTime / 3600);
+        piMinute = (int)(lTime % 3600 / 60);
+        piSecond = (int)(lTime % 60);
     }
 
     /// <summary>

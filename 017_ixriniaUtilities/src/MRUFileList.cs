@@ -153,7 +153,7 @@ namespace ixrinia.Utilities
 
             for (int i = 0; i < m_Files.Count; i++)
             {
-                MRUEntry entry = (MRUEntry)m_Files[i];
+                MRUEntry entry = m_Files[i];
                 // Paths are compared ignoring case, so "C:\A.txt" and "c:\a.txt" are one entry.
                 if (string.Compare(entry.FullPath, file, System.StringComparison.OrdinalIgnoreCase) == 0)
                 {
@@ -201,7 +201,7 @@ namespace ixrinia.Utilities
 
             for (int i = 0; i < m_Files.Count; i++)
             {
-                MRUEntry entry = (MRUEntry)m_Files[i];
+                MRUEntry entry = m_Files[i];
                 if (string.Compare(entry.FullPath, file, System.StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     m_Files.Remove(entry);

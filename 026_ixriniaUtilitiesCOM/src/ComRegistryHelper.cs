@@ -46,7 +46,7 @@ namespace ixrinia.Utilities.COM
                     if (1 != guidComponentIDs.Next(1, guidComponents))
                         break;
 
-                    Guid componentGuid = (Guid)guidComponents[0];
+                    Guid componentGuid = guidComponents[0];
                     result.Add(componentGuid);
                 }
                 // Releases the reference returned by CoCreateInstance; the RCW holds its own

@@ -87,7 +87,7 @@ public class FontInfo
     /// <summary>
     /// Any weight at or above the bold value counts as bold.
     /// </summary>
-    public bool IsBold => LogFont.lfWeight >= (int)Win32Pinvoke.FontWeight.FW_BOLD;
+    public bool IsBold => LogFont.lfWeight >= Win32Pinvoke.FontWeight.FW_BOLD;
     public bool IsItalic => LogFont.lfItalic;
     public bool IsUnderlined => LogFont.lfUnderline;
 

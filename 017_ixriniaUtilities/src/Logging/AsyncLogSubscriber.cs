@@ -22,7 +22,7 @@ namespace ixrinia.Utilities.Logging
         {
             // A single background consumer drains the buffer for the whole lifetime of the
             // subscriber.
-            m_OutputTask = Task.Run((Func<Task?>) ProcessLogQueueAsync);
+            m_OutputTask = Task.Run(ProcessLogQueueAsync);
         }
 
         protected void EnqueueMessage(TraceMessage message)

@@ -256,7 +256,7 @@ namespace ixrinia.Common
                         (itemFont.lfWidth != nWidth) ||
                         (itemFont.lfEscapement != nEscapement) ||
                         (itemFont.lfOrientation != nOrientation) ||
-                        (((int)itemFont.lfWeight) != fnWeight) ||
+                        (itemFont.lfWeight != fnWeight) ||
                         ((itemFont.lfItalic ? 1 : 0) != (fdwItalic == 1 ? 1 : 0)) ||
                         ((itemFont.lfUnderline ? 1 : 0) != (fdwUnderline == 1 ? 1 : 0)) ||
                         ((itemFont.lfStrikeOut ? 1 : 0) != (fdwStrikeOut == 1 ? 1 : 0)) ||
@@ -327,7 +327,7 @@ namespace ixrinia.Common
                         (itemFont.lfWidth != *((int*)((byte*)lplf + 4))) ||
                         (itemFont.lfEscapement != *((int*)((byte*)lplf + 8))) ||
                         (itemFont.lfOrientation != *((int*)((byte*)lplf + 12))) ||
-                        ((int)itemFont.lfWeight != *((int*)((byte*)lplf + 16))) ||
+                        (itemFont.lfWeight != *((int*)((byte*)lplf + 16))) ||
                         ((itemFont.lfItalic ? 1 : 0) != (*((byte*)lplf + 20) == 1 ? 1 : 0)) ||
                         ((itemFont.lfUnderline ? 1 : 0) != (*((byte*)lplf + 21) == 1 ? 1 : 0)) ||
                         ((itemFont.lfStrikeOut ? 1 : 0) != (*((byte*)lplf + 22) == 1 ? 1 : 0)) ||
