@@ -490,13 +490,13 @@ namespace ixrinia.Utilities
             if (results.Count() <= 0)
             {
                 // Translate for a non localized culture
-                results = EnumCalendarInfo(Locale, 1 /* Gregorian (localized) */, CalType);
+                results = EnumCalendarInfo(Locale, CAL_GREGORIAN, CalType);
             }
 
             if (results.Count() <= 0)
             {
                 // Translate for a U.S. culture
-                results = EnumCalendarInfo(1033 /* United States */, 1 /* Gregorian (localized) */, CalType);
+                results = EnumCalendarInfo(1033 /* United States */, CAL_GREGORIAN, CalType);
             }
 
             // Return our results

@@ -122,7 +122,7 @@ namespace ixrinia.Utilities
 
             // The calendar's own date format comes first. The locale's short date is used only
             // when that is empty.
-            m_DefaultDateFormat = CalendarInfo.GetCalendarInfo(m_Locale, m_Calendar, 5).FirstOrDefault().Value;
+            m_DefaultDateFormat = CalendarInfo.GetCalendarInfo(m_Locale, m_Calendar, CalendarInfo.CAL_SSHORTDATE).FirstOrDefault().Value;
 
             if (string.IsNullOrEmpty(m_DefaultDateFormat))
             {

@@ -117,7 +117,7 @@ namespace ixrinia.Utilities
         {
             // Returns -1 when the lookup fails. int.Parse throws if the returned text is not a
             // number.
-            if (LocaleInfo.GetLocaleInfo(lcid, 16777217u, out var Buffer, 128) == 0)
+            if (LocaleInfo.GetLocaleInfo(lcid, LocaleInfo.LOCALE_INLV, out var Buffer, 128) == 0)
                 return -1;
 
             return int.Parse(Buffer);
@@ -129,7 +129,7 @@ namespace ixrinia.Utilities
         public static int GetDefaultCodepage(uint lcid)
         {
             // Returns -1 when the lookup fails. int.Parse throws if the text is not numeric.
-            if (LocaleInfo.GetLocaleInfo(lcid, 4114u, out var Buffer, 128) == 0)
+            if (LocaleInfo.GetLocaleInfo(lcid, LocaleInfo.LOCALE_IDEFAULTEBCDICCODEPAGE, out var Buffer, 128) == 0)
                 return -1;
 
             return int.Parse(Buffer);
@@ -161,7 +161,7 @@ namespace ixrinia.Utilities
 
             int calendarId = CalendarInfo.StringToCalendar(Buffer);
 
-            return CalendarInfo.GetCalendarInfo(lcid, (uint)calendarId, 5u).FirstOrDefault().Value;
+            return CalendarInfo.GetCalendarInfo(lcid, (uint)calendarId, CalendarInfo.CAL_SSHORTDATE).FirstOrDefault().Value;
         }
 
 
@@ -171,7 +171,7 @@ namespace ixrinia.Utilities
         public static string GetDefaultNumericFormat(uint lcid)
         {
             // Every string lookup below returns an empty string on failure, never null.
-            if (LocaleInfo.GetLocaleInfo(lcid, 16777218u, out var pszBuffer, 128) == 0)
+            if (LocaleInfo.GetLocaleInfo(lcid, LocaleInfo.LOCALE_SNUMERICFORMAT, out var pszBuffer, 128) == 0)
                 return string.Empty;
 
             return pszBuffer;

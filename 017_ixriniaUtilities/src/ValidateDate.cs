@@ -40,7 +40,7 @@ namespace ixrinia.Utilities
             int cSep = 0;
 
             // user default locale, date separator
-            LocaleInfo.GetLocaleInfo(1024u, 29u, out pszLocalDateSep, 5);
+            LocaleInfo.GetLocaleInfo(LocaleInfo.LOCALE_USER_DEFAULT, LocaleInfo.LOCALE_SDATE, out pszLocalDateSep, 5);
             if (string.IsNullOrEmpty(pszLocalDateSep))
             {
                 pszLocalDateSep = "/";
@@ -264,7 +264,7 @@ namespace ixrinia.Utilities
             int cSep = 0;
 
             // user default locale, date separator
-            LocaleInfo.GetLocaleInfo(1024u, 29u, out pszLocalDateSep, 5);
+            LocaleInfo.GetLocaleInfo(LocaleInfo.LOCALE_USER_DEFAULT, LocaleInfo.LOCALE_SDATE, out pszLocalDateSep, 5);
             if (string.IsNullOrEmpty(pszLocalDateSep))
             {
                 pszLocalDateSep = "/";
