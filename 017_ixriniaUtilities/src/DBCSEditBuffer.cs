@@ -142,18 +142,18 @@ namespace ixrinia.Utilities
         {
             // Replaces the low 16 bits and keeps the other flags.
             m_Buffer[iIndex] = (m_Buffer[iIndex] & ~0xFFFFU) | cChar;
-            m_Buffer[iIndex] &= ~(0x80000000U);
+            m_Buffer[iIndex] &= ~HostHelper.PS_NODATA;
             // Bit 30 marks an empty cell and bit 31 is always cleared. Load reads either bit as
             // NUL, so a NUL written here reads back as empty.
             if (cChar == 0)
             {
-                m_Buffer[iIndex] |= 0x40000000U;
+                m_Buffer[iIndex] |= HostHelper.PS_NULLBYTE;
             }
             else
             {
-                m_Buffer[iIndex] &= ~(0x40000000U);
+                m_Buffer[iIndex] &= ~HostHelper.PS_NULLBYTE;
             }
-            m_Buffer[iIndex] &= ~(0x80000000U);
+            m_Buffer[iIndex] &= ~HostHelper.PS_NODATA;
         }
 
         /// <summary>
@@ -319,9 +319,9 @@ namespace ixrinia.Utilities
             i = 0;
             while (i < iIndex)
             {
-                // Cells with flag 0x00100000 are stepped over without changing the state. Load
+                // Cells with the PS_ATTRIBUTE flag are stepped over without changing the state. Load
                 // copies such cells unchanged.
-                if (i >= m_Buffer.Length || (m_Buffer[i] & 0x00100000U) == 0)
+                if (i >= m_Buffer.Length || (m_Buffer[i] & HostHelper.PS_ATTRIBUTE) == 0)
                 {
                     Char ch = getChar(i);
                     if (ch == DBCS.ShiftOutCharacter)
@@ -585,12 +585,12 @@ namespace ixrinia.Utilities
             {
                 uCode = m_Buffer[iBufPos] = PS[iOffset + iPSPos];
                 // Flagged cells are copied as they are, without decoding.
-                if ((uCode & 0x00100000U) != 0)
+                if ((uCode & HostHelper.PS_ATTRIBUTE) != 0)
                     continue;
 
                 Char ch = HostHelper.PS_DBCHAR(uCode);
                 // Either empty flag makes the cell read as NUL.
-                if ((uCode & 0x40000000U) != 0 || (uCode & 0x80000000U) != 0)
+                if ((uCode & HostHelper.PS_NULLBYTE) != 0 || (uCode & HostHelper.PS_NODATA) != 0)
                     ch = DBCS.NullChar;
 
                 // High-set cells are copied with no shift handling.
