@@ -33,7 +33,7 @@ namespace ixrinia.Version
             // Parts that overflow int become -1 and rank below every valid part.
             return int.TryParse(value, out var result) ? result : -1;
         }
-        private static bool CompareVersionNumber(string part1, string part2)
+        private static bool IsGreaterVersionNumber(string part1, string part2)
         {
             return ToNumber(part1) > ToNumber(part2);
         }
@@ -69,7 +69,7 @@ namespace ixrinia.Version
                 }
                 else
                 {
-                    if (!Lexicographical && CompareVersionNumber(v1Split[i], v2Split[i]))
+                    if (!Lexicographical && IsGreaterVersionNumber(v1Split[i], v2Split[i]))
                         return 1;
                 }
 
