@@ -59,7 +59,7 @@ namespace ixrinia.Common
                 IntPtr value = new IntPtr(hHandle);
                 // Mixes the type into the hash so entries with the same handle but different types
                 // tend to land in different buckets.
-                int hash = ((ResourceType)nType).GetHashCode() * 17
+                int hash = nType.GetHashCode() * 17
                     + value.GetHashCode();
 
                 GC.KeepAlive(this);
@@ -170,9 +170,7 @@ namespace ixrinia.Common
         {
             using (new ObjectLock(s_CriticalSection))
             {
-                void* hdc = GetDC(hwnd);
-
-                return hdc;
+                return GetDC(hwnd);
             }
         }
 
@@ -180,9 +178,7 @@ namespace ixrinia.Common
         {
             using (new ObjectLock(s_CriticalSection))
             {
-                int ret = ReleaseDC(hwnd, hdc);
-
-                return ret;
+                return ReleaseDC(hwnd, hdc);
             }
         }
 
@@ -260,7 +256,7 @@ namespace ixrinia.Common
                         (itemFont.lfWidth != nWidth) ||
                         (itemFont.lfEscapement != nEscapement) ||
                         (itemFont.lfOrientation != nOrientation) ||
-                        (((int)itemFont.lfWeight) != fnWeight) ||
+                        (itemFont.lfWeight != fnWeight) ||
                         ((itemFont.lfItalic ? 1 : 0) != (fdwItalic == 1 ? 1 : 0)) ||
                         ((itemFont.lfUnderline ? 1 : 0) != (fdwUnderline == 1 ? 1 : 0)) ||
                         ((itemFont.lfStrikeOut ? 1 : 0) != (fdwStrikeOut == 1 ? 1 : 0)) ||
@@ -331,7 +327,7 @@ namespace ixrinia.Common
                         (itemFont.lfWidth != *((int*)((byte*)lplf + 4))) ||
                         (itemFont.lfEscapement != *((int*)((byte*)lplf + 8))) ||
                         (itemFont.lfOrientation != *((int*)((byte*)lplf + 12))) ||
-                        ((int)itemFont.lfWeight != *((int*)((byte*)lplf + 16))) ||
+                        (itemFont.lfWeight != *((int*)((byte*)lplf + 16))) ||
                         ((itemFont.lfItalic ? 1 : 0) != (*((byte*)lplf + 20) == 1 ? 1 : 0)) ||
                         ((itemFont.lfUnderline ? 1 : 0) != (*((byte*)lplf + 21) == 1 ? 1 : 0)) ||
                         ((itemFont.lfStrikeOut ? 1 : 0) != (*((byte*)lplf + 22) == 1 ? 1 : 0)) ||
@@ -468,7 +464,7 @@ namespace ixrinia.Common
                 {
                     // Type 0 (AnyResource) matches entries of any type; the first entry with a
                     // matching handle wins.
-                    if ((((s_Cache[ixFind].nType == nType) || ((int)nType == 0)) &&
+                    if ((((s_Cache[ixFind].nType == nType) || (nType == ResourceType.AnyResource)) &&
                         (s_Cache[ixFind].hHandle == hHandle)))
                         return s_Cache[ixFind];
                 }
@@ -482,7 +478,7 @@ namespace ixrinia.Common
                 int ixFind;
                 for (ixFind = 0; ixFind < s_Cache.Count; ixFind++)
                 {
-                    if ((((s_Cache[ixFind].nType == nType) || ((int)nType == 0)) &&
+                    if ((((s_Cache[ixFind].nType == nType) || (nType == ResourceType.AnyResource)) &&
                         (0 == String.Compare(s_Cache[ixFind].strName, strName, StringComparison.OrdinalIgnoreCase))))
                         return s_Cache[ixFind];
                 }
