@@ -1,3 +1,0 @@
-namespace ixrinia.ApplicationContext.ChangeManagement
-{
-}
