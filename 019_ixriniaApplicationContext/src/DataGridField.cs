@@ -1434,7 +1434,7 @@ namespace ixrinia.ApplicationContext
 				string optionList = string.Empty;
 				string strOptions = DefaultOption;
 
-				// #3326936 - Check for GridChoices before checking #2438036
+				// Check for GridChoices before checking the screen's choice fields
 				string gridChoices = GetText(FieldPropertyCodes.GridChoices, HostField.ChoiceValues);
 				if (!string.IsNullOrEmpty(gridChoices))
 				{
@@ -1442,7 +1442,7 @@ namespace ixrinia.ApplicationContext
 				}
 				else
 				{
-					// #2438036 - 5250 fields can have choices as well as grids. Automatically add choices to context menu
+					// 5250 fields can have choices as well as grids. Automatically add choices to context menu
 					Screen screen = Screen;
 					for (int fieldIndex = 0; fieldIndex < screen.FieldCount; fieldIndex++)
 					{
@@ -1582,7 +1582,7 @@ namespace ixrinia.ApplicationContext
 		[PropertyCode((int)DataGridPropertyCodes.ShowColumns)]
 		public bool ShowColumns
 		{
-			// #36323 - If this field has been added, always treat it as if ShowColumns is true 
+			// If this field has been added, always treat it as if ShowColumns is true 
 			get => IsAdded || (bool)this["ShowColumns", ShowColumnsDefault];
 			set
 			{
@@ -3052,7 +3052,7 @@ namespace ixrinia.ApplicationContext
 			Shared.Rows.RemoveAll(true);
 			Shared.Columns.Clear();
 
-			// Do an initial assumption that this grid will be neatly aligned. (#3371601)
+			// Do an initial assumption that this grid will be neatly aligned.
 			Shared.Columns.IsNeatlyAligned = true;
 
 			// Load properties from XML-format storage.
@@ -3155,8 +3155,8 @@ namespace ixrinia.ApplicationContext
 		private bool CalculateSplitHeaders()
 		{
 			// If it's not a host subfile screen, then we can preset to split the headings
-			// #2887189 - But only if ShowColumns is set
-			// #2865891 - any smartform added datagrid - if we always split the heading into columns we ensure that 
+			// But only if ShowColumns is set
+			// any smartform added datagrid - if we always split the heading into columns we ensure that 
 			//            the column ids are always consistent with each other if a RECNO$ heading is added later
 			//            e.g. if we had a SmartForm Button option to increase the width of the first column then this 
 			//            moves to a higher column id (because the RECNO$ column gets added later) and the grid options 
@@ -3199,7 +3199,7 @@ namespace ixrinia.ApplicationContext
 					}
 				}
 
-				// We have to check that the attributes of the itemized headings are the same (#3393366, #3377898)
+				// We have to check that the attributes of the itemized headings are the same
 				for (int headingIndex = startrow; headingIndex < endrow; headingIndex++)
 				{
 					Field heading = Screen[headingIndex];
@@ -3223,7 +3223,7 @@ namespace ixrinia.ApplicationContext
 
 			if (bSplit)
 			{
-				// #2887189 - But only if ShowColumns is set (#30726)
+				// But only if ShowColumns is set
 				if (!GetBoolean(DataGridPropertyCodes.ShowColumns, true))
 				{
 					bSplit = false;
@@ -3279,7 +3279,7 @@ namespace ixrinia.ApplicationContext
 		/// </summary>
 		private void LoadColumnsFromXml(string strXml, bool deserializeInProgress)
 		{
-			// (#2579716) - Load OpenAccess properties during this method so we don't have to care about the timing information
+			// Load OpenAccess properties during this method so we don't have to care about the timing information
 			if (!deserializeInProgress)
 			{
 				// Open Access subfile XML is loaded before the stored XML, so stored column
@@ -3294,7 +3294,7 @@ namespace ixrinia.ApplicationContext
 				DataGridColumn recnoColumn = Shared.Columns.FindByColumnId(0);
 				if (recnoColumn == null)
 				{
-					// #39566 - Used to be disabled by #28599
+					// Used to be disabled
 					recnoColumn = new DataGridColumn(Shared, 0, string.Empty)
 					{
 						Name = "SFLOPT_",
@@ -3341,7 +3341,7 @@ namespace ixrinia.ApplicationContext
 				// true when missing.
 				bool isConfirmed = IsAdded || childNode.AttributeAsBool("confirm", "-1");
 
-				// XmlData property contains the column ID which (due to #19712) should be unique, and also column Name, which should be used to get a value for FriendlyName.
+				// XmlData property contains the column ID which should be unique, and also column Name, which should be used to get a value for FriendlyName.
 				int columnId = childNode.AttributeAsInt("column", "0");
 				string sName = childNode.AttributeAsString("name", null);
 
@@ -3409,7 +3409,7 @@ namespace ixrinia.ApplicationContext
 
 			if (!string.IsNullOrEmpty(HostField.OA.SubfileXml))
 			{
-				// #25163, #25703 - We use the xml to populate the columns properties, if present.
+				// We use the xml to populate the columns properties, if present.
 				LoadColumnsFromXmlPrivate(HostField.OA.SubfileXml, true);
 			}
 
@@ -3486,7 +3486,7 @@ namespace ixrinia.ApplicationContext
 				requestSize = Math.Min(requestSize, OpenAccessDataSource.Subfile.LastRecord - recordIndex + 1);
 			}
 
-			// #40830 - Reduce size of chunk to minimal number of rows not already loaded
+			// Reduce size of chunk to minimal number of rows not already loaded
 			for (int rowOffset = 1; rowOffset < requestSize; rowOffset++)
 			{
 				int loadedRowIndex = HeaderRowCount + recordIndex + rowOffset;
@@ -3540,7 +3540,7 @@ namespace ixrinia.ApplicationContext
 			// Column edits change the serialised XML, so XmlData listeners are notified.
 			OnPropertyChanged("XmlData");
 
-			// #20247 - ShowColumns property doesn't update if you change a column's Visible property
+			// ShowColumns property doesn't update if you change a column's Visible property
 			if (propertyName == "Visible")
 			{
 				// Refresh dependent render properties
@@ -3605,7 +3605,7 @@ namespace ixrinia.ApplicationContext
 			}
 			List<KeyValuePair<Field, DataGridColumn>> kvpList = new List<KeyValuePair<Field, DataGridColumn>>();
 
-			// #41713 - disable guess fields for data grids where the first sub file header is unprotected
+			// disable guess fields for data grids where the first sub file header is unprotected
 			bool bCheckFirst = true;
 
 			// Fields on the host row just above the grid are aligned to grid columns.

@@ -88,7 +88,7 @@ namespace ixrinia.ApplicationContext
 				// over to the next read.
 				m_FFW = HostField.FieldFormatWord;
 				
-				//CM 6.21 a.133- #3275, #3693 changed the settings for SFE
+				// Changed the settings for SFE
 				if (HostField.IsOpenAccessField 
 				    && HostField.IsProtected 
 				    && HostField.FieldFormatWord.CodeId == 0 

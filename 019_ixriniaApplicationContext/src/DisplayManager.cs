@@ -656,7 +656,7 @@ namespace ixrinia.ApplicationContext
         #region Form Methods
         private ScreenID FindIdByName(string sForm)
         {
-            // EPDM #33588 Null screen name results in newlookException
+            // Null screen name results in newlookException
             if (string.IsNullOrEmpty(sForm))
             {
                 throw new NewlookRuntimeEnumException<RuntimeErrors>(RuntimeErrors.ScreenIDInvalid);
@@ -1234,8 +1234,8 @@ namespace ixrinia.ApplicationContext
             // True only for Execute as an immediate key with the host idle and unlocked. The block
             // below may still override both values.
             hasDetermination = virtualKey.IsImmediateKey() && virtualKey == VirtualKey.Execute &&
-                    !DisplayHostSession.IsLocked && // EPDM #27484 SDK should not send @$AH if host is in locked state
-                    !DisplayHostSession.IsHostBusy; // EPDM #33179 Honour host side icon as busy
+                    !DisplayHostSession.IsLocked && // SDK should not send @$AH if host is in locked state
+                    !DisplayHostSession.IsHostBusy; // Honour host side icon as busy
 
             // by adding a buddy field we force sid to set the cursor position
             // we do not need to send buddy fields for command key combinations
@@ -1552,7 +1552,6 @@ namespace ixrinia.ApplicationContext
                     if (exception.CancellationToken != cancelToken)
                         Logger.Debug(exception, $"Exception in {nameof(WaitForScreensAsync)} method.");
 
-                    // EPDM #54038
                     if (cancelToken.IsCancellationRequested)
                         break;
                 }
@@ -2424,7 +2423,7 @@ namespace ixrinia.ApplicationContext
         /// Processes busy interim screens.
         /// </summary>
         /// <remarks>
-        /// 25797 - Create a generic screen based on host screen data. OIA will know something
+        /// Create a generic screen based on host screen data. OIA will know something
         /// is going on and we should inform the user that nothing important is happening
         /// on the screen until the busy indicator(s) go away.
         /// OnUpdate we process screens only if we get a status back saying it is busy.
@@ -2454,7 +2453,7 @@ namespace ixrinia.ApplicationContext
 
         private void GenerateBusyScreen()
         {
-            //.40184 - Make sure the busy screen has the host size, it probably doesn't matter though;
+            // Make sure the busy screen has the host size, it probably doesn't matter though;
             //since the host will just send smaller screens.
             var rows = 24;
             var columns = 80;

@@ -279,7 +279,7 @@ namespace ixrinia.ApplicationContext
         {
             get
             {
-                // DB2300: unset Text has preference although the default Caption is the HostField.VisibleText.
+                // Unset Text has preference although the default Caption is the HostField.VisibleText.
                 string defValue = HostField.VisibleText;
                 // A stored Text, when the type has one, takes priority over the host visible text
                 // as the caption default.
@@ -316,7 +316,7 @@ namespace ixrinia.ApplicationContext
         [PropertyCode(FieldPropertyCodes.COLUMN)]
         public virtual int Column
         {
-            // DB2634 Column and row should not exist for added fields and return 0.
+            // Column and row should not exist for added fields and return 0.
             get { return HostField.IsAdded ? 0 : HostField.Column + 1; }
         }
 
@@ -326,9 +326,9 @@ namespace ixrinia.ApplicationContext
             {
                 int screenCCSID = Screen.CCSID;
 
-                // TCRM14296: When using OpenAccess, field level method getStringValue will return the character based on this value
+                // When using OpenAccess, field level method getStringValue will return the character based on this value
                 // instead of checking the screen value.
-                // TCR15194 Fix default CCSID for OpenAccess
+                // Fix default CCSID for OpenAccess
                 if (HostField.OA.CCSID != 0)
                 {
                     screenCCSID = HostField.OA.CCSID;
@@ -668,7 +668,7 @@ namespace ixrinia.ApplicationContext
                     fontUnderline = true;
                 }
 
-                // DB3663 Ignore underline dev flag
+                // Ignore underline dev flag
                 if (HostField.IsProtected && Screen.HostScreen.ShowExIgnoreUnderline)
                 {
                     fontUnderline = false;
@@ -1033,7 +1033,7 @@ namespace ixrinia.ApplicationContext
         [PropertyCode(FieldPropertyCodes.ROW)]
         public virtual int Row
         {
-            // DB2634 Column and row should not exist for added fields and return 0.
+            // Column and row should not exist for added fields and return 0.
             get { return HostField.IsAdded ? 0 : HostField.Row + 1; }
         }
 
@@ -1524,7 +1524,7 @@ namespace ixrinia.ApplicationContext
 
                     ObjectMetaInfo.SetProperty(buddyControl, extendedBuddyFacet.BuddyProperty, buddyValue);
 
-                    // TCRM14199 If buddy is auto enter, do not enter
+                    // If buddy is auto enter, do not enter
                     if (buddyControl.HostField.FieldFormatWord.IsAutoEnter && buddyValue.Length == buddyControl.HostField.Length)
                     {
                         key = 0;
@@ -1541,7 +1541,7 @@ namespace ixrinia.ApplicationContext
             }
             else
             {
-                // TCRM13005 If the IExtendedBuddyFacet is not supported an Enter key is transferred to the buddy.
+                // If the IExtendedBuddyFacet is not supported an Enter key is transferred to the buddy.
                 this.Screen.SubmitEvent(buddyControl, HostKey.Return);
             }
         }
@@ -1680,7 +1680,7 @@ namespace ixrinia.ApplicationContext
             HostField.Text = value;
             HostField.OutputText = value;
 
-            // DB2785 Set ModifiedDataTag when initial text changes.
+            // Set ModifiedDataTag when initial text changes.
             if (HostField.InitialText != value)
             {
                 HostField.FieldFormatWord.IsModifiedDataTag = true;
@@ -1688,7 +1688,7 @@ namespace ixrinia.ApplicationContext
 
             PrepareOutput();
 
-            // TCRM12034 - if updated text is as long as the field, AutoEnter should be triggered
+            // if updated text is as long as the field, AutoEnter should be triggered
             if (HostField.FieldFormatWord.IsAutoEnter && value.Length == HostField.Length)
             {
                 this.Screen.SubmitEvent(HostKey.Return, this);
@@ -1760,7 +1760,7 @@ namespace ixrinia.ApplicationContext
             }
 
             // Update the host cursor to the correct location.
-            // TCR15194 Allow OpenAccess write to host as well.
+            // Allow OpenAccess write to host as well.
             int cursor;
             if (link != null)
             {
@@ -1792,10 +1792,10 @@ namespace ixrinia.ApplicationContext
             uint cSendField;
             string fieldText = ReadyFieldTextForHost(out cSendField);
 
-            // TCR15194 Allow OpenAccess write to host as well.
+            // Allow OpenAccess write to host as well.
             if (Screen.HostScreen.IsOpenAccessScreen)
             {
-                // TCR13596 If link is handled by OpenAccess set other field in hostfield
+                // If link is handled by OpenAccess set other field in hostfield
                 if (link == null)
                 {
                     HostField.OutputText = fieldText;
@@ -1935,7 +1935,7 @@ namespace ixrinia.ApplicationContext
                 variable = ((IParserEnvironment)this.RuntimeEnvironment).VariableManager.Add(variableName);
                 // Variables created for non-display (hidden) host fields are hidden too, so their
                 // values are not shown.
-                if (!HostField.HostAttribute.IsDisplay)  // DB3191 Hide variable for hidden fields also for new host handling.
+                if (!HostField.HostAttribute.IsDisplay)  // Hide variable for hidden fields also for new host handling.
                 {
                     variable.Hidden = true;
                 }
@@ -2016,7 +2016,7 @@ namespace ixrinia.ApplicationContext
             newText = ParseTextForInvalidCharacters(newText);
             newText = ApplyRightAdjustFill(newText, cSendField);
 
-            // DB3258 Remove shift edit character.
+            // Remove shift edit character.
             if (cSendField == (uint)VirtualKey.Dup)
             {
                 // With the Dup exit key, trailing dash characters are removed so that they are not
@@ -2116,7 +2116,7 @@ namespace ixrinia.ApplicationContext
                 cSendField = m_ExitKey;
             }
 
-            // DB2073 Implement sign for AlignRight - not DataGridView
+            // Implement sign for AlignRight - not DataGridView
             if (HostField.FieldFormatWord.FieldShiftEdit == FieldShiftEditCodes.NumericSignedAlignRight
                 || HostField.FieldFormatWord.FieldShiftEdit == FieldShiftEditCodes.NumericEntryAlignRight)
             {
@@ -2133,7 +2133,7 @@ namespace ixrinia.ApplicationContext
                             i--;
                         }
 
-                        // DB3258 Mask minus sign when editing shift edit right align fields.
+                        // Mask minus sign when editing shift edit right align fields.
                         if (value[i - 1] == '-')
                         {
                             // A trailing minus is dropped from the text and sent as exit key 198
@@ -2200,8 +2200,8 @@ namespace ixrinia.ApplicationContext
                 int iLength = value.Length;
                 int iOpenSpace = HostField.OutLength;
 
-                // DB2073 Implement sign for Align right field shift edit - not DataGridView
-                // DB3258 Use modified exit key for field shift edit check.
+                // Implement sign for Align right field shift edit - not DataGridView
+                // Use modified exit key for field shift edit check.
                 if (HostField.FieldFormatWord.FieldShiftEdit == FieldShiftEditCodes.NumericSignedAlignRight || cSendField == 198)
                 {
                     // One position is kept free for the sign when the field is signed or leaves
@@ -2375,7 +2375,7 @@ namespace ixrinia.ApplicationContext
 
             int cursor = (hf.OutRow * Screen.PsCols) + hf.OutColumn;
 
-            // TCR12104 if field is right-to-left, position cursor at the end of the field
+            // if field is right-to-left, position cursor at the end of the field
             if (hf.IsRightToLeft)
             {
                 // For right-to-left fields the cursor goes on the last position: start + OutLength
@@ -2383,7 +2383,7 @@ namespace ixrinia.ApplicationContext
                 cursor += hf.OutLength - 1;
             }
 
-            // TCR12059 do not set cursor in application mode if it can not be determined.
+            // do not set cursor in application mode if it can not be determined.
             if (cursor >= 0 && cursor <= Screen.PsRows * this.Screen.PsCols)
             {
                 Screen.HostScreen.CursorPosition = cursor;
@@ -2392,7 +2392,7 @@ namespace ixrinia.ApplicationContext
 
         public static string CreateHostAttributeCssName(HostAttribute hostAttribute)
         {
-            // TCR12919 Special CSS name reversed
+            // Special CSS name reversed
             string css = "host-" + hostAttribute.Color.ToString().ToLower();
             if (hostAttribute.IsReverseImage)
             {
