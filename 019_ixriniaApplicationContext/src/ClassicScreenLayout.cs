@@ -1754,9 +1754,9 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                                 Math.Max((int)((widthChangeToDistribute / ((double)totalDefaultWidthsToDistribute / this.sColSize[i])) + 0.5), 1);
                             // A shrink is capped by the room above the column's minimum and by
                             // what is left to remove, so no column drops below its minimum.
-                            int i3 = Math.Min(cxChange, Math.Min((this.sColScaled[i] - this.sColMin[i]), remainingWidthChange));
-                            this.sColScaled[i] = (short)(this.sColScaled[i] - i3);
-                            remainingWidthChange -= i3;
+                            int appliedWidthChange = Math.Min(cxChange, Math.Min((this.sColScaled[i] - this.sColMin[i]), remainingWidthChange));
+                            this.sColScaled[i] = (short)(this.sColScaled[i] - appliedWidthChange);
+                            remainingWidthChange -= appliedWidthChange;
                             if (remainingWidthChange <= 0)
                                 break;
                             if (this.sColScaled[i] > this.sColMin[i])
@@ -1772,15 +1772,15 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                 remainingWidthChange = -remainingWidthChange;
                 while (totalUnscaledDefaultColumnWidths != 0 && remainingWidthChange != 0) {
                     int totalDefaultWidthsToDistribute = totalUnscaledDefaultColumnWidths;
-                    int i2 = remainingWidthChange;
+                    int widthChangeToDistribute = remainingWidthChange;
                     totalUnscaledDefaultColumnWidths = 0;
                     for (int i = this.Screen.HostScreen.WindowColumn + this.Screen.HostScreen.WindowWidth; i >= this.Screen.HostScreen.WindowColumn; i--) {
                         if (this.sColSize[i] != 0) {
                             cxChange = (this.sColSize[i] == 0 || totalDefaultWidthsToDistribute / this.sColSize[i] == 0) ? 1 :
-                                Math.Max((int)((i2 / ((double)totalDefaultWidthsToDistribute / this.sColSize[i])) + 0.5), 1);
-                            int i3 = Math.Min(cxChange, remainingWidthChange);
-                            this.sColScaled[i] = (short)(this.sColScaled[i] + ((short)i3));
-                            remainingWidthChange -= i3;
+                                Math.Max((int)((widthChangeToDistribute / ((double)totalDefaultWidthsToDistribute / this.sColSize[i])) + 0.5), 1);
+                            int appliedWidthChange = Math.Min(cxChange, remainingWidthChange);
+                            this.sColScaled[i] = (short)(this.sColScaled[i] + ((short)appliedWidthChange));
+                            remainingWidthChange -= appliedWidthChange;
                             if (remainingWidthChange <= 0)
                                 break;
                             if (this.sColSize[i] != 0) totalUnscaledDefaultColumnWidths += this.sColSize[i];
@@ -1826,9 +1826,9 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                         if (sRowScaled[i] > sRowMin[i]) {
                             cyChange = (sRowSize[i] == 0 || defaultHeightToDistribute / sRowSize[i] == 0) ? 1 :
                                 Math.Max((int)((heightToDistribute / ((double)defaultHeightToDistribute / sRowSize[i])) + 0.5), 1);
-                            int i3 = Math.Min(cyChange, Math.Min(sRowScaled[i] - sRowMin[i], remainingHeightChange));
-                            sRowScaled[i] = (short)(sRowScaled[i] - i3);
-                            remainingHeightChange -= i3;
+                            int appliedHeightChange = Math.Min(cyChange, Math.Min(sRowScaled[i] - sRowMin[i], remainingHeightChange));
+                            sRowScaled[i] = (short)(sRowScaled[i] - appliedHeightChange);
+                            remainingHeightChange -= appliedHeightChange;
                             if (remainingHeightChange <= 0)
                                 break;
                             if (sRowScaled[i] > sRowMin[i])
@@ -1852,9 +1852,9 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                         if (sRowSize[i] != 0) {
                             cyChange = (sRowSize[i] == 0 || defaultHeightToDistribute / sRowSize[i] == 0) ? 1 :
                                 Math.Max((int)((heightToDistribute / ((double)defaultHeightToDistribute / sRowSize[i])) + 0.5), 1);
-                            int i3 = Math.Min(cyChange, remainingHeightChange);
-                            sRowScaled[i] = (short)(sRowScaled[i] + i3);
-                            remainingHeightChange -= i3;
+                            int appliedHeightChange = Math.Min(cyChange, remainingHeightChange);
+                            sRowScaled[i] = (short)(sRowScaled[i] + appliedHeightChange);
+                            remainingHeightChange -= appliedHeightChange;
                             if (remainingHeightChange <= 0)
                                 break;
                             // In the grow pass every non-zero row re-enters the total, so growth
