@@ -65,25 +65,25 @@ namespace ixrinia.ApplicationContext
                            m_Key = attribute.Value;
                            break;
                        case "smallicon":
-                           if (int.TryParse(attribute.Value, out var value1))
+                           if (int.TryParse(attribute.Value, out var smallIcon))
                            {
-                               m_SmallIcon = value1;
+                               m_SmallIcon = smallIcon;
                            }
                            break;
                        // Any positive number reads as checked; zero, negatives and unparsable text
                        // leave it unchecked.
                        case "checked":
-                           if (int.TryParse(attribute.Value, out var value2))
+                           if (int.TryParse(attribute.Value, out var checkedNumber))
                            {
-                               m_Checked = value2 > 0;
+                               m_Checked = checkedNumber > 0;
                            }
                            break;
                        // Only a positive number enables the row; zero or a negative disables it,
                        // and unparsable text keeps the default of enabled.
                        case "enabled":
-                           if (int.TryParse(attribute.Value, out var value3))
+                           if (int.TryParse(attribute.Value, out var enabledNumber))
                            {
-                               m_Enabled = value3 > 0;
+                               m_Enabled = enabledNumber > 0;
                            }
                            break;
                    }
