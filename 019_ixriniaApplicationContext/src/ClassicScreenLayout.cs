@@ -480,11 +480,11 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
             // The position is scaled about a frame widened by the offset on each side. For
             // example, x = 100, offset 10, current 800, default 600 gives 110 × 820 / 620 - 10 =
             // 135, rounded by MulDiv.
-            return Win32Pinvoke.MulDiv((int)(x + xOffset), (int)(cxCurrent + xOffset * 2), (int)(cxDefault + xOffset * 2)) - xOffset;
+            return Win32Pinvoke.MulDiv(x + xOffset, cxCurrent + xOffset * 2, cxDefault + xOffset * 2) - xOffset;
         }
 
         public static int ScaleTop(int x, int xOffset, int cxCurrent, int cxDefault) {
-            return Win32Pinvoke.MulDiv((int)(x + xOffset), (int)(cxCurrent + xOffset * 2), (int)(cxDefault + xOffset * 2)) - xOffset;
+            return Win32Pinvoke.MulDiv(x + xOffset, cxCurrent + xOffset * 2, cxDefault + xOffset * 2) - xOffset;
         }
 
         public static uint ScaleValue(int iScalingFactor, int iValue)
@@ -750,7 +750,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                     sColSize[i] = ClassicScreenLayout.CXCHAR80;
                     sColMin[i] = (short)Math.Max(1, 3);
                 }
-                sColScaled[i] = (short)sColSize[i];
+                sColScaled[i] = sColSize[i];
                 bColUsed[i] = false;
             }
             for (int i = screen.HostScreen.WindowRow; i >= 0 && i < screen.HostScreen.WindowRow + screen.HostScreen.WindowHeight; i++) {
@@ -1329,7 +1329,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                     scaleProps.LeftCol = 1;
                 // The default width taken from the previous column is that column's size times the
                 // fraction -LeftOffset / 256. For example, size 8 with LeftOffset -128 gives 4.
-                int cx_default = (int)(this.sColSize[scaleProps.LeftCol - 1] * (-scaleProps.LeftOffset) / 256);
+                int cx_default = this.sColSize[scaleProps.LeftCol - 1] * (-scaleProps.LeftOffset) / 256;
                 int cxMinNew = Math.Min(scaleProps.LeftMin, fieldLayout.MinWidth);
 
                 // If the left edge lies before the first populated column, there is no column to
@@ -1360,7 +1360,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
             if (scaleProps.RightOffset != 0) {
                 // The part of the right column covered by the field is its size times RightOffset
                 // / 256. For example, size 6 with offset 128 gives 3.
-                int cx_default = (int)(sColSize[scaleProps.RightCol] * scaleProps.RightOffset / 256);
+                int cx_default = sColSize[scaleProps.RightCol] * scaleProps.RightOffset / 256;
                 int cxMinNew = Math.Min(scaleProps.RightMin, fieldLayout.MinWidth);
                 if (scaleProps.RightCol > lastValidColumn) {
                     cxSize = Math.Max(0, cxSize - cx_default);
@@ -1466,7 +1466,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                 // TopRow - 1 is clamped to 0 here for the size lookup, but the table writes below
                 // index TopRow - 1 directly. They rely on TopRow being above firstValidRow, which
                 // is at least 0.
-                var cy_default = (int)(sRowSize[Math.Max(scaleProps.TopRow - 1, 0)] * (-scaleProps.TopOffset) / 256);
+                var cy_default = sRowSize[Math.Max(scaleProps.TopRow - 1, 0)] * (-scaleProps.TopOffset) / 256;
                 var cyMinNew = Math.Min(scaleProps.TopMin, fieldLayout.MinHeight);
 
                 if (scaleProps.TopRow <= firstValidRow) {
@@ -1489,7 +1489,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                 }
             }
             if (scaleProps.BottomOffset != 0) {
-                int cy_default = (int)(sRowSize[scaleProps.BottomRow] * scaleProps.BottomOffset / 256);
+                int cy_default = sRowSize[scaleProps.BottomRow] * scaleProps.BottomOffset / 256;
                 int cyMinNew = Math.Min(scaleProps.BottomMin, fieldLayout.MinHeight);
                 if (scaleProps.BottomRow > lastValidRow) {
                     // Beyond the last populated row, BottomMin is subtracted from the size, not

@@ -302,7 +302,7 @@ namespace ixrinia.ApplicationContext
 
         public virtual CalendarID CalendarID
         {
-            get { return (CalendarID)GetLong(FieldPropertyCodes.CALENDAR_ID, (int)CalendarIDDefault); }
+            get { return (CalendarID)GetLong(FieldPropertyCodes.CALENDAR_ID, CalendarIDDefault); }
             set { SetLong(FieldPropertyCodes.CALENDAR_ID, (int)value); }
         }
 

@@ -467,7 +467,7 @@ namespace ixrinia.ApplicationContext
             {
                 // Returns '\0' when mnemonics are off, so callers can test for "no mnemonic"
                 // without reading UseMnemonic.
-                return !UseMnemonic ? '\0' : (Char)GetMnemonic(Caption);
+                return !UseMnemonic ? '\0' : GetMnemonic(Caption);
             }
         }
 

@@ -145,7 +145,7 @@ namespace ixrinia.ApplicationContext
         /// Returns an enumerator that iterates through this collection.
         /// </summary>
         /// <returns>An <see cref="T:System.Collections.Generic.IEnumerator`1"/> that can be used to iterate through the collection.</returns>
-        public IEnumerator<IFunctionKeyField> GetEnumerator() => (IEnumerator<IFunctionKeyField>) base.Items.Cast<IFunctionKeyField>().GetEnumerator();
+        public IEnumerator<IFunctionKeyField> GetEnumerator() => base.Items.Cast<IFunctionKeyField>().GetEnumerator();
 
         /// <summary>
         /// Returns an enumerator that iterates through a collection.

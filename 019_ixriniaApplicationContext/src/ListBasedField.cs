@@ -466,7 +466,7 @@ namespace ixrinia.ApplicationContext
             {
                 // Sorting is on by default only for fields not flagged as added on the host and
                 // not of the drop-down class.
-                return !HostField.IsAdded && !(HostField.Class == (global::ixrinia.Repository.Interfaces.FieldClass) global::ixrinia.Repository.Interfaces.FieldClass.DropDown);
+                return !HostField.IsAdded && !(HostField.Class == global::ixrinia.Repository.Interfaces.FieldClass.DropDown);
             }
         }
         #endregion

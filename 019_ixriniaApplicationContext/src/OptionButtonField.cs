@@ -762,7 +762,7 @@ namespace ixrinia.ApplicationContext
 			var clone = new OptionButtonField( Screen );
 
 			// copy all of the data to new object
-			((OptionButtonField)clone).Copy( this );
+			clone.Copy( this );
 
 			return clone;
 		}

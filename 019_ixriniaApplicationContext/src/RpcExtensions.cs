@@ -151,17 +151,17 @@ namespace ixrinia.ApplicationContext
                                     {
                                         if (String.Compare("Input", ptr.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                                         {
-                                            iDir = (int)RPCParameterDefinition.PRM_INPUT;
+                                            iDir = RPCParameterDefinition.PRM_INPUT;
                                             state = STATE_NAME;
                                         }
                                         else if (String.Compare("Output", ptr.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                                         {
-                                            iDir = (int)RPCParameterDefinition.PRM_OUTPUT;
+                                            iDir = RPCParameterDefinition.PRM_OUTPUT;
                                             state = STATE_NAME;
                                         }
                                         else if (String.Compare("InputOutput", ptr.ToString(), StringComparison.OrdinalIgnoreCase) == 0)
                                         {
-                                            iDir = (int)RPCParameterDefinition.PRM_INOUT;
+                                            iDir = RPCParameterDefinition.PRM_INOUT;
                                             state = STATE_NAME;
                                         }
                                         else

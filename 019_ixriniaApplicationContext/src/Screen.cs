@@ -1189,7 +1189,7 @@ namespace ixrinia.ApplicationContext
         [DesignOnly(true)]
         public LayoutEngine Layout
         {
-            get => (LayoutEngine)(short)PropertyBag.Get((ushort)ScreenPropertyCodes.LayoutEngine, (short)LayoutEngine.None);
+            get => (LayoutEngine)PropertyBag.Get((ushort)ScreenPropertyCodes.LayoutEngine, (short)LayoutEngine.None);
 
             set
             {
