@@ -1458,8 +1458,7 @@ namespace ixrinia.ApplicationContext {
         /// characters at 7 px gives 76 px.
         /// </summary>
         internal int CalculateDefaultWidth(int length) {
-            int width = (length * m_Grid.DefaultCharWidth) + 6;
-            return width;
+            return (length * m_Grid.DefaultCharWidth) + 6;
         }
 
         #endregion

@@ -84,8 +84,7 @@ namespace ixrinia.ApplicationContext
 
 		public DbFieldObject CreateField(int iIndex)
 		{
-			DbFieldObject dbFieldObject = new DbFieldObject(m_DbRecordSet.CreateField(iIndex));
-			return dbFieldObject;
+			return new DbFieldObject(m_DbRecordSet.CreateField(iIndex));
 		}
 
 		public IReadOnlyDictionary<DbRecordSetProperty, Value> Properties

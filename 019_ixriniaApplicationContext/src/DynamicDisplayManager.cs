@@ -105,9 +105,7 @@ namespace ixrinia.ApplicationContext
 		{
 			// The base raises the init events (through InternalTriggerInitEvent) once it has
 			// opened the master form.
-			Screen screen = base.OpenMasterForm(scrnID);
-
-			return screen;
+			return base.OpenMasterForm(scrnID);
 		}
 
 		//---------------------------------------------------------------------------------------------

@@ -377,8 +377,7 @@ namespace ixrinia.ApplicationContext
                 {
                     // Only the value part (text before the first '=') becomes the text, so for
                     // "A=Apple" the text is set to "A".
-                    string value1 = SplitTextIntoValueDescription(InternalCombinedList[m_ListIndex].Key).Item1;
-                    Text = value1;
+                    Text = SplitTextIntoValueDescription(InternalCombinedList[m_ListIndex].Key).Item1;
                 }
             }
         }

@@ -167,9 +167,7 @@ namespace ixrinia.ApplicationContext
 				// host output position.
 				var buddyRow  = GetShort( FieldPropertyCodes.BuddyRow,    (short)HostField.OutRow );
 				var buddyCol  = GetShort( FieldPropertyCodes.BuddyColumn, (short)HostField.OutColumn );
-				var buddyName = MakeBuddy( buddyRow, buddyCol );
-
-				return buddyName;
+				return MakeBuddy( buddyRow, buddyCol );
 			}
 		}
 
@@ -816,8 +814,7 @@ namespace ixrinia.ApplicationContext
 		internal override Size GetDefaultSize()
 		{
 			// default size for an option button on mainframe.
-			var size = new Size( 80, 16 );
-			return size;
+			return new Size( 80, 16 );
 		}
 		#endregion Render
 
