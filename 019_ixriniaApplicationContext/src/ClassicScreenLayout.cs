@@ -8,6 +8,7 @@ using ixrinia.Configuration;
 using ixrinia.Fields;
 using ixrinia.Fields.Interfaces;
 using ixrinia.Objects;
+using ixrinia.Recognition;
 using ixrinia.Repository.Interfaces;
 using ixrinia.Utilities;
 using ixrinia.Utilities.Logging;
@@ -968,7 +969,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
             // loop so every sizeable field is picked exactly once, and cleared again between the
             // width and height passes.
             foreach (Field field in screen.Fields)
-                field.HostField.Flags &= ~0x04u;
+                field.HostField.Flags &= ~FieldFlags.DONE;
 
             // Fields are handled in descending average character width, so the widest text sets
             // column minimums first. Each turn scans all fields for the largest unprocessed width,
@@ -984,7 +985,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                         continue;
                     if (field.HostField.Type == FieldType.Subfile)
                         continue;
-                    if ((screen[i].HostField.Flags & 0x04u) == 0x04u)
+                    if ((screen[i].HostField.Flags & FieldFlags.DONE) == FieldFlags.DONE)
                         continue;
                     // Fields that are not original and were moved to a different alignment row are
                     // left out of sizing.
@@ -1005,7 +1006,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                 Field fieldNext = screen[iNext];
                 ClassicFieldLayout fieldLayoutNext = (ClassicFieldLayout)fieldNext.Layout;
 
-                fieldNext.HostField.Flags |= 0x04u;
+                fieldNext.HostField.Flags |= FieldFlags.DONE;
 
                 // On Open Access screens, Any and Pan fields only get their processed bit set and
                 // contribute no sizes.
@@ -1029,7 +1030,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
             }
 
             foreach (Field field in screen.Fields)
-                field.HostField.Flags &= ~0x04u;
+                field.HostField.Flags &= ~FieldFlags.DONE;
 
             // Only layout sizes which don't appear in any scaling PSP
             if (LayoutManager.DEBUG_LAYOUT)
@@ -1080,7 +1081,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                         continue;
                     if (field.HostField.Type == FieldType.Subfile)
                         continue;
-                    if ((screen[i].HostField.Flags & 0x04u) == 0x04u)
+                    if ((screen[i].HostField.Flags & FieldFlags.DONE) == FieldFlags.DONE)
                         continue;
                     if (!field.HostField.IsOriginal && field.HostField.Row != field.HostField.AlignRow)
                         continue;
@@ -1095,7 +1096,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                 Field fieldNext = screen[iNext];
                 ClassicFieldLayout fieldLayoutNext = (ClassicFieldLayout)fieldNext.Layout;
 
-                fieldNext.HostField.Flags |= 0x04u;
+                fieldNext.HostField.Flags |= FieldFlags.DONE;
 
                 if (fieldNext.HostField.Type == FieldType.Any || fieldNext.HostField.Type == FieldType.Pan) {
                     if (screen.IsOpenAccessScreen)
@@ -1925,7 +1926,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                     continue;
                 // Bit 0x020000 is the obscured flag. It is cleared here and set again by the
                 // overlap check at the end.
-                field.HostField.Flags &= 0xFFFDFFFFu;
+                field.HostField.Flags &= ~FieldFlags.OVERLAP;
                 if (!field.IsSizeable())
                     continue;
 
@@ -2127,7 +2128,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                     rc2 = new RECT(fieldLayout2.LayoutLeft, fieldLayout2.LayoutTop, fieldLayout2.LayoutLeft + fieldLayout2.LayoutWidth, fieldLayout2.LayoutTop + fieldLayout2.LayoutHeight);
                     Win32Pinvoke.IntersectRect(out rcIntersect, ref rc1, ref rc2);
                     if (!Win32Pinvoke.IsRectEmpty(ref rcIntersect)) {
-                        field1.HostField.Flags |= 0x020000u;
+                        field1.HostField.Flags |= FieldFlags.OVERLAP;
                         break;
                     }
                 }
