@@ -8,6 +8,7 @@ using ixrinia.Configuration;
 using ixrinia.Fields;
 using ixrinia.Fields.Interfaces;
 using ixrinia.Objects;
+using ixrinia.Recognition;
 using ixrinia.Repository.Interfaces;
 using ixrinia.Utilities;
 using ixrinia.Utilities.Logging;
@@ -480,11 +481,11 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
             // The position is scaled about a frame widened by the offset on each side. For
             // example, x = 100, offset 10, current 800, default 600 gives 110 × 820 / 620 - 10 =
             // 135, rounded by MulDiv.
-            return Win32Pinvoke.MulDiv((int)(x + xOffset), (int)(cxCurrent + xOffset * 2), (int)(cxDefault + xOffset * 2)) - xOffset;
+            return Win32Pinvoke.MulDiv(x + xOffset, cxCurrent + xOffset * 2, cxDefault + xOffset * 2) - xOffset;
         }
 
         public static int ScaleTop(int x, int xOffset, int cxCurrent, int cxDefault) {
-            return Win32Pinvoke.MulDiv((int)(x + xOffset), (int)(cxCurrent + xOffset * 2), (int)(cxDefault + xOffset * 2)) - xOffset;
+            return Win32Pinvoke.MulDiv(x + xOffset, cxCurrent + xOffset * 2, cxDefault + xOffset * 2) - xOffset;
         }
 
         public static uint ScaleValue(int iScalingFactor, int iValue)
@@ -750,7 +751,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                     sColSize[i] = ClassicScreenLayout.CXCHAR80;
                     sColMin[i] = (short)Math.Max(1, 3);
                 }
-                sColScaled[i] = (short)sColSize[i];
+                sColScaled[i] = sColSize[i];
                 bColUsed[i] = false;
             }
             for (int i = screen.HostScreen.WindowRow; i >= 0 && i < screen.HostScreen.WindowRow + screen.HostScreen.WindowHeight; i++) {
@@ -968,7 +969,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
             // loop so every sizeable field is picked exactly once, and cleared again between the
             // width and height passes.
             foreach (Field field in screen.Fields)
-                field.HostField.Flags &= ~0x04u;
+                field.HostField.Flags &= ~FieldFlags.DONE;
 
             // Fields are handled in descending average character width, so the widest text sets
             // column minimums first. Each turn scans all fields for the largest unprocessed width,
@@ -984,7 +985,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                         continue;
                     if (field.HostField.Type == FieldType.Subfile)
                         continue;
-                    if ((screen[i].HostField.Flags & 0x04u) == 0x04u)
+                    if ((screen[i].HostField.Flags & FieldFlags.DONE) == FieldFlags.DONE)
                         continue;
                     // Fields that are not original and were moved to a different alignment row are
                     // left out of sizing.
@@ -1005,7 +1006,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                 Field fieldNext = screen[iNext];
                 ClassicFieldLayout fieldLayoutNext = (ClassicFieldLayout)fieldNext.Layout;
 
-                fieldNext.HostField.Flags |= 0x04u;
+                fieldNext.HostField.Flags |= FieldFlags.DONE;
 
                 // On Open Access screens, Any and Pan fields only get their processed bit set and
                 // contribute no sizes.
@@ -1029,7 +1030,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
             }
 
             foreach (Field field in screen.Fields)
-                field.HostField.Flags &= ~0x04u;
+                field.HostField.Flags &= ~FieldFlags.DONE;
 
             // Only layout sizes which don't appear in any scaling PSP
             if (LayoutManager.DEBUG_LAYOUT)
@@ -1080,7 +1081,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                         continue;
                     if (field.HostField.Type == FieldType.Subfile)
                         continue;
-                    if ((screen[i].HostField.Flags & 0x04u) == 0x04u)
+                    if ((screen[i].HostField.Flags & FieldFlags.DONE) == FieldFlags.DONE)
                         continue;
                     if (!field.HostField.IsOriginal && field.HostField.Row != field.HostField.AlignRow)
                         continue;
@@ -1095,7 +1096,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                 Field fieldNext = screen[iNext];
                 ClassicFieldLayout fieldLayoutNext = (ClassicFieldLayout)fieldNext.Layout;
 
-                fieldNext.HostField.Flags |= 0x04u;
+                fieldNext.HostField.Flags |= FieldFlags.DONE;
 
                 if (fieldNext.HostField.Type == FieldType.Any || fieldNext.HostField.Type == FieldType.Pan) {
                     if (screen.IsOpenAccessScreen)
@@ -1329,7 +1330,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                     scaleProps.LeftCol = 1;
                 // The default width taken from the previous column is that column's size times the
                 // fraction -LeftOffset / 256. For example, size 8 with LeftOffset -128 gives 4.
-                int cx_default = (int)(this.sColSize[scaleProps.LeftCol - 1] * (-scaleProps.LeftOffset) / 256);
+                int cx_default = this.sColSize[scaleProps.LeftCol - 1] * (-scaleProps.LeftOffset) / 256;
                 int cxMinNew = Math.Min(scaleProps.LeftMin, fieldLayout.MinWidth);
 
                 // If the left edge lies before the first populated column, there is no column to
@@ -1360,7 +1361,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
             if (scaleProps.RightOffset != 0) {
                 // The part of the right column covered by the field is its size times RightOffset
                 // / 256. For example, size 6 with offset 128 gives 3.
-                int cx_default = (int)(sColSize[scaleProps.RightCol] * scaleProps.RightOffset / 256);
+                int cx_default = sColSize[scaleProps.RightCol] * scaleProps.RightOffset / 256;
                 int cxMinNew = Math.Min(scaleProps.RightMin, fieldLayout.MinWidth);
                 if (scaleProps.RightCol > lastValidColumn) {
                     cxSize = Math.Max(0, cxSize - cx_default);
@@ -1466,7 +1467,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                 // TopRow - 1 is clamped to 0 here for the size lookup, but the table writes below
                 // index TopRow - 1 directly. They rely on TopRow being above firstValidRow, which
                 // is at least 0.
-                var cy_default = (int)(sRowSize[Math.Max(scaleProps.TopRow - 1, 0)] * (-scaleProps.TopOffset) / 256);
+                var cy_default = sRowSize[Math.Max(scaleProps.TopRow - 1, 0)] * (-scaleProps.TopOffset) / 256;
                 var cyMinNew = Math.Min(scaleProps.TopMin, fieldLayout.MinHeight);
 
                 if (scaleProps.TopRow <= firstValidRow) {
@@ -1489,7 +1490,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                 }
             }
             if (scaleProps.BottomOffset != 0) {
-                int cy_default = (int)(sRowSize[scaleProps.BottomRow] * scaleProps.BottomOffset / 256);
+                int cy_default = sRowSize[scaleProps.BottomRow] * scaleProps.BottomOffset / 256;
                 int cyMinNew = Math.Min(scaleProps.BottomMin, fieldLayout.MinHeight);
                 if (scaleProps.BottomRow > lastValidRow) {
                     // Beyond the last populated row, BottomMin is subtracted from the size, not
@@ -1754,9 +1755,9 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                                 Math.Max((int)((widthChangeToDistribute / ((double)totalDefaultWidthsToDistribute / this.sColSize[i])) + 0.5), 1);
                             // A shrink is capped by the room above the column's minimum and by
                             // what is left to remove, so no column drops below its minimum.
-                            int i3 = Math.Min(cxChange, Math.Min((this.sColScaled[i] - this.sColMin[i]), remainingWidthChange));
-                            this.sColScaled[i] = (short)(this.sColScaled[i] - i3);
-                            remainingWidthChange -= i3;
+                            int appliedWidthChange = Math.Min(cxChange, Math.Min((this.sColScaled[i] - this.sColMin[i]), remainingWidthChange));
+                            this.sColScaled[i] = (short)(this.sColScaled[i] - appliedWidthChange);
+                            remainingWidthChange -= appliedWidthChange;
                             if (remainingWidthChange <= 0)
                                 break;
                             if (this.sColScaled[i] > this.sColMin[i])
@@ -1772,15 +1773,15 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                 remainingWidthChange = -remainingWidthChange;
                 while (totalUnscaledDefaultColumnWidths != 0 && remainingWidthChange != 0) {
                     int totalDefaultWidthsToDistribute = totalUnscaledDefaultColumnWidths;
-                    int i2 = remainingWidthChange;
+                    int widthChangeToDistribute = remainingWidthChange;
                     totalUnscaledDefaultColumnWidths = 0;
                     for (int i = this.Screen.HostScreen.WindowColumn + this.Screen.HostScreen.WindowWidth; i >= this.Screen.HostScreen.WindowColumn; i--) {
                         if (this.sColSize[i] != 0) {
                             cxChange = (this.sColSize[i] == 0 || totalDefaultWidthsToDistribute / this.sColSize[i] == 0) ? 1 :
-                                Math.Max((int)((i2 / ((double)totalDefaultWidthsToDistribute / this.sColSize[i])) + 0.5), 1);
-                            int i3 = Math.Min(cxChange, remainingWidthChange);
-                            this.sColScaled[i] = (short)(this.sColScaled[i] + ((short)i3));
-                            remainingWidthChange -= i3;
+                                Math.Max((int)((widthChangeToDistribute / ((double)totalDefaultWidthsToDistribute / this.sColSize[i])) + 0.5), 1);
+                            int appliedWidthChange = Math.Min(cxChange, remainingWidthChange);
+                            this.sColScaled[i] = (short)(this.sColScaled[i] + ((short)appliedWidthChange));
+                            remainingWidthChange -= appliedWidthChange;
                             if (remainingWidthChange <= 0)
                                 break;
                             if (this.sColSize[i] != 0) totalUnscaledDefaultColumnWidths += this.sColSize[i];
@@ -1826,9 +1827,9 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                         if (sRowScaled[i] > sRowMin[i]) {
                             cyChange = (sRowSize[i] == 0 || defaultHeightToDistribute / sRowSize[i] == 0) ? 1 :
                                 Math.Max((int)((heightToDistribute / ((double)defaultHeightToDistribute / sRowSize[i])) + 0.5), 1);
-                            int i3 = Math.Min(cyChange, Math.Min(sRowScaled[i] - sRowMin[i], remainingHeightChange));
-                            sRowScaled[i] = (short)(sRowScaled[i] - i3);
-                            remainingHeightChange -= i3;
+                            int appliedHeightChange = Math.Min(cyChange, Math.Min(sRowScaled[i] - sRowMin[i], remainingHeightChange));
+                            sRowScaled[i] = (short)(sRowScaled[i] - appliedHeightChange);
+                            remainingHeightChange -= appliedHeightChange;
                             if (remainingHeightChange <= 0)
                                 break;
                             if (sRowScaled[i] > sRowMin[i])
@@ -1852,9 +1853,9 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                         if (sRowSize[i] != 0) {
                             cyChange = (sRowSize[i] == 0 || defaultHeightToDistribute / sRowSize[i] == 0) ? 1 :
                                 Math.Max((int)((heightToDistribute / ((double)defaultHeightToDistribute / sRowSize[i])) + 0.5), 1);
-                            int i3 = Math.Min(cyChange, remainingHeightChange);
-                            sRowScaled[i] = (short)(sRowScaled[i] + i3);
-                            remainingHeightChange -= i3;
+                            int appliedHeightChange = Math.Min(cyChange, remainingHeightChange);
+                            sRowScaled[i] = (short)(sRowScaled[i] + appliedHeightChange);
+                            remainingHeightChange -= appliedHeightChange;
                             if (remainingHeightChange <= 0)
                                 break;
                             // In the grow pass every non-zero row re-enters the total, so growth
@@ -1925,7 +1926,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                     continue;
                 // Bit 0x020000 is the obscured flag. It is cleared here and set again by the
                 // overlap check at the end.
-                field.HostField.Flags &= 0xFFFDFFFFu;
+                field.HostField.Flags &= ~FieldFlags.OVERLAP;
                 if (!field.IsSizeable())
                     continue;
 
@@ -2127,7 +2128,7 @@ using RECT = ixrinia.Utilities.Win32Pinvoke.RECT;
                     rc2 = new RECT(fieldLayout2.LayoutLeft, fieldLayout2.LayoutTop, fieldLayout2.LayoutLeft + fieldLayout2.LayoutWidth, fieldLayout2.LayoutTop + fieldLayout2.LayoutHeight);
                     Win32Pinvoke.IntersectRect(out rcIntersect, ref rc1, ref rc2);
                     if (!Win32Pinvoke.IsRectEmpty(ref rcIntersect)) {
-                        field1.HostField.Flags |= 0x020000u;
+                        field1.HostField.Flags |= FieldFlags.OVERLAP;
                         break;
                     }
                 }

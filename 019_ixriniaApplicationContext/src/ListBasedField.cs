@@ -377,8 +377,7 @@ namespace ixrinia.ApplicationContext
                 {
                     // Only the value part (text before the first '=') becomes the text, so for
                     // "A=Apple" the text is set to "A".
-                    string value1 = SplitTextIntoValueDescription(InternalCombinedList[m_ListIndex].Key).Item1;
-                    Text = value1;
+                    Text = SplitTextIntoValueDescription(InternalCombinedList[m_ListIndex].Key).Item1;
                 }
             }
         }
@@ -466,7 +465,7 @@ namespace ixrinia.ApplicationContext
             {
                 // Sorting is on by default only for fields not flagged as added on the host and
                 // not of the drop-down class.
-                return !HostField.IsAdded && !(HostField.Class == (global::ixrinia.Repository.Interfaces.FieldClass) global::ixrinia.Repository.Interfaces.FieldClass.DropDown);
+                return !HostField.IsAdded && !(HostField.Class == global::ixrinia.Repository.Interfaces.FieldClass.DropDown);
             }
         }
         #endregion
