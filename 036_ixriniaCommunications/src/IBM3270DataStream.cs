@@ -7,9 +7,9 @@ namespace ixrinia.Communications
     public partial class IBM3270DataStream : HostDataStream
     {
         
-        protected override void Dispose(bool A_0)
+        protected override void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 try
                 {
