@@ -915,128 +915,128 @@ namespace ixrinia.Communications
                     IsOpenlookSecure = bool.Parse(xelement.Element("Openlook").Attribute("secure").Value);
                 }
 
-                var xelement2 = element.Element("Printer");
-                if (xelement2 != null)
+                var printerElement = element.Element("Printer");
+                if (printerElement != null)
                 {
-                    PrinterName = xelement2.Element("Name").Value;
-                    PrinterMessageQueueName = xelement2.Element("MSGQName").Value;
-                    PrinterMessageQueueLibrary = xelement2.Element("MSGQLib").Value;
+                    PrinterName = printerElement.Element("Name").Value;
+                    PrinterMessageQueueName = printerElement.Element("MSGQName").Value;
+                    PrinterMessageQueueLibrary = printerElement.Element("MSGQLib").Value;
                     // Only one of the two printer sub-elements is read, chosen by HPT; the other
                     // branch's settings keep their defaults.
-                    UsePrinterHPT = bool.Parse(xelement2.Element("HPT").Value);
+                    UsePrinterHPT = bool.Parse(printerElement.Element("HPT").Value);
                     if (UsePrinterHPT)
                     {
-                        var xelement3 = xelement2.Element("HostPrintTransform");
-                        PrinterManufacturerMakeModel = xelement3.Element("Manufacturer").Value;
-                        PrinterFontSize = int.Parse(xelement3.Element("FontSize").Value);
-                        PrinterFormFeed = EnumHelper<PrinterFormFeeds>.Parse(xelement3.Element("FormFeed").Value);
-                        PrinterPaperSource1 = EnumHelper<PrinterPaperSources>.Parse(xelement3.Element("PaperSource1").Value);
-                        PrinterPaperSource2 = EnumHelper<PrinterPaperSources>.Parse(xelement3.Element("PaperSource2").Value);
-                        PrinterEnvelope = EnumHelper<PrinterEnvelopes>.Parse(xelement3.Element("Envelope").Value);
-                        PrinterCodePage899Support = bool.Parse(xelement3.Element("CodePage899").Value);
-                        PrinterWorkstationCustomizationName = xelement3.Element("WSCSTName").Value;
-                        PrinterWorkstationCustomizationLibrary = xelement3.Element("WSCSTLib").Value;
+                        var hostPrintTransformElement = printerElement.Element("HostPrintTransform");
+                        PrinterManufacturerMakeModel = hostPrintTransformElement.Element("Manufacturer").Value;
+                        PrinterFontSize = int.Parse(hostPrintTransformElement.Element("FontSize").Value);
+                        PrinterFormFeed = EnumHelper<PrinterFormFeeds>.Parse(hostPrintTransformElement.Element("FormFeed").Value);
+                        PrinterPaperSource1 = EnumHelper<PrinterPaperSources>.Parse(hostPrintTransformElement.Element("PaperSource1").Value);
+                        PrinterPaperSource2 = EnumHelper<PrinterPaperSources>.Parse(hostPrintTransformElement.Element("PaperSource2").Value);
+                        PrinterEnvelope = EnumHelper<PrinterEnvelopes>.Parse(hostPrintTransformElement.Element("Envelope").Value);
+                        PrinterCodePage899Support = bool.Parse(hostPrintTransformElement.Element("CodePage899").Value);
+                        PrinterWorkstationCustomizationName = hostPrintTransformElement.Element("WSCSTName").Value;
+                        PrinterWorkstationCustomizationLibrary = hostPrintTransformElement.Element("WSCSTLib").Value;
                     }
                     else
                     {
-                        var xelement4 = xelement2.Element("SCS");
+                        var scsElement = printerElement.Element("SCS");
                         PrinterPaperSize =
-                            EnumHelper<PrinterPaperSizes>.Parse(xelement4.Element("Paper").Attribute("size").Value);
-                        PrinterPaperLength = int.Parse(xelement4.Element("Paper").Attribute("length").Value);
-                        PrinterPaperWidth = int.Parse(xelement4.Element("Paper").Attribute("width").Value);
-                        UsePrinterHostPaperSize = bool.Parse(xelement4.Element("UseHostPaperSize").Value);
-                        PrinterDefinitionFileName = xelement4.Element("DefinitionFile").Value;
-                        PrinterLeftMargin = xelement4.Element("Margin").Attribute("left").Value;
-                        PrinterRightMargin = xelement4.Element("Margin").Attribute("right").Value;
-                        PrinterTopMargin = xelement4.Element("Margin").Attribute("top").Value;
-                        PrinterBottomMargin = xelement4.Element("Margin").Attribute("bottom").Value;
-                        PrinterFontName = xelement4.Element("Font").Attribute("name").Value;
-                        PrinterSCSFontSize = short.Parse(xelement4.Element("Font").Attribute("size").Value);
+                            EnumHelper<PrinterPaperSizes>.Parse(scsElement.Element("Paper").Attribute("size").Value);
+                        PrinterPaperLength = int.Parse(scsElement.Element("Paper").Attribute("length").Value);
+                        PrinterPaperWidth = int.Parse(scsElement.Element("Paper").Attribute("width").Value);
+                        UsePrinterHostPaperSize = bool.Parse(scsElement.Element("UseHostPaperSize").Value);
+                        PrinterDefinitionFileName = scsElement.Element("DefinitionFile").Value;
+                        PrinterLeftMargin = scsElement.Element("Margin").Attribute("left").Value;
+                        PrinterRightMargin = scsElement.Element("Margin").Attribute("right").Value;
+                        PrinterTopMargin = scsElement.Element("Margin").Attribute("top").Value;
+                        PrinterBottomMargin = scsElement.Element("Margin").Attribute("bottom").Value;
+                        PrinterFontName = scsElement.Element("Font").Attribute("name").Value;
+                        PrinterSCSFontSize = short.Parse(scsElement.Element("Font").Attribute("size").Value);
                         UsePrinterHostCharacterDensity =
-                            bool.Parse(xelement4.Element("Font").Attribute("maintainDensity").Value);
-                        PrinterOrientation = short.Parse(xelement4.Element("Orientation").Value);
-                        PrinterPrintToFile = bool.Parse(xelement4.Element("Output").Attribute("printToFile").Value);
-                        PrinterFileName = xelement4.Element("Output").Attribute("fileName").Value;
-                        PrinterOverwriteFile = bool.Parse(xelement4.Element("Output").Attribute("overwrite").Value);
-                        PrinterFileType = short.Parse(xelement4.Element("Output").Attribute("fileType").Value);
+                            bool.Parse(scsElement.Element("Font").Attribute("maintainDensity").Value);
+                        PrinterOrientation = short.Parse(scsElement.Element("Orientation").Value);
+                        PrinterPrintToFile = bool.Parse(scsElement.Element("Output").Attribute("printToFile").Value);
+                        PrinterFileName = scsElement.Element("Output").Attribute("fileName").Value;
+                        PrinterOverwriteFile = bool.Parse(scsElement.Element("Output").Attribute("overwrite").Value);
+                        PrinterFileType = short.Parse(scsElement.Element("Output").Attribute("fileType").Value);
                     }
                 }
 
-                var xelement5 = element.Element("FTP");
-                if (xelement5 != null)
+                var ftpElement = element.Element("FTP");
+                if (ftpElement != null)
                 {
-                    FtpAnonymousSignon = bool.Parse(xelement5.Element("Anonymous").Value);
-                    FtpEmailAddress = xelement5.Element("Email").Value;
-                    FtpPassiveMode = bool.Parse(xelement5.Element("Passive").Value);
-                    FtpStartFolder = xelement5.Element("InitialPath").Value;
-                    FtpAutoDownload = bool.Parse(xelement5.Element("AutoDownload").Value);
-                    var xelement6 = xelement5.Element("ListFormats");
+                    FtpAnonymousSignon = bool.Parse(ftpElement.Element("Anonymous").Value);
+                    FtpEmailAddress = ftpElement.Element("Email").Value;
+                    FtpPassiveMode = bool.Parse(ftpElement.Element("Passive").Value);
+                    FtpStartFolder = ftpElement.Element("InitialPath").Value;
+                    FtpAutoDownload = bool.Parse(ftpElement.Element("AutoDownload").Value);
+                    var listFormatsElement = ftpElement.Element("ListFormats");
                     // Without a ListFormats element the constructor's default list format stays.
                     // An empty element clears the list.
-                    if (xelement6 != null)
+                    if (listFormatsElement != null)
                     {
                         m_FileTransfer.pListFormats.Clear();
-                        foreach (var element2 in xelement6.Descendants("ListFormat"))
+                        foreach (var listFormatElement in listFormatsElement.Descendants("ListFormat"))
                         {
                             AddListFormat(new FtpListFormat
                             {
-                                FtpFolder = element2.Attribute("folder").Value,
-                                FtpListFormatType = (FtpFormatReturnType) int.Parse(element2.Attribute("type").Value)
+                                FtpFolder = listFormatElement.Attribute("folder").Value,
+                                FtpListFormatType = (FtpFormatReturnType) int.Parse(listFormatElement.Attribute("type").Value)
                             });
                         }
                     }
 
-                    var xelement7 = xelement5.Element("Libraries");
+                    var librariesElement = ftpElement.Element("Libraries");
                     // The same rule applies to libraries: an absent element keeps the defaults, an
                     // empty one clears them.
-                    if (xelement7 != null)
+                    if (librariesElement != null)
                     {
                         m_FileTransfer.pLibraries.Clear();
-                        foreach (var element3 in xelement7.Descendants("Library"))
+                        foreach (var libraryElement in librariesElement.Descendants("Library"))
                         {
-                            AddLibrary(element3.Value);
+                            AddLibrary(libraryElement.Value);
                         }
                     }
                 }
 
-                var xelement8 = element.Element("Regional");
-                if (xelement8 != null)
+                var regionalElement = element.Element("Regional");
+                if (regionalElement != null)
                 {
                     // Locale is applied before the code page, calendar and symbols, so those
                     // explicit values are not lost to any defaults the locale update sets.
-                    Locale = int.Parse(xelement8.Element("Locale").Value);
-                    m_NLV = short.Parse(xelement8.Element("NLV").Value);
-                    HostCodePage = short.Parse(xelement8.Element("CCSID").Value);
-                    Calendar = short.Parse(xelement8.Element("Calendar").Value);
-                    DateFormat = xelement8.Element("DateFormat").Value;
-                    NumericFormat = xelement8.Element("NumericFormat").Value;
-                    DecimalSymbol = xelement8.Element("Symbols").Attribute("decimal").Value;
-                    ThousandsSymbol = xelement8.Element("Symbols").Attribute("thousand").Value;
-                    NegativeSymbol = xelement8.Element("Symbols").Attribute("negative").Value;
-                    CurrencySymbol = xelement8.Element("Symbols").Attribute("currency").Value;
+                    Locale = int.Parse(regionalElement.Element("Locale").Value);
+                    m_NLV = short.Parse(regionalElement.Element("NLV").Value);
+                    HostCodePage = short.Parse(regionalElement.Element("CCSID").Value);
+                    Calendar = short.Parse(regionalElement.Element("Calendar").Value);
+                    DateFormat = regionalElement.Element("DateFormat").Value;
+                    NumericFormat = regionalElement.Element("NumericFormat").Value;
+                    DecimalSymbol = regionalElement.Element("Symbols").Attribute("decimal").Value;
+                    ThousandsSymbol = regionalElement.Element("Symbols").Attribute("thousand").Value;
+                    NegativeSymbol = regionalElement.Element("Symbols").Attribute("negative").Value;
+                    CurrencySymbol = regionalElement.Element("Symbols").Attribute("currency").Value;
                 }
 
-                var xelement9 = element.Element("Signon");
-                if (xelement9 != null)
+                var signonElement = element.Element("Signon");
+                if (signonElement != null)
                 {
-                    m_UseCommonCredentials = bool.Parse(xelement9.Element("UseCommon").Value);
+                    m_UseCommonCredentials = bool.Parse(signonElement.Element("UseCommon").Value);
                     // UseKerberos, Username and Password are optional; UseCommon, AutoSignon and
                     // CaseSensitive are required once Signon is present.
-                    if (xelement9.Element("UseKerberos") != null)
+                    if (signonElement.Element("UseKerberos") != null)
                     {
-                        m_UseKerberos = bool.Parse(xelement9.Element("UseKerberos").Value);
+                        m_UseKerberos = bool.Parse(signonElement.Element("UseKerberos").Value);
                     }
 
-                    m_AutoSignon = bool.Parse(xelement9.Element("AutoSignon").Value);
-                    m_CaseSensitivePassword = bool.Parse(xelement9.Element("CaseSensitive").Value);
-                    if (xelement9.Element("Username") != null)
+                    m_AutoSignon = bool.Parse(signonElement.Element("AutoSignon").Value);
+                    m_CaseSensitivePassword = bool.Parse(signonElement.Element("CaseSensitive").Value);
+                    if (signonElement.Element("Username") != null)
                     {
-                        m_Username = xelement9.Element("Username").Value;
+                        m_Username = signonElement.Element("Username").Value;
                     }
 
-                    if (xelement9.Element("Password") != null)
+                    if (signonElement.Element("Password") != null)
                     {
-                        var text = xelement9.Element("Password").Value;
+                        var text = signonElement.Element("Password").Value;
                         // The stored password is encoded, and both the password and its
                         // confirmation receive the decoded text.
                         Crypt.DecodePassword(ref text);
@@ -1146,21 +1146,21 @@ namespace ixrinia.Communications
             // m_NLV keeps its earlier value, and i holds the negative result rather than this
             // default.
             var i = 0x0B74;
-            if (parameters.TryGetValue(CSP_NLV, out var text2))
+            if (parameters.TryGetValue(CSP_NLV, out var nlv))
             {
                 // A negative result from ToInt signals an unparsable value, and the current
                 // setting is then kept. The same convention applies in ConvertSecure and
                 // ConvertPort.
-                if ((i = ConnectionParameterConverter.ToInt(CSP_NLV, text2)) >= 0)
+                if ((i = ConnectionParameterConverter.ToInt(CSP_NLV, nlv)) >= 0)
                 {
                     m_NLV = (short)i;
                 }
             }
 
             var j = 2;
-            if (parameters.TryGetValue(CSP_CERTVALIDATION, out var text3))
+            if (parameters.TryGetValue(CSP_CERTVALIDATION, out var certValidation))
             {
-                if ((j = ConnectionParameterConverter.ToInt(CSP_CERTVALIDATION, text3)) >= 0)
+                if ((j = ConnectionParameterConverter.ToInt(CSP_CERTVALIDATION, certValidation)) >= 0)
                 {
                     m_Tcpip.iVerify = j;
                 }
@@ -1168,16 +1168,16 @@ namespace ixrinia.Communications
 
             // Supplying either a user ID or a password switches the connection away from common
             // credentials.
-            if (parameters.TryGetValue(CSP_USERID, out var text4))
+            if (parameters.TryGetValue(CSP_USERID, out var userId))
             {
                 m_UseCommonCredentials = false;
-                m_Username = text4;
+                m_Username = userId;
             }
 
-            if (parameters.TryGetValue(CSP_PASSWORD, out var text5))
+            if (parameters.TryGetValue(CSP_PASSWORD, out var password))
             {
                 m_UseCommonCredentials = false;
-                m_Password = text5;
+                m_Password = password;
             }
 
             int iPort;
@@ -1216,67 +1216,67 @@ namespace ixrinia.Communications
                     // Regional values are applied to a copy of the current RegionInfo, which
                     // replaces m_RegionInfo at the end of this case.
                     info = m_RegionInfo;
-                    if (parameters.TryGetValue(CSP_DISPLAYDEVICE, out var text6))
+                    if (parameters.TryGetValue(CSP_DISPLAYDEVICE, out var value))
                     {
-                        m_DeviceName = (m_DeviceNameExpanded = text6);
+                        m_DeviceName = (m_DeviceNameExpanded = value);
                     }
 
-                    if (parameters.TryGetValue(CSP_PRINTERDEVICE, out text6))
+                    if (parameters.TryGetValue(CSP_PRINTERDEVICE, out value))
                     {
-                        m_Printer.device = text6;
+                        m_Printer.device = value;
                     }
 
-                    if (parameters.TryGetValue(CSP_LOCALE, out text6))
+                    if (parameters.TryGetValue(CSP_LOCALE, out value))
                     {
                         // An unparsable locale falls back to the user default LCID. The code page
                         // and calendar parameters below likewise fall back to the values for the
                         // user default locale.
-                        RegionInfo.UpdateLocale(ref info, (uint)ParseInt(text6, (int)Utilities.Locale.UserDefaultLCID));
+                        RegionInfo.UpdateLocale(ref info, (uint)ParseInt(value, (int)Utilities.Locale.UserDefaultLCID));
                     }
 
-                    if (parameters.TryGetValue(CSP_CLIENTCODEPAGE, out text6))
+                    if (parameters.TryGetValue(CSP_CLIENTCODEPAGE, out value))
                     {
-                        RegionInfo.UpdateClientCodePage(ref info, (short)ParseInt(text6, new RegionInfo(Utilities.Locale.UserDefaultLCID).ClientCodePage));
+                        RegionInfo.UpdateClientCodePage(ref info, (short)ParseInt(value, new RegionInfo(Utilities.Locale.UserDefaultLCID).ClientCodePage));
                     }
 
-                    if (parameters.TryGetValue(CSP_HOSTCODEPAGE, out text6))
+                    if (parameters.TryGetValue(CSP_HOSTCODEPAGE, out value))
                     {
-                        RegionInfo.UpdateHostCodePage(ref info, (short)ParseInt(text6, new RegionInfo(Utilities.Locale.UserDefaultLCID).HostCodePage));
+                        RegionInfo.UpdateHostCodePage(ref info, (short)ParseInt(value, new RegionInfo(Utilities.Locale.UserDefaultLCID).HostCodePage));
                     }
 
-                    if (parameters.TryGetValue(CSP_CALENDAR, out text6))
+                    if (parameters.TryGetValue(CSP_CALENDAR, out value))
                     {
-                        RegionInfo.UpdateCalendar(ref info, (short)ParseInt(text6, new RegionInfo(Utilities.Locale.UserDefaultLCID).Calendar));
+                        RegionInfo.UpdateCalendar(ref info, (short)ParseInt(value, new RegionInfo(Utilities.Locale.UserDefaultLCID).Calendar));
                     }
 
-                    if (parameters.TryGetValue(CSP_DATEFORMAT, out text6))
+                    if (parameters.TryGetValue(CSP_DATEFORMAT, out value))
                     {
-                        RegionInfo.UpdateDateFormat(ref info, text6);
+                        RegionInfo.UpdateDateFormat(ref info, value);
                     }
 
-                    if (parameters.TryGetValue(CSP_NUMERICFORMAT, out text6))
+                    if (parameters.TryGetValue(CSP_NUMERICFORMAT, out value))
                     {
-                        RegionInfo.UpdateNumericFormat(ref info, text6);
+                        RegionInfo.UpdateNumericFormat(ref info, value);
                     }
 
-                    if (parameters.TryGetValue(CSP_CURRENCYSYMBOL, out text6))
+                    if (parameters.TryGetValue(CSP_CURRENCYSYMBOL, out value))
                     {
-                        RegionInfo.UpdateCurrency(ref info, text6);
+                        RegionInfo.UpdateCurrency(ref info, value);
                     }
 
-                    if (parameters.TryGetValue(CSP_DECIMALSYMBOL, out text6))
+                    if (parameters.TryGetValue(CSP_DECIMALSYMBOL, out value))
                     {
-                        RegionInfo.UpdateDecimal(ref info, text6);
+                        RegionInfo.UpdateDecimal(ref info, value);
                     }
 
-                    if (parameters.TryGetValue(CSP_THOUSANDSYMBOL, out text6))
+                    if (parameters.TryGetValue(CSP_THOUSANDSYMBOL, out value))
                     {
-                        RegionInfo.UpdateThousand(ref info, text6);
+                        RegionInfo.UpdateThousand(ref info, value);
                     }
 
-                    if (parameters.TryGetValue(CSP_NEGATIVESYMBOL, out text6))
+                    if (parameters.TryGetValue(CSP_NEGATIVESYMBOL, out value))
                     {
-                        RegionInfo.UpdateNegative(ref info, text6);
+                        RegionInfo.UpdateNegative(ref info, value);
                     }
 
                     m_RegionInfo = info;
@@ -1284,15 +1284,15 @@ namespace ixrinia.Communications
                 case 2:
                     m_Tcpip.iDeviceType = 2;
                     m_Tcpip.bFTPSecure = ConvertSecure(parameters, m_Tcpip.bFTPSecure);
-                    var iPort2 = ConvertPort(parameters, m_Tcpip.bFTPSecure ? m_Tcpip.sFTPSPort : m_Tcpip.sFTPPort);
-                    m_Name = BuildConnectionDescription(m_Tcpip.bFTPSecure ? "ftps" : "ftp", text, iPort2, m_Tcpip.bFTPSecure ? Url.DEFAULT_FTPS_PORT : Url.DEFAULT_FTP_PORT);
+                    var iFtpPort = ConvertPort(parameters, m_Tcpip.bFTPSecure ? m_Tcpip.sFTPSPort : m_Tcpip.sFTPPort);
+                    m_Name = BuildConnectionDescription(m_Tcpip.bFTPSecure ? "ftps" : "ftp", text, iFtpPort, m_Tcpip.bFTPSecure ? Url.DEFAULT_FTPS_PORT : Url.DEFAULT_FTP_PORT);
                     if (m_Tcpip.bFTPSecure)
                     {
-                        m_Tcpip.sFTPSPort = (ushort)iPort2;
+                        m_Tcpip.sFTPSPort = (ushort)iFtpPort;
                     }
                     else
                     {
-                        m_Tcpip.sFTPPort = (ushort)iPort2;
+                        m_Tcpip.sFTPPort = (ushort)iFtpPort;
                     }
                     // A missing parameter leaves sSecurityNo null before it is passed to ToInt.
                     // The anonymous flag is true for any result other than zero, including a
@@ -1303,8 +1303,8 @@ namespace ixrinia.Communications
                     // Email and start folder are assigned even when absent, which sets them to
                     // null.
                     m_FileTransfer.emailAddress = currentSchemaName;
-                    parameters.TryGetValue(CSP_STARTINFOLDER, out var text7);
-                    m_FileTransfer.initialPath = text7;
+                    parameters.TryGetValue(CSP_STARTINFOLDER, out var startInFolder);
+                    m_FileTransfer.initialPath = startInFolder;
                     break;
                 case 5:
                     m_Tcpip.iDeviceType = 5;
@@ -1322,15 +1322,15 @@ namespace ixrinia.Communications
                 case 6:
                     m_Tcpip.iDeviceType = 6;
                     m_Tcpip.bRPCSecure = ConvertSecure(parameters, m_Tcpip.bRPCSecure);
-                    var iPort3 = ConvertPort(parameters, m_Tcpip.bRPCSecure ? m_Tcpip.sRPCSPort : m_Tcpip.sRPCPort);
-                    m_Name = BuildConnectionDescription(m_Tcpip.bRPCSecure ? "rpcs" : "rpc", text, iPort3, m_Tcpip.bRPCSecure ? Url.DEFAULT_RPCS_PORT : Url.DEFAULT_RPC_PORT);
+                    var iRpcPort = ConvertPort(parameters, m_Tcpip.bRPCSecure ? m_Tcpip.sRPCSPort : m_Tcpip.sRPCPort);
+                    m_Name = BuildConnectionDescription(m_Tcpip.bRPCSecure ? "rpcs" : "rpc", text, iRpcPort, m_Tcpip.bRPCSecure ? Url.DEFAULT_RPCS_PORT : Url.DEFAULT_RPC_PORT);
                     if (m_Tcpip.bRPCSecure)
                     {
-                        m_Tcpip.sRPCSPort = (ushort)iPort3;
+                        m_Tcpip.sRPCSPort = (ushort)iRpcPort;
                         break;
                     }
 
-                    m_Tcpip.sRPCPort = (ushort)iPort3;
+                    m_Tcpip.sRPCPort = (ushort)iRpcPort;
                     break;
             }
         }
@@ -1376,30 +1376,30 @@ namespace ixrinia.Communications
         {
             // An uncrackable URL, an unsupported scheme or an unrecognised host all give null
             // rather than an exception.
-            Url url2;
-            if ((url2 = Url.Crack(url)) == null)
+            Url parsedUrl;
+            if ((parsedUrl = Url.Crack(url)) == null)
             {
                 return null;
             }
 
             // Environment strings in the host are expanded once. The expanded form is what gets
             // validated and stored in addressEx, while address keeps the text as written.
-            var sAddress = Environment.ExpandEnvironmentVariables(url2.Host);
+            var sAddress = Environment.ExpandEnvironmentVariables(parsedUrl.Host);
             var connection = new Connection(locale);
-            switch (url2.Scheme)
+            switch (parsedUrl.Scheme)
             {
                 case UrlScheme.Tn5250:
-                    connection.m_Name = BuildTelnetDescription("tn5250", url2.Host, url2.Port, url2.Path, Url.DEFAULT_TELNET_PORT);
+                    connection.m_Name = BuildTelnetDescription("tn5250", parsedUrl.Host, parsedUrl.Port, parsedUrl.Path, Url.DEFAULT_TELNET_PORT);
                     connection.ConnectionType = ConnectionTypes.Tcpip;
-                    // The (ushort) cast takes url2.Port as-is. Whether it already holds the scheme
+                    // The (ushort) cast takes parsedUrl.Port as-is. Whether it already holds the scheme
                     // default when the URL gave no port depends on Url.Crack.
-                    connection.m_Tcpip.sTelnetPort = (ushort)url2.Port;
+                    connection.m_Tcpip.sTelnetPort = (ushort)parsedUrl.Port;
                     connection.m_Tcpip.iDeviceType = 0;
                     break;
                 case UrlScheme.Tn5250s:
-                    connection.m_Name = BuildTelnetDescription("tn5250s", url2.Host, url2.Port, url2.Path, Url.DEFAULT_TELNETS_PORT);
+                    connection.m_Name = BuildTelnetDescription("tn5250s", parsedUrl.Host, parsedUrl.Port, parsedUrl.Path, Url.DEFAULT_TELNETS_PORT);
                     connection.ConnectionType = ConnectionTypes.Tcpip;
-                    connection.m_Tcpip.sTelnetSPort = (ushort)url2.Port;
+                    connection.m_Tcpip.sTelnetSPort = (ushort)parsedUrl.Port;
                     connection.m_Tcpip.iDeviceType = 0;
                     // A secure scheme turns on security for FTP, telnet, central, RPC and sign-on
                     // together. DRDA and OpenLook keep their defaults.
@@ -1410,15 +1410,15 @@ namespace ixrinia.Communications
                     connection.m_Tcpip.bSignonSecure = true;
                     break;
                 case UrlScheme.Nl5250:
-                    connection.m_Name = BuildTelnetDescription("nl5250", url2.Host, url2.Port, url2.Path, Url.DEFAULT_TELNET_PORT);
+                    connection.m_Name = BuildTelnetDescription("nl5250", parsedUrl.Host, parsedUrl.Port, parsedUrl.Path, Url.DEFAULT_TELNET_PORT);
                     connection.ConnectionType = ConnectionTypes.Tcpip;
-                    connection.m_Tcpip.sTelnetPort = (ushort)url2.Port;
+                    connection.m_Tcpip.sTelnetPort = (ushort)parsedUrl.Port;
                     connection.m_Tcpip.iDeviceType = 0;
                     break;
                 case UrlScheme.Nl5250s:
-                    connection.m_Name = BuildTelnetDescription("nl5250s", url2.Host, url2.Port, url2.Path, Url.DEFAULT_TELNETS_PORT);
+                    connection.m_Name = BuildTelnetDescription("nl5250s", parsedUrl.Host, parsedUrl.Port, parsedUrl.Path, Url.DEFAULT_TELNETS_PORT);
                     connection.ConnectionType = ConnectionTypes.Tcpip;
-                    connection.m_Tcpip.sTelnetSPort = (ushort)url2.Port;
+                    connection.m_Tcpip.sTelnetSPort = (ushort)parsedUrl.Port;
                     connection.m_Tcpip.iDeviceType = 0;
                     connection.m_Tcpip.bFTPSecure = true;
                     connection.m_Tcpip.bTelnetSecure = true;
@@ -1427,15 +1427,15 @@ namespace ixrinia.Communications
                     connection.m_Tcpip.bSignonSecure = true;
                     break;
                 case UrlScheme.Tn3270:
-                    connection.m_Name = BuildTelnetDescription("tn3270", url2.Host, url2.Port, url2.Path, Url.DEFAULT_TELNET_PORT);
+                    connection.m_Name = BuildTelnetDescription("tn3270", parsedUrl.Host, parsedUrl.Port, parsedUrl.Path, Url.DEFAULT_TELNET_PORT);
                     connection.m_ConnectionType = ConnectionTypes.Tcpip;
-                    connection.m_Tcpip.sTelnetPort = (ushort)url2.Port;
+                    connection.m_Tcpip.sTelnetPort = (ushort)parsedUrl.Port;
                     connection.m_Tcpip.iDeviceType = 3;
                     break;
                 case UrlScheme.Tn3270s:
-                    connection.m_Name = BuildTelnetDescription("tn3270s", url2.Host, url2.Port, url2.Path, Url.DEFAULT_TELNETS_PORT);
+                    connection.m_Name = BuildTelnetDescription("tn3270s", parsedUrl.Host, parsedUrl.Port, parsedUrl.Path, Url.DEFAULT_TELNETS_PORT);
                     connection.m_ConnectionType = ConnectionTypes.Tcpip;
-                    connection.m_Tcpip.sTelnetSPort = (ushort)url2.Port;
+                    connection.m_Tcpip.sTelnetSPort = (ushort)parsedUrl.Port;
                     connection.m_Tcpip.iDeviceType = 3;
                     connection.m_Tcpip.bFTPSecure = true;
                     connection.m_Tcpip.bTelnetSecure = true;
@@ -1444,15 +1444,15 @@ namespace ixrinia.Communications
                     connection.m_Tcpip.bSignonSecure = true;
                     break;
                 case UrlScheme.Nl3270:
-                    connection.m_Name = BuildTelnetDescription("nl3270", url2.Host, url2.Port, url2.Path, Url.DEFAULT_TELNET_PORT);
+                    connection.m_Name = BuildTelnetDescription("nl3270", parsedUrl.Host, parsedUrl.Port, parsedUrl.Path, Url.DEFAULT_TELNET_PORT);
                     connection.m_ConnectionType = ConnectionTypes.Tcpip;
-                    connection.m_Tcpip.sTelnetPort = (ushort)url2.Port;
+                    connection.m_Tcpip.sTelnetPort = (ushort)parsedUrl.Port;
                     connection.m_Tcpip.iDeviceType = 3;
                     break;
                 case UrlScheme.Nl3270s:
-                    connection.m_Name = BuildTelnetDescription("nl3270s", url2.Host, url2.Port, url2.Path, Url.DEFAULT_TELNETS_PORT);
+                    connection.m_Name = BuildTelnetDescription("nl3270s", parsedUrl.Host, parsedUrl.Port, parsedUrl.Path, Url.DEFAULT_TELNETS_PORT);
                     connection.m_ConnectionType = ConnectionTypes.Tcpip;
-                    connection.m_Tcpip.sTelnetSPort = (ushort)url2.Port;
+                    connection.m_Tcpip.sTelnetSPort = (ushort)parsedUrl.Port;
                     connection.m_Tcpip.iDeviceType = 3;
                     connection.m_Tcpip.bFTPSecure = true;
                     connection.m_Tcpip.bTelnetSecure = true;
@@ -1461,15 +1461,15 @@ namespace ixrinia.Communications
                     connection.m_Tcpip.bSignonSecure = true;
                     break;
                 case UrlScheme.Ftp:
-                    connection.m_Name = BuildProtocolDescription("ftp", url2.Host, url2.Port, Url.DEFAULT_FTP_PORT);
+                    connection.m_Name = BuildProtocolDescription("ftp", parsedUrl.Host, parsedUrl.Port, Url.DEFAULT_FTP_PORT);
                     connection.m_ConnectionType = ConnectionTypes.Tcpip;
-                    connection.m_Tcpip.sFTPPort = (ushort)url2.Port;
+                    connection.m_Tcpip.sFTPPort = (ushort)parsedUrl.Port;
                     connection.m_Tcpip.iDeviceType = 2;
                     break;
                 case UrlScheme.Ftps:
-                    connection.m_Name = BuildProtocolDescription("ftps", url2.Host, url2.Port, Url.DEFAULT_FTPS_PORT);
+                    connection.m_Name = BuildProtocolDescription("ftps", parsedUrl.Host, parsedUrl.Port, Url.DEFAULT_FTPS_PORT);
                     connection.m_ConnectionType = ConnectionTypes.Tcpip;
-                    connection.m_Tcpip.sFTPSPort = (ushort)url2.Port;
+                    connection.m_Tcpip.sFTPSPort = (ushort)parsedUrl.Port;
                     connection.m_Tcpip.iDeviceType = 2;
                     connection.m_Tcpip.bFTPSecure = true;
                     connection.m_Tcpip.bTelnetSecure = true;
@@ -1478,15 +1478,15 @@ namespace ixrinia.Communications
                     connection.m_Tcpip.bSignonSecure = true;
                     break;
                 case UrlScheme.Ddm:
-                    connection.m_Name = BuildProtocolDescription("ddm", url2.Host, url2.Port, Url.DEFAULT_DRDA_PORT);
+                    connection.m_Name = BuildProtocolDescription("ddm", parsedUrl.Host, parsedUrl.Port, Url.DEFAULT_DRDA_PORT);
                     connection.m_ConnectionType = ConnectionTypes.Tcpip;
-                    connection.m_Tcpip.sDRDAPort = (ushort)url2.Port;
+                    connection.m_Tcpip.sDRDAPort = (ushort)parsedUrl.Port;
                     connection.m_Tcpip.iDeviceType = 5;
                     break;
                 case UrlScheme.Ddms:
-                    connection.m_Name = BuildProtocolDescription("ddms", url2.Host, url2.Port, Url.DEFAULT_DRDAS_PORT);
+                    connection.m_Name = BuildProtocolDescription("ddms", parsedUrl.Host, parsedUrl.Port, Url.DEFAULT_DRDAS_PORT);
                     connection.m_ConnectionType = ConnectionTypes.Tcpip;
-                    connection.m_Tcpip.sDRDASPort = (ushort)url2.Port;
+                    connection.m_Tcpip.sDRDASPort = (ushort)parsedUrl.Port;
                     connection.m_Tcpip.iDeviceType = 5;
                     connection.m_Tcpip.bFTPSecure = true;
                     connection.m_Tcpip.bTelnetSecure = true;
@@ -1495,27 +1495,27 @@ namespace ixrinia.Communications
                     connection.m_Tcpip.bSignonSecure = true;
                     break;
                 case UrlScheme.Nl5250p:
-                    connection.m_Name = BuildProtocolDescription("nl5250p", url2.Host, url2.Port, Url.DEFAULT_TELNET_PORT);
+                    connection.m_Name = BuildProtocolDescription("nl5250p", parsedUrl.Host, parsedUrl.Port, Url.DEFAULT_TELNET_PORT);
                     connection.m_ConnectionType = ConnectionTypes.Tcpip;
-                    connection.m_Tcpip.sTelnetPort = (ushort)url2.Port;
+                    connection.m_Tcpip.sTelnetPort = (ushort)parsedUrl.Port;
                     connection.m_Tcpip.iDeviceType = 1;
                     // For printer schemes the URL path is the printer device name. It is also
                     // assigned to m_DeviceName further down.
-                    connection.m_Printer.device = url2.Path;
+                    connection.m_Printer.device = parsedUrl.Path;
                     break;
                 case UrlScheme.Nl5250ps:
                     // The description compares against the non-secure telnet default even though
                     // the port is stored in the secure telnet slot.
-                    connection.m_Name = BuildProtocolDescription("nl5250ps", url2.Host, url2.Port, Url.DEFAULT_TELNET_PORT);
+                    connection.m_Name = BuildProtocolDescription("nl5250ps", parsedUrl.Host, parsedUrl.Port, Url.DEFAULT_TELNET_PORT);
                     connection.m_ConnectionType = ConnectionTypes.Tcpip;
-                    connection.m_Tcpip.sTelnetSPort = (ushort)url2.Port;
+                    connection.m_Tcpip.sTelnetSPort = (ushort)parsedUrl.Port;
                     connection.m_Tcpip.iDeviceType = 1;
                     connection.m_Tcpip.bFTPSecure = true;
                     connection.m_Tcpip.bTelnetSecure = true;
                     connection.m_Tcpip.bCentralSecure = true;
                     connection.m_Tcpip.bRPCSecure = true;
                     connection.m_Tcpip.bSignonSecure = true;
-                    connection.m_Printer.device = url2.Path;
+                    connection.m_Printer.device = parsedUrl.Path;
                     break;
                 default:
                     return null;
@@ -1532,27 +1532,27 @@ namespace ixrinia.Communications
                     return null;
                 }
 
-                connection.m_Tcpip.address = url2.Host;
+                connection.m_Tcpip.address = parsedUrl.Host;
                 connection.m_Tcpip.addressEx = sAddress;
             }
 
             // The extra URL part must be exactly "case-sensitive", compared case-insensitively;
             // any other value leaves the flag unchanged.
-            if (!string.IsNullOrEmpty(url2.Extra) && url2.Extra.Equals("case-sensitive", StringComparison.OrdinalIgnoreCase))
+            if (!string.IsNullOrEmpty(parsedUrl.Extra) && parsedUrl.Extra.Equals("case-sensitive", StringComparison.OrdinalIgnoreCase))
             {
                 connection.CaseSensitivePassword = true;
             }
 
-            connection.m_DeviceName = url2.Path;
+            connection.m_DeviceName = parsedUrl.Path;
             // URL connections never use common credentials. Auto sign-on is turned on only when
             // the URL carries a user name.
             connection.m_UseCommonCredentials = false;
-            if (!string.IsNullOrEmpty(url2.Username))
+            if (!string.IsNullOrEmpty(parsedUrl.Username))
             {
                 connection.m_AutoSignon = true;
-                connection.m_Username = url2.Username;
-                connection.m_Password = url2.Password;
-                connection.m_PasswordConfirmation = url2.Password;
+                connection.m_Username = parsedUrl.Username;
+                connection.m_Password = parsedUrl.Password;
+                connection.m_PasswordConfirmation = parsedUrl.Password;
             }
 
             // This sets COF_TEMP, marking the connection as temporary. Serialize masks this bit
@@ -2826,13 +2826,13 @@ namespace ixrinia.Communications
                         }
                         case CP_GROUP:
                         {
-                            var text2 = propertyHeader.ReadText();
+                            var connectionName = propertyHeader.ReadText();
                             // An entry equal to this connection's own name, compared
                             // case-insensitively, is skipped, so a group never lists itself. This
                             // relies on CP_DESCRIPTION having been read earlier in the stream.
-                            if (string.Compare(text2, Name, StringComparison.OrdinalIgnoreCase) != 0)
+                            if (string.Compare(connectionName, Name, StringComparison.OrdinalIgnoreCase) != 0)
                             {
-                                m_Group.Connections.Add(text2);
+                                m_Group.Connections.Add(connectionName);
                             }
 
                             break;
@@ -3455,13 +3455,13 @@ namespace ixrinia.Communications
 
             if (m_ConnectionType == ConnectionTypes.Group)
             {
-                var xelement2 = new XElement("Groups");
+                var groupsElement = new XElement("Groups");
                 foreach (var value in Group)
                 {
-                    xelement2.Add(new XElement("Group", value));
+                    groupsElement.Add(new XElement("Group", value));
                 }
 
-                xelement.Add(xelement2);
+                xelement.Add(groupsElement);
                 // Groups stop here, mirroring the XML constructor, which reads only Groups for
                 // this type.
                 return xelement;
@@ -3497,14 +3497,14 @@ namespace ixrinia.Communications
             // therefore keeps the constructor's printer defaults.
             if (IsPrinterDevice)
             {
-                var xelement3 = new XElement("Printer", new XElement("Name", PrinterName),
+                var printerElement = new XElement("Printer", new XElement("Name", PrinterName),
                     new XElement("MSGQName", PrinterMessageQueueName),
                     new XElement("MSGQLib", PrinterMessageQueueLibrary), new XElement("HPT", UsePrinterHPT));
                 // Only the active printing mode's settings are written; the XML constructor
                 // likewise reads just one sub-element.
                 if (UsePrinterHPT)
                 {
-                    xelement3.Add(new XElement("HostPrintTransform", new XElement("Manufacturer", PrinterManufacturerMakeModel),
+                    printerElement.Add(new XElement("HostPrintTransform", new XElement("Manufacturer", PrinterManufacturerMakeModel),
                         new XElement("FontSize", PrinterFontSize), new XElement("FormFeed", PrinterFormFeed),
                         new XElement("PaperSource1", PrinterPaperSource1),
                         new XElement("PaperSource2", PrinterPaperSource2), new XElement("Envelope", PrinterEnvelope),
@@ -3514,7 +3514,7 @@ namespace ixrinia.Communications
                 }
                 else
                 {
-                    xelement3.Add(new XElement("SCS",
+                    printerElement.Add(new XElement("SCS",
                         new XElement("Paper", new XAttribute("size", PrinterPaperSize), new XAttribute("length", PrinterPaperLength),
                             new XAttribute("width", PrinterPaperWidth)),
                         new XElement("UseHostPaperSize", UsePrinterHostPaperSize),
@@ -3530,40 +3530,40 @@ namespace ixrinia.Communications
                             new XAttribute("fileType", PrinterFileType))));
                 }
 
-                xelement.Add(xelement3);
+                xelement.Add(printerElement);
             }
 
-            var xelement4 = new XElement("FTP", new XElement("Anonymous", FtpAnonymousSignon),
+            var ftpElement = new XElement("FTP", new XElement("Anonymous", FtpAnonymousSignon),
                 new XElement("Email", FtpEmailAddress), new XElement("Passive", FtpPassiveMode),
                 new XElement("InitialPath", FtpStartFolder), new XElement("AutoDownload", FtpAutoDownload));
-            var xelement5 = new XElement("ListFormats");
+            var listFormatsElement = new XElement("ListFormats");
             foreach (var ftpListFormat in m_FileTransfer.pListFormats)
             {
-                xelement5.Add(new XElement("ListFormat", new XAttribute("folder", ftpListFormat.FtpFolder),
+                listFormatsElement.Add(new XElement("ListFormat", new XAttribute("folder", ftpListFormat.FtpFolder),
                     new XAttribute("type", (int)ftpListFormat.FtpListFormatType)));
             }
 
-            xelement4.Add(xelement5);
-            var xelement6 = new XElement("Libraries");
+            ftpElement.Add(listFormatsElement);
+            var librariesElement = new XElement("Libraries");
             foreach (var ftpLibrary in m_FileTransfer.pLibraries)
             {
-                xelement6.Add(new XElement("Library", ftpLibrary.Library));
+                librariesElement.Add(new XElement("Library", ftpLibrary.Library));
             }
 
-            xelement4.Add(xelement6);
-            xelement.Add(xelement4);
+            ftpElement.Add(librariesElement);
+            xelement.Add(ftpElement);
             xelement.Add(new XElement("Regional", new XElement("Locale", Locale), new XElement("NLV", NLV),
                 new XElement("CCSID", HostCodePage), new XElement("Calendar", Calendar),
                 new XElement("DateFormat", DateFormat), new XElement("NumericFormat", NumericFormat),
                 new XElement("Symbols", new XAttribute("decimal", DecimalSymbol), new XAttribute("thousand", ThousandsSymbol),
                     new XAttribute("negative", NegativeSymbol), new XAttribute("currency", CurrencySymbol))));
 
-            var xelement7 = new XElement("Signon", new XElement("UseCommon", UseCommonCredentials),
+            var signonElement = new XElement("Signon", new XElement("UseCommon", UseCommonCredentials),
                 new XElement("UseKerberos", UseKerberos), new XElement("AutoSignon", AutoSignon),
                 new XElement("CaseSensitive", CaseSensitivePassword));
             if (!string.IsNullOrEmpty(Username))
             {
-                xelement7.Add(new XElement("Username", Username));
+                signonElement.Add(new XElement("Username", Username));
             }
 
             // The password is stored encoded; the constructor decodes it and sets the confirmation
@@ -3572,10 +3572,10 @@ namespace ixrinia.Communications
             {
                 var text = Password;
                 Crypt.EncodePassword(ref text);
-                xelement7.Add(new XElement("Password", text));
+                signonElement.Add(new XElement("Password", text));
             }
 
-            xelement.Add(xelement7);
+            xelement.Add(signonElement);
             return xelement;
         }
 
@@ -3832,11 +3832,11 @@ namespace ixrinia.Communications
         /// <remarks></remarks>
         public void DeleteFtpLibrary(string ftpLibrary)
         {
-            foreach (var ftpLibrary2 in m_FileTransfer.pLibraries)
+            foreach (var library in m_FileTransfer.pLibraries)
             {
-                if (string.CompareOrdinal(ftpLibrary2.Library, ftpLibrary) == 0)
+                if (string.CompareOrdinal(library.Library, ftpLibrary) == 0)
                 {
-                    m_FileTransfer.pLibraries.Remove(ftpLibrary2);
+                    m_FileTransfer.pLibraries.Remove(library);
                     // The return right after Remove keeps the foreach from continuing over a list
                     // that has just changed.
                     return;
