@@ -93,20 +93,20 @@ namespace ixrinia.Communications
       cancelToken.ThrowIfCancellationRequested();
       HostDataStreamUpdate dataStreamUpdate = await InnerUpdatedAsync(cancelToken, GetRemainingTime(timeOffset)).ConfigureAwait(false);
       var tuple = TranslateWhatsUpdated(dataStreamUpdate.WhatsUpdated);
-      PsState item1 = tuple.Item1;
-      OiaState item2 = tuple.Item2;
+      PsState psState = tuple.Item1;
+      OiaState oiaState = tuple.Item2;
       
       lock (LockObject)
       {
         cancelToken.ThrowIfCancellationRequested();
-        if (item1 == PsState.NotChanged && item2 == OiaState.NotChanged)
+        if (psState == PsState.NotChanged && oiaState == OiaState.NotChanged)
         {
           // With neither the screen nor the status line changed, only the busy bit of the status
           // is refreshed; setting or clearing bit value 64 keeps every other status flag as the
           // host reported it.
           bool busy = IsHostBusy || Host.NonBusyKeySent;
           m_CommsApiLogger.Trace($"DisplayHostSession.AlteredAsync: No PS or OIA. Returning {busy}");
-          return new HostScreenDataQueueEntry(item1, item2, busy ? (StatusIndicators)((short)dataStreamUpdate.Status | 64) : (StatusIndicators)((short)dataStreamUpdate.Status & -65));
+          return new HostScreenDataQueueEntry(psState, oiaState, busy ? (StatusIndicators)((short)dataStreamUpdate.Status | 64) : (StatusIndicators)((short)dataStreamUpdate.Status & -65));
         }
         
         m_Cursor = Host.Cursor;
@@ -118,11 +118,11 @@ namespace ixrinia.Communications
         if (m_HasOutstandingPSUpdates && state == SessionState.NotBusy)
         {
           m_CommsApiLogger.Info("DisplayHostSession.AlteredAsync: Has outstanding PS changes and is not busy");
-          item1 = PsState.Changed;
-          item2 = OiaState.Changed;
+          psState = PsState.Changed;
+          oiaState = OiaState.Changed;
           m_HasOutstandingPSUpdates = false;
         }
-        else if (item1 == PsState.Changed && state == SessionState.Busy)
+        else if (psState == PsState.Changed && state == SessionState.Busy)
         {
           m_CommsApiLogger.Info("DisplayHostSession.AlteredAsync: Flagging outstanding PS changes as host is busy");
           m_HasOutstandingPSUpdates = true;
@@ -130,10 +130,10 @@ namespace ixrinia.Communications
 
         // A status-line-only change is returned without copying screen data, but not while a
         // held-back screen change is pending, so listeners never see a stale screen as current.
-        if (item2 == OiaState.Changed && item1 != PsState.Changed && !m_HasOutstandingPSUpdates)
+        if (oiaState == OiaState.Changed && psState != PsState.Changed && !m_HasOutstandingPSUpdates)
         {
           m_CommsApiLogger.Trace($"DisplayHostSession.AlteredAsync: Returning OIA Update {state}");
-          return new HostScreenDataQueueEntry((HostScreenData)null, item1, item2, status);
+          return new HostScreenDataQueueEntry((HostScreenData)null, psState, oiaState, status);
         }
         
         HostScreenData screenData = Host.ScreenData;
@@ -141,7 +141,7 @@ namespace ixrinia.Communications
         // moment the screen was copied.
         state = !IsHostBusy ? SessionState.NotBusy : SessionState.Busy;
         status = state == SessionState.Busy ? (StatusIndicators)((short)dataStreamUpdate.Status | 64) : (StatusIndicators)((short)dataStreamUpdate.Status & -65);
-        HostScreenDataQueueEntry insert = new HostScreenDataQueueEntry(screenData, item1, item2, status);
+        HostScreenDataQueueEntry insert = new HostScreenDataQueueEntry(screenData, psState, oiaState, status);
         m_CommsApiLogger.Trace($"DisplayHostSession.AlteredAsync: Retrieving screen data (PS={insert.PsState}, OIA={insert.OiaState}, Busy={state})");
         
         // Intermediate screens are returned at once unless the preferences ask to suppress them
@@ -180,26 +180,26 @@ namespace ixrinia.Communications
 
     private static (PsState, OiaState) TranslateWhatsUpdated(WhatsUpdated whatsUpdated)
     {
-      PsState item1 = PsState.NotChanged;
-      OiaState item2 = OiaState.NotChanged;
+      PsState psState = PsState.NotChanged;
+      OiaState oiaState = OiaState.NotChanged;
       switch (whatsUpdated)
       {
         case WhatsUpdated.BOTHUPDATED:
-          item1 = PsState.Changed;
-          item2 = OiaState.Changed;
+          psState = PsState.Changed;
+          oiaState = OiaState.Changed;
           break;
         case WhatsUpdated.PSUPDATED:
-          item1 = PsState.Changed;
+          psState = PsState.Changed;
           break;
         case WhatsUpdated.OIAUPDATED:
-          item2 = OiaState.Changed;
+          oiaState = OiaState.Changed;
           break;
         default:
-          item1 = PsState.NotChanged;
-          item2 = OiaState.NotChanged;
+          psState = PsState.NotChanged;
+          oiaState = OiaState.NotChanged;
           break;
       }
-      return (item1, item2);
+      return (psState, oiaState);
     }
 
     private Task<HostDataStreamUpdate> UpdatedTask { get; set; }

@@ -1105,7 +1105,7 @@ namespace ixrinia.Communications
         private unsafe bool createField(byte* buf, int len, byte fa, byte efa_gr, byte efa_fg, [MarshalAs(UnmanagedType.U1)] bool allowDbcs)
         {
             int fieldnum;
-            byte c80;
+            byte attribute5250;
             int shiftEdit;
             int bypass;
             using (new HostDataStreamBase.Lock(this))
@@ -1113,7 +1113,7 @@ namespace ixrinia.Communications
                 FieldFormatWordStruct fmtDef = default(FieldFormatWordStruct);
                 FieldControlWordStruct ctlDef = default(FieldControlWordStruct);
                 SenseErrorCode senseError = default(SenseErrorCode);
-                c80 = ((byte)(this.convertAttributeTo5250(fa, efa_gr, efa_fg)));
+                attribute5250 = ((byte)(this.convertAttributeTo5250(fa, efa_gr, efa_fg)));
                 if (((fa & 16) == 0))
                 {
                     shiftEdit = 0;
@@ -1142,8 +1142,8 @@ namespace ixrinia.Communications
                 fmtDef.MakeUpperCase = 0;
                 fmtDef.FieldExitRequired = 0;
                 fmtDef.AutoEnter = 0;
-                fieldnum = this.addField(fmtDef, ((uint)((this.m_iWritepos + 1))), 1, c80, ref senseError);
-                this.writec(c80);
+                fieldnum = this.addField(fmtDef, ((uint)((this.m_iWritepos + 1))), 1, attribute5250, ref senseError);
+                this.writec(attribute5250);
                 if ((fieldnum == -1))
                 {
                     return false;

@@ -130,64 +130,64 @@ namespace ixrinia.Communications
         {
             uint windowAttr = 0x500000U;
 
-            int index2;
-            for (index2 = (int)CalculateOffset(iStartCol, iRow); index2 >= 0 && !HasAttribute(index2, HostAttributes.Attribute); --index2)
+            int attrOffset;
+            for (attrOffset = (int)CalculateOffset(iStartCol, iRow); attrOffset >= 0 && !HasAttribute(attrOffset, HostAttributes.Attribute); --attrOffset)
                 ;
-            if (index2 >= 0)
-                windowAttr = m_PS[index2];
+            if (attrOffset >= 0)
+                windowAttr = m_PS[attrOffset];
             int length = strMatch.Length;
             int[] jumpTable = CreateSearchJumpTable(strMatch, length);
-            uint pos = CalculateOffset(iStartCol, iRow);
-            uint num = CalculateOffset(iEndCol, iRow);
-            int index1 = 0;
-            uint index3 = pos;
-            while (index3 <= num)
+            uint startOffset = CalculateOffset(iStartCol, iRow);
+            uint endOffset = CalculateOffset(iEndCol, iRow);
+            int matchIndex = 0;
+            uint offset = startOffset;
+            while (offset <= endOffset)
             {
-                while (index1 > -1)
+                while (matchIndex > -1)
                 {
-                    uint scrAttr = m_PS[index3];
+                    uint scrAttr = m_PS[offset];
                     bool flag;
                     if (HasAttribute(new HostAttribute(scrAttr), HostAttributes.Attribute))
                     {
                         windowAttr = scrAttr;
-                        flag = strMatch[index1] == (HasAttribute(new HostAttribute(scrAttr), HostAttributes.Protected) ? ScreenIDCharacters.IDC_PROTATTR : ScreenIDCharacters.IDC_ENTRYATTR);
+                        flag = strMatch[matchIndex] == (HasAttribute(new HostAttribute(scrAttr), HostAttributes.Protected) ? ScreenIDCharacters.IDC_PROTATTR : ScreenIDCharacters.IDC_ENTRYATTR);
                     }
                     else
-                        flag = HasAttribute(new HostAttribute(windowAttr), HostAttributes.Protected) ? strMatch[index1] == HostHelper.PS_CHAR(scrAttr) : strMatch[index1] == ScreenIDCharacters.IDC_ENTRYCHAR;
+                        flag = HasAttribute(new HostAttribute(windowAttr), HostAttributes.Protected) ? strMatch[matchIndex] == HostHelper.PS_CHAR(scrAttr) : strMatch[matchIndex] == ScreenIDCharacters.IDC_ENTRYCHAR;
                     if (flag)
                         break;
-                    index1 = jumpTable[index1];
+                    matchIndex = jumpTable[matchIndex];
                 }
-                ++index1;
-                ++index3;
-                if (index1 >= length)
-                    return CalculatePoint(index3 - (uint)index1).Column;
+                ++matchIndex;
+                ++offset;
+                if (matchIndex >= length)
+                    return CalculatePoint(offset - (uint)matchIndex).Column;
             }
             return -1;
         }
 
         public void SetText(int column, int row, string text)
         {
-            int num1 = row * Columns + column;
-            int num2 = Rows * Columns;
-            int index1 = 0;
-            int index2 = num1;
-            while (index1 < text.Length && index2 < num2)
+            int start = row * Columns + column;
+            int end = Rows * Columns;
+            int textIndex = 0;
+            int offset = start;
+            while (textIndex < text.Length && offset < end)
             {
-                uint num3 = this[index2] & 4294901760U;
-                this[index2++] = num3 | (uint)text[index1++];
+                uint attributes = this[offset] & 4294901760U;
+                this[offset++] = attributes | (uint)text[textIndex++];
             }
         }
 
         public string GetText(int column, int row, int length)
         {
             char[] chArray = new char[length];
-            int num1 = 0;
-            int num2 = (int)CalculateOffset(column, row);
-            for (int index = num2; index < num2 + length; ++index)
+            int charIndex = 0;
+            int start = (int)CalculateOffset(column, row);
+            for (int index = start; index < start + length; ++index)
             {
-                chArray[num1] = Char(index);
-                ++num1;
+                chArray[charIndex] = Char(index);
+                ++charIndex;
             }
             return new string(chArray);
         }
@@ -221,26 +221,26 @@ namespace ixrinia.Communications
             textWriter.WriteLine("   {0}", "          1         2         3         4         5         6         7         8         9         0         1         2         3 ".Substring(0, Columns));
             textWriter.WriteLine("   {0}", "012345678901234567890123456789012345678901234567890123456789012345678901234567890123456789012345678901234567890123456789012345678901".Substring(0, Columns));
             textWriter.WriteLine("  ┌{0}┐", new string('─', Columns));
-            for (int index1 = 0; index1 < Rows; ++index1)
+            for (int row = 0; row < Rows; ++row)
             {
                 var builder = new System.Text.StringBuilder();
-                for (int index2 = 0; index2 < Columns; ++index2)
+                for (int column = 0; column < Columns; ++column)
                 {
-                    int index3 = (int)CalculateOffset(index2, index1);
-                    if (((int)m_PS[index3] & 1048576) == 1048576)
+                    int offset = (int)CalculateOffset(column, row);
+                    if (((int)m_PS[offset] & 1048576) == 1048576)
                     {
-                        if (((int)m_PS[index3] & 4194304) == 4194304)
+                        if (((int)m_PS[offset] & 4194304) == 4194304)
                             builder.Append('◘');
                         else
                             builder.Append('◙');
                     }
-                    else if (((int)m_PS[index3] & int.MinValue) == int.MinValue)
+                    else if (((int)m_PS[offset] & int.MinValue) == int.MinValue)
                         builder.Append('░');
-                    else if (((int)m_PS[index3] & 1073741824) == 1073741824)
+                    else if (((int)m_PS[offset] & 1073741824) == 1073741824)
                         builder.Append('◦');
                     else
                     {
-                        char ch = HostHelper.PS_CHAR(m_PS[index3]);
+                        char ch = HostHelper.PS_CHAR(m_PS[offset]);
                         if (ch != '\uFFFE')
                         {
                             if (ch != '\uFFFF')
@@ -249,10 +249,10 @@ namespace ixrinia.Communications
                                     ch = ' ';
                                 if ((int)ch == 32)
                                 {
-                                    if (((int)m_PS[index3] & 33554432) == 33554432)
+                                    if (((int)m_PS[offset] & 33554432) == 33554432)
                                         ch = '░';
                                 }
-                                else if (((int)m_PS[index3] & 2097152) != 2097152)
+                                else if (((int)m_PS[offset] & 2097152) != 2097152)
                                     ch = '●';
                                 builder.Append(ch);
                             }
@@ -263,7 +263,7 @@ namespace ixrinia.Communications
                             builder.Append('«');
                     }
                 }
-                textWriter.WriteLine("{0,2}│{1}│", index1, builder.ToString());
+                textWriter.WriteLine("{0,2}│{1}│", row, builder.ToString());
             }
             textWriter.WriteLine("  └{0}┘", new string('─', Columns));
             textWriter.Flush();
