@@ -106,12 +106,12 @@ namespace ixrinia.Communications
           // host reported it.
           bool busy = IsHostBusy || Host.NonBusyKeySent;
           m_CommsApiLogger.Trace($"DisplayHostSession.AlteredAsync: No PS or OIA. Returning {busy}");
-          return new HostScreenDataQueueEntry(psState, oiaState, busy ? (StatusIndicators)((short)dataStreamUpdate.Status | 64) : (StatusIndicators)((short)dataStreamUpdate.Status & -65));
+          return new HostScreenDataQueueEntry(psState, oiaState, busy ? dataStreamUpdate.Status | StatusIndicators.Busy : dataStreamUpdate.Status & ~StatusIndicators.Busy);
         }
         
         m_Cursor = Host.Cursor;
         SessionState state = !IsHostBusy ? SessionState.NotBusy : SessionState.Busy;
-        var status = state == SessionState.Busy ? (StatusIndicators)((short)dataStreamUpdate.Status | 64) : (StatusIndicators)((short)dataStreamUpdate.Status & -65);
+        var status = state == SessionState.Busy ? dataStreamUpdate.Status | StatusIndicators.Busy : dataStreamUpdate.Status & ~StatusIndicators.Busy;
         // A screen change that arrived while the host was busy is held back; once the host is no
         // longer busy it is released as a full change of both screen and status line, even when
         // this update changed nothing on the screen.
@@ -140,7 +140,7 @@ namespace ixrinia.Communications
         // Busy state is read again after taking the screen data so the entry's status matches the
         // moment the screen was copied.
         state = !IsHostBusy ? SessionState.NotBusy : SessionState.Busy;
-        status = state == SessionState.Busy ? (StatusIndicators)((short)dataStreamUpdate.Status | 64) : (StatusIndicators)((short)dataStreamUpdate.Status & -65);
+        status = state == SessionState.Busy ? dataStreamUpdate.Status | StatusIndicators.Busy : dataStreamUpdate.Status & ~StatusIndicators.Busy;
         HostScreenDataQueueEntry insert = new HostScreenDataQueueEntry(screenData, psState, oiaState, status);
         m_CommsApiLogger.Trace($"DisplayHostSession.AlteredAsync: Retrieving screen data (PS={insert.PsState}, OIA={insert.OiaState}, Busy={state})");
         

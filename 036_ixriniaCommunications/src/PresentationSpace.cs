@@ -227,16 +227,16 @@ namespace ixrinia.Communications
                 for (int column = 0; column < Columns; ++column)
                 {
                     int offset = (int)CalculateOffset(column, row);
-                    if (((int)m_PS[offset] & 1048576) == 1048576)
+                    if (HasAttribute(offset, HostAttributes.Attribute))
                     {
-                        if (((int)m_PS[offset] & 4194304) == 4194304)
+                        if (HasAttribute(offset, HostAttributes.Protected))
                             builder.Append('◘');
                         else
                             builder.Append('◙');
                     }
-                    else if (((int)m_PS[offset] & int.MinValue) == int.MinValue)
+                    else if (HasAttribute(offset, HostAttributes.NoData))
                         builder.Append('░');
-                    else if (((int)m_PS[offset] & 1073741824) == 1073741824)
+                    else if (HasAttribute(offset, HostAttributes.NullByte))
                         builder.Append('◦');
                     else
                     {
@@ -249,10 +249,10 @@ namespace ixrinia.Communications
                                     ch = ' ';
                                 if ((int)ch == 32)
                                 {
-                                    if (((int)m_PS[offset] & 33554432) == 33554432)
+                                    if (HasAttribute(offset, HostAttributes.Reverse))
                                         ch = '░';
                                 }
-                                else if (((int)m_PS[offset] & 2097152) != 2097152)
+                                else if (!HasAttribute(offset, HostAttributes.Display))
                                     ch = '●';
                                 builder.Append(ch);
                             }
