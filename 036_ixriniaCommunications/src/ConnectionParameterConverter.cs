@@ -184,7 +184,7 @@ namespace ixrinia.Communications
       string[] values = (value ?? String.Empty).Split('|');  // split into separate strings
 
       // Setting iValue to be blank in case nothing gets caught in the loop below.
-      iValue = ((Int32)0);
+      iValue = 0;
       
       // Each '|' part is looked up on its own and unknown parts are skipped. For example, "Read |
       // Write" gives 1|2 = 3, and "Read|Bogus" gives 1.
@@ -435,7 +435,7 @@ namespace ixrinia.Communications
       }
 
       /* check iValue to make sure it is correct */
-      iValue = (Int32)ValidateParameter(name, iValue);
+      iValue = ValidateParameter(name, iValue);
 
       return iValue;
     }

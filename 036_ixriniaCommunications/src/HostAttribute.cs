@@ -84,7 +84,7 @@ namespace ixrinia.Communications
             }
             set
             {
-              this.AttributeBits = (this.AttributeBits & (uint)~HOST_ATTRIBUTE_CHAR_MASK) | value;
+              this.AttributeBits = (this.AttributeBits & ~HOST_ATTRIBUTE_CHAR_MASK) | value;
             }
         
         }
@@ -100,7 +100,7 @@ namespace ixrinia.Communications
             set
             {
                 //clear color bits
-                this.AttributeBits = this.AttributeBits & ~(uint)HOST_ATTRIBUTE_COLOR_MASK;
+                this.AttributeBits = this.AttributeBits & ~HOST_ATTRIBUTE_COLOR_MASK;
                 // Shift binds tighter than |, so this ORs value << 16. Values above 7 spill into
                 // the flag bits above the colour field.
                 this.AttributeBits = this.AttributeBits  | (uint)(ushort)value << 16;
@@ -111,15 +111,15 @@ namespace ixrinia.Communications
         {
             get
             {
-                return ((this.AttributeBits & PS_ATTRIB_NUM) == (uint)PS_ATTRIB_NUM);
+                return ((this.AttributeBits & PS_ATTRIB_NUM) == PS_ATTRIB_NUM);
             }
 
             set
             {
                 if (value == true)
-                    this.AttributeBits = this.AttributeBits | (uint)PS_ATTRIB_NUM;
+                    this.AttributeBits = this.AttributeBits | PS_ATTRIB_NUM;
                 else
-                    this.AttributeBits = this.AttributeBits & (uint)~PS_ATTRIB_NUM;
+                    this.AttributeBits = this.AttributeBits & ~PS_ATTRIB_NUM;
             }
         }
 
@@ -127,15 +127,15 @@ namespace ixrinia.Communications
         {
             get
             {
-                return ((this.AttributeBits & PS_BLINK) == (uint)PS_BLINK);
+                return ((this.AttributeBits & PS_BLINK) == PS_BLINK);
             }
 
             set
             {
                 if (value == true)
-                    this.AttributeBits = this.AttributeBits | (uint)PS_BLINK;
+                    this.AttributeBits = this.AttributeBits | PS_BLINK;
                 else
-                    this.AttributeBits = this.AttributeBits & (uint)~PS_BLINK;
+                    this.AttributeBits = this.AttributeBits & ~PS_BLINK;
 
             }
         }
@@ -150,14 +150,14 @@ namespace ixrinia.Communications
                     (this.Color == HostColors.Yellow || this.Color == HostColors.Cyan))
                     return true;
 
-                return ((this.AttributeBits & PS_COL_SEP) == (uint)PS_COL_SEP);    
+                return ((this.AttributeBits & PS_COL_SEP) == PS_COL_SEP);    
             }
             set
             {
                 if (value == true)
-                    this.AttributeBits |= (uint)PS_COL_SEP;
+                    this.AttributeBits |= PS_COL_SEP;
                 else
-                    this.AttributeBits &= (uint)~PS_COL_SEP;
+                    this.AttributeBits &= ~PS_COL_SEP;
 
             }
         }
@@ -166,15 +166,15 @@ namespace ixrinia.Communications
         {
             get
             {
-                return ((this.AttributeBits & PS_DBCS_GRPH) == (uint)PS_DBCS_GRPH);
+                return ((this.AttributeBits & PS_DBCS_GRPH) == PS_DBCS_GRPH);
             }
 
             set
             {
                 if (value == true)
-                    this.AttributeBits = this.AttributeBits | (uint)PS_DBCS_GRPH;
+                    this.AttributeBits = this.AttributeBits | PS_DBCS_GRPH;
                 else
-                    this.AttributeBits = this.AttributeBits & (uint)~PS_DBCS_GRPH;
+                    this.AttributeBits = this.AttributeBits & ~PS_DBCS_GRPH;
 
             }
         }
@@ -184,15 +184,15 @@ namespace ixrinia.Communications
             get
             {
                 // True when the PS_NON_DSP bit is set, as the code reads the bit directly.
-                return ((this.AttributeBits & PS_NON_DSP) == (uint)PS_NON_DSP);
+                return ((this.AttributeBits & PS_NON_DSP) == PS_NON_DSP);
             }
 
             set
             {
                 if (value == true)
-                    this.AttributeBits = this.AttributeBits | (uint)PS_NON_DSP;
+                    this.AttributeBits = this.AttributeBits | PS_NON_DSP;
                 else
-                    this.AttributeBits = this.AttributeBits & (uint)~PS_NON_DSP;
+                    this.AttributeBits = this.AttributeBits & ~PS_NON_DSP;
 
             }
         }
@@ -201,15 +201,15 @@ namespace ixrinia.Communications
         {
             get
             {
-                return ((this.AttributeBits & PS_HI_INTENSITY) == (uint)PS_HI_INTENSITY);
+                return ((this.AttributeBits & PS_HI_INTENSITY) == PS_HI_INTENSITY);
             }
 
             set
             {
                 if (value == true)
-                    this.AttributeBits = this.AttributeBits | (uint)PS_HI_INTENSITY;
+                    this.AttributeBits = this.AttributeBits | PS_HI_INTENSITY;
                 else
-                    this.AttributeBits = this.AttributeBits & (uint)~PS_HI_INTENSITY;
+                    this.AttributeBits = this.AttributeBits & ~PS_HI_INTENSITY;
 
             }
         }
@@ -218,15 +218,15 @@ namespace ixrinia.Communications
         {
             get
             {
-                return ((this.AttributeBits & PS_NODATA) == (uint)PS_NODATA);
+                return ((this.AttributeBits & PS_NODATA) == PS_NODATA);
             }
 
             set
             {
                 if (value == true)
-                    this.AttributeBits = this.AttributeBits | (uint)PS_NODATA;
+                    this.AttributeBits = this.AttributeBits | PS_NODATA;
                 else
-                    this.AttributeBits = this.AttributeBits & (uint)~PS_NODATA;
+                    this.AttributeBits = this.AttributeBits & ~PS_NODATA;
 
             }
         }
@@ -235,15 +235,15 @@ namespace ixrinia.Communications
         {
             get
             {
-                return ((this.AttributeBits & PS_NULLVALUE) == (uint)PS_NULLVALUE);
+                return ((this.AttributeBits & PS_NULLVALUE) == PS_NULLVALUE);
             }
 
             set
             {
                 if (value == true)
-                    this.AttributeBits = this.AttributeBits | (uint)PS_NULLVALUE;
+                    this.AttributeBits = this.AttributeBits | PS_NULLVALUE;
                 else
-                    this.AttributeBits = this.AttributeBits & (uint)~PS_NULLVALUE;
+                    this.AttributeBits = this.AttributeBits & ~PS_NULLVALUE;
 
             }
         }
@@ -252,16 +252,16 @@ namespace ixrinia.Communications
         {
             get
             {
-                return ((this.AttributeBits & PS_PROTECT_EOF) == (uint)PS_PROTECT_EOF);
+                return ((this.AttributeBits & PS_PROTECT_EOF) == PS_PROTECT_EOF);
             }
 
             set
             {
                 
                 if (value == true)
-                    this.AttributeBits = this.AttributeBits | (uint)PS_PROTECT_EOF;
+                    this.AttributeBits = this.AttributeBits | PS_PROTECT_EOF;
                 else
-                    this.AttributeBits = this.AttributeBits & (uint)~PS_PROTECT_EOF;
+                    this.AttributeBits = this.AttributeBits & ~PS_PROTECT_EOF;
 
             }
         }
@@ -270,15 +270,15 @@ namespace ixrinia.Communications
         {
             get
             {
-                return ((this.AttributeBits & PS_REVERSE_IMAGE) == (uint)PS_REVERSE_IMAGE);
+                return ((this.AttributeBits & PS_REVERSE_IMAGE) == PS_REVERSE_IMAGE);
             }
 
             set
             {
                 if (value == true)
-                    this.AttributeBits = this.AttributeBits | (uint)PS_REVERSE_IMAGE;
+                    this.AttributeBits = this.AttributeBits | PS_REVERSE_IMAGE;
                 else
-                    this.AttributeBits = this.AttributeBits & (uint)~PS_REVERSE_IMAGE;
+                    this.AttributeBits = this.AttributeBits & ~PS_REVERSE_IMAGE;
 
             }
         }
@@ -287,15 +287,15 @@ namespace ixrinia.Communications
         {
             get
             {
-                return ((this.AttributeBits & PS_UNDERLINE) == (uint)PS_UNDERLINE);
+                return ((this.AttributeBits & PS_UNDERLINE) == PS_UNDERLINE);
             }
 
             set
             {
                 if (value == true)
-                    this.AttributeBits = this.AttributeBits | (uint)PS_UNDERLINE;
+                    this.AttributeBits = this.AttributeBits | PS_UNDERLINE;
                 else
-                    this.AttributeBits = this.AttributeBits & (uint)~PS_UNDERLINE;
+                    this.AttributeBits = this.AttributeBits & ~PS_UNDERLINE;
 
             }
         }
@@ -304,15 +304,15 @@ namespace ixrinia.Communications
         {
             get
             {
-                return ((this.AttributeBits & PS_UNICODE) == (uint)PS_UNICODE);
+                return ((this.AttributeBits & PS_UNICODE) == PS_UNICODE);
             }
 
             set
             {
                 if (value == true)
-                    this.AttributeBits = this.AttributeBits | (uint)PS_UNICODE;
+                    this.AttributeBits = this.AttributeBits | PS_UNICODE;
                 else
-                    this.AttributeBits = this.AttributeBits & (uint)~PS_UNICODE;
+                    this.AttributeBits = this.AttributeBits & ~PS_UNICODE;
 
             }
         }

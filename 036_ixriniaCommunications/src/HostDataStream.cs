@@ -1150,7 +1150,7 @@ namespace ixrinia.Communications
         /// <returns></returns>
         protected uint MAKELONG(uint low, uint high)    // make a word
         {
-            return (((uint)low) & 0xffff) | ((((uint)high) & 0xffff) << 16);
+            return (low & 0xffff) | ((high & 0xffff) << 16);
         }
 
         /// <summary>
@@ -1327,7 +1327,7 @@ namespace ixrinia.Communications
                 if (m_FTHeader.ucFirstField == 0)               // if first field not defined
                     return (iFld >= (m_fft.Count - 1) ? -1 : (iFld + 1));
                 else
-                    return (int)m_fft.NextFieldInSequence(iFld);
+                    return m_fft.NextFieldInSequence(iFld);
             }
         }
 
@@ -2048,7 +2048,7 @@ namespace ixrinia.Communications
             // An argument of -1 means "use the current cursor", so position -1 itself cannot be
             // queried.
             lock (m_LockObject)
-                return iPos == -1 ? (int)m_fft.Fld((uint)getCursor()) : (int)m_fft.Fld((uint)iPos);
+                return iPos == -1 ? m_fft.Fld((uint)getCursor()) : m_fft.Fld((uint)iPos);
         }
 
         /// <summary>
@@ -2164,7 +2164,7 @@ namespace ixrinia.Communications
                         else
                         {
                             if ((fldnum = FftGetNextSequenceFld(fldnum)) == (-1))
-                                fldnum = (int)m_fft.FirstInputField();
+                                fldnum = m_fft.FirstInputField();
                         }
                     }
                     while (fldnum != firstfield && ffw.Bypass != 0);   // until we've done em all or find an input

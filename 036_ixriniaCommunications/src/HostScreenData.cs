@@ -722,7 +722,7 @@ namespace ixrinia.Communications
 
             for (int i = 0; i < iLen; i++)
             {
-                char c = (char)m_PS.Char(dwOffset + i);
+                char c = m_PS.Char(dwOffset + i);
 
                 // An empty cell reads as a space. The 0xFFFF and 0xFFFE shift markers placed by
                 // AddStaticField produce no character, so the result can be shorter than iLen.
@@ -1234,7 +1234,7 @@ namespace ixrinia.Communications
 
                 for (int c = 0; c < PS.Columns; c++)
                 {
-                    var hostChar = (char)HostHelper.PS_CHAR(ps[nIndex]);
+                    var hostChar = HostHelper.PS_CHAR(ps[nIndex]);
 
                     // Convert the data into the selected encoding page
                     var hostCharBytes = encoding.GetBytes(new char[] { hostChar });

@@ -728,7 +728,7 @@ namespace ixrinia.Communications
                         case ixrinia.Objects.ElementType.VCHAR_P:
                             var szChar = (string)argVal;
                             if (param.ParmLen == 0)
-                                param.ParmLen = (int)szChar.Length;
+                                param.ParmLen = szChar.Length;
                             param.ParmVal = null;
                             break;
 
@@ -1010,7 +1010,7 @@ namespace ixrinia.Communications
         {
             // send END request
             END_JOB_REQUEST sendEndHdr;
-            sendEndHdr.Length = (int)Rpc.RPCSERVER_OS400;
+            sendEndHdr.Length = Rpc.RPCSERVER_OS400;
             sendEndHdr.HeadID = (UInt16)0;
             sendEndHdr.ServerID = 0xE008;
             sendEndHdr.Instance = 0;

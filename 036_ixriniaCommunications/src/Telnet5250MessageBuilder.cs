@@ -139,7 +139,7 @@ namespace ixrinia.Communications
 					}
 
 					S5250BatchModeDataStreamHeader BatchModeWorkHeader =
-						(S5250BatchModeDataStreamHeader)MarshalHelper.RawDeserialize<S5250BatchModeDataStreamHeader>(
+						MarshalHelper.RawDeserialize<S5250BatchModeDataStreamHeader>(
 							m_WorkHeaderStream.ToArray());
 
 					dataHeader = new S5250DataStreamHeader();

@@ -32,16 +32,16 @@ namespace ixrinia.Communications
                 {
                     switch (command)
                     {
-                        case (byte)TelnetCommand.TELCMD_EOR:
-                        case (byte)TelnetCommand.TELCMD_GA:
+                        case TelnetCommand.TELCMD_EOR:
+                        case TelnetCommand.TELCMD_GA:
                             DebugIac(prefix, GetCommandName(command), String.Empty);
                             break;
-                        case (byte)TelnetCommand.TELCMD_WILL:
-                        case (byte)TelnetCommand.TELCMD_WONT:
-                        case (byte)TelnetCommand.TELCMD_DO:
+                        case TelnetCommand.TELCMD_WILL:
+                        case TelnetCommand.TELCMD_WONT:
+                        case TelnetCommand.TELCMD_DO:
                             DebugIac(prefix, GetCommandName(command), GetOptionName(option));
                             break;
-                        case (byte)TelnetCommand.TELCMD_SB:
+                        case TelnetCommand.TELCMD_SB:
                             var optionStr = GetOptionName(option);
                             optionStr = $"{optionStr} {GetQualifierName(subOption)}";
                             if (option == (byte)TelnetOption.TELOPT_NEWENV)
@@ -52,16 +52,16 @@ namespace ixrinia.Communications
                             else
                             {
                                 var startIndex = 0;
-                                if ((byte)iterator != (byte)TelnetCommand.TELCMD_IAC)
+                                if ((byte)iterator != TelnetCommand.TELCMD_IAC)
                                 {
                                     optionStr += " " + GetAsciiString(iterator.RemainingBuffer(), length, int.MaxValue, ref startIndex);
                                 }
 
                                 DebugIac(prefix, GetCommandName(command), optionStr);
                             }
-                            DebugIac(prefix, GetCommandName((byte)TelnetCommand.TELCMD_SE), String.Empty);
+                            DebugIac(prefix, GetCommandName(TelnetCommand.TELCMD_SE), String.Empty);
                             break;
-                        case (byte)TelnetCommand.TELCMD_SE:
+                        case TelnetCommand.TELCMD_SE:
                             // Already Logged
                             break;
                         default:
@@ -270,7 +270,7 @@ namespace ixrinia.Communications
         void DebugNewEnv(string prefix, byte[] data, int dataLength, byte subOption)
         {
             var i = 0;
-            while (i < dataLength && data[i] != (byte)TelnetCommand.TELCMD_IAC)
+            while (i < dataLength && data[i] != TelnetCommand.TELCMD_IAC)
             {
                 var variableType = data[i++];
                 var variableName = GetVariableName(data, dataLength, ref i);
@@ -331,23 +331,23 @@ namespace ixrinia.Communications
             switch (command)
             {
                 default: return $"COMMAND?({(int)command})";
-                case (byte)TelnetCommand.TELCMD_IAC: return "IAC";
-                case (byte)TelnetCommand.TELCMD_DONT: return "DONT";
-                case (byte)TelnetCommand.TELCMD_DO: return "DO";
-                case (byte)TelnetCommand.TELCMD_WONT: return "WONT";
-                case (byte)TelnetCommand.TELCMD_WILL: return "WILL";
-                case (byte)TelnetCommand.TELCMD_SB: return "SB";
-                case (byte)TelnetCommand.TELCMD_GA: return "GO-AHEAD";
-                case (byte)TelnetCommand.TELCMD_EL: return "ERASE-LINE";
-                case (byte)TelnetCommand.TELCMD_EC: return "ERASE-CHARACTER";
-                case (byte)TelnetCommand.TELCMD_AYT: return "ARE-YOU-THERE";
-                case (byte)TelnetCommand.TELCMD_AO: return "ABORT-OUTPUT";
-                case (byte)TelnetCommand.TELCMD_IP: return "INTERRUPT-PROCESS";
-                case (byte)TelnetCommand.TELCMD_BREAK: return "BREAK";
-                case (byte)TelnetCommand.TELCMD_DATAMARK: return "DATA-MARK";
-                case (byte)TelnetCommand.TELCMD_NOP: return "NOP";
-                case (byte)TelnetCommand.TELCMD_SE: return "SE";
-                case (byte)TelnetCommand.TELCMD_EOR: return "EOR";
+                case TelnetCommand.TELCMD_IAC: return "IAC";
+                case TelnetCommand.TELCMD_DONT: return "DONT";
+                case TelnetCommand.TELCMD_DO: return "DO";
+                case TelnetCommand.TELCMD_WONT: return "WONT";
+                case TelnetCommand.TELCMD_WILL: return "WILL";
+                case TelnetCommand.TELCMD_SB: return "SB";
+                case TelnetCommand.TELCMD_GA: return "GO-AHEAD";
+                case TelnetCommand.TELCMD_EL: return "ERASE-LINE";
+                case TelnetCommand.TELCMD_EC: return "ERASE-CHARACTER";
+                case TelnetCommand.TELCMD_AYT: return "ARE-YOU-THERE";
+                case TelnetCommand.TELCMD_AO: return "ABORT-OUTPUT";
+                case TelnetCommand.TELCMD_IP: return "INTERRUPT-PROCESS";
+                case TelnetCommand.TELCMD_BREAK: return "BREAK";
+                case TelnetCommand.TELCMD_DATAMARK: return "DATA-MARK";
+                case TelnetCommand.TELCMD_NOP: return "NOP";
+                case TelnetCommand.TELCMD_SE: return "SE";
+                case TelnetCommand.TELCMD_EOR: return "EOR";
             }
         }
         static string GetOptionName(byte option)
@@ -431,7 +431,7 @@ namespace ixrinia.Communications
         static string GetVariableName(byte[] data, int dataLength, ref int index)
         {
             var sb = new StringBuilder();
-            while (index < dataLength && data[index] != (byte)TelnetCommand.TELCMD_IAC)
+            while (index < dataLength && data[index] != TelnetCommand.TELCMD_IAC)
             {
                 var ch = (char)data[index++];
                 if (!Char.IsLetterOrDigit(ch) && ("#$_@".IndexOf(ch) < 0))
@@ -451,7 +451,7 @@ namespace ixrinia.Communications
         {
             var sb = new StringBuilder("\"");
             var startIndex = index;
-            while (index < dataLength && data[index] != (byte)TelnetCommand.TELCMD_IAC)
+            while (index < dataLength && data[index] != TelnetCommand.TELCMD_IAC)
             {
                 if (data[index] == 0x00 || data[index] == 0x03)
                 {
@@ -472,9 +472,9 @@ namespace ixrinia.Communications
             var startIndex = index;
             while (index < dataLength)
             {
-                if (data[index] == (byte)TelnetCommand.TELCMD_IAC)
+                if (data[index] == TelnetCommand.TELCMD_IAC)
                 {
-                    if (index + 1 < dataLength && data[index + 1] != (byte)TelnetCommand.TELCMD_IAC)
+                    if (index + 1 < dataLength && data[index + 1] != TelnetCommand.TELCMD_IAC)
                     {
                         break;
                     }
