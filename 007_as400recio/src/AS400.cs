@@ -318,7 +318,7 @@ public class AS400 : Object {
 		DDMDataStream request = DDMRequestDataStream.getRequestEXCSAT(new CString("V4R2"), sys);
 
 		server.sendExchangeAttrRequest(request);
-		DDMDataStream reply = (DDMDataStream) server.getExchangeAttrReply();
+		DDMDataStream reply = server.getExchangeAttrReply();
 		request = null;
 
 		// EXCSATRD
@@ -337,7 +337,7 @@ public class AS400 : Object {
 		request = DDMRequestDataStream.getRequestACCSEC();
 
 		// Send the request to the server and receive the reply.
-		reply = (DDMDataStream) server.sendAndReceive(request);
+		reply = server.sendAndReceive(request);
 		request = null;
 
 		// ACCSECRD
@@ -368,7 +368,7 @@ public class AS400 : Object {
 		secchk.set16bit(0x11A1, 22 + userId_.GetLength());  // PASSWORD
 		EBCIDICTranslation.UnicodeToEbcdic(ccsid_, new CString(password_), secchk.data_, 24 + userId_.GetLength());
 
-		reply = (DDMDataStream) server.sendAndReceive(secchk);
+		reply = server.sendAndReceive(secchk);
 		// SECCHKRD
 		if (reply.getCodePoint() != 0x1219) {
 			if (Trace.isTraceOn() && Trace.isTraceErrorOn()) {

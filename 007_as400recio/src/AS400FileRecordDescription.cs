@@ -459,7 +459,7 @@ public class AS400FileRecordDescription
                 throw e;
             }
             
-            ds = (DDMDataStream)server_.getExchangeAttrReply(); 
+            ds = server_.getExchangeAttrReply(); 
             // Any reply code point other than 5187 is treated as a failed EXCSAT and is reported
             // with the code point that was received.
             if (ds.getCodePoint() != 5187 )
@@ -521,7 +521,7 @@ public class AS400FileRecordDescription
                 new CString("DSPFFD FILE(") + library_ + "/" +    
                              file_ + ") OUTPUT(*OUTFILE) OUTFILE(QTEMP/NL4FFD)", 
                    system_); 
-            DDMDataStream reply = (DDMDataStream)server_.sendAndReceive(request);
+            DDMDataStream reply = server_.sendAndReceive(request);
             request = null;
 
             // Each reply with code point 53761 carries a host message. CPF9861, CPF9862 and
@@ -552,7 +552,7 @@ public class AS400FileRecordDescription
                     }
                     int corrid = reply.getCorrelation();
                     reply = null;
-                    reply = (DDMDataStream)server_.receive(corrid);                  
+                    reply = server_.receive(corrid);                  
                 }
                 else
                 {
@@ -580,7 +580,7 @@ public class AS400FileRecordDescription
                 new CString("DSPFD FILE(") + library_ + "/" +    
                              file_ + ") TYPE(*ACCPTH) OUTPUT(*OUTFILE) OUTFILE(QTEMP/NL4FD)",
                    system_); 
-            reply = (DDMDataStream)server_.sendAndReceive(request);
+            reply = server_.sendAndReceive(request);
             request = null;
 
             while (reply != null)
@@ -611,7 +611,7 @@ public class AS400FileRecordDescription
                     }
                     int corrid = reply.getCorrelation();
                     reply = null;
-                    reply = (DDMDataStream)server_.receive(corrid);                  
+                    reply = server_.receive(corrid);                  
                 }
                 else
                 {

@@ -145,12 +145,12 @@ public class Decimal : Number
 	
 	public double doubleValue()
 	 { 
-	  return (double)m_value ; 
+	  return m_value ; 
 	}
 	
 	public double longDoubleValue()
 	 { 
-	  return (double)m_value ; 
+	  return m_value ; 
 	}
 
 	public static explicit operator decimal (Decimal value)

@@ -376,7 +376,7 @@ namespace as400recio
                     * If we see variable length field descriptions, then use this variable actualLength
                     * as the length of the data.
                     */
-                    if (((FieldDescription)pfd as HexFieldDescription) != null)
+                    if ((pfd as HexFieldDescription) != null)
                     {
                         // Seeing as how hex is a byte array, we can assume that
                         // dt is also an as400bytearray. @A1A
@@ -461,7 +461,7 @@ namespace as400recio
                     * If we see variable length field descriptions, then use this variable actualLength
                     * as the length of the data.
                     */
-                    if (((FieldDescription)pfd as HexFieldDescription) != null)
+                    if ((pfd as HexFieldDescription) != null)
                     {
                         // Seeing as how hex is a byte array, we can assume that
                         // dt is also an as400bytearray. @A1A
@@ -967,7 +967,7 @@ namespace as400recio
                         // The length comes from an earlier decoded numeric field, which sizes this
                         // field's data type for this record.
                         originalOffset = ((Number)fields_[indexOfDependentValue]).intValue();
-                        HexFieldDescription p_hfd = (HexFieldDescription)pfd as HexFieldDescription;
+                        HexFieldDescription p_hfd = (HexFieldDescription)pfd;
                         ArrayFieldDescription p_afd = pfd as ArrayFieldDescription;
 
                         if (p_hfd != null)

@@ -41,7 +41,7 @@ namespace as400recio
         {
             // Blanks are removed from both ends. The result is cast back because the trim calls do
             // not return CString.
-            _buffer = (CString)_buffer.TrimLeft().TrimRight();
+            _buffer = _buffer.TrimLeft().TrimRight();
             return this;
         }
 
@@ -51,7 +51,7 @@ namespace as400recio
         /// <returns>Returns the length of the buffer</returns>
         public int length()
         {
-            return (int)_buffer.GetLength();
+            return _buffer.GetLength();
         }
 
         /// <summary>

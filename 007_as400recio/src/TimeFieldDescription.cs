@@ -89,7 +89,7 @@ namespace as400recio
             // straight after the 9 blanks.
             if (functions != new CString(""))
             {
-                buffer.append((CString)functions);
+                buffer.append(functions);
             }
 
             //Get the timeformat
@@ -97,13 +97,13 @@ namespace as400recio
             {
                 // Each keyword ends with a space to separate it from the next; the final Trim
                 // removes the last one.
-                buffer.append((CString)(new CString("TIMFMT(") + timeFormat_ + new CString(") ")));
+                buffer.append(new CString("TIMFMT(") + timeFormat_ + new CString(") "));
             }
             //Get the time separator
             if (timeSeparator_ != new CString(""))
             {
                 // An empty separator leaves TIMSEP out of the output entirely.
-                buffer.append((CString)(new CString("TIMSEP(") + timeSeparator_ + ") "));
+                buffer.append(new CString("TIMSEP(") + timeSeparator_ + ") ");
             }
 
             //Check to see if the default exists.
@@ -115,7 +115,7 @@ namespace as400recio
                     throw new NullPointerException("pStr");
                 }
                 // The default value is written between single quotes, as in DFT('value').
-                buffer.append((CString)(new CString("DFT('") + defVal + "') "));
+                buffer.append(new CString("DFT('") + defVal + "') ");
             }
 
             //Trim the result and return

@@ -82,7 +82,7 @@ namespace as400recio
             CString functions = getFieldFunctions();
             if (functions != new CString(""))
             {
-                buffer.append((CString)functions);
+                buffer.append(functions);
             }
 
             //Check to see if the default exists.
@@ -95,7 +95,7 @@ namespace as400recio
                 }
                 // The default value is quoted as in DFT('value'), followed by a space that the
                 // final Trim removes.
-                buffer.append((CString)(new CString("DFT('") + defVal + "') "));
+                buffer.append(new CString("DFT('") + defVal + "') ");
             }
 
             //Trim the result and return

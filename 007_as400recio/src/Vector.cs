@@ -36,8 +36,8 @@ namespace as400recio
                 capacityIncrement = 10;
             // data_'s size is the capacity; elementCount_ separately counts the used slots from
             // index 0.
-            data_.SetSize((int)initialCapacity, -1);
-            capacityIncrement_ = (int)capacityIncrement;
+            data_.SetSize(initialCapacity, -1);
+            capacityIncrement_ = capacityIncrement;
             isPointerVector = false;
             isObjectVector = false;
         }
@@ -62,7 +62,7 @@ namespace as400recio
             // size() - 1. It fills from the last index down.
             int n = elementCount_;
             while (n-- > 0)
-                anArray[n] = data_.GetAt((int)n);
+                anArray[n] = data_.GetAt(n);
         }
 
         /// <summary>
@@ -75,7 +75,7 @@ namespace as400recio
             // Capacity only grows here; a smaller value leaves data_ unchanged.
             if (minCapacity > data_.GetSize())
             {
-                data_.SetSize((int)minCapacity, -1);
+                data_.SetSize(minCapacity, -1);
             }
         }
 
@@ -86,7 +86,7 @@ namespace as400recio
         public void setSize(int newSize)
         {
             // This changes capacity(); size() is lowered only when newSize is below elementCount_.
-            data_.SetSize((int)newSize, -1);
+            data_.SetSize(newSize, -1);
             if (newSize < elementCount_)
                 elementCount_ = newSize;
         }
@@ -97,7 +97,7 @@ namespace as400recio
         /// <returns></returns>
         public int capacity()
         {
-            return (int)data_.GetSize();
+            return data_.GetSize();
         }
 
         /// <summary>
@@ -139,10 +139,10 @@ namespace as400recio
         /// positionindex or later in the vector; returns -1 if the object is not found.</returns>
         public int indexOf(CObject elem, int index)
         {
-            for (int i = (int)index; i < elementCount_; i++)
+            for (int i = index; i < elementCount_; i++)
             {
                 // Two distinct objects with equal content do not match.
-                if (elem == data_.GetAt((int)i)) // Comparing the actual address
+                if (elem == data_.GetAt(i)) // Comparing the actual address
                     return i;
             }
             return -1;
@@ -172,9 +172,9 @@ namespace as400recio
         /// returns -1 if the object is not found.</returns>
         public int lastIndexOf(CObject elem, int index)
         {
-            for (int i = (int)index; i >= 0; i--)
+            for (int i = index; i >= 0; i--)
             {
-                if (elem == data_.GetAt((int)i)) // Comparing the actual address
+                if (elem == data_.GetAt(i)) // Comparing the actual address
                     return i;
             }
             return -1;
@@ -188,7 +188,7 @@ namespace as400recio
         /// <returns></returns>
         public CObject elementAt(int index)
         {
-            return (CObject)this[(int)index];
+            return this[index];
         }
 
         /// <summary>
@@ -199,11 +199,11 @@ namespace as400recio
             get
             {
                 // Any index below capacity() can be read, including slots past elementCount_.
-                return data_.GetAt((int)index);
+                return data_.GetAt(index);
             }
             set
             {
-                data_.SetAt((int)index, value);
+                data_.SetAt(index, value);
             }
         }
 
@@ -217,7 +217,7 @@ namespace as400recio
             if (elementCount_ == 0)
                 return Object.@null;
             else
-                return (CObject)data_.GetAt(0);
+                return data_.GetAt(0);
         }
 
         /// <summary>
@@ -230,7 +230,7 @@ namespace as400recio
             if (elementCount_ == 0)
                 return Object.@null;
             else
-                return (CObject)data_.GetAt((int)(elementCount_ - 1));
+                return data_.GetAt(elementCount_ - 1);
         }
 
         /// <summary>
@@ -244,7 +244,7 @@ namespace as400recio
             // the vector.
             if (index >= elementCount_)
                 throw new IllegalArgumentException(Integer.toString(index) + new CString(" >= ") + Integer.toString(elementCount_));
-            data_.SetAt((int)index, obj);
+            data_.SetAt(index, obj);
         }
 
         /// <summary>
@@ -256,7 +256,7 @@ namespace as400recio
             // An index at or past the count is ignored without an error.
             if (index >= elementCount_)
                 return;
-            data_.RemoveAt((int)index, 1);
+            data_.RemoveAt(index, 1);
             elementCount_--;
         }
 
@@ -268,12 +268,12 @@ namespace as400recio
         public void insertElementAt(CObject obj, int index)
         {
             // Later elements shift up one place to make room at index.
-            data_.InsertAt((int)index, obj, (int)1);
+            data_.InsertAt(index, obj, 1);
             elementCount_++;
             // Example: capacity 10 holding 3. After the insert the count is 4, and if data_ now
             // has 11 slots it is trimmed back to 10.
             if (elementCount_ < capacity())
-                data_.SetSize((int)(capacity() - 1), -1);
+                data_.SetSize(capacity() - 1, -1);
 
             ensureCapacity(elementCount_);
         }
@@ -305,8 +305,8 @@ namespace as400recio
             // A full vector grows by capacityIncrement_. For example, capacity 10 with 10 elements
             // grows to 20.
             if (elementCount_ >= data_.GetSize())
-                data_.SetSize((int)data_.GetSize() + capacityIncrement_, -1);
-            data_.SetAt((int)elementCount_, Obj);
+                data_.SetSize(data_.GetSize() + capacityIncrement_, -1);
+            data_.SetAt(elementCount_, Obj);
             elementCount_++;
             ensureCapacity(elementCount_);
         }
