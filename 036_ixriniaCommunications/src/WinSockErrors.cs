@@ -12,13 +12,12 @@ namespace ixrinia.Communications
         public static string ErrorText(int rc)
         {
             Strings resourceId = GetErrorId(rc);
-            string text = resourceId switch {
+            return resourceId switch {
                 Strings.WSA_SYSTEM_ERROR => string.Format(StringResource.Load(Strings.WSA_SYSTEM_ERROR), rc),
                 Strings.WSA_RESOLVER_ERROR => string.Format(StringResource.Load(Strings.WSA_RESOLVER_ERROR), rc - 2000),
                 Strings.WSA_UNKNOWN_ERROR => string.Format(StringResource.Load(Strings.WSA_UNKNOWN_ERROR), rc),
                 _ => StringResource.Load(resourceId),
             };
-            return text;
         }
 
         /// <summary>
