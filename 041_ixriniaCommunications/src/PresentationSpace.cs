@@ -238,18 +238,18 @@ namespace ixrinia.Communications
             var matchLen = strMatch.Length;
             var ally = CreateSearchJumpTable(strMatch, matchLen);
 
-            var index1 = CalculateOffset(iStartCol, iRow);
-            var index3 = CalculateOffset(iEndCol, iRow);
+            var startOffset = CalculateOffset(iStartCol, iRow);
+            var endOffset = CalculateOffset(iEndCol, iRow);
 
-            int i1 = 0;
+            int matchIndex = 0;
 
-            for (var index = index1; index <= index3; index++)
+            for (var index = startOffset; index <= endOffset; index++)
             {
                 var psChar = m_PS[index];
 
                 // Falls back through the jump table until the current pattern character matches or
                 // the table gives -1, which restarts matching at the next cell.
-                while (i1 > -1)
+                while (matchIndex > -1)
                 {
                     bool bcomparisonDone;
 
@@ -258,22 +258,22 @@ namespace ixrinia.Communications
                         attr_position = psChar;
                         if (HasAttribute(new HostAttribute(psChar), HostAttributes.Protected))
                         {
-                            bcomparisonDone = strMatch[i1] == ScreenIDCharacters.IDC_PROTATTR;
+                            bcomparisonDone = strMatch[matchIndex] == ScreenIDCharacters.IDC_PROTATTR;
                         }
                         else
                         {
-                            bcomparisonDone = strMatch[i1] == ScreenIDCharacters.IDC_ENTRYATTR;
+                            bcomparisonDone = strMatch[matchIndex] == ScreenIDCharacters.IDC_ENTRYATTR;
                         }
                     }
                     else
                     {
                         if (!HasAttribute(new HostAttribute(attr_position), HostAttributes.Protected))
                         {
-                            bcomparisonDone = strMatch[i1] == ScreenIDCharacters.IDC_ENTRYCHAR;
+                            bcomparisonDone = strMatch[matchIndex] == ScreenIDCharacters.IDC_ENTRYCHAR;
                         }
                         else
                         {
-                            bcomparisonDone = strMatch[i1] == HostHelper.PS_CHAR(psChar);
+                            bcomparisonDone = strMatch[matchIndex] == HostHelper.PS_CHAR(psChar);
                         }
                     }
 
@@ -282,15 +282,15 @@ namespace ixrinia.Communications
                         break;
                     }
 
-                    i1 = ally[i1];
+                    matchIndex = ally[matchIndex];
                 }
 
-                i1++;
-                if (i1 >= matchLen)
+                matchIndex++;
+                if (matchIndex >= matchLen)
                 {
                     // Start offset is one past the match end minus its length; e.g. a 3-character
                     // match ending at offset 12 starts at 10.
-                    return CalculatePoint(index + 1 - (uint)i1).Column;
+                    return CalculatePoint(index + 1 - (uint)matchIndex).Column;
                 }
             }
 
@@ -389,15 +389,15 @@ namespace ixrinia.Communications
 
             textWriter.WriteLine("  " + '┌' + new String('─', Columns) + '┐');
 
-            for (var index2 = 0; index2 < Rows; index2++)
+            for (var row = 0; row < Rows; row++)
             {
                 var sb = new StringBuilder();
-                for (var index3 = 0; index3 < Columns; index3++)
+                for (var column = 0; column < Columns; column++)
                 {
-                    int index1 = (int)CalculateOffset(index3, index2);
-                    if ((this[index1] & 1048576U) == 1048576U)
+                    int offset = (int)CalculateOffset(column, row);
+                    if ((this[offset] & 1048576U) == 1048576U)
                     {
-                        if ((this[index1] & 4194304U) == 4194304U)
+                        if ((this[offset] & 4194304U) == 4194304U)
                         {
                             sb.Append('◘');
                         }
@@ -406,17 +406,17 @@ namespace ixrinia.Communications
                             sb.Append('◙');
                         }
                     }
-                    else if ((this[index1] & 2147483648U)== 2147483648U)
+                    else if ((this[offset] & 2147483648U)== 2147483648U)
                     {
                         sb.Append('░');
                     }
-                    else if ((this[index1] & 1073741824) == 1073741824)
+                    else if ((this[offset] & 1073741824) == 1073741824)
                     {
                         sb.Append('◦');
                     }
                     else
                     {
-                        char ch = HostHelper.PS_CHAR(this[index1]);
+                        char ch = HostHelper.PS_CHAR(this[offset]);
                         switch (ch)
                         {
                             case '\uFFFE':
@@ -433,12 +433,12 @@ namespace ixrinia.Communications
                                 }
                                 if (ch == ' ')
                                 {
-                                    if ((this[index1] & 33554432) == 33554432)
+                                    if ((this[offset] & 33554432) == 33554432)
                                     {
                                         ch = '░';
                                     }
                                 }
-                                else if ((this[index1] & 2097152) != 2097152)
+                                else if ((this[offset] & 2097152) != 2097152)
                                 {
                                     ch = '●';
                                 }
@@ -448,7 +448,7 @@ namespace ixrinia.Communications
                     }
                 }
 
-                textWriter.WriteLine("{0,2}{1}{2}{1}", index2, '│', sb.ToString());
+                textWriter.WriteLine("{0,2}{1}{2}{1}", row, '│', sb.ToString());
             }
 
             textWriter.WriteLine("  " + '└' + new String('─', Columns) + '┘');

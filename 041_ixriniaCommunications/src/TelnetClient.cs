@@ -961,11 +961,11 @@ public class TelnetClient : ITelnetClient, IDisposable
             i = DeviceName.Length - 1;
         }
 
-        int num1 = int.Parse(s: DeviceName.Substring(startIndex: i)) + 1;
+        int nextNumber = int.Parse(s: DeviceName.Substring(startIndex: i)) + 1;
 
         DeviceName = DeviceName.Substring(startIndex: 0, i);
-        DeviceName = DeviceName.PadRight(totalWidth: 10 - num1.ToString().Length, paddingChar: '0');
-        DeviceName += num1;
+        DeviceName = DeviceName.PadRight(totalWidth: 10 - nextNumber.ToString().Length, paddingChar: '0');
+        DeviceName += nextNumber;
     }
 
     private async Task<bool> ProcessCommandAsync(byte cCmd, byte cOpt, byte cSubOpt, CancellationToken cancellationToken)
