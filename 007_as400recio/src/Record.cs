@@ -379,7 +379,7 @@ namespace as400recio
                     if ((pfd as HexFieldDescription) != null)
                     {
                         // Seeing as how hex is a byte array, we can assume that
-                        // dt is also an as400bytearray. @A1A
+                        // dt is also an as400bytearray.
                         CByteArray bytes = new CByteArray();
                         // Only the actualLength bytes are kept, so the returned array can be
                         // shorter than the declared field size.
@@ -433,7 +433,7 @@ namespace as400recio
          */
         public CObject getField(
             int index,
-            bool bflag)		// @B1A
+            bool bflag)
         {
             // This overload matches getField(int) except that bflag is passed to the text and type
             // converters instead of false.
@@ -464,7 +464,7 @@ namespace as400recio
                     if ((pfd as HexFieldDescription) != null)
                     {
                         // Seeing as how hex is a byte array, we can assume that
-                        // dt is also an as400bytearray. @A1A
+                        // dt is also an as400bytearray.
                         CByteArray bytes = new CByteArray();
                         bytes.SetSize(actualLength);
 
@@ -539,7 +539,7 @@ namespace as400recio
         {
             // Only the name-based lookup checks for a missing format; the index overloads rely on
             // the field arrays being sized.
-            if (pRecordFormat_ == null) // @C1C
+            if (pRecordFormat_ == null)
                 throw new ExtendedIllegalStateException("recordFormat", 4);
             return this.getField(pRecordFormat_.getIndexOfFieldName(name));
         }
@@ -686,7 +686,7 @@ namespace as400recio
             */
 
             // Possibilities for field length
-            CByteArray fieldLength = new CByteArray(); //@A2A
+            CByteArray fieldLength = new CByteArray();
             fieldLength.SetSize(2);
 
             int addedLength = 0;
@@ -1015,7 +1015,7 @@ namespace as400recio
                             if (pfd as HexFieldDescription != null)
                             {
                                 // Seeing as how hex is a byte array, we can assume that
-                                // dt is also an as400bytearray. @A1A
+                                // dt is also an as400bytearray.
                                 CByteArray bytes = new CByteArray();
                                 bytes.SetSize(variableOffset);
 
@@ -1116,8 +1116,8 @@ namespace as400recio
          * @param pValue The value.  If the value type does not exactly match what is expected,
          * some type conversion may take place to satisfy the request.  If null is specified,
          * then the AS/400 data for the field is left unchanged and only the nullField flag is set.
-         * @exception ExtendedIllegalArgumentException If a value is not valid. @B1D
-         * @exception ExtendedIllegalStateException If the object's state is not valid. @B1D
+         * @exception ExtendedIllegalArgumentException If a value is not valid.
+         * @exception ExtendedIllegalStateException If the object's state is not valid.
          */
         public void setField(
             CString name,
@@ -1165,7 +1165,7 @@ namespace as400recio
             CObject pCurrentField = fields_[index];
             // The first null assignment has no lasting effect, because fields_[index] is
             // reassigned on the next line either way.
-            if ((pCurrentField != null) && ((object)pCurrentField != (object)pValue)) //@D1C
+            if ((pCurrentField != null) && ((object)pCurrentField != (object)pValue))
             {
                 fields_[index] = null;
             }
@@ -1189,10 +1189,10 @@ namespace as400recio
                 int fieldOffset = fieldOffsets_[index];
 
                 /*
-                * @D1C - Changed from "byte fieldLength = 0;" per dataDecoder test case bug.
+                * Changed from "byte fieldLength = 0;" per dataDecoder test case bug.
                 * unsignedShortToByteArray(...), below, has byte inputs. 32k is too big to fit in a byte.
                 */
-                ushort fieldLength = 0;   //@D1C
+                ushort fieldLength = 0;
                 FieldDescription pfd = fieldDescriptions[index];
 
                 VariableLengthFieldDescription pvlfd = pfd as VariableLengthFieldDescription;
