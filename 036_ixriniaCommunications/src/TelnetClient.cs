@@ -626,13 +626,13 @@ namespace ixrinia.Communications
                 }
 
                 var nextCommand = GetCommand();
-                if (nextCommand == 239)
+                if (nextCommand == TelnetCommand.EOR)
                 {
-                    await ProcessCommandAsync(239, 0, 0, cancellationToken).ConfigureAwait(false);
+                    await ProcessCommandAsync(TelnetCommand.EOR, 0, 0, cancellationToken).ConfigureAwait(false);
                 }
-                else if (nextCommand == 249)
+                else if (nextCommand == TelnetCommand.GO_AHEAD)
                 {
-                    await ProcessCommandAsync(249, 0, 0, cancellationToken).ConfigureAwait(false);
+                    await ProcessCommandAsync(TelnetCommand.GO_AHEAD, 0, 0, cancellationToken).ConfigureAwait(false);
                 }
                 else if (nextCommand >> 16 == 0 && nextCommand >> 8 > 0)
                 {
@@ -656,7 +656,7 @@ namespace ixrinia.Communications
                     {
                         m_Logger.Info("Telnet Data Block, Length = {0} Offset = {1}", length, m_InputIterator.Position);
 
-                        bool endOfRecordIndicated = (nextCommandIterator != null) && (nextCommandIterator.Remaining > 1) && (Byte)(nextCommandIterator + 1) == 239;
+                        bool endOfRecordIndicated = (nextCommandIterator != null) && (nextCommandIterator.Remaining > 1) && (Byte)(nextCommandIterator + 1) == TelnetCommand.EOR;
 
                         OnDataRead(m_InputIterator.RemainingBuffer(length), endOfRecordIndicated);
                     }
@@ -893,56 +893,56 @@ namespace ixrinia.Communications
             m_Logger.Info("{0} Command, Length = {1} Offset = {2}", TelnetCommand.ToString(cCmd), m_InputIterator.Position, m_InputBuffer.Length - m_InputIterator.Remaining - m_InputIterator.Position);
             switch (cCmd)
             {
-                case 253:
+                case TelnetCommand.DO:
                     switch ((TelnetOption)cOpt)
                     {
                         case TelnetOption.TELOPT_NEWENV:
                             if (NoTelnetEnvVar3270 && this.Connection.DeviceType == ConnectionDevices.Display3270)
-                                await SendCommandAsync(252, cOpt, cancellationToken).ConfigureAwait(false); //error with subnegotiation
+                                await SendCommandAsync(TelnetCommand.WONT, cOpt, cancellationToken).ConfigureAwait(false); //error with subnegotiation
                             else
-                                await SendCommandAsync(251, cOpt, cancellationToken).ConfigureAwait(false); //subnegotiation
+                                await SendCommandAsync(TelnetCommand.WILL, cOpt, cancellationToken).ConfigureAwait(false); //subnegotiation
                             break;
                         case TelnetOption.TELOPT_BINARY:
                         case TelnetOption.TELOPT_SGA:
                         case TelnetOption.TELOPT_TTYPE:
                         case TelnetOption.TELOPT_EOR:
-                            await SendCommandAsync(251, cOpt, cancellationToken).ConfigureAwait(false);
+                            await SendCommandAsync(TelnetCommand.WILL, cOpt, cancellationToken).ConfigureAwait(false);
                             break;
                         default:
-                            await SendCommandAsync(252, cOpt, cancellationToken).ConfigureAwait(false);
+                            await SendCommandAsync(TelnetCommand.WONT, cOpt, cancellationToken).ConfigureAwait(false);
                             break;
                     }
                     return true;
 
-                case 251:
+                case TelnetCommand.WILL:
                     switch ((TelnetOption)cOpt)
                     {
                         case TelnetOption.TELOPT_NEWENV:
                             if (NoTelnetEnvVar3270 && this.Connection.DeviceType == ConnectionDevices.Display3270)
-                                await SendCommandAsync(254, cOpt, cancellationToken).ConfigureAwait(false); //error with subnegotiation
+                                await SendCommandAsync(TelnetCommand.DONT, cOpt, cancellationToken).ConfigureAwait(false); //error with subnegotiation
                             else
-                                await SendCommandAsync(253, cOpt, cancellationToken).ConfigureAwait(false); //subnegotiation
+                                await SendCommandAsync(TelnetCommand.DO, cOpt, cancellationToken).ConfigureAwait(false); //subnegotiation
                             break;
                         case TelnetOption.TELOPT_BINARY:
                         case TelnetOption.TELOPT_SGA:
                         case TelnetOption.TELOPT_TTYPE:
                         case TelnetOption.TELOPT_EOR:
-                            await SendCommandAsync(253, cOpt, cancellationToken).ConfigureAwait(false);
+                            await SendCommandAsync(TelnetCommand.DO, cOpt, cancellationToken).ConfigureAwait(false);
                             break;
                         default:
-                            await SendCommandAsync(254, cOpt, cancellationToken).ConfigureAwait(false);
+                            await SendCommandAsync(TelnetCommand.DONT, cOpt, cancellationToken).ConfigureAwait(false);
                             break;
                     }
                     return true;
 
-                case 239://EOR (end of record)
+                case TelnetCommand.EOR://EOR (end of record)
                     OnEndOfRow();
                     return true;
 
-                case 249:
+                case TelnetCommand.GO_AHEAD:
                     return true;
 
-                case 250:
+                case TelnetCommand.SB:
                     switch ((TelnetOption)cOpt)
                     {
                         case TelnetOption.TELOPT_TTYPE:
