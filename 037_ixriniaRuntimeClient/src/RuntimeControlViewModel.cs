@@ -1807,7 +1807,7 @@ namespace ixrinia.RuntimeClient
 			{
 				var hasUserRunnable = !string.IsNullOrEmpty(UserRunnable) && string.Compare(startupRunnable, UserRunnable, StringComparison.OrdinalIgnoreCase) != 0;
 
-				// <jira DLCR-1265 - if /STARTUPRUN= cmd line parm, and runnable does not start with ".", the runnable is explicit>
+				// If /STARTUPRUN= cmd line parm, and runnable does not start with ".", the runnable is explicit
 				var explicitStartupFromCmdLine = RunStartupRunnable(CommandLineParameters.StartupRunnable, hasUserRunnable, true);
 				var startup = explicitStartupFromCmdLine;
 				if (!explicitStartupFromCmdLine)
