@@ -58,12 +58,12 @@ namespace ixrinia.SmartFrame
         public static readonly DependencyProperty ZoomInCommandProperty = DependencyProperty.RegisterAttached("ZoomInCommand", typeof(ICommand), typeof(SmartFrameWindow), new PropertyMetadata(null));
         public static readonly DependencyProperty ZoomOutCommandProperty = DependencyProperty.RegisterAttached("ZoomOutCommand", typeof(ICommand), typeof(SmartFrameWindow), new PropertyMetadata(null));
         public static readonly DependencyProperty ZoomResetCommandProperty = DependencyProperty.RegisterAttached("ZoomResetCommand", typeof(ICommand), typeof(SmartFrameWindow), new PropertyMetadata(null));
-        public static readonly DependencyProperty FileNameProperty = DependencyProperty.Register("FileName", typeof(string), typeof(SmartFrameWindow), new FrameworkPropertyMetadata((object)string.Empty));
-        public static readonly DependencyProperty HtmlProperty = DependencyProperty.Register("Html", typeof(string), typeof(SmartFrameWindow), new FrameworkPropertyMetadata((object)string.Empty, new PropertyChangedCallback(SmartFrameWindow.OnHtmlPropertyChanged)));
-        public static readonly DependencyProperty IsMouseOverZoomPopupProperty = DependencyProperty.RegisterAttached("IsMouseOverZoomPopup", typeof(bool), typeof(SmartFrameWindow), new FrameworkPropertyMetadata((object)false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+        public static readonly DependencyProperty FileNameProperty = DependencyProperty.Register("FileName", typeof(string), typeof(SmartFrameWindow), new FrameworkPropertyMetadata(string.Empty));
+        public static readonly DependencyProperty HtmlProperty = DependencyProperty.Register("Html", typeof(string), typeof(SmartFrameWindow), new FrameworkPropertyMetadata(string.Empty, new PropertyChangedCallback(SmartFrameWindow.OnHtmlPropertyChanged)));
+        public static readonly DependencyProperty IsMouseOverZoomPopupProperty = DependencyProperty.RegisterAttached("IsMouseOverZoomPopup", typeof(bool), typeof(SmartFrameWindow), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
         public static readonly DependencyProperty RuntimeClientsProperty = DependencyProperty.Register("RuntimeClients", typeof(IRuntimeClients), typeof(SmartFrameWindow), new FrameworkPropertyMetadata((PropertyChangedCallback)null));
-        public static readonly DependencyProperty ViewPortProperty = DependencyProperty.Register("ViewPort", typeof(Size), typeof(SmartFrameWindow), new FrameworkPropertyMetadata((object)new Size()));
-        public static readonly DependencyProperty ZoomLevelProperty = DependencyProperty.Register("ZoomLevel", typeof(double), typeof(SmartFrameWindow), new FrameworkPropertyMetadata((object)0.0));
+        public static readonly DependencyProperty ViewPortProperty = DependencyProperty.Register("ViewPort", typeof(Size), typeof(SmartFrameWindow), new FrameworkPropertyMetadata(new Size()));
+        public static readonly DependencyProperty ZoomLevelProperty = DependencyProperty.Register("ZoomLevel", typeof(double), typeof(SmartFrameWindow), new FrameworkPropertyMetadata(0.0));
         public const int DeveloperToolsMenuID = 1000;
         public const int ReloadMenuID = 1001;
         public const int CheckForUpdatesMenuID = 1002;
@@ -85,7 +85,7 @@ namespace ixrinia.SmartFrame
                 return null;
             }
 
-            return VisualHelper.FindVisualChild<SessionView>(Clients.Items.ItemContainerGenerator.ContainerFromItem((object)client));
+            return VisualHelper.FindVisualChild<SessionView>(Clients.Items.ItemContainerGenerator.ContainerFromItem(client));
         }
 
         public ChromiumWebBrowser Browser

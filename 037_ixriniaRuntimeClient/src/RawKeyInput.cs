@@ -44,7 +44,7 @@ namespace ixrinia.RuntimeClient
         public static RawKeyInput Create(VirtualKey virtualKey, bool isDown = true)
         {
             uint vk = (uint)virtualKey;
-            uint sc = Win32Pinvoke.MapVirtualKey((uint)vk, 0);
+            uint sc = Win32Pinvoke.MapVirtualKey(vk, 0);
 
             return Create(vk, sc, isDown, virtualKey);
         }

@@ -60,7 +60,7 @@ namespace ixrinia.RuntimeClient.Deployment
             List<string> overwriteFiles;
             // The cast assumes the file system returns a FileStream; any other stream type throws
             // and is logged like a read failure.
-            using (FileStream overwriteStream = (FileStream)FileSystem.Open(overwriteFile, FileMode.Open, FileAccess.Read))
+            using (FileStream overwriteStream = FileSystem.Open(overwriteFile, FileMode.Open, FileAccess.Read))
             using (StreamReader streamReader = new StreamReader(overwriteStream))
             {
                // Blank lines are skipped; each remaining line is a path relative to both the

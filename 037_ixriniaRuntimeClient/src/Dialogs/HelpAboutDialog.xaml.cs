@@ -111,11 +111,11 @@ namespace ixrinia.RuntimeClient.Dialogs
                 // Key.A to Key.Z are consecutive enum values, so the offset from Key.A maps
                 // straight to 'A' + offset. Letters are always upper case whatever the Shift
                 // state.
-                chr = (char)((int)'A' + (e.Key - Key.A));
+                chr = (char)('A' + (e.Key - Key.A));
             }
             else if (e.Key >= Key.D0 && e.Key <= Key.D9)
             {
-                chr = (char)((int)'0' + (e.Key - Key.D0));
+                chr = (char)('0' + (e.Key - Key.D0));
             }
 
             if (chr != '\0')

@@ -14,7 +14,7 @@ namespace ixrinia.RuntimeClient.Inspector
 	{
 		public static readonly DependencyProperty IsBlankProperty =
 			DependencyProperty.Register("IsBlank", typeof(bool), typeof(InspectorTreeViewItem),
-				new FrameworkPropertyMetadata((bool) false));
+				new FrameworkPropertyMetadata(false));
 
 		public bool IsBlank
 		{
@@ -29,7 +29,7 @@ namespace ixrinia.RuntimeClient.Inspector
 				"IsEditing",
 				typeof(bool),
 				typeof(InspectorTreeViewItem),
-				new FrameworkPropertyMetadata((bool) false, OnIsEditingChanged));
+				new FrameworkPropertyMetadata(false, OnIsEditingChanged));
 
 		/// <summary>
 		/// Only raising the flag starts editing; FindParent must find an
@@ -53,7 +53,7 @@ namespace ixrinia.RuntimeClient.Inspector
 
 		public static readonly DependencyProperty IsValueEditableProperty =
 			DependencyProperty.Register("IsValueEditable", typeof(bool), typeof(InspectorTreeViewItem),
-				new FrameworkPropertyMetadata((bool) false));
+				new FrameworkPropertyMetadata(false));
 
 		public bool IsValueEditable
 		{
@@ -63,7 +63,7 @@ namespace ixrinia.RuntimeClient.Inspector
 
 		public static readonly DependencyProperty IsNameEditableProperty =
 			DependencyProperty.Register("IsNameEditable", typeof(bool), typeof(InspectorTreeViewItem),
-				new FrameworkPropertyMetadata((bool) false));
+				new FrameworkPropertyMetadata(false));
 
 		public bool IsNameEditable
 		{

@@ -1279,7 +1279,7 @@ namespace ixrinia.RuntimeClient.TransactionRecorder
 
 		private void OnFieldChanged(object sender, FieldChangedEventArgs args)
 		{
-			ApplicationContext.Field changedField = (ApplicationContext.Field)args.Field;
+			ApplicationContext.Field changedField = args.Field;
 			SynchroniseSelectedStep(changedField);
 			AddChange(changedField, args.State);
 		}
