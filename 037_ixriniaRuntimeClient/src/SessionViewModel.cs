@@ -1119,8 +1119,7 @@ namespace ixrinia.RuntimeClient
                 var screen = DisplayManager.ActiveScreen;
                 if (screen == null)
                     return null;
-                var errorMessageField = screen.Fields.FirstOrDefault(@field => @field.HostField.Type == FieldType.ErrorMessage);
-                return errorMessageField;
+                return screen.Fields.FirstOrDefault(@field => @field.HostField.Type == FieldType.ErrorMessage);
             }
         }
 

@@ -56,8 +56,7 @@ namespace ixrinia.RuntimeClient.TransactionRecorder {
                 // A path with no key lists only its changes; otherwise a key node is appended
                 // after them.
                 if(String.IsNullOrWhiteSpace(Path.AidKey)) {
-                    IEnumerable<TransactionItemViewModelBase> items = Changes;
-                    return items;
+                    return Changes;
                 }
                 return Changes.Append<TransactionItemViewModelBase>(new TransactionAidKeyViewModel(Path));
             }
