@@ -855,25 +855,24 @@ namespace ixrinia.SmartFrame
             // wPosition, so the relative order of the lines below is the order shown in the menu.
             int wPosition = 5;
 
-            // 3072 is MF_BYPOSITION (1024) | MF_SEPARATOR (2048): a separator inserted by
-            // position, with no ID and no text.
-            InsertMenu(hMenu, wPosition++, 3072, 0, string.Empty);
+            // A separator inserted by position, with no ID and no text.
+            InsertMenu(hMenu, wPosition++, MF_BYPOSITION | MF_SEPARATOR, 0, string.Empty);
             if (!HideDeveloperTools)
             {
                 InsertMenu(hMenu, wPosition++, MF_BYPOSITION, DeveloperToolsMenuID, ixrinia.Resources.UIStrings.MenuDeveloperTools);
             }
 
             InsertMenu(hMenu, wPosition++, MF_BYPOSITION, ReloadMenuID, ixrinia.Resources.UIStrings.MenuReload);
-            InsertMenu(hMenu, wPosition++, 3072, 0, string.Empty);
+            InsertMenu(hMenu, wPosition++, MF_BYPOSITION | MF_SEPARATOR, 0, string.Empty);
             if (ixrinia.RuntimeClient.Deployment.DeploymentConfiguration.DeploymentConfigurationFileExists)
             {
                 InsertMenu(hMenu, wPosition++, MF_BYPOSITION, CheckForUpdatesMenuID, ixrinia.Resources.UIStrings.MenuCheckForUpdates);
-                InsertMenu(hMenu, wPosition++, 3072, 0, string.Empty);
+                InsertMenu(hMenu, wPosition++, MF_BYPOSITION | MF_SEPARATOR, 0, string.Empty);
             }
 
-            // 1024 is MF_BYPOSITION and 1003 is AboutBoxID. Underscores in the resource text
-            // become '&' so the Win32 menu shows them as access-key mnemonics.
-            InsertMenu(hMenu, wPosition++, 1024, 1003, string.Format(ixrinia.Resources.UIStrings.MenuAboutProduct, License.LicenseSingleton.License.ProductName).Replace('_', '&'));
+            // Underscores in the resource text become '&' so the Win32 menu shows them as
+            // access-key mnemonics.
+            InsertMenu(hMenu, wPosition++, MF_BYPOSITION, AboutBoxID, string.Format(ixrinia.Resources.UIStrings.MenuAboutProduct, License.LicenseSingleton.License.ProductName).Replace('_', '&'));
             // The hook is added only after the items exist. It is removed in UnhookSystemMenu when
             // the window closes.
             HwndSource.FromHwnd(handle)?.AddHook(this.WndProc);

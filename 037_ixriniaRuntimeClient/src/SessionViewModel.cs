@@ -1018,9 +1018,9 @@ namespace ixrinia.RuntimeClient
                 screen.HostScreen.RecogLevel == RecognitionLevel.Presentation)
                 return false;
 
-            // A host screen level of -1 means the level is not set on the screen, so the global
+            // A host screen level of Global means the level is not set on the screen, so the global
             // recognition configuration decides instead.
-            if ((int)screen.HostScreen.RecogLevel == -1)
+            if (screen.HostScreen.RecogLevel == RecognitionLevel.Global)
             {
                 if (RecognitionConfiguration.RecogLevel == RecognitionLevel.ComparePresentationSpace || RecognitionConfiguration.RecogLevel == RecognitionLevel.Presentation)
                     return false;
