@@ -911,12 +911,12 @@ namespace ixrinia.SmartFrame
                             handled = true;
                             break;                        
                         case ReloadMenuID:
-                            var browser1 = Browser;
-                            if (browser1 == null)
+                            var browserToReload = Browser;
+                            if (browserToReload == null)
                             {
                                 break;
                             }
-                            browser1.Reload(true);
+                            browserToReload.Reload(true);
                             break;      
                         case CheckForUpdatesMenuID:
                             if (!(CheckForUpdatesCommand?.CanExecute(null)

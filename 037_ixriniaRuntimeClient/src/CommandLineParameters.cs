@@ -354,37 +354,37 @@ namespace ixrinia.RuntimeClient
 		{
 			// Only text before the first "=" is the option name: "--lang=en=US" gives name "lang"
 			// and value "en=US".
-			var value = argument.Substring(2);
-			var value2 = string.Empty;
-			var index = value.IndexOf("=", StringComparison.Ordinal);
+			var optionName = argument.Substring(2);
+			var optionValue = string.Empty;
+			var index = optionName.IndexOf("=", StringComparison.Ordinal);
 			if (index >= 0)
 			{
-				value2 = value.Substring(index + 1);
+				optionValue = optionName.Substring(index + 1);
 				// With "=", the name is lower-cased here; the squirrel check applies only when
 				// there is no "=".
-				value = value.Substring(0, index).ToLower();
+				optionName = optionName.Substring(0, index).ToLower();
 			}
-			else if (value.StartsWith("squirrel", StringComparison.OrdinalIgnoreCase))
+			else if (optionName.StartsWith("squirrel", StringComparison.OrdinalIgnoreCase))
 			{
-				ProcessSquirrelOptions(value);
+				ProcessSquirrelOptions(optionName);
 				return;
 			}
 
 			string context;
-			switch (value.ToLower())
+			switch (optionName.ToLower())
 			{
 				/* Background Color in HTML hex-format. Use with --backcolor=FFFFCC */
 				case "backcolor":
-					if (LookColor.TryParse(value2, out var backColor))
+					if (LookColor.TryParse(optionValue, out var backColor))
 					{
 						BackColor = backColor;
 					}
 					break;
 
 				case "datapath":
-					if (Directory.Exists(value2))
+					if (Directory.Exists(optionValue))
 					{
-						DataPathResolver.BasePath = value2;
+						DataPathResolver.BasePath = optionValue;
 					}
 					else
 					{
@@ -396,7 +396,7 @@ namespace ixrinia.RuntimeClient
 				case "features":
 					// context receives text from Features.Enable that is reported as
 					// "--features=<context>" on failure, in place of the full argument.
-					if (!Features.Enable(value2, out context))
+					if (!Features.Enable(optionValue, out context))
 					{
 						InvalidParameter($"--features={context}");
 					}
@@ -404,17 +404,17 @@ namespace ixrinia.RuntimeClient
 
 				/* Foreground Color in HTML hex-format. Use with --forecolor=FF0000 */
 				case "forecolor":
-					if (LookColor.TryParse(value2, out var foreColor))
+					if (LookColor.TryParse(optionValue, out var foreColor))
 					{
 						ForeColor = foreColor;
 					}
 					break;
 
 				case "html":
-					value2 = DataPathResolver.RelativeToAbsolute(value2);
-					if (File.Exists(value2))
+					optionValue = DataPathResolver.RelativeToAbsolute(optionValue);
+					if (File.Exists(optionValue))
 					{
-						StartupHtml = value2;
+						StartupHtml = optionValue;
 					}
 					else
 					{
@@ -423,7 +423,7 @@ namespace ixrinia.RuntimeClient
 					break;
 
 				case "lang":
-					if (!LanguageHelper.SetCulture(value2))
+					if (!LanguageHelper.SetCulture(optionValue))
 					{
 						InvalidParameter(argument, UIStrings.LanguageNotSupported);
 					}
@@ -441,7 +441,7 @@ namespace ixrinia.RuntimeClient
 				case "logcategory":
 					// Categories accumulate with OR across repeated --trace or --logcategory
 					// options and -d letters; nothing here clears them.
-					if (DebugSingleton.TryParse(value2, out LogCategory logCategory))
+					if (DebugSingleton.TryParse(optionValue, out LogCategory logCategory))
 					{
 						DebugSingleton.LogCategory |= logCategory;
 					}
@@ -454,7 +454,7 @@ namespace ixrinia.RuntimeClient
 				case "loglevel":
 					// Log level names are parsed without regard to case, and the last one given
 					// wins.
-					if (Enum.TryParse(value2, true, out LogLevel logLevel))
+					if (Enum.TryParse(optionValue, true, out LogLevel logLevel))
 					{
 						DebugSingleton.LogLevel = logLevel;
 					}
@@ -476,7 +476,7 @@ namespace ixrinia.RuntimeClient
 				case "hidetoolbars":
 					// An unparsable value resets to None and is not reported as invalid.
 					// Enum.TryParse also accepts numbers and comma-separated names here.
-					var tools = Enum.TryParse(value2, out HideToolbars hideToolbars) ? hideToolbars : HideToolbars.None;
+					var tools = Enum.TryParse(optionValue, out HideToolbars hideToolbars) ? hideToolbars : HideToolbars.None;
 					HideMenusAndToolBars = tools;
 					break;
 

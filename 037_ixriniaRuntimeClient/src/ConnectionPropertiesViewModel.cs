@@ -382,9 +382,9 @@ namespace ixrinia.RuntimeClient
             set
             {
                 m_ClientCodePage = value;
-                ushort value2;
-                if (ushort.TryParse(value, out value2))
-                    SetProperty(x => x.ClientCodePage, (int)value2);
+                ushort codePage;
+                if (ushort.TryParse(value, out codePage))
+                    SetProperty(x => x.ClientCodePage, (int)codePage);
             }
         }
 
