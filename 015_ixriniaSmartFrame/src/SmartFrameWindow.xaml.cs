@@ -58,12 +58,12 @@ namespace ixrinia.SmartFrame
         public static readonly DependencyProperty ZoomInCommandProperty = DependencyProperty.RegisterAttached("ZoomInCommand", typeof(ICommand), typeof(SmartFrameWindow), new PropertyMetadata(null));
         public static readonly DependencyProperty ZoomOutCommandProperty = DependencyProperty.RegisterAttached("ZoomOutCommand", typeof(ICommand), typeof(SmartFrameWindow), new PropertyMetadata(null));
         public static readonly DependencyProperty ZoomResetCommandProperty = DependencyProperty.RegisterAttached("ZoomResetCommand", typeof(ICommand), typeof(SmartFrameWindow), new PropertyMetadata(null));
-        public static readonly DependencyProperty FileNameProperty = DependencyProperty.Register("FileName", typeof(string), typeof(SmartFrameWindow), new FrameworkPropertyMetadata((object)string.Empty));
-        public static readonly DependencyProperty HtmlProperty = DependencyProperty.Register("Html", typeof(string), typeof(SmartFrameWindow), new FrameworkPropertyMetadata((object)string.Empty, new PropertyChangedCallback(SmartFrameWindow.OnHtmlPropertyChanged)));
-        public static readonly DependencyProperty IsMouseOverZoomPopupProperty = DependencyProperty.RegisterAttached("IsMouseOverZoomPopup", typeof(bool), typeof(SmartFrameWindow), new FrameworkPropertyMetadata((object)false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+        public static readonly DependencyProperty FileNameProperty = DependencyProperty.Register("FileName", typeof(string), typeof(SmartFrameWindow), new FrameworkPropertyMetadata(string.Empty));
+        public static readonly DependencyProperty HtmlProperty = DependencyProperty.Register("Html", typeof(string), typeof(SmartFrameWindow), new FrameworkPropertyMetadata(string.Empty, new PropertyChangedCallback(SmartFrameWindow.OnHtmlPropertyChanged)));
+        public static readonly DependencyProperty IsMouseOverZoomPopupProperty = DependencyProperty.RegisterAttached("IsMouseOverZoomPopup", typeof(bool), typeof(SmartFrameWindow), new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
         public static readonly DependencyProperty RuntimeClientsProperty = DependencyProperty.Register("RuntimeClients", typeof(IRuntimeClients), typeof(SmartFrameWindow), new FrameworkPropertyMetadata((PropertyChangedCallback)null));
-        public static readonly DependencyProperty ViewPortProperty = DependencyProperty.Register("ViewPort", typeof(Size), typeof(SmartFrameWindow), new FrameworkPropertyMetadata((object)new Size()));
-        public static readonly DependencyProperty ZoomLevelProperty = DependencyProperty.Register("ZoomLevel", typeof(double), typeof(SmartFrameWindow), new FrameworkPropertyMetadata((object)0.0));
+        public static readonly DependencyProperty ViewPortProperty = DependencyProperty.Register("ViewPort", typeof(Size), typeof(SmartFrameWindow), new FrameworkPropertyMetadata(new Size()));
+        public static readonly DependencyProperty ZoomLevelProperty = DependencyProperty.Register("ZoomLevel", typeof(double), typeof(SmartFrameWindow), new FrameworkPropertyMetadata(0.0));
         public const int DeveloperToolsMenuID = 1000;
         public const int ReloadMenuID = 1001;
         public const int CheckForUpdatesMenuID = 1002;
@@ -85,7 +85,7 @@ namespace ixrinia.SmartFrame
                 return null;
             }
 
-            return VisualHelper.FindVisualChild<SessionView>(Clients.Items.ItemContainerGenerator.ContainerFromItem((object)client));
+            return VisualHelper.FindVisualChild<SessionView>(Clients.Items.ItemContainerGenerator.ContainerFromItem(client));
         }
 
         public ChromiumWebBrowser Browser
@@ -855,25 +855,24 @@ namespace ixrinia.SmartFrame
             // wPosition, so the relative order of the lines below is the order shown in the menu.
             int wPosition = 5;
 
-            // 3072 is MF_BYPOSITION (1024) | MF_SEPARATOR (2048): a separator inserted by
-            // position, with no ID and no text.
-            InsertMenu(hMenu, wPosition++, 3072, 0, string.Empty);
+            // A separator inserted by position, with no ID and no text.
+            InsertMenu(hMenu, wPosition++, MF_BYPOSITION | MF_SEPARATOR, 0, string.Empty);
             if (!HideDeveloperTools)
             {
                 InsertMenu(hMenu, wPosition++, MF_BYPOSITION, DeveloperToolsMenuID, ixrinia.Resources.UIStrings.MenuDeveloperTools);
             }
 
             InsertMenu(hMenu, wPosition++, MF_BYPOSITION, ReloadMenuID, ixrinia.Resources.UIStrings.MenuReload);
-            InsertMenu(hMenu, wPosition++, 3072, 0, string.Empty);
+            InsertMenu(hMenu, wPosition++, MF_BYPOSITION | MF_SEPARATOR, 0, string.Empty);
             if (ixrinia.RuntimeClient.Deployment.DeploymentConfiguration.DeploymentConfigurationFileExists)
             {
                 InsertMenu(hMenu, wPosition++, MF_BYPOSITION, CheckForUpdatesMenuID, ixrinia.Resources.UIStrings.MenuCheckForUpdates);
-                InsertMenu(hMenu, wPosition++, 3072, 0, string.Empty);
+                InsertMenu(hMenu, wPosition++, MF_BYPOSITION | MF_SEPARATOR, 0, string.Empty);
             }
 
-            // 1024 is MF_BYPOSITION and 1003 is AboutBoxID. Underscores in the resource text
-            // become '&' so the Win32 menu shows them as access-key mnemonics.
-            InsertMenu(hMenu, wPosition++, 1024, 1003, string.Format(ixrinia.Resources.UIStrings.MenuAboutProduct, License.LicenseSingleton.License.ProductName).Replace('_', '&'));
+            // Underscores in the resource text become '&' so the Win32 menu shows them as
+            // access-key mnemonics.
+            InsertMenu(hMenu, wPosition++, MF_BYPOSITION, AboutBoxID, string.Format(ixrinia.Resources.UIStrings.MenuAboutProduct, License.LicenseSingleton.License.ProductName).Replace('_', '&'));
             // The hook is added only after the items exist. It is removed in UnhookSystemMenu when
             // the window closes.
             HwndSource.FromHwnd(handle)?.AddHook(this.WndProc);
@@ -912,12 +911,12 @@ namespace ixrinia.SmartFrame
                             handled = true;
                             break;                        
                         case ReloadMenuID:
-                            var browser1 = Browser;
-                            if (browser1 == null)
+                            var browserToReload = Browser;
+                            if (browserToReload == null)
                             {
                                 break;
                             }
-                            browser1.Reload(true);
+                            browserToReload.Reload(true);
                             break;      
                         case CheckForUpdatesMenuID:
                             if (!(CheckForUpdatesCommand?.CanExecute(null)

@@ -1018,9 +1018,9 @@ namespace ixrinia.RuntimeClient
                 screen.HostScreen.RecogLevel == RecognitionLevel.Presentation)
                 return false;
 
-            // A host screen level of -1 means the level is not set on the screen, so the global
+            // A host screen level of Global means the level is not set on the screen, so the global
             // recognition configuration decides instead.
-            if ((int)screen.HostScreen.RecogLevel == -1)
+            if (screen.HostScreen.RecogLevel == RecognitionLevel.Global)
             {
                 if (RecognitionConfiguration.RecogLevel == RecognitionLevel.ComparePresentationSpace || RecognitionConfiguration.RecogLevel == RecognitionLevel.Presentation)
                     return false;
@@ -1119,8 +1119,7 @@ namespace ixrinia.RuntimeClient
                 var screen = DisplayManager.ActiveScreen;
                 if (screen == null)
                     return null;
-                var errorMessageField = screen.Fields.FirstOrDefault(@field => @field.HostField.Type == FieldType.ErrorMessage);
-                return errorMessageField;
+                return screen.Fields.FirstOrDefault(@field => @field.HostField.Type == FieldType.ErrorMessage);
             }
         }
 
