@@ -207,14 +207,14 @@ public static class DdmHelper
         connectionParameters["Host CCSID"] = ConnectionParameterConverter.ToString("Host CCSID", connection.HostCodePage);
         connectionParameters["NLV"]        = ConnectionParameterConverter.ToString("NLV",        connection.NLV);
         // Both credentials are upper-cased whatever their source, after the merge above.
-        if(connectionParameters.TryGetValue("User ID", out string? value2))
+        if(connectionParameters.TryGetValue("User ID", out string? userId))
         {
-            connectionParameters["User ID"] = value2.ToUpper();
+            connectionParameters["User ID"] = userId.ToUpper();
         }
 
-        if(connectionParameters.TryGetValue("Password", out string? value3))
+        if(connectionParameters.TryGetValue("Password", out string? password))
         {
-            connectionParameters["Password"] = value3.ToUpper();
+            connectionParameters["Password"] = password.ToUpper();
         }
 
         connectionString = connectionParameters.ToString();
