@@ -374,9 +374,9 @@ namespace ixrinia.Configuration
                 {
                     // Handlers set Accepted; with no handler, acceptance rests on
                     // NameValidationArgs' own default.
-                    var arg1 = new NameValidationArgs(Name);
-                    NameValidation?.Invoke(this, arg1);
-                    if (!arg1.Accepted)
+                    var args = new NameValidationArgs(Name);
+                    NameValidation?.Invoke(this, args);
+                    if (!args.Accepted)
                         errors.Add("Name", "Name is already in use.\n");
                 }
                 return errors;
