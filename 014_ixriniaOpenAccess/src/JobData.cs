@@ -1062,10 +1062,10 @@ namespace ixrinia.OpenAccess
 
       StringBuilder sb = new StringBuilder("", field.Length);
       int ccsid = field.CCSID;
-      string text2 = field.Text;
-      for (int i = 0; i < text2.Length; ++i)
+      string text = field.Text;
+      for (int i = 0; i < text.Length; ++i)
       {
-        char ch = text2[i];
+        char ch = text[i];
         if (ch == 0)
         {
           ch = ' ';
