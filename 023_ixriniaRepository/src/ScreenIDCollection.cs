@@ -51,7 +51,7 @@ namespace ixrinia.Repository
         public override void MoveItem(int oldIndex, int newIndex)
         {
             InternalMoveItem(oldIndex, newIndex);
-            /* 110434 - 2010/12/07 - Updated site sync date/time for screen ID move */
+            /* Updated site sync date/time for screen ID move */
             m_SyncRecord.UpdateAndSave(DbTableID.ScrnID);
         }
 
@@ -121,7 +121,7 @@ namespace ixrinia.Repository
                 throw;
             }
 
-            /* 110464 - 2010/12/14 - Unlock then lock the record to get the latest instance of the record when it is changed by another user.
+            /* Unlock then lock the record to get the latest instance of the record when it is changed by another user.
                We can't just forcefully lock the record because that would delete any pending changes made by another user. */
             screenID.Unlock();
             if (originallyLocked)
