@@ -293,8 +293,8 @@ namespace ixrinia.CIndex
 
 					// The return value alone cannot show a failure here, so LastError is checked
 					// separately; any nonzero code throws.
-					bool isTrue = (CIndexStubs.IsReadOnly(m_hCIndex) == 1);
-					if (CIndexStubs.LastError(m_hCIndex, new StringBuilder(), 0) != 0)
+					bool isTrue = (CIndexStubs.IsReadOnly(m_hCIndex) == TRUE);
+					if (CIndexStubs.LastError(m_hCIndex, new StringBuilder(), 0) != NLCDE_OK)
 						throw new CIndexException(GetLastCIndexError(m_hCIndex), GetLastCIndexErrorMessage(m_hCIndex));
 					
 					return isTrue;
@@ -337,7 +337,7 @@ namespace ixrinia.CIndex
                 {
                     ThrowOnCIndexDatabaseDisposed();
                     // Only an exact 1 from the engine counts as true.
-                    return (1 == CIndexStubs.WasOpenedForWrite(m_hCIndex));
+                    return (TRUE == CIndexStubs.WasOpenedForWrite(m_hCIndex));
                 }
 			}
 		}
@@ -400,7 +400,7 @@ namespace ixrinia.CIndex
 					int x = CIndexStubs.UniqueNum(m_hCIndex);
 					// The returned number carries no failure marker, so failure is detected
 					// through LastError.
-					if (CIndexStubs.LastError(m_hCIndex, new StringBuilder(), 0) != 0)
+					if (CIndexStubs.LastError(m_hCIndex, new StringBuilder(), 0) != NLCDE_OK)
 						throw new CIndexException(GetLastCIndexError(m_hCIndex), GetLastCIndexErrorMessage(m_hCIndex));
 
 					return x;
@@ -535,7 +535,7 @@ namespace ixrinia.CIndex
 
 				// A zero length can be a real empty record, so errors are detected through
 				// LastError.
-				if (CIndexStubs.LastError(m_hCIndex, new StringBuilder(), 0) != 0)
+				if (CIndexStubs.LastError(m_hCIndex, new StringBuilder(), 0) != NLCDE_OK)
 					throw new CIndexException(GetLastCIndexError(m_hCIndex), GetLastCIndexErrorMessage(m_hCIndex));
 
 				return length;
@@ -850,7 +850,7 @@ namespace ixrinia.CIndex
 				// Zero means either not locked or an error; a LastError of 0 tells the two apart.
 				if (CIndexStubs.IsLocked(m_hCIndex, iIndex) == 0)
 				{
-					if (CIndexStubs.LastError(m_hCIndex, new StringBuilder(), 0) != 0)
+					if (CIndexStubs.LastError(m_hCIndex, new StringBuilder(), 0) != NLCDE_OK)
 						throw new CIndexException(GetLastCIndexError(m_hCIndex), GetLastCIndexErrorMessage(m_hCIndex));
 					return false;
 				}
@@ -871,7 +871,7 @@ namespace ixrinia.CIndex
 
 				if (CIndexStubs.IsLockedByUs(m_hCIndex, iIndex) == 0)
 				{
-					if (CIndexStubs.LastError(m_hCIndex, new StringBuilder(), 0) != 0)
+					if (CIndexStubs.LastError(m_hCIndex, new StringBuilder(), 0) != NLCDE_OK)
 						throw new CIndexException(GetLastCIndexError(m_hCIndex), GetLastCIndexErrorMessage(m_hCIndex));
 					return false;
 				}
@@ -929,7 +929,7 @@ namespace ixrinia.CIndex
 
 				if (CIndexStubs.IsSemLocked(m_hCIndex, key) == 0)
 				{
-					if (CIndexStubs.LastError(m_hCIndex, new StringBuilder(), 0) != 0)
+					if (CIndexStubs.LastError(m_hCIndex, new StringBuilder(), 0) != NLCDE_OK)
 						throw new CIndexException(GetLastCIndexError(m_hCIndex), GetLastCIndexErrorMessage(m_hCIndex));
 					return false;
 				}
@@ -950,7 +950,7 @@ namespace ixrinia.CIndex
 
 				if (CIndexStubs.IsSemLockedByUs(m_hCIndex, key) == 0)
 				{
-					if (CIndexStubs.LastError(m_hCIndex, new StringBuilder(), 0) != 0)
+					if (CIndexStubs.LastError(m_hCIndex, new StringBuilder(), 0) != NLCDE_OK)
 						throw new CIndexException(GetLastCIndexError(m_hCIndex), GetLastCIndexErrorMessage(m_hCIndex));
 					return false;
 				}
