@@ -678,7 +678,7 @@ namespace ixrinia.OpenAccess
             int indicator = DdsUtilities.ParseIndicator(context.Keyword.Value, out unparsed, context.Logger);
             // 0x70 is the virtual key code for F1, so CA05 becomes 0x74 (F5). This produces the
             // same result as the F1-relative arithmetic used in the ALT handlers.
-            context.RecordFormatData.AddValidKey((VirtualKey)(0x70 + num - 1), indicator);
+            context.RecordFormatData.AddValidKey((VirtualKey)((int)VirtualKey.F1 + num - 1), indicator);
         }
 
         private static void ApplyKeywordCFnn(KeywordContext context)
@@ -695,7 +695,7 @@ namespace ixrinia.OpenAccess
             }
             string unparsed = "";
             int indicator = DdsUtilities.ParseIndicator(context.Keyword.Value, out unparsed, context.Logger);
-            context.RecordFormatData.AddValidKey((VirtualKey)(0x70 + num - 1), indicator);
+            context.RecordFormatData.AddValidKey((VirtualKey)((int)VirtualKey.F1 + num - 1), indicator);
         }
 
         private static void ApplyKeywordCHANGE(KeywordContext context)
