@@ -820,7 +820,7 @@ namespace ixrinia.Database
 							// The value is right-padded with spaces to the defined length of the
 							// field. It is never cut short. Example: "AB" for a field with iLen 5
 							// becomes "AB   ", while a 7-character value stays at 7.
-							int iFieldLen = (iKeyLen < (int)m_AS400FileInfo.pFieldInfo[iField].iLen) ? (int)m_AS400FileInfo.pFieldInfo[iField].iLen : iKeyLen;
+							int iFieldLen = (iKeyLen < m_AS400FileInfo.pFieldInfo[iField].iLen) ? m_AS400FileInfo.pFieldInfo[iField].iLen : iKeyLen;
 							string pKeyString = keys[i].PadRight(iFieldLen, ' ');
 							this.SetFieldString(iField, pKeyString);
 							break;
@@ -1446,7 +1446,7 @@ namespace ixrinia.Database
 			// Initialize fields that have defaults
 			for (int iField = 0; iField < m_AS400FileInfo.numberOfFields; iField++)
 			{
-				FieldDescription pField = (FieldDescription)m_AS400FileInfo.pFile.pRecordFormat_.getFieldDescription(iField);
+				FieldDescription pField = m_AS400FileInfo.pFile.pRecordFormat_.getFieldDescription(iField);
 				switch (m_AS400FileInfo.pFieldInfo[iField].cType)
 				{
 					case 'L':
@@ -1468,7 +1468,7 @@ namespace ixrinia.Database
 								// On failure pRec is pointed back to the first prefetched record,
 								// so that no half-built record is left current. editMode is left
 								// unchanged.
-								m_AS400FileInfo.pRec = (Record)m_AS400FileInfo.pFile.records_[0];
+								m_AS400FileInfo.pRec = m_AS400FileInfo.pFile.records_[0];
 								throw;
 							}
 						}
