@@ -88,7 +88,7 @@ namespace ixrinia.Repository
             if (dbItem is ICopyable copyable && updatedDbItem is ICopyable updatedCopyable)
                 copyable.CopyFrom(updatedCopyable);
             
-            m_Items[index] = (TDbItemType)updatedDbItem;
+            m_Items[index] = updatedDbItem;
             return updatedDbItem;
         }
 

@@ -490,7 +490,7 @@ namespace ixrinia.Repository
             sb.Append(",");
 
             // Writes 1200, the UTF-16 code page, into the field the parser skips.
-            sb.Append(((int)Encoding.Unicode.CodePage).ToString());
+            sb.Append(Encoding.Unicode.CodePage.ToString());
 
             sb.Append(",");
 
