@@ -2187,9 +2187,7 @@ namespace ixrinia.OpenAccess
 
       public Subfile.Builder CreateSubfileWithRows(string subfileName, int startRow = 1, int height = 10)
       {
-        Subfile.Builder builder = new Subfile.Builder(this, subfileName, startRow, height);
-
-        return builder;
+        return new Subfile.Builder(this, subfileName, startRow, height);
       }
 
       public RecordFormatFieldData AddFieldValue(RecordFormatData recordFormatData, RecordFormatField recordFormatField, string value)

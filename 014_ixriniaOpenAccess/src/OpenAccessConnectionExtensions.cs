@@ -14,8 +14,7 @@ namespace ixrinia.OpenAccess
             var baseUri = new Uri($"{http}://{address}:{port}/");
             // A relative path starting with '/' replaces the base path; the result always has the
             // connection's host and port.
-            var createdUri = new Uri(baseUri, relativeUriPath);
-            return createdUri;
+            return new Uri(baseUri, relativeUriPath);
         }
     }
 }
