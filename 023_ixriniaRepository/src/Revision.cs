@@ -27,8 +27,7 @@ namespace ixrinia.Repository
         {
             get
             {
-                var observableList = new ObservableCollection<Revision>();
-                return observableList;
+                return new ObservableCollection<Revision>();
             }
         }
 
