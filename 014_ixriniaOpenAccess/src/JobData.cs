@@ -273,7 +273,7 @@ namespace ixrinia.OpenAccess
         // ScreenMode is the column count as text ("80" or "132") and must parse as an integer. A
         // width of 132 selects the 132-column row count.
         int width = int.Parse(fmtData.RecordFormat.ScreenMode);
-        int height = width == 132 ? OpenAccessJobBase.ScreenRows132 : OpenAccessJobBase.ScreenRows;
+        int height = width == OpenAccessJobBase.ScreenColumns132 ? OpenAccessJobBase.ScreenRows132 : OpenAccessJobBase.ScreenRows;
         if (ScreenColumns != width)
         {
           PS = new PresentationSpace(width, height);
