@@ -192,7 +192,7 @@ namespace ixrinia.Repository
                 foreach (var field in reader.Fields)
                 {
                     // Skip fields outside 27 rows by 132 columns.
-                    if (field.Row >= 27 || field.Column >= 132)
+                    if (field.Row >= PresentationSpace.MAXROWS || field.Column >= PresentationSpace.MAXCOLS)
                     {
                         continue;
                     }
