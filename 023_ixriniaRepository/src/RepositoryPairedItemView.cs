@@ -163,7 +163,7 @@ namespace ixrinia.Repository
 			{
 				return lockRepo.Lock(item);
 			}
-			return SharedRepositoryView is IRepositoryLocks<RepositoryPairedItem<TModel>> lockRepo2 ? lockRepo2.Lock(item) : default(LockStates);
+			return SharedRepositoryView is IRepositoryLocks<RepositoryPairedItem<TModel>> sharedLockRepo ? sharedLockRepo.Lock(item) : default(LockStates);
 		}
 
 		/// <summary>
@@ -177,7 +177,7 @@ namespace ixrinia.Repository
 			{
 				return lockRepo.Unlock(item);
 			}
-			return SharedRepositoryView is IRepositoryLocks<RepositoryPairedItem<TModel>> lockRepo2 ? lockRepo2.Unlock(item) : default(LockStates);
+			return SharedRepositoryView is IRepositoryLocks<RepositoryPairedItem<TModel>> sharedLockRepo ? sharedLockRepo.Unlock(item) : default(LockStates);
 		}
 
 		/// <summary>
@@ -192,7 +192,7 @@ namespace ixrinia.Repository
 			{
 				return lockRepo.IsLocked(item);
 			}
-			return SharedRepositoryView is IRepositoryLocks<RepositoryPairedItem<TModel>> lockRepo2 && lockRepo2.IsLocked(item);
+			return SharedRepositoryView is IRepositoryLocks<RepositoryPairedItem<TModel>> sharedLockRepo && sharedLockRepo.IsLocked(item);
 		}
 
 		/// <summary>
@@ -206,7 +206,7 @@ namespace ixrinia.Repository
 			{
 				return lockRepo.IsLockedByUs(item);
 			}
-			return SharedRepositoryView is IRepositoryLocks<RepositoryPairedItem<TModel>> lockRepo2 && lockRepo2.IsLockedByUs(item);
+			return SharedRepositoryView is IRepositoryLocks<RepositoryPairedItem<TModel>> sharedLockRepo && sharedLockRepo.IsLockedByUs(item);
 		}
 
 		/// <summary>
@@ -253,7 +253,7 @@ namespace ixrinia.Repository
 			{
 				return lockRepo.IsSemLocked(item);
 			}
-			return SharedRepositoryView is IRepositoryLocks<RepositoryPairedItem<TModel>> lockRepo2 && lockRepo2.IsSemLocked(item);
+			return SharedRepositoryView is IRepositoryLocks<RepositoryPairedItem<TModel>> sharedLockRepo && sharedLockRepo.IsSemLocked(item);
 		}
 		#endregion
 
