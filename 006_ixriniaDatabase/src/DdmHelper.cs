@@ -228,11 +228,11 @@ public static class DdmHelper
     public static void SetFormatString(ref DDMFieldInfo ddmFieldInfo)
     {
         // A copy is made because a lambda cannot capture a ref parameter.
-        var ddmFieldInfo1 = ddmFieldInfo;
+        var ddmFieldInfoCopy = ddmFieldInfo;
         switch(ddmFieldInfo.cType)
         {
             case 'L':
-                var pInitValue = DateInitValues.FirstOrDefault(value => string.CompareOrdinal(value.pszFormat, ddmFieldInfo1.pszFormat) == 0);
+                var pInitValue = DateInitValues.FirstOrDefault(value => string.CompareOrdinal(value.pszFormat, ddmFieldInfoCopy.pszFormat) == 0);
                 if(pInitValue is not null)
                 {
                     FormatFormatString(ref ddmFieldInfo, pInitValue, ":");
@@ -243,7 +243,7 @@ public static class DdmHelper
                 return;
 
             case 'T':
-                var initValue = TimeInitValues.FirstOrDefault(value => string.CompareOrdinal(value.pszFormat, ddmFieldInfo1.pszFormat) == 0);
+                var initValue = TimeInitValues.FirstOrDefault(value => string.CompareOrdinal(value.pszFormat, ddmFieldInfoCopy.pszFormat) == 0);
                 if(initValue is not null)
                 {
                     FormatFormatString(ref ddmFieldInfo, initValue, ":");
@@ -288,11 +288,11 @@ public static class DdmHelper
     /// </summary>
     public static void SetInitValue(ref DDMFieldInfo ddmFieldInfo)
     {
-        var ddmFieldInfo1 = ddmFieldInfo;
+        var ddmFieldInfoCopy = ddmFieldInfo;
         switch(ddmFieldInfo.cType)
         {
             case 'L':
-                var pInitValue = DateInitValues.FirstOrDefault(value => string.CompareOrdinal(value.pszFormat, ddmFieldInfo1.pszFormat) == 0);
+                var pInitValue = DateInitValues.FirstOrDefault(value => string.CompareOrdinal(value.pszFormat, ddmFieldInfoCopy.pszFormat) == 0);
                 if(pInitValue is not null)
                 {
                     FormatInitValue(ref ddmFieldInfo, pInitValue, ":");
@@ -302,7 +302,7 @@ public static class DdmHelper
                 FormatInitValue(ref ddmFieldInfo, DateInitValues[0], ":");
                 return;
             case 'T':
-                var initValue  = TimeInitValues.FirstOrDefault(value => string.CompareOrdinal(value.pszFormat, ddmFieldInfo1.pszFormat) == 0);
+                var initValue  = TimeInitValues.FirstOrDefault(value => string.CompareOrdinal(value.pszFormat, ddmFieldInfoCopy.pszFormat) == 0);
                 if(initValue is not null)
                 {
                     FormatInitValue(ref ddmFieldInfo, initValue, ":");
