@@ -2030,38 +2030,38 @@ namespace ixrinia.OpenAccess
     {
       int top = windowPosition.Y - 1, left = windowPosition.X - 1, width = windowPosition.Width - 2, height = windowPosition.Height;
       uint attribute = borderAttr.ToUInt32() | 0x100000;
-      uint attribute2 = borderAttr.ToUInt32() & 0xffefffff;
+      uint characterAttribute = borderAttr.ToUInt32() & 0xffefffff;
       int offset = top * ps.Columns + left;
       ps[offset - 1] = attribute;
-      ps[offset++] = attribute2 | border[0];
+      ps[offset++] = characterAttribute | border[0];
       for (int i = 0; i < width + 2; ++i)
       {
-        ps[offset++] = attribute2 | border[1];
+        ps[offset++] = characterAttribute | border[1];
       }
-      ps[offset++] = attribute2 | border[2];
+      ps[offset++] = characterAttribute | border[2];
       ps[offset] |= 0x100000;
       for (int i = 1; i <= height; ++i)
       {
         offset = (top + i) * ps.Columns + left;
         ps[offset - 1] = attribute;
-        ps[offset++] = attribute2 | border[3];
+        ps[offset++] = characterAttribute | border[3];
         ps[offset++] = 0x720000;
         for (int j = 0; j < width; ++j)
         {
           ps[offset++] = 0x620000;
         }
         ps[offset++] = attribute;
-        ps[offset++] = attribute2 | border[4];
+        ps[offset++] = characterAttribute | border[4];
         ps[offset] |= 0x100000;
       }
       offset = (top + height + 1) * ps.Columns + left;
       ps[offset - 1] = attribute;
-      ps[offset++] = attribute2 | border[5];
+      ps[offset++] = characterAttribute | border[5];
       for (int i = 0; i < width + 2; ++i)
       {
-        ps[offset++] = attribute2 | border[6];
+        ps[offset++] = characterAttribute | border[6];
       }
-      ps[offset++] = attribute2 | border[7];
+      ps[offset++] = characterAttribute | border[7];
       if (offset < ps.Rows * ps.Columns)
       {
         ps[offset] |= 0x100000;
