@@ -259,15 +259,15 @@ namespace ixrinia.Repository
             // then 7688.
             psTableBuffer.InsertRange(0, BitConverter.GetBytes((short)(psTableBuffer.Count + 2)));
 
-            var database2 = new DbTable(database, DbTableID.ScrnPS);
+            var table = new DbTable(database, DbTableID.ScrnPS);
 
-            if (database2.Contains(ScreenID.Key))
+            if (table.Contains(ScreenID.Key))
             {
-                database2.Update(ScreenID.Key, psTableBuffer.ToArray());
+                table.Update(ScreenID.Key, psTableBuffer.ToArray());
             }
             else
             {
-                database2.Insert(ScreenID.Key, psTableBuffer.ToArray());
+                table.Insert(ScreenID.Key, psTableBuffer.ToArray());
             }
         }
 
@@ -276,10 +276,10 @@ namespace ixrinia.Repository
         /// </summary>
         private void SaveProperties(CIndexDatabase database)
         {
-            var database2 = new DbTable(database, DbTableID.PropertyNameID);
+            var table = new DbTable(database, DbTableID.PropertyNameID);
             if (ScreenBuffer == null)
             {
-                if (!database2.Contains(ScreenID.Key))
+                if (!table.Contains(ScreenID.Key))
                 {
                     // Writes a one-byte placeholder so a new key still gets a property entry.
                     ScreenBuffer = new byte[1];
@@ -291,13 +291,13 @@ namespace ixrinia.Repository
                 }
             }
 
-            if (database2.Contains(ScreenID.Key))
+            if (table.Contains(ScreenID.Key))
             {
-                database2.Update(ScreenID.Key, ScreenBuffer);
+                table.Update(ScreenID.Key, ScreenBuffer);
             }
             else
             {
-                database2.Insert(ScreenID.Key, ScreenBuffer);
+                table.Insert(ScreenID.Key, ScreenBuffer);
             }
         }
 
