@@ -141,11 +141,11 @@ namespace ixrinia.Repository
         private ScreenID FindPreviousScreenID(int index)
         {
             // Look for non-empty key
-            for (var index2 = index; index2 >= 0; index2--)
+            for (var i = index; i >= 0; i--)
             {
-                if (!string.IsNullOrEmpty(this[index2].Key))
+                if (!string.IsNullOrEmpty(this[i].Key))
                 {
-                    return this[index2];
+                    return this[i];
                 }
             }
 
