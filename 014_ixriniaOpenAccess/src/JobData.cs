@@ -273,7 +273,7 @@ namespace ixrinia.OpenAccess
         // ScreenMode is the column count as text ("80" or "132") and must parse as an integer. A
         // width of 132 selects the 132-column row count.
         int width = int.Parse(fmtData.RecordFormat.ScreenMode);
-        int height = width == 132 ? OpenAccessJobBase.ScreenRows132 : OpenAccessJobBase.ScreenRows;
+        int height = width == OpenAccessJobBase.ScreenColumns132 ? OpenAccessJobBase.ScreenRows132 : OpenAccessJobBase.ScreenRows;
         if (ScreenColumns != width)
         {
           PS = new PresentationSpace(width, height);
@@ -1062,10 +1062,10 @@ namespace ixrinia.OpenAccess
 
       StringBuilder sb = new StringBuilder("", field.Length);
       int ccsid = field.CCSID;
-      string text2 = field.Text;
-      for (int i = 0; i < text2.Length; ++i)
+      string text = field.Text;
+      for (int i = 0; i < text.Length; ++i)
       {
-        char ch = text2[i];
+        char ch = text[i];
         if (ch == 0)
         {
           ch = ' ';
@@ -2030,38 +2030,38 @@ namespace ixrinia.OpenAccess
     {
       int top = windowPosition.Y - 1, left = windowPosition.X - 1, width = windowPosition.Width - 2, height = windowPosition.Height;
       uint attribute = borderAttr.ToUInt32() | 0x100000;
-      uint attribute2 = borderAttr.ToUInt32() & 0xffefffff;
+      uint characterAttribute = borderAttr.ToUInt32() & 0xffefffff;
       int offset = top * ps.Columns + left;
       ps[offset - 1] = attribute;
-      ps[offset++] = attribute2 | border[0];
+      ps[offset++] = characterAttribute | border[0];
       for (int i = 0; i < width + 2; ++i)
       {
-        ps[offset++] = attribute2 | border[1];
+        ps[offset++] = characterAttribute | border[1];
       }
-      ps[offset++] = attribute2 | border[2];
+      ps[offset++] = characterAttribute | border[2];
       ps[offset] |= 0x100000;
       for (int i = 1; i <= height; ++i)
       {
         offset = (top + i) * ps.Columns + left;
         ps[offset - 1] = attribute;
-        ps[offset++] = attribute2 | border[3];
+        ps[offset++] = characterAttribute | border[3];
         ps[offset++] = 0x720000;
         for (int j = 0; j < width; ++j)
         {
           ps[offset++] = 0x620000;
         }
         ps[offset++] = attribute;
-        ps[offset++] = attribute2 | border[4];
+        ps[offset++] = characterAttribute | border[4];
         ps[offset] |= 0x100000;
       }
       offset = (top + height + 1) * ps.Columns + left;
       ps[offset - 1] = attribute;
-      ps[offset++] = attribute2 | border[5];
+      ps[offset++] = characterAttribute | border[5];
       for (int i = 0; i < width + 2; ++i)
       {
-        ps[offset++] = attribute2 | border[6];
+        ps[offset++] = characterAttribute | border[6];
       }
-      ps[offset++] = attribute2 | border[7];
+      ps[offset++] = characterAttribute | border[7];
       if (offset < ps.Rows * ps.Columns)
       {
         ps[offset] |= 0x100000;
@@ -2187,9 +2187,7 @@ namespace ixrinia.OpenAccess
 
       public Subfile.Builder CreateSubfileWithRows(string subfileName, int startRow = 1, int height = 10)
       {
-        Subfile.Builder builder = new Subfile.Builder(this, subfileName, startRow, height);
-
-        return builder;
+        return new Subfile.Builder(this, subfileName, startRow, height);
       }
 
       public RecordFormatFieldData AddFieldValue(RecordFormatData recordFormatData, RecordFormatField recordFormatField, string value)
