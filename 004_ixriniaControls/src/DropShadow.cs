@@ -27,7 +27,7 @@ namespace ixrinia.Controls
                 "Color",
                 typeof(Color),
                 typeof(DropShadow),
-                new UIPropertyMetadata(Color.FromArgb((byte)128, 0, 0, 0)));
+                new UIPropertyMetadata(Color.FromArgb(128, 0, 0, 0)));
         /// <summary>Color</summary>
         public Color Color
         {

@@ -129,7 +129,7 @@ namespace ixrinia.Controls
                 // The 4-pixel right and bottom margin leaves room for the chrome's shadow.
                 SystemDropShadowChrome dropShadow = new SystemDropShadowChrome()
                 {
-                    Color = Color.FromArgb((Byte)96, 0, 0, 0),
+                    Color = Color.FromArgb(96, 0, 0, 0),
                     CornerRadius = new CornerRadius(4),
                     Margin = new Thickness(0, 0, 4, 4),
                     Child = border

@@ -708,7 +708,7 @@ namespace ixrinia.Controls
             {
                 SelectorBarPopup popup = GetChildPopup();
                 IInputElement io = Mouse.DirectlyOver;
-                if (io is Visual && ((Visual)io).IsDescendantOf((Visual)popup.Child))
+                if (io is Visual && ((Visual)io).IsDescendantOf(popup.Child))
                 {
                     isMouseOverChildPopup = true;
                 }

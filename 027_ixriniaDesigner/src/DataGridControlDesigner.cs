@@ -130,7 +130,7 @@ namespace ixrinia.Designer
 		/// </summary>
 		internal DataGridColumnViewModel AddColumn(DataGridViewModel dataGridViewModel)
 		{
-            var columns = ((IDataGrid)dataGridViewModel.Field).Columns as DataGridColumns;
+            var columns = dataGridViewModel.Field.Columns as DataGridColumns;
             if (columns == null)
 				return null;
 
@@ -142,7 +142,7 @@ namespace ixrinia.Designer
 			column.Name = column.Text;
 			column.DesignerText = column.Name;
 
-		    var screen = ((IField)dataGridViewModel.Field).Screen as Screen;
+		    var screen = dataGridViewModel.Field.Screen as Screen;
 		    // Generated screens get upper-case names and a default length of 10.
 		    if (screen != null && screen.OA.IsGenerated)
 		    {
@@ -254,7 +254,7 @@ namespace ixrinia.Designer
             // caller commits.
             Designer.UndoManager.Add(undoable);
 			// Need to use the Field version to update the model.
-			((IMove)dataGridViewModel.Field.Columns).Move(oldIndex, newIndex);
+			dataGridViewModel.Field.Columns.Move(oldIndex, newIndex);
 		}
 
 		internal void ResizeColumn(DataGridViewModel dataGridViewModel, DataGridColumnViewModel columnViewModel, int oldWidth, int newWidth)

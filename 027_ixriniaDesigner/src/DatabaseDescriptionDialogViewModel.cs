@@ -707,7 +707,7 @@ namespace ixrinia.Designer
                 prgCon.ConnectionString = connectionString;
                 // PromptEdit takes the connection as a ref object. It edits that same connection,
                 // so the updated string is read back from prgCon.
-                object prgConObj = (object)prgCon;
+                object prgConObj = prgCon;
                 try
                 {
                     // False means the dialog was cancelled. The original string is returned below.

@@ -1860,7 +1860,7 @@ namespace ixrinia.Designer
 		public ControlViewModelBase FindControl(IField field)
 		{
 			// Form the column reference
-			var container = ((FrameworkElement)FormContainer).DataContext as PresentationContainerViewModel;
+			var container = FormContainer.DataContext as PresentationContainerViewModel;
 			if (container != null && container.DisplayForm != null)
 			{
 				// Only the display form is searched, not the function key bar; the first control
@@ -1877,7 +1877,7 @@ namespace ixrinia.Designer
 
 		private List<ControlViewModelBase> FindControlsAtPoint(Point point)
 		{
-			var container = ((FrameworkElement) FormContainer).DataContext as PresentationContainerViewModel;
+			var container = FormContainer.DataContext as PresentationContainerViewModel;
 			var form = (container != null) ? container.DisplayForm : null;
 			var functionKeyBar = (container != null) ? container.FunctionKeyBar : null;
 
@@ -1920,7 +1920,7 @@ namespace ixrinia.Designer
 			// Find all the controls that have an actual size, and create selection controls if they are
 			// within the lasso rect; Ignore all controls not belonging to the correct parent (tabpages)
 			var controlViewModels = new List<ControlViewModel>();
-			var container = ((FrameworkElement)FormContainer).DataContext as PresentationContainerViewModel;
+			var container = FormContainer.DataContext as PresentationContainerViewModel;
 			if (container != null)
 			{
 				foreach (ControlViewModel controlViewModel in container.DisplayForm.ControlViewModels)
@@ -2863,7 +2863,7 @@ namespace ixrinia.Designer
 
 			// We need to apply the same scaling that the control is displayed with; since this should be far higher in
 			// the stack pointing down; we cannot just get a lookup up to the presentation container itself
-			var parent = ((FrameworkElement) FormContainer).Parent as FrameworkElement;
+			var parent = FormContainer.Parent as FrameworkElement;
 			// FormContainer's parent is FormCanvas, which carries the zoom transform, so the text
 			// box is scaled like the control it covers.
 			m_InPlaceTextBox.LayoutTransform = parent.LayoutTransform;

@@ -274,19 +274,19 @@ namespace ixrinia.Designer
 					object oldValue = targetPi.GetValue(target.Field);
 					// A property with no explicit value on the target is recorded as null, so undo
 					// puts it back to unset rather than pinning the current value.
-					if (!((IObjectAccessor)target.Field).HasPropertyValue((ushort)pi.PropertyCode))
+					if (!target.Field.HasPropertyValue((ushort)pi.PropertyCode))
 						oldValue = null;
 
 					CreateUndoForPropertyChange(target.Field, name, oldValue, newValue);
 
 					// A source value that is only a default resets the target instead of copying
 					// the value, so the target also falls back to its default.
-					if (((IObjectAccessor)source.Field).HasPropertyValue((ushort)pi.PropertyCode))
+					if (source.Field.HasPropertyValue((ushort)pi.PropertyCode))
 						targetPi.SetValue(target.Field, newValue);
 					else
 					{
 						if (target.Field is IObjectAccessor)
-							((IObjectAccessor)(target.Field)).ResetPropertyValue((ushort)pi.PropertyCode);
+							target.Field.ResetPropertyValue((ushort)pi.PropertyCode);
 						else
 							targetPi.ResetValue(target.Field);
 					}

@@ -263,13 +263,13 @@ namespace ixrinia.Designer
 
         public IList<RecordFormatFieldViewModel> InternalHostFields
         {
-            get { return ((RedirectedReadonlyObservableCollection<RecordFormatFieldViewModel>)m_HostFields).SourceCollection; }
+            get { return m_HostFields.SourceCollection; }
             private set
             {
-                if (value == ((RedirectedReadonlyObservableCollection<RecordFormatFieldViewModel>)m_HostFields).SourceCollection) return;
+                if (value == m_HostFields.SourceCollection) return;
                 // The source is swapped on the dispatcher because completion handlers may run off
                 // the UI thread.
-                m_Dispatcher.Invoke(() => ((RedirectedReadonlyObservableCollection<RecordFormatFieldViewModel>)m_HostFields).SourceCollection = value);
+                m_Dispatcher.Invoke(() => m_HostFields.SourceCollection = value);
             }
         }
 

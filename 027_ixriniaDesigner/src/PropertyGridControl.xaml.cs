@@ -438,7 +438,7 @@ namespace ixrinia.Designer
 		{
 			// An open drop-down must get the wheel itself, so the grid does not scroll under it.
 			var ppParent = VisualHelper.FindParent<ComboBox>((UIElement)e.OriginalSource);
-			if ((ppParent != null) && (((ComboBox)ppParent).IsDropDownOpen))
+			if ((ppParent != null) && (ppParent.IsDropDownOpen))
 			{
 				e.Handled = false;
 				return;

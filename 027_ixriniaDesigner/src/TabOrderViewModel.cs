@@ -228,13 +228,13 @@ namespace ixrinia.Designer
       // the swap.
       List<int> selections =
         (from selection in Designer.Selections select
-           ((ControlSelectionViewModel) selection).TargetViewModel.Field.ID).ToList();
+           selection.TargetViewModel.Field.ID).ToList();
 
       // The form's canvas is reached through its Screen; any other parent swaps only if its field
       // is a canvas, but ReSequence still runs either way.
       FormViewModel formViewModel = parentTabOrderItemViewModel.Control as FormViewModel;
       if (formViewModel != null)
-        ((Fields.IControlCanvas) formViewModel.Screen).Children.SwapZOrder(oldIndex, newIndex);
+        formViewModel.Screen.Children.SwapZOrder(oldIndex, newIndex);
       else
       {
         ControlViewModel parentControlViewModel = parentTabOrderItemViewModel.Control as ControlViewModel;

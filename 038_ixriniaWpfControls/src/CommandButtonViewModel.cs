@@ -212,7 +212,7 @@ namespace ixrinia.WpfControls
                 // look cannot be painted over. A null BackColor yields a null brush.
                 if (ThemeVisibility == Visibility.Visible)
                     return new SolidColorBrush(Colors.Transparent);
-                var color = ((IBackColorFacet)Field).BackColor;
+                var color = Field.BackColor;
                 return color?.ToSolidColorBrush();
             }
         }
@@ -240,7 +240,7 @@ namespace ixrinia.WpfControls
         {
             // The caption is passed through mnemonic and underscore conversion according to
             // UseMnemonic, so HasCaption tests the converted text.
-            get { return ConvertMnemonicAndUnderscore(((ICaptionFacet)Field).Caption, ((IMnemonicFacet)Field).UseMnemonic); }
+            get { return ConvertMnemonicAndUnderscore(Field.Caption, Field.UseMnemonic); }
         }
         public bool HasCaption
         {
@@ -268,15 +268,15 @@ namespace ixrinia.WpfControls
         }
         public bool Enabled
         {
-            get { return ((IField)Field).Enabled; }
+            get { return Field.Enabled; }
         }
         public FontWeight FontBold
         {
-            get { return ((IFontFacet)Field).FontBold ? FontWeights.Bold : FontWeights.Normal; }
+            get { return Field.FontBold ? FontWeights.Bold : FontWeights.Normal; }
         }
         public FontStyle FontItalic
         {
-            get { return ((IFontFacet)Field).FontItalic ? FontStyles.Italic : FontStyles.Normal; }
+            get { return Field.FontItalic ? FontStyles.Italic : FontStyles.Normal; }
         }
         public System.Windows.Media.FontFamily FontName
         {
@@ -288,13 +288,13 @@ namespace ixrinia.WpfControls
         }
         public TextDecorationCollection FontUnderline
         {
-            get { return ((IFontFacet)Field).FontUnderline ? TextDecorations.Underline : null; }
+            get { return Field.FontUnderline ? TextDecorations.Underline : null; }
         }
         public Brush ForeColor
         {
             get
             {
-                var color = ((IColorsFacet)Field).ForeColor;
+                var color = Field.ForeColor;
                 return color == null ? null : color.ToSolidColorBrush();
             }
         }
@@ -321,11 +321,11 @@ namespace ixrinia.WpfControls
         /// </summary>
         private LookColor OnlyIfSetForeColor
         {
-            get { return Field.HasPropertyValue(FieldPropertyCodes.ForeColor) ? ((IColorsFacet)Field).ForeColor : null; }
+            get { return Field.HasPropertyValue(FieldPropertyCodes.ForeColor) ? Field.ForeColor : null; }
         }
         private LookColor OnlyIfSetBackColor
         {
-            get { return Field.HasPropertyValue(FieldPropertyCodes.BackColor) ? ((IBackColorFacet)Field).BackColor : null; }
+            get { return Field.HasPropertyValue(FieldPropertyCodes.BackColor) ? Field.BackColor : null; }
         }
 
         public Brush MaterialOnBrush
@@ -548,7 +548,7 @@ namespace ixrinia.WpfControls
         }
         public bool TabStop
         {
-            get { return ((IField)Field).TabStop; }
+            get { return Field.TabStop; }
         }
         public bool TakeFocusOnClick
         {

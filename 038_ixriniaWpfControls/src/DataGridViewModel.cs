@@ -770,7 +770,7 @@ namespace ixrinia.WpfControls
             }
         }
 
-        public bool RowsBindAsync => ((IField)Field).Screen.IsDataBindingEnabled;
+        public bool RowsBindAsync => Field.Screen.IsDataBindingEnabled;
 
         /// <summary>
         /// This collection tracks cells that are selected (either via Left-Click or Keyboard Selection.)

@@ -42,7 +42,7 @@ namespace ixrinia.WpfControls {
         }
 
         public bool Enabled {
-            get { return ((IField)Field).Enabled; }
+            get { return Field.Enabled; }
         }
 
         public Brush ForeColor {
@@ -62,7 +62,7 @@ namespace ixrinia.WpfControls {
         /// </summary>
         private LookColor OnlyIfSetForeColor {
             get {
-                if (!((IObjectAccessor)Field).HasPropertyValue((ushort)FieldPropertyCodes.FORECLR)) {
+                if (!Field.HasPropertyValue((ushort)FieldPropertyCodes.FORECLR)) {
                     return null;
                 }
                 return Field.ForeColor;
@@ -74,7 +74,7 @@ namespace ixrinia.WpfControls {
         /// </summary>
         private LookColor OnlyIfSetBackColor {
             get {
-                if (!((IObjectAccessor)Field).HasPropertyValue((ushort)FieldPropertyCodes.BACKCLR)) {
+                if (!Field.HasPropertyValue((ushort)FieldPropertyCodes.BACKCLR)) {
                     return null;
                 }
                 return Field.BackColor;
@@ -130,7 +130,7 @@ namespace ixrinia.WpfControls {
         public DelegateCommand OnClickPrevious { get; private set; }
 
         public bool TabStop {
-            get { return ((IField)Field).TabStop; }
+            get { return Field.TabStop; }
         }
 
         /// <summary>

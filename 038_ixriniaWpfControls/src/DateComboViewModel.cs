@@ -23,7 +23,7 @@ namespace ixrinia.WpfControls {
         private bool m_IsDropDownOpen;
 
         public DateComboViewModel(FormViewModel form, IDateComboField field) : base(form, field) {
-            this.OnChange = new DelegateCommand((p) => ((IChangeFacet)Field).Change());
+            this.OnChange = new DelegateCommand((p) => Field.Change());
             this.OnClick = new DelegateCommand((p) => Field.Click());
             this.OnDblClick = new DelegateCommand((p) => TriggerEvent("OnDblClick", ((IEventFacet)Field).OnDblClick));
             this.OnDropDown = new DelegateCommand((p) => TriggerEvent("OnDropDown", ((IEventFacet)Field).OnDropDown));
@@ -45,7 +45,7 @@ namespace ixrinia.WpfControls {
 
         public Brush BackColor {
             get {
-                var color = ((IBackColorFacet)Field).BackColor;
+                var color = Field.BackColor;
                 if ((object)color == null) {
                     return null;
                 }
@@ -79,7 +79,7 @@ namespace ixrinia.WpfControls {
         }
 
         public int CCSID {
-            get { return ((IField)Field).CCSID; }
+            get { return Field.CCSID; }
         }
 
         public string DateFormat {
@@ -87,16 +87,16 @@ namespace ixrinia.WpfControls {
         }
 
         public DbcsType DbcsType {
-            get { return ((IField)Field).DBCSType; }
+            get { return Field.DBCSType; }
         }
 
         public bool Enabled {
-            get { return ((IField)Field).Enabled; }
+            get { return Field.Enabled; }
         }
 
         public FontWeight FontBold {
             get {
-                if (((IFontFacet)Field).FontBold) {
+                if (Field.FontBold) {
                     return FontWeights.Bold;
                 }
                 else {
@@ -107,7 +107,7 @@ namespace ixrinia.WpfControls {
 
         public FontStyle FontItalic {
             get {
-                if (((IFontFacet)Field).FontItalic) {
+                if (Field.FontItalic) {
                     return FontStyles.Italic;
                 }
                 else {
@@ -132,7 +132,7 @@ namespace ixrinia.WpfControls {
 
         public TextDecorationCollection FontUnderline {
             get {
-                if (((IFontFacet)Field).FontUnderline) {
+                if (Field.FontUnderline) {
                     return TextDecorations.Underline;
                 }
                 else {
@@ -143,7 +143,7 @@ namespace ixrinia.WpfControls {
 
         public Brush ForeColor {
             get {
-                var color = ((IColorsFacet)Field).ForeColor;
+                var color = Field.ForeColor;
                 if ((object)color == null) {
                     return null;
                 }
@@ -178,13 +178,13 @@ namespace ixrinia.WpfControls {
 
         public Brush MaterialOnBrush {
             get {
-                return Material.CreateBrush(((IColorsFacet)Field).ForeColor, Material.OnBackgroundColor);
+                return Material.CreateBrush(Field.ForeColor, Material.OnBackgroundColor);
             }
         }
 
         public Brush MaterialBrush {
             get {
-                return Material.CreateBrush(((IBackColorFacet)Field).BackColor, Material.BackgroundColor);
+                return Material.CreateBrush(Field.BackColor, Material.BackgroundColor);
             }
         }
 
@@ -194,13 +194,13 @@ namespace ixrinia.WpfControls {
         /// </summary>
         public Brush MaterialHoverBrush {
             get {
-                return Material.CreateBrush(((IBackColorFacet)Field).BackColor, Material.BackgroundColor, -0.05);
+                return Material.CreateBrush(Field.BackColor, Material.BackgroundColor, -0.05);
             }
         }
 
         public Brush MaterialFocusedBrush {
             get {
-                return Material.CreateBrush(((IBackColorFacet)Field).BackColor, Material.BackgroundColor, -0.1);
+                return Material.CreateBrush(Field.BackColor, Material.BackgroundColor, -0.1);
             }
         }
 
@@ -213,14 +213,14 @@ namespace ixrinia.WpfControls {
             get {
                 // ForeColor must be set before we use it.
                 if (Field?.HasPropertyValue((ushort)FieldPropertyCodes.FORECLR) == true) {
-                    return Material.CreateBrush(((IColorsFacet)Field).ForeColor, Material.BorderColor);
+                    return Material.CreateBrush(Field.ForeColor, Material.BorderColor);
                 }
                 return Material.CreateBrush((LookColor)null, Material.BorderColor);
             }
         }
 
         public int MaxLength {
-            get { return ((ITextFacet)Field).MaxLength; }
+            get { return Field.MaxLength; }
         }
 
         public DelegateCommand OnChange { get; }
@@ -269,12 +269,12 @@ namespace ixrinia.WpfControls {
         }
 
         public bool TabStop {
-            get { return ((IField)Field).TabStop; }
+            get { return Field.TabStop; }
         }
 
         public string Text {
             get {
-                return ((ITextFacet)Field).Text;
+                return Field.Text;
             }
             // A text edit parses the text into a date and updates SelectedDate only when the date
             // differs. Then it stores the raw text as typed.
@@ -292,7 +292,7 @@ namespace ixrinia.WpfControls {
                         if (dateTime.CompareTo(SelectedDate) != 0) {
                             SelectedDate = dateTime;
                         }
-                        ((ITextFacet)Field).Text = value;
+                        Field.Text = value;
                     } catch {
                         SystemSounds.Beep.Play();
                     }

@@ -30,7 +30,7 @@ namespace ixrinia.WpfControls
                         // Focus is put back only if it moved while events were ignored.
                         if (s_FocusedElement != Keyboard.FocusedElement)
                         {
-                            Keyboard.Focus((IInputElement)s_FocusedElement);
+                            Keyboard.Focus(s_FocusedElement);
                         }
                         s_FocusedElement = null;
                     }

@@ -55,12 +55,12 @@ namespace ixrinia.WpfControls
                 m_ControlViewModels = new ObservableCollection<ControlViewModel>();
                 ControlViewModels = new ReadOnlyObservableCollection<ControlViewModel>(m_ControlViewModels);
 
-                PropertyChangedEventManager.AddHandler((INotifyPropertyChanged)m_Screen, OnScreenPropertyChanged, string.Empty);
+                PropertyChangedEventManager.AddHandler(m_Screen, OnScreenPropertyChanged, string.Empty);
                 WeakEventManager<IScreen, ReloadedEventArgs>.AddHandler(m_Screen, "Reloaded", OnScreenReloaded);
-                WeakEventManager<INotifyEventTriggered, EventTriggeredEventArgs>.AddHandler((INotifyEventTriggered)m_Screen, "EventTriggered", OnScreenEventTriggered);
+                WeakEventManager<INotifyEventTriggered, EventTriggeredEventArgs>.AddHandler(m_Screen, "EventTriggered", OnScreenEventTriggered);
             }
 
-            Children = new ChildControlCollection(this, this, ((IControlCanvas)screen).Children);
+            Children = new ChildControlCollection(this, this, screen.Children);
 
             LoadedCommand = new DelegateCommand(p => { ResetTimer(); });
 
@@ -151,7 +151,7 @@ namespace ixrinia.WpfControls
             {
                 // Without an explicit colour, the form is transparent at run time; the designer
                 // always shows the screen's colour.
-                if (IsDesigner || ((IObjectAccessor)m_Screen).HasPropertyValue((ushort)ScreenPropertyCodes.BackColor))
+                if (IsDesigner || m_Screen.HasPropertyValue((ushort)ScreenPropertyCodes.BackColor))
                 {
                     var lookColor = m_Screen.BackColor;
 
@@ -375,7 +375,7 @@ namespace ixrinia.WpfControls
 
         protected override TriggerResult TriggerEvent(string propertyName, string runnableName)
         {
-            return ((INotifyEventTriggered)m_Screen).TriggerEvent(propertyName, runnableName, null);
+            return m_Screen.TriggerEvent(propertyName, runnableName, null);
         }
 
         public override object Model => m_Screen;
@@ -779,10 +779,10 @@ namespace ixrinia.WpfControls
 
             if (m_Screen != null)
             {
-                PropertyChangedEventManager.RemoveHandler((INotifyPropertyChanged)m_Screen, OnScreenPropertyChanged, string.Empty);
+                PropertyChangedEventManager.RemoveHandler(m_Screen, OnScreenPropertyChanged, string.Empty);
 
                 WeakEventManager<IScreen, ReloadedEventArgs>.RemoveHandler(m_Screen, "Reloaded", OnScreenReloaded);
-                WeakEventManager<INotifyEventTriggered, EventTriggeredEventArgs>.RemoveHandler((INotifyEventTriggered)m_Screen, "EventTriggered", OnScreenEventTriggered);
+                WeakEventManager<INotifyEventTriggered, EventTriggeredEventArgs>.RemoveHandler(m_Screen, "EventTriggered", OnScreenEventTriggered);
             }
         }
     }

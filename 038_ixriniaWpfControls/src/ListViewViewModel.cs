@@ -328,7 +328,7 @@ namespace ixrinia.WpfControls
             {
                 // Returns null when the colour was never set explicitly, so the Material brushes
                 // fall back to their theme colour instead of a default ForeColor.
-                if (!((IObjectAccessor) Field).HasPropertyValue((ushort)FieldPropertyCodes.FORECLR))
+                if (!Field.HasPropertyValue((ushort)FieldPropertyCodes.FORECLR))
                     return null;
 
                 return Field.ForeColor;
@@ -343,7 +343,7 @@ namespace ixrinia.WpfControls
         {
             get
             {
-                if (!((IObjectAccessor)Field).HasPropertyValue((ushort)FieldPropertyCodes.BACKCLR))
+                if (!Field.HasPropertyValue((ushort)FieldPropertyCodes.BACKCLR))
                     return null;
 
                 return Field.BackColor;

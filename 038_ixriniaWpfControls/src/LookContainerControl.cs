@@ -96,7 +96,7 @@ namespace ixrinia.WpfControls
 				return;
 			}
 			foreach (ControlViewModel viewModel in ChildControlViewModels)
-				OnChildControlViewModelAdded((ControlViewModel)viewModel);
+				OnChildControlViewModelAdded(viewModel);
 
 			m_RaiseChangedEvents = true;
 			if (ChildControlViewModels is System.Collections.Specialized.INotifyCollectionChanged)

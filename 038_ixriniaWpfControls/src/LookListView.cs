@@ -612,7 +612,7 @@ namespace ixrinia.WpfControls
             {
                 viewModel.EditMode = false;
                 
-                System.Windows.Controls.ListViewItem lvi = Utilities.UI.VisualHelper.FindParent<System.Windows.Controls.ListViewItem>(m_EditTextBox as System.Windows.DependencyObject);
+                System.Windows.Controls.ListViewItem lvi = Utilities.UI.VisualHelper.FindParent<System.Windows.Controls.ListViewItem>(m_EditTextBox);
                 if ( lvi != null )
                 {
                     System.Windows.Input.Keyboard.Focus(lvi);

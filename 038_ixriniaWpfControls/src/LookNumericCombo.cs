@@ -263,7 +263,7 @@ namespace ixrinia.WpfControls
 				BindableIsKeyboardFocusWithin = (bool)e.NewValue;
 				if ((bool)e.NewValue)
 				{
-					VisualStateManager.GoToState((LookNumericCombo)this, "Focused", useTransitions: true);
+					VisualStateManager.GoToState(this, "Focused", useTransitions: true);
 					// Text is selected only for keyboard focus; with a mouse button down, the
 					// click is left to place the caret.
 					if (Mouse.LeftButton != MouseButtonState.Pressed && Mouse.RightButton != MouseButtonState.Pressed)
@@ -274,7 +274,7 @@ namespace ixrinia.WpfControls
 				}
 				else
 				{
-					VisualStateManager.GoToState((LookNumericCombo)this, "Unfocused", useTransitions: true);
+					VisualStateManager.GoToState(this, "Unfocused", useTransitions: true);
 					// Leaving the control always closes the drop-down, before LostFocusCommand
 					// runs.
 					IsDropDownOpen = false;

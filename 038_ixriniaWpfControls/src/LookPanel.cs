@@ -148,7 +148,7 @@ namespace ixrinia.WpfControls
 		{
 			// The visual state changes on every enter and leave, but the commands run only for
 			// events from this control.
-			VisualStateManager.GoToState((LookPanel)this, "MouseOver", useTransitions: true);
+			VisualStateManager.GoToState(this, "MouseOver", useTransitions: true);
 			if (EventHelper.IsEventFrom(this, e))
 			{
 				EventHelper.TriggerEventCommand(this, MouseEnterCommand, null);
@@ -157,7 +157,7 @@ namespace ixrinia.WpfControls
 
 		private void OnMouseLeave(object sender, MouseEventArgs e)
 		{
-			VisualStateManager.GoToState((LookPanel)this, "Normal", useTransitions: true);
+			VisualStateManager.GoToState(this, "Normal", useTransitions: true);
 			if (EventHelper.IsEventFrom(this, e))
 			{
 				EventHelper.TriggerEventCommand(this, MouseExitCommand, null);

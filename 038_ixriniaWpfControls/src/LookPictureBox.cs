@@ -212,12 +212,12 @@ namespace ixrinia.WpfControls
 			{
 				if ((bool)e.NewValue)
 				{
-					VisualStateManager.GoToState((LookPictureBox)this, "Focused", useTransitions: true);
+					VisualStateManager.GoToState(this, "Focused", useTransitions: true);
 					EventHelper.TriggerEventCommand(this, GotFocusCommand, null);
 				}
 				else
 				{
-					VisualStateManager.GoToState((LookPictureBox)this, "Unfocused", useTransitions: true);
+					VisualStateManager.GoToState(this, "Unfocused", useTransitions: true);
 					EventHelper.TriggerEventCommand(this, LostFocusCommand, null);
 				}
 			}
@@ -230,7 +230,7 @@ namespace ixrinia.WpfControls
 			EventHelper.HandleMouseDown(e);
 			if (TakeFocusOnClick)
 			{
-				Keyboard.Focus((IInputElement)this);
+				Keyboard.Focus(this);
 			}
 		}
 
@@ -254,7 +254,7 @@ namespace ixrinia.WpfControls
 
 		private void OnMouseEnter(object sender, MouseEventArgs e)
 		{
-			VisualStateManager.GoToState((LookPictureBox)this, "MouseOver", useTransitions: true);
+			VisualStateManager.GoToState(this, "MouseOver", useTransitions: true);
 			if (EventHelper.IsEventFrom(this, e))
 			{
 				if (IsHyperlink)
@@ -267,7 +267,7 @@ namespace ixrinia.WpfControls
 
 		private void OnMouseLeave(object sender, MouseEventArgs e)
 		{
-			VisualStateManager.GoToState((LookPictureBox)this, "Normal", useTransitions: true);
+			VisualStateManager.GoToState(this, "Normal", useTransitions: true);
 			if (EventHelper.IsEventFrom(this, e))
 			{
 				// The cursor is reset to the arrow whatever IsHyperlink is, so a hand cursor never

@@ -1533,7 +1533,7 @@ namespace ixrinia.WpfControls
                 // The offset is used as a row index into the field's rows. The cast truncates, so
                 // an offset of 12.6 selects row 12. A missing row gives a null FirstVisibleCell,
                 // which the change callback ignores.
-                var row = ((IDataGrid)viewModel.Field).Rows.Get(verticalOffset);
+                var row = viewModel.Field.Rows.Get(verticalOffset);
 
                 // The flag is set only around this one assignment, so the property callback skips
                 // EnsureVisible for this change alone.

@@ -242,7 +242,7 @@ namespace ixrinia.WpfControls
 		/// <summary>
 		/// Indicated whether the user can tab anywhere into the control or not.
 		/// </summary>
-		public bool TabStop { get { return ((IField)Field).TabStop; } }
+		public bool TabStop { get { return Field.TabStop; } }
 
 		/// <summary>
 		/// Indicates whether the control should take the input focus on click.

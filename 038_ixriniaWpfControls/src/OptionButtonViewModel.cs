@@ -26,9 +26,7 @@ namespace ixrinia.WpfControls
 		/// <param name="field">Corresponding field object this viewmodel instance wraps around.</param>
 		public OptionButtonViewModel(FormViewModel form, IOptionButtonField field) : base(form, field)
 		{ 
-            // The cast to IChangeFacet selects that interface's Change, the same pattern used for
-            // TabStop in the menu button.
-            OnChange = new DelegateCommand(p => ((IChangeFacet)Field).Change());
+            OnChange = new DelegateCommand(p => Field.Change());
             OnClick = new DelegateCommand(p => Field.Click());
             OnDblClick = new DelegateCommand(p => Field.DblClick());
             OnGotFocus = new DelegateCommand(p =>

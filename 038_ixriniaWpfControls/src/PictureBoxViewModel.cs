@@ -120,7 +120,7 @@ namespace ixrinia.WpfControls
 		/// <summary>
 		/// The field stores opacity as a percentage, so 75 becomes 0.75.
 		/// </summary>
-		public double PictureOpacity => (double)Field.PictureOpacity / 100d;
+		public double PictureOpacity => Field.PictureOpacity / 100d;
 
 		public PictureQuality PictureQuality => Field.PictureQuality;
 		public PictureSize PictureSize => Field.PictureSize;

@@ -365,7 +365,7 @@ namespace ixrinia.WpfControls
 		{
 			// Null unless the colour was set explicitly, so the template default applies. This is
 			// different from NonDefaultTabColor, which also filters out ControlLight.
-			get { return ((IObjectAccessor)Field).HasPropertyValue(nameof(TabColor)) ? Field.TabColor.ToSolidColorBrush() : null; }
+			get { return Field.HasPropertyValue(nameof(TabColor)) ? Field.TabColor.ToSolidColorBrush() : null; }
 		}
 
 		/// <summary>

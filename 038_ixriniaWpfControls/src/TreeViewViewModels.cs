@@ -550,7 +550,7 @@ namespace ixrinia.WpfControls
       // CreateBrush.
       get
       {
-        return ((ixrinia.Objects.IObjectAccessor)Field).HasPropertyValue((ushort)105) ? Field.ForeColor : null;
+        return Field.HasPropertyValue((ushort)105) ? Field.ForeColor : null;
       }
     }
 
@@ -558,7 +558,7 @@ namespace ixrinia.WpfControls
     {
       get
       {
-        return ((ixrinia.Objects.IObjectAccessor)Field).HasPropertyValue((ushort)106) ? Field.BackColor : null;
+        return Field.HasPropertyValue((ushort)106) ? Field.BackColor : null;
       }
     }
 

@@ -338,7 +338,7 @@ namespace ixrinia.IDE
 		{
 			if (!CanTop)
 				return;
-			Int32 index = ViewModels.IndexOf((ViewModel)Active);
+			Int32 index = ViewModels.IndexOf(Active);
 			Int32 newIndex = 0;
 
 			Move(index, newIndex);
@@ -416,7 +416,7 @@ namespace ixrinia.IDE
 		{
 			if (!CanBottom)
 				return;
-			Int32 index = ViewModels.IndexOf((ViewModel)Active);
+			Int32 index = ViewModels.IndexOf(Active);
 			Int32 newIndex = ViewModels.Count - 1;
 
 			Move(index, newIndex);

@@ -441,7 +441,7 @@ namespace ixrinia.IDE
             UserConfiguration = userConfiguration;
             Dispatcher = dispatcher;
 
-            Menus = new DeveloperMenusViewModel(this) as IDeveloperMenusViewModel;
+            Menus = new DeveloperMenusViewModel(this);
             ToolBars = new DeveloperToolBarsViewModel();
             Options = new OptionsViewModel(OptionsSingleton.Options, Menus, ToolBars);
 

@@ -15,7 +15,7 @@ namespace ixrinia.IDE
         {
             foreach (T value in collection)
             {
-                IDataValidator validator = value as IDataValidator;
+                IDataValidator validator = value;
                 if (!validator.Validate())
                 {
                     return false;

@@ -145,8 +145,8 @@ namespace ixrinia.IDE
             // The MRU list and the File menu captions are refreshed because a save can change the
             // form's name or give it a repository record.
             UpdateMRUList(Screen.ScreenID);
-            UpdateCloseMenuItem(Screen as Screen);
-            UpdateDeleteMenuItem(Screen as Screen);
+            UpdateCloseMenuItem(Screen);
+            UpdateDeleteMenuItem(Screen);
             base.OnSaved(sender, e);
         }
 

@@ -113,7 +113,7 @@ namespace ixrinia.IDE
                     Grid backPanel = (Grid)ListView.ActionComboBox.Parent;
                     if (backPanel != null)
                     {
-                        ((Panel)backPanel).Children.Remove(ListView.ActionComboBox);
+                        backPanel.Children.Remove(ListView.ActionComboBox);
                     }
 
                     if (codePresenter != null)
@@ -121,7 +121,7 @@ namespace ixrinia.IDE
                         Grid codePanel = (Grid)codePresenter.Parent;
                         if (codePanel != null)
                         {
-                            ((Panel)codePanel).Children.Add(ListView.ActionComboBox);
+                            codePanel.Children.Add(ListView.ActionComboBox);
                         }
                     }
 

@@ -23,7 +23,7 @@ namespace ixrinia.IDE
 		event EventHandler IModalWindowView.Closed { add { this.Closed += value; } remove { this.Closed -= value; } }
 		bool? IModalWindowView.ShowDialog() { return this.ShowDialog(); }
 		void IModalWindowView.Close() { this.Close(); }
-		object IView.FindName(string name) { return (object)this.FindName(name); }
+		object IView.FindName(string name) { return this.FindName(name); }
 		object IView.DataContext { get { return this.DataContext; } set { this.DataContext = value; } }
 		event RoutedEventHandler IView.Loaded { add { this.Loaded += value; } remove { this.Loaded -= value; } }
 		void IView.Show() { this.Show(); }
