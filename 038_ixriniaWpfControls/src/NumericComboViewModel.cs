@@ -261,7 +261,7 @@ namespace ixrinia.WpfControls
 			{
 				// The button brush uses the fore colour only when property 105 has an explicit
 				// value; otherwise the border colour default applies.
-				return Field != null && Field.HasPropertyValue(105) 
+				return Field != null && Field.HasPropertyValue((ushort)FieldPropertyCodes.FORECLR) 
 					? Material.CreateBrush(Field.ForeColor, Material.BorderColor)
 					: Material.CreateBrush(null, Material.BorderColor);
 			}

@@ -45,7 +45,7 @@ namespace ixrinia.WpfControls
 		public int Index
 		{
 			// A group with no index value set sorts last, by reporting int.MaxValue.
-			get => Field.HasPropertyValue((ushort)1003) ? Field.Index : int.MaxValue;
+			get => Field.HasPropertyValue((ushort)SmartNavGroupPropertyCodes.Index) ? Field.Index : int.MaxValue;
 			set => Field.Index = value;
 		}
 

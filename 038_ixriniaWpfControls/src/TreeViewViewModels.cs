@@ -550,7 +550,7 @@ namespace ixrinia.WpfControls
       // CreateBrush.
       get
       {
-        return Field.HasPropertyValue((ushort)105) ? Field.ForeColor : null;
+        return Field.HasPropertyValue((ushort)FieldPropertyCodes.FORECLR) ? Field.ForeColor : null;
       }
     }
 
@@ -558,7 +558,7 @@ namespace ixrinia.WpfControls
     {
       get
       {
-        return Field.HasPropertyValue((ushort)106) ? Field.BackColor : null;
+        return Field.HasPropertyValue((ushort)FieldPropertyCodes.BACKCLR) ? Field.BackColor : null;
       }
     }
 
