@@ -509,7 +509,7 @@ namespace ixrinia.Designer
 			if (hitTestResult == null)
 				return;
 
-			// Temporarily ignore any mouse clicks on our move glyph; that's a drag, not a selection (SDN-201)
+			// Temporarily ignore any mouse clicks on our move glyph; that's a drag, not a selection
 			var singleSelectionControl = hitTestResult.VisualHit as SingleSelectionControl;
 			if (singleSelectionControl != null)
 			{
@@ -525,7 +525,7 @@ namespace ixrinia.Designer
 				}
 			}
 
-			// Temporarily ignore any mouse clicks on our ruler guides; that's a drag, not a selection (SDN-3)
+			// Temporarily ignore any mouse clicks on our ruler guides; that's a drag, not a selection
 			if (hitTestResult.VisualHit is RulerGuideControl)
 				return;
 
@@ -788,7 +788,7 @@ namespace ixrinia.Designer
 					if (DropParent.Control != null)
 						parent = DropParent.Control;
 
-					// The value of 2 is chosen because it's the SDN-201 threshold for when a user wants to do a 'move' instead
+					// The value of 2 is chosen because it's the threshold for when a user wants to do a 'move' instead
 					// of a 'size', and all controls have a 1 pixel border at their edge that is clickable; controls are at
 					// least 3 pixels in width (1,1;1,1) this will result in a size of 1,1;1,1 to ensure tab strip gets
 					// default size (other controls may need to do the same, but there's really no way to know
@@ -848,7 +848,7 @@ namespace ixrinia.Designer
 			// Remove all previous preview visuals
 			RemoveSelectionPreviews();
 
-			// Handle doubleclick to begin in-place editing (SDN-2)
+			// Handle doubleclick to begin in-place editing
 			BeginInPlaceEditing();
 		}
 

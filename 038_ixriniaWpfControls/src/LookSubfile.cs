@@ -1242,7 +1242,7 @@ namespace ixrinia.WpfControls
 
         protected override void OnPreviewKeyDown(KeyEventArgs keyEventArgs)
         {
-            // CA001-2 & PAN_ATE-8112 LKUP active cell not set
+            // LKUP active cell not set
             HandleKeyDown(keyEventArgs);
             base.OnPreviewKeyDown(keyEventArgs);
         }
@@ -2071,7 +2071,7 @@ namespace ixrinia.WpfControls
                     m_DataGrid.UseLayoutRounding = false;
                     m_DataGrid.RowHeight = avgRowHeight;
 
-                    // PAN_ATE-5165 Leave hole in BRTE6 Proc Where Repeated Lines Merge
+                    // Leave hole in BRTE6 Proc Where Repeated Lines Merge
                     // This was causing the hole. Can't see why min row height is required to be set.
                     // In Previous datagrid implementations it is not needed
                     m_DataGrid.MinRowHeight = avgRowHeight;

@@ -308,7 +308,7 @@ namespace ixrinia.IDE
 				Delete(viewModel);
 			}
 			FilteredModels.Refresh();			// Not sure why this is needed, but it solved a crash on Actions screen.
-			SelectedViewModels.Clear();			// And this one as well.  See HWv7Kb#1775
+			SelectedViewModels.Clear();			// And this one as well.
 			// Select first item (if any)
 			Active = ViewModels.FirstOrDefault();
 			OnPropertyChanged("RecordStateImage");
