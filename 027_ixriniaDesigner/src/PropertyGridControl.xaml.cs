@@ -386,9 +386,9 @@ namespace ixrinia.Designer
 
 							var controller = VisualHelper.FindVisualChild<ListBox>(container as ListBoxItem);
 
-							var item2 = controller.ItemContainerGenerator.ContainerFromItem(item);
+							var itemContainer = controller.ItemContainerGenerator.ContainerFromItem(item);
 
-							(item2 as ListBoxItem).Focus();
+							(itemContainer as ListBoxItem).Focus();
 						}
 						e.Handled = true;
 						break;

@@ -201,9 +201,9 @@ namespace ixrinia.WpfControls
 
             if (this.m_Canvas != null)
             {
-                foreach (object obj2 in this.m_Canvas.Children)
+                foreach (object child in this.m_Canvas.Children)
                 {
-                    UIElement element = obj2 as UIElement;
+                    UIElement element = child as UIElement;
                     if (element != null)
                     {
                         // Children are measured with the canvas's own constraint, so their desired

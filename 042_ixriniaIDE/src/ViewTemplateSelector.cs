@@ -29,10 +29,10 @@ namespace ixrinia.IDE
             // and the lookup throws.
             ContentPresenter element = container as ContentPresenter;
             DataTemplateKey dataTemplateKey = new DataTemplateKey(item.GetType());
-            object obj2 = element.TryFindResource(dataTemplateKey);
-            if ((obj2 != null) && (obj2 is DataTemplate))
+            object resource = element.TryFindResource(dataTemplateKey);
+            if ((resource != null) && (resource is DataTemplate))
             {
-                return obj2 as DataTemplate;
+                return resource as DataTemplate;
             }
             System.Type viewType = this.GetViewType(item.GetType());
             if (null == viewType)
