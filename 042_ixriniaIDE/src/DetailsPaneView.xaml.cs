@@ -89,8 +89,7 @@ namespace ixrinia.IDE
       {
         // Returns null when no sink is attached to this element, and CanExecuteCommand and
         // ExecuteCommand then leave the command to its normal routing.
-        var sink = GetValue(CommandSinkBinding.CommandSinkProperty) as ICommandSink;
-        return sink;
+        return GetValue(CommandSinkBinding.CommandSinkProperty) as ICommandSink;
       }
     }
 

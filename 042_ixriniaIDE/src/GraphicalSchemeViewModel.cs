@@ -226,8 +226,7 @@ namespace ixrinia.IDE
 			{
 				if(SelectedCategory.HasLinkedFont)
 				{
-					string message = String.Format(UIStrings.LinkedFontMessage, SelectedCategory.LinkedFontAttribute.Name);
-					return message;
+					return String.Format(UIStrings.LinkedFontMessage, SelectedCategory.LinkedFontAttribute.Name);
 				}
 
 				return string.Empty;

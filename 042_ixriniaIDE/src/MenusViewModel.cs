@@ -191,8 +191,7 @@ namespace ixrinia.IDE
             // Process CommonFileDialog box results 
             if (result == true)
             {
-                string newFilename = DataPathResolver.AbsoluteToRelative(dlg.FileName);
-                return newFilename;
+                return DataPathResolver.AbsoluteToRelative(dlg.FileName);
             }
             return null;
         }
