@@ -509,7 +509,7 @@ namespace ixrinia.Designer
 			if (hitTestResult == null)
 				return;
 
-			// Temporarily ignore any mouse clicks on our move glyph; that's a drag, not a selection (SDN-201)
+			// Temporarily ignore any mouse clicks on our move glyph; that's a drag, not a selection
 			var singleSelectionControl = hitTestResult.VisualHit as SingleSelectionControl;
 			if (singleSelectionControl != null)
 			{
@@ -525,7 +525,7 @@ namespace ixrinia.Designer
 				}
 			}
 
-			// Temporarily ignore any mouse clicks on our ruler guides; that's a drag, not a selection (SDN-3)
+			// Temporarily ignore any mouse clicks on our ruler guides; that's a drag, not a selection
 			if (hitTestResult.VisualHit is RulerGuideControl)
 				return;
 
@@ -788,7 +788,7 @@ namespace ixrinia.Designer
 					if (DropParent.Control != null)
 						parent = DropParent.Control;
 
-					// The value of 2 is chosen because it's the SDN-201 threshold for when a user wants to do a 'move' instead
+					// The value of 2 is chosen because it's the threshold for when a user wants to do a 'move' instead
 					// of a 'size', and all controls have a 1 pixel border at their edge that is clickable; controls are at
 					// least 3 pixels in width (1,1;1,1) this will result in a size of 1,1;1,1 to ensure tab strip gets
 					// default size (other controls may need to do the same, but there's really no way to know
@@ -848,7 +848,7 @@ namespace ixrinia.Designer
 			// Remove all previous preview visuals
 			RemoveSelectionPreviews();
 
-			// Handle doubleclick to begin in-place editing (SDN-2)
+			// Handle doubleclick to begin in-place editing
 			BeginInPlaceEditing();
 		}
 
@@ -1860,7 +1860,7 @@ namespace ixrinia.Designer
 		public ControlViewModelBase FindControl(IField field)
 		{
 			// Form the column reference
-			var container = ((FrameworkElement)FormContainer).DataContext as PresentationContainerViewModel;
+			var container = FormContainer.DataContext as PresentationContainerViewModel;
 			if (container != null && container.DisplayForm != null)
 			{
 				// Only the display form is searched, not the function key bar; the first control
@@ -1877,7 +1877,7 @@ namespace ixrinia.Designer
 
 		private List<ControlViewModelBase> FindControlsAtPoint(Point point)
 		{
-			var container = ((FrameworkElement) FormContainer).DataContext as PresentationContainerViewModel;
+			var container = FormContainer.DataContext as PresentationContainerViewModel;
 			var form = (container != null) ? container.DisplayForm : null;
 			var functionKeyBar = (container != null) ? container.FunctionKeyBar : null;
 
@@ -1920,7 +1920,7 @@ namespace ixrinia.Designer
 			// Find all the controls that have an actual size, and create selection controls if they are
 			// within the lasso rect; Ignore all controls not belonging to the correct parent (tabpages)
 			var controlViewModels = new List<ControlViewModel>();
-			var container = ((FrameworkElement)FormContainer).DataContext as PresentationContainerViewModel;
+			var container = FormContainer.DataContext as PresentationContainerViewModel;
 			if (container != null)
 			{
 				foreach (ControlViewModel controlViewModel in container.DisplayForm.ControlViewModels)
@@ -2863,7 +2863,7 @@ namespace ixrinia.Designer
 
 			// We need to apply the same scaling that the control is displayed with; since this should be far higher in
 			// the stack pointing down; we cannot just get a lookup up to the presentation container itself
-			var parent = ((FrameworkElement) FormContainer).Parent as FrameworkElement;
+			var parent = FormContainer.Parent as FrameworkElement;
 			// FormContainer's parent is FormCanvas, which carries the zoom transform, so the text
 			// box is scaled like the control it covers.
 			m_InPlaceTextBox.LayoutTransform = parent.LayoutTransform;

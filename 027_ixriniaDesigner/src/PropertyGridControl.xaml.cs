@@ -386,9 +386,9 @@ namespace ixrinia.Designer
 
 							var controller = VisualHelper.FindVisualChild<ListBox>(container as ListBoxItem);
 
-							var item2 = controller.ItemContainerGenerator.ContainerFromItem(item);
+							var itemContainer = controller.ItemContainerGenerator.ContainerFromItem(item);
 
-							(item2 as ListBoxItem).Focus();
+							(itemContainer as ListBoxItem).Focus();
 						}
 						e.Handled = true;
 						break;
@@ -438,7 +438,7 @@ namespace ixrinia.Designer
 		{
 			// An open drop-down must get the wheel itself, so the grid does not scroll under it.
 			var ppParent = VisualHelper.FindParent<ComboBox>((UIElement)e.OriginalSource);
-			if ((ppParent != null) && (((ComboBox)ppParent).IsDropDownOpen))
+			if ((ppParent != null) && (ppParent.IsDropDownOpen))
 			{
 				e.Handled = false;
 				return;

@@ -1242,7 +1242,7 @@ namespace ixrinia.WpfControls
 
         protected override void OnPreviewKeyDown(KeyEventArgs keyEventArgs)
         {
-            // CA001-2 & PAN_ATE-8112 LKUP active cell not set
+            // LKUP active cell not set
             HandleKeyDown(keyEventArgs);
             base.OnPreviewKeyDown(keyEventArgs);
         }
@@ -1533,7 +1533,7 @@ namespace ixrinia.WpfControls
                 // The offset is used as a row index into the field's rows. The cast truncates, so
                 // an offset of 12.6 selects row 12. A missing row gives a null FirstVisibleCell,
                 // which the change callback ignores.
-                var row = ((IDataGrid)viewModel.Field).Rows.Get(verticalOffset);
+                var row = viewModel.Field.Rows.Get(verticalOffset);
 
                 // The flag is set only around this one assignment, so the property callback skips
                 // EnsureVisible for this change alone.
@@ -2071,7 +2071,7 @@ namespace ixrinia.WpfControls
                     m_DataGrid.UseLayoutRounding = false;
                     m_DataGrid.RowHeight = avgRowHeight;
 
-                    // PAN_ATE-5165 Leave hole in BRTE6 Proc Where Repeated Lines Merge
+                    // Leave hole in BRTE6 Proc Where Repeated Lines Merge
                     // This was causing the hole. Can't see why min row height is required to be set.
                     // In Previous datagrid implementations it is not needed
                     m_DataGrid.MinRowHeight = avgRowHeight;

@@ -308,7 +308,7 @@ namespace ixrinia.IDE
 				Delete(viewModel);
 			}
 			FilteredModels.Refresh();			// Not sure why this is needed, but it solved a crash on Actions screen.
-			SelectedViewModels.Clear();			// And this one as well.  See HWv7Kb#1775
+			SelectedViewModels.Clear();			// And this one as well.
 			// Select first item (if any)
 			Active = ViewModels.FirstOrDefault();
 			OnPropertyChanged("RecordStateImage");
@@ -338,7 +338,7 @@ namespace ixrinia.IDE
 		{
 			if (!CanTop)
 				return;
-			Int32 index = ViewModels.IndexOf((ViewModel)Active);
+			Int32 index = ViewModels.IndexOf(Active);
 			Int32 newIndex = 0;
 
 			Move(index, newIndex);
@@ -416,7 +416,7 @@ namespace ixrinia.IDE
 		{
 			if (!CanBottom)
 				return;
-			Int32 index = ViewModels.IndexOf((ViewModel)Active);
+			Int32 index = ViewModels.IndexOf(Active);
 			Int32 newIndex = ViewModels.Count - 1;
 
 			Move(index, newIndex);
