@@ -144,10 +144,10 @@ namespace ixrinia.RuntimeClient
 
 		// section:properties
 		virtual public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
-		protected virtual void raise_PropertyChanged(Object value0, System.ComponentModel.PropertyChangedEventArgs value1)
+		protected virtual void raise_PropertyChanged(Object sender, System.ComponentModel.PropertyChangedEventArgs e)
 		{
 			if (this.PropertyChanged != null)
-				this.PropertyChanged(value0, value1);
+				this.PropertyChanged(sender, e);
 
 		}
 
@@ -187,37 +187,37 @@ namespace ixrinia.RuntimeClient
 
 		// section:events
 		virtual public event IDebugger.StateChangedHandler StateChanged;
-		protected virtual void raise_StateChanged(IDebugger.DebugState value0)
+		protected virtual void raise_StateChanged(IDebugger.DebugState state)
 		{
-			StateChanged?.Invoke(value0);
+			StateChanged?.Invoke(state);
         }
 
 		// section:events
 		virtual public event IDebugger.BreakHandler BreakOccured;
-		protected virtual void raise_BreakOccured(BreakPointInfo value0)
+		protected virtual void raise_BreakOccured(BreakPointInfo info)
 		{
-			BreakOccured?.Invoke(value0);
+			BreakOccured?.Invoke(info);
 		}
 
 		// section:events
 		virtual public event IDebugger.EditSourceHandler EditSource;
-		protected virtual void raise_EditSource(BreakPointInfo value0)
+		protected virtual void raise_EditSource(BreakPointInfo info)
 		{
-			EditSource?.Invoke(value0);
+			EditSource?.Invoke(info);
 		}
 
 		// section:events
 		virtual public event RunnableStartedHandler RunnableStarted;
-		protected virtual void raise_RunnableStarted(String value0)
+		protected virtual void raise_RunnableStarted(String runnable)
 		{
-			RunnableStarted?.Invoke(value0);
+			RunnableStarted?.Invoke(runnable);
 		}
 
 		// section:events
 		virtual public event RunnableFinishedHandler RunnableFinished;
-		protected virtual void raise_RunnableFinished(String value0)
+		protected virtual void raise_RunnableFinished(String runnable)
 		{
-			RunnableFinished?.Invoke(value0);
+			RunnableFinished?.Invoke(runnable);
 		}
 
 
