@@ -368,29 +368,29 @@ namespace obderio.Web
 				var obj = DynamicWebServiceProxyHelper.WebCall(m_WebServiceProxy, sOperation, targs);
 
 				Type objType = obj.GetType();
-				Value value1 = default(Value);
-				string folderName = "ixrinia.Tools.Web.Services.DynamicProxy";
+				Value resultValue = default(Value);
+				string proxyNamespace = "ixrinia.Tools.Web.Services.DynamicProxy";
 
 				// Only a proxy-generated result with a return argument is copied into that
-				// argument. In that case value1 stays default, so the returned array holds the
+				// argument. In that case resultValue stays default, so the returned array holds the
 				// converted default value rather than the result.
-				if (returnArgs.Length > 0 && string.Compare(folderName, objType.Namespace, StringComparison.Ordinal) == 0)
+				if (returnArgs.Length > 0 && string.Compare(proxyNamespace, objType.Namespace, StringComparison.Ordinal) == 0)
 				{
-					LValue returnValue1 = returnArgs[0];
-					Value value = Value.Converter.ToValue(returnValue1);
+					LValue returnArg = returnArgs[0];
+					Value value = Value.Converter.ToValue(returnArg);
 					if (value.IsRecord)
 					{
 						CopyObjectToRecord(obj, ref value);
 
 					}
-					returnValue1.Set(value);
+					returnArg.Set(value);
 				}
 				else
 				{
-					value1 = Value.Converter.ToValue(obj);
+					resultValue = Value.Converter.ToValue(obj);
 				}
 
-				object[] returnValue = new object[] { Value.Converter.ToObject(value1) };
+				object[] returnValue = new object[] { Value.Converter.ToObject(resultValue) };
 				return returnValue;
 			}
 			catch (Exception e)

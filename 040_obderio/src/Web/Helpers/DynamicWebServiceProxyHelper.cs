@@ -43,14 +43,14 @@ namespace obderio.Web.Helpers
             {
                 Type[] objects = wsp.ProxyAssembly.GetTypes();
                 Type type = null;
-                foreach (Type type1 in objects)
+                foreach (Type candidateType in objects)
                 {
                     // Only a type whose direct base is SoapHttpClientProtocolExtended is picked.
                     // Of those, the first one found sets TypeName.
-                    if (type1.BaseType ==typeof (SoapHttpClientProtocolExtended))
+                    if (candidateType.BaseType ==typeof (SoapHttpClientProtocolExtended))
                     {
-                        type = type1;
-                        wsp.TypeName = type1.Name;
+                        type = candidateType;
+                        wsp.TypeName = candidateType.Name;
                         break;
                     }
                 }
@@ -58,19 +58,19 @@ namespace obderio.Web.Helpers
                 wsp.Url = new Uri(wsp.Url.AbsoluteUri);
                 MethodInfo[] mi = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
                 ParameterInfo[] methodParameters = null;
-                foreach (MethodInfo mi2 in mi)
+                foreach (MethodInfo method in mi)
                 {
                     // A method named exactly after the operation is used. Otherwise a
                     // "Call"-prefixed method is used, and MethodName is switched to that name. The
                     // first match in reflection order wins.
-                    if (mi2.Name == wsp.MethodName)
+                    if (method.Name == wsp.MethodName)
                     {
-                        methodParameters = mi2.GetParameters();
+                        methodParameters = method.GetParameters();
                         break;
                     }
-                    if (mi2.Name=="Call" + wsp.MethodName)
+                    if (method.Name=="Call" + wsp.MethodName)
                     {
-                        methodParameters = mi2.GetParameters();
+                        methodParameters = method.GetParameters();
                         wsp.MethodName = "Call" + wsp.MethodName;
                         break;
                     }
@@ -111,22 +111,22 @@ namespace obderio.Web.Helpers
             {
                 Type[] objects = wsp.ProxyAssembly.GetTypes();
                 Type type = null;
-                foreach (Type type1 in objects)
+                foreach (Type candidateType in objects)
                 {
-                    if (type1.BaseType == typeof (SoapHttpClientProtocolExtended))
+                    if (candidateType.BaseType == typeof (SoapHttpClientProtocolExtended))
                     {
-                        type = type1;
-                        wsp.TypeName = type1.Name;
+                        type = candidateType;
+                        wsp.TypeName = candidateType.Name;
                         break;
                     }
                 }
                 MethodInfo[] mi = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
                 ParameterInfo[] methodParameters = null;
-                foreach (MethodInfo mi2 in mi)
+                foreach (MethodInfo method in mi)
                 {
-                    if (mi2.Name == strOperation)
+                    if (method.Name == strOperation)
                     {
-                        methodParameters = mi2.GetParameters();
+                        methodParameters = method.GetParameters();
                         break;
                     }
                 }

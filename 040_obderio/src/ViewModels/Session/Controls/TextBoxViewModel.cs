@@ -92,11 +92,11 @@ namespace obderio.ViewModels.Session.Controls
             InputAttributes.SetFormat(Field.Format);
 
             // The field format word is applied only when the field is a concrete Field.
-            var field2 = Field as Field;
+            var concreteField = Field as Field;
 
-            if (field2 != null)
+            if (concreteField != null)
             {
-                InputAttributes.ApplyFieldFormatWord(field2.FFW);
+                InputAttributes.ApplyFieldFormatWord(concreteField.FFW);
             }
 
             // The field's own ReadOnly flag is applied as well as the base ReadOnly state checked
