@@ -212,7 +212,7 @@ namespace obderio.Web.Extensions
         public static void WriteCssColorStyle(this DisplayAttribute displayAttribute, HostColors color, TextWriter writer)
         {
             int fgindex = (int)color;
-            int bgindex = (int)0;
+            int bgindex = 0;
             string fgcolor = displayAttribute.ForegroundColors[fgindex].ToHtmlColorString();
             string bgcolor = displayAttribute.BackgroundColors[bgindex].ToHtmlColorString();
 

@@ -265,7 +265,7 @@ namespace obderio.ViewModels.Session.Controls
                 }
             }
 
-            if ((Object)controlWithNextTabBelowControlWithHighestTab == null)
+            if (controlWithNextTabBelowControlWithHighestTab == null)
             {
                 // Same as above but for positive tab indexes (controlWithHighestTab is positive)
                 foreach (var currentControl in Field.Screen.Controls)
