@@ -656,15 +656,13 @@ namespace ixrinia.NativeRuntimeClient
         /// </summary>
         static public BreakPointInfo Convert(RuntimeClient.BreakPointInfo originalBreakPointInfo)
         {
-            BreakPointInfo converted = new BreakPointInfo
+            return new BreakPointInfo
             {
                 ScriptName = originalBreakPointInfo.ScriptName,
                 BreakReason = (BreakReason)originalBreakPointInfo._BreakReason,
                 CurrentLine = originalBreakPointInfo.CurrentLine,
                 CurrentPosition = originalBreakPointInfo.CurrentPosition
             };
-
-            return converted;
         }
 
         /// <summary>

@@ -390,8 +390,7 @@ namespace obderio.Web
 					resultValue = Value.Converter.ToValue(obj);
 				}
 
-				object[] returnValue = new object[] { Value.Converter.ToObject(resultValue) };
-				return returnValue;
+				return new object[] { Value.Converter.ToObject(resultValue) };
 			}
 			catch (Exception e)
 			{
