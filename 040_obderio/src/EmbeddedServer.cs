@@ -245,7 +245,7 @@ namespace obderio
             {
                 if (LocalOnly && !IPAddress.IsLoopback(context.Request.RemoteEndPoint.Address))
                 {
-                    context.Response.StatusCode = 403;
+                    context.Response.StatusCode = (int)HttpStatusCode.Forbidden;
                     return;
                 }
 
@@ -258,7 +258,7 @@ namespace obderio
                 DebugSingleton.Trace("obderio request failed: {0}", e.Message);
                 try
                 {
-                    context.Response.StatusCode = 500;
+                    context.Response.StatusCode = (int)HttpStatusCode.InternalServerError;
                 }
                 catch (InvalidOperationException)
                 {
@@ -446,7 +446,7 @@ namespace obderio
         [Serializable]
         public class ResponseData
         {
-            public int Status = 200;
+            public int Status = (int)HttpStatusCode.OK;
             public string StatusDescription = "OK";
             public List<string[]> Headers = new List<string[]>();
             public byte[] Body = new byte[0];

@@ -88,7 +88,7 @@ namespace obderio.Controllers
         // GET api/v1
         [Route("")]
         [HttpGet]
-        public IHttpActionResult Index(int depth = 10)
+        public IHttpActionResult Index(int depth = ObjectModelFactory.DefaultDepth)
         {
             SortedList<string, object> model = new SortedList<string, object>();
             try
@@ -116,7 +116,7 @@ namespace obderio.Controllers
         // GET api/v1/parentobject.childobject
         [Route("{*objectModelPaths}")]
         [HttpGet]
-        public async Task<IHttpActionResult> Get(string objectModelPaths, int depth = 10)
+        public async Task<IHttpActionResult> Get(string objectModelPaths, int depth = ObjectModelFactory.DefaultDepth)
         {
             object model = null;
             try
@@ -210,7 +210,7 @@ namespace obderio.Controllers
                     outputValue = await ParserHelper.CalculateMethod(RuntimeEnvironment, objectModelPaths, parameterValues?.ToArray());
                 }
 
-                model = ObjectModelFactory.Create(outputValue, 10);
+                model = ObjectModelFactory.Create(outputValue, ObjectModelFactory.DefaultDepth);
             }
             catch (Exception ex)
             {
