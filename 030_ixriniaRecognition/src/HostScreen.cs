@@ -3135,7 +3135,7 @@ namespace ixrinia.Recognition
                 // still merged at the end.
                 if (bLoadProps)
                 {
-                    // This is a workaround for bug #182 and should be removed when doing major
+                    // This is a workaround and should be removed when doing major
                     // serialization cleanup.
                     if ((uint)ScreenPropertyCodes.PROP_SCR_CANT_APPLY_TABLE == code ||
                         (uint)ScreenPropertyCodes.PROP_SCR_INCLUDE_TABLE == code)

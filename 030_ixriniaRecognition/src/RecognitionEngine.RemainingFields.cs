@@ -721,7 +721,7 @@ namespace ixrinia.Recognition
 
                     if (!field.IsNumeric)
                     {
-                        if (!field.HostAttribute.IsReverseImage && !field.HostAttribute.IsUnderlined) // Fix issue 8875143
+                        if (!field.HostAttribute.IsReverseImage && !field.HostAttribute.IsUnderlined)
                         {
                             //If the field is RTL, trim off the left blanks and pad the right
                             field.Text = field.IsRightToLeft ? field.Text.TrimStart() : field.Text.TrimEnd();
@@ -729,7 +729,7 @@ namespace ixrinia.Recognition
                     }
                     else
                     {
-                        if (!field.HostAttribute.IsReverseImage && !field.HostAttribute.IsUnderlined)	// Fix issue 8875143
+                        if (!field.HostAttribute.IsReverseImage && !field.HostAttribute.IsUnderlined)
                         {
                             if (field.Class != FieldClass.HF || field.FieldFormatWord.FieldShiftEdit != FieldShiftEditCodes.Signed)
                             {
