@@ -467,13 +467,13 @@ namespace ixrinia.Recognition
 
                     if (IsValidIndex(j) && m_Screen.Fields[j].Row == f.Row && IsMenuText(m_Screen.Fields[j]))
                     {
-                        HostField text2 = m_Screen.Fields[j];
-                        desc = TrimDots(text2.TextRtl.Trim());
-                        int left = Math.Min(f.Column, text2.Column);
-                        int right = Math.Max(f.Column + f.Length, text2.Column + text2.Length);
+                        HostField textField = m_Screen.Fields[j];
+                        desc = TrimDots(textField.TextRtl.Trim());
+                        int left = Math.Min(f.Column, textField.Column);
+                        int right = Math.Max(f.Column + f.Length, textField.Column + textField.Length);
                         f.Column = f.AlignColumn = left;
                         f.Length = f.Width = f.AlignWidth = f.AlignLength = right - left;
-                        text2.zap();
+                        textField.zap();
                     }
                 }
 

@@ -53,8 +53,8 @@ namespace ixrinia.Recognition
 			int num = iField + m_RtlDirection;
 			if (IsValidIndex(num))
 			{
-				HostField hostField2 = m_Screen.Fields[num];
-				if (hostField2.Is(FieldClass.INPUT) || GetMenuNumber(hostField2.TextRtl, hostField2.Is(FieldClass.INPUT)) != null)
+				HostField nextField = m_Screen.Fields[num];
+				if (nextField.Is(FieldClass.INPUT) || GetMenuNumber(nextField.TextRtl, nextField.Is(FieldClass.INPUT)) != null)
 				{
 					return num;
 				}
@@ -92,7 +92,7 @@ namespace ixrinia.Recognition
 			if (hostField.IsProtected || hostField.GetShort(FieldPropertyCodes.Type, (short)hostField.FieldFormatWord.FieldShiftEdit) == 6)
 			{
 				flag = true;
-				HostField hostField2 = null;
+				HostField entryField = null;
 				int num;
 				for (num = iField + m_RtlDirection; true; num += m_RtlDirection)
 				{
@@ -100,12 +100,12 @@ namespace ixrinia.Recognition
 					{
 						return iField;
 					}
-					hostField2 = m_Screen.Fields[num];
-					if (hostField2.Row != iRow)
+					entryField = m_Screen.Fields[num];
+					if (entryField.Row != iRow)
 					{
 						break;
 					}
-					if (hostField2.Is(FieldClass.EXTENDED))
+					if (entryField.Is(FieldClass.EXTENDED))
 					{
 						break;
 					}
@@ -114,7 +114,7 @@ namespace ixrinia.Recognition
 				{
 					return iField;
 				}
-				if (hostField2 != null && hostField2.IsNot(FieldClass.EXTENDED))
+				if (entryField != null && entryField.IsNot(FieldClass.EXTENDED))
 				{
 					return iField;
 				}
@@ -143,10 +143,10 @@ namespace ixrinia.Recognition
 				}
 				if (!hostField.IsZapped && !hostField.IsPadding(FieldClass.INPUT))
 				{
-					int num2 = CheckMenuItem(iField, iRow);
-					if (num2 != -1 && num2 != iField)
+					int iNext = CheckMenuItem(iField, iRow);
+					if (iNext != -1 && iNext != iField)
 					{
-						iField = num2;
+						iField = iNext;
 						break;
 					}
 					// With a protected or type-6 start only one field is looked at. Otherwise the
@@ -199,10 +199,10 @@ namespace ixrinia.Recognition
 			}
 			while (IsValidIndex(num))
 			{
-				HostField hostField2 = m_Screen.Fields[num];
+				HostField entryField = m_Screen.Fields[num];
 				// Past the 4-row limit, only EXTENDED fields still count as entries, so the scan
 				// jumps straight to the next one.
-				if (hostField2.Row > iRow + 4)
+				if (entryField.Row > iRow + 4)
 				{
 					int i;
 					for (i = num; IsValidIndex(i) && !m_Screen.Fields[i].Is(FieldClass.EXTENDED); i += m_RtlDirection)
@@ -218,16 +218,16 @@ namespace ixrinia.Recognition
 					}
 					num = i;
 				}
-				hostField2 = m_Screen.Fields[num];
-				if (!hostField2.IsZapped && !hostField2.IsPadding(FieldClass.INPUT))
+				entryField = m_Screen.Fields[num];
+				if (!entryField.IsZapped && !entryField.IsPadding(FieldClass.INPUT))
 				{
-					if (!hostField2.IsProtected && (!hostField2.CantBe(FieldClass.OPTIONENTRY) || !hostField2.CantBe(FieldClass.APPLICATION) || !hostField2.CantBe(FieldClass.APPLET) || !hostField2.CantBe(FieldClass.NUMERICENTRY) || !hostField2.CantBe(FieldClass.EXTENDED)) && (!hostField2.IsRecognised || hostField2.Is(FieldClass.EXTENDED) || hostField2.Is(FieldClass.COMMANDLABEL)))
+					if (!entryField.IsProtected && (!entryField.CantBe(FieldClass.OPTIONENTRY) || !entryField.CantBe(FieldClass.APPLICATION) || !entryField.CantBe(FieldClass.APPLET) || !entryField.CantBe(FieldClass.NUMERICENTRY) || !entryField.CantBe(FieldClass.EXTENDED)) && (!entryField.IsRecognised || entryField.Is(FieldClass.EXTENDED) || entryField.Is(FieldClass.COMMANDLABEL)))
 					{
 						if (DEBUG_MENU)
 						{
 							DebugSingleton.Trace(LogCategory.RECOGNITION, string.Format("+++     Menu entry detected at field %{0}", iField));
 						}
-						if (hostField2.Is(FieldClass.EXTENDED) && !hostField2.IsAdded)
+						if (entryField.Is(FieldClass.EXTENDED) && !entryField.IsAdded)
 						{
 							m_IsMenuKnown = true;
 						}
@@ -265,7 +265,7 @@ namespace ixrinia.Recognition
 				return null;
 			}
 			int num = StringHelper.FirstNonBlank(text);
-			int num2 = num;
+			int numberStart = num;
 			if (num >= text.Length)
 			{
 				return null;
@@ -301,7 +301,7 @@ namespace ixrinia.Recognition
 					num++;
 				}
 			}
-			int num3 = num;
+			int numberEnd = num;
 			char c;
 			if (num < text.Length && text[num] == '.')
 			{
@@ -314,8 +314,8 @@ namespace ixrinia.Recognition
 			}
 			else
 			{
-				string text2 = " >-=";
-				if (num < text.Length && text2.IndexOf(text[num]) == -1 && !bKnown)
+				string separators = " >-=";
+				if (num < text.Length && separators.IndexOf(text[num]) == -1 && !bKnown)
 				{
 					return null;
 				}
@@ -337,8 +337,8 @@ namespace ixrinia.Recognition
 					}
 					else
 					{
-						text2 = ">-=";
-						if (text2.IndexOf(text[num]) != -1)
+						separators = ">-=";
+						if (separators.IndexOf(text[num]) != -1)
 						{
 							c = text[num];
 							num++;
@@ -367,7 +367,7 @@ namespace ixrinia.Recognition
 				return null;
 			}
 			piIndex = StringHelper.FirstNonBlank(text, num);
-			return text.Substring(num2, num3 - num2);
+			return text.Substring(numberStart, numberEnd - numberStart);
 		}
 
         /// <summary>
@@ -377,16 +377,16 @@ namespace ixrinia.Recognition
         /// </summary>
         private string GetMenuText(string text, ref int piIndex, bool bKnown) {
             int num = -1;
-            int num2 = piIndex;
-            int num3;
-            for (num3 = num2; num3 < text.Length; num3++) {
-                if (!bKnown && text[num3] == ' ') {
-                    num3 = StringHelper.FirstNonBlank(text, num3);
-                    if (num3 >= text.Length) {
+            int textStart = piIndex;
+            int textEnd;
+            for (textEnd = textStart; textEnd < text.Length; textEnd++) {
+                if (!bKnown && text[textEnd] == ' ') {
+                    textEnd = StringHelper.FirstNonBlank(text, textEnd);
+                    if (textEnd >= text.Length) {
                         break;
                     }
-                    if (char.IsDigit(text[num3])) {
-                        num = num3 + 1;
+                    if (char.IsDigit(text[textEnd])) {
+                        num = textEnd + 1;
                         if (num < text.Length && char.IsDigit(text[num])) {
                             num++;
                         }
@@ -402,27 +402,27 @@ namespace ixrinia.Recognition
                 }
             }
 
-            string text2;
-            if (num3 < text.Length) {
-                text2 = text.Substring(num2, num3 - num2);
-                num3 = num;
+            string menuText;
+            if (textEnd < text.Length) {
+                menuText = text.Substring(textStart, textEnd - textStart);
+                textEnd = num;
             }
             else {
-                text2 = text.Substring(num2);
+                menuText = text.Substring(textStart);
             }
 
             if (!bKnown) {
                 // Text with no letter at all is not taken as menu text.
-                for (num = 0; num < text2.Length && !char.IsLetter(text2[num]); num++) {
+                for (num = 0; num < menuText.Length && !char.IsLetter(menuText[num]); num++) {
                 }
 
-                if (num >= text2.Length) {
+                if (num >= menuText.Length) {
                     return null;
                 }
             }
 
-            piIndex = num3;
-            return text2;
+            piIndex = textEnd;
+            return menuText;
         }
 
 		/// <summary>
@@ -456,26 +456,26 @@ namespace ixrinia.Recognition
 			}
 			for (i = num + m_RtlDirection; IsValidIndex(i); i += m_RtlDirection)
 			{
-				HostField hostField2 = m_Screen.Fields[i];
-				if (hostField2.IsZapped || hostField2.IsPadding(FieldClass.INPUT))
+				HostField candidate = m_Screen.Fields[i];
+				if (candidate.IsZapped || candidate.IsPadding(FieldClass.INPUT))
 				{
 					continue;
 				}
-				if (hostField2.Class == FieldClass.COMMANDLABEL)
+				if (candidate.Class == FieldClass.COMMANDLABEL)
 				{
 					break;
 				}
-				if (hostField2.IsProtected)
+				if (candidate.IsProtected)
 				{
-					if (!hostField2.IsKnown && !hostField2.IsAdded)
+					if (!candidate.IsKnown && !candidate.IsAdded)
 					{
-						hostField2.zap();
+						candidate.zap();
 					}
 					continue;
 				}
 				// An unprotected field already carrying flag 16 ends the search without any link
 				// being made.
-				if ((hostField2.Flags & 0x10u) == 16 && hostField2.Class != FieldClass.COMMANDLABEL)
+				if ((candidate.Flags & 0x10u) == 16 && candidate.Class != FieldClass.COMMANDLABEL)
 				{
 					return;
 				}
@@ -483,34 +483,34 @@ namespace ixrinia.Recognition
 			}
 			if (IsValidIndex(i))
 			{
-				HostField hostField3 = m_Screen.Fields[num];
-				HostField hostField4 = m_Screen.Fields[i];
-				hostField3.Type = FieldType.Label;
-				hostField3.Flags |= 784u;
-				hostField4.Link = hostField3;
-				hostField4.Class = FieldClass.COMMANDLABEL;
+				HostField labelField = m_Screen.Fields[num];
+				HostField entryField = m_Screen.Fields[i];
+				labelField.Type = FieldType.Label;
+				labelField.Flags |= 784u;
+				entryField.Link = labelField;
+				entryField.Class = FieldClass.COMMANDLABEL;
 				if (!m_Screen.RecogniseCommandEntry)
 				{
-					hostField4.Type = FieldType.TextBox;
+					entryField.Type = FieldType.TextBox;
 				}
-				else if (hostField4.AlignHeight > m_SidRepository.ComboFields.MaxLinesInCommandCombo)
+				else if (entryField.AlignHeight > m_SidRepository.ComboFields.MaxLinesInCommandCombo)
 				{
-					hostField4.Type = FieldType.TextBox;
+					entryField.Type = FieldType.TextBox;
 				}
 				else
 				{
-					hostField4.Type = FieldType.CommandEntry;
+					entryField.Type = FieldType.CommandEntry;
 					// A command entry is drawn as a single line; taller fields stay text boxes.
-					hostField4.m_iAlignHeight = 1;
+					entryField.m_iAlignHeight = 1;
 				}
-				hostField4.Flags |= 16u;
+				entryField.Flags |= 16u;
 				// When the entry sits on another row from its label, it is widened leftwards to
 				// the label's column.
-				if (hostField4.AlignRow != hostField3.AlignRow)
+				if (entryField.AlignRow != labelField.AlignRow)
 				{
-					int num2 = Math.Max(0, hostField4.AlignColumn - hostField3.AlignColumn);
-					hostField4.m_iAlignCol -= num2;
-					hostField4.m_iAlignWidth += num2;
+					int widening = Math.Max(0, entryField.AlignColumn - labelField.AlignColumn);
+					entryField.m_iAlignCol -= widening;
+					entryField.m_iAlignWidth += widening;
 				}
 			}
 		}
@@ -571,94 +571,94 @@ namespace ixrinia.Recognition
 					continue;
 				}
 				char c = textRtl[num];
-				int num2 = StringHelper.FirstNonBlank(textRtl, num + 1);
-				// num2 is a position while c is a character, so this compares an index against a
+				int optionStart = StringHelper.FirstNonBlank(textRtl, num + 1);
+				// optionStart is a position while c is a character, so this compares an index against a
 				// character code.
-				if (num2 != c)
+				if (optionStart != c)
 				{
 					if (!hostField.IsRecognised)
 					{
 						hostField.Class = FieldClass.NUMERIClABEL;
 					}
-					for (int num3 = i - m_RtlDirection; IsValidIndex(num3); num3 -= m_RtlDirection)
+					for (int iPrev = i - m_RtlDirection; IsValidIndex(iPrev); iPrev -= m_RtlDirection)
 					{
-						HostField hostField2 = m_Screen.Fields[num3];
-						if (!hostField2.IsPadding() && !hostField2.IsZapped)
+						HostField prevField = m_Screen.Fields[iPrev];
+						if (!prevField.IsPadding() && !prevField.IsZapped)
 						{
-							if (!hostField2.Is(FieldClass.NUMERIClABEL))
+							if (!prevField.Is(FieldClass.NUMERIClABEL))
 							{
 								break;
 							}
 							hostField.Flags |= 16u;
-							hostField2.Flags |= 16u;
+							prevField.Flags |= 16u;
 							break;
 						}
 					}
-					num2 = textRtl.IndexOf(' ', num2);
-					while (num2 != -1 && num2 < textRtl.Length)
+					optionStart = textRtl.IndexOf(' ', optionStart);
+					while (optionStart != -1 && optionStart < textRtl.Length)
 					{
 						// Spaces within the first 4 characters are skipped, so the label's own
 						// text is not read as a second option.
-						if (num2 < 4)
+						if (optionStart < 4)
 						{
-							num2++;
+							optionStart++;
 							continue;
 						}
-						int num4 = (num2 = StringHelper.FirstNonBlank(textRtl, num2));
-						if (num4 >= textRtl.Length)
+						int keyEnd = (optionStart = StringHelper.FirstNonBlank(textRtl, optionStart));
+						if (keyEnd >= textRtl.Length)
 						{
 							break;
 						}
-						if (char.IsUpper(textRtl[num4]))
+						if (char.IsUpper(textRtl[keyEnd]))
 						{
-							num4++;
-							if (num4 < textRtl.Length && (char.IsUpper(textRtl[num4]) || char.IsDigit(textRtl[num4])))
+							keyEnd++;
+							if (keyEnd < textRtl.Length && (char.IsUpper(textRtl[keyEnd]) || char.IsDigit(textRtl[keyEnd])))
 							{
-								num4++;
+								keyEnd++;
 							}
 						}
-						else if (char.IsDigit(textRtl[num4]))
+						else if (char.IsDigit(textRtl[keyEnd]))
 						{
-							num4++;
-							if (num4 < textRtl.Length && char.IsDigit(textRtl[num4]))
+							keyEnd++;
+							if (keyEnd < textRtl.Length && char.IsDigit(textRtl[keyEnd]))
 							{
-								num4++;
+								keyEnd++;
 							}
 						}
 						else
 						{
-							if ("/\\*?#".IndexOf(textRtl[num4]) == -1)
+							if ("/\\*?#".IndexOf(textRtl[keyEnd]) == -1)
 							{
-								num2 = textRtl.IndexOf(' ', num2);
+								optionStart = textRtl.IndexOf(' ', optionStart);
 								continue;
 							}
-							num4++;
+							keyEnd++;
 						}
-						if (num4 == -1 || num4 >= textRtl.Length || textRtl[num4] != c)
+						if (keyEnd == -1 || keyEnd >= textRtl.Length || textRtl[keyEnd] != c)
 						{
-							num2 = textRtl.IndexOf(' ', num2);
+							optionStart = textRtl.IndexOf(' ', optionStart);
 							continue;
 						}
 						// With '.', an upper-case option counts only when it follows two blanks,
 						// which keeps sentence-ending periods from splitting the field.
-						if (c != '.' || !char.IsUpper(textRtl[num2]) || num2 <= 1 || (textRtl[num2 - 1] == ' ' && textRtl[num2 - 2] == ' '))
+						if (c != '.' || !char.IsUpper(textRtl[optionStart]) || optionStart <= 1 || (textRtl[optionStart - 1] == ' ' && textRtl[optionStart - 2] == ' '))
 						{
 							break;
 						}
-						num2 = num4 + 1;
+						optionStart = keyEnd + 1;
 					}
-					if (num2 != -1 && num2 < textRtl.Length)
+					if (optionStart != -1 && optionStart < textRtl.Length)
 					{
 						// For right-to-left screens the split column is measured from the other
 						// end of the field.
-						int piColumn = ((!m_Screen.IsRightToLeft) ? num2 : (hostField.Length - num2));
-						m_Screen.SplitField(hostField, piColumn);
+						int optionColumn = ((!m_Screen.IsRightToLeft) ? optionStart : (hostField.Length - optionStart));
+						m_Screen.SplitField(hostField, optionColumn);
 					}
 					num = StringHelper.FirstNonBlank(textRtl);
 					if (num > 0)
 					{
-						int piColumn2 = ((!m_Screen.IsRightToLeft) ? num : (hostField.Length - num));
-						m_Screen.SplitField(hostField, piColumn2);
+						int textColumn = ((!m_Screen.IsRightToLeft) ? num : (hostField.Length - num));
+						m_Screen.SplitField(hostField, textColumn);
 						if (!hostField.IsIdentified)
 						{
 							hostField.Class = FieldClass.UNKNOWN;
@@ -748,50 +748,50 @@ namespace ixrinia.Recognition
 				{
 					continue;
 				}
-				int num = m_Screen.RowFirst(i);
-				int num2 = m_Screen.RowLast(i);
+				int iFirst = m_Screen.RowFirst(i);
+				int iLast = m_Screen.RowLast(i);
 				// Narrows the row to its first and last non-TEXT fields before the edge padding is
 				// judged.
-				while (num <= num2)
+				while (iFirst <= iLast)
 				{
-					HostField hostField = m_Screen.Fields[num];
+					HostField hostField = m_Screen.Fields[iFirst];
 					if (hostField.Is(FieldClass.TEXT))
 					{
-						num++;
+						iFirst++;
 						continue;
 					}
-					HostField hostField2 = m_Screen.Fields[num2];
-					if (!hostField2.Is(FieldClass.TEXT))
+					HostField lastCandidate = m_Screen.Fields[iLast];
+					if (!lastCandidate.Is(FieldClass.TEXT))
 					{
 						break;
 					}
-					num2--;
+					iLast--;
 				}
-				if (num > num2)
+				if (iFirst > iLast)
 				{
 					continue;
 				}
-				HostField hostField3 = m_Screen.Fields[num];
-				if (hostField3.IsPadding())
+				HostField firstField = m_Screen.Fields[iFirst];
+				if (firstField.IsPadding())
 				{
-					if (num < num2 && hostField3.Column == 0)
+					if (iFirst < iLast && firstField.Column == 0)
 					{
-						hostField3.zap();
+						firstField.zap();
 					}
-					if (m_Screen.WindowColumn > 0 && hostField3.Column <= m_Screen.WindowColumn + 1)
+					if (m_Screen.WindowColumn > 0 && firstField.Column <= m_Screen.WindowColumn + 1)
 					{
-						hostField3.zap();
+						firstField.zap();
 					}
 				}
-				HostField hostField4 = m_Screen.Fields[num2];
+				HostField lastField = m_Screen.Fields[iLast];
 				// A one-character field in the column just before the window's right edge is kept;
 				// it is taken as the border itself.
-				if (hostField4.Length != 1 || hostField4.Column != m_Screen.WindowColumn + m_Screen.WindowWidth - 2)
+				if (lastField.Length != 1 || lastField.Column != m_Screen.WindowColumn + m_Screen.WindowWidth - 2)
 				{
-					bool flag = hostField4.Column + hostField4.Length == m_Screen.WindowColumn + m_Screen.WindowWidth;
-					if (hostField4.IsPadding() && flag)
+					bool flag = lastField.Column + lastField.Length == m_Screen.WindowColumn + m_Screen.WindowWidth;
+					if (lastField.IsPadding() && flag)
 					{
-						hostField4.zap();
+						lastField.zap();
 					}
 				}
 			}
@@ -808,13 +808,13 @@ namespace ixrinia.Recognition
 				if (m_Screen.RowCount(i) != 0)
 				{
 					int index = m_Screen.RowFirst(i);
-					int index2 = m_Screen.RowLast(i);
+					int lastIndex = m_Screen.RowLast(i);
 					HostField hostField = m_Screen.Fields[index];
 					if (hostField.IsPadding())
 					{
 						hostField.zap();
 					}
-					hostField = m_Screen.Fields[index2];
+					hostField = m_Screen.Fields[lastIndex];
 					if (hostField.IsPadding())
 					{
 						hostField.zap();
@@ -1020,13 +1020,13 @@ namespace ixrinia.Recognition
 				{
 					// When nothing changed against the top history screen, the match is accepted.
 					// Otherwise it is accepted only if the change lies inside the old popup area.
-					Rectangle rectangle2 = m_Screen.DeltaPS(m_HostScreenHistory.ScreenAtTop);
-					if (rectangle2.IsEmpty)
+					Rectangle changedArea = m_Screen.DeltaPS(m_HostScreenHistory.ScreenAtTop);
+					if (changedArea.IsEmpty)
 					{
 						return item;
 					}
-					rectangle2.Intersect(rectangle);
-					if (!rectangle2.IsEmpty)
+					changedArea.Intersect(rectangle);
+					if (!changedArea.IsEmpty)
 					{
 						return item;
 					}
@@ -1073,31 +1073,31 @@ namespace ixrinia.Recognition
 					IBorder[] borders = m_Borders;
 					foreach (IBorder border in borders)
 					{
-						Rectangle rectangle2 = new Rectangle(j, i, 0, 0);
-						int num = FindBorder(border, ref rectangle2);
+						Rectangle candidate = new Rectangle(j, i, 0, 0);
+						int num = FindBorder(border, ref candidate);
 						if (num == -1)
 						{
 							continue;
 						}
-						Rectangle rectangle3 = rectangle2;
-						rectangle3.Intersect(rectangle);
+						Rectangle clipped = candidate;
+						clipped.Intersect(rectangle);
 						// While cascading, a border whose clipped area equals the current
 						// rectangle is the window already found, and taking it would repeat
 						// forever.
-						if (isCascading && rectangle3 == rectangle)
+						if (isCascading && clipped == rectangle)
 						{
 							if (DEBUG_BORDERS)
 							{
 								DebugSingleton.Trace(LogCategory.RECOGNITION, "+++ But same as last rectangle");
 							}
 						}
-						else if (VerifyPopup(m_Screen, rectangle2, bCheckExisting: true))
+						else if (VerifyPopup(m_Screen, candidate, bCheckExisting: true))
 						{
-							rectangle = rectangle2;
+							rectangle = candidate;
 							piMatch = num;
 							if (DEBUG_BORDERS)
 							{
-								DebugSingleton.Trace(LogCategory.RECOGNITION, $"+++ Popup found at {rectangle2.Left},{rectangle2.Top} to {rectangle2.Right},{rectangle2.Bottom}");
+								DebugSingleton.Trace(LogCategory.RECOGNITION, $"+++ Popup found at {candidate.Left},{candidate.Top} to {candidate.Right},{candidate.Bottom}");
 							}
 							return border;
 						}
