@@ -53,7 +53,7 @@ namespace ixrinia.Recognition
                 if (f.IsZapped == false && f.IsProtected && f.HasText &&
                     (f.IsOriginal ||
                     (!f.IsNot(FieldClass.PotentialKeyField) && f.IsRecognised)) &&
-                    (f.Flags & 0x4u) != 0x4u)
+                    (f.Flags & FieldFlags.DONE) != FieldFlags.DONE)
                 {
                     // The flag is passed by reference and shared by every field on the row, so
                     // once one label sets it, later fields on the row see it set.
@@ -524,7 +524,7 @@ namespace ixrinia.Recognition
             }
 
             // convert the matching fields to help text
-            m_Screen.AddFlag(0x20u);
+            m_Screen.AddFlag(SF.HELP);
             for (int i = 0; i < m_Screen.FieldCount; i++)
             {
                 HostField f = m_Screen.Fields[i];

@@ -475,7 +475,7 @@ namespace ixrinia.Recognition
 				}
 				// An unprotected field already carrying flag 16 ends the search without any link
 				// being made.
-				if ((candidate.Flags & 0x10u) == 16 && candidate.Class != FieldClass.COMMANDLABEL)
+				if ((candidate.Flags & FieldFlags.KNOWN) == FieldFlags.KNOWN && candidate.Class != FieldClass.COMMANDLABEL)
 				{
 					return;
 				}
@@ -486,7 +486,7 @@ namespace ixrinia.Recognition
 				HostField labelField = m_Screen.Fields[num];
 				HostField entryField = m_Screen.Fields[i];
 				labelField.Type = FieldType.Label;
-				labelField.Flags |= 784u;
+				labelField.Flags |= FieldFlags.GROUP | FieldFlags.SECTION | FieldFlags.KNOWN;
 				entryField.Link = labelField;
 				entryField.Class = FieldClass.COMMANDLABEL;
 				if (!m_Screen.RecogniseCommandEntry)
@@ -503,7 +503,7 @@ namespace ixrinia.Recognition
 					// A command entry is drawn as a single line; taller fields stay text boxes.
 					entryField.m_iAlignHeight = 1;
 				}
-				entryField.Flags |= 16u;
+				entryField.Flags |= FieldFlags.KNOWN;
 				// When the entry sits on another row from its label, it is widened leftwards to
 				// the label's column.
 				if (entryField.AlignRow != labelField.AlignRow)
@@ -589,8 +589,8 @@ namespace ixrinia.Recognition
 							{
 								break;
 							}
-							hostField.Flags |= 16u;
-							prevField.Flags |= 16u;
+							hostField.Flags |= FieldFlags.KNOWN;
+							prevField.Flags |= FieldFlags.KNOWN;
 							break;
 						}
 					}
@@ -662,7 +662,7 @@ namespace ixrinia.Recognition
 						if (!hostField.IsIdentified)
 						{
 							hostField.Class = FieldClass.UNKNOWN;
-							hostField.Flags &= 4294967279u;
+							hostField.Flags &= ~FieldFlags.KNOWN;
 						}
 					}
 				}
@@ -833,7 +833,7 @@ namespace ixrinia.Recognition
 			{
 				HostField hostField = m_Screen.Fields[i];
 				// Only unknown, protected, empty fields with flag 2 are considered.
-				if ((hostField.Flags & 2u) != 2 || !hostField.IsProtected || hostField.Class != FieldClass.UNKNOWN || hostField.HasText)
+				if ((hostField.Flags & FieldFlags.ORIGINAL) != FieldFlags.ORIGINAL || !hostField.IsProtected || hostField.Class != FieldClass.UNKNOWN || hostField.HasText)
 				{
 					continue;
 				}
@@ -851,7 +851,7 @@ namespace ixrinia.Recognition
 				{
 					hostField.Class = FieldClass.STANDARD;
 					hostField.Type = FieldType.NotAControl;
-					hostField.Flags |= 16u;
+					hostField.Flags |= FieldFlags.KNOWN;
 					hostField.zap();
 				}
 			}
@@ -914,11 +914,11 @@ namespace ixrinia.Recognition
 			{
 				// Flag 2 marks the screen as holding a popup; it is cleared first so a screen that
 				// no longer shows a window loses the mark.
-				m_Screen.RemoveFlag(2u);
+				m_Screen.RemoveFlag(ScreenFlags.NEW_WINDOW);
 				if (m_Screen.OA.Window != null)
 				{
 					m_Screen.m_PopupBorder = new Rectangle(m_Screen.WindowColumn, m_Screen.WindowRow, m_Screen.WindowWidth, m_Screen.WindowHeight);
-					m_Screen.AddFlag(2u);
+					m_Screen.AddFlag(ScreenFlags.NEW_WINDOW);
 					MarkPopupArea();
 					return true;
 				}
@@ -978,7 +978,7 @@ namespace ixrinia.Recognition
 					{
 						m_Screen.WindowHeight--;
 					}
-					m_Screen.AddFlag(2u);
+					m_Screen.AddFlag(ScreenFlags.NEW_WINDOW);
 					MarkPopupArea();
                     return true;
                 }
@@ -1001,7 +1001,7 @@ namespace ixrinia.Recognition
 					m_Screen.WindowWidth = hostScreen.WindowWidth;
 					m_Screen.WindowRow = hostScreen.WindowRow;
 					m_Screen.WindowHeight = hostScreen.WindowHeight;
-					m_Screen.AddFlag(2u);
+					m_Screen.AddFlag(ScreenFlags.NEW_WINDOW);
 					MarkPopupArea();
 					return true;
 				}

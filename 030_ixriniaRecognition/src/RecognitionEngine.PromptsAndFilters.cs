@@ -980,7 +980,7 @@ namespace ixrinia.Recognition
 				if (pentF.Length == 0)
 				{
 					pentF.Type = FieldType.FunctionKey;
-					pentF.Flags |= 24u;
+					pentF.Flags |= FieldFlags.KNOWN | FieldFlags.ADDED;
 				}
 			}
 
@@ -1037,7 +1037,7 @@ namespace ixrinia.Recognition
 				}
 				if (pField.Length == 0)
 				{
-					pField.Flags |= 72u;
+					pField.Flags |= FieldFlags.IDENTIFIED | FieldFlags.ADDED;
 				}
 				pField.setAttrs(6356992u);
 				RemoveUnusedProperties(m_Screen, pField);

@@ -317,7 +317,7 @@ namespace ixrinia.Recognition
                             if ((fnext = m_Screen.FindField(fmle.Row + 1, 0)) == null)
                                 break;
 
-                            if ((fnext.Flags & 0x1u) != 0x1u)
+                            if ((fnext.Flags & FieldFlags.ZAPPED) != FieldFlags.ZAPPED)
                                 break;
 
                             fmle.Text = fmle.InitialText;
@@ -461,7 +461,7 @@ namespace ixrinia.Recognition
                         if (fieldCol.Type != FieldType.DataGridCell)
                             continue;
 
-                        if ((fieldCol.Flags & 0x4u) == 0x4u)
+                        if ((fieldCol.Flags & FieldFlags.DONE) == FieldFlags.DONE)
                             continue; // ignore already done
 
                         // A cell in column 1 whose row starts with a cell flagged 0x100000 is
@@ -616,7 +616,7 @@ namespace ixrinia.Recognition
                         if (fieldHeader1.Type != FieldType.DataGridHeader)
                             continue;
 
-                        if ((fieldHeader1.Flags & 0x4u) == 0x4u)
+                        if ((fieldHeader1.Flags & FieldFlags.DONE) == FieldFlags.DONE)
                             continue;
 
                         iStartCell = fieldHeader1.Column;
@@ -834,7 +834,7 @@ namespace ixrinia.Recognition
 
                     if (field.Class == FieldClass.FK && (field.Key == 34 || field.Key == 33))
                     {
-                        if (((field.Flags & 0x8u) != 0x8u)
+                        if (((field.Flags & FieldFlags.ADDED) != FieldFlags.ADDED)
                             && ((field.Flags & 0x1000000u) != 0x1000000u))
                         {
                             field.Class = FieldClass.NotAControl;
@@ -933,7 +933,7 @@ namespace ixrinia.Recognition
                 if (two.Column > one.Column + one.OriginalLength)
                     return false;
 
-                if ((two.Flags & 0x100000u) == 0x100000u)
+                if ((two.Flags & FieldFlags.SPLIT) == FieldFlags.SPLIT)
                     break;
             }
 

@@ -1033,11 +1033,11 @@ namespace ixrinia.Recognition
          {
             // The flag logic is inverted: bit 0x01000000 on the field sets 0x1000 in the result,
             // and bit 0x02000000 sets 0x2000. A null field gives 0x3000.
-            if((field.Flags & 0x01000000u) != 0x01000000u)
+            if((field.Flags & Bits.FIELD_PAGEUP) != Bits.FIELD_PAGEUP)
             {
                bNone = true;
             }
-            if((field.Flags & 0x02000000u) != 0x02000000u)
+            if((field.Flags & Bits.FIELD_PAGEDOWN) != Bits.FIELD_PAGEDOWN)
             {
                bSome = true;
             }
@@ -1045,11 +1045,11 @@ namespace ixrinia.Recognition
 
          if(!bNone)
          {
-            rc |= 0x1000u;
+            rc |= SF.SCROLLUP;
          }
          if(!bSome)
          {
-            rc |= 0x2000u;
+            rc |= SF.SCROLLDOWN;
          }
 
 

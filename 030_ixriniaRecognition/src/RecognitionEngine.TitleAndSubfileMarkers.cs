@@ -255,8 +255,7 @@ namespace ixrinia.Recognition
 
                 field.Class = FieldClass.Title;
                 field.Type = FieldType.Label;
-                // Sets fixed flag bits as a literal; their meaning isn't named here.
-                field.Flags |= 1040u;
+                field.Flags |= FieldFlags.NOALIGN | FieldFlags.KNOWN;
                 CheckTitleCase(field);
                 // Popups clear info up to the last row of the title fields. Full screens clear it
                 // up to the end of the top-row scan. This runs once per title field.
@@ -277,8 +276,8 @@ namespace ixrinia.Recognition
                     DebugSingleton.Trace(LogCategory.CELL_MODEL, "+++ ChkScreenTitle: No title found");
                 return;
             }
-			// Only the first live field that is neither a title nor an error message gets the 768u
-			// bits.
+			// Only the first live field that is neither a title nor an error message gets GROUP
+			// and SECTION.
 			bool flag = true;
 			for (int i = 0; i < m_Screen.FieldCount; i++)
 			{
@@ -287,7 +286,7 @@ namespace ixrinia.Recognition
 					continue;
 				if (flag && field.IsNot(FieldClass.Title) && field.IsNot(FieldClass.ErrorMessage))
 				{
-					field.Flags |= 768u;
+					field.Flags |= FieldFlags.GROUP | FieldFlags.SECTION;
 					flag = false;
 				}
 			}
