@@ -3,12 +3,12 @@ using System.Runtime.InteropServices;
 
 public class LambdaThunk : IDisposable
 {
-  private unsafe std.bg* m_LambdaFunction;
+  private unsafe std.Function* m_LambdaFunction;
 
   private unsafe int Execute()
   {
     // KeepAlive below keeps this object, and so the native function, alive until the call returns.
-    int num = Module1.cmk((std.cj*) this.m_LambdaFunction);
+    int num = Module1.FuncClassInvoke((std.FuncClass*) this.m_LambdaFunction);
     GC.KeepAlive((object) this);
     return num;
   }
@@ -19,10 +19,10 @@ public class LambdaThunk : IDisposable
   /// </summary>
   private unsafe void DeleteLambdaFunction()
   {
-    std.bg* mLambdaFunction = this.m_LambdaFunction;
+    std.Function* mLambdaFunction = this.m_LambdaFunction;
     if (mLambdaFunction != null)
     {
-      Module1.cmm((std.cj*) mLambdaFunction);
+      Module1.FuncClassDestroyTarget((std.FuncClass*) mLambdaFunction);
       Module1.delete((void*) mLambdaFunction, 40U);
       this.m_LambdaFunction = null;
     }

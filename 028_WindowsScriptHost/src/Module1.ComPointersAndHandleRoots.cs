@@ -7,7 +7,7 @@ using ixrinia.WindowsScriptHost;
 internal unsafe partial class Module1
 {
     internal static IDebugDocumentText**
-    AddressOf(ATL.uu* a)
+    AddressOf(ATL.DebugDocumentTextPtr* a)
     {
         return (IDebugDocumentText**)a;
     }
@@ -20,14 +20,14 @@ internal unsafe partial class Module1
         return a;
     }
 
-    internal static ATL.ux*
-    MemberAccess(ATL.uw* a)
+    internal static ATL.NoAddRefDebugDocument*
+    MemberAccess(ATL.DebugDocumentPtr* a)
     {
-        return *(ATL.ux**)a;
+        return *(ATL.NoAddRefDebugDocument**)a;
     }
 
     internal static IDebugDocument**
-    AddressOf(ATL.uw* a)
+    AddressOf(ATL.DebugDocumentPtr* a)
     {
         return (IDebugDocument**)a;
     }
@@ -40,20 +40,20 @@ internal unsafe partial class Module1
         return a;
     }
 
-    internal static ATL.uz*
-    MemberAccess(ATL.uy* a)
+    internal static ATL.NoAddRefDebugDocumentContext*
+    MemberAccess(ATL.DebugDocumentContextPtr* a)
     {
-        return *(ATL.uz**)a;
+        return *(ATL.NoAddRefDebugDocumentContext**)a;
     }
 
     internal static IDebugDocumentContext**
-    AddressOf(ATL.uy* a)
+    AddressOf(ATL.DebugDocumentContextPtr* a)
     {
         return (IDebugDocumentContext**)a;
     }
 
     internal static IDebugDocumentContext*
-    GetPointer(ATL.uy* a)
+    GetPointer(ATL.DebugDocumentContextPtr* a)
     {
         return *(IDebugDocumentContext**)a;
     }
@@ -66,14 +66,14 @@ internal unsafe partial class Module1
         return a;
     }
 
-    internal static ATL.vb*
-    MemberAccess(ATL.va* a)
+    internal static ATL.NoAddRefDebugCodeContext*
+    MemberAccess(ATL.DebugCodeContextPtr* a)
     {
-        return *(ATL.vb**)a;
+        return *(ATL.NoAddRefDebugCodeContext**)a;
     }
 
     internal static IDebugCodeContext**
-    AddressOf(ATL.va* a)
+    AddressOf(ATL.DebugCodeContextPtr* a)
     {
         return (IDebugCodeContext**)a;
     }
@@ -86,21 +86,21 @@ internal unsafe partial class Module1
         return a;
     }
 
-    internal static ATL.ve*
-    MemberAccess(ATL.vd* a)
+    internal static ATL.NoAddRefEnumDebugStackFrames*
+    MemberAccess(ATL.EnumDebugStackFramesPtr* a)
     {
-        return *(ATL.ve**)a;
+        return *(ATL.NoAddRefEnumDebugStackFrames**)a;
     }
 
     internal static IEnumDebugStackFrames**
-    AddressOf(ATL.vd* a)
+    AddressOf(ATL.EnumDebugStackFramesPtr* a)
     {
         return (IEnumDebugStackFrames**)a;
     }
 
     [SecuritySafeCritical]
     internal static BreakCallback
-    GetTarget(qm* a)
+    GetTarget(BreakCallbackRoot* a)
     {
         // The slot holds a GCHandle stored as an IntPtr; it must have been set by Construct and
         // not yet freed, or FromIntPtr throws.
@@ -111,8 +111,8 @@ internal unsafe partial class Module1
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static qm*
-    SetTarget(qm* a, BreakCallback t)
+    internal static BreakCallbackRoot*
+    SetTarget(BreakCallbackRoot* a, BreakCallback t)
     {
         GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)a);
         handle.Target = t;
@@ -123,7 +123,7 @@ internal unsafe partial class Module1
     [SecurityCritical]
     [DebuggerStepThrough]
     internal static void
-    Free(qm* a)
+    Free(BreakCallbackRoot* a)
     {
         // Freeing releases the handle and zeroes the slot, so a second Free on the same slot fails
         // rather than releasing someone else's handle.
@@ -134,8 +134,8 @@ internal unsafe partial class Module1
 
     [DebuggerStepThrough]
     [SecuritySafeCritical]
-    internal static qm*
-    Construct(qm* a)
+    internal static BreakCallbackRoot*
+    Construct(BreakCallbackRoot* a)
     {
         *(IntPtr*)a = GCHandle.ToIntPtr(GCHandle.Alloc(null));
 
@@ -144,8 +144,8 @@ internal unsafe partial class Module1
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static hq*
-    SetTarget(hq* a, ixrinia.Utilities.IDispatcher t)
+    internal static DispatcherRoot*
+    SetTarget(DispatcherRoot* a, ixrinia.Utilities.IDispatcher t)
     {
         // Replacing the target keeps the same handle, so the native side's stored IntPtr stays
         // valid.
@@ -164,45 +164,45 @@ internal unsafe partial class Module1
     }
 
     internal static IRemoteDebugApplicationThread*
-    GetPointer(ATL.qn* a)
+    GetPointer(ATL.RemoteDebugApplicationThreadPtr* a)
     {
         return *(IRemoteDebugApplicationThread**)a;
     }
 
-    internal static ATL.uu*
-    Construct(ATL.uu* a)
+    internal static ATL.DebugDocumentTextPtr*
+    Construct(ATL.DebugDocumentTextPtr* a)
     {
         *(int*)a = 0;
 
         return a;
     }
 
-    internal static ATL.uw*
-    Construct(ATL.uw* a)
+    internal static ATL.DebugDocumentPtr*
+    Construct(ATL.DebugDocumentPtr* a)
     {
         *(int*)a = 0;
 
         return a;
     }
 
-    internal static ATL.uy*
-    Construct(ATL.uy* a)
+    internal static ATL.DebugDocumentContextPtr*
+    Construct(ATL.DebugDocumentContextPtr* a)
     {
         *(int*)a = 0;
 
         return a;
     }
 
-    internal static ATL.va*
-    Construct(ATL.va* a)
+    internal static ATL.DebugCodeContextPtr*
+    Construct(ATL.DebugCodeContextPtr* a)
     {
         *(int*)a = 0;
 
         return a;
     }
 
-    internal static ATL.vd*
-    Construct(ATL.vd* a)
+    internal static ATL.EnumDebugStackFramesPtr*
+    Construct(ATL.EnumDebugStackFramesPtr* a)
     {
         *(int*)a = 0;
 
@@ -210,7 +210,7 @@ internal unsafe partial class Module1
     }
 
     internal static void
-    Swap(ATL.qn* a, ATL.qn* other)
+    Swap(ATL.RemoteDebugApplicationThreadPtr* a, ATL.RemoteDebugApplicationThreadPtr* other)
     {
         IRemoteDebugApplicationThread* temp = *(IRemoteDebugApplicationThread**)a;
 
@@ -218,8 +218,8 @@ internal unsafe partial class Module1
         *(IRemoteDebugApplicationThread**)other = temp;
     }
 
-    internal static ATL.qn*
-    Construct(ATL.qn* a)
+    internal static ATL.RemoteDebugApplicationThreadPtr*
+    Construct(ATL.RemoteDebugApplicationThreadPtr* a)
     {
         *(int*)a = 0;
 
@@ -236,13 +236,13 @@ internal unsafe partial class Module1
     {
         // The event handle sits 36 bytes into the callback object; signalling it wakes whoever
         // waits for the expression result, so that offset must follow the object's layout.
-        GetTarget((wm*)((byte*)a + 36)).Set();
+        GetTarget((AutoResetEventRoot*)((byte*)a + 36)).Set();
         return 0;
     }
 
     [SecuritySafeCritical]
     internal static System.Threading.AutoResetEvent
-    GetTarget(wm* a)
+    GetTarget(AutoResetEventRoot* a)
     {
         // The handle's target must be an AutoResetEvent; any other object makes this cast throw.
         GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)a);
@@ -253,15 +253,15 @@ internal unsafe partial class Module1
     [DebuggerStepThrough]
     [SecurityCritical]
     internal static void
-    Free(wm* a)
+    Free(AutoResetEventRoot* a)
     {
         GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)a);
         handle.Free();
         *(IntPtr*)a = IntPtr.Zero;
     }
 
-    internal static wm*
-    Construct(wm* a, System.Threading.AutoResetEvent t)
+    internal static AutoResetEventRoot*
+    Construct(AutoResetEventRoot* a, System.Threading.AutoResetEvent t)
     {
         *(IntPtr*)a = GCHandle.ToIntPtr(GCHandle.Alloc(t));
 
@@ -378,7 +378,7 @@ internal unsafe partial class Module1
         // repeated calls after a successful load cost nothing.
         if (*(int*)((byte*)a + 12) == 0 || *(int*)((byte*)a + 20) == 0)
         {
-            hr = dlg(a, lcid);
+            hr = LoadTypeInfo(a, lcid);
         }
 
         return hr;
@@ -394,7 +394,7 @@ internal unsafe partial class Module1
             return -2147352565;
         }
 
-        return dlg(a, lcid, pptinfo);
+        return LoadTypeInfo(a, lcid, pptinfo);
     }
 
     internal static ATL.ql*
@@ -440,7 +440,7 @@ internal unsafe partial class Module1
     {
         // The runtime comes from a handle 40 bytes into the functions object and is read before
         // the argument check.
-        ScriptRuntime host = cxt((qj*)((byte*)a + 40)).Target;
+        ScriptRuntime host = GcRootGet((WeakScriptRuntimeRoot*)((byte*)a + 40)).Target;
         {
             if (pDispatch == null)
             {
@@ -484,13 +484,13 @@ internal unsafe partial class Module1
     }
 
     internal static ITypeInfo2**
-    AddressOf(ATL.ia* a)
+    AddressOf(ATL.TypeInfo2Ptr* a)
     {
         return (ITypeInfo2**)a;
     }
 
     internal static ITypeInfo*
-    Detach(ATL.ib* a)
+    Detach(ATL.TypeInfoPtr* a)
     {
         ITypeInfo* s = *(ITypeInfo**)a;
 
@@ -499,20 +499,20 @@ internal unsafe partial class Module1
         return s;
     }
 
-    internal static ATL.ic*
-    MemberAccess(ATL.ib* a)
+    internal static ATL.NoAddRefTypeInfo*
+    MemberAccess(ATL.TypeInfoPtr* a)
     {
-        return *(ATL.ic**)a;
+        return *(ATL.NoAddRefTypeInfo**)a;
     }
 
     internal static ITypeInfo*
-    GetPointer(ATL.ib* a)
+    GetPointer(ATL.TypeInfoPtr* a)
     {
         return *(ITypeInfo**)a;
     }
 
     internal static bool
-    Equal(ATL.ja* a, IUnknown* pT)
+    Equal(ATL.UnknownPtr* a, IUnknown* pT)
     {
         return (*(IUnknown**)a == pT);
     }
@@ -525,16 +525,16 @@ internal unsafe partial class Module1
         return a;
     }
 
-    internal static ATL.ia*
-    Construct(ATL.ia* a)
+    internal static ATL.TypeInfo2Ptr*
+    Construct(ATL.TypeInfo2Ptr* a)
     {
         *(int*)a = 0;
 
         return a;
     }
 
-    internal static ATL.jf*
-    Construct(ATL.jf* a, ATL.CComCriticalSection* cs, Boolean bInitialLock)
+    internal static ATL.CritSecLock*
+    Construct(ATL.CritSecLock* a, ATL.CComCriticalSection* cs, Boolean bInitialLock)
     {
         *(ATL.CComCriticalSection**)a = cs;
         *((Boolean*)a + 4) = false;
@@ -550,7 +550,7 @@ internal unsafe partial class Module1
     }
 
     internal static void
-    Destroy(ATL.jf* a)
+    Destroy(ATL.CritSecLock* a)
     {
         // Leaving only when the flag is set keeps enter and leave balanced even if Unlock already
         // ran.
@@ -563,7 +563,7 @@ internal unsafe partial class Module1
     }
 
     internal static int
-    Lock(ATL.jf* a)
+    Lock(ATL.CritSecLock* a)
     {
         // The flag is set after entering, so Destroy releases exactly the lock taken here.
         EnterCriticalSection(*(ATL.CComCriticalSection**)a);
@@ -573,13 +573,13 @@ internal unsafe partial class Module1
     }
 
     internal static ITypeInfo2*
-    GetPointer(ATL.ia* a)
+    GetPointer(ATL.TypeInfo2Ptr* a)
     {
         return *(ITypeInfo2**)a;
     }
 
     internal static void
-    Unlock(ATL.jf* a)
+    Unlock(ATL.CritSecLock* a)
     {
         LeaveCriticalSection(*(ATL.CComCriticalSection**)a);
         *((Boolean*)a + 4) = false;
@@ -620,7 +620,7 @@ internal unsafe partial class Module1
     CrtErrorCheck(int nError)
     {
         // Codes 0 and 80 pass through as success; 12, 22 and 34 are raised as failures through
-        // cnq; any other code raises a generic failure.
+        // ThrowHResult; any other code raises a generic failure.
         switch (nError)
         {
             case 0:
@@ -628,17 +628,17 @@ internal unsafe partial class Module1
                 return nError;
 
             case 12:
-                cnq(-2147024882);
-                cnq(-2147024809);
+                ThrowHResult(-2147024882);
+                ThrowHResult(-2147024809);
                 return nError;
 
             case 22:
             case 34:
-                cnq(-2147024809);
+                ThrowHResult(-2147024809);
                 return nError;
 
             default:
-                cnq(-2147467259);
+                ThrowHResult(-2147467259);
                 return 0;
         }
     }
@@ -648,26 +648,26 @@ internal unsafe partial class Module1
     {
         // The copy result is mapped to the same failure paths as CrtErrorCheck, but nothing is
         // returned to the caller.
-        switch (dnj(_S1, _S1max, _S2, _N))
+        switch (CopyBytesChecked(_S1, _S1max, _S2, _N))
         {
             case 0:
             case 80:
                 break;
 
             case 12:
-                cnq(-2147024882);
-                cnq(-2147024809);
-                cnq(-2147467259);
+                ThrowHResult(-2147024882);
+                ThrowHResult(-2147024809);
+                ThrowHResult(-2147467259);
                 break;
 
             case 22:
             case 34:
-                cnq(-2147024809);
-                cnq(-2147467259);
+                ThrowHResult(-2147024809);
+                ThrowHResult(-2147467259);
                 break;
 
             default:
-                cnq(-2147467259);
+                ThrowHResult(-2147467259);
                 break;
         }
     }
@@ -687,13 +687,13 @@ internal unsafe partial class Module1
             int hr = VariantCopy((tagVARIANT*)a, (tagVARIANT*)varSrc);
 
             // On a failed copy the destination is set to type 10 holding the failure code before
-            // cnq raises it, so the variant never keeps half-copied content.
+            // ThrowHResult raises it, so the variant never keeps half-copied content.
             if (hr < 0)
             {
                 *(short*)a = 10;
                 *(int*)((byte*)a + 8) = hr;
 
-                cnq(hr);
+                ThrowHResult(hr);
             }
         }
 
@@ -725,24 +725,24 @@ internal unsafe partial class Module1
 
             if (hr >= 0)
             {
-                switch (dnj((void*)a, 16u, (void*)pSrc, 16u))
+                switch (CopyBytesChecked((void*)a, 16u, (void*)pSrc, 16u))
                 {
                     case 0:
                     case 80:
                         break;
 
                     case 12:
-                        cnq(-2147024882);
-                        cnq(-2147024809);
+                        ThrowHResult(-2147024882);
+                        ThrowHResult(-2147024809);
                         break;
 
                     case 22:
                     case 34:
-                        cnq(-2147024809);
+                        ThrowHResult(-2147024809);
                         break;
 
                     default:
-                        cnq(-2147467259);
+                        ThrowHResult(-2147467259);
                         return hr;
                 }
 
@@ -768,24 +768,24 @@ internal unsafe partial class Module1
 
         if (hr >= 0)
         {
-            switch (dnj((void*)pDest, 16u, (void*)a, 16u))
+            switch (CopyBytesChecked((void*)pDest, 16u, (void*)a, 16u))
             {
                 case 0:
                 case 80:
                     break;
 
                 case 12:
-                    cnq(-2147024882);
-                    cnq(-2147024809);
+                    ThrowHResult(-2147024882);
+                    ThrowHResult(-2147024809);
                     break;
 
                 case 22:
                 case 34:
-                    cnq(-2147024809);
+                    ThrowHResult(-2147024809);
                     break;
 
                 default:
-                    cnq(-2147467259);
+                    ThrowHResult(-2147467259);
                     return hr;
             }
 
@@ -836,7 +836,7 @@ internal unsafe partial class Module1
     }
 
     internal static BasicString*
-    _GetBuffer(std.yn* a, uint _Pos)
+    _GetBuffer(std.StringVector* a, uint _Pos)
     {
         // The buffer start is read from the first field; each element is 4 bytes, so position 3
         // lies 12 bytes past the start.
@@ -844,7 +844,7 @@ internal unsafe partial class Module1
     }
 
     internal static uint
-    _GetBufferLength(std.yn* a)
+    _GetBufferLength(std.StringVector* a)
     {
         // The element count is the byte distance between the first two fields divided by 4, e.g. a
         // span of 20 bytes gives 5.
@@ -852,19 +852,19 @@ internal unsafe partial class Module1
     }
 
     internal static void
-    _DestructBuffer(std.yn* a, BasicString* _Val)
+    _DestructBuffer(std.StringVector* a, BasicString* _Val)
     {
         dqx(a, _Val);
     }
 
     internal static void
-    _DestructBuffer(std.yn* a)
+    _DestructBuffer(std.StringVector* a)
     {
         dqs(a);
     }
 
-    internal static std.yn*
-    Construct(std.yn* a)
+    internal static std.StringVector*
+    Construct(std.StringVector* a)
     {
         *(int*)a = 0;
         *(int*)((nint)a + 4) = 0;
@@ -875,7 +875,7 @@ internal unsafe partial class Module1
 
     [SecuritySafeCritical]
     internal static ixrinia.Utilities.WeakReference<ixrinia.Runtime.IGlobalObjectCollection>
-    GetTarget(yo* a)
+    GetTarget(WeakGlobalsRoot* a)
     {
         GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)a);
 
@@ -884,8 +884,8 @@ internal unsafe partial class Module1
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static yo*
-    SetTarget(yo* a, ixrinia.Utilities.WeakReference<ixrinia.Runtime.IGlobalObjectCollection> t)
+    internal static WeakGlobalsRoot*
+    SetTarget(WeakGlobalsRoot* a, ixrinia.Utilities.WeakReference<ixrinia.Runtime.IGlobalObjectCollection> t)
     {
         GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)a);
         handle.Target = t;
@@ -896,7 +896,7 @@ internal unsafe partial class Module1
     [DebuggerStepThrough]
     [SecurityCritical]
     internal static void
-    Free(yo* a)
+    Free(WeakGlobalsRoot* a)
     {
         GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)a);
         handle.Free();
@@ -905,8 +905,8 @@ internal unsafe partial class Module1
 
     [DebuggerStepThrough]
     [SecuritySafeCritical]
-    internal static yo*
-    Construct(yo* a)
+    internal static WeakGlobalsRoot*
+    Construct(WeakGlobalsRoot* a)
     {
         *(IntPtr*)a = GCHandle.ToIntPtr(GCHandle.Alloc(null));
 
@@ -915,7 +915,7 @@ internal unsafe partial class Module1
 
     [SecuritySafeCritical]
     internal static ixrinia.Utilities.WeakReference<ConvertValue>
-    GetTarget(yp* a)
+    GetTarget(WeakConverterRoot* a)
     {
         GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)a);
 
@@ -924,8 +924,8 @@ internal unsafe partial class Module1
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static yp*
-    SetTarget(yp* a, ixrinia.Utilities.WeakReference<ConvertValue> t)
+    internal static WeakConverterRoot*
+    SetTarget(WeakConverterRoot* a, ixrinia.Utilities.WeakReference<ConvertValue> t)
     {
         GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)a);
         handle.Target = t;
@@ -936,7 +936,7 @@ internal unsafe partial class Module1
     [SecurityCritical]
     [DebuggerStepThrough]
     internal static void
-    Free(yp* a)
+    Free(WeakConverterRoot* a)
     {
         GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)a);
         handle.Free();
@@ -945,8 +945,8 @@ internal unsafe partial class Module1
 
     [SecuritySafeCritical]
     [DebuggerStepThrough]
-    internal static yp*
-    Construct(yp* a)
+    internal static WeakConverterRoot*
+    Construct(WeakConverterRoot* a)
     {
         *(IntPtr*)a = GCHandle.ToIntPtr(GCHandle.Alloc(null));
 
@@ -955,7 +955,7 @@ internal unsafe partial class Module1
 
     [SecuritySafeCritical]
     internal static ixrinia.Utilities.WeakReference<ixrinia.Utilities.IDispatcher>
-    GetTarget(yq* a)
+    GetTarget(WeakDispatcherRoot* a)
     {
         GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)a);
 
@@ -964,8 +964,8 @@ internal unsafe partial class Module1
 
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal static yq*
-    SetTarget(yq* a, ixrinia.Utilities.WeakReference<ixrinia.Utilities.IDispatcher> t)
+    internal static WeakDispatcherRoot*
+    SetTarget(WeakDispatcherRoot* a, ixrinia.Utilities.WeakReference<ixrinia.Utilities.IDispatcher> t)
     {
         GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)a);
         handle.Target = t;
@@ -976,7 +976,7 @@ internal unsafe partial class Module1
     [SecurityCritical]
     [DebuggerStepThrough]
     internal static void
-    Free(yq* a)
+    Free(WeakDispatcherRoot* a)
     {
         GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)a);
         handle.Free();
@@ -985,8 +985,8 @@ internal unsafe partial class Module1
 
     [SecuritySafeCritical]
     [DebuggerStepThrough]
-    internal static yq*
-    Construct(yq* a)
+    internal static WeakDispatcherRoot*
+    Construct(WeakDispatcherRoot* a)
     {
         *(IntPtr*)a = GCHandle.ToIntPtr(GCHandle.Alloc(null));
 
@@ -995,7 +995,7 @@ internal unsafe partial class Module1
 
     [SecuritySafeCritical]
     internal static ixrinia.Utilities.WeakReference<ixrinia.Objects.InvokeHelperFactory>
-    GetTarget(yr* a)
+    GetTarget(WeakFactoryRoot* a)
     {
         GCHandle handle = GCHandle.FromIntPtr(*(IntPtr*)a);
 

@@ -33,7 +33,7 @@ internal partial class Module1 {
   /// Takes over the source's buffer and count, then zeroes the source so the buffer has a single
   /// owner; self-assignment is a no-op.
   /// </summary>
-  internal static unsafe ixrinia.aqx* MoveAssign(ixrinia.aqx* target, ixrinia.aqx* source) {
+  internal static unsafe ixrinia.DebugPropertyInfoList* MoveAssign(ixrinia.DebugPropertyInfoList* target, ixrinia.DebugPropertyInfoList* source) {
     if (target != source) {
       Module1.Clear(target);
       *(int*) ((byte*) target + 8) = *(int*) ((byte*) source + 8);
@@ -44,11 +44,11 @@ internal partial class Module1 {
     return target;
   }
 
-  internal static unsafe tagDebugPropertyInfo* GetData(ixrinia.aqx* items) {
+  internal static unsafe tagDebugPropertyInfo* GetData(ixrinia.DebugPropertyInfoList* items) {
     return (tagDebugPropertyInfo*) *(int*) ((byte*) items + 4);
   }
 
-  internal static unsafe tagDebugPropertyInfo* GetAt(ixrinia.aqx* items, int index) {
+  internal static unsafe tagDebugPropertyInfo* GetAt(ixrinia.DebugPropertyInfoList* items, int index) {
     uint count = *(uint*) ((byte*) items + 8);
     // The unsigned cast makes a negative index fail the same bound check as one past the end.
     if ((uint) index >= count)
@@ -60,10 +60,10 @@ internal partial class Module1 {
   /// <summary>
   /// Leaves the collection empty with a null buffer, so calling it twice frees nothing twice.
   /// </summary>
-  internal static unsafe void Clear(ixrinia.aqx* items) {
+  internal static unsafe void Clear(ixrinia.DebugPropertyInfoList* items) {
     uint buffer = *(uint*) ((byte*) items + 4);
     if (buffer != 0u)
-      Module1.fot(buffer);
+      Module1.ReleaseBuffer(buffer);
     *(int*) ((byte*) items + 4) = 0;
     *(int*) ((byte*) items + 8) = 0;
   }

@@ -65,7 +65,7 @@ internal partial class Module1 {
         {
             return EmplaceBackWithUnusedCapacity(a, b);
         }
-        return drg(a, _Mylast, b);
+        return EmplaceBackWithReallocation(a, _Mylast, b);
     }
 
     internal static unsafe std.StringVectorPair* InitStringVectorPair(std.StringVectorPair* a, std._Zero_then_variadic_args_t A_0) {
@@ -84,7 +84,7 @@ internal partial class Module1 {
         {
             do
             {
-                epf(_First);
+                BasicStringDestruct(_First);
                 _First = ((BasicString*)((int)(_First) + 0x4));
             }
             while (!((bool)((_First) == (_Last))));
@@ -113,7 +113,7 @@ internal partial class Module1 {
     /// </summary>
     internal static unsafe BasicString* EmplaceBackWithUnusedCapacity(std.StringVector* a, BasicString* b) {
         BasicString* _Last;
-        epe((*(((BasicString**)((int)(a) + 0x4)))), b);
+        BasicStringConstruct((*(((BasicString**)((int)(a) + 0x4)))), b);
         _Last = (*(((BasicString**)((int)(a) + 0x4))));
         (*(((BasicString**)((int)(a) + 0x4)))) = (BasicString*)((int)((*(((BasicString**)((int)(a) + 0x4))))) + 0x4);
         return (BasicString*)(_Last);
@@ -124,7 +124,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe void DestroyString(std.StringAllocator* _Al, BasicString* _Ptr) {
-        epf(_Ptr);
+        BasicStringDestruct(_Ptr);
     }
 
     /// <summary>
@@ -133,7 +133,7 @@ internal partial class Module1 {
     /// </summary>
     internal static unsafe void* ScalarDeletingDestructor(BasicString* a, uint A_0) {
         uint _Bytes;
-        epf((BasicString*)(a));
+        BasicStringDestruct((BasicString*)(a));
         _Bytes = 4u;
         if (!((bool)(((A_0) & (1u)) == (0))))
         {
@@ -195,7 +195,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe void ConstructString(std.StringAllocator* A_0, BasicString* _Ptr, BasicString* a) {
-        epe((_Ptr), a);
+        BasicStringConstruct((_Ptr), a);
     }
 
     internal static unsafe BasicString* AllocateStrings(std.StringAllocator* _Al, uint* _Count) {
@@ -245,7 +245,7 @@ internal partial class Module1 {
         {
             do
             {
-                epf(_First);
+                BasicStringDestruct(_First);
                 _First = ((BasicString*)((int)(_First) + 0x4));
             }
             while (!((bool)((_First) == (_Last))));
@@ -274,7 +274,7 @@ internal partial class Module1 {
         void* _Ptr;
         if (_Count > 1073741823u)
         {
-            dpb();
+            ThrowLengthError();
         }
         _Bytes = ((uint)((_Count) << 2));
         if (_Bytes == 0)
@@ -301,7 +301,7 @@ internal partial class Module1 {
     /// construction therefore leaves the failed slot outside the rollback range.
     /// </summary>
     internal static unsafe void BackoutEmplaceBack(std.StringBackout* a, BasicString* b) {
-        epe((*(((BasicString**)((int)(a) + 0x4)))), b);
+        BasicStringConstruct((*(((BasicString**)((int)(a) + 0x4)))), b);
         (*(((BasicString**)((int)(a) + 0x4)))) = (BasicString*)((int)((*(((BasicString**)((int)(a) + 0x4))))) + 0x4);
     }
 
@@ -310,7 +310,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe void BackoutEmplaceBackCopy(std.StringBackout* a, BasicString* b) {
-        epe((*(((BasicString**)((int)(a) + 0x4)))), b);
+        BasicStringConstruct((*(((BasicString**)((int)(a) + 0x4)))), b);
         (*(((BasicString**)((int)(a) + 0x4)))) = (BasicString*)((int)((*(((BasicString**)((int)(a) + 0x4))))) + 0x4);
     }
 
@@ -321,7 +321,7 @@ internal partial class Module1 {
     internal static unsafe uint GetSizeOfBytes(uint _Count) {
         if (_Count > 1073741823u)
         {
-            dpb();
+            ThrowLengthError();
         }
         return ((uint)((_Count) << 2));
     }
@@ -347,7 +347,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe void ConstructStringAt(std.StringAllocator* A_0, BasicString* _Ptr, BasicString* a) {
-        epe((_Ptr), a);
+        BasicStringConstruct((_Ptr), a);
     }
 
     internal static unsafe BasicString* ForwardStringRef(BasicString* _Arg) {
@@ -355,7 +355,7 @@ internal partial class Module1 {
     }
 
     internal static unsafe void ConstructStringInPlace(std.StringAllocator* A_0, BasicString* _Ptr, BasicString* a) {
-        epe((_Ptr), a);
+        BasicStringConstruct((_Ptr), a);
     }
 
     /// <summary>
@@ -370,7 +370,7 @@ internal partial class Module1 {
         _Total_size = ((uint)((_Bytes) + (35)));
         if (_Total_size <= _Bytes)
         {
-            dpb();
+            ThrowLengthError();
         }
         _Block_size = (uint)(@new(_Total_size));
         if (_Block_size != 0)
@@ -406,7 +406,7 @@ internal partial class Module1 {
             *(((char**)(a))) = (char*)(_Bstr);
             if (_Bstr == null)
             {
-                cnq((-2147024882));
+                ThrowHResult((-2147024882));
             }
         }
         return (ATL.CComBSTR*)(a);
@@ -676,7 +676,7 @@ internal partial class Module1 {
             {
                 *(((short*)(a))) = (short)10;
                 *(((int*)((int)(a) + 0x8))) = (int)(_hr);
-                cnq((int)(_hr));
+                ThrowHResult((int)(_hr));
             }
         }
         return (ATL.CComVariant*)(a);
@@ -695,7 +695,7 @@ internal partial class Module1 {
                 _hr = VariantClear(((tagVARIANT*)(a)));
                 if (_hr < 0)
                 {
-                    cnq((int)(_hr));
+                    ThrowHResult((int)(_hr));
                 }
                 (*(((short*)(a)))) = (short)8;
                 _tmp = ((char*)(SysAllocString(lpszSrc)));
@@ -707,7 +707,7 @@ internal partial class Module1 {
             {
                 *(((short*)(a))) = (short)10;
                 *(((int*)((int)(a) + 0x8))) = unchecked((int)0x8007000E);
-                cnq(unchecked((int)0x8007000E));
+                ThrowHResult(unchecked((int)0x8007000E));
             }
         }
         return (ATL.CComVariant*)(a);
@@ -724,7 +724,7 @@ internal partial class Module1 {
             _hr = VariantClear(((tagVARIANT*)(a)));
             if (_hr < 0)
             {
-                cnq((int)(_hr));
+                ThrowHResult((int)(_hr));
             }
             (*(((short*)(a)))) = (short)11;
         }
@@ -750,7 +750,7 @@ internal partial class Module1 {
             _hr = VariantClear(((tagVARIANT*)(a)));
             if (_hr < 0)
             {
-                cnq((int)(_hr));
+                ThrowHResult((int)(_hr));
             }
             (*(((short*)(a)))) = (short)3;
         }
@@ -765,7 +765,7 @@ internal partial class Module1 {
             _hr = VariantClear(((tagVARIANT*)(a)));
             if (_hr < 0)
             {
-                cnq((int)(_hr));
+                ThrowHResult((int)(_hr));
             }
             (*(((short*)(a)))) = (short)17;
         }
@@ -780,7 +780,7 @@ internal partial class Module1 {
             _hr = VariantClear(((tagVARIANT*)(a)));
             if (_hr < 0)
             {
-                cnq((int)(_hr));
+                ThrowHResult((int)(_hr));
             }
             (*(((short*)(a)))) = (short)2;
         }
@@ -795,7 +795,7 @@ internal partial class Module1 {
             _hr = VariantClear(((tagVARIANT*)(a)));
             if (_hr < 0)
             {
-                cnq((int)(_hr));
+                ThrowHResult((int)(_hr));
             }
             (*(((short*)(a)))) = (short)3;
         }
@@ -810,7 +810,7 @@ internal partial class Module1 {
             _hr = VariantClear(((tagVARIANT*)(a)));
             if (_hr < 0)
             {
-                cnq((int)(_hr));
+                ThrowHResult((int)(_hr));
             }
             (*(((short*)(a)))) = (short)5;
         }
@@ -825,7 +825,7 @@ internal partial class Module1 {
             _hr = VariantClear(((tagVARIANT*)(a)));
             if (_hr < 0)
             {
-                cnq((int)(_hr));
+                ThrowHResult((int)(_hr));
             }
             (*(((short*)(a)))) = (short)16;
         }
@@ -840,7 +840,7 @@ internal partial class Module1 {
             _hr = VariantClear(((tagVARIANT*)(a)));
             if (_hr < 0)
             {
-                cnq((int)(_hr));
+                ThrowHResult((int)(_hr));
             }
             (*(((short*)(a)))) = (short)18;
         }
@@ -855,7 +855,7 @@ internal partial class Module1 {
             _hr = VariantClear(((tagVARIANT*)(a)));
             if (_hr < 0)
             {
-                cnq((int)(_hr));
+                ThrowHResult((int)(_hr));
             }
             (*(((short*)(a)))) = (short)19;
         }
@@ -870,7 +870,7 @@ internal partial class Module1 {
             _hr = VariantClear(((tagVARIANT*)(a)));
             if (_hr < 0)
             {
-                cnq((int)(_hr));
+                ThrowHResult((int)(_hr));
             }
             (*(((short*)(a)))) = (short)19;
         }
@@ -901,7 +901,7 @@ internal partial class Module1 {
         _hr = VariantClear(((tagVARIANT*)(a)));
         if (_hr < 0)
         {
-            cnq((int)(_hr));
+            ThrowHResult((int)(_hr));
         }
     }
 
@@ -1024,7 +1024,7 @@ internal partial class Module1 {
         (*(((int**)((int)(a) + 0x4)))) = (int*)0;
         (*(((int**)((int)(a) + 0x8)))) = (int*)0;
         _Last = (std.PointerVector*)((int)(_Right) + 0x4);
-        ean(a, ((uint)((*(((int*)_Last))) - (*(((int*)_Right)))) >> 2), (int**)(_Right), (int**)(_Last));
+        PointerVectorConstructRange(a, ((uint)((*(((int*)_Last))) - (*(((int*)_Right)))) >> 2), (int**)(_Right), (int**)(_Last));
         return (std.PointerVector*)(a);
     }
 
@@ -1061,7 +1061,7 @@ internal partial class Module1 {
         _hr = CreateSafeArrayCore(a, pBound, uDims);
         if (_hr < 0)
         {
-            cnq((int)(_hr));
+            ThrowHResult((int)(_hr));
         }
         return (ATL.VariantSafeArray*)(a);
     }
@@ -1201,7 +1201,7 @@ internal partial class Module1 {
             _oldData = ((uint)((*(((int*)((int)(a) + 0x4))))));
             if (_oldData != 0)
             {
-                fot(_oldData);
+                ReleaseBuffer(_oldData);
             }
             (*(((int*)((int)(a) + 0x4)))) = 0;
             (*(((int*)((int)(a) + 0x8)))) = 0;
@@ -1246,9 +1246,9 @@ internal partial class Module1 {
         _Mylast = ((uint)((*(((int*)((int)(a) + 0x4))))));
         if (_Mylast != (((uint)((*(((int*)((int)(a) + 0x8))))))))
         {
-            return (int*)(ebd(a, b));
+            return (int*)(EmplacePointerWithUnusedCapacity(a, b));
         }
-        return (int*)(ebe(a, _Mylast, b));
+        return (int*)(EmplacePointerWithReallocation(a, _Mylast, b));
     }
 
     internal static unsafe std.PointerAllocator* ForwardPointerAllocator(std.PointerAllocator* _Arg) {

@@ -77,14 +77,14 @@ internal partial class Module1
         return pThis;
     }
 
-    internal static unsafe void FunctionDestruct(std.bg* pThis)
+    internal static unsafe void FunctionDestruct(std.Function* pThis)
     {
-        cmm((std.cj*)(void*)pThis);
+        FuncClassDestroyTarget((std.FuncClass*)(void*)pThis);
     }
 
-    internal static unsafe void* FunctionScalarDeletingDestruct(std.bg* pThis, uint flags)
+    internal static unsafe void* FunctionScalarDeletingDestruct(std.Function* pThis, uint flags)
     {
-        cmm((std.cj*)(void*)pThis);
+        FuncClassDestroyTarget((std.FuncClass*)(void*)pThis);
         // Bit 0 of the flags decides whether the 40-byte block is also freed after destruction.
         if ((flags & 1u) != 0u)
         {
@@ -93,36 +93,36 @@ internal partial class Module1
         return (void*)pThis;
     }
 
-    internal static unsafe void FuncClassDestruct(std.cj* pThis)
+    internal static unsafe void FuncClassDestruct(std.FuncClass* pThis)
     {
-        cmm(pThis);
+        FuncClassDestroyTarget(pThis);
     }
 
-    internal static unsafe std.ck* FuncClassGetImpl(std.cj* pThis)
+    internal static unsafe std.FuncImpl* FuncClassGetImpl(std.FuncClass* pThis)
     {
-        return (std.ck*)(*(int*)((nint)pThis + 36u));
+        return (std.FuncImpl*)(*(int*)((nint)pThis + 36u));
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool FuncClassEmpty(std.cj* pThis)
+    internal static unsafe bool FuncClassEmpty(std.FuncClass* pThis)
     {
         // The implementation pointer is stored at offset 36. Zero means no target is held.
         return (byte)((*(int*)((nint)pThis + 36u) == 0) ? 1 : 0) != 0;
     }
 
-    internal static unsafe std.cj* FuncClassConstruct(std.cj* pThis)
+    internal static unsafe std.FuncClass* FuncClassConstruct(std.FuncClass* pThis)
     {
         *(int*)((nint)pThis + 36u) = 0;
         return pThis;
     }
 
-    internal static unsafe void FuncClassSetImpl(std.cj* pThis, std.ck* _Ptr)
+    internal static unsafe void FuncClassSetImpl(std.FuncClass* pThis, std.FuncImpl* _Ptr)
     {
         *(int*)((nint)pThis + 36u) = (int)(nint)_Ptr;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool FuncClassIsLocal(std.cj* pThis)
+    internal static unsafe bool FuncClassIsLocal(std.FuncClass* pThis)
     {
         // The target is stored inside this object when the stored pointer equals the object's own
         // address.
@@ -287,7 +287,7 @@ internal partial class Module1
     internal static unsafe int CriticalSectionInit(CComCriticalSection* pThis)
     {
         int result = 0;
-        if (fou((_RTL_CRITICAL_SECTION*)(void*)pThis, 0u, 0u) == 0)
+        if (InitializeCriticalSectionCore((_RTL_CRITICAL_SECTION*)(void*)pThis, 0u, 0u) == 0)
         {
             uint num = GetLastError();
             // Same Win32-to-HRESULT mapping as HRESULT_FROM_WIN32, applied to the error from a
@@ -319,7 +319,7 @@ internal partial class Module1
         bool sourceIsNull = *(int*)src == 0;
         if (!sourceIsNull && (nint)ptr == 0)
         {
-            cnq(-2147024882);
+            ThrowHResult(-2147024882);
         }
         return pThis;
     }
@@ -359,7 +359,7 @@ internal partial class Module1
         {
             *(short*)pThis = 10;
             *(int*)((nint)pThis + 8) = varResult;
-            cnq(varResult);
+            ThrowHResult(varResult);
         }
         return pThis;
     }
@@ -378,7 +378,7 @@ internal partial class Module1
         {
             *(short*)pThis = 10;
             *(int*)((nint)pThis + 8) = varResult;
-            cnq(varResult);
+            ThrowHResult(varResult);
         }
     }
 
@@ -477,7 +477,7 @@ internal partial class Module1
 
     internal static unsafe string BasicAnsiStringGetManaged(BasicAnsiString* pThis)
     {
-        return GcRootGet((hs*)((nint)pThis + 8));
+        return GcRootGet((StringRoot*)((nint)pThis + 8));
     }
 
     internal static unsafe hp* InterfaceConstruct(hp* pThis)
@@ -527,7 +527,7 @@ internal partial class Module1
 
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal static unsafe void GcRootDestruct(hq* pThis)
+    internal static unsafe void GcRootDestruct(DispatcherRoot* pThis)
     {
         // The first word holds a GCHandle created by GcRootConstruct. Free releases it, and the
         // word is zeroed so the handle cannot be freed twice.
@@ -540,7 +540,7 @@ internal partial class Module1
 
     [SecuritySafeCritical]
     [DebuggerStepThrough]
-    internal static unsafe hq* GcRootConstruct(hq* pThis)
+    internal static unsafe DispatcherRoot* GcRootConstruct(DispatcherRoot* pThis)
     {
         // Allocates a normal (strong) handle with no target. GcRootSet fills the target in later,
         // and GcRootDestruct must free the handle.
@@ -550,7 +550,7 @@ internal partial class Module1
     }
 
     [SecuritySafeCritical]
-    internal static unsafe string GcRootGet(hs* pThis)
+    internal static unsafe string GcRootGet(StringRoot* pThis)
     {
         IntPtr intPtr = new IntPtr(*(int*)pThis);
 
@@ -561,7 +561,7 @@ internal partial class Module1
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe hs* GcRootSet(hs* pThis, string t)
+    internal static unsafe StringRoot* GcRootSet(StringRoot* pThis, string t)
     {
         IntPtr intPtr = new IntPtr(*(int*)pThis);
 
@@ -572,7 +572,7 @@ internal partial class Module1
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe void GcRootDestruct(hs* pThis)
+    internal static unsafe void GcRootDestruct(StringRoot* pThis)
     {
         IntPtr intPtr = new IntPtr(*(int*)pThis);
 
@@ -583,14 +583,14 @@ internal partial class Module1
 
     [DebuggerStepThrough]
     [SecuritySafeCritical]
-    internal static unsafe hs* GcRootConstruct(hs* pThis)
+    internal static unsafe StringRoot* GcRootConstruct(StringRoot* pThis)
     {
         IntPtr intPtr = (IntPtr)GCHandle.Alloc(null);
         *(int*)pThis = (int)intPtr.ToPointer();
         return pThis;
     }
 
-    internal static unsafe ushort* SimpleArrayGetAt(ix* pThis, int nIndex)
+    internal static unsafe ushort* SimpleArrayGetAt(UShortSimpleArray* pThis, int nIndex)
     {
         // The index must fall within [0, size), where size is the word at offset 4. Elements are 2
         // bytes each, so index 3 lies 6 bytes past the buffer start. Out-of-range indices raise an
@@ -599,11 +599,11 @@ internal partial class Module1
         {
             return (ushort*)(nIndex * 2 + *(int*)pThis);
         }
-        cnq(-2147483637);
+        ThrowHResult(-2147483637);
         return null;
     }
 
-    internal static unsafe void SimpleArrayRemoveAll(ix* pThis)
+    internal static unsafe void SimpleArrayRemoveAll(UShortSimpleArray* pThis)
     {
         // Frees the buffer only when one exists. The count and capacity are reset either way, so
         // calling this twice is harmless.
@@ -617,12 +617,12 @@ internal partial class Module1
         *(int*)((nint)pThis + 8u) = 0;
     }
 
-    internal static unsafe int SimpleArrayGetSize(ix* pThis)
+    internal static unsafe int SimpleArrayGetSize(UShortSimpleArray* pThis)
     {
         return *(int*)((nint)pThis + 4u);
     }
 
-    internal static unsafe ix* SimpleArrayConstruct(ix* pThis)
+    internal static unsafe UShortSimpleArray* SimpleArrayConstruct(UShortSimpleArray* pThis)
     {
         *(int*)pThis = 0;
         *(int*)((nint)pThis + 4u) = 0;
@@ -630,7 +630,7 @@ internal partial class Module1
         return pThis;
     }
 
-    internal static unsafe void SimpleArrayDestruct(ix* pThis)
+    internal static unsafe void SimpleArrayDestruct(UShortSimpleArray* pThis)
     {
         SimpleArrayRemoveAll(pThis);
     }
@@ -679,7 +679,7 @@ internal partial class Module1
 
     internal static unsafe int ObjectRootBaseInternalQueryInterface(void* pThis, _ATL_INTMAP_ENTRY* pEntries, _GUID* iid, void** ppvObject)
     {
-        return cuu(pThis, pEntries, iid, ppvObject);
+        return QueryInterfaceFromMap(pThis, pEntries, iid, ppvObject);
     }
 
     internal static unsafe void ObjectRootBaseSetVoid(CComObjectRootBase* pThis, void* pv)
@@ -782,12 +782,12 @@ internal partial class Module1
         return 0;
     }
 
-    internal static unsafe py* ComPtrArrow(px* pThis)
+    internal static unsafe NoAddRefActiveScriptEvents* ComPtrArrow(ActiveScriptEventsPtr* pThis)
     {
-        return (py*)(*(int*)pThis);
+        return (NoAddRefActiveScriptEvents*)(*(int*)pThis);
     }
 
-    internal static unsafe IActiveScriptEvents* ComPtrGet(px* pThis)
+    internal static unsafe IActiveScriptEvents* ComPtrGet(ActiveScriptEventsPtr* pThis)
     {
         return (IActiveScriptEvents*)(*(int*)pThis);
     }
@@ -798,12 +798,12 @@ internal partial class Module1
         return pThis;
     }
 
-    internal static unsafe qa* ComPtrArrow(pz* pThis)
+    internal static unsafe NoAddRefProvideClassInfo* ComPtrArrow(ProvideClassInfoPtr* pThis)
     {
-        return (qa*)(*(int*)pThis);
+        return (NoAddRefProvideClassInfo*)(*(int*)pThis);
     }
 
-    internal static unsafe IProvideClassInfo** ComPtrAddress(pz* pThis)
+    internal static unsafe IProvideClassInfo** ComPtrAddress(ProvideClassInfoPtr* pThis)
     {
         return (IProvideClassInfo**)pThis;
     }
@@ -814,12 +814,12 @@ internal partial class Module1
         return pThis;
     }
 
-    internal static unsafe qd* ComPtrArrow(qc* pThis)
+    internal static unsafe NoAddRefActiveScriptSite* ComPtrArrow(ActiveScriptSitePtr* pThis)
     {
-        return (qd*)(*(int*)pThis);
+        return (NoAddRefActiveScriptSite*)(*(int*)pThis);
     }
 
-    internal static unsafe IActiveScriptSite* ComPtrGet(qc* pThis)
+    internal static unsafe IActiveScriptSite* ComPtrGet(ActiveScriptSitePtr* pThis)
     {
         return (IActiveScriptSite*)(*(int*)pThis);
     }
@@ -848,18 +848,18 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool ComPtrIsNull(qg* pThis)
+    internal static unsafe bool ComPtrIsNull(DebugApplicationPtr* pThis)
     {
         return (byte)((*(int*)pThis == 0) ? 1 : 0) != 0;
     }
 
-    internal static unsafe qh* ComPtrArrow(qg* pThis)
+    internal static unsafe NoAddRefDebugApplication* ComPtrArrow(DebugApplicationPtr* pThis)
     {
-        return (qh*)(*(int*)pThis);
+        return (NoAddRefDebugApplication*)(*(int*)pThis);
     }
 
     [SecuritySafeCritical]
-    internal static unsafe ixrinia.Utilities.WeakReference<ScriptEngine> GcRootGet(qi* pThis)
+    internal static unsafe ixrinia.Utilities.WeakReference<ScriptEngine> GcRootGet(WeakScriptEngineRoot* pThis)
     {
         IntPtr intPtr = new IntPtr(*(int*)pThis);
 
@@ -869,7 +869,7 @@ internal partial class Module1
 
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal static unsafe qi* GcRootSet(qi* pThis, ixrinia.Utilities.WeakReference<ScriptEngine> t)
+    internal static unsafe WeakScriptEngineRoot* GcRootSet(WeakScriptEngineRoot* pThis, ixrinia.Utilities.WeakReference<ScriptEngine> t)
     {
         IntPtr intPtr = new IntPtr(*(int*)pThis);
 
@@ -880,7 +880,7 @@ internal partial class Module1
 
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal static unsafe void GcRootDestruct(qi* pThis)
+    internal static unsafe void GcRootDestruct(WeakScriptEngineRoot* pThis)
     {
         IntPtr intPtr = new IntPtr(*(int*)pThis);
 
@@ -891,7 +891,7 @@ internal partial class Module1
 
     [SecuritySafeCritical]
     [DebuggerStepThrough]
-    internal static unsafe qi* GcRootConstruct(qi* pThis)
+    internal static unsafe WeakScriptEngineRoot* GcRootConstruct(WeakScriptEngineRoot* pThis)
     {
         IntPtr intPtr = (IntPtr)GCHandle.Alloc(null);
         *(int*)pThis = (int)intPtr.ToPointer();
@@ -899,7 +899,7 @@ internal partial class Module1
     }
 
     [SecuritySafeCritical]
-    internal static unsafe ixrinia.Utilities.WeakReference<ScriptRuntime> GcRootGet(qj* pThis)
+    internal static unsafe ixrinia.Utilities.WeakReference<ScriptRuntime> GcRootGet(WeakScriptRuntimeRoot* pThis)
     {
         IntPtr intPtr = new IntPtr(*(int*)pThis);
 
@@ -909,7 +909,7 @@ internal partial class Module1
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe qj* GcRootSet(qj* pThis, ixrinia.Utilities.WeakReference<ScriptRuntime> t)
+    internal static unsafe WeakScriptRuntimeRoot* GcRootSet(WeakScriptRuntimeRoot* pThis, ixrinia.Utilities.WeakReference<ScriptRuntime> t)
     {
         IntPtr intPtr = new IntPtr(*(int*)pThis);
 
@@ -920,7 +920,7 @@ internal partial class Module1
 
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static unsafe void GcRootDestruct(qj* pThis)
+    internal static unsafe void GcRootDestruct(WeakScriptRuntimeRoot* pThis)
     {
         IntPtr intPtr = new IntPtr(*(int*)pThis);
 
@@ -931,7 +931,7 @@ internal partial class Module1
 
     [DebuggerStepThrough]
     [SecuritySafeCritical]
-    internal static unsafe qj* GcRootConstruct(qj* pThis)
+    internal static unsafe WeakScriptRuntimeRoot* GcRootConstruct(WeakScriptRuntimeRoot* pThis)
     {
         IntPtr intPtr = (IntPtr)GCHandle.Alloc(null);
         *(int*)pThis = (int)intPtr.ToPointer();
@@ -944,7 +944,7 @@ internal partial class Module1
         return pThis;
     }
 
-    internal static unsafe ITypeInfo** ComPtrAddress(ib* pThis)
+    internal static unsafe ITypeInfo** ComPtrAddress(TypeInfoPtr* pThis)
     {
         return (ITypeInfo**)pThis;
     }
@@ -956,22 +956,22 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool ComPtrIsNull(ja* pThis)
+    internal static unsafe bool ComPtrIsNull(UnknownPtr* pThis)
     {
         return (byte)((*(int*)pThis == 0) ? 1 : 0) != 0;
     }
 
-    internal static unsafe jb* ComPtrArrow(ja* pThis)
+    internal static unsafe NoAddRefUnknown* ComPtrArrow(UnknownPtr* pThis)
     {
-        return (jb*)(*(int*)pThis);
+        return (NoAddRefUnknown*)(*(int*)pThis);
     }
 
-    internal static unsafe IUnknown** ComPtrAddress(ja* pThis)
+    internal static unsafe IUnknown** ComPtrAddress(UnknownPtr* pThis)
     {
         return (IUnknown**)pThis;
     }
 
-    internal static unsafe IUnknown* ComPtrGet(ja* pThis)
+    internal static unsafe IUnknown* ComPtrGet(UnknownPtr* pThis)
     {
         return (IUnknown*)(*(int*)pThis);
     }
@@ -982,13 +982,13 @@ internal partial class Module1
         return pThis;
     }
 
-    internal static unsafe pz* ComPtrConstruct(pz* pThis)
+    internal static unsafe ProvideClassInfoPtr* ComPtrConstruct(ProvideClassInfoPtr* pThis)
     {
         *(int*)pThis = 0;
         return pThis;
     }
 
-    internal static unsafe void ComPtrSwap(qc* pThis, qc* other)
+    internal static unsafe void ComPtrSwap(ActiveScriptSitePtr* pThis, ActiveScriptSitePtr* other)
     {
         // Exchanges the raw interface pointers without AddRef or Release, so ownership moves along
         // with them.
@@ -997,7 +997,7 @@ internal partial class Module1
         *(int*)other = (int)(nint)result;
     }
 
-    internal static unsafe qc* ComPtrConstruct(qc* pThis)
+    internal static unsafe ActiveScriptSitePtr* ComPtrConstruct(ActiveScriptSitePtr* pThis)
     {
         *(int*)pThis = 0;
         return pThis;
@@ -1009,12 +1009,12 @@ internal partial class Module1
         return pThis;
     }
 
-    internal static unsafe IDebugApplication* ComPtrGet(qg* pThis)
+    internal static unsafe IDebugApplication* ComPtrGet(DebugApplicationPtr* pThis)
     {
         return (IDebugApplication*)(*(int*)pThis);
     }
 
-    internal static unsafe void ComPtrSwap(qg* pThis, qg* other)
+    internal static unsafe void ComPtrSwap(DebugApplicationPtr* pThis, DebugApplicationPtr* other)
     {
         // Raw pointer exchange with no reference count changes, the same as the script site swap.
         IDebugApplication* result = (IDebugApplication*)(*(int*)pThis);
@@ -1022,25 +1022,25 @@ internal partial class Module1
         *(int*)other = (int)(nint)result;
     }
 
-    internal static unsafe qg* ComPtrConstruct(qg* pThis)
+    internal static unsafe DebugApplicationPtr* ComPtrConstruct(DebugApplicationPtr* pThis)
     {
         *(int*)pThis = 0;
         return pThis;
     }
 
-    internal static unsafe ib* ComPtrConstruct(ib* pThis)
+    internal static unsafe TypeInfoPtr* ComPtrConstruct(TypeInfoPtr* pThis)
     {
         *(int*)pThis = 0;
         return pThis;
     }
 
-    internal static unsafe ja* ComPtrConstruct(ja* pThis)
+    internal static unsafe UnknownPtr* ComPtrConstruct(UnknownPtr* pThis)
     {
         *(int*)pThis = 0;
         return pThis;
     }
 
-    internal static unsafe px* ComPtrConstruct(px* pThis)
+    internal static unsafe ActiveScriptEventsPtr* ComPtrConstruct(ActiveScriptEventsPtr* pThis)
     {
         *(int*)pThis = 0;
         return pThis;
@@ -1072,7 +1072,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void ScriptSiteFactorySetRuntime(CActiveScriptSiteFactory* pThis, ScriptRuntime scriptRuntime)
     {
-        GcRootSet((qj*)((nint)pThis + 40u), new ixrinia.Utilities.WeakReference<ScriptRuntime>(scriptRuntime));
+        GcRootSet((WeakScriptRuntimeRoot*)((nint)pThis + 40u), new ixrinia.Utilities.WeakReference<ScriptRuntime>(scriptRuntime));
     }
 
     internal static unsafe void* @new(uint size, void* _Where, n.__clr_placement_new_t placement)
@@ -1122,7 +1122,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe int LocalScriptSiteOnStateChange(CActiveScriptSiteLocal* pThis, tagSCRIPTSTATE ssScriptState)
     {
-        ScriptRuntime target = GcRootGet((qj*)((nint)pThis + 40u)).Target;
+        ScriptRuntime target = GcRootGet((WeakScriptRuntimeRoot*)((nint)pThis + 40u)).Target;
         if (null == target)
         {
             return -2147467259;
@@ -1166,7 +1166,7 @@ internal partial class Module1
     {
         // Target is null once the weakly referenced runtime has been collected. That case must be
         // checked before any callback is made.
-        ScriptRuntime target = GcRootGet((qj*)((nint)pThis + 36u)).Target;
+        ScriptRuntime target = GcRootGet((WeakScriptRuntimeRoot*)((nint)pThis + 36u)).Target;
         if (null == target)
         {
             return -2147467259;
@@ -1175,7 +1175,7 @@ internal partial class Module1
         return 0;
     }
 
-    internal static unsafe IDispatch* ComPtrGet(jc* pThis)
+    internal static unsafe IDispatch* ComPtrGet(DispatchPtr* pThis)
     {
         return (IDispatch*)(*(int*)pThis);
     }
@@ -1256,8 +1256,8 @@ internal partial class Module1
         return pThis;
     }
 
-    internal static unsafe uv* ComPtrArrow(uu* pThis)
+    internal static unsafe NoAddRefDebugDocumentText* ComPtrArrow(DebugDocumentTextPtr* pThis)
     {
-        return (uv*)(*(int*)pThis);
+        return (NoAddRefDebugDocumentText*)(*(int*)pThis);
     }
 }

@@ -30,7 +30,7 @@ namespace ixrinia.WindowsScriptHost
       ScriptEngineCOMInternals* internals = this.m_pCOMInternals;
       if (internals != null)
       {
-        Module1.ezq(internals);
+        Module1.ScriptEngineCOMInternalsDestruct(internals);
         Module1.delete((void*) internals, 36U);
         this.m_pCOMInternals = null;
       }
