@@ -68,7 +68,7 @@ internal partial class Module1 {
         return EmplaceBackWithReallocation(a, _Mylast, b);
     }
 
-    internal static unsafe std.StringVectorPair* InitStringVectorPair(std.StringVectorPair* a, std._Zero_then_variadic_args_t A_0) {
+    internal static unsafe std.StringVectorPair* InitStringVectorPair(std.StringVectorPair* a, std._Zero_then_variadic_args_t tag) {
         *((int*)a) = 0;
         *((int*)((int)(a) + 0x4)) = 0;
         *((int*)((int)(a) + 0x8)) = 0;
@@ -131,18 +131,18 @@ internal partial class Module1 {
     /// Always destroys the string. The memory is freed only when bit 0 of the flag is set, which
     /// lets the same routine serve for both in-place destruction and delete.
     /// </summary>
-    internal static unsafe void* ScalarDeletingDestructor(BasicString* a, uint A_0) {
+    internal static unsafe void* ScalarDeletingDestructor(BasicString* a, uint flags) {
         uint _Bytes;
         BasicStringDestruct((BasicString*)(a));
         _Bytes = 4u;
-        if (!((bool)(((A_0) & (1u)) == (0))))
+        if (!((bool)(((flags) & (1u)) == (0))))
         {
             delete(((BasicString*)(a)), _Bytes);
         }
         return (void*)(a);
     }
 
-    internal static unsafe void OrphanRange(std.StringVector* a, BasicString* A_0, BasicString* A_1) {
+    internal static unsafe void OrphanRange(std.StringVector* a, BasicString* _First, BasicString* _Last) {
     }
 
     /// <summary>
@@ -174,7 +174,7 @@ internal partial class Module1 {
         return _Newsize;
     }
 
-    internal static unsafe uint MaxSize(std.StringVector* A_0) {
+    internal static unsafe uint MaxSize(std.StringVector* a) {
         return 1073741823u;
     }
 
@@ -186,7 +186,7 @@ internal partial class Module1 {
         return ((uint)((*(((int*)((int)(a) + 0x8)))) - (*(((int*)a)))) >> 2);
     }
 
-    internal static unsafe uint AllocatorMaxSize(std.StringAllocator* A_0) {
+    internal static unsafe uint AllocatorMaxSize(std.StringAllocator* a) {
         return 1073741823u;
     }
 
@@ -194,7 +194,7 @@ internal partial class Module1 {
         return (std.StringAllocator*)(a);
     }
 
-    internal static unsafe void ConstructString(std.StringAllocator* A_0, BasicString* _Ptr, BasicString* a) {
+    internal static unsafe void ConstructString(std.StringAllocator* _Al, BasicString* _Ptr, BasicString* a) {
         BasicStringConstruct((_Ptr), a);
     }
 
@@ -346,7 +346,7 @@ internal partial class Module1 {
         return (BasicString*)(_Arg);
     }
 
-    internal static unsafe void ConstructStringAt(std.StringAllocator* A_0, BasicString* _Ptr, BasicString* a) {
+    internal static unsafe void ConstructStringAt(std.StringAllocator* _Al, BasicString* _Ptr, BasicString* a) {
         BasicStringConstruct((_Ptr), a);
     }
 
@@ -354,7 +354,7 @@ internal partial class Module1 {
         return (BasicString*)(_Arg);
     }
 
-    internal static unsafe void ConstructStringInPlace(std.StringAllocator* A_0, BasicString* _Ptr, BasicString* a) {
+    internal static unsafe void ConstructStringInPlace(std.StringAllocator* _Al, BasicString* _Ptr, BasicString* a) {
         BasicStringConstruct((_Ptr), a);
     }
 
@@ -909,17 +909,17 @@ internal partial class Module1 {
         return (void*)(t);
     }
 
-    internal static unsafe void AdoptIterator(std._Container_base0* _Iter, std._Container_base0* A_0) {
+    internal static unsafe void AdoptIterator(std._Container_base0* _Iter, std._Container_base0* _Container) {
     }
 
     internal static unsafe void AdoptIteratorBase(std._Iterator_base0* _Valptr, void* A_0) {
     }
 
-    internal static unsafe std._Fake_proxy_ptr_impl* InitFakeProxy(std._Fake_proxy_ptr_impl* _Pnew, std._Fake_allocator* A_0, std._Container_base0* A_1) {
+    internal static unsafe std._Fake_proxy_ptr_impl* InitFakeProxy(std._Fake_proxy_ptr_impl* _Pnew, std._Fake_allocator* _Al, std._Container_base0* _Container) {
         return _Pnew;
     }
 
-    internal static unsafe void ReleaseFakeProxy(std._Fake_proxy_ptr_impl* A_0) {
+    internal static unsafe void ReleaseFakeProxy(std._Fake_proxy_ptr_impl* a) {
     }
 
     /// <summary>
@@ -1070,8 +1070,8 @@ internal partial class Module1 {
         return (ATL.NoAddRefDispatch*)(*(((ATL.NoAddRefDispatch**)(a))));
     }
 
-    internal static unsafe std.PointerConstIterator* InitConstIterator(std.PointerConstIterator* a, int* A_0, std._Container_base0* A_1) {
-        *(((int**)(a))) = (int*)(A_0);
+    internal static unsafe std.PointerConstIterator* InitConstIterator(std.PointerConstIterator* a, int* _Parg, std._Container_base0* _Pvector) {
+        *(((int**)(a))) = (int*)(_Parg);
         return (std.PointerConstIterator*)(a);
     }
 
@@ -1151,11 +1151,11 @@ internal partial class Module1 {
     }
 
     [System.Runtime.CompilerServices.SpecialNameAttribute()]
-    internal static unsafe std.PointerAllocator* ConstructPointerAllocator(std.PointerAllocator* a, std.PointerAllocator* A_0) {
+    internal static unsafe std.PointerAllocator* ConstructPointerAllocator(std.PointerAllocator* a, std.PointerAllocator* _Al) {
         return a;
     }
 
-    internal static unsafe void CheckIteratorCompat(std.PointerIterator* A_0, std.PointerIterator* _Right) {
+    internal static unsafe void CheckIteratorCompat(std.PointerIterator* a, std.PointerIterator* _Right) {
     }
 
     internal static unsafe std.PointerAllocator* GetPointerPairAllocator(std.PointerVectorPair* a) {

@@ -289,11 +289,11 @@ internal partial class Module1
         int result = 0;
         if (InitializeCriticalSectionCore((_RTL_CRITICAL_SECTION*)(void*)pThis, 0u, 0u) == 0)
         {
-            uint num = GetLastError();
+            uint lastError = GetLastError();
             // Same Win32-to-HRESULT mapping as HRESULT_FROM_WIN32, applied to the error from a
             // failed critical section initialization. On success the result stays 0.
-            uint num2 = (((int)num <= 0) ? num : (num & 0xFFFF | 0x80070000u));
-            result = (int)num2;
+            uint hr = (((int)lastError <= 0) ? lastError : (lastError & 0xFFFF | 0x80070000u));
+            result = (int)hr;
         }
         return result;
     }

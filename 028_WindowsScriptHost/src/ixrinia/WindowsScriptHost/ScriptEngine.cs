@@ -78,25 +78,25 @@ namespace ixrinia.WindowsScriptHost
     {
       if (this.m_bDebuggingSupport)
       {
-        IEnumerable<BreakPoint> breakPoints1 = this.m_BreakPointSource.ForRunnable(this.m_ScriptData.Name, true);
-        IEnumerable<BreakPoint> breakPoints2;
-        IEnumerable<BreakPoint> breakPoints3;
+        IEnumerable<BreakPoint> currentBreakPoints = this.m_BreakPointSource.ForRunnable(this.m_ScriptData.Name, true);
+        IEnumerable<BreakPoint> addedBreakPoints;
+        IEnumerable<BreakPoint> removedBreakPoints;
         // On the first call nothing has been set yet, so every current breakpoint is added and
         // none removed.
         if (this.m_PreviousBreakPoints == null)
         {
-          breakPoints2 = breakPoints1;
-          breakPoints3 = (IEnumerable<BreakPoint>) Enumerable.Empty<BreakPoint>();
+          addedBreakPoints = currentBreakPoints;
+          removedBreakPoints = (IEnumerable<BreakPoint>) Enumerable.Empty<BreakPoint>();
         }
         else
         {
-          breakPoints2 = breakPoints1.Except<BreakPoint>((IEnumerable<BreakPoint>) this.m_PreviousBreakPoints);
-          breakPoints3 = this.m_PreviousBreakPoints.Except<BreakPoint>(breakPoints1);
+          addedBreakPoints = currentBreakPoints.Except<BreakPoint>((IEnumerable<BreakPoint>) this.m_PreviousBreakPoints);
+          removedBreakPoints = this.m_PreviousBreakPoints.Except<BreakPoint>(currentBreakPoints);
         }
         // Except is lazy, so both differences must be enumerated before anything changes the sets
         // they compare.
-        this.m_PreviousBreakPoints = breakPoints1.ToList<BreakPoint>();
-        using (IEnumerator<BreakPoint> enumerator = breakPoints2.GetEnumerator())
+        this.m_PreviousBreakPoints = currentBreakPoints.ToList<BreakPoint>();
+        using (IEnumerator<BreakPoint> enumerator = addedBreakPoints.GetEnumerator())
         {
           while (enumerator.MoveNext())
           {
@@ -104,7 +104,7 @@ namespace ixrinia.WindowsScriptHost
             this.SetBreakPoint(current, false);
           }
         }
-        using (IEnumerator<BreakPoint> enumerator = breakPoints3.GetEnumerator())
+        using (IEnumerator<BreakPoint> enumerator = removedBreakPoints.GetEnumerator())
         {
           while (enumerator.MoveNext())
           {
