@@ -75,8 +75,7 @@ public class Collection : ObservableObject, IObjectMetaInfoAccessor, INotifyColl
         /// <inheritdoc />
         public bool MoveNext()
         {
-            var result = Enumerator.MoveNext();
-            return result;
+            return Enumerator.MoveNext();
         }
 
         /// <summary>
@@ -421,8 +420,7 @@ public class Collection : ObservableObject, IObjectMetaInfoAccessor, INotifyColl
     /// <param name="item">The item.</param>
     public int IndexOf(object item)
     {
-        var result = m_List.IndexOf(item ?? NullObject);
-        return result;
+        return m_List.IndexOf(item ?? NullObject);
     }
 
     /// <summary>
@@ -576,8 +574,7 @@ public class Collection : ObservableObject, IObjectMetaInfoAccessor, INotifyColl
             }
         }
 
-        var result = new ObjectMetaInfo(reflectedObjectMetainfo.ObjectType, list);
-        return result;
+        return new ObjectMetaInfo(reflectedObjectMetainfo.ObjectType, list);
     }
     private static object GetValueDelegate(PropertyMetaInfo propertyMetaInfo, object instance)
     {

@@ -121,8 +121,7 @@ namespace ixrinia.Runtime
 
 			// Every argument is quoted, so all are passed as strings, e.g. a, b becomes "a", "b".
 			args = Array.ConvertAll(args, QuoteString);
-			var action = new Action(actionInfo, string.Empty, string.Empty, string.Join(", ", args));
-			return action;
+			return new Action(actionInfo, string.Empty, string.Empty, string.Join(", ", args));
 		}
 
 		#endregion

@@ -108,8 +108,7 @@ namespace ixrinia.Runtime
 		public static RunnableFlags ReadFlags(BufferReader bufferReader)
 		{
 			MACREC macRec = ReadMacroRecord(bufferReader);
-			var flags = macRec.dwFlags & unchecked((RunnableFlags)0xFFFF0000);
-			return flags;
+			return macRec.dwFlags & unchecked((RunnableFlags)0xFFFF0000);
 		}
 
 		/// <summary>
