@@ -110,7 +110,7 @@ namespace ixrinia.Objects
                 var result = (short) 0;
                 if (short.TryParse(m_Value.ToString(), out result))
                     return result;
-                return (Int16) 0;
+                return 0;
             }
             set { m_Value = value; }
         }
@@ -123,10 +123,10 @@ namespace ixrinia.Objects
                 // does not parse gives 0.
                 if (false == (IsLong || IsShort || IsText))
                     return 0;
-                var result = (int) 0;
+                var result = 0;
                 if (int.TryParse(m_Value.ToString(), out result))
                     return result;
-                return (int) 0;
+                return 0;
             }
             set { m_Value = value; }
         }
