@@ -103,7 +103,7 @@ namespace ixrinia.Actions
 
             // The name must refer to a global that is an FtpObject. A missing global and a global
             // of another type both raise the same error.
-            if (!(((IParserEnvironment) runtime.RuntimeEnvironment).Globals[connectionName] is FtpObject connection))
+            if (!(runtime.RuntimeEnvironment.Globals[connectionName] is FtpObject connection))
             {
                 throw new ActionException(RuntimeErrors.InvalidFTPConnectionName);
             }

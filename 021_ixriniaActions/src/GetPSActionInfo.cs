@@ -42,7 +42,7 @@ namespace ixrinia.Actions
         /// </summary>
         public override void Execute(MacroRuntime runtime, Macro macro, Action action)
         {
-            IApplicationObject app = ((IParserEnvironment)runtime.RuntimeEnvironment).Globals.AppObject();
+            IApplicationObject app = runtime.RuntimeEnvironment.Globals.AppObject();
             Value row = runtime.CalculateExpression(action.Parameters[0].Value, 0);
             Value col = runtime.CalculateExpression(action.Parameters[1].Value, 1);
             Value width = runtime.CalculateExpression(action.Parameters[2].Value, 2);

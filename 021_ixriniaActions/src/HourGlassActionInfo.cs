@@ -32,7 +32,7 @@ namespace ixrinia.Actions
         /// </summary>
         public override void Execute(MacroRuntime runtime, Macro macro, Action action)
         {
-            IApplicationObject app = ((IParserEnvironment)runtime.RuntimeEnvironment).Globals.AppObject();
+            IApplicationObject app = runtime.RuntimeEnvironment.Globals.AppObject();
             Value on = runtime.CalculateExpression(action.Parameters[0].Value, 0);
 
             app.Hourglass(on);

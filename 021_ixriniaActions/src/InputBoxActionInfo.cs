@@ -39,8 +39,8 @@ namespace ixrinia.Actions
         /// </summary>
         public override void Execute(MacroRuntime runtime, Macro macro, Action action)
         {
-            IApplicationObject app = ((IParserEnvironment)runtime.RuntimeEnvironment).Globals.AppObject();
-            INotation notation = ((IParserEnvironment)runtime.RuntimeEnvironment).Globals.Notation();
+            IApplicationObject app = runtime.RuntimeEnvironment.Globals.AppObject();
+            INotation notation = runtime.RuntimeEnvironment.Globals.Notation();
             string value = string.Empty;
             Value title = runtime.CalculateText(action.Parameters[0].Value, 0);
             Value message = runtime.CalculateText(action.Parameters[1].Value, 1);
@@ -53,7 +53,7 @@ namespace ixrinia.Actions
 
             // An unknown variable is allowed. The box then starts empty, and the assignment at the
             // end may create the variable.
-            Variable variable = ((IParserEnvironment)runtime.RuntimeEnvironment).VariableManager[action.Parameters[2].Value];
+            Variable variable = runtime.RuntimeEnvironment.VariableManager[action.Parameters[2].Value];
 
             if(variable != null)
             {

@@ -23,7 +23,7 @@ namespace ixrinia.Actions
         /// </summary>
         public override void Execute(MacroRuntime runtime, Macro macro, Action action)
         {
-            ISystemObject system = ((IParserEnvironment)runtime.RuntimeEnvironment).Globals.SystemObject();
+            ISystemObject system = runtime.RuntimeEnvironment.Globals.SystemObject();
             Value application = runtime.CalculateText(action.Parameters[0].Value, 0);
 
             try

@@ -27,7 +27,7 @@ namespace ixrinia.Actions
         /// </summary>
         public override void Execute(MacroRuntime runtime, Macro macro, Action action)
         {
-            ISystemObject system = ((IParserEnvironment)runtime.RuntimeEnvironment).Globals.SystemObject();
+            ISystemObject system = runtime.RuntimeEnvironment.Globals.SystemObject();
             Value application = runtime.CalculateText(action.Parameters[0].Value, 0);
             Value left = runtime.CalculateText(action.Parameters[1].Value, 0);
             Value top = runtime.CalculateText(action.Parameters[2].Value, 0);

@@ -44,7 +44,7 @@ namespace ixrinia.Actions
         /// </summary>
         public override void Execute(MacroRuntime runtime, Macro macro, Action action)
         {
-            IApplicationObject app = ((IParserEnvironment)runtime.RuntimeEnvironment).Globals.AppObject();
+            IApplicationObject app = runtime.RuntimeEnvironment.Globals.AppObject();
             Value title = runtime.CalculateText(action.Parameters[0].Value, 0);
             Value message = runtime.CalculateText(action.Parameters[1].Value, 1);
             Value icon = runtime.CalculateExpression(action.Parameters[2].Value, 2);

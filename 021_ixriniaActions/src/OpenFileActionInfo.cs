@@ -36,7 +36,7 @@ namespace ixrinia.Actions
         /// </summary>
         public override void Execute(MacroRuntime runtime, Macro macro, Action action)
         {
-	        IApplicationObject app = ((IParserEnvironment)runtime.RuntimeEnvironment).Globals.AppObject();
+	        IApplicationObject app = runtime.RuntimeEnvironment.Globals.AppObject();
             Value filename = runtime.CalculateText(action.Parameters[0].Value, 0);
             Value existingConnection = runtime.CalculateExpression(action.Parameters[1].Value, 1);
             
@@ -66,7 +66,7 @@ namespace ixrinia.Actions
         /// </summary>
         public override void Execute(MacroRuntime runtime, Macro macro, Action action)
         {
-            IApplicationObject app = ((IParserEnvironment)runtime.RuntimeEnvironment).Globals.AppObject();
+            IApplicationObject app = runtime.RuntimeEnvironment.Globals.AppObject();
 
             try
             {

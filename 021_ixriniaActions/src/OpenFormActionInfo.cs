@@ -32,7 +32,7 @@ namespace ixrinia.Actions
         /// </summary>
         public override void Execute(MacroRuntime runtime, Macro macro, Action action)
         {
-            IApplicationObject app = ((IParserEnvironment)runtime.RuntimeEnvironment).Globals.AppObject();
+            IApplicationObject app = runtime.RuntimeEnvironment.Globals.AppObject();
             Value filename = runtime.CalculateText(action.Parameters[0].Value, 0);
             Value tag;
 
@@ -82,7 +82,7 @@ namespace ixrinia.Actions
         /// </summary>
         public override void Execute(MacroRuntime runtime, Macro macro, Action action)
         {
-            IApplicationObject app = ((IParserEnvironment)runtime.RuntimeEnvironment).Globals.AppObject();
+            IApplicationObject app = runtime.RuntimeEnvironment.Globals.AppObject();
 
             try
             {

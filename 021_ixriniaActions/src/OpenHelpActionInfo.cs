@@ -35,7 +35,7 @@ namespace ixrinia.Actions
 
         public override void Execute(MacroRuntime runtime, Macro macro, Action action)
         {
-            ISystemObject sysObject = ((IParserEnvironment)runtime.RuntimeEnvironment).Globals.SystemObject();
+            ISystemObject sysObject = runtime.RuntimeEnvironment.Globals.SystemObject();
             Value filename = runtime.CalculateText(action.Parameters[0].Value, 0);
             Value command = runtime.CalculateExpression(action.Parameters[1].Value, 1);
             Value value = runtime.CalculateExpression(action.Parameters[2].Value, 2);

@@ -33,7 +33,7 @@ namespace ixrinia.Actions
         /// </summary>
         public override void Execute(MacroRuntime runtime, Macro macro, Action action)
         {
-            ISystemObject sysObject = ((IParserEnvironment)runtime.RuntimeEnvironment).Globals.SystemObject();
+            ISystemObject sysObject = runtime.RuntimeEnvironment.Globals.SystemObject();
             Value url = runtime.CalculateText(action.Parameters[0].Value, 0);
             Value bookmark = runtime.CalculateText(action.Parameters[1].Value, 1);
 

@@ -37,7 +37,7 @@ namespace ixrinia.Actions
         /// </summary>
         public override void Execute(MacroRuntime runtime, Macro macro, Action action)
         {
-            ISystemObject system = ((IParserEnvironment)runtime.RuntimeEnvironment).Globals.SystemObject();
+            ISystemObject system = runtime.RuntimeEnvironment.Globals.SystemObject();
             Value sound = runtime.CalculateExpression(action.Parameters[0].Value, 0);
             Value wavefile = runtime.CalculateText(action.Parameters[1].Value, 1);
             Value wait = runtime.CalculateExpression(action.Parameters[2].Value, 2);

@@ -30,7 +30,7 @@ namespace ixrinia.Actions
             string sDbObjName = action.Parameters[iArg].Value;
             // The parameter is used literally as a global name and is not evaluated as an
             // expression. Parameter iArg must exist on the action, or indexing throws.
-            object objDatabase = ((IParserEnvironment)runtime.RuntimeEnvironment).Globals[sDbObjName];
+            object objDatabase = runtime.RuntimeEnvironment.Globals[sDbObjName];
             // A missing global and a global of the wrong type both fail here, because "is" is
             // false for null. This method therefore never returns null.
             if (!(objDatabase is DbConnectionObject))
@@ -59,7 +59,7 @@ namespace ixrinia.Actions
             string sDbRSName = action.Parameters[0].Value;
             // Always reads parameter 0 and uses it literally as a global name, so every recordset
             // command must keep the recordset name first.
-            object objDbRecordSet = ((IParserEnvironment)runtime.RuntimeEnvironment).Globals[sDbRSName];
+            object objDbRecordSet = runtime.RuntimeEnvironment.Globals[sDbRSName];
             // A null or non-recordset global is rejected here, so callers never receive null.
             if (!(objDbRecordSet is DbRecordSetObject))
             {
@@ -140,7 +140,7 @@ namespace ixrinia.Actions
                 throw new ActionException(RuntimeErrors.DbConnectionStringMissing);
             }
 
-            ((IParserEnvironment)runtime.RuntimeEnvironment).Globals.AppObject().DbConnect(
+            runtime.RuntimeEnvironment.Globals.AppObject().DbConnect(
                 action.Parameters[0].Value, (int)LueServer, connectionString);
         }
     }

@@ -67,7 +67,7 @@ public class AppActivate : ActionInfo
     {
         // The application is brought to the front through the global system object, not the
         // application object used by the other commands.
-        var AppObject = ((IParserEnvironment)runtime.RuntimeEnvironment).Globals.SystemObject();
+        var AppObject = runtime.RuntimeEnvironment.Globals.SystemObject();
         // The application name is evaluated as text, with parameter index 0 used for error
         // reporting.
         Value app = runtime.CalculateText(action.Parameters[0].Value, 0);
@@ -200,7 +200,7 @@ public class CancelEvent : ActionInfo
     /// <param name="action"></param>
     public override void Execute(MacroRuntime runtime, Macro macro, Action action)
     {
-        ((IParserEnvironment)runtime.RuntimeEnvironment).Globals.AppObject().CancelEvent();
+        runtime.RuntimeEnvironment.Globals.AppObject().CancelEvent();
     }
 }
 
@@ -263,7 +263,7 @@ public class Connect : ActionInfo
         // wrapped as ActionFailed.
         try
         {
-            ((IParserEnvironment) runtime.RuntimeEnvironment).Globals.AppObject()
+            runtime.RuntimeEnvironment.Globals.AppObject()
             .Connect(connectionString, (int)already, string.Empty);
         }
         catch (HostException ex)

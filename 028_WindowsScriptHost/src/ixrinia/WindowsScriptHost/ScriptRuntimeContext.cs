@@ -105,7 +105,7 @@ namespace ixrinia.WindowsScriptHost
                 // a result, the debugger commands act only while Execute is running.
                 m_ScriptRuntime = new ScriptRuntime(new ScriptContext(
                     m_InvokeHelperFactory,
-                    ((IParserEnvironment)m_RuntimeEnvironment).Globals,
+                    m_RuntimeEnvironment.Globals,
                     m_RuntimeEnvironment.RuntimeManager.BreakPoints,
                     m_RuntimeEnvironment.Dispatcher),
                     m_RuntimeEnvironment.RuntimeManager.IsDebuggingEnabled);
