@@ -75,7 +75,7 @@ namespace ixrinia.Objects
                     return (bool) m_Value;
 
                 var value = (short) 0;
-                return short.TryParse(m_Value.ToString(), out value) && ((short) value != 0);
+                return short.TryParse(m_Value.ToString(), out value) && (value != 0);
             }
             // Flags are stored as a short, -1 for true and 0 for false, not as a bool.
             set { m_Value = value ? (short) -1 : (short) 0; }

@@ -272,11 +272,11 @@ namespace ixrinia.Objects
             // its own type, looked up once and reused while the object type stays the same.
             if (m_Descriptor.ComponentType.IsInstanceOfType(obj) == false)
             {
-                if ((PropertyInfo)null == m_AggregatePropertyInfo || m_AggregatePropertyInfo.ReflectedType != obj.GetType())
+                if (null == m_AggregatePropertyInfo || m_AggregatePropertyInfo.ReflectedType != obj.GetType())
                 {
                     m_AggregatePropertyInfo = obj.GetType().GetProperty(Name);
                 }
-                if ((PropertyInfo)null != m_AggregatePropertyInfo)
+                if (null != m_AggregatePropertyInfo)
                 {   return ConvertToPropertyType(m_AggregatePropertyInfo.GetValue(obj, null));
                 }
             }
@@ -294,11 +294,11 @@ namespace ixrinia.Objects
             value = ConvertToPropertyType(value, true);
             if (m_Descriptor.ComponentType.IsInstanceOfType(obj) == false)
             {
-                if ((PropertyInfo)null == m_AggregatePropertyInfo || m_AggregatePropertyInfo.ReflectedType != obj.GetType())
+                if (null == m_AggregatePropertyInfo || m_AggregatePropertyInfo.ReflectedType != obj.GetType())
                 {
                     m_AggregatePropertyInfo = obj.GetType().GetProperty(Name);
                 }
-                if ((PropertyInfo)null != m_AggregatePropertyInfo)
+                if (null != m_AggregatePropertyInfo)
                 {
                     m_AggregatePropertyInfo.SetValue(obj, value, null);
                     return;

@@ -990,7 +990,7 @@ namespace ixrinia.Recognition
 
 				if (mapData.IsNewText)
 				{
-					char ch = (char)mapData.Character;
+					char ch = mapData.Character;
 					builder.Append(ch);
 					if (DBCS.IsDBCSCharacter(CCSID, ch))
 					{
@@ -1007,7 +1007,7 @@ namespace ixrinia.Recognition
 				}
 				else
 				{
-					char ch = (char)cell.Character;
+					char ch = cell.Character;
 
 					// In a non-Unicode code page with an unknown or SO/SI-less DBCS type, a NUL
 					// cell is taken as a blank double-byte cell. It emits one DBCS space and
@@ -1307,7 +1307,7 @@ namespace ixrinia.Recognition
 			if (value.IsNull)
 				return;
 
-			propertyWriter.WriteOldFormatValue((short)wCode, (byte)ucType, value);
+			propertyWriter.WriteOldFormatValue((short)wCode, ucType, value);
 		}
 		internal void readProperty(ScreenReader.Field field, CodeTypeValueTuple tuple)
 		{

@@ -668,7 +668,7 @@ namespace ixrinia.Recognition
 
                     // The screen ID was chosen explicitly, so it is not searched for. A
                     // moving-screen ID still has to be located on the current screen.
-                    if (ScreenIDFlags.MovingScreen == (ScreenIDFlags.MovingScreen & (ScreenIDFlags)screenInfo.Flags))
+                    if (ScreenIDFlags.MovingScreen == (ScreenIDFlags.MovingScreen & screenInfo.Flags))
                     {
                         screen.MatchMovingScreen(screenInfo);
                     }
@@ -698,7 +698,7 @@ namespace ixrinia.Recognition
 
             // A screen ID flagged Continued chains on to the next matching ID in repository order.
             // The loop ends at the first ID that is not Continued or that finds no further match.
-            while (ScreenIDFlags.Continued == (ScreenIDFlags.Continued & (ScreenIDFlags)screenID.Flags))
+            while (ScreenIDFlags.Continued == (ScreenIDFlags.Continued & screenID.Flags))
             {
                 screenID = SearchScreenIDs(screen, screenID);
 

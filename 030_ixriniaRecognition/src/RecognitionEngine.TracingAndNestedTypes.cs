@@ -103,23 +103,23 @@ namespace ixrinia.Recognition {
 					if (!string.IsNullOrEmpty(F.OA.Name)) TrFile.Write(",OANAME=" + F.OA.Name);
 					// Each flag must match all of its mask bits, so multi-bit masks print only
 					// when every bit is set.
-					if ((F.Flags & (uint)FieldFlags.ORIGINAL) == (uint)FieldFlags.ORIGINAL)      TrFile.Write(",ORIGINAL");
-					if ((F.Flags & (uint)FieldFlags.SPLIT) == (uint)FieldFlags.SPLIT)	  TrFile.Write(",SPLIT");
-					if ((F.Flags & (uint)FieldFlags.ADDED) == (uint)FieldFlags.ADDED)			  TrFile.Write(",ADDED");
-					if ((F.Flags & (uint)FieldFlags.EXTRACTLEVEL) == (uint)FieldFlags.EXTRACTLEVEL) TrFile.Write(",EXTRACTL");
-					if ((F.Flags & (uint)FieldFlags.FILTERED) == (uint)FieldFlags.FILTERED)
+					if ((F.Flags & FieldFlags.ORIGINAL) == FieldFlags.ORIGINAL)      TrFile.Write(",ORIGINAL");
+					if ((F.Flags & FieldFlags.SPLIT) == FieldFlags.SPLIT)	  TrFile.Write(",SPLIT");
+					if ((F.Flags & FieldFlags.ADDED) == FieldFlags.ADDED)			  TrFile.Write(",ADDED");
+					if ((F.Flags & FieldFlags.EXTRACTLEVEL) == FieldFlags.EXTRACTLEVEL) TrFile.Write(",EXTRACTL");
+					if ((F.Flags & FieldFlags.FILTERED) == FieldFlags.FILTERED)
 						TrFile.Write(",FILTERED");
-					if ((F.Flags & (uint)FieldFlags.IDENTIFIED) == (uint)FieldFlags.IDENTIFIED)				TrFile.Write(",IDENTIFIED");
-					if ((F.Flags & (uint)FieldFlags.SECTION) == (uint)FieldFlags.SECTION)			  TrFile.Write(",SECTION");
-					if ((F.Flags & (uint)FieldFlags.GROUP) == (uint)FieldFlags.GROUP)				  TrFile.Write(",GROUP");
-					if ((F.Flags & (uint)FieldFlags.NOALIGN) == (uint)FieldFlags.NOALIGN)			  TrFile.Write(",NOALIGN");
-					if ((F.Flags & (uint)FieldFlags.NORESIZE) == (uint)FieldFlags.NORESIZE)			  TrFile.Write(",NORESIZE");
-					if ((F.Flags & (uint)FieldFlags.KNOWN) == (uint)FieldFlags.KNOWN)				  TrFile.Write(",KNOWN");
-					if ((F.Flags & (uint)FieldFlags.SAMEROW) == (uint)FieldFlags.SAMEROW)			  TrFile.Write(",SAMEROW");
-					if ((F.Flags & (uint)FieldFlags.DATE) == (uint)FieldFlags.DATE)				     TrFile.Write(",DATE");
-					if ((F.Flags & (uint)FieldFlags.OVERLAP) == (uint)FieldFlags.OVERLAP)			    TrFile.Write(",OVERLAPPED");
+					if ((F.Flags & FieldFlags.IDENTIFIED) == FieldFlags.IDENTIFIED)				TrFile.Write(",IDENTIFIED");
+					if ((F.Flags & FieldFlags.SECTION) == FieldFlags.SECTION)			  TrFile.Write(",SECTION");
+					if ((F.Flags & FieldFlags.GROUP) == FieldFlags.GROUP)				  TrFile.Write(",GROUP");
+					if ((F.Flags & FieldFlags.NOALIGN) == FieldFlags.NOALIGN)			  TrFile.Write(",NOALIGN");
+					if ((F.Flags & FieldFlags.NORESIZE) == FieldFlags.NORESIZE)			  TrFile.Write(",NORESIZE");
+					if ((F.Flags & FieldFlags.KNOWN) == FieldFlags.KNOWN)				  TrFile.Write(",KNOWN");
+					if ((F.Flags & FieldFlags.SAMEROW) == FieldFlags.SAMEROW)			  TrFile.Write(",SAMEROW");
+					if ((F.Flags & FieldFlags.DATE) == FieldFlags.DATE)				     TrFile.Write(",DATE");
+					if ((F.Flags & FieldFlags.OVERLAP) == FieldFlags.OVERLAP)			    TrFile.Write(",OVERLAPPED");
 					// The INPUTRECOG flag is printed under the label ALLNULLS.
-					if ((F.Flags & (uint)FieldFlags.INPUTRECOG) == (uint)FieldFlags.INPUTRECOG)			 TrFile.Write(",ALLNULLS");
+					if ((F.Flags & FieldFlags.INPUTRECOG) == FieldFlags.INPUTRECOG)			 TrFile.Write(",ALLNULLS");
 					if (F.HostAttribute.IsNoData) TrFile.Write(",NODATA");
 					if (F.IsRightToLeft) TrFile.Write(",RTL");
 					// A record number of zero is treated as absent and is not printed.

@@ -26,7 +26,7 @@ namespace ixrinia.Runtime
                 // The token buffer and previous text are not part of ParserState, so they are
                 // saved here as well.
                 m_TokenCharArray = new char[4097];
-                Array.Copy((Array)m_Parser.m_TokenCharArray, (Array)m_TokenCharArray, 4097);
+                Array.Copy(m_Parser.m_TokenCharArray, m_TokenCharArray, 4097);
                 m_PreviousTokenText = m_Parser.PreviousTokenText;
                 m_Parser.PushState();
             }
@@ -54,7 +54,7 @@ namespace ixrinia.Runtime
                 m_PopDone = true;
                 if (bRestore)
                 {
-                    Array.Copy((Array)m_TokenCharArray, (Array)m_Parser.m_TokenCharArray, 4097);
+                    Array.Copy(m_TokenCharArray, m_Parser.m_TokenCharArray, 4097);
                     m_Parser.PreviousTokenText = m_PreviousTokenText;
                 }
 

@@ -289,7 +289,7 @@ namespace ixrinia.Runtime
 
 		protected virtual void SaveName(PropertyWriter propertyWriter)
 		{
-			propertyWriter.WriteOldFormatValue((short)(int)RunnablePropertyCodes.NAME, (byte) ValueType.VALTYPE_STRING4, new Value(Name));
+			propertyWriter.WriteOldFormatValue((short)RunnablePropertyCodes.NAME, (byte) ValueType.VALTYPE_STRING4, new Value(Name));
 		}
 
 		/// <summary>
@@ -301,43 +301,43 @@ namespace ixrinia.Runtime
 			/* Date created */
 			var dateTimeBytes = DateTimeToBytes(DateCreated);
 
-			propertyWriter.WriteOldFormatValue((short)(int)RunnablePropertyCodes.DATECREATED, (byte)ValueType.VALTYPE_BYTE, new Value(dateTimeBytes));
+			propertyWriter.WriteOldFormatValue((short)RunnablePropertyCodes.DATECREATED, (byte)ValueType.VALTYPE_BYTE, new Value(dateTimeBytes));
 
 			/* Date Modified */
 			dateTimeBytes = DateTimeToBytes(DateModified);
-			propertyWriter.WriteOldFormatValue((short)(int)RunnablePropertyCodes.DATEMODIFIED, (byte)ValueType.VALTYPE_BYTE, new Value(dateTimeBytes));
+			propertyWriter.WriteOldFormatValue((short)RunnablePropertyCodes.DATEMODIFIED, (byte)ValueType.VALTYPE_BYTE, new Value(dateTimeBytes));
 
 			/* ModifiedBy */
-			propertyWriter.WriteOldFormatValue((short)(int)RunnablePropertyCodes.MODIFIEDBY, (byte)ValueType.VALTYPE_STRING4, new Value(ModifiedBy));
+			propertyWriter.WriteOldFormatValue((short)RunnablePropertyCodes.MODIFIEDBY, (byte)ValueType.VALTYPE_STRING4, new Value(ModifiedBy));
 
 			if (!string.IsNullOrEmpty(Group))
 			{
-				propertyWriter.WriteOldFormatValue((short)(int)RunnablePropertyCodes.GROUP, (byte)ValueType.VALTYPE_STRING4, new Value(Group));
+				propertyWriter.WriteOldFormatValue((short)RunnablePropertyCodes.GROUP, (byte)ValueType.VALTYPE_STRING4, new Value(Group));
 			}
 
 			if (!string.IsNullOrEmpty(Icon))
 			{
-				propertyWriter.WriteOldFormatValue((short)(int)RunnablePropertyCodes.ICON, (byte)ValueType.VALTYPE_STRING4, new Value(Icon));
+				propertyWriter.WriteOldFormatValue((short)RunnablePropertyCodes.ICON, (byte)ValueType.VALTYPE_STRING4, new Value(Icon));
 			}
 
 			if (!string.IsNullOrEmpty(Author))
 			{
-				propertyWriter.WriteOldFormatValue((short)(int)RunnablePropertyCodes.AUTHOR, (byte)ValueType.VALTYPE_STRING4, new Value(Author));
+				propertyWriter.WriteOldFormatValue((short)RunnablePropertyCodes.AUTHOR, (byte)ValueType.VALTYPE_STRING4, new Value(Author));
 			}
 
 			if (!string.IsNullOrEmpty(Company))
 			{
-				propertyWriter.WriteOldFormatValue((short)(int)RunnablePropertyCodes.COMPANY, (byte)ValueType.VALTYPE_STRING4, new Value(Company));
+				propertyWriter.WriteOldFormatValue((short)RunnablePropertyCodes.COMPANY, (byte)ValueType.VALTYPE_STRING4, new Value(Company));
 			}
 
 			if (!string.IsNullOrEmpty(Comments))
 			{
-				propertyWriter.WriteOldFormatValue((short)(int)RunnablePropertyCodes.COMMENTS, (byte)ValueType.VALTYPE_STRING4, new Value(Comments));
+				propertyWriter.WriteOldFormatValue((short)RunnablePropertyCodes.COMMENTS, (byte)ValueType.VALTYPE_STRING4, new Value(Comments));
 			}
 
 			if (!string.IsNullOrEmpty(ShortCutKey))
 			{
-				propertyWriter.WriteOldFormatValue((short)(int)RunnablePropertyCodes.SHORTCUTKEY, (byte)ValueType.VALTYPE_STRING4, new Value(ShortCutKey));
+				propertyWriter.WriteOldFormatValue((short)RunnablePropertyCodes.SHORTCUTKEY, (byte)ValueType.VALTYPE_STRING4, new Value(ShortCutKey));
 			}
 		}
 

@@ -237,7 +237,7 @@ namespace ixrinia.Runtime.Actions
                 // and not whitespace.
                 if (!resultObjectValue.IsBlank && action.Parameters.Count > (int)RunMethodActionParameter.RETURNS && !string.IsNullOrWhiteSpace(action.Parameters[(int)RunMethodActionParameter.RETURNS].Value))
                 {
-                    string returnsValue = (string)action.Parameters[(int)RunMethodActionParameter.RETURNS].Value;
+                    string returnsValue = action.Parameters[(int)RunMethodActionParameter.RETURNS].Value;
                     if (!string.IsNullOrEmpty(returnsValue))
                     {
                         // The Returns text is resolved as an lvalue for writing and receives the
