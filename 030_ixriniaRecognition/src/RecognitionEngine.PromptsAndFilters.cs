@@ -952,9 +952,9 @@ namespace ixrinia.Recognition
 					// A button with no key and zero length is a placeholder and is treated as
 					// Enter (13) unless a key equivalency overrides it.
 					if (key == 0 && fld.Length == 0)
-						key = 13;
+						key = (int)VirtualKey.Enter;
 					fld.Key = fld.GetShort(FieldPropertyCodes.KeyEquivalency, (short)key);
-					if (fld.Key == 13)
+					if (fld.Key == (int)VirtualKey.Enter)
 					{
 						enterKeyFound = i;
 						if (!fld.IsAdded && okKeyFound == -1)
@@ -1017,7 +1017,7 @@ namespace ixrinia.Recognition
 				else
 				{
 					pField = m_Screen.NewField(okKeyFound);
-					pField.Key = 13;
+					pField.Key = (int)VirtualKey.Enter;
 					pField.Row = (okKeyFound == -1) ? 99 : m_Screen.Fields[okKeyFound + 1].Row;
 					pField.Column = (okKeyFound == -1) ? 99 : m_Screen.Fields[okKeyFound + 1].Column;
 					pField.Length = 0;
@@ -1030,7 +1030,7 @@ namespace ixrinia.Recognition
 				pField.Flags |= 33563664u;
 				// An unnamed zero-length Enter key is labelled "OK" with mnemonic O, unless a
 				// mnemonic text was set.
-				if (pField.Key == 13 && pField.Length == 0 && !pField.IsSet((ushort)FieldPropertyCodes.MnemonicText))
+				if (pField.Key == (int)VirtualKey.Enter && pField.Length == 0 && !pField.IsSet((ushort)FieldPropertyCodes.MnemonicText))
 				{
 					pField.m_cMnemonic = 'O';
 					pField.Text = "OK";

@@ -832,7 +832,7 @@ namespace ixrinia.Recognition
                 {
                     HostField field = m_Screen.Fields[i];
 
-                    if (field.Class == FieldClass.FK && (field.Key == 34 || field.Key == 33))
+                    if (field.Class == FieldClass.FK && (field.Key == (int)VirtualKey.PageDown || field.Key == (int)VirtualKey.PageUp))
                     {
                         if (((field.Flags & FieldFlags.ADDED) != FieldFlags.ADDED)
                             && ((field.Flags & 0x1000000u) != 0x1000000u))
