@@ -75,7 +75,7 @@ namespace ixrinia.Objects
                     return (bool) m_Value;
 
                 var value = (short) 0;
-                return short.TryParse(m_Value.ToString(), out value) && ((short) value != 0);
+                return short.TryParse(m_Value.ToString(), out value) && (value != 0);
             }
             // Flags are stored as a short, -1 for true and 0 for false, not as a bool.
             set { m_Value = value ? (short) -1 : (short) 0; }
@@ -110,7 +110,7 @@ namespace ixrinia.Objects
                 var result = (short) 0;
                 if (short.TryParse(m_Value.ToString(), out result))
                     return result;
-                return (Int16) 0;
+                return 0;
             }
             set { m_Value = value; }
         }
@@ -123,10 +123,10 @@ namespace ixrinia.Objects
                 // does not parse gives 0.
                 if (false == (IsLong || IsShort || IsText))
                     return 0;
-                var result = (int) 0;
+                var result = 0;
                 if (int.TryParse(m_Value.ToString(), out result))
                     return result;
-                return (int) 0;
+                return 0;
             }
             set { m_Value = value; }
         }

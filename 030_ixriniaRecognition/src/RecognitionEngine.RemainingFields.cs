@@ -317,7 +317,7 @@ namespace ixrinia.Recognition
                             if ((fnext = m_Screen.FindField(fmle.Row + 1, 0)) == null)
                                 break;
 
-                            if ((fnext.Flags & 0x1u) != 0x1u)
+                            if ((fnext.Flags & FieldFlags.ZAPPED) != FieldFlags.ZAPPED)
                                 break;
 
                             fmle.Text = fmle.InitialText;
@@ -461,7 +461,7 @@ namespace ixrinia.Recognition
                         if (fieldCol.Type != FieldType.DataGridCell)
                             continue;
 
-                        if ((fieldCol.Flags & 0x4u) == 0x4u)
+                        if ((fieldCol.Flags & FieldFlags.DONE) == FieldFlags.DONE)
                             continue; // ignore already done
 
                         // A cell in column 1 whose row starts with a cell flagged 0x100000 is
@@ -616,7 +616,7 @@ namespace ixrinia.Recognition
                         if (fieldHeader1.Type != FieldType.DataGridHeader)
                             continue;
 
-                        if ((fieldHeader1.Flags & 0x4u) == 0x4u)
+                        if ((fieldHeader1.Flags & FieldFlags.DONE) == FieldFlags.DONE)
                             continue;
 
                         iStartCell = fieldHeader1.Column;
@@ -721,7 +721,7 @@ namespace ixrinia.Recognition
 
                     if (!field.IsNumeric)
                     {
-                        if (!field.HostAttribute.IsReverseImage && !field.HostAttribute.IsUnderlined) // Fix issue 8875143
+                        if (!field.HostAttribute.IsReverseImage && !field.HostAttribute.IsUnderlined)
                         {
                             //If the field is RTL, trim off the left blanks and pad the right
                             field.Text = field.IsRightToLeft ? field.Text.TrimStart() : field.Text.TrimEnd();
@@ -729,7 +729,7 @@ namespace ixrinia.Recognition
                     }
                     else
                     {
-                        if (!field.HostAttribute.IsReverseImage && !field.HostAttribute.IsUnderlined)	// Fix issue 8875143
+                        if (!field.HostAttribute.IsReverseImage && !field.HostAttribute.IsUnderlined)
                         {
                             if (field.Class != FieldClass.HF || field.FieldFormatWord.FieldShiftEdit != FieldShiftEditCodes.Signed)
                             {
@@ -832,9 +832,9 @@ namespace ixrinia.Recognition
                 {
                     HostField field = m_Screen.Fields[i];
 
-                    if (field.Class == FieldClass.FK && (field.Key == 34 || field.Key == 33))
+                    if (field.Class == FieldClass.FK && (field.Key == (int)VirtualKey.PageDown || field.Key == (int)VirtualKey.PageUp))
                     {
-                        if (((field.Flags & 0x8u) != 0x8u)
+                        if (((field.Flags & FieldFlags.ADDED) != FieldFlags.ADDED)
                             && ((field.Flags & 0x1000000u) != 0x1000000u))
                         {
                             field.Class = FieldClass.NotAControl;
@@ -933,7 +933,7 @@ namespace ixrinia.Recognition
                 if (two.Column > one.Column + one.OriginalLength)
                     return false;
 
-                if ((two.Flags & 0x100000u) == 0x100000u)
+                if ((two.Flags & FieldFlags.SPLIT) == FieldFlags.SPLIT)
                     break;
             }
 
