@@ -81,8 +81,8 @@ namespace ixrinia.Database
         public const int DBCI_SUPPORTSSERIALIZABLE = 17;
 
         /// <summary>
-        /// ConnectInfo does not answer this code; it throws NOTSUPPORTED, and the transaction
-        /// methods ask for it.
+        /// The DDM connections answer this code, which their transaction methods ask for; the ADO
+        /// connections throw NOTSUPPORTED.
         /// </summary>
         public const int DBCI_SUPPORTSTRANSACTIONS = 18;
 

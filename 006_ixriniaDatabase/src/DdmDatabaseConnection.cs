@@ -184,8 +184,8 @@ namespace ixrinia.Database
         protected override DbRecordSet InnerOpenSchema(SchemaQueryType iQueryType) => throw new DatabaseException(DbErrorCode.NOTSUPPORTED);
 
         /// <summary>
-        /// The codes match the DBCI_ constants: 4 is the isolation level, 5 is the mode and 19 is
-        /// the transaction level. Every other code, including 18, throws NOTSUPPORTED.
+        /// The codes match the DBCI_ constants: 4 is the isolation level, 5 is the mode, 18 is
+        /// transaction support and 19 is the transaction level. Every other code throws NOTSUPPORTED.
         /// </summary>
         protected internal override object ConnectInfo(int iCode)
         {
@@ -195,6 +195,8 @@ namespace ixrinia.Database
                     return m_IsolationLevel;
                 case 5:
                     return m_Mode;
+                case 18:
+                    return 1;
                 case 19:
                     return m_TransactionLevel;
                 default:

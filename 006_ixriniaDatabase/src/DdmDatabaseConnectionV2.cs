@@ -42,6 +42,7 @@ namespace ixrinia.Database
         private const int CONNECT_NO_TSTATE = 18;
         private const int CONNECT_TXN_LEVEL = 19;
         private const int TRANS_STATE_OFF = 0;
+        private const int TRANS_STATE_ON = 1;
 
         private const int DBMode_ShareRead = 5;
         private const int DBMode_ShareDenyRead = 9;
@@ -290,8 +291,8 @@ namespace ixrinia.Database
 
 
         /// <summary>
-        /// Only the isolation level, mode and transaction depth are answered here. Every other code
-        /// throws NOTSUPPORTED.
+        /// Only the isolation level, mode, transaction support and transaction depth are answered
+        /// here. Every other code throws NOTSUPPORTED.
         /// </summary>
         protected internal override object ConnectInfo(int iCode)
         {
@@ -301,6 +302,8 @@ namespace ixrinia.Database
                     return m_IsolationLevel;
                 case CONNECT_MODE:
                     return m_Mode;
+                case CONNECT_NO_TSTATE:
+                    return TRANS_STATE_ON;
                 case CONNECT_TXN_LEVEL:
                     return m_TransactionLevel;
             }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Data.Odbc;
+using ixrinia.Communications;
 using ixrinia.Database;
 using ixrinia.Fields;
 using ixrinia.Objects;
@@ -138,6 +139,18 @@ namespace ixrinia.Tests
                 Assert.Equal("beta", Name(recordSet));
                 recordSet.Seek("2", DBSeekOption.LASTEQ);
                 Assert.Equal("gamma", Name(recordSet));
+            }
+        }
+
+        [Fact]
+        public void DdmCommitWithoutBeginReportsNoTransaction()
+        {
+            using (var host = new As400RecioTests.DdmHost())
+            using (var connection = new DdmDatabaseConnectionV2($"Network Address=127.0.0.1;Network Port={host.Port};User ID=tester;Password=secret;",
+                NullLoggerFactory.Instance, null, null, () => new TelnetTcpClient(NullLoggerFactory.Instance)))
+            {
+                connection.Connect();
+                Assert.Equal(DbErrorCode.NOTRANSINPROGRESS, Assert.Throws<DatabaseException>(() => connection.CommitTransaction()).DbError);
             }
         }
 
