@@ -84,16 +84,16 @@ namespace ixrinia.Database
             }
         }
 
-        public override Task ConnectAsync(CancellationToken cancellationToken)
+        public override async Task ConnectAsync(CancellationToken cancellationToken)
         {
             OdbcConnectionStringBuilder odbcBuilder = CreateOdbcConnectionStringBuilder(ConnectionString);
 
             try
             {
                 m_OdbcConnection = new OdbcConnection(odbcBuilder.ConnectionString);
-                // The catch only sees exceptions thrown synchronously while the open starts. A
-                // failure inside the returned task reaches the caller without the driver fallback.
-                return m_OdbcConnection.OpenAsync(cancellationToken);
+                // The open is awaited here, so a failure inside it also reaches the driver
+                // fallback below, as in InnerConnect.
+                await m_OdbcConnection.OpenAsync(cancellationToken).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
@@ -107,7 +107,7 @@ namespace ixrinia.Database
                 try
                 {
                     m_OdbcConnection = new OdbcConnection(odbcBuilder.ConnectionString);
-                    return m_OdbcConnection.OpenAsync(cancellationToken);
+                    await m_OdbcConnection.OpenAsync(cancellationToken).ConfigureAwait(false);
                 }
                 catch (Exception ex2)
                 {

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Data.Odbc;
+using System.Threading;
+using System.Threading.Tasks;
 using ixrinia.Communications;
 using ixrinia.Database;
 using ixrinia.Fields;
@@ -160,6 +162,16 @@ namespace ixrinia.Tests
             using (var connection = CreateFactory().Create(DBServerType.ADO, "DSN=no_such_dsn;UID=nobody;Password=none;"))
             {
                 var exception = Assert.Throws<DatabaseException>(() => connection.Connect());
+                Assert.Equal(DbErrorCode._ERROR, exception.DbError);
+            }
+        }
+
+        [Fact]
+        public async Task BadConnectionStringGivesDatabaseExceptionOnAsyncConnect()
+        {
+            using (var connection = CreateFactory().Create(DBServerType.ADO, "DSN=no_such_dsn;UID=nobody;Password=none;"))
+            {
+                var exception = await Assert.ThrowsAsync<DatabaseException>(() => connection.ConnectAsync(CancellationToken.None));
                 Assert.Equal(DbErrorCode._ERROR, exception.DbError);
             }
         }
