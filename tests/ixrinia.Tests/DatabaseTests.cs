@@ -1,5 +1,8 @@
 using System.Collections.Generic;
 using System.Data.Odbc;
+using System.Threading;
+using System.Threading.Tasks;
+using ixrinia.Communications;
 using ixrinia.Database;
 using ixrinia.Fields;
 using ixrinia.Objects;
@@ -142,11 +145,33 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void DdmCommitWithoutBeginReportsNoTransaction()
+        {
+            using (var host = new As400RecioTests.DdmHost())
+            using (var connection = new DdmDatabaseConnectionV2($"Network Address=127.0.0.1;Network Port={host.Port};User ID=tester;Password=secret;",
+                NullLoggerFactory.Instance, null, null, () => new TelnetTcpClient(NullLoggerFactory.Instance)))
+            {
+                connection.Connect();
+                Assert.Equal(DbErrorCode.NOTRANSINPROGRESS, Assert.Throws<DatabaseException>(() => connection.CommitTransaction()).DbError);
+            }
+        }
+
+        [Fact]
         public void BadConnectionStringGivesDatabaseException()
         {
             using (var connection = CreateFactory().Create(DBServerType.ADO, "DSN=no_such_dsn;UID=nobody;Password=none;"))
             {
                 var exception = Assert.Throws<DatabaseException>(() => connection.Connect());
+                Assert.Equal(DbErrorCode._ERROR, exception.DbError);
+            }
+        }
+
+        [Fact]
+        public async Task BadConnectionStringGivesDatabaseExceptionOnAsyncConnect()
+        {
+            using (var connection = CreateFactory().Create(DBServerType.ADO, "DSN=no_such_dsn;UID=nobody;Password=none;"))
+            {
+                var exception = await Assert.ThrowsAsync<DatabaseException>(() => connection.ConnectAsync(CancellationToken.None));
                 Assert.Equal(DbErrorCode._ERROR, exception.DbError);
             }
         }
