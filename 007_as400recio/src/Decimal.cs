@@ -59,10 +59,11 @@ public class Decimal : Number
 */	
 	public Decimal(int value)
 	{
-		// The int itself goes into signum_, so signum() returns the value and not -1, 0 or 1.
-		// m_value, scale_ and precision_ stay zero.
-		signum_ = value;
+		// signum_ takes the sign of the int, and constructDecimal sets the magnitude and precision
+		// from its digits, with scale 0.
+		signum_ = System.Math.Sign(value);
 		str_value = Integer.toString( value );
+		constructDecimal(new CString(str_value));
 	}
 
 // constructor that takes a double and a scale

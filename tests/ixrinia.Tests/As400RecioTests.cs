@@ -283,6 +283,15 @@ namespace ixrinia.Tests
             Assert.Equal(Hex("01234D"), Of(packed));
         }
 
+        [Fact]
+        public void DecimalFromIntKeepsItsValueAndSign()
+        {
+            Assert.Equal(42, new R.Decimal(42).intValue());
+            var value = new R.Decimal(-42);
+            Assert.Equal(-1, value.signum());
+            Assert.Equal(-42m, (decimal)value);
+        }
+
         private static R.CByteArray Packed(string hex)
         {
             var bytes = Bytes(hex.Length / 2);
