@@ -315,8 +315,8 @@ namespace ixrinia.Utilities
                         // Arguments after the executable are cut off, e.g. c:\b\x.exe --single %1
                         // gives c:\b\x.exe. FileInfo then returns its absolute path.
                         exe = exe.Substring(0, exe.LastIndexOf(".exe", StringComparison.Ordinal) + ".exe".Length);
-                        preWindows10Default = new FileInfo(exe).FullName;
                     }
+                    preWindows10Default = new FileInfo(exe).FullName;
                 }
                 catch (Exception)
                 {
