@@ -512,12 +512,11 @@ namespace ixrinia.OpenAccess
       bool aidKeyValidForAnyFormat = false;
       List<ValidKey> matchedKeys = new List<ValidKey>();
       Cursor = screen.CursorPosition;
+      // Validation messages are cleared once before the format passes, so each format keeps the
+      // messages of its failed fields. Message-subfile messages are kept.
+      ClearValidationErrorMessages();
       foreach (RecordFormatData fmtData in FormatData)
       {
-        // Validation messages are cleared on each format pass. Messages from keyword queries on
-        // earlier formats are therefore removed, and only the last pass keeps its validation
-        // messages. Message-subfile messages are kept.
-        ClearValidationErrorMessages();
         fmtData.ClearAllIndicators();
         foreach (Keyword keyword in fmtData.RecordFormat.Keywords)
         {
@@ -653,6 +652,10 @@ namespace ixrinia.OpenAccess
             if (fieldValid)
             {
               fldData.IsValidated = true;
+            }
+            else
+            {
+              AddErrorMessage(screen, field, fldData.Error);
             }
 
             if (field.FieldFormatWord.IsModifiedDataTag)
@@ -1686,7 +1689,7 @@ namespace ixrinia.OpenAccess
       }
     }
 
-    // Used after each pass of validation to clear all validation error messages identified below.
+    // Used before validation to clear all validation error messages identified below.
     private void ClearValidationErrorMessages()
     {
       if (ErrorMessages == null)

@@ -97,6 +97,34 @@ namespace ixrinia.Tests
             }
         }
 
+        [Fact]
+        public async Task AFieldFailingValidationInTheFirstFormatKeepsItsMessage()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "oa-" + Guid.NewGuid().ToString("N") + ".nljob");
+            File.WriteAllText(file, File.ReadAllText(JobFile)
+                .Replace("width=\"1\"/>", "width=\"1\"><fldKwds><fldKwd kwd=\"VALUES\" value=\"' ' '1'\"/></fldKwds></fld>")
+                .Replace("<Msgs>", "<Msgs><msg file=\"\" id=\"CPF5223\" text=\"Value not allowed\"/>"));
+            try
+            {
+                using (var host = new OpenAccessLocalHost(file, NullLoggerFactory.Instance))
+                {
+                    await host.ConnectAsync(CancellationToken.None);
+                    var jobData = Assert.IsType<JobData>(host.ScreenData);
+                    var screen = Apply(jobData);
+                    // The subfile row's format is validated before the control format.
+                    var option = Field(screen, "OPT", 1);
+                    option.OutputText = "9";
+                    option.FieldFormatWord.IsModifiedDataTag = true;
+                    Assert.False(jobData.UpdateJobData(screen, VirtualKey.Enter));
+                    Assert.Contains(jobData.ErrorMessages, message => message.Text == "Value not allowed");
+                }
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
         /// <summary>
         /// A loopback stand-in for the host's Open Access web services: OAGet.php answers the job
         /// of the saved file, the record format URLs and OAGetDDSmsg.php its formats and message
