@@ -176,8 +176,8 @@ namespace ixrinia.OpenAccess
 
         /// <summary>
         /// Writes the attributes that the constructor reads. X, Y, width and height are always
-        /// written, even for non-window formats. DBCS is written as "true" or "false", and the
-        /// constructor treats any DBCS attribute as set, so a round trip turns false into true.
+        /// written, even for non-window formats. DBCS is written only when set, because the
+        /// constructor treats any DBCS attribute as set.
         /// </summary>
         public XElement ToXml()
         {
@@ -188,7 +188,10 @@ namespace ixrinia.OpenAccess
             elem.SetAttributeValue("type", Type);
             elem.SetAttributeValue("recasc", AssociatedFormat);
             elem.SetAttributeValue("mode", ScreenMode);
-            elem.SetAttributeValue("DBCS", UseDBCS);
+            if (UseDBCS)
+            {
+                elem.SetAttributeValue("DBCS", UseDBCS);
+            }
             // Rows and columns are converted back to 1-based, so a 0-based value of 0 is written
             // as 1.
             elem.SetAttributeValue("strRow", StartRow + 1);

@@ -98,6 +98,14 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void AFormatWithoutDbcsStaysWithoutItWhenWrittenAndReadAgain()
+        {
+            var format = new RecordFormat(XDocument.Load(JobFile).Root.Element("Fmts").Element("fmt"));
+            Assert.False(format.UseDBCS);
+            Assert.False(new RecordFormat(format.ToXml()).UseDBCS);
+        }
+
+        [Fact]
         public async Task AFieldFailingValidationInTheFirstFormatKeepsItsMessage()
         {
             string file = Path.Combine(Path.GetTempPath(), "oa-" + Guid.NewGuid().ToString("N") + ".nljob");
