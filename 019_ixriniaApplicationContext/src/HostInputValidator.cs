@@ -220,8 +220,10 @@ namespace ixrinia.ApplicationContext
             switch (Format)
             {
                 case Format.Numeric:
-                    // Numeric rejects every character except the en dash accepted above.
-                    checkOk = false;
+                    if (!char.IsNumber(cChar))
+                    {
+                        checkOk = false;
+                    }
                     break;
 
                 case Format.Alpha:

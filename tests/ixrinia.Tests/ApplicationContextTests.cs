@@ -428,6 +428,14 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void ANumericFormatKeepsTheDigitsEntered()
+        {
+            var text = "123";
+            Assert.True(new HostInputValidator { Format = Format.Numeric }.Validate(ref text));
+            Assert.Equal("123", text);
+        }
+
+        [Fact]
         public void RoundKeepsANumberBeyondTheIntegerRange()
         {
             Assert.Equal(3000000000.0, (double)Calculate(StartupSession, "Round(3000000000.4)"));
