@@ -76,8 +76,8 @@ namespace ixrinia.ApplicationContext
             if (HostField.IsProtected) { return; }
             if  (Link == null )
             {
-                // Unlinked cells are sent to the host blank.
-                HostField.OutputText = string.Empty;
+                // Unlinked cells send the text kept locally by the Text setter.
+                HostField.OutputText = Text;
             } 
             else if  (Cell  != null  )
             {

@@ -654,6 +654,21 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void AnUnlinkedGridCellSendsTheTextSetOnIt()
+        {
+            using (var instance = new TestInstance(m_Solution))
+            {
+                var form = instance.ScreenFactory.CreateScreen(new CreateScreenOptions { Layout = LayoutEngine.Canvas });
+                var hostField = new HostField(form.HostScreen) { Type = FieldType.ComboBox, Length = 10, OutLength = 10 };
+                hostField.HostAttribute.IsProtected = false;
+
+                new DataGridCellField(form, hostField).Text = "abc";
+
+                Assert.Equal("abc", hostField.OutputText);
+            }
+        }
+
+        [Fact]
         public void AFunctionKeyThatDoesNotSendItsKeyIsClickedWithoutSubmitting()
         {
             using (var instance = new TestInstance(m_Solution))
