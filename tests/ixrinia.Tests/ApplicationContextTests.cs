@@ -428,6 +428,14 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void ANumericFormatKeepsTheDigitsEntered()
+        {
+            var text = "123";
+            Assert.True(new HostInputValidator { Format = Format.Numeric }.Validate(ref text));
+            Assert.Equal("123", text);
+        }
+
+        [Fact]
         public void RoundKeepsANumberBeyondTheIntegerRange()
         {
             Assert.Equal(3000000000.0, (double)Calculate(StartupSession, "Round(3000000000.4)"));
@@ -642,6 +650,21 @@ namespace ixrinia.Tests
                 Assert.Equal(new[] { text.GetType(), button.GetType() }, pasted.Select(field => field.GetType()));
                 Assert.Equal(new[] { text.BackColor, button.BackColor }, pasted.Select(field => field.BackColor));
                 Assert.Equal(4, form.Controls.Cast<IField>().Select(field => field.ID).Distinct().Count());
+            }
+        }
+
+        [Fact]
+        public void AnUnlinkedGridCellSendsTheTextSetOnIt()
+        {
+            using (var instance = new TestInstance(m_Solution))
+            {
+                var form = instance.ScreenFactory.CreateScreen(new CreateScreenOptions { Layout = LayoutEngine.Canvas });
+                var hostField = new HostField(form.HostScreen) { Type = FieldType.ComboBox, Length = 10, OutLength = 10 };
+                hostField.HostAttribute.IsProtected = false;
+
+                new DataGridCellField(form, hostField).Text = "abc";
+
+                Assert.Equal("abc", hostField.OutputText);
             }
         }
 
