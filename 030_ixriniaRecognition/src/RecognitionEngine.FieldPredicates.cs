@@ -266,8 +266,8 @@ namespace ixrinia.Recognition
 			if (field.IsZapped || !field.HasText)
 				return false;
 
-			// Starts at 1 because the first word has no space before it; each run of spaces adds
-			// one more word.
+			// Starts at 1 because the first word has no space before it; each run of spaces before
+			// another word adds one more.
 			int iSpaceCount = 1;
 			int iSpaceInLower = 0;
 			string text = field.Text;
@@ -295,9 +295,9 @@ namespace ixrinia.Recognition
 					// padding and is allowed.
 					if (ii < text.Length && iCount >= 2)
 						return false;
-					++iSpaceCount;
 					if (ii >= text.Length)
 						break;
+					++iSpaceCount;
 					if (text[ii] == char.ToLower(text[ii]))
 						++iSpaceInLower;
 				}

@@ -175,6 +175,15 @@ namespace ixrinia.Tests
             Assert.Same(selection, signOff.Link);
         }
 
+        [Theory]
+        [InlineData("see the manual", true)]
+        [InlineData("see manual   ", false)]
+        public void CountsOnlyWordsTowardsALineOfText(string text, bool expected)
+        {
+            var screen = new HostScreen(new RecognitionConfiguration(), Repository(), new HostScreenData.Builder().Build());
+            Assert.Equal(expected, RecognitionEngine.IsLineOfText(new HostField(screen) { Text = text }));
+        }
+
         [Fact]
         public void HidesTheTextOfANonDisplayEntryField()
         {
