@@ -1093,14 +1093,12 @@ namespace ixrinia.CIndex
 				// Does nothing unless some write usage is outstanding.
 				if (WriteUsageCount > 0)
 				{
-					DecrementWriteUsageCount();
+					// Unlock on the writable handle first, as SemUnlock does: lowering the count
+					// to zero reopens the file read-only. A missing key leaves the count as it is.
 					if (Find(iIndex, key) == false)
-					{
-						// A missing key restores the count that was just lowered.
-						IncrementWriteUsageCount();
 						return;
-					}
 					Unlock(iIndex);
+					DecrementWriteUsageCount();
 				}
 			}
 		}

@@ -73,7 +73,7 @@ namespace ixrinia.Tests
                 writer.Insert(0, "screen", Bytes("x"));
                 Assert.False(reader.IsRecordLocked(0, "screen"));
 
-                // The read-only open escalates to lock the record and drops back to read-only to unlock it.
+                // The read-only open escalates to lock the record and drops back to read-only once it is unlocked.
                 reader.WriteEscalationEnabled = true;
                 reader.LockRecord(0, "screen");
                 Assert.True(reader.IsRecordLockedByUs(0, "screen"));
