@@ -904,7 +904,7 @@ namespace ixrinia.Communications
                         messages = SetResponseProperty(recvRcmdHdr.MsgCnt, stream1);
                     }
 
-                    if (recvRcmdHdr.MsgCnt == 0 || recvRcmdHdr.ReturnCode != (int)ErrCode.EC_NONE)
+                    if (recvRcmdHdr.ReturnCode != (int)ErrCode.EC_NONE)
                         ErrorHandler(recvRcmdHdr.ReturnCode, messages);
                 }
                 catch (RpcException)

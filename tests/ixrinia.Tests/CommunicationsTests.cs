@@ -485,6 +485,51 @@ namespace ixrinia.Tests
         }
 
         /// <summary>
+        /// A remote command server reply: the header with the server id and the reply id, then the
+        /// given bytes from the return code on.
+        /// </summary>
+        private static byte[] RpcReply(int size, int replyId, params byte[] rest)
+        {
+            var reply = new byte[size];
+            reply[3] = (byte)size;
+            reply[6] = 0xE0;
+            reply[7] = 0x08;
+            reply[18] = (byte)(replyId >> 8);
+            reply[19] = (byte)replyId;
+            rest.CopyTo(reply, 20);
+            return reply;
+        }
+
+        [Fact]
+        public async Task RemoteCommandThatSucceedsWithoutMessagesReturnsNoMessages()
+        {
+            // Start server, exchange attributes (CCSID 37, NLV 2924), then the command: return code 0, no messages.
+            var replies = new Queue<byte[]>(new[]
+            {
+                RpcReply(24, 0xF002),
+                RpcReply(36, 0x8001, 0, 0, 0, 0, 0, 37, 0xF2, 0xF9, 0xF2, 0xF4),
+                RpcReply(24, 0x8002),
+            });
+            var tcp = new Moq.Mock<ITcpClient>();
+            tcp.Setup(c => c.SendReceiveAsync(Moq.It.IsAny<byte[]>(), Moq.It.IsAny<int>(), Moq.It.IsAny<byte[]>(), Moq.It.IsAny<int>(), default))
+                .Returns((byte[] send, int sendLength, byte[] reply, int replyLength, System.Threading.CancellationToken token) =>
+                {
+                    var next = replies.Dequeue();
+                    next.CopyTo(reply, 0);
+                    return Task.FromResult(next.Length);
+                });
+            var connection = DisplayConnection(0);
+            connection.Username = "QUSER";
+            connection.Password = "SECRET";
+            using (var rpc = new Rpc(() => tcp.Object))
+            {
+                await rpc.ConnectAsync(connection);
+
+                Assert.Empty(await rpc.CallRemoteCommandMessagesAsync("CHGJOB LOG(4 00 *NOLIST)"));
+            }
+        }
+
+        /// <summary>
         /// Sends the update feed for every request; the factory points the helper's request at it.
         /// </summary>
         private class FeedFactory : IHttpWebRequestHelperFactory
