@@ -2021,9 +2021,9 @@ namespace ixrinia.Communications
             public Builder EndWithMarker()
             {
                 // Enumerable.Max throws on an empty sequence, so at least one column must be added
-                // first.
+                // first. Column rows are absolute; the marker row is an offset from HostRow.
                 int markerRow = Columns
-                    .Select(column => column.Row + column.RowOffset)
+                    .Select(column => column.Row + column.RowOffset - HostRow)
                     .Max();
                 return EndWithMarker(markerRow, "More...");
             }

@@ -484,6 +484,15 @@ namespace ixrinia.Tests
             }
         }
 
+        [Fact]
+        public void DummySubfileEndsWithTheMarkerOnTheRowAfterItsCells()
+        {
+            // Two header rows from row 3 and two data rows: the marker goes on row 7.
+            var screen = new HostScreenData.Builder().AddDummySubfile(3, 2, 1).Build();
+
+            Assert.Equal("More...", screen.ExtractText(7, 72, 7));
+        }
+
         /// <summary>
         /// A remote command server reply: the header with the server id and the reply id, then the
         /// given bytes from the return code on.
