@@ -187,8 +187,8 @@ namespace ixrinia.Communications
         public static int operator -(DS5250 lhs, DS5250 rhs)
         {
             // Compares how much each iterator has left, so the result is positive when lhs is
-            // nearer the start of the same buffer.
-            return lhs.BufferIterator.Remaining - rhs.BufferIterator.Remaining;
+            // further into the same buffer.
+            return rhs.BufferIterator.Remaining - lhs.BufferIterator.Remaining;
         }
 
         public DS5250(byte[] buffer) : this(new BufferIterator<byte>(buffer))

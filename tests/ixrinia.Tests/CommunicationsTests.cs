@@ -364,6 +364,14 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void LaterViewLessEarlierViewOfOneBufferIsTheSpanBetweenThem()
+        {
+            var start = new DS5250(new byte[8]);
+
+            Assert.Equal(3, new DS5250(start.BufferIterator + 3) - start);
+        }
+
+        [Fact]
         public async Task PrinterSessionWritesTheScsTextThroughScsTextWriter()
         {
             var output = Path.GetTempFileName();
