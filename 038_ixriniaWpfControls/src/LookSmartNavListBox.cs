@@ -61,8 +61,8 @@ namespace ixrinia.WpfControls
             this.Dispatcher.BeginInvoke(new Action(delegate ()
             {
                 CommandTriggerResult result = new CommandTriggerResult();
-                // SelChangedCommand runs only when SelChangingCommand exists, can execute and does
-                // not cancel. Without SelChangingCommand, neither command runs.
+                // SelChangedCommand runs unless SelChangingCommand executes and cancels. Without
+                // SelChangingCommand, or when it cannot execute, nothing cancels the change.
                 if (SelChangingCommand?.CanExecute(result) ?? false)
                 {
                     SelChangingCommand.Execute(result);
@@ -72,12 +72,12 @@ namespace ixrinia.WpfControls
                         SelectedItem = previousSelectedItem;
                         return;
                     }
-
-                    // SelChangedCommand gets the list as its parameter. SelChangingCommand gets
-                    // the result object.
-                    if (SelChangedCommand?.CanExecute(this) ?? false)
-                        SelChangedCommand.Execute(this);
                 }
+
+                // SelChangedCommand gets the list as its parameter. SelChangingCommand gets
+                // the result object.
+                if (SelChangedCommand?.CanExecute(this) ?? false)
+                    SelChangedCommand.Execute(this);
             }));
         }
         protected override bool IsItemItsOwnContainerOverride(object item)
