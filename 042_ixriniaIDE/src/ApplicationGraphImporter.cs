@@ -335,6 +335,9 @@ namespace ixrinia.IDE
             {
                 throw new Exception("Missing row/column or name attribute");
             }
+            // A used field with no current screen (before the first received screen, or after a
+            // connect or disconnect) has no node to count it on and is skipped.
+            if (CurrentGraphNode == null) return;
             // Lookup order is name, then id, then row/column offset. The offset is zero-based row
             // times width plus column, e.g. row 2, col 5 on 80 columns gives 165.
             Field field = null;
@@ -362,8 +365,6 @@ namespace ixrinia.IDE
                     ID = field.ID,
                     UsageCount = 1
                 };
-                // This expects a screen to have been received earlier in the file; otherwise
-                // LastReceivedScreen and CurrentGraphNode are null here.
                 CurrentGraphNode.AddFieldUsage(usage);
             }
         }
@@ -399,7 +400,7 @@ namespace ixrinia.IDE
                                 ID = item.ID,
                                 UsageCount = 1
                             };
-                            CurrentGraphNode.AddFieldUsage(usage);
+                            CurrentGraphNode?.AddFieldUsage(usage);
                         }
                     }
                 }
