@@ -156,7 +156,7 @@ namespace ixrinia.IDE
             {
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    string msg = string.Format("Importing file \"{0}\" has failed:\n\n" + ex.Message, Path.GetFileName(FileName));
+                    string msg = string.Format("Importing file \"{0}\" has failed:\n\n{1}", Path.GetFileName(FileName), ex.Message);
                     MessageBox.Show(msg, UIStrings.MenuImportRecording, MessageBoxButton.OK, MessageBoxImage.Error);
                 });
             }
