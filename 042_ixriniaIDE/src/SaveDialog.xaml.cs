@@ -28,6 +28,10 @@ namespace ixrinia.IDE
 		event RoutedEventHandler IView.Loaded { add { this.Loaded += value; } remove { this.Loaded -= value; } }
 		void IView.Show() { this.Show(); }
 
+		/// <summary>
+		/// Don't Save and Save both close with true; the choice between them is read from the
+		/// view model's SaveDialogResult, which each button's bound command sets.
+		/// </summary>
 		private void DontSave_Click(object sender, RoutedEventArgs e)
 		{
 			this.DialogResult = true;
