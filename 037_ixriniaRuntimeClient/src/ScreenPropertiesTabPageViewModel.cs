@@ -241,7 +241,7 @@ namespace ixrinia.RuntimeClient
                 AddGlobalRule(categories, UIStrings.ShowScreenInfo, rules.ShowScreenInfo, HostScreen.ShowScreenInfo);
                 AddGlobalRule(categories, UIStrings.ShowScreenTitle, rules.ShowTitle, HostScreen.ShowTitle);
                 AddGlobalRule(categories, UIStrings.ShowGridOptions, rules.ShowSubfileOptions, HostScreen.ShowSubfileOptions);
-                AddGlobalRule(categories, UIStrings.IgnoreStaticUnderlines, rules.ShowAdvancedIgnoreUnderline, HostScreen.RecogniseCommandEntry);
+                AddGlobalRule(categories, UIStrings.IgnoreStaticUnderlines, rules.ShowAdvancedIgnoreUnderline, HostScreen.ShowExIgnoreUnderline);
 
                 return categories;
             }
