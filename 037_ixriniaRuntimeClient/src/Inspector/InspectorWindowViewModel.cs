@@ -143,11 +143,12 @@ namespace ixrinia.RuntimeClient.Inspector
                 List<InspectorValueCollectionUpdateCallback> inspectorValueCollectionUpdateCallbacks = this.InspectorValueCollectionUpdateCallbacks.ToList();
                 this.InspectorValueCollectionUpdateCallbacks.Clear();
 
-                inspectorValueCollectionUpdateCallbacks.ForEach(updateCallback => updateCallback());
-
                 // Clearing LastUpdated stops the timer, so it does not keep ticking while nothing
-                // is pending.
+                // is pending. It is cleared before the callbacks run, so one that registers again
+                // starts the timer for the next round.
                 this.LastUpdated = null;
+
+                inspectorValueCollectionUpdateCallbacks.ForEach(updateCallback => updateCallback());
             }
         }
 
