@@ -244,13 +244,11 @@ namespace ixrinia.RuntimeClient
         {
             base.RegisterSessionConfiguration(builder, name, solution, parentLoggerFactory);
 
-            // When a callback is set, it is invoked and the method returns early. The session then
-            // keeps the application-wide dialog and message box services registered in Load, not
-            // the session-aware ones below.
+            // When a callback is set, it is invoked with the session's name. The session-aware
+            // services below are registered either way.
             if (SessionConfigurationCallback != null)
             {
                 SessionConfigurationCallback.Invoke(name);
-                return;
             }
 
             // Session-scoped registrations replace the application-wide dialog services inside
