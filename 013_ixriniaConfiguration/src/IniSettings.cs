@@ -277,8 +277,8 @@ namespace ixrinia.Configuration
         /// </summary>
         private void LoadPreferenceSettings(PreferenceSettings preferenceSettings)
         {
-            // Empty or missing means false; "true"/"false" parse normally; any other text is true
-            // unless it is exactly "-1", so "0" also reads as true.
+            // Empty or missing means false; "true"/"false" parse normally; of any other text only
+            // the legacy "1" and "-1" read as true.
             bool ParseHideConnectionDialog(IIniFile innerIniFile)
             {
                 innerIniFile.GetString("Preferences", "HideConnectionDialog", string.Empty, out string value);
@@ -293,7 +293,7 @@ namespace ixrinia.Configuration
                     return result;
                 }
 
-                return value.Equals("1", StringComparison.Ordinal) || !value.Equals("-1", StringComparison.Ordinal);
+                return value.Equals("1", StringComparison.Ordinal) || value.Equals("-1", StringComparison.Ordinal);
             }
             // Legacy [Windows] and [User Interface] values act as defaults that the [Preferences]
             // section overrides when present.

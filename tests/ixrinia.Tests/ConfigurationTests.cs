@@ -147,6 +147,19 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void AHiddenConnectionDialogStoredAsAnOlderNumberIsReadTheRightWayRound()
+        {
+            var hidden = NewSolution();
+            File.AppendAllText(hidden, "\r\n[Preferences]\r\nHideConnectionDialog=-1\r\n");
+            Assert.True(Open(hidden).Preferences.HideConnectionDialog);
+
+            var shown = Path.Combine(m_Folder, "Shown.ini");
+            IniSettings.CreateIniFile(shown);
+            File.AppendAllText(shown, "\r\n[Preferences]\r\nHideConnectionDialog=0\r\n");
+            Assert.False(Open(shown).Preferences.HideConnectionDialog);
+        }
+
+        [Fact]
         public void ACategoryResetToItsDefaultsIsSavedToTheSchemeFile()
         {
             var schemeFile = Path.Combine(m_Folder, "Dark.nlg");
