@@ -428,6 +428,12 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void InStrFromALaterStartGivesThePositionInTheWholeString()
+        {
+            Assert.Equal(5, (int)Calculate(StartupSession, "InStr(3, \"abcabc\", \"b\")"));
+        }
+
+        [Fact]
         public void ANumericFormatKeepsTheDigitsEntered()
         {
             var text = "123";

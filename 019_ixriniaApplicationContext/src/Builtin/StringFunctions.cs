@@ -238,9 +238,9 @@ namespace ixrinia.ApplicationContext.Builtin
 			}
 
 			int pos = parentString.Substring(startPosition).IndexOf(childString, StringComparison.Ordinal);
-			// The match position is relative to the substring, so the returned one-based position
-			// is relative to the start position, not to the whole string.
-			return (((pos < 0) ? Value.From(0) : Value.From((long)(pos + 1))));
+			// The match position is relative to the substring, so the start offset is added back
+			// to give the one-based position in the whole string.
+			return (((pos < 0) ? Value.From(0) : Value.From((long)(pos + startPosition + 1))));
 		}
 
 		/// <summary>
