@@ -335,7 +335,7 @@ namespace ixrinia.ApplicationContext
                 if (pSaveProc != null)
                 {
                     // See if what we declared is the same except for certain entities
-                    if ((pSaveProc.iReturns == pNewProc.iReturns) && (pSaveProc.LibName == sLibrary) && (pSaveProc.Name == sProcedure) && (pSaveProc.Alias == sAlias) && pSaveProc.pParmList == pNewProc.pParmList)
+                    if ((pSaveProc.iReturns == pNewProc.iReturns) && ((pSaveProc.LibName ?? "") == (sLibrary ?? "")) && (pSaveProc.Name == sProcedure) && ((pSaveProc.Alias ?? "") == (sAlias ?? "")) && new RPCParameterList(pSaveProc.pParmList) == new RPCParameterList(pNewProc.pParmList))
                     {
                         rpc.DeleteProc(pSaveProc); // Delete old one
                         // Get rid of stuff we do not need in the procedure definition

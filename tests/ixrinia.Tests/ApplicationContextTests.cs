@@ -434,6 +434,20 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void AnRpcProcedureDeclaredAgainWithTheSameSignatureStaysDeclared()
+        {
+            using (var rpc = new Rpc(() => null))
+            {
+                for (int i = 0; i < 3; i++)
+                {
+                    rpc.Declare(StartupSession.RuntimeEnvironment, "QGPL", "GETCUST", "", "", "Input id As Long, Output name As String 20");
+                }
+
+                Assert.Equal(2, rpc.GetProc("GETCUST").pParmList.Count);
+            }
+        }
+
+        [Fact]
         public void ANumericFormatKeepsTheDigitsEntered()
         {
             var text = "123";
