@@ -1263,6 +1263,10 @@ namespace ixrinia.Recognition
 				var property = this.PropertyBag[pair.Key];
 				var v = property.Value;
 
+				// Open Access codes are left to writeOpenAccessProperties, so each is written once.
+				if (property.PropertyCode > 30000 && property.PropertyCode < 32000)
+					continue;
+
 				// Properties with no type code cannot be encoded, so they are skipped instead of
 				// failing the write.
 				if (property.PropertyTypeCode == PropertyTypeCode.Unknown)

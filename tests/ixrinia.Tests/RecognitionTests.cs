@@ -229,5 +229,20 @@ namespace ixrinia.Tests
             Assert.True(SidFind.ApplyDefaultScreenID(screen, Mock.Of<IScreenID>(i => i.IdStrings == new List<IdString> { title })));
             Assert.False(SidFind.ApplyDefaultScreenID(screen, Mock.Of<IScreenID>(i => i.IdStrings == new List<IdString> { title, missing })));
         }
+
+        [Fact]
+        public void SavesAnOpenAccessPropertyOfAFieldOnce()
+        {
+            HostScreen screen = Recognise(Repository(), WorkWithItems().Build());
+            HostField entry = Live(screen, 2, 25);
+            entry.OA.DataType = "CHAR";
+            int before = screen.Serialize().Item2.Length;
+            entry.OA.DateFormat = "*YMD";
+            int after = screen.Serialize().Item2.Length;
+
+            var record = new PropertyWriter(new BufferWriter(new System.IO.MemoryStream()));
+            record.WriteOldFormatValue(30101, (byte)PropertyTypeCode.TEXT, new Value("*YMD"));
+            Assert.Equal(before + record.BufferWriter.Buffer.Length, after);
+        }
     }
 }
