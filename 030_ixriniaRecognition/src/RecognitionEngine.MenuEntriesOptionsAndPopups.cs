@@ -572,9 +572,7 @@ namespace ixrinia.Recognition
 				}
 				char c = textRtl[num];
 				int optionStart = StringHelper.FirstNonBlank(textRtl, num + 1);
-				// optionStart is a position while c is a character, so this compares an index against a
-				// character code.
-				if (optionStart != c)
+				if (optionStart < textRtl.Length)
 				{
 					if (!hostField.IsRecognised)
 					{

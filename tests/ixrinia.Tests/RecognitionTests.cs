@@ -244,5 +244,18 @@ namespace ixrinia.Tests
             record.WriteOldFormatValue(30101, (byte)PropertyTypeCode.TEXT, new Value("*YMD"));
             Assert.Equal(before + record.BufferWriter.Buffer.Length, after);
         }
+
+        [Fact]
+        public void ClassesAnOptionLabelOnlyWhenTextFollowsItsSeparator()
+        {
+            var builder = new HostScreenData.Builder();
+            builder.AddStaticField(6, 4, "1=");
+            builder.AddStaticField(8, 1, "2=" + new string(' ', 59) + "Change");
+            HostScreen screen = Recognise(Repository(), builder.Build());
+
+            Assert.NotEqual(FieldClass.NUMERIClABEL, Live(screen, 6, 5).Class);
+            Assert.Equal(FieldClass.NUMERIClABEL, Live(screen, 8, 2).Class);
+            Assert.Equal(FieldClass.NUMERIClABEL, Live(screen, 8, 63).Class);
+        }
     }
 }
