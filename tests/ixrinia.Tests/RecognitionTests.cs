@@ -229,5 +229,33 @@ namespace ixrinia.Tests
             Assert.True(SidFind.ApplyDefaultScreenID(screen, Mock.Of<IScreenID>(i => i.IdStrings == new List<IdString> { title })));
             Assert.False(SidFind.ApplyDefaultScreenID(screen, Mock.Of<IScreenID>(i => i.IdStrings == new List<IdString> { title, missing })));
         }
+
+        [Fact]
+        public void SavesAnOpenAccessPropertyOfAFieldOnce()
+        {
+            HostScreen screen = Recognise(Repository(), WorkWithItems().Build());
+            HostField entry = Live(screen, 2, 25);
+            entry.OA.DataType = "CHAR";
+            int before = screen.Serialize().Item2.Length;
+            entry.OA.DateFormat = "*YMD";
+            int after = screen.Serialize().Item2.Length;
+
+            var record = new PropertyWriter(new BufferWriter(new System.IO.MemoryStream()));
+            record.WriteOldFormatValue(30101, (byte)PropertyTypeCode.TEXT, new Value("*YMD"));
+            Assert.Equal(before + record.BufferWriter.Buffer.Length, after);
+        }
+
+        [Fact]
+        public void ClassesAnOptionLabelOnlyWhenTextFollowsItsSeparator()
+        {
+            var builder = new HostScreenData.Builder();
+            builder.AddStaticField(6, 4, "1=");
+            builder.AddStaticField(8, 1, "2=" + new string(' ', 59) + "Change");
+            HostScreen screen = Recognise(Repository(), builder.Build());
+
+            Assert.NotEqual(FieldClass.NUMERIClABEL, Live(screen, 6, 5).Class);
+            Assert.Equal(FieldClass.NUMERIClABEL, Live(screen, 8, 2).Class);
+            Assert.Equal(FieldClass.NUMERIClABEL, Live(screen, 8, 63).Class);
+        }
     }
 }
