@@ -178,6 +178,31 @@ namespace ixrinia.Tests
             Assert.False(EBCDICTranscoders.HasTranscoder(12345));
             Assert.Throws<ApplicationException>(() => EBCDICTranscoders.ToBytes(12345, "A"));
         }
+
+        [Fact]
+        public void TraceWriterKeepsTheBracesOfAFormattedLine()
+        {
+            var oldCategory = DebugSingleton.LogCategory;
+            string traced = null;
+            TraceDelegate handler = (ptr, source, message) => { traced = message; return ptr; };
+            try
+            {
+                DebugSingleton.LogCategory = LogCategory.Parser;
+                DebugSingleton.TraceHandler += handler;
+                using (var writer = new TraceWriter(LogCategory.Parser))
+                {
+                    writer.WriteLine("Fields {x}");
+                    writer.WriteLine("{0}|{1}|{2}|{3}", 1, 2, 3, "{y}");
+                }
+
+                Assert.Equal("Fields {x}" + Environment.NewLine + "1|2|3|{y}" + Environment.NewLine, traced);
+            }
+            finally
+            {
+                DebugSingleton.TraceHandler -= handler;
+                DebugSingleton.LogCategory = oldCategory;
+            }
+        }
     }
 }
 
