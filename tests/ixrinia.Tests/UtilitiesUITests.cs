@@ -1,7 +1,10 @@
 using System;
+using System.Threading;
 using System.Windows;
 using System.Windows.Input;
+using System.Windows.Threading;
 using ixrinia.Utilities;
+using ixrinia.Utilities.UI;
 using Xunit;
 
 namespace ixrinia.Tests
@@ -78,6 +81,23 @@ namespace ixrinia.Tests
         {
             var name = new ViewInitializationService().GetViewName(typeof(Dialogs.ConfirmViewModel));
             Assert.StartsWith("ixrinia.Tests.Dialogs.Confirm, ixrinia.Tests,", name);
+        }
+
+        [Fact]
+        public void BeginInvokeRaisesTheDelegatesExceptionOnTheDispatcherThread()
+        {
+            Exception thrown = null;
+            var thread = new Thread(() =>
+            {
+                var dispatcher = new ApplicationDispatcher(Dispatcher.CurrentDispatcher);
+                dispatcher.BeginInvoke(new Action(() => throw new InvalidOperationException("lost")));
+                thrown = Record.Exception(() => dispatcher.Yield());
+            });
+            thread.Start();
+            thread.Join();
+
+            Assert.NotNull(thrown);
+            Assert.Equal("lost", (thrown.InnerException ?? thrown).Message);
         }
     }
 

@@ -125,7 +125,7 @@ namespace ixrinia.Utilities.UI
 		public void BeginInvoke(Delegate method, DispatcherPriority priority, params object[] args)
 		{
 			InvokePayload payload = new InvokePayload(method, args);
-			m_Dispatcher.BeginInvoke(InvokeIndirectFunc, priority, payload);
+			m_Dispatcher.BeginInvoke(priority, new Action(() => { InvokeRedirect(payload); payload.ExceptionDispatchInfo?.Throw(); }));
 		}
 
         /// <summary>
@@ -290,8 +290,7 @@ namespace ixrinia.Utilities.UI
 		static object InvokeRedirect(InvokePayload payload)
 		{
 			// The captured exception is written to the payload for the caller to read after a
-			// synchronous Invoke. On the BeginInvoke path nothing reads the payload afterwards, so
-			// a captured exception is not rethrown there.
+			// synchronous Invoke. On the BeginInvoke path it is rethrown on the dispatcher thread.
 			return InvokeAndUnwrapException(payload.Method, payload.Args, exceptionDispatchInfo => payload.ExceptionDispatchInfo = exceptionDispatchInfo);
 		}
 
@@ -352,7 +351,7 @@ namespace ixrinia.Utilities.UI
 
 			/// <summary>
 			/// This is set on the dispatcher thread and read by the caller once the synchronous
-			/// Invoke has returned.
+			/// Invoke has returned, or by BeginInvoke's callback once the delegate has run.
 			/// </summary>
 			public ExceptionDispatchInfo ExceptionDispatchInfo{ get; internal set; }
 		}
