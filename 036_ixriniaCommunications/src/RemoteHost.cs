@@ -13,10 +13,10 @@ namespace ixrinia.Communications
         private HostDataStreamBase m_HostDataStream;
 
         /// <summary>
-        /// The default factory ignores both delegate arguments and builds a TelnetClient from the
-        /// captured connection.
+        /// The default factory builds a TelnetClient from the captured connection with the options
+        /// it is given.
         /// </summary>
-        protected RemoteHost(Connection connection, ILoggerFactory loggerFactory) : this(connection, loggerFactory, (hostConnection, initialiseAsyncCallback) => new TelnetClient(connection, loggerFactory))
+        protected RemoteHost(Connection connection, ILoggerFactory loggerFactory) : this(connection, loggerFactory, (hostConnection, initialiseAsyncCallback) => new TelnetClient(connection, loggerFactory, initialiseAsyncCallback))
         {
         }
 

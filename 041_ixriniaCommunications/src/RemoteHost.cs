@@ -16,7 +16,7 @@ namespace ixrinia.Communications
         HostDataStreamBase m_HostDataStream;
 
         protected RemoteHost(Connection connection, ILoggerFactory loggerFactory)
-            : this(connection, loggerFactory, (type, initialiseAsyncCallback) => new TelnetClient(connection, loggerFactory))
+            : this(connection, loggerFactory, (type, initialiseAsyncCallback) => new TelnetClient(connection, loggerFactory, initialiseAsyncCallback))
         {
         }
 

@@ -268,6 +268,69 @@ namespace ixrinia.Tests
             }
         }
 
+        /// <summary>
+        /// A remote host built with the two-argument constructor; it keeps the seed that its
+        /// environment callback is given.
+        /// </summary>
+        private class EnvironmentHost : RemoteHost
+        {
+            public EnvironmentHost(Connection connection) : base(connection, NullLoggerFactory.Instance)
+            {
+            }
+
+            public string Seed { get; private set; }
+
+            protected override Task OnNewEnvironmentAsync(ITelnetClient telnetClient, string passwordSeed, System.Threading.CancellationToken cancellationToken)
+            {
+                Seed = passwordSeed;
+                return Task.CompletedTask;
+            }
+
+            protected override string GetTerminalType() => "IBM-3179-2";
+            protected override StatusIndicators GetDataStreamStatus() => StatusIndicators.None;
+            protected override HostDataStreamBase CreateDataStream() => HostDataStreamFactory.Create(Client, NullLoggerFactory.Instance);
+            protected override InternalAsync CreateInternalAsyncHandler(ITelnetClient client, HostDataStreamBase dataStream) => null;
+        }
+
+        [Fact]
+        public async Task EnvironmentRequestSplitAcrossTwoReadsReachesTheHostsEnvironmentCallback()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            try
+            {
+                var hostSide = Task.Run(async () =>
+                {
+                    using (var client = await listener.AcceptTcpClientAsync())
+                    {
+                        var stream = client.GetStream();
+                        // DO NEW-ENVIRON, then SEND with the seed; its IAC SE comes only after the
+                        // client has answered, so in a second read, with TTYPE SEND and a record.
+                        var first = new byte[] { 0xFF, 0xFD, 0x27, 0xFF, 0xFA, 0x27, 0x01, 0x03 }.Concat(Encoding.ASCII.GetBytes("IBMRSEED12345678")).ToArray();
+                        await stream.WriteAsync(first, 0, first.Length);
+                        await stream.ReadAsync(new byte[3], 0, 3);
+                        var rest = new byte[] { 0xFF, 0xF0, 0xFF, 0xFA, 0x18, 0x01, 0xFF, 0xF0, 0x00, 0x0A, 0x12, 0xA0 };
+                        await stream.WriteAsync(rest, 0, rest.Length);
+                        while (await stream.ReadAsync(new byte[256], 0, 256) > 0)
+                        {
+                        }
+                    }
+                });
+                var host = new EnvironmentHost(DisplayConnection(((IPEndPoint)listener.LocalEndpoint).Port));
+                using (host)
+                {
+                    await WithTimeout(host.ConnectAsync(System.Threading.CancellationToken.None));
+                }
+                await WithTimeout(hostSide.ContinueWith(t => { t.Wait(); return true; }));
+
+                Assert.Equal("12345678", host.Seed);
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
         [Fact]
         public async Task ProgramTabIn3270WriteGoesToTheNextUnprotectedField()
         {
