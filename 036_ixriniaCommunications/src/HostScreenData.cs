@@ -994,9 +994,8 @@ namespace ixrinia.Communications
                         column--;
                     }
 
-                    // ParseAlign consumes an "A<num>,<num>" item but always returns false.
-                    // ParseFFW is therefore tried next, and the loop stops at the first item that
-                    // is neither.
+                    // ParseAlign consumes an "A<num>,<num>" item; otherwise ParseFFW is tried,
+                    // and the loop stops at the first item that is neither.
                     while (ParseComma(reader))
                     {
                         if (!ParseAlign(reader) && !ParseFFW(reader, row, column, length))
@@ -1449,7 +1448,7 @@ namespace ixrinia.Communications
         }
 
         /// <summary>
-        /// A non-A item is left unread. An A item is consumed, but the method still reports false.
+        /// A non-A item is left unread and reports false. An A item is consumed and reports true.
         /// </summary>
         private static bool ParseAlign(TextReader reader)
         {
@@ -1465,7 +1464,7 @@ namespace ixrinia.Communications
             ParseNum(reader, true);
             ParseNum(reader, false);
 
-            return false;
+            return true;
         }
 
         private bool ParseFFW(TextReader reader, int row, int column, uint length)

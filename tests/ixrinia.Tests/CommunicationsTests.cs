@@ -556,6 +556,26 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void ScreenFileWithAnAlignmentItemBeforeTheFormatWordLoadsTheField()
+        {
+            var file = Path.GetTempFileName() + ".nl";
+            try
+            {
+                File.WriteAllText(file, File.ReadAllText(DataFile("signon.nl")).Replace("UN,5,22,10,F0000", "UN,5,22,10,A1,2,F0000"));
+
+                var loaded = HostScreenData.LoadFromFile(file);
+
+                var field = loaded.GetFieldInfo(5, 22);
+                Assert.Equal(5 * 80 + 22, field.Start);
+                Assert.Equal(10, field.Length);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
         public void DummySubfileEndsWithTheMarkerOnTheRowAfterItsCells()
         {
             // Two header rows from row 3 and two data rows: the marker goes on row 7.
