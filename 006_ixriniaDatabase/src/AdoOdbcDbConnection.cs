@@ -188,8 +188,8 @@ namespace ixrinia.Database
             var builder = new OdbcConnectionStringBuilder();
 
             // Each key is found with a case-sensitive substring search and must be followed by "="
-            // and end with ";". A value in last place with no trailing ";" is dropped. For
-            // example, "UID=a;PWD=b" yields UID "a" and no password.
+            // and end with ";". A closing ";" is added so that the value in last place ends too.
+            connectionString += ";";
             int pos = connectionString.IndexOf("Password", StringComparison.Ordinal);
             int sub = pos < 0 ? -1 : connectionString.IndexOf("=", pos, StringComparison.Ordinal);
             int end = sub < 0 ? -1 : connectionString.IndexOf(";", sub, StringComparison.Ordinal);

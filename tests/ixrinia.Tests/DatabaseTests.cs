@@ -157,6 +157,16 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void AConnectionStringWithoutAClosingSemicolonKeepsItsLastValue()
+        {
+            using (var connection = CreateFactory().Create(DBServerType.ADO, "DSN=ixrinia_test;UID=ixrinia;Password=ixrinia"))
+            {
+                connection.Connect();
+                Assert.Equal(System.Data.ConnectionState.Open, connection.State);
+            }
+        }
+
+        [Fact]
         public void BadConnectionStringGivesDatabaseException()
         {
             using (var connection = CreateFactory().Create(DBServerType.ADO, "DSN=no_such_dsn;UID=nobody;Password=none;"))
