@@ -191,6 +191,8 @@ namespace ixrinia.Database
             // and end with ";". A closing ";" is added so that the value in last place ends too.
             connectionString += ";";
             int pos = connectionString.IndexOf("Password", StringComparison.Ordinal);
+            // The standard ODBC key PWD gives the password as well.
+            if (pos < 0) pos = connectionString.IndexOf("PWD", StringComparison.Ordinal);
             int sub = pos < 0 ? -1 : connectionString.IndexOf("=", pos, StringComparison.Ordinal);
             int end = sub < 0 ? -1 : connectionString.IndexOf(";", sub, StringComparison.Ordinal);
             if (end >= 0)

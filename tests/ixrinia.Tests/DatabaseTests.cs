@@ -167,6 +167,16 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void APasswordGivenUnderTheOdbcKeyPwdIsUsed()
+        {
+            using (var connection = CreateFactory().Create(DBServerType.ADO, "DSN=ixrinia_test;UID=ixrinia;PWD=ixrinia;"))
+            {
+                connection.Connect();
+                Assert.Equal(System.Data.ConnectionState.Open, connection.State);
+            }
+        }
+
+        [Fact]
         public void BadConnectionStringGivesDatabaseException()
         {
             using (var connection = CreateFactory().Create(DBServerType.ADO, "DSN=no_such_dsn;UID=nobody;Password=none;"))
