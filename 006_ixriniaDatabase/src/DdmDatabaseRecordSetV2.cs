@@ -590,6 +590,9 @@ namespace ixrinia.Database
 			{
 				throw new DatabaseException(DbErrorCode.NORECORDS);
 			}
+			// A seek ends on a record or at EOF, never at BOF, so a bof left by an earlier move
+			// before the first record is cleared.
+			m_AS400FileInfo.bof = false;
 
 			if ((m_AS400FileInfo.editMode == DDMEditMode.EDIT_ADD) || (m_AS400FileInfo.editMode == DDMEditMode.EDIT_INPROGRESS))
 			{

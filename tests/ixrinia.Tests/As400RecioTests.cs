@@ -35,7 +35,8 @@ namespace ixrinia.Tests
         /// A DDM host stand-in on a free loopback port serving one keyed file, CUSTOMER, whose
         /// records (zoned CUSTNO key, NAME, packed BALANCE, then the relative record number) are
         /// written out in host bytes. It answers the attribute and security exchange, S38OPEN,
-        /// S38GETK, S38GET (next) and S38CLOSE; a missing key gets CPF5006.
+        /// S38GETK (equal, or greater with type 0x0D), S38GET (next, or previous with type 0x04) and
+        /// S38CLOSE; a missing key gets CPF5006.
         /// </summary>
         internal sealed class DdmHost : IDisposable
         {
@@ -127,11 +128,13 @@ namespace ixrinia.Tests
                         return Concat(Object(correlation, true, 0xD404, feedback), Object(correlation, false, 0xD402, new byte[0]));
                     case 0xD00E: // S38GETK: the zoned key after the control list's format name
                         byte[] key = request.Skip(52).Take(5).ToArray();
-                        m_Cursor = m_Records.FindIndex(r => r.Take(5).SequenceEqual(key));
+                        m_Cursor = request[26] == 0x0D
+                            ? m_Records.FindIndex(r => string.CompareOrdinal(Ebcdic.GetString(r, 0, 5), Ebcdic.GetString(key)) > 0)
+                            : m_Records.FindIndex(r => r.Take(5).SequenceEqual(key));
                         return Current(correlation, "CPF5006");
-                    case 0xD00C: // S38GET next
-                        Assert.Equal(0x03, request[26]);
-                        m_Cursor++;
+                    case 0xD00C: // S38GET next or previous
+                        Assert.Contains(request[26], new byte[] { 0x03, 0x04 });
+                        m_Cursor += request[26] == 0x04 ? -1 : 1;
                         return Current(correlation, "CPF5001");
                     case 0xD004: // S38CLOSE
                         Closed = true;
@@ -209,7 +212,7 @@ namespace ixrinia.Tests
             }
         }
 
-        private static R.AS400 NewSystem(int port)
+        internal static R.AS400 NewSystem(int port)
         {
             var system = new R.AS400(() => new TelnetTcpClient(NullLoggerFactory.Instance));
             system.setSystemName(new R.CString("127.0.0.1"));
