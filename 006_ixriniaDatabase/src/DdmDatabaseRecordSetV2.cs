@@ -701,9 +701,11 @@ namespace ixrinia.Database
 				}
 			}
 
-			// A search that finds nothing ends at EOF, with no exception.
+			// A search that finds nothing ends at EOF, with no exception. The LASTEQ step back may
+			// have run off the front and set bof, which would mark the file empty, so it is cleared.
 			if (m_AS400FileInfo.pRec == null)
 			{
+				m_AS400FileInfo.bof = false;
 				MoveToEOF();
 				return;
 			}

@@ -35,8 +35,8 @@ namespace ixrinia.Tests
         /// A DDM host stand-in on a free loopback port serving one keyed file, CUSTOMER, whose
         /// records (zoned CUSTNO key, NAME, packed BALANCE, then the relative record number) are
         /// written out in host bytes. It answers the attribute and security exchange, S38OPEN,
-        /// S38GETK (equal, or greater with type 0x0D), S38GET (next, or previous with type 0x04) and
-        /// S38CLOSE; a missing key gets CPF5006.
+        /// S38GETK (equal, or greater with type 0x0D), S38GET (next, or previous with type 0x04),
+        /// S38FEOD and S38CLOSE; a missing key gets CPF5006.
         /// </summary>
         internal sealed class DdmHost : IDisposable
         {
@@ -136,6 +136,9 @@ namespace ixrinia.Tests
                         Assert.Contains(request[26], new byte[] { 0x03, 0x04 });
                         m_Cursor += request[26] == 0x04 ? -1 : 1;
                         return Current(correlation, "CPF5001");
+                    case 0xD00B: // S38FEOD: the cursor goes after the last record
+                        m_Cursor = m_Records.Count;
+                        return Object(correlation, false, 0xD402, new byte[0]);
                     case 0xD004: // S38CLOSE
                         Closed = true;
                         return Object(correlation, false, 0xD402, new byte[0]);

@@ -204,6 +204,50 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void DdmLastEqualSeekForAKeyBelowTheFirstRecordLeavesTheRecordSetUsable()
+        {
+            using (var host = new As400RecioTests.DdmHost())
+            using (var connection = new DdmDatabaseConnectionV2($"Network Address=127.0.0.1;Network Port={host.Port};User ID=tester;Password=secret;",
+                NullLoggerFactory.Instance, null, null, () => new TelnetTcpClient(NullLoggerFactory.Instance)))
+            {
+                var system = As400RecioTests.NewSystem(host.Port);
+                var format = new as400recio.RecordFormat("CUSTREC");
+                format.addFieldDescription(new as400recio.ZonedDecimalFieldDescription(new as400recio.AS400ZonedDecimal(5, 0), "CUSTNO"));
+                format.addFieldDescription(new as400recio.CharacterFieldDescription(new as400recio.AS400Text(20, 37, 'A'), new as400recio.CString("NAME")));
+                format.addFieldDescription(new as400recio.PackedDecimalFieldDescription(new as400recio.AS400PackedDecimal(7, 2), "BALANCE"));
+                format.addKeyFieldDescription(new as400recio.CString("CUSTNO"));
+                var file = new as400recio.KeyedFile(system, new as400recio.CString("/QSYS.LIB/SHOP.LIB/CUSTOMER.FILE"));
+                file.setRecordFormat(format);
+                file.open(as400recio.AS400File.READ_ONLY, 1, as400recio.AS400File.COMMIT_LOCK_LEVEL_NONE);
+
+                // The file state as DdmDatabaseConnectionV2.InnerOpen fills it for this file.
+                var infoType = typeof(DdmDatabaseRecordSetV2).Assembly.GetType("ixrinia.Database.AS400FileInfo");
+                object info = Activator.CreateInstance(infoType);
+                infoType.GetField("pFile").SetValue(info, file);
+                infoType.GetField("numberOfFields").SetValue(info, 3);
+                infoType.GetField("numberOfKeyFields").SetValue(info, 1);
+                infoType.GetField("pFieldInfo").SetValue(info, new[]
+                {
+                    new DDMFieldInfo { pszName = "CUSTNO", cType = 'S', iLen = 5, bKeyField = true },
+                    new DDMFieldInfo { pszName = "NAME", cType = 'A', iLen = 20 },
+                    new DDMFieldInfo { pszName = "BALANCE", cType = 'P', iLen = 4, iScale = 2 },
+                });
+                var recordSet = (DdmDatabaseRecordSetV2)typeof(DdmDatabaseRecordSetV2)
+                    .GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(DdmDatabaseConnectionV2), typeof(string), infoType }, null)
+                    .Invoke(new object[] { connection, "SHOP/CUSTOMER", info });
+
+                // No record has key 1; the step back from the first greater record runs off the
+                // front of the file, and the seek ends at EOF.
+                recordSet.Seek("1", DBSeekOption.LASTEQ);
+                Assert.True(recordSet.EOF);
+                recordSet.Seek("42", DBSeekOption.FIRSTEQ);
+                Assert.Equal("ACME", Name(recordSet).TrimEnd());
+                file.close();
+                system.Dispose();
+            }
+        }
+
+        [Fact]
         public void AConnectionStringWithoutAClosingSemicolonKeepsItsLastValue()
         {
             using (var connection = CreateFactory().Create(DBServerType.ADO, "DSN=ixrinia_test;UID=ixrinia;Password=ixrinia"))
