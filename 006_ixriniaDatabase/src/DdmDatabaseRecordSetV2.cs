@@ -590,6 +590,9 @@ namespace ixrinia.Database
 			{
 				throw new DatabaseException(DbErrorCode.NORECORDS);
 			}
+			// A seek ends on a record or at EOF, never at BOF, so a bof left by an earlier move
+			// before the first record is cleared.
+			m_AS400FileInfo.bof = false;
 
 			if ((m_AS400FileInfo.editMode == DDMEditMode.EDIT_ADD) || (m_AS400FileInfo.editMode == DDMEditMode.EDIT_INPROGRESS))
 			{
@@ -698,9 +701,11 @@ namespace ixrinia.Database
 				}
 			}
 
-			// A search that finds nothing ends at EOF, with no exception.
+			// A search that finds nothing ends at EOF, with no exception. The LASTEQ step back may
+			// have run off the front and set bof, which would mark the file empty, so it is cleared.
 			if (m_AS400FileInfo.pRec == null)
 			{
+				m_AS400FileInfo.bof = false;
 				MoveToEOF();
 				return;
 			}
