@@ -159,52 +159,7 @@ namespace ixrinia.Tests
         }
 
         [Fact]
-        public void DdmLastEqualSeekAfterMovingBeforeTheFirstRecordStepsBackToTheKey()
-        {
-            using (var host = new As400RecioTests.DdmHost())
-            using (var connection = new DdmDatabaseConnectionV2($"Network Address=127.0.0.1;Network Port={host.Port};User ID=tester;Password=secret;",
-                NullLoggerFactory.Instance, null, null, () => new TelnetTcpClient(NullLoggerFactory.Instance)))
-            {
-                var system = As400RecioTests.NewSystem(host.Port);
-                var format = new as400recio.RecordFormat("CUSTREC");
-                format.addFieldDescription(new as400recio.ZonedDecimalFieldDescription(new as400recio.AS400ZonedDecimal(5, 0), "CUSTNO"));
-                format.addFieldDescription(new as400recio.CharacterFieldDescription(new as400recio.AS400Text(20, 37, 'A'), new as400recio.CString("NAME")));
-                format.addFieldDescription(new as400recio.PackedDecimalFieldDescription(new as400recio.AS400PackedDecimal(7, 2), "BALANCE"));
-                format.addKeyFieldDescription(new as400recio.CString("CUSTNO"));
-                var file = new as400recio.KeyedFile(system, new as400recio.CString("/QSYS.LIB/SHOP.LIB/CUSTOMER.FILE"));
-                file.setRecordFormat(format);
-                file.open(as400recio.AS400File.READ_ONLY, 1, as400recio.AS400File.COMMIT_LOCK_LEVEL_NONE);
-
-                // The file state as DdmDatabaseConnectionV2.InnerOpen fills it for this file.
-                var infoType = typeof(DdmDatabaseRecordSetV2).Assembly.GetType("ixrinia.Database.AS400FileInfo");
-                object info = Activator.CreateInstance(infoType);
-                infoType.GetField("pFile").SetValue(info, file);
-                infoType.GetField("numberOfFields").SetValue(info, 3);
-                infoType.GetField("numberOfKeyFields").SetValue(info, 1);
-                infoType.GetField("pFieldInfo").SetValue(info, new[]
-                {
-                    new DDMFieldInfo { pszName = "CUSTNO", cType = 'S', iLen = 5, bKeyField = true },
-                    new DDMFieldInfo { pszName = "NAME", cType = 'A', iLen = 20 },
-                    new DDMFieldInfo { pszName = "BALANCE", cType = 'P', iLen = 4, iScale = 2 },
-                });
-                var recordSet = (DdmDatabaseRecordSetV2)typeof(DdmDatabaseRecordSetV2)
-                    .GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(DdmDatabaseConnectionV2), typeof(string), infoType }, null)
-                    .Invoke(new object[] { connection, "SHOP/CUSTOMER", info });
-
-                recordSet.Seek("42", DBSeekOption.FIRSTEQ);
-                recordSet.Move(DBMoveOption.PREVIOUS);
-                Assert.True(recordSet.BOF);
-
-                recordSet.Seek("42", DBSeekOption.LASTEQ);
-                Assert.False(recordSet.EOF);
-                Assert.Equal("ACME", Name(recordSet).TrimEnd());
-                file.close();
-                system.Dispose();
-            }
-        }
-
-        [Fact]
-        public void DdmLastEqualSeekForAKeyBelowTheFirstRecordLeavesTheRecordSetUsable()
+        public void DdmLastEqualSeekStepsBackToTheKeyAndLeavesTheRecordSetUsable()
         {
             using (var host = new As400RecioTests.DdmHost())
             using (var connection = new DdmDatabaseConnectionV2($"Network Address=127.0.0.1;Network Port={host.Port};User ID=tester;Password=secret;",
@@ -241,6 +196,11 @@ namespace ixrinia.Tests
                 recordSet.Seek("1", DBSeekOption.LASTEQ);
                 Assert.True(recordSet.EOF);
                 recordSet.Seek("42", DBSeekOption.FIRSTEQ);
+                recordSet.Move(DBMoveOption.PREVIOUS);
+                Assert.True(recordSet.BOF);
+
+                recordSet.Seek("42", DBSeekOption.LASTEQ);
+                Assert.False(recordSet.EOF);
                 Assert.Equal("ACME", Name(recordSet).TrimEnd());
                 file.close();
                 system.Dispose();
