@@ -20,7 +20,7 @@ namespace ixrinia.Utilities.Logging
       return NullLogger.NoScopeInstance;
     }
     /// <summary>
-    /// The format string is used only when args are given; an empty args array prints format as is.
+    /// Writes the formatted message, then the exception's type, message and stack trace when one is given.
     /// </summary>
     public void Log(LogLevel logLevel, Exception exception, FormattableString value)
     {
