@@ -274,7 +274,7 @@ namespace ixrinia.Database
             {
                 // A lone table name becomes "SELECT * FROM name", as on the OLE DB path.
                 dataSource = AdoOleDbConnection.ResolveDataSource(dataSource);
-                var command = new OdbcCommand(dataSource, m_OdbcConnection);
+                var command = new OdbcCommand(dataSource, m_OdbcConnection, m_OdbcTransaction);
                 // The reader is used only for its schema. The rows are loaded later through the
                 // adapter built below.
                 using (var schemaReader = command.ExecuteReader())
@@ -295,7 +295,7 @@ namespace ixrinia.Database
             {
                 // A lone table name becomes "SELECT * FROM name", as on the OLE DB path.
                 dataSource = AdoOleDbConnection.ResolveDataSource(dataSource);
-                var command = new OdbcCommand(dataSource, m_OdbcConnection);
+                var command = new OdbcCommand(dataSource, m_OdbcConnection, m_OdbcTransaction);
                 using (var schemaReader = await command.ExecuteReaderAsync(cancellationToken).ConfigureAwait(false))
                 {
                     var schemaTable = schemaReader.GetSchemaTable()

@@ -80,7 +80,7 @@ namespace ixrinia.Database {
                     return CreateSymtraxDbRecordSet(dataSource);
                 }
 
-                var command = new OleDbCommand(dataSource, m_OleDbConnection);
+                var command = new OleDbCommand(dataSource, m_OleDbConnection, m_OleDbTransaction);
                 using (var schemaReader = command.ExecuteReader(CommandBehavior.KeyInfo)) {
                     // One row is read so the provider exposes key and schema info. The rows
                     // themselves are fetched again later by the adapter.
@@ -101,7 +101,7 @@ namespace ixrinia.Database {
                     return await Task.Run(() => CreateSymtraxDbRecordSet(dataSource), cancellationToken).ConfigureAwait(false);
                 }
 
-                var command = new OleDbCommand(dataSource, m_OleDbConnection);
+                var command = new OleDbCommand(dataSource, m_OleDbConnection, m_OleDbTransaction);
                 using (var schemaReader = await command.ExecuteReaderAsync(CommandBehavior.KeyInfo, cancellationToken).ConfigureAwait(false)) {
                     await schemaReader.ReadAsync(cancellationToken).ConfigureAwait(false);
                     return CreateDbRecordSet(dataSource, schemaReader);
@@ -122,7 +122,7 @@ namespace ixrinia.Database {
         }
 
         private DbRecordSet CreateSymtraxDbRecordSet(string dataSource) {
-            var adapter = new OleDbDataAdapter(new OleDbCommand(dataSource, m_OleDbConnection)) {
+            var adapter = new OleDbDataAdapter(new OleDbCommand(dataSource, m_OleDbConnection, m_OleDbTransaction)) {
                 MissingSchemaAction =
                     MissingSchemaAction.Add
             };
