@@ -256,8 +256,9 @@ namespace ixrinia.Database
                 if (m_OdbcConnection != null && m_OdbcConnection.State == ConnectionState.Open)
                     m_OdbcConnection.Close();
                 // Set to null even when the connection was not open, so a closed connection is
-                // discarded as well.
+                // discarded as well. A pending transaction ends with its connection.
                 m_OdbcConnection = null;
+                m_OdbcTransaction = null;
             }
             catch (Exception e)
             {

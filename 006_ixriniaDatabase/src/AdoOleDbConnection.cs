@@ -61,6 +61,7 @@ namespace ixrinia.Database {
                 if (m_OleDbConnection != null && m_OleDbConnection.State == ConnectionState.Open)
                     m_OleDbConnection.Close();
                 m_OleDbConnection = null;
+                m_OleDbTransaction = null;
             }
             catch (Exception e) {
                 throw new DatabaseException(DbErrorCode._ERROR, e.Message);

@@ -142,6 +142,26 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void AdoTransactionBegunAfterAReconnectRollsBack()
+        {
+            CreateTable("ixr_reconnect");
+            using (var connection = CreateFactory().Create(DBServerType.ADO, ConnectionString))
+            {
+                connection.Connect();
+                connection.Open("first", "ixr_reconnect", 0, 0, 0, 0);
+                connection.BeginTransaction();
+                connection.Disconnect();
+                connection.Connect();
+                connection.BeginTransaction();
+                var recordSet = connection.Open("items", "SELECT id, name, qty FROM ixr_reconnect", 0, 0, 0, 0);
+                recordSet.Move(DBMoveOption.FIRST);
+                recordSet.Delete();
+                connection.RollbackTransaction();
+                Assert.Equal(3, Rows("ixr_reconnect").Count);
+            }
+        }
+
+        [Fact]
         public void AdoRecordSetSeeksFirstAndLastEqualKey()
         {
             using (var connection = OpenDirect())
