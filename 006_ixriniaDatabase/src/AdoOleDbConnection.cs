@@ -12,8 +12,8 @@ using System.Threading.Tasks;
 
 namespace ixrinia.Database {
     /// <summary>
-    /// OLE DB connection. It is built in the constructor, so Connect only opens it, and after a
-    /// disconnect it cannot be reopened because the field is left null.
+    /// OLE DB connection. It is built in the constructor, so Connect only opens it; after a
+    /// disconnect Connect builds it again from the same connection string.
     /// </summary>
     public class AdoOleDbConnection : AdoDbConnection {
         // We only maintain one real connection or transaction and that's  
@@ -22,6 +22,7 @@ namespace ixrinia.Database {
 
         private OleDbConnection m_OleDbConnection;
         private OleDbTransaction m_OleDbTransaction;
+        private readonly string m_OleDbConnectionString;
 
         protected internal override IDbTransaction Transaction => m_OleDbTransaction;
 
@@ -45,14 +46,17 @@ namespace ixrinia.Database {
             // Document the value of the Data Source Property as the OLE connection object
             // requires and absolute directory path and not just current.
             oleDBbuilder.DataSource = ResolveDataSourcePath(oleDBbuilder.DataSource);
-            m_OleDbConnection = new OleDbConnection(oleDBbuilder.ConnectionString);
+            m_OleDbConnectionString = oleDBbuilder.ConnectionString;
+            m_OleDbConnection = new OleDbConnection(m_OleDbConnectionString);
         }
 
         protected override void InnerConnect() {
+            m_OleDbConnection ??= new OleDbConnection(m_OleDbConnectionString);
             m_OleDbConnection.Open();
         }
 
         public override Task ConnectAsync(CancellationToken cancellationToken) {
+            m_OleDbConnection ??= new OleDbConnection(m_OleDbConnectionString);
             return m_OleDbConnection.OpenAsync(cancellationToken);
         }
 
