@@ -256,8 +256,9 @@ namespace ixrinia.Database
                 if (m_OdbcConnection != null && m_OdbcConnection.State == ConnectionState.Open)
                     m_OdbcConnection.Close();
                 // Set to null even when the connection was not open, so a closed connection is
-                // discarded as well.
+                // discarded as well. A pending transaction ends with its connection.
                 m_OdbcConnection = null;
+                m_OdbcTransaction = null;
             }
             catch (Exception e)
             {
@@ -274,7 +275,7 @@ namespace ixrinia.Database
             {
                 // A lone table name becomes "SELECT * FROM name", as on the OLE DB path.
                 dataSource = AdoOleDbConnection.ResolveDataSource(dataSource);
-                var command = new OdbcCommand(dataSource, m_OdbcConnection);
+                var command = new OdbcCommand(dataSource, m_OdbcConnection, m_OdbcTransaction);
                 // The reader is used only for its schema. The rows are loaded later through the
                 // adapter built below.
                 using (var schemaReader = command.ExecuteReader())
@@ -295,7 +296,7 @@ namespace ixrinia.Database
             {
                 // A lone table name becomes "SELECT * FROM name", as on the OLE DB path.
                 dataSource = AdoOleDbConnection.ResolveDataSource(dataSource);
-                var command = new OdbcCommand(dataSource, m_OdbcConnection);
+                var command = new OdbcCommand(dataSource, m_OdbcConnection, m_OdbcTransaction);
                 using (var schemaReader = await command.ExecuteReaderAsync(cancellationToken).ConfigureAwait(false))
                 {
                     var schemaTable = schemaReader.GetSchemaTable()
