@@ -1142,8 +1142,8 @@ namespace ixrinia.OpenAccess
             }
             string value = context.RecordFormatData.GetFieldValue(fourth);
             var  msg = context.Job.GetMessage(second, first);
-            // Dereferenced without a null check, so an unknown message ID throws here.
-            context.RecordFormatData.Error = msg.Format(value);
+            // An unknown message ID leaves the format without an error text.
+            context.RecordFormatData.Error = msg?.Format(value);
         }
 
         private static void ApplyKeywordSFLMSGRCD(KeywordContext context)

@@ -1218,7 +1218,7 @@ namespace ixrinia.OpenAccess
             {
                 string messageData = context.RecordFormatData.GetFieldValue(messageDataValue);
                 Message message = context.Job.GetMessage(messageFileName, messageId);
-                fieldData.Error = message.Format(messageData);
+                fieldData.Error = message?.Format(messageData);
             }
         }
 

@@ -133,6 +133,27 @@ namespace ixrinia.Tests
             }
         }
 
+        [Fact]
+        public async Task AMessageIdNotInTheMessageFilesStillShowsTheScreen()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "oa-" + Guid.NewGuid().ToString("N") + ".nljob");
+            File.WriteAllText(file, File.ReadAllText(JobFile)
+                .Replace("<fmtKwd kwd=\"SFLPAG\"", "<fmtKwd kwd=\"SFLMSGID\" value=\"USR0001 USRMSGF\"/><fmtKwd kwd=\"SFLPAG\"")
+                .Replace("width=\"10\"/>", "width=\"10\"><fldKwds><fldKwd kwd=\"ERRMSGID\" value=\"USR0002 USRMSGF\"/></fldKwds></fld>"));
+            try
+            {
+                using (var host = new OpenAccessLocalHost(file, NullLoggerFactory.Instance))
+                {
+                    await host.ConnectAsync(CancellationToken.None);
+                    AssertCustomerScreen(Apply(Assert.IsType<JobData>(host.ScreenData)));
+                }
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
         /// <summary>
         /// A loopback stand-in for the host's Open Access web services: OAGet.php answers the job
         /// of the saved file, the record format URLs and OAGetDDSmsg.php its formats and message
