@@ -119,6 +119,7 @@ namespace ixrinia.Recognition
 					return iField;
 				}
 				iField = num;
+				hostField = entryField;
 			}
 			if (DEBUG_MENU)
 			{
