@@ -2136,10 +2136,9 @@ namespace ixrinia.Runtime
 						{
 							args[argCount] = Value;
 							ParameterInfo parameterInfo2 = methodMetaInfo.Parameters[paramIndex];
-							// The converted value is written to Value, but the raw value in args
-							// is what gets invoked.
+							// The value converted to the parameter's type is what gets invoked.
 							object value = Value.Converter.Convert(Value, isParams ? parameterInfo2.ParameterType.GetElementType() : parameterInfo2.ParameterType);
-							Value = Value.Converter.ToValue(value);
+							Value = args[argCount] = Value.Converter.ToValue(value);
 							if (DebugSingleton.IsLogCategoryEnabled(LogCategory.Parser, LogLevel.Debug))
 							{
 								DebugSingleton.Trace(LogCategory.Parser, LogLevel.Trace, "Method Parm {0}:  \"{1}\"", argCount, (string)args[argCount]);

@@ -32,6 +32,9 @@ namespace ixrinia.Tests
 
             [NewlookMethod]
             public int Order(int count) => Stock -= count;
+
+            [NewlookMethod]
+            public int Red(LookColor color) => color.R;
         }
 
         /// <summary>
@@ -133,6 +136,12 @@ namespace ixrinia.Tests
             Assert.Equal("=x", (string)Parser.CalculateText(environment, "==x").Result);
             Assert.Equal("1+2", (string)Parser.CalculateText(environment, "1+2").Result);
             Assert.True(Parser.CalculateText(environment, "=1 2").Failed);
+        }
+
+        [Fact]
+        public void AMethodArgumentIsConvertedToTheParameterType()
+        {
+            Assert.Equal(255L, (long)Calculate(CreateEnvironment(EmptyRunnableManager.Instance, new ShopObject()), "Shop.Red(255)"));
         }
 
         [Fact]
