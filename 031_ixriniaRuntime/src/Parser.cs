@@ -2903,7 +2903,7 @@ namespace ixrinia.Runtime
 				else if ((char)patternIterator == '*')
 				{
 					// Only the top level expands '*'. Inner calls return 0 when they meet another
-					// '*'.
+					// '*' before the value ends.
 					if (!bRecurs)
 					{
 						return 0;
@@ -2962,6 +2962,11 @@ namespace ixrinia.Runtime
 					valueIterator++;
 					patternIterator++;
 				}
+			}
+			// Trailing '*' match the empty rest of the value.
+			while (!valueIterator && (char)patternIterator == '*')
+			{
+				patternIterator++;
 			}
 			if ((bool)valueIterator || (bool)patternIterator)
 			{

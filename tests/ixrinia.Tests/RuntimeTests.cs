@@ -145,6 +145,12 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void ATrailingStarInLikeMatchesTheEmptyRest()
+        {
+            Assert.Equal(-1L, (long)Calculate(CreateEnvironment(EmptyRunnableManager.Instance, new ShopObject()), "\"Smith\" Like \"Smith*\""));
+        }
+
+        [Fact]
         public void ASyntaxErrorIsReportedWithItsPosition()
         {
             var environment = CreateEnvironment(EmptyRunnableManager.Instance, new ShopObject());
