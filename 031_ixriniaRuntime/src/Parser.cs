@@ -2136,10 +2136,9 @@ namespace ixrinia.Runtime
 						{
 							args[argCount] = Value;
 							ParameterInfo parameterInfo2 = methodMetaInfo.Parameters[paramIndex];
-							// The converted value is written to Value, but the raw value in args
-							// is what gets invoked.
+							// The value converted to the parameter's type is what gets invoked.
 							object value = Value.Converter.Convert(Value, isParams ? parameterInfo2.ParameterType.GetElementType() : parameterInfo2.ParameterType);
-							Value = Value.Converter.ToValue(value);
+							Value = args[argCount] = Value.Converter.ToValue(value);
 							if (DebugSingleton.IsLogCategoryEnabled(LogCategory.Parser, LogLevel.Debug))
 							{
 								DebugSingleton.Trace(LogCategory.Parser, LogLevel.Trace, "Method Parm {0}:  \"{1}\"", argCount, (string)args[argCount]);
@@ -2904,7 +2903,7 @@ namespace ixrinia.Runtime
 				else if ((char)patternIterator == '*')
 				{
 					// Only the top level expands '*'. Inner calls return 0 when they meet another
-					// '*'.
+					// '*' before the value ends.
 					if (!bRecurs)
 					{
 						return 0;
@@ -2963,6 +2962,11 @@ namespace ixrinia.Runtime
 					valueIterator++;
 					patternIterator++;
 				}
+			}
+			// Trailing '*' match the empty rest of the value.
+			while (!valueIterator && (char)patternIterator == '*')
+			{
+				patternIterator++;
 			}
 			if ((bool)valueIterator || (bool)patternIterator)
 			{
