@@ -300,8 +300,8 @@ namespace as400recio
                         bufferSize += 2;
                     }
 
-                    // Get the data type.
-                    AS400DataType dataType = pfd.getDataType();
+                    // Get the data type, as sized for this record by setContents.
+                    AS400DataType dataType = dataTypes_[i] ?? pfd.getDataType();
 
                     if (fields_[i] != null)
                     {
@@ -679,6 +679,8 @@ namespace as400recio
             isConvertedToCpp_.SetSize(numberOfFields);
             isConvertedToAS400_.SetSize(numberOfFields);
             nullFieldMap_.SetSize(numberOfFields);
+            dataTypes_.RemoveAll();
+            dataTypes_.SetSize(numberOfFields);
 
             /*
             * If we do not have any dependent fields, then we must calculate the length
@@ -932,6 +934,7 @@ namespace as400recio
                 CArray<FieldDescription> fieldDescriptions = pRecordFormat_.getFieldDescriptions();
 
                 recordLength_ = 0;
+                dataTypes_.SetSize(numberOfFields);
 
                 for (int i = 0; i < numberOfFields; i++)
                 {
@@ -967,7 +970,7 @@ namespace as400recio
                         // The length comes from an earlier decoded numeric field, which sizes this
                         // field's data type for this record.
                         originalOffset = ((Number)fields_[indexOfDependentValue]).intValue();
-                        HexFieldDescription p_hfd = (HexFieldDescription)pfd;
+                        HexFieldDescription p_hfd = pfd as HexFieldDescription;
                         ArrayFieldDescription p_afd = pfd as ArrayFieldDescription;
 
                         if (p_hfd != null)
@@ -976,7 +979,7 @@ namespace as400recio
                         }
                         else if (null != p_afd)
                         {
-                            tempDataType = new AS400Array(dt, originalOffset);
+                            tempDataType = new AS400Array(((AS400Array)dt).getType(), originalOffset);
                         }
                         else
                         {
@@ -990,9 +993,9 @@ namespace as400recio
                             tempDataType = new AS400Text(originalOffset, ((AS400Text)dt).getCcsid(), 'A');
                         }
 
-                        // The new data type is stored in the shared field description, so it
-                        // persists for every record using this format.
-                        pfd.setDataType(tempDataType);
+                        // The new data type is kept with this record, not in the shared field
+                        // description, so getContents encodes the field at this record's length.
+                        dataTypes_[i] = tempDataType;
 
                         if (fields_[i] == null)
                         {
@@ -1364,6 +1367,10 @@ namespace as400recio
         }
 
         private CArray<CObject> fields_ = new CArray<CObject>();
+        /// <summary>
+        /// The data types that setContents sized from length dependencies; null for the others.
+        /// </summary>
+        private CArray<AS400DataType> dataTypes_ = new CArray<AS400DataType>();
         private CArray<int> fieldOffsets_ = new CArray<int>();
         /// <summary>
         /// "Cpp" marks the decoded object form in fields_, and "AS400" marks the encoded bytes in

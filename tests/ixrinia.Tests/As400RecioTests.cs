@@ -258,6 +258,18 @@ namespace ixrinia.Tests
         }
 
         [Fact]
+        public void DependentArrayLengthStaysWithItsRecord()
+        {
+            var format = new R.RecordFormat("ARRREC");
+            format.addFieldDescription(new R.BinaryFieldDescription(new R.AS400Bin2(), new R.CString("N"), new R.CString("N"), 4));
+            format.addFieldDescription(new R.ArrayFieldDescription(new R.AS400Array(new R.AS400Bin2(), 4), new R.CString("A")));
+            format.setLengthDependency(1, 0);
+            R.Record first = format.getNewRecord(Packed("0002" + "00010002"));
+            format.getNewRecord(Packed("0003" + "000100020003"));
+            Assert.Equal(Hex("0002" + "00010002"), Of(first.getContents()));
+        }
+
+        [Fact]
         public void HostNumberTextIsReadWhateverTheLocale()
         {
             var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
