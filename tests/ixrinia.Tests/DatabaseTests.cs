@@ -126,23 +126,7 @@ namespace ixrinia.Tests
         }
 
         [Fact]
-        public void AdoRecordSetOpensInsideATransaction()
-        {
-            CreateTable("ixr_txopen");
-            using (var connection = CreateFactory().Create(DBServerType.ADO, ConnectionString))
-            {
-                connection.Connect();
-                connection.Open("first", "ixr_txopen", 0, 0, 0, 0);
-                connection.BeginTransaction();
-                var recordSet = connection.Open("items", "ixr_txopen", 0, 0, 0, 0);
-                recordSet.Move(DBMoveOption.FIRST);
-                Assert.Equal("alpha", Name(recordSet));
-                connection.CommitTransaction();
-            }
-        }
-
-        [Fact]
-        public void AdoTransactionBegunAfterAReconnectRollsBack()
+        public void ARecordSetOpenedInATransactionBegunAfterAReconnectRollsBack()
         {
             CreateTable("ixr_reconnect");
             using (var connection = CreateFactory().Create(DBServerType.ADO, ConnectionString))

@@ -81,20 +81,8 @@ namespace ixrinia.Tests
         [Fact]
         public async Task AJobFileWithNulCharactersReplaysWithoutThem()
         {
-            string file = Path.Combine(Path.GetTempPath(), "oa-" + Guid.NewGuid().ToString("N") + ".nljob");
-            File.WriteAllText(file, File.ReadAllText(JobFile).Replace("Bolt and Nut", "Bolt and Nut\0\0"));
-            try
-            {
-                using (var host = new OpenAccessLocalHost(file, NullLoggerFactory.Instance))
-                {
-                    await host.ConnectAsync(CancellationToken.None);
-                    AssertCustomerScreen(Apply(Assert.IsType<JobData>(host.ScreenData)));
-                }
-            }
-            finally
-            {
-                File.Delete(file);
-            }
+            await ReplayEditedJobAsync(File.ReadAllText(JobFile).Replace("Bolt and Nut", "Bolt and Nut\0\0"),
+                jobData => AssertCustomerScreen(Apply(jobData)));
         }
 
         [Fact]
@@ -108,44 +96,42 @@ namespace ixrinia.Tests
         [Fact]
         public async Task AFieldFailingValidationInTheFirstFormatKeepsItsMessage()
         {
-            string file = Path.Combine(Path.GetTempPath(), "oa-" + Guid.NewGuid().ToString("N") + ".nljob");
-            File.WriteAllText(file, File.ReadAllText(JobFile)
+            await ReplayEditedJobAsync(File.ReadAllText(JobFile)
                 .Replace("width=\"1\"/>", "width=\"1\"><fldKwds><fldKwd kwd=\"VALUES\" value=\"' ' '1'\"/></fldKwds></fld>")
-                .Replace("<Msgs>", "<Msgs><msg file=\"\" id=\"CPF5223\" text=\"Value not allowed\"/>"));
-            try
+                .Replace("<Msgs>", "<Msgs><msg file=\"\" id=\"CPF5223\" text=\"Value not allowed\"/>"), jobData =>
             {
-                using (var host = new OpenAccessLocalHost(file, NullLoggerFactory.Instance))
-                {
-                    await host.ConnectAsync(CancellationToken.None);
-                    var jobData = Assert.IsType<JobData>(host.ScreenData);
-                    var screen = Apply(jobData);
-                    // The subfile row's format is validated before the control format.
-                    var option = Field(screen, "OPT", 1);
-                    option.OutputText = "9";
-                    option.FieldFormatWord.IsModifiedDataTag = true;
-                    Assert.False(jobData.UpdateJobData(screen, VirtualKey.Enter));
-                    Assert.Contains(jobData.ErrorMessages, message => message.Text == "Value not allowed");
-                }
-            }
-            finally
-            {
-                File.Delete(file);
-            }
+                var screen = Apply(jobData);
+                // The subfile row's format is validated before the control format.
+                var option = Field(screen, "OPT", 1);
+                option.OutputText = "9";
+                option.FieldFormatWord.IsModifiedDataTag = true;
+                Assert.False(jobData.UpdateJobData(screen, VirtualKey.Enter));
+                Assert.Contains(jobData.ErrorMessages, message => message.Text == "Value not allowed");
+            });
         }
 
         [Fact]
         public async Task AMessageIdNotInTheMessageFilesStillShowsTheScreen()
         {
-            string file = Path.Combine(Path.GetTempPath(), "oa-" + Guid.NewGuid().ToString("N") + ".nljob");
-            File.WriteAllText(file, File.ReadAllText(JobFile)
+            await ReplayEditedJobAsync(File.ReadAllText(JobFile)
                 .Replace("<fmtKwd kwd=\"SFLPAG\"", "<fmtKwd kwd=\"SFLMSGID\" value=\"USR0001 USRMSGF\"/><fmtKwd kwd=\"SFLPAG\"")
-                .Replace("width=\"10\"/>", "width=\"10\"><fldKwds><fldKwd kwd=\"ERRMSGID\" value=\"USR0002 USRMSGF\"/></fldKwds></fld>"));
+                .Replace("width=\"10\"/>", "width=\"10\"><fldKwds><fldKwd kwd=\"ERRMSGID\" value=\"USR0002 USRMSGF\"/></fldKwds></fld>"),
+                jobData => AssertCustomerScreen(Apply(jobData)));
+        }
+
+        /// <summary>
+        /// Replays the job file text through a local host from a temporary file and checks its first screen.
+        /// </summary>
+        private static async Task ReplayEditedJobAsync(string jobText, Action<JobData> check)
+        {
+            string file = Path.Combine(Path.GetTempPath(), "oa-" + Guid.NewGuid().ToString("N") + ".nljob");
+            File.WriteAllText(file, jobText);
             try
             {
                 using (var host = new OpenAccessLocalHost(file, NullLoggerFactory.Instance))
                 {
                     await host.ConnectAsync(CancellationToken.None);
-                    AssertCustomerScreen(Apply(Assert.IsType<JobData>(host.ScreenData)));
+                    check(Assert.IsType<JobData>(host.ScreenData));
                 }
             }
             finally
